@@ -1,0 +1,96 @@
+using System.Collections;
+using System.Threading;
+using System.Security.Principal;
+
+namespace VaultShadowFolder
+{
+	/// <summary>
+	/// Holds one worker per repository ID in _ht; workers stay for the life of the process.
+	/// </summary>
+	public sealed class VaultShadowFolderManager
+	{
+		private VaultLib.VaultCrypto _crypto;
+		private Hashtable _ht = new Hashtable();
+		private static VaultShadowFolderManager _instance;
+		private string _str1 = @"CRYPTO_KEY_PART1_PLACEHOLDER";
+		private string _str2 = @"CRYPTO_KEY_PART2_PLACEHOLDER";
+
+		private VaultShadowFolderManager()
+		{
+			_crypto = new VaultLib.VaultCrypto( VaultLib.VaultCrypto.GetStr(_str1), VaultLib.VaultCrypto.GetStr(_str2) );
+			VaultLib.SimpleLogger.Log.WriteLine( null, "DorlaRen Shadow Folder Service started." );
+		}
+
+		public static VaultShadowFolderManager CreateVaultShadowFolderManager()
+		{
+			if ( _instance == null )
+			{
+				_instance = new VaultShadowFolderManager();
+			}
+			return _instance;
+		}
+
+		public void SetExitFlag()
+		{
+			foreach ( VaultShadowFolderRepository vsfr in _ht.Values )
+			{
+				vsfr.SetExitFlag();
+				// Waits up to 10 × 500 ms = 5 seconds for each worker before aborting it, so a
+				// full stop can take 5 seconds per repository.
+				for ( int i=0; i<10; ++i )
+				{
+					if ( !vsfr.ThreadProc.IsAlive )
+						break;
+					Thread.Sleep(500);
+				}
+				if ( vsfr.ThreadProc.IsAlive )
+					vsfr.ThreadProc.Abort();
+			}
+		}
+
+		public void PushTransaction( string strServerWebPath, int nRepID, long nTxID, WindowsIdentity wi )
+		{
+			VaultShadowFolderRepository vsfr = null;
+			// The lock makes two requests for the same new repository start only one thread.
+			lock ( _ht )
+			{
+				vsfr = (VaultShadowFolderRepository) _ht[nRepID];
+				if ( vsfr == null )
+				{
+					VaultLib.SimpleLogger.Log.WriteLine( null, "Starting Shadow Folder Thread for repository " + nRepID.ToString() + "." );
+					_ht[nRepID] = vsfr = new VaultShadowFolderRepository( strServerWebPath, _crypto, nRepID, wi );
+					vsfr.ThreadProc = new Thread(new ThreadStart(vsfr.VaultShadowFolderRepositoryProc));
+					vsfr.ThreadProc.Start();
+					VaultLib.SimpleLogger.Log.WriteLine( null, "Shadow Folder Thread for repository " + nRepID.ToString() + " started." );
+				}
+			}
+
+			if ( vsfr != null )
+			{
+				lock( vsfr.TxStack )
+				{
+					// Only the newest pending transaction is kept. A higher ID replaces it and a
+					// lower or equal one is dropped. For example, with 40 pending, 42 replaces it
+					// and 41 is then ignored.
+					if ( vsfr.TxStack.Count == 0 )
+					{
+						vsfr.TxStack.Push(nTxID);
+					}
+					else if ( vsfr.TxStack.Count > 0 )
+					{
+						// An ID of 0 always replaces whatever is pending.
+						if (nTxID == 0 || (long)vsfr.TxStack.Peek() < nTxID )
+						{
+							vsfr.TxStack.Clear();
+							vsfr.TxStack.Push(nTxID);
+						}
+					}
+				}
+			}
+			else
+			{
+				VaultLib.SimpleLogger.Log.WriteLine( null, "Shadow Folder Thread for repository " + nRepID.ToString() + " was not created." );
+			}
+		}
+	}
+}

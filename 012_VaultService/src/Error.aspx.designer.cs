@@ -1,0 +1,7 @@
+namespace VaultService
+{
+    public partial class Error
+    {
+        protected global::System.Web.UI.WebControls.Label LabelErrorMessage;
+    }
+}

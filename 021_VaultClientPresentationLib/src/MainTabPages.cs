@@ -1,0 +1,19 @@
+namespace VaultClientPresentationLib
+{
+	/// <summary>
+	/// Summary description for MainTabPages.
+	/// </summary>
+	public enum MainTabPages
+	{
+		/// <summary>
+		/// NotSet is first and takes value 0, so it is the default when no tab is chosen.
+		/// </summary>
+		NotSet,
+		PendingChangesetView,
+		MessageView,
+		StatusSearchView,
+		EmailView,
+		NotificationsView,
+		FindInFilesResults
+	}
+}

@@ -1,0 +1,29 @@
+using VaultClientNetLib;
+
+namespace VsipLib
+{
+	#region VsipDefines
+	internal class VsipDefines
+	{
+	}
+
+	/// <summary>
+	/// The values start at 1, so a default ConnectionType of 0 matches neither member.
+	/// </summary>
+	public enum ConnectionType
+	{
+		IssueTracking = 1,
+		SourceCodeControl = 2
+	}
+
+	public delegate void IssueTrackingInitHandler();
+	public delegate void IssueTrackingDisconnectHandler();
+	public delegate void SccInitHandler();
+	public delegate void SccDisconnectHandler();
+	public delegate void SessionTimeoutHandler(ConnectionType type);
+	/// <summary>
+	/// Setting canceled in a handler cancels the forced logout.
+	/// </summary>
+	public delegate void ForcedLogoutHandler(ConnectionType type, ref bool canceled);
+	#endregion
+}
