@@ -326,6 +326,7 @@ namespace SourceSafe2005TypeLib
         #endregion
     }
 
+#if IVSSVERSIONOLD_SECOND_COPY // IVSSVersionOld is built from Interop_SourceSafe2005TypeLib.cs, beside VSSVersionClass
     /// <summary>
     /// These are version-record properties, all read-only.
     /// </summary>
@@ -376,6 +377,7 @@ namespace SourceSafe2005TypeLib
 
         #endregion
     }
+#endif
 
     /// <summary>
     /// This extends IVSSVersionsOld. Its members follow the inherited slots in the order written.
@@ -443,7 +445,6 @@ namespace SourceSafe2005TypeLib
     /// These values mirror the type library's major and minor version numbers. This is not a COM
     /// interface, just numeric constants.
     /// </summary>
-    [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     [global::System.Runtime.InteropServices.GuidAttribute("2A0DE0F1-2E9F-11D0-9236-00AA00A1EB95")]
     public enum SourceSafeTypeLibVersion
     {
@@ -497,7 +498,6 @@ namespace SourceSafe2005TypeLib
     /// members is harmless, but renumbering them is not.
     /// </summary>
     [global::System.Runtime.InteropServices.GuidAttribute("2A0DE0EF-2E9F-11D0-9236-00AA00A1EB95")]
-    [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     public enum VSSCheckoutType
     {
         VSSCHECKOUT_SHARED = 0,

@@ -11,7 +11,7 @@ namespace MantisSQLService
     /// procedure's return value. Exceptions from the database are rethrown to the caller, not
     /// turned into result codes.
     /// </summary>
-    public sealed class MantisSQLService
+    public sealed partial class MantisSQLService
     {
         /// <summary>
         /// Reads priorities into mPriorities. Rows are appended, so items already in the collection

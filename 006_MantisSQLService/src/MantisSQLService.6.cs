@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 using MantisLib;
+using VaultLib;
 namespace MantisSQLService
 {
 	public sealed partial class MantisSQLService

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Security.Principal;
-using DragnetLib;
 using MantisLib;
 using VaultLib;
 using VaultPluginLib;

@@ -8,14 +8,11 @@ using System.Text;
 using System.IO;
 
 using MantisLib;
-using EncryptionUtils;
-using AuthSGLib;
 using VaultLib;
-using DragnetLib;
 using VaultPluginLib;
 
 namespace MantisSQLService {
-    public sealed class MantisSQLService {
+    public sealed partial class MantisSQLService {
         private MantisSQLService() { }
 
         /// <summary>

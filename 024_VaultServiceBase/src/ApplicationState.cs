@@ -18,6 +18,19 @@ namespace VaultServiceBase
     {
     }
     private static ApplicationState _instance = new ApplicationState();
+    private static readonly object _lockWrite = new object();
+    /// <summary>
+    /// Takes the process-wide write lock (waiting while another thread holds it); every call
+    /// must be paired with UnlockWrite on the same thread.
+    /// </summary>
+    public static void LockWrite()
+    {
+      System.Threading.Monitor.Enter(_lockWrite);
+    }
+    public static void UnlockWrite()
+    {
+      System.Threading.Monitor.Exit(_lockWrite);
+    }
 	  public object this[string name] {
 	    get {
 	      lock(this) {

@@ -10,7 +10,65 @@ namespace VaultServiceBase
 		Information		= 1,
 		ForcedInformation	= 2,
 		Debug			= 3,
-		Error			= 4
+		Error			= 4,
+
+		// Aliases that callers use, each standing for one of the four values above: warnings and
+		// system messages are always logged like ForcedInformation, traces and timings only
+		// at the full log level like Debug.
+		Informational = Information,
+		INFORMATION = Information,
+		INFO = Information,
+		INFORMATION_MESSAGE = Information,
+		informationmessage = Information,
+		information = Information,
+		Info = Information,
+		VAULT_LOG_INFORMATION = Information,
+		Message = Information,
+		ConsoleOut = Information,
+		InformationSystem = ForcedInformation,
+		systemmessage = ForcedInformation,
+		Warning = ForcedInformation,
+		WARNING = ForcedInformation,
+		WARNING_MESSAGE = ForcedInformation,
+		VLET_LOG_WARNING = ForcedInformation,
+		kWarning = ForcedInformation,
+		Verbose = Debug,
+		Trace = Debug,
+		VLE_Calltrace = Debug,
+		TRACE_INFO = Debug,
+		ProcMethod = Debug,
+		DebugHIGH = Debug,
+		DebugLOW = Debug,
+		kTimings = Debug,
+		Timing = Debug,
+		TIME = Debug,
+		VAULTLOG_DEBUG = Debug,
+		DEBUG = Debug,
+		FunctionCall = Debug,
+		Low = Debug,
+		Diag = Debug,
+		Debugging = Debug,
+		VAULT_DB_EXE_ENTRY = Debug,
+		VAULT_DB_EXE_SUCCESS = Debug,
+		VLET_LOG_DETAIL = Debug,
+		Optimize = Debug,
+		// 012 also compares these two with the log manager's level, whose full level is 1, so
+		// they share Information's value; the manager filters Information and Debug alike.
+		Detailed = Information,
+		CompleteDebug = Information,
+		ERROR = Error,
+		error = Error,
+		errormessage = Error,
+		VLE_Error = Error,
+		VAULT_LOG_ERROR = Error,
+		VAULTLOG_ERROR = Error,
+		LogError = Error,
+		ErrorSystem = Error,
+		Failure = Error,
+		Medium = Error,
+		Fatal = Error,
+		VAULTLOGENTRYTYPE_FATAL = Error,
+		Critical = Error
 	}
 	#endregion Logging Constants
 
@@ -24,19 +82,6 @@ namespace VaultServiceBase
 		Exclusive		= 5
 	}
 	#endregion Active Locking Constants
-
-	#region TreeNode Constants
-	public enum ChangeSetItemType
-	{
-		Modified		= 0,
-		Unmodified		= 1,
-		CreateFolder		= 2,
-		AddFile			= 3,
-		DeleteFile		= 4,
-		AddFolder		= 5,
-		AddPartialFolder	= 6
-	}
-	#endregion TreeNode Constants
 
 	#region TreeView Constants
 	/// <summary>

@@ -42,6 +42,38 @@ namespace VaultServiceBase
 		{
 		}
 
+		/// <summary>
+		/// Values of Type (the same as VaultFSObjectType).
+		/// </summary>
+		public class FSObjectType
+		{
+			public const ushort FOLDER = VaultFSObjectType.Folder;
+			public const ushort FILE = VaultFSObjectType.File;
+		}
+
+		/// <summary>
+		/// True when fsoPath is a path as GetObjectsByPath returns it: not empty, no null item, and
+		/// every item but the last a folder holding the next one.
+		/// </summary>
+		public static bool Check(VaultFSObjects fsoPath)
+		{
+			if (fsoPath == null || fsoPath.Count == 0)
+				return false;
+
+			for (int i = 0; i < fsoPath.Count; i++)
+			{
+				if (fsoPath[i] == null)
+					return false;
+				if (i > 0)
+				{
+					VaultFolder vfParent = fsoPath[i - 1] as VaultFolder;
+					if (vfParent == null || vfParent.GetFolderEntry(fsoPath[i].SearchName) != fsoPath[i])
+						return false;
+				}
+			}
+			return true;
+		}
+
 		public long ObjVerID
 		{
 			set { _nObjVerID = value; }

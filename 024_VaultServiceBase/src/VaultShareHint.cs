@@ -8,6 +8,11 @@ namespace VaultServiceBase
 	/// </summary>
 	public class VaultShareHint : IComparable
 	{
+		/// <summary>
+		/// Length in bytes of a parent path hash (an MD5).
+		/// </summary>
+		public const int DlMd5Size = 16;
+
 		private long _nObjID = 0;
 		private long _nObjVerID = 0;
 		private long _nFolderObjID = 0;

@@ -712,7 +712,7 @@ namespace GalviLio
 				return null;
 
 			StringBuilder sbOutput = new StringBuilder(_number.ToString());
-			sbOutput.Append(Environment.NewLine);
+			sbOutput.Append("\r\n");
 			if (_headers.Count > 0)
 			{
 				foreach (ProtocolHeader header in _headers)
@@ -720,10 +720,10 @@ namespace GalviLio
 					sbOutput.Append(header.Name);
 					sbOutput.Append(":");
 					sbOutput.Append(header.Value);
-					sbOutput.Append(Environment.NewLine);
+					sbOutput.Append("\r\n");
 				}
 			}
-			sbOutput.Append(Environment.NewLine); //According to proto spec, must end with cr:lf
+			sbOutput.Append("\r\n"); //According to proto spec, must end with cr:lf
 			return sbOutput.ToString();
 		}
 

@@ -1,0 +1,112 @@
+using System;
+
+namespace VaultLib
+{
+   /// <summary>
+   /// Repository paths: "$" is the root, and "/" separates the names below it ("$/a/b").
+   /// Comparisons ignore case, as names in a folder do.
+   /// </summary>
+   public class RepositoryPath
+   {
+      private const char Separator = '/';
+      private const string Root = "$";
+
+      private static readonly char[] _arInvalidChars = new char[] { '\\', ':', '*', '?', '"', '<', '>', '|' };
+
+      /// <summary>
+      /// True for "$", "$/" and "$/name/..." where every name is non-empty, has no character
+      /// that is not allowed in a name (\ : * ? " &lt; &gt; | or a control character), and is not
+      /// "." or "..". One trailing "/" is allowed.
+      /// </summary>
+      public static bool IsValid(string strPath)
+      {
+         if (strPath == null || strPath.Length == 0 || strPath[0] != '$')
+         {
+            return false;
+         }
+         string strNorm = NormalizeFolder(strPath);
+         if (strNorm == Root)
+         {
+            return true;
+         }
+         if (strNorm[1] != Separator)
+         {
+            return false;
+         }
+         string[] arParts = strNorm.Substring(2).Split(Separator);
+         foreach (string strName in arParts)
+         {
+            if (strName.Length == 0 || strName == "." || strName == ".." || strName.IndexOfAny(_arInvalidChars) >= 0)
+            {
+               return false;
+            }
+            foreach (char c in strName)
+            {
+               if (char.IsControl(c))
+               {
+                  return false;
+               }
+            }
+         }
+         return true;
+      }
+
+      /// <summary>
+      /// strPath without trailing "/" ("$/" becomes "$"); null stays null.
+      /// </summary>
+      public static string NormalizeFolder(string strPath)
+      {
+         if (strPath == null)
+         {
+            return null;
+         }
+         string strRet = strPath.TrimEnd(Separator);
+         return (strRet.Length == 0) ? strPath : strRet;
+      }
+
+      /// <summary>
+      /// True when both paths name the same item: case and a trailing "/" are ignored.
+      /// </summary>
+      public static bool AreEqual(string strPath1, string strPath2)
+      {
+         return string.Compare(NormalizeFolder(strPath1), NormalizeFolder(strPath2), StringComparison.OrdinalIgnoreCase) == 0;
+      }
+
+      /// <summary>
+      /// The folder holding the item: "$/a/b" gives "$/a", "$/a" gives "$"; the root and a path
+      /// without "/" give "".
+      /// </summary>
+      public static string GetFolder(string strPath)
+      {
+         string strNorm = NormalizeFolder(strPath);
+         int nIndex = strNorm.LastIndexOf(Separator);
+         return (nIndex < 0) ? string.Empty : strNorm.Substring(0, nIndex);
+      }
+
+      /// <summary>
+      /// The last name of the path: "$/a/b" and "$/a/b/" give "b", "$" gives "$".
+      /// </summary>
+      public static string GetLeafName(string strPath)
+      {
+         string strNorm = NormalizeFolder(strPath);
+         int nIndex = strNorm.LastIndexOf(Separator);
+         return (nIndex < 0) ? strNorm : strNorm.Substring(nIndex + 1);
+      }
+
+      /// <summary>
+      /// strName (or a relative path) below strFolder, with exactly one "/" between them.
+      /// </summary>
+      public static string Combine(string strFolder, string strName)
+      {
+         if (string.IsNullOrEmpty(strFolder))
+         {
+            return strName;
+         }
+         if (string.IsNullOrEmpty(strName))
+         {
+            return strFolder;
+         }
+         return strFolder.TrimEnd(Separator) + Separator + strName.TrimStart(Separator);
+      }
+   }
+}

@@ -1,0 +1,50 @@
+namespace VaultLib
+{
+   /// <summary>
+   /// Rights of one user or group on one folder (travels over SOAP).
+   /// </summary>
+   public class VaultFolderRightsItem
+   {
+      protected long _nFolderID;
+      protected int _nUserID;
+      protected int _nGroupID;
+      protected string _strPath;
+
+      public VaultFolderRightsItem()
+      {
+      }
+
+      public long FolderID
+      {
+         get { return _nFolderID; }
+         set { _nFolderID = value; }
+      }
+
+      /// <summary>
+      /// The user the rights belong to, when they are a user's.
+      /// </summary>
+      public int UserID
+      {
+         get { return _nUserID; }
+         set { _nUserID = value; }
+      }
+
+      /// <summary>
+      /// The group the rights belong to, when they are a group's.
+      /// </summary>
+      public int GroupID
+      {
+         get { return _nGroupID; }
+         set { _nGroupID = value; }
+      }
+
+      /// <summary>
+      /// Repository path of the folder.
+      /// </summary>
+      public string Path
+      {
+         get { return _strPath; }
+         set { _strPath = value; }
+      }
+   }
+}

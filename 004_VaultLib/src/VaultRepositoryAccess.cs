@@ -1,0 +1,12 @@
+namespace VaultLib
+{
+   /// <summary>
+   /// Access to a repository; each value is the letter that the database stores for it.
+   /// </summary>
+   public enum VaultRepositoryAccess
+   {
+      NoAccess = 'N',
+      Access = 'U',
+      FullAdmin = 'F'
+   }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace VaultLib
+{
+   /// <summary>
+   /// One-way hashes of user passwords as the databases store them.
+   /// </summary>
+   public sealed class VaultUserCrypt
+   {
+      private VaultUserCrypt() {}
+
+      /// <summary>
+      /// The stored form of a password: SHA-256 of the lower-case login and the password (UTF-8),
+      /// as upper-case hex. The login salts the hash, so equal passwords of two users differ.
+      /// </summary>
+      public static string HashPassword(string strLogin, string strPassword)
+      {
+         using (SHA256 sha = SHA256.Create())
+         {
+            return ToHex(sha.ComputeHash(Encoding.UTF8.GetBytes((strLogin ?? string.Empty).ToLowerInvariant() + (strPassword ?? string.Empty))));
+         }
+      }
+
+      /// <summary>
+      /// The older stored form kept for users carried over from the work-item database: SHA-1 of
+      /// the password alone (UTF-8), as upper-case hex. Login checks accept either form.
+      /// </summary>
+      public static string HashPasswordCollab(string strLogin, string strPassword)
+      {
+         using (SHA1 sha = SHA1.Create())
+         {
+            return ToHex(sha.ComputeHash(Encoding.UTF8.GetBytes(strPassword ?? string.Empty)));
+         }
+      }
+
+      private static string ToHex(byte[] buf)
+      {
+         StringBuilder sb = new StringBuilder(buf.Length * 2);
+         foreach (byte b in buf)
+         {
+            sb.Append(b.ToString("X2"));
+         }
+         return sb.ToString();
+      }
+   }
+}

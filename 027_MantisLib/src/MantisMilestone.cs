@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+
+namespace MantisLib
+{
+	/// <summary>
+	/// A project milestone.
+	/// </summary>
+	[Serializable]
+	public class MantisMilestone
+	{
+		private int _id;
+		private string _name;
+		private string _description;
+		private DateTime _goalDate;
+		private bool _active;
+		private int _projectID;
+
+		/// <summary>
+		/// Creates an empty MantisMilestone (XML serialization needs it).
+		/// </summary>
+		public MantisMilestone()
+		{
+		}
+
+		/// <summary>
+		/// Creates a MantisMilestone from the given values.
+		/// </summary>
+		public MantisMilestone(int id, string name, string description, DateTime goalDate, bool active, int projectID)
+		{
+			_id = id;
+			_name = name;
+			_description = description;
+			_goalDate = goalDate;
+			_active = active;
+			_projectID = projectID;
+		}
+
+		/// <summary>
+		/// Milestone ID.
+		/// </summary>
+		public int ID
+		{
+			get { return _id; }
+			set { _id = value; }
+		}
+
+		/// <summary>
+		/// Milestone name.
+		/// </summary>
+		public string Name
+		{
+			get { return _name; }
+			set { _name = value; }
+		}
+
+		/// <summary>
+		/// Milestone description.
+		/// </summary>
+		public string Description
+		{
+			get { return _description; }
+			set { _description = value; }
+		}
+
+		/// <summary>
+		/// Goal date (MantisDate.EmptyDate() when none).
+		/// </summary>
+		public DateTime GoalDate
+		{
+			get { return _goalDate; }
+			set { _goalDate = value; }
+		}
+
+		/// <summary>
+		/// Whether the milestone is active.
+		/// </summary>
+		public bool Active
+		{
+			get { return _active; }
+			set { _active = value; }
+		}
+
+		/// <summary>
+		/// Owning project.
+		/// </summary>
+		public int ProjectID
+		{
+			get { return _projectID; }
+			set { _projectID = value; }
+		}
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+
+namespace MantisLib
+{
+	/// <summary>
+	/// An item priority.
+	/// </summary>
+	[Serializable]
+	public class MantisPriority
+	{
+		private int _id;
+		private string _label;
+		private DbStatus _status;
+
+		/// <summary>
+		/// Creates an empty MantisPriority (XML serialization needs it).
+		/// </summary>
+		public MantisPriority()
+		{
+		}
+
+		/// <summary>
+		/// Creates a MantisPriority from the given values.
+		/// </summary>
+		public MantisPriority(int id, string label, DbStatus status)
+		{
+			_id = id;
+			_label = label;
+			_status = status;
+		}
+
+		/// <summary>
+		/// Priority ID.
+		/// </summary>
+		public int ID
+		{
+			get { return _id; }
+			set { _id = value; }
+		}
+
+		/// <summary>
+		/// Priority label.
+		/// </summary>
+		public string Label
+		{
+			get { return _label; }
+			set { _label = value; }
+		}
+
+		/// <summary>
+		/// Whether it is offered.
+		/// </summary>
+		public DbStatus Status
+		{
+			get { return _status; }
+			set { _status = value; }
+		}
+	}
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+
+namespace MantisLib
+{
+	/// <summary>
+	/// A Fortress project.
+	/// </summary>
+	[Serializable]
+	public class MantisProject
+	{
+		private int _id;
+		private string _name;
+		private string _description;
+		private bool _active;
+		private bool _allowExternalSubmission;
+		private bool _allowPublicItems;
+		private MantisGroupColl _publicGroups;
+
+		/// <summary>
+		/// Creates an empty MantisProject (XML serialization needs it).
+		/// </summary>
+		public MantisProject()
+		{
+		}
+
+		/// <summary>
+		/// Creates a MantisProject from the given values.
+		/// </summary>
+		public MantisProject(int id, string name, string description, bool active, bool allowExternalSubmission, bool allowPublicItems)
+		{
+			_id = id;
+			_name = name;
+			_description = description;
+			_active = active;
+			_allowExternalSubmission = allowExternalSubmission;
+			_allowPublicItems = allowPublicItems;
+		}
+
+		/// <summary>
+		/// Project ID.
+		/// </summary>
+		public int ID
+		{
+			get { return _id; }
+			set { _id = value; }
+		}
+
+		/// <summary>
+		/// Project name.
+		/// </summary>
+		public string Name
+		{
+			get { return _name; }
+			set { _name = value; }
+		}
+
+		/// <summary>
+		/// Project description.
+		/// </summary>
+		public string Description
+		{
+			get { return _description; }
+			set { _description = value; }
+		}
+
+		/// <summary>
+		/// Whether the project is active.
+		/// </summary>
+		public bool Active
+		{
+			get { return _active; }
+			set { _active = value; }
+		}
+
+		/// <summary>
+		/// Whether items may be submitted from outside (e-mail, public form).
+		/// </summary>
+		public bool AllowExternalSubmission
+		{
+			get { return _allowExternalSubmission; }
+			set { _allowExternalSubmission = value; }
+		}
+
+		/// <summary>
+		/// Whether the project may hold public items.
+		/// </summary>
+		public bool AllowPublicItems
+		{
+			get { return _allowPublicItems; }
+			set { _allowPublicItems = value; }
+		}
+
+		/// <summary>
+		/// Groups that see the public items.
+		/// </summary>
+		public MantisGroupColl PublicGroups
+		{
+			get { return _publicGroups; }
+			set { _publicGroups = value; }
+		}
+	}
+}

@@ -1,0 +1,350 @@
+using System;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Web.Services.Protocols;
+
+using VaultClientNetLib.ClientService;
+using VaultLib;
+
+namespace VaultClientNetLib
+{
+	/// <summary>
+	/// A user's connection to a server: the SOAP proxy of its VaultService.asmx with the
+	/// session's cookies and the login token, and the base URL the upload and download pages
+	/// hang off ("http://host/VaultService").
+	/// </summary>
+	public class VaultConnection
+	{
+		/// <summary>
+		/// What a connection is for: a person's client (Normal), an administrator's tools (All),
+		/// or a shadow folder service that only reads (Shadow_Read).
+		/// </summary>
+		public enum AccessLevelType
+		{
+			Normal		= 0,
+			All			= 1,
+			Shadow_Read	= 2
+		}
+
+		/// <summary>The page of the SOAP service below URLBase.</summary>
+		public const string SERVICE_PAGE = "VaultService.asmx";
+
+		/// <summary>The cookie the upload and download pages take the login token from (the server's AuthHeader setting).</summary>
+		public const string AUTH_COOKIE_NAME = "VaultAuth";
+
+		private AccessLevelType _accessLevel;
+		private VaultService _svc = null;
+		private string _strURLBase = null;
+		private string _strUserLogin = string.Empty;
+		private string _strPassword = string.Empty;
+		private bool _bConnected = false;
+		private IWebProxy _proxy = WebRequest.DefaultWebProxy;
+
+		public VaultConnection( AccessLevelType accessLevel )
+		{
+			_accessLevel = accessLevel;
+		}
+
+		public VaultConnection() : this( AccessLevelType.Normal )
+		{
+		}
+
+		#region Properties
+
+		/// <summary>The access the connection was made for.</summary>
+		public AccessLevelType AccessLevel
+		{
+			get { return _accessLevel; }
+		}
+
+		/// <summary>The server's base URL ("http://host/VaultService"); null before a login.</summary>
+		public string URLBase
+		{
+			get { return _strURLBase; }
+		}
+
+		/// <summary>True between a successful login and the logout.</summary>
+		public bool Connected
+		{
+			get { return _bConnected; }
+		}
+
+		/// <summary>The login name of the user.</summary>
+		public string UserLogin
+		{
+			get { return _strUserLogin; }
+		}
+
+		/// <summary>The password the user logged in with.</summary>
+		public string Password
+		{
+			get { return _strPassword; }
+		}
+
+		/// <summary>True when the server is reached over HTTPS.</summary>
+		public bool UsingSSL
+		{
+			get { return _strURLBase != null && _strURLBase.StartsWith( "https:", StringComparison.OrdinalIgnoreCase ); }
+		}
+
+		/// <summary>The web proxy the connection goes through (the system's by default).</summary>
+		public IWebProxy Proxy
+		{
+			get { return _proxy; }
+			set
+			{
+				_proxy = value;
+				if ( _svc != null )
+				{
+					_svc.Proxy = value;
+				}
+			}
+		}
+
+		/// <summary>The SOAP proxy; null before a login.</summary>
+		public VaultService Service
+		{
+			get { return _svc; }
+		}
+
+		/// <summary>The cookies of the server session (the login token among them).</summary>
+		public CookieContainer Cookies
+		{
+			get { return ( _svc != null ) ? _svc.CookieContainer : null; }
+		}
+
+		/// <summary>The name this machine is known by to the server.</summary>
+		public static string MachineID
+		{
+			get
+			{
+				try
+				{
+					return Dns.GetHostEntry( Dns.GetHostName() ).HostName;
+				}
+				catch ( Exception )
+				{
+					return Environment.MachineName;
+				}
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Chooses the proxy: nSetting 0 the system's, 1 none, 2 strServer:strPort.
+		/// </summary>
+		public void ResetProxy( int nSetting, string strServer, string strPort )
+		{
+			switch ( nSetting )
+			{
+				case 1:
+					Proxy = null;
+					break;
+				case 2:
+					Proxy = new WebProxy( strServer + ( string.IsNullOrEmpty( strPort ) ? string.Empty : ":" + strPort ), true );
+					break;
+				default:
+					Proxy = WebRequest.DefaultWebProxy;
+					break;
+			}
+		}
+
+		#region Login
+
+		/// <summary>
+		/// Logs in to the server at strURLBase (the folder of VaultService.asmx; a URL naming
+		/// the page itself is taken as well). Returns the server's status (0 on success); a
+		/// refusal comes as a SoapException with the status in its message.
+		/// </summary>
+		public int Login( string strURLBase, string strUserLogin, string strPassword )
+		{
+			string strBase = strURLBase.TrimEnd( '/' );
+			if ( strBase.EndsWith( "/" + SERVICE_PAGE, StringComparison.OrdinalIgnoreCase ) )
+			{
+				strBase = strBase.Substring( 0, strBase.Length - SERVICE_PAGE.Length - 1 );
+			}
+			VaultService svc = new VaultService();
+			svc.Url = strBase + "/" + SERVICE_PAGE;
+			svc.CookieContainer = new CookieContainer();
+			svc.Proxy = _proxy;
+			svc.VaultAuthValue = new VaultAuth();
+
+			string strToken = string.Empty;
+			int nStatus = svc.Login( MachineID, false, strUserLogin, strPassword, null, ref strToken );
+			if ( nStatus == 0 )
+			{
+				svc.VaultAuthValue.Token = strToken;
+				svc.CookieContainer.Add( new Uri( svc.Url ), new Cookie( AUTH_COOKIE_NAME, strToken ) );
+				_svc = svc;
+				_strURLBase = strBase;
+				_strUserLogin = strUserLogin;
+				_strPassword = strPassword;
+				_bConnected = true;
+			}
+			return nStatus;
+		}
+
+		/// <summary>
+		/// Ends the server session; the connection is closed even when the server fails.
+		/// </summary>
+		public int Logout()
+		{
+			int nStatus = 0;
+			if ( _svc != null && _bConnected )
+			{
+				try
+				{
+					nStatus = _svc.Logout();
+				}
+				finally
+				{
+					_bConnected = false;
+				}
+			}
+			_bConnected = false;
+			return nStatus;
+		}
+
+		private VaultService Svc
+		{
+			get
+			{
+				if ( _svc == null || _bConnected == false )
+				{
+					throw new InvalidOperationException( "The connection is not logged in." );
+				}
+				return _svc;
+			}
+		}
+
+		#endregion
+
+		#region Repository calls
+
+		/// <summary>The repositories the user may see.</summary>
+		public int GetRepositories( out VaultRepositoryInfo[] reps )
+		{
+			reps = new VaultRepositoryInfo[0];
+			int nStatus = Svc.GetRepositories( ref reps );
+			if ( reps == null )
+			{
+				reps = new VaultRepositoryInfo[0];
+			}
+			return nStatus;
+		}
+
+		/// <summary>One repository's information (bRefresh is accepted for callers; the server always answers afresh).</summary>
+		public int GetRepositoryInfo( int nRepID, bool bRefresh, out VaultRepositoryInfo rep )
+		{
+			return Svc.GetRepositoryInfo( nRepID, out rep );
+		}
+
+		/// <summary>
+		/// The changes of a repository's tree from nBaseRevision to nTargetRevision (-1: the
+		/// latest): nNewRevision is the revision reached, dtLastCheck the server time to send
+		/// with the next request.
+		/// </summary>
+		public int GetRepositoryStructure( int nRepID, long nBaseRevision, long nTargetRevision, out long nNewRevision,
+			VaultDateTime dtLastClientCheck, out VaultDateTime dtLastCheck, out VaultRepositoryDelta delta )
+		{
+			nNewRevision = 0;
+			dtLastCheck = ( dtLastClientCheck != null ) ? dtLastClientCheck : VaultDate.EmptyDate();
+			delta = null;
+			return Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, true );
+		}
+
+		/// <summary>
+		/// The changes of a repository's tree (see the other overload); bUseDBDeltaOnCacheMiss
+		/// lets the server build the delta from the database when its cache lacks it.
+		/// </summary>
+		public int GetRepositoryStructure( int nRepID, long nBaseRevision, long nTargetRevision, bool bUseDBDeltaOnCacheMiss,
+			ref long nNewRevision, VaultDateTime dtLastClientCheck, ref VaultDateTime dtLastCheck, ref VaultRepositoryDelta delta )
+		{
+			return Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, bUseDBDeltaOnCacheMiss );
+		}
+
+		/// <summary>
+		/// A folder's tree at one of its versions (bWithCurrentName: under its current name).
+		/// </summary>
+		public int GetBranchStructure( int nRepID, string strItemPath, long nObjID, long nObjVersion, ref VaultFolderDelta delta, bool bWithCurrentName )
+		{
+			return Svc.GetFolderStructure( nRepID, strItemPath, nObjID, nObjVersion, bWithCurrentName, ref delta );
+		}
+
+		/// <summary>The repository paths the user cloaked.</summary>
+		public int ListCloakedObjects( int nRepID, out string[] strPaths )
+		{
+			string[][] cloaked = new string[0][];
+			int nStatus = Svc.ListCloakedObjects( nRepID, ref cloaked );
+			strPaths = new string[( cloaked != null ) ? cloaked.Length : 0];
+			for ( int i = 0; i < strPaths.Length; i++ )
+			{
+				strPaths[i] = ( cloaked[i] != null && cloaked[i].Length > 0 ) ? cloaked[i][cloaked[i].Length - 1] : string.Empty;
+			}
+			return nStatus;
+		}
+
+		/// <summary>
+		/// The check outs changed since nRevision (updated); bRefreshList says the list must be
+		/// replaced rather than updated.
+		/// </summary>
+		public int GetCheckOutListChanges( int nRepID, ref long nRevision, ref VaultDateTime dtLastLockDate, out bool bRefreshList,
+			out VaultCheckOutItem[] items, out VaultCheckOutRelease[] released )
+		{
+			return Svc.GetCheckOutListChanges( nRepID, ref nRevision, ref dtLastLockDate, out bRefreshList, out items, out released );
+		}
+
+		#endregion
+
+		#region Status codes
+
+		private static readonly Regex _reStatus = new Regex( @"(?<code>-?\d+) : (?<text>.*)", RegexOptions.Singleline );
+
+		/// <summary>
+		/// The status code a server fault carries (its message starts "code : text"); -1 for an
+		/// exception that is no server fault or carries none.
+		/// </summary>
+		public static int GetSoapExceptionStatusCodeInt( Exception e )
+		{
+			if ( e is SoapException )
+			{
+				Match m = _reStatus.Match( e.Message );
+				int nCode;
+				if ( m.Success && int.TryParse( m.Groups["code"].Value, out nCode ) )
+				{
+					return nCode;
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// The text of a server status code, for a message to the user.
+		/// </summary>
+		public static string GetSoapExceptionMessage( int nStatusCode )
+		{
+			return string.Format( "The server refused the request (status {0}).", nStatusCode );
+		}
+
+		/// <summary>
+		/// The text of a server certificate problem (a CertificateProblem code of the .NET
+		/// certificate policy).
+		/// </summary>
+		public static string GetCertificateProblemMessage( int nProblem )
+		{
+			switch ( (uint)nProblem )
+			{
+				case 0x800B0101: return "The server's certificate has expired or is not yet valid.";
+				case 0x800B010F: return "The name on the server's certificate does not match the server's address.";
+				case 0x800B0109: return "The server's certificate was issued by an authority that is not trusted.";
+				case 0x800B010C: return "The server's certificate was revoked.";
+				case 0x80096004: return "The signature of the server's certificate is not valid.";
+				case 0x800B0110: return "The server's certificate is not meant for this use.";
+				default: return string.Format( "The server's certificate has a problem (0x{0:X8}).", nProblem );
+			}
+		}
+
+		#endregion
+	}
+}

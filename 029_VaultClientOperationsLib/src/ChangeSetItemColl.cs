@@ -1,0 +1,32 @@
+using System.Collections;
+
+using VaultLib;
+
+namespace VaultClientOperationsLib
+{
+	/// <summary>
+	/// A list of pending changes.
+	/// </summary>
+	[System.Serializable]
+	public class ChangeSetItemColl : ArrayList
+	{
+		/// <summary>
+		/// The newest time among the items (null for an empty list): the change set's date.
+		/// </summary>
+		public VaultDateTime VaultDate
+		{
+			get
+			{
+				VaultDateTime dtRet = null;
+				foreach ( ChangeSetItem item in this )
+				{
+					if ( dtRet == null || item.Time.GetDateTime() > dtRet.GetDateTime() )
+					{
+						dtRet = item.Time;
+					}
+				}
+				return dtRet;
+			}
+		}
+	}
+}

@@ -1,0 +1,58 @@
+namespace VaultClientOperationsLib
+{
+	#region TreeNode Constants
+	/// <summary>
+	/// The kind of a pending change (ChangeSetItem.Type). The first seven came from the
+	/// server object model (VaultServiceBase), which never used them; the client needs the
+	/// rest for the other kinds of change.
+	/// </summary>
+	public enum ChangeSetItemType
+	{
+		Modified		= 0,
+		Unmodified		= 1,
+		CreateFolder		= 2,
+		AddFile			= 3,
+		DeleteFile		= 4,
+		AddFolder		= 5,
+		AddPartialFolder	= 6,
+		DeleteFolder		= 7,
+		Rename			= 8,
+		Move			= 9,
+		Share			= 10,
+		ShareBranch		= 11,
+		CopyBranch		= 12,
+		Pin			= 13,
+		Unpin			= 14,
+		Undelete		= 15,
+		Rollback		= 16,
+		Snapshot		= 17,
+		Obliterate		= 18,
+		CheckedOutMissing	= 19,
+		ChangeExtProperties	= 20,
+		ChangeFileProperties	= 21,
+		ChangeFileAttribute	= 22,
+		ChangeProperties	= 23,
+		SystemDeleteFolder	= 24,
+		Add			= 25,
+		Added			= 26,
+		Edited			= 27,
+		CheckIn			= 28,
+		MakeCheckin		= 29,
+		Update			= 30,
+		PinItem			= 31,
+		UnpinItem		= 32,
+		MoveBranchObject	= 33,
+		DeleteBranch		= 34,
+		SnapshotBranch		= 35,
+		UpgradeBranch		= 36,
+		UpgradeCheckIn		= 37,
+		UpgradeLabel		= 38,
+		PromoteUpgrade		= 39,
+		DemoteUpgrade		= 40,
+		SimpleLabel		= 41,
+		RecursiveLabel		= 42,
+		VRegister		= 43,
+		VUnregister		= 44
+	}
+	#endregion TreeNode Constants
+}

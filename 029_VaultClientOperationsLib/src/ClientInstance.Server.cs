@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+
+using VaultClientNetLib;
+using VaultLib;
+
+namespace VaultClientOperationsLib
+{
+	/// <summary>
+	/// The parts of the client engine that talk to the server.
+	/// </summary>
+	public partial class ClientInstance
+	{
+		private VaultConnection _connection = null;
+
+		/// <summary>The connection to the server; null before the first login.</summary>
+		public VaultConnection Connection
+		{
+			get { return _connection; }
+		}
+
+		/// <summary>
+		/// Logs in to the server at strURLBase. Returns the server's status (0 on success); a
+		/// refused login throws the server's SoapException after the state became Error.
+		/// </summary>
+		public int Login( string strURLBase, string strUserLogin, string strPassword )
+		{
+			if ( _strCacheRoot == null )
+			{
+				Init( _accessLevel );
+			}
+			_connection = new VaultConnection( _accessLevel );
+			SetConnectionState( ConnectionStateType.AttemptingConnect );
+			int nStatus;
+			try
+			{
+				nStatus = _connection.Login( strURLBase, strUserLogin, strPassword );
+			}
+			catch ( Exception )
+			{
+				SetConnectionState( ConnectionStateType.Error );
+				throw;
+			}
+			if ( nStatus == 0 )
+			{
+				_strUserLogin = strUserLogin;
+				SetConnectionState( ConnectionStateType.LoggedIn );
+			}
+			else
+			{
+				SetConnectionState( ConnectionStateType.Error );
+			}
+			return nStatus;
+		}
+
+		/// <summary>
+		/// Saves the tree cache and ends the server session (a server failure is reported as a
+		/// message, the client is disconnected all the same).
+		/// </summary>
+		public void Logout()
+		{
+			try
+			{
+				if ( _treeCache != null )
+				{
+					_treeCache.Save();
+				}
+				if ( _connection != null )
+				{
+					_connection.Logout();
+				}
+			}
+			catch ( Exception e )
+			{
+				EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Warning, "Logout: " + e.Message ) );
+			}
+			finally
+			{
+				SetConnectionState( ConnectionStateType.Disconnected );
+			}
+		}
+
+		/// <summary>
+		/// Brings the active repository's tree up to the server's latest revision, and the
+		/// cloaked paths with it, then saves the cache.
+		/// </summary>
+		public void Refresh()
+		{
+			if ( HasActiveRepository == false || _connection == null || _connection.Connected == false )
+			{
+				return;
+			}
+			long nNewRevision;
+			VaultDateTime dtLastCheck;
+			VaultRepositoryDelta delta;
+			_connection.GetRepositoryStructure( _nActiveRepositoryID, Repository.RevID, -1, out nNewRevision, _treeCache.LastStructureGetTime, out dtLastCheck, out delta );
+			_treeCache.LastStructureGetTime = dtLastCheck;
+			if ( delta != null )
+			{
+				Refresh( delta, nNewRevision );
+			}
+			string[] strCloaked;
+			_connection.ListCloakedObjects( _nActiveRepositoryID, out strCloaked );
+			_treeCache.SetCloakedPaths( strCloaked );
+			_treeCache.Save();
+		}
+
+		/// <summary>
+		/// Applies a delta the caller fetched to the active repository's tree, which reaches
+		/// nNewRevision (when above 0).
+		/// </summary>
+		public void Refresh( VaultRepositoryDelta delta, long nNewRevision )
+		{
+			Repository.Update( delta, false );
+			if ( nNewRevision > 0 )
+			{
+				Repository.RevID = nNewRevision;
+			}
+		}
+	}
+}

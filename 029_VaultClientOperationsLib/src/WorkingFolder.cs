@@ -1,0 +1,403 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+using VaultLib;
+
+namespace VaultClientOperationsLib
+{
+	/// <summary>
+	/// A repository folder's local folder and what the client knows about each file it
+	/// fetched there: the baseline, i.e. the version fetched with its length and CRC and the
+	/// time the file had on disk right after. A copy of each baseline is kept in the tree
+	/// cache (below HiddenFolderName) for diffs and merges. A file is modified when its length
+	/// differs from the baseline's, or its time differs and its CRC does too.
+	/// </summary>
+	public class WorkingFolder
+	{
+		/// <summary>The folder in the tree cache that holds the baselines.</summary>
+		public const string HiddenFolderName = "_sgvault";
+
+		/// <summary>The folder in a working folder that holds backups of replaced files.</summary>
+		public const string BackupFolderName = "_sgbak";
+
+		private const string STATE_FILENAME = "state.txt";
+
+		/// <summary>
+		/// What the client recorded about one file of the folder.
+		/// </summary>
+		private class Baseline
+		{
+			public long ObjVerID;
+			public long Version;
+			public long Length;
+			public uint CRC;
+			public long WriteTimeUtcTicks;
+			public bool MergePending;
+		}
+
+		private TreeCache _tc;
+		private VaultClientFolder _folder;
+		private string _strLocalFolderPath;
+		private string _strUserLogin;
+		private string _strStatePath;
+		private Dictionary<long, Baseline> _baselines = new Dictionary<long, Baseline>();
+		private DateTime _dtLastGhostFolderUpdate = DateTime.MinValue;
+
+		/// <summary>
+		/// The working folder strLocalFolderPath of folder, for the user strUserLogin (whose
+		/// check outs count as "mine"); its saved baselines are read back from tc.
+		/// </summary>
+		public WorkingFolder( TreeCache tc, VaultClientFolder folder, string strLocalFolderPath, string strUserLogin )
+		{
+			_tc = tc;
+			_folder = folder;
+			_strLocalFolderPath = strLocalFolderPath;
+			_strUserLogin = ( strUserLogin != null ) ? strUserLogin : string.Empty;
+			_strStatePath = Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
+			Load();
+		}
+
+		/// <summary>
+		/// A file name for a local folder: the MD5 of its lower-case full path, in hex.
+		/// </summary>
+		private static string KeyOf( string strLocalFolderPath )
+		{
+			string strPath = Path.GetFullPath( strLocalFolderPath ).TrimEnd( Path.DirectorySeparatorChar ).ToLowerInvariant();
+			using ( MD5 md5 = MD5.Create() )
+			{
+				byte[] hash = md5.ComputeHash( Encoding.UTF8.GetBytes( strPath ) );
+				return BitConverter.ToString( hash ).Replace( "-", string.Empty );
+			}
+		}
+
+		private void Load()
+		{
+			string strFile = Path.Combine( _strStatePath, STATE_FILENAME );
+			if ( File.Exists( strFile ) )
+			{
+				foreach ( string strLine in File.ReadAllLines( strFile ) )
+				{
+					string[] p = strLine.Split( '\t' );
+					if ( p.Length == 7 )
+					{
+						Baseline b = new Baseline();
+						b.ObjVerID = long.Parse( p[1] );
+						b.Version = long.Parse( p[2] );
+						b.Length = long.Parse( p[3] );
+						b.CRC = uint.Parse( p[4] );
+						b.WriteTimeUtcTicks = long.Parse( p[5] );
+						b.MergePending = p[6] == "1";
+						_baselines[long.Parse( p[0] )] = b;
+					}
+				}
+			}
+		}
+
+		private void Save()
+		{
+			Directory.CreateDirectory( _strStatePath );
+			StringBuilder sb = new StringBuilder();
+			foreach ( KeyValuePair<long, Baseline> kv in _baselines )
+			{
+				Baseline b = kv.Value;
+				sb.AppendFormat( "{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\n", kv.Key, b.ObjVerID, b.Version, b.Length, b.CRC, b.WriteTimeUtcTicks, b.MergePending ? "1" : "0" );
+			}
+			File.WriteAllText( Path.Combine( _strStatePath, STATE_FILENAME ), sb.ToString() );
+		}
+
+		/// <summary>The repository folder.</summary>
+		public VaultClientFolder Folder
+		{
+			get { return _folder; }
+		}
+
+		/// <summary>True when the local folder exists.</summary>
+		public bool Exists
+		{
+			get { return Directory.Exists( _strLocalFolderPath ); }
+		}
+
+		/// <summary>When the folder's ghosts (local items the repository lacks) were last listed.</summary>
+		public DateTime LastGhostFolderUpdate
+		{
+			get { return _dtLastGhostFolderUpdate; }
+			set { _dtLastGhostFolderUpdate = value; }
+		}
+
+		/// <summary>The local folder.</summary>
+		public string GetLocalFolderPath()
+		{
+			return _strLocalFolderPath;
+		}
+
+		/// <summary>Where the file is (or would be) in the local folder.</summary>
+		public string GetWorkingFilename( VaultClientFile file )
+		{
+			return Path.Combine( _strLocalFolderPath, file.Name );
+		}
+
+		/// <summary>Where the baseline copy of a version of a file is kept.</summary>
+		public string GetBaselineFilename( long nFileID, long nObjVerID )
+		{
+			return Path.Combine( _strStatePath, nFileID.ToString() + "_" + nObjVerID.ToString() );
+		}
+
+		/// <summary>True when the client fetched the file here (it has a baseline).</summary>
+		public bool HasManagedFile( VaultClientFile file )
+		{
+			return _baselines.ContainsKey( file.ID );
+		}
+
+		/// <summary>The object version ID of the file's baseline; 0 when it has none.</summary>
+		public long GetBaselineVersion( VaultClientFile file )
+		{
+			Baseline b;
+			return _baselines.TryGetValue( file.ID, out b ) ? b.ObjVerID : 0;
+		}
+
+		/// <summary>The version number of the file's baseline; 0 when it has none.</summary>
+		public long GetDisplayVersion( VaultClientFile file )
+		{
+			Baseline b;
+			return _baselines.TryGetValue( file.ID, out b ) ? b.Version : 0;
+		}
+
+		/// <summary>
+		/// Records the file now on disk as the baseline of the file's current version (after
+		/// a get wrote it) and keeps a copy of it.
+		/// </summary>
+		public void SetBaseline( VaultClientFile file )
+		{
+			string strDisk = GetWorkingFilename( file );
+			FileInfo fi = new FileInfo( strDisk );
+			Baseline b = new Baseline();
+			b.ObjVerID = file.ObjVerID;
+			b.Version = file.Version;
+			b.Length = fi.Length;
+			b.CRC = new FileCRC32().GetCRC( strDisk );
+			b.WriteTimeUtcTicks = fi.LastWriteTimeUtc.Ticks;
+			b.MergePending = false;
+			RemoveBaselineCopies( file.ID );
+			_baselines[file.ID] = b;
+			Directory.CreateDirectory( _strStatePath );
+			File.Copy( strDisk, GetBaselineFilename( file.ID, file.ObjVerID ), true );
+			Save();
+		}
+
+		/// <summary>
+		/// Records that a get brought down the file's latest version (kept in
+		/// strLatestCopy) but kept the modified working file: the merge waits for the user.
+		/// </summary>
+		public void SetMergePending( VaultClientFile file, string strLatestCopy )
+		{
+			Directory.CreateDirectory( _strStatePath );
+			File.Copy( strLatestCopy, GetBaselineFilename( file.ID, file.ObjVerID ), true );
+			Baseline b;
+			if ( _baselines.TryGetValue( file.ID, out b ) )
+			{
+				b.MergePending = true;
+				Save();
+			}
+		}
+
+		/// <summary>
+		/// Forgets the file's baseline (the file left the working folder).
+		/// </summary>
+		public void RemoveBaseline( VaultClientFile file )
+		{
+			RemoveBaselineCopies( file.ID );
+			if ( _baselines.Remove( file.ID ) )
+			{
+				Save();
+			}
+		}
+
+		private void RemoveBaselineCopies( long nFileID )
+		{
+			if ( Directory.Exists( _strStatePath ) )
+			{
+				foreach ( string strCopy in Directory.GetFiles( _strStatePath, nFileID.ToString() + "_*" ) )
+				{
+					File.Delete( strCopy );
+				}
+			}
+		}
+
+		/// <summary>
+		/// True when the working file differs from its baseline: another length, or another
+		/// time and another CRC. A file without baseline or not on disk is not modified.
+		/// </summary>
+		public bool IsModified( VaultClientFile file )
+		{
+			Baseline b;
+			FileInfo fi = new FileInfo( GetWorkingFilename( file ) );
+			if ( _baselines.TryGetValue( file.ID, out b ) == false || fi.Exists == false )
+			{
+				return false;
+			}
+			if ( fi.Length != b.Length )
+			{
+				return true;
+			}
+			if ( fi.LastWriteTimeUtc.Ticks == b.WriteTimeUtcTicks )
+			{
+				return false;
+			}
+			return new FileCRC32().GetCRC( fi.FullName ) != b.CRC;
+		}
+
+		private VaultClientCheckOutUser MyCheckOut( VaultClientFile file, bool bThisMachine )
+		{
+			VaultClientCheckOutItem item = _tc.CheckOuts.FindByID( file.ID );
+			if ( item != null )
+			{
+				foreach ( VaultClientCheckOutUser u in item.CheckOutUsers )
+				{
+					if ( string.Compare( u.Name, _strUserLogin, StringComparison.OrdinalIgnoreCase ) == 0
+						&& ( bThisMachine == false || string.Compare( u.Hostname, Environment.MachineName, StringComparison.OrdinalIgnoreCase ) == 0 ) )
+					{
+						return u;
+					}
+				}
+			}
+			return null;
+		}
+
+		/// <summary>True when the user has the file checked out on this machine.</summary>
+		public bool IsCheckedOutByMeOnThisMachine( VaultClientFile file )
+		{
+			return MyCheckOut( file, true ) != null;
+		}
+
+		/// <summary>True when the user has the file checked out on any machine.</summary>
+		public bool IsCheckedOutByMeOnAnyMachine( VaultClientFile file )
+		{
+			return MyCheckOut( file, false ) != null;
+		}
+
+		/// <summary>
+		/// The file's status from its baseline and the file on disk:
+		/// not on disk: Missing (fetched before) or NotInWorkingFolder; on disk without a
+		/// baseline: NotManaged; a get left a merge to do: Merged; unmodified: Current (or
+		/// FileCheckedOut when checked out here) if the baseline is the latest version, else
+		/// LatestNotInWorkingFolder; modified on the latest version: FileModified when checked
+		/// out here, NotLatestRenegade when not; modified on an older version: Conflict when
+		/// checked out here, NotLatestChanged when not.
+		/// </summary>
+		public WorkingFolderFileStatus GetStatus( VaultClientFile file )
+		{
+			Baseline b;
+			bool bHasBaseline = _baselines.TryGetValue( file.ID, out b );
+			if ( File.Exists( GetWorkingFilename( file ) ) == false )
+			{
+				return bHasBaseline ? WorkingFolderFileStatus.Missing : WorkingFolderFileStatus.NotInWorkingFolder;
+			}
+			if ( bHasBaseline == false )
+			{
+				return WorkingFolderFileStatus.NotManaged;
+			}
+			if ( b.MergePending )
+			{
+				return WorkingFolderFileStatus.Merged;
+			}
+			bool bLatest = ( b.ObjVerID == file.ObjVerID );
+			bool bCheckedOut = IsCheckedOutByMeOnThisMachine( file );
+			if ( IsModified( file ) == false )
+			{
+				if ( bLatest == false )
+				{
+					return WorkingFolderFileStatus.LatestNotInWorkingFolder;
+				}
+				return bCheckedOut ? WorkingFolderFileStatus.FileCheckedOut : WorkingFolderFileStatus.Current;
+			}
+			if ( bLatest )
+			{
+				return bCheckedOut ? WorkingFolderFileStatus.FileModified : WorkingFolderFileStatus.NotLatestRenegade;
+			}
+			return bCheckedOut ? WorkingFolderFileStatus.Conflict : WorkingFolderFileStatus.NotLatestChanged;
+		}
+
+		/// <summary>
+		/// True when the latest version (nObjVerID) of the file nFileID is kept locally, so
+		/// its merge can be resolved without the server.
+		/// </summary>
+		public bool CanResolveMergeStatus( long nFileID, long nObjVerID )
+		{
+			return File.Exists( GetBaselineFilename( nFileID, nObjVerID ) );
+		}
+
+		/// <summary>
+		/// The user merged the file by hand: its baseline becomes the latest version (whose
+		/// copy must be kept, see CanResolveMergeStatus), so the working file counts as an
+		/// edit of the latest version.
+		/// </summary>
+		public void ResolveMergeStatus( VaultClientFile file )
+		{
+			string strLatest = GetBaselineFilename( file.ID, file.ObjVerID );
+			if ( File.Exists( strLatest ) == false )
+			{
+				throw new FileNotFoundException( "The latest version of " + file.FullPath + " has not been retrieved.", strLatest );
+			}
+			FileInfo fi = new FileInfo( strLatest );
+			Baseline b = new Baseline();
+			b.ObjVerID = file.ObjVerID;
+			b.Version = file.Version;
+			b.Length = fi.Length;
+			b.CRC = new FileCRC32().GetCRC( strLatest );
+			b.WriteTimeUtcTicks = 0;
+			b.MergePending = false;
+			foreach ( string strCopy in Directory.GetFiles( _strStatePath, file.ID.ToString() + "_*" ) )
+			{
+				if ( string.Compare( strCopy, strLatest, StringComparison.OrdinalIgnoreCase ) != 0 )
+				{
+					File.Delete( strCopy );
+				}
+			}
+			_baselines[file.ID] = b;
+			Save();
+		}
+
+		/// <summary>
+		/// Sets the working file's read-only attribute as mwt says: Off leaves it read-only
+		/// unless the user has it checked out; If_Not_Exclusive makes it writable unless
+		/// another user holds an exclusive lock; CleanOnly and Files make it writable.
+		/// </summary>
+		public void MakeWritable( VaultClientFile file, MakeWritableType mwt )
+		{
+			string strDisk = GetWorkingFilename( file );
+			if ( File.Exists( strDisk ) == false )
+			{
+				return;
+			}
+			bool bWritable;
+			switch ( mwt )
+			{
+				case MakeWritableType.Off:
+					bWritable = IsCheckedOutByMeOnAnyMachine( file );
+					break;
+				case MakeWritableType.If_Not_Exclusive:
+					bWritable = true;
+					VaultClientCheckOutItem item = _tc.CheckOuts.FindByID( file.ID );
+					if ( item != null )
+					{
+						foreach ( VaultClientCheckOutUser u in item.CheckOutUsers )
+						{
+							if ( u.LockType == VaultClientFile.EXCLUSIVE_LOCK && string.Compare( u.Name, _strUserLogin, StringComparison.OrdinalIgnoreCase ) != 0 )
+							{
+								bWritable = false;
+							}
+						}
+					}
+					break;
+				default:
+					bWritable = true;
+					break;
+			}
+			FileAttributes attr = File.GetAttributes( strDisk );
+			File.SetAttributes( strDisk, bWritable ? ( attr & ~FileAttributes.ReadOnly ) : ( attr | FileAttributes.ReadOnly ) );
+		}
+	}
+}

@@ -1,0 +1,21 @@
+#!/bin/bash
+# Installs what is missing, builds Vault.sln and runs every test assembly under Mono; ends with "N passed, N failed".
+set -u
+cd "$(dirname "$0")/.."
+if [ "$(id -u)" = 0 ]; then bash .ci/setup || exit 1; fi
+dotnet build Vault.sln -c Release -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed (build)"; exit 1; }
+PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+passed=0; failed=0
+for dll in tests/*/bin/Release/net48/*.Tests.dll; do
+	out=$(MONO_IOMAP=all timeout 900 xvfb-run -a mono "$RUNNER" "$dll" -nologo -noshadow 2>&1)
+	echo "$out" | grep -v '^\s*$'
+	line=$(echo "$out" | grep -E "Total: [0-9]+" | tail -1)
+	if [ -z "$line" ]; then failed=$((failed+1)); continue; fi
+	total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+	bad=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+), Failed: ([0-9]+).*/\1+\2/')
+	skip=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+	failed=$((failed+bad)); passed=$((passed+total-bad-skip))
+done
+echo "$passed passed, $failed failed"
+[ "$failed" -eq 0 ]
