@@ -14,7 +14,7 @@ namespace MantisSQLService
 		public const string Param_AuthUID			= "AuthUIDParam";
 		public const string Param_UID				= "UIDParam";
 		public const string Param_ProjectID			= "ProjectIDParam";
-		public const string Param_Errval			= "ErrvalParam";
+		public const string Param_Errval			= "ErrValParam";
 
 		// GetUserInfo: one row per group membership, user columns repeated
 		public const int MUserGroupListReader_Login			= 0;

@@ -27,7 +27,7 @@ namespace MantisSQLService
 		public const string ALLOWPUBLICITEMSPARAM		= "AllowPublicItemsParam";
 		public const string PUBLICGROUPIDSPARAM			= "PublicGroupIDsParam";
 		public const string AUTHUIDPARAM				= "AuthUIDParam";
-		public const string ERRVALPARAM					= "ErrvalParam";
+		public const string ERRVALPARAM					= "ErrValParam";
 		public const string AUTHTOKENPARAM				= "AuthTokenParam";
 		public const string LOGINPARAM					= "LoginParam";
 		public const string USERIDPARAM					= "UserIDParam";

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
+using System.Reflection;
+using System.Resources;
 using System.Text;
 
 using MantisLib;
@@ -37,6 +39,12 @@ namespace MantisServiceAPI
 		private static bool _bInitialized = false;
 		private static readonly HybridDictionary _hdKeywordDelimiters = new HybridDictionary();
 		private static readonly object _lockBackupLog = new object();
+
+		/// <summary>
+		/// The procedure and parameter names of MantisSQLService. Lookups ignore case: the code asks
+		/// for both ErrValParam and ErrvalParam, and resource names cannot differ only in case.
+		/// </summary>
+		private static readonly ResourceManager _rmDB = CreateDbResourceManager();
 
 		#endregion
 
@@ -114,6 +122,13 @@ namespace MantisServiceAPI
 			}
 		}
 
+		private static ResourceManager CreateDbResourceManager()
+		{
+			ResourceManager rm = new ResourceManager("MantisSQLService.StringResources.MantisServiceDB", typeof(MantisSqlConn).Assembly);
+			rm.IgnoreCase = true;
+			return rm;
+		}
+
 		private static object ParseEnum(Type t, string str, object oDefault)
 		{
 			try
@@ -151,7 +166,7 @@ namespace MantisServiceAPI
 					bMaster ? MantisServiceDefine.ConnectStringMasterDbRes : MantisServiceDefine.ConnectStringRes));
 			}
 			MantisSqlConn conn = null;
-			MantisSqlBase.OpenSqlConnection(strConn, cache.SqlCommandTimeout, null, ref conn);
+			MantisSqlBase.OpenSqlConnection(strConn, cache.SqlCommandTimeout, _rmDB, ref conn);
 			conn.KeywordDelimiters = _hdKeywordDelimiters;
 			return conn;
 		}

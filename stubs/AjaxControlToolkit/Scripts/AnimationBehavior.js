@@ -41,7 +41,7 @@ AjaxControlToolkit.AnimationBehavior.prototype = {
             return def;
         };
         var targetId = attr('AnimationTarget', null);
-        var el = (targetId && $get(targetId)) || target || this.get_element();
+        var el = AjaxControlToolkit.Common.element(targetId) || target || this.get_element();
         var children = a.AnimationChildren || [];
         var me = this, i;
         switch (a.AnimationName.toLowerCase()) {

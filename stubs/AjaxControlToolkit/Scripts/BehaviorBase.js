@@ -12,11 +12,11 @@ AjaxControlToolkit.BehaviorBase.prototype = {
 
     // The state kept in the extender's hidden field; it goes back to the server on post back.
     get_ClientState: function() {
-        var field = this._ClientStateFieldID ? $get(this._ClientStateFieldID) : null;
+        var field = AjaxControlToolkit.Common.element(this._ClientStateFieldID);
         return field ? field.value : null;
     },
     set_ClientState: function(value) {
-        var field = this._ClientStateFieldID ? $get(this._ClientStateFieldID) : null;
+        var field = AjaxControlToolkit.Common.element(this._ClientStateFieldID);
         if (field) field.value = value;
     }
 };
@@ -50,6 +50,11 @@ AjaxControlToolkit.Common = {
         popup.style.top = (y - origin.y + (offsetY || 0)) + 'px';
         if (!popup.style.zIndex) popup.style.zIndex = 1000;
         popup.style.visibility = 'visible';
+    },
+
+    // The element with the ID; null when the ID is not set or names nothing.
+    element: function(id) {
+        return id ? $get(id) : null;
     },
 
     hide: function(popup) {

@@ -19,7 +19,7 @@ AjaxControlToolkit.DropDownBehavior.prototype = {
     initialize: function() {
         AjaxControlToolkit.DropDownBehavior.callBaseMethod(this, 'initialize');
         var el = this.get_element();
-        this._dropDown = this._DropDownControlID ? $get(this._DropDownControlID) : null;
+        this._dropDown = AjaxControlToolkit.Common.element(this._DropDownControlID);
         AjaxControlToolkit.Common.hide(this._dropDown);
 
         var arrow = document.createElement('span');

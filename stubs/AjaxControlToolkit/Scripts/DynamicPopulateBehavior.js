@@ -17,7 +17,7 @@ AjaxControlToolkit.DynamicPopulateBehavior = function(element) {
 AjaxControlToolkit.DynamicPopulateBehavior.prototype = {
     initialize: function() {
         AjaxControlToolkit.DynamicPopulateBehavior.callBaseMethod(this, 'initialize');
-        this._trigger = this._PopulateTriggerControlID ? $get(this._PopulateTriggerControlID) : null;
+        this._trigger = AjaxControlToolkit.Common.element(this._PopulateTriggerControlID);
         if (this._trigger) {
             this._click = Function.createDelegate(this, function(e) { this.populate(null); });
             $addHandler(this._trigger, 'click', this._click);

@@ -18,7 +18,7 @@ AjaxControlToolkit.HoverMenuBehavior = function(element) {
 AjaxControlToolkit.HoverMenuBehavior.prototype = {
     initialize: function() {
         AjaxControlToolkit.HoverMenuBehavior.callBaseMethod(this, 'initialize');
-        this._popup = $get(this._PopupControlID);
+        this._popup = AjaxControlToolkit.Common.element(this._PopupControlID);
         if (!this._popup) return;
         AjaxControlToolkit.Common.hide(this._popup);
         this._over = Function.createDelegate(this, this._onOver);

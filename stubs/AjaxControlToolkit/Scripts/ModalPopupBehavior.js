@@ -17,8 +17,8 @@ AjaxControlToolkit.ModalPopupBehavior.prototype = {
     initialize: function() {
         AjaxControlToolkit.ModalPopupBehavior.callBaseMethod(this, 'initialize');
         this._hook(this.get_element(), Function.createDelegate(this, function(e) { e.preventDefault(); this.show(); }));
-        this._hook($get(this._OkControlID), Function.createDelegate(this, function(e) { e.preventDefault(); this._close(this._OnOkScript); }));
-        this._hook($get(this._CancelControlID), Function.createDelegate(this, function(e) { e.preventDefault(); this._close(this._OnCancelScript); }));
+        this._hook(AjaxControlToolkit.Common.element(this._OkControlID), Function.createDelegate(this, function(e) { e.preventDefault(); this._close(this._OnOkScript); }));
+        this._hook(AjaxControlToolkit.Common.element(this._CancelControlID), Function.createDelegate(this, function(e) { e.preventDefault(); this._close(this._OnCancelScript); }));
         // Opened by the server (Show()) or left open before a post back.
         if (this.get_ClientState() === 'true') this.show(); else this.hide();
     },
@@ -39,7 +39,7 @@ AjaxControlToolkit.ModalPopupBehavior.prototype = {
     },
 
     show: function() {
-        var popup = $get(this._PopupControlID);
+        var popup = AjaxControlToolkit.Common.element(this._PopupControlID);
         if (!popup) return;
         if (!this._background) {
             var bg = document.createElement('div');
@@ -66,7 +66,7 @@ AjaxControlToolkit.ModalPopupBehavior.prototype = {
         this.set_ClientState('true');
     },
     hide: function() {
-        AjaxControlToolkit.Common.hide($get(this._PopupControlID));
+        AjaxControlToolkit.Common.hide(AjaxControlToolkit.Common.element(this._PopupControlID));
         if (this._background) this._background.style.display = 'none';
         this.set_ClientState('false');
     },

@@ -20,7 +20,7 @@ AjaxControlToolkit.PopupControlBehavior = function(element) {
 AjaxControlToolkit.PopupControlBehavior.prototype = {
     initialize: function() {
         AjaxControlToolkit.PopupControlBehavior.callBaseMethod(this, 'initialize');
-        this._popup = $get(this._PopupControlID);
+        this._popup = AjaxControlToolkit.Common.element(this._PopupControlID);
         if (!this._popup) return;
         AjaxControlToolkit.Common.hide(this._popup);
         this._targetClick = Function.createDelegate(this, function(e) { e.stopPropagation(); this.showPopup(); });
@@ -44,7 +44,7 @@ AjaxControlToolkit.PopupControlBehavior.prototype = {
     showPopup: function() {
         if (!this._popup) return;
         if (this._DynamicServiceMethod) {
-            var dyn = (this._DynamicControlID && $get(this._DynamicControlID)) || this._popup;
+            var dyn = AjaxControlToolkit.Common.element(this._DynamicControlID) || this._popup;
             var popup = this._popup, target = this.get_element(), me = this;
             AjaxControlToolkit.Common.invoke(this._DynamicServicePath, this._DynamicServiceMethod, this._DynamicContextKey,
                 function(html) {

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+
+using VaultLib;
+using Xunit;
+
+namespace VaultClientOperationsLib.Tests
+{
+	public class LocalSettingsTests : IDisposable
+	{
+		readonly TempDir _tmp = new TempDir();
+		readonly string _strOldConfigHome = Environment.GetEnvironmentVariable( "XDG_CONFIG_HOME" );
+
+		public LocalSettingsTests()
+		{
+			Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", _tmp.Path );
+		}
+
+		public void Dispose()
+		{
+			Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", _strOldConfigHome );
+			_tmp.Dispose();
+		}
+
+		[Fact]
+		public void SavedSettingsAreReadBackAndUnsetOnesTakeTheirDefaults()
+		{
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			Assert.StartsWith( _tmp.Path, LocalSettingsCore.SettingsFilePath( LocalSettingsCore.LocalSettingsScope.User ) );
+			LocalSettings.SetString( "LastProfileName", "work <1>" );
+			LocalSettings.SetBool( "ShowSplash", false );
+			LocalSettings.SetString( "ProxySetting", "not a number" );
+
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			Assert.Equal( "work <1>", LocalSettings.GetString( "LastProfileName" ) );
+			Assert.False( LocalSettings.GetBool( "ShowSplash" ) );
+			Assert.True( LocalSettings.GetBool( "EnableVisualStyles" ) );
+			Assert.Equal( 0, LocalSettings.GetInt( "ProxySetting" ) );
+			Assert.True( LocalSettingsCore.KeyExists( "lastprofilename" ) );
+			Assert.False( LocalSettingsCore.KeyExists( "BackupLocation" ) );
+		}
+	}
+}
