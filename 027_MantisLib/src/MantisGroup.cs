@@ -15,7 +15,7 @@ namespace MantisLib
 		private int _projectID;
 		private string _projectName;
 		private DbStatus _status;
-		private MantisUserColl _members;
+		private MantisUserColl _members = new MantisUserColl();
 
 		/// <summary>
 		/// Creates an empty MantisGroup (XML serialization needs it).

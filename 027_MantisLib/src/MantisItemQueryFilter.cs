@@ -21,9 +21,9 @@ namespace MantisLib
 		private string _version;
 		private string _customLabel1;
 		private string _customLabel2;
-		private AccessType _itemAccessType;
-		private int _timeEstimateMinFrom;
-		private int _timeEstimateMinTo;
+		private AccessType _itemAccessType = (AccessType)(-1);
+		private int _timeEstimateMinFrom = -1;
+		private int _timeEstimateMinTo = -1;
 		private string[] _anyTags;
 		private string[] _allTags;
 		private bool _searchItemsWithNoTags;
@@ -165,7 +165,7 @@ namespace MantisLib
 		}
 
 		/// <summary>
-		/// Public or private.
+		/// Public or private; -1 (the default) for any.
 		/// </summary>
 		public AccessType ItemAccessType
 		{
@@ -174,7 +174,7 @@ namespace MantisLib
 		}
 
 		/// <summary>
-		/// Least estimate in minutes.
+		/// Least estimate in minutes; -1 (the default) for no limit.
 		/// </summary>
 		public int TimeEstimateMinFrom
 		{
@@ -183,7 +183,7 @@ namespace MantisLib
 		}
 
 		/// <summary>
-		/// Most estimate in minutes.
+		/// Most estimate in minutes; -1 (the default) for no limit.
 		/// </summary>
 		public int TimeEstimateMinTo
 		{

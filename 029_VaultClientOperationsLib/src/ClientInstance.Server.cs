@@ -13,7 +13,7 @@ namespace VaultClientOperationsLib
 	{
 		private VaultConnection _connection = null;
 
-		/// <summary>The connection to the server; null before the first login.</summary>
+		/// <summary>The connection to the server; null before Init.</summary>
 		public VaultConnection Connection
 		{
 			get { return _connection; }
@@ -29,7 +29,6 @@ namespace VaultClientOperationsLib
 			{
 				Init( _accessLevel );
 			}
-			_connection = new VaultConnection( _accessLevel );
 			SetConnectionState( ConnectionStateType.AttemptingConnect );
 			int nStatus;
 			try

@@ -52,6 +52,7 @@ namespace VaultClientOperationsLib
 		{
 			_accessLevel = accessLevel;
 			_strCacheRoot = strCacheRoot;
+			_connection = new VaultConnection( accessLevel );
 			Directory.CreateDirectory( _strCacheRoot );
 			SetConnectionState( ConnectionStateType.Disconnected );
 		}

@@ -423,7 +423,20 @@ namespace SqlServer
 				sb.Append(string.Join(", ", items)).Append(')');
 				cmd.CommandText = sb.ToString();
 				long nAffected;
-				results = ReadResults(cmd, out nAffected);
+				// a procedure runs in its own database, as in SQL Server: its schema comes first while it runs
+				string strCurrent = Database;
+				bool bOtherSchema = sig.Schema != strCurrent.ToLowerInvariant();
+				if (bOtherSchema)
+					SetDatabase(sig.Schema);
+				try
+				{
+					results = ReadResults(cmd, out nAffected);
+				}
+				finally
+				{
+					if (bOtherSchema && _conn.State == ConnectionState.Open)
+						SetSearchPathAfterCall(strCurrent);
+				}
 			}
 
 			int nStatus = 0;
@@ -445,6 +458,19 @@ namespace SqlServer
 			foreach (ResultSet rs in results)
 				w.ResultSet(rs, doneToken);
 			return nStatus;
+		}
+
+		/// <summary>Restores the caller's schema after a call into another; in a failed transaction the rollback restores it.</summary>
+		void SetSearchPathAfterCall(string strDatabase)
+		{
+			try
+			{
+				SetDatabase(strDatabase);
+			}
+			catch (PostgresException)
+			{
+				Database = strDatabase;
+			}
 		}
 
 		/// <summary>Names of the parameters a T-SQL caller passes, in order (everything but OUT-only and returnvalue).</summary>
