@@ -14,7 +14,7 @@ using System.Collections.Generic;
 
 using VaultLib;
 using System.Xml;
-using VaultService;
+// using VaultService; (012_VaultService is not referenced: EncryptVaultString is VaultServiceCrypt.Encrypt)
 using System.Text;
 using System.Configuration;
 using System.Web;
@@ -318,7 +318,7 @@ namespace CustomActionExe
             // Encrypt the admin pw.
             Console.WriteLine("\tEncrypting the admin pw");
 
-            string encryptedAdminPw = VaultService.VaultServiceSystem.EncryptVaultString(_adminPw);
+            string encryptedAdminPw = new VaultServiceCrypt().Encrypt(_adminPw);
             
             string configFileFromResources = GetFile("Web.config");
             StringBuilder strBld = new StringBuilder(configFileFromResources);
@@ -426,7 +426,7 @@ namespace CustomActionExe
             
             string configFileFromResources = GetFile("Dragnet.Web.config");
       
-            string encryptedAdminPw = VaultService.VaultServiceSystem.EncryptVaultString(_adminPw);
+            string encryptedAdminPw = new VaultServiceCrypt().Encrypt(_adminPw);
             StringBuilder strBld = new System.Text.StringBuilder(configFileFromResources);
 
             strBld.Replace("XXXXXXXX", System.Web.HttpUtility.HtmlEncode(_strVaultServiceDir));

@@ -11,8 +11,6 @@ using Microsoft.Win32;
 using System.Security.Permissions;
 using System.Security;
 using System.Security.Principal;
-using Com.Melnoria.Security.Auth.Ldap;
-using VaultService.Security;
 using VaultLib;
 using System.Management;
 

@@ -12,7 +12,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Web.Administration;
 using VaultLib;
-using VaultService;
+// using VaultService; (012_VaultService is not referenced: EncryptVaultString is VaultServiceCrypt.Encrypt)
 
 namespace CustomActionExe
 {

@@ -6,7 +6,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Management;
-using VaultService;
+// using VaultService; (012_VaultService is not referenced: EncryptVaultString is VaultServiceCrypt.Encrypt)
 
 namespace CustomActionExe
 {

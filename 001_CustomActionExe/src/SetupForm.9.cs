@@ -18,7 +18,9 @@ namespace CustomActionExe
     public partial class SetupForm : System.Windows.Forms.Form
     {
         #region Fields
+#if SETUPFORM9_MSGBOXTITLE // MSGBOXTITLE is built from SetupForm.cs
         public static string MSGBOXTITLE = String.Format("{0} Server Configuration", Brander.CompanyWithProductName);
+#endif
         #endregion
 
         #region diagnostics

@@ -11,8 +11,6 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Web.Security;
 using System.Xml;
-using IIsInfo = VaultLib.IIsInfo;
-using HttpSupport = VaultLib.HttpSupport;
 
 namespace CustomActionExe
 {

@@ -11,7 +11,11 @@ namespace VaultLib
       public enum Mode
       {
          VAULTSTD,
-         VAULTPRO
+         VAULTPRO,
+         /// <summary>The source-control product on its own (GetProductName).</summary>
+         MODE_VAULT,
+         /// <summary>The work-item tracking product (GetProductName).</summary>
+         MODE_DRAGNET
       }
 
       /// <summary>
@@ -33,6 +37,87 @@ namespace VaultLib
       public static string ProductName
       {
          get { return (BUILD_MODE == Mode.VAULTSTD) ? "Vault Standard" : "Vault Professional"; }
+      }
+
+      private static Brander _instance;
+
+      /// <summary>
+      /// Company name followed by the edition's name, as window titles and menus show it.
+      /// </summary>
+      public static string CompanyWithProductName
+      {
+         get { return "DorlaRen " + ProductName; }
+      }
+
+      /// <summary>
+      /// The product's name without the edition.
+      /// </summary>
+      public static string ShortProductName
+      {
+         get { return GetProductName(Mode.MODE_VAULT); }
+      }
+
+      /// <summary>
+      /// Name of the product (or edition) that mode stands for.
+      /// </summary>
+      public static string GetProductName(Mode mode)
+      {
+         switch (mode)
+         {
+            case Mode.VAULTSTD:
+               return "Vault Standard";
+            case Mode.VAULTPRO:
+               return "Vault Professional";
+            case Mode.MODE_DRAGNET:
+               return "Fortress";
+            default:
+               return "Vault";
+         }
+      }
+
+      /// <summary>
+      /// Virtual directory of the work-item tracking web application, beside VaultService.
+      /// </summary>
+      public static string VirtualWorkItemDirName
+      {
+         get { return "VaultPro"; }
+      }
+
+      /// <summary>
+      /// The server's key under HKEY_LOCAL_MACHINE (install settings and the crypto values).
+      /// </summary>
+      public static string RegistryLocalMachineSoftwareCompanyServerKey
+      {
+         get { return @"SOFTWARE\DorlaRen\Vault Server"; }
+      }
+
+      /// <summary>
+      /// File name of the client installer that the server's home page links to.
+      /// </summary>
+      public static string ClientInstallerFileName
+      {
+         get { return (BUILD_MODE == Mode.VAULTSTD) ? "VaultClient.msi" : "VaultProClient.msi"; }
+      }
+
+      /// <summary>
+      /// The one Brander, for the instance members (the edition's images).
+      /// </summary>
+      public static Brander getInstance()
+      {
+         if (_instance == null)
+         {
+            _instance = new Brander();
+         }
+         return _instance;
+      }
+
+      /// <summary>
+      /// The 16x16 application icon as a bitmap (a blank placeholder image: the product's
+      /// artwork is not in the tree).
+      /// </summary>
+      public System.Drawing.Bitmap getIconBitmap16()
+      {
+         return new System.Drawing.Bitmap(16, 16);
       }
    }
 }

@@ -40,6 +40,57 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Like the two-secret constructor, with the machine's own secrets mixed in: the
+      /// CryptoKey and CryptoInitVector values that the installer wrote under
+      /// HKEY_LOCAL_MACHINE\strRegistryKey (see GenerateKey, GenerateInitialVector). Text
+      /// encrypted this way only decrypts on a machine with the same values. Throws when the key
+      /// or a value is missing.
+      /// </summary>
+      public VaultCrypto(string strRegistryKey, string strPassword, string strSalt)
+         : this(strPassword + ReadMachineSecret(strRegistryKey, "CryptoKey"), (strSalt ?? string.Empty) + ReadMachineSecret(strRegistryKey, "CryptoInitVector"))
+      {
+      }
+
+      /// <summary>
+      /// A new random 128-bit initial vector as Base64 (kept as the CryptoInitVector value).
+      /// </summary>
+      public static string GenerateInitialVector()
+      {
+         return RandomBase64(16);
+      }
+
+      /// <summary>
+      /// A new random 256-bit key as Base64 (kept as the CryptoKey value).
+      /// </summary>
+      public static string GenerateKey()
+      {
+         return RandomBase64(32);
+      }
+
+      private static string RandomBase64(int nBytes)
+      {
+         byte[] buf = new byte[nBytes];
+         using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+         {
+            rng.GetBytes(buf);
+         }
+         return Convert.ToBase64String(buf);
+      }
+
+      private static string ReadMachineSecret(string strRegistryKey, string strValueName)
+      {
+         using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRegistryKey))
+         {
+            object oValue = (key == null) ? null : key.GetValue(strValueName);
+            if (oValue == null)
+            {
+               throw new CryptographicException(String.Format("The registry value {0} under HKEY_LOCAL_MACHINE\\{1} is missing.", strValueName, strRegistryKey));
+            }
+            return oValue.ToString();
+         }
+      }
+
+      /// <summary>
       /// Encrypts the UTF-8 bytes of strPlain and returns them as Base64.
       /// </summary>
       public string Encrypt(string strPlain)

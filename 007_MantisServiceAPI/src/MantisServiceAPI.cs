@@ -340,7 +340,7 @@ namespace MantisServiceAPI
 			ulong[] arEvents = new ulong[] { VaultTriggerEventType.AddWorkItem, VaultTriggerEventType.ModifyWorkItem, VaultTriggerEventType.DeleteWorkItem,
 											 VaultTriggerEventType.AddWorkItemComment, VaultTriggerEventType.ModifyWorkItemComment, VaultTriggerEventType.DeleteWorkItemComment,
 											 VaultTriggerEventType.AddWorkItemAttachment, VaultTriggerEventType.ModifyWorkItemAttachment, VaultTriggerEventType.DeleteWorkItemAttachment };
-			int nRet = Run("GetActivePlugins", true, false, delegate(MantisSqlConn conn)
+			int nRet = Run("GetActivePlugins", false, false, delegate(MantisSqlConn conn)
 			{
 				Dictionary<string, VaultPluginInfo> dict = new Dictionary<string, VaultPluginInfo>(StringComparer.OrdinalIgnoreCase);
 				foreach (ulong nEvent in arEvents)

@@ -9,7 +9,7 @@ using VaultServiceBase;
 
 namespace VaultServiceSQL
 {
-	public class VaultSqlSCC : VaultSqlBase
+	public partial class VaultSqlSCC : VaultSqlBase
 	{
 
 		#region Check-in utilities

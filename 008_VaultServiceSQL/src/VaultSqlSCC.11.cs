@@ -13,7 +13,7 @@ namespace VaultServiceSQL
 	/// Static wrappers around repository stored procedures. Each method returns a VaultError code,
 	/// and a null connection returns FTE_NOT_SUPPORTED without touching the database.
 	/// </summary>
-	public class VaultSqlSCC : VaultSqlBase
+	public partial class VaultSqlSCC : VaultSqlBase
 	{
 		/// <summary>
 		/// Reads the share hints for the object IDs listed in the XML. The hints are always

@@ -18,7 +18,7 @@ namespace VaultServiceSQL
 	/// success and another nonzero code on failure; some failures throw VaultDbException instead of
 	/// returning.
 	/// </summary>
-	public class VaultSqlSCC : VaultSqlBase
+	public partial class VaultSqlSCC : VaultSqlBase
 	{
 		/// <summary>
 		/// Streams the file at strFile into the shelved-file data column identified by fileptr,

@@ -13,7 +13,7 @@ namespace VaultServiceSQL
     /// <summary>
     /// Database-specific stored procedures for Source Control Component (SCC) activity
     /// </summary>
-    public class VaultSqlSCC : VaultSqlBase
+    public partial class VaultSqlSCC : VaultSqlBase
     {
         /// <summary>
         /// Returns 0 when the procedure's return value is zero or negative, 1215 when it is

@@ -9,7 +9,7 @@ using VaultServiceBase;
 
 namespace VaultServiceSQL
 {
-    public class VaultSqlSCC : VaultSqlBase
+    public partial class VaultSqlSCC : VaultSqlBase
 	{
         /// <summary>
         /// Computes the tree changes between two revisions of one repository and returns a

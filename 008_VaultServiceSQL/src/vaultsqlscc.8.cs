@@ -14,7 +14,7 @@ using VaultServiceBase;
 
 namespace VaultServiceSQL
 {
-    public class VaultSqlSCC : VaultSqlBase
+    public partial class VaultSqlSCC : VaultSqlBase
     {
         /*********************************************
          * History

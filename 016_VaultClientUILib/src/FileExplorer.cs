@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.ComponentModel;
 using System.Collections;
-using VaultLib.Misc;
+using VaultLib;
 
 namespace VaultClientUILib
 {

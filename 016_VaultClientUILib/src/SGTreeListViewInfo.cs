@@ -2,7 +2,6 @@ using System;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.ViewInfo;
 using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraTreeList.Drawing; //  TreeListNodeCellInfo
 using System.Drawing; // Size
 using System.Windows.Forms; // ImageList
 

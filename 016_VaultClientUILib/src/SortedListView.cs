@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using VaultLib;
 
 namespace VaultClientUILib
 {
@@ -72,7 +73,7 @@ namespace VaultClientUILib
       private IntPtr _sortDownHbitmap;
 
       private SortedListViewComparer _comparer = null;
-      public enum SortType {Text, Numeric, Date, FileSize, Details};
+      public enum SortType {Text, Numeric, Date, FileSize, Details, Bytes, DateTimeString, UseItemComparison};
 
       /// <summary>
       /// The new comparer takes over the current column and order, so replacing it leaves the sort

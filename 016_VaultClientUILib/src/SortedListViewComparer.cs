@@ -72,6 +72,7 @@ namespace VaultClientUILib
                // DateTime.Parse reads with the current culture; empty cells sort as
                // DateTime.MinValue, before any date.
                case SortedListView.SortType.Date:
+               case SortedListView.SortType.DateTimeString:
                {
                   DateTime dtX;
                   if (tx == string.Empty)
@@ -89,6 +90,7 @@ namespace VaultClientUILib
                   break;
                }
                case SortedListView.SortType.FileSize:
+               case SortedListView.SortType.Bytes:
                {
                   long lx = VaultLib.Misc.GetSizeFromPretty(tx);
                   long ly = VaultLib.Misc.GetSizeFromPretty(ty);
@@ -130,6 +132,28 @@ namespace VaultClientUILib
                      r = lx.CompareTo(ly);
                   }
 
+                  break;
+               }
+               case SortedListView.SortType.UseItemComparison:
+               {
+                  // The items' tags compare themselves when they are comparable objects of one
+                  // type; otherwise the cell texts are compared.
+                  object ox = ((ListViewItem)x).Tag;
+                  object oy = ((ListViewItem)y).Tag;
+                  if (_sortOrder == SortOrder.Descending)
+                  {
+                     object temp = ox;
+                     ox = oy;
+                     oy = temp;
+                  }
+                  if (ox is IComparable && oy != null && ox.GetType() == oy.GetType())
+                  {
+                     r = ((IComparable)ox).CompareTo(oy);
+                  }
+                  else
+                  {
+                     r = _caseInsensitiveComparer.Compare(tx, ty);
+                  }
                   break;
                }
                default:

@@ -70,6 +70,26 @@ namespace VaultClientUILib
 			}
 		}
 		
+		/// <summary>Enable a toolbar button pointed to by 'originalButton' (same as EnableButtonState).</summary>
+		/// <param name="originalButton">The button to enable.</param>
+		public void EnableButton(ToolBarButton originalButton)
+		{
+			EnableButtonState(originalButton);
+		}
+
+		/// <summary>Disable a toolbar button pointed to by 'originalButton' (same as DisableButtonState).</summary>
+		/// <param name="originalButton">The button to disable.</param>
+		public void DisableButton(ToolBarButton originalButton)
+		{
+			DisableButtonState(originalButton);
+		}
+
+		/// <summary>Disable all buttons in the toolbar (same as DisableAllButtonStates).</summary>
+		public void DisableAll()
+		{
+			DisableAllButtonStates();
+		}
+
 		/// <summary>Finalize the code to set all the possible button changes made.</summary>
 		public void Commit()
 		{

@@ -11,6 +11,7 @@ namespace VaultServiceBase
 		ForcedInformation	= 2,
 		Debug			= 3,
 		Error			= 4,
+		Fatal			= 5,
 
 		// Aliases that callers use, each standing for one of the four values above: warnings and
 		// system messages are always logged like ForcedInformation, traces and timings only
@@ -66,8 +67,7 @@ namespace VaultServiceBase
 		ErrorSystem = Error,
 		Failure = Error,
 		Medium = Error,
-		Fatal = Error,
-		VAULTLOGENTRYTYPE_FATAL = Error,
+		VAULTLOGENTRYTYPE_FATAL = Fatal,
 		Critical = Error
 	}
 	#endregion Logging Constants

@@ -116,5 +116,21 @@ namespace VaultClientOperationsLib
 				Repository.RevID = nNewRevision;
 			}
 		}
+
+		/// <summary>
+		/// The entries of the folder nFolderID at version nVersion (its files and subfolders,
+		/// one level, under its current name), as the server has them. Returns the server's
+		/// status.
+		/// </summary>
+		public int GetFolderEntries( long nFolderID, long nVersion, out VaultFolderDelta folder )
+		{
+			folder = null;
+			if ( _nActiveRepositoryID == -1 )
+			{
+				throw new InvalidOperationException( "No repository is active." );
+			}
+			VaultClientFolder f = ( Repository.Root != null ) ? Repository.Root.FindFolderRecursive( nFolderID ) : null;
+			return _connection.GetBranchStructure( _nActiveRepositoryID, ( f != null ) ? f.FullPath : null, nFolderID, nVersion, ref folder, true );
+		}
 	}
 }

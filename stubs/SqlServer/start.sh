@@ -29,7 +29,7 @@ pg_ctlcluster "$VER" "$NAME" start >/dev/null 2>&1 || true
 for _ in $(seq 60); do pg_isready -q -h 127.0.0.1 -p "$PGPORT" && break; sleep 0.5; done
 pg_isready -q -h 127.0.0.1 -p "$PGPORT" || { echo "start.sh: PostgreSQL $VER/$NAME does not answer on port $PGPORT" >&2; exit 1; }
 
-psql_pg() { su postgres -c "psql -X -q -v ON_ERROR_STOP=1 -p $PGPORT $*"; }
+psql_pg() { su postgres -c "PGOPTIONS=\"-c client_min_messages=warning\" psql -X -q -v ON_ERROR_STOP=1 -p $PGPORT $*"; }
 psql_pg -c "\"DO \\\$\\\$ BEGIN IF NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'vault') THEN CREATE ROLE vault LOGIN SUPERUSER PASSWORD 'vault'; END IF; END \\\$\\\$\""
 if [ "$(psql_pg -tA -c "\"SELECT 1 FROM pg_database WHERE datname = 'vault'\"")" != "1" ]; then
 	su postgres -c "createdb -p $PGPORT -O vault vault"

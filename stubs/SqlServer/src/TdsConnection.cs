@@ -371,10 +371,8 @@ namespace SqlServer
 					}
 					nStatus = _session.CallProcedure(strName, args, w, TokenWriter.TOKEN_DONEINPROC, out outputs);
 				}
-			});
-			if (bOk)
-			{
-				w.ReturnStatus(nStatus);
+				TokenWriter t = new TokenWriter();
+				t.ReturnStatus(nStatus);
 				for (int i = 0; i < ps.Count; i++)
 				{
 					RpcParam p = ps[i];
@@ -383,9 +381,10 @@ namespace SqlServer
 					object value;
 					if (!outputs.TryGetValue(p.Name.TrimStart('@').ToLowerInvariant(), out value))
 						value = p.Value;
-					w.ReturnValue((ushort)i, p.Name, ReturnType(p.Type), value);
+					t.ReturnValue((ushort)i, p.Name, ReturnType(p.Type), value);
 				}
-			}
+				w.Bytes(t.ToArray());
+			});
 			ushort nDone = (ushort)((bOk ? TokenWriter.DONE_FINAL : TokenWriter.DONE_ERROR) | (bMore ? TokenWriter.DONE_MORE : 0));
 			w.Done(TokenWriter.TOKEN_DONEPROC, nDone, 0, 0);
 		}

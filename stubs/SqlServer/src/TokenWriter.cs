@@ -145,6 +145,14 @@ namespace SqlServer
 		/// <summary>COLMETADATA, one ROW per row, and the closing DONE/DONEINPROC with the row count.</summary>
 		public void ResultSet(ResultSet rs, byte doneToken)
 		{
+			// built aside first, so that a value that does not convert leaves no half-written row before the ERROR token
+			TokenWriter t = new TokenWriter();
+			t.ResultSetTokens(rs, doneToken);
+			Bytes(t.ToArray());
+		}
+
+		void ResultSetTokens(ResultSet rs, byte doneToken)
+		{
 			Byte(0x81);
 			UShort((ushort)rs.Columns.Count);
 			foreach (ResultColumn col in rs.Columns)
