@@ -22,7 +22,7 @@ namespace AlleNo
 				{
 					//FirstTime login
 					MantisUserColl ocUsers = null;
-					int nErr = MantisServiceAPI.MantisServiceAPI.ListUsers(-1, ref ocUsers);
+					int nErr = MantisServiceAPI.MantisServiceAPI.ListUsers(-1, out ocUsers);
 					if (nErr == 0 && ocUsers != null)
 					{
 						foreach (MantisUser user in ocUsers)
@@ -43,7 +43,7 @@ namespace AlleNo
 					// Delete Session Data to prevent data corruption
 					Helpers.DeleteSession(Session, false);
 					MantisUserColl ocUsers = null;
-					int nErr = MantisServiceAPI.MantisServiceAPI.ListUsers(-1, ref ocUsers);
+					int nErr = MantisServiceAPI.MantisServiceAPI.ListUsers(-1, out ocUsers);
 					if (nErr == 0 && ocUsers != null)
 					{
 						foreach (MantisUser user in ocUsers)

@@ -20,7 +20,7 @@ using System.Text;
 using System.Security.Principal;
 using System.Net.Security;
 using VaultLib;
-using MantisServiceAPI.Resources;
+using static MantisServiceAPI.Resources;
 
 #endregion
 

@@ -369,7 +369,8 @@ namespace SqlServer
 			string strName = parts[parts.Length - 1].ToLowerInvariant();
 			string strSchema = (parts.Length >= 3 && parts[parts.Length - 3].Length > 0 ? parts[parts.Length - 3] : Database).ToLowerInvariant();
 			ProcSignature sig = null;
-			foreach (ProcSignature cand in FindProcedures(strSchema, strName))
+			List<ProcSignature> candidates = FindProcedures(strSchema, strName);
+			foreach (ProcSignature cand in candidates)
 			{
 				List<string> inNames = InArgNames(cand);
 				if (args.Count(a => a.Name == null) <= inNames.Count
@@ -378,6 +379,13 @@ namespace SqlServer
 					sig = cand;
 					break;
 				}
+			}
+			if (sig == null && candidates.Count > 0)
+			{
+				ProcArg unknown = args.FirstOrDefault(a => a.Name != null && !candidates[0].ArgNames.Contains(a.Name));
+				throw new StandInException(8145, unknown != null
+					? "@" + unknown.Name + " is not a parameter for procedure " + strName + "."
+					: "Procedure or function " + strName + " has too many arguments specified.");
 			}
 			if (sig == null)
 				throw new StandInException(2812, "Could not find stored procedure '" + strProcName + "'.");

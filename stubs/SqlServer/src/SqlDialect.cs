@@ -221,7 +221,7 @@ namespace SqlServer
 			return sb.ToString().Trim();
 		}
 
-		static readonly Regex s_rxSetOption = new Regex(@"^\s*SET\s+(NOCOUNT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|XACT_ABORT|TEXTSIZE|DATEFORMAT|DATEFIRST|LANGUAGE|LOCK_TIMEOUT|DEADLOCK_PRIORITY|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS|ROWCOUNT|NOEXEC|FMTONLY|TRANSACTION\s+ISOLATION)\b", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxSetOption = new Regex(@"^\s*SET\s+(NOCOUNT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|XACT_ABORT|TEXTSIZE|DATEFORMAT|DATEFIRST|LANGUAGE|LOCK_TIMEOUT|DEADLOCK_PRIORITY|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS|ROWCOUNT|NOEXEC|FMTONLY|NO_BROWSETABLE|STATISTICS\s+\w+|TRANSACTION\s+ISOLATION)\b", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxUse = new Regex(@"^\s*USE\s+\[?([A-Za-z_][\w$#]*)\]?\s*$", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxBegin = new Regex(@"^\s*(BEGIN\s+TRAN(SACTION)?(\s+\w+)?|BEGIN(\s+WORK)?|START\s+TRANSACTION)\s*$", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxCommit = new Regex(@"^\s*(COMMIT|END)(\s+(TRAN|TRANSACTION|WORK))?(\s+\w+)?\s*$", RegexOptions.IgnoreCase);
