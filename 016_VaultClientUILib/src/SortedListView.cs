@@ -296,8 +296,15 @@ namespace VaultClientUILib
 
             if (_nComCtl32Ver < COMCTL32_SUPPORTS_HDFSORT)
             {
-               DeleteObject(_sortUpHbitmap);
-               DeleteObject(_sortDownHbitmap);
+               // Mono has no GDI32 DeleteObject; its bitmap handles are left to the process.
+               try
+               {
+                  DeleteObject(_sortUpHbitmap);
+                  DeleteObject(_sortDownHbitmap);
+               }
+               catch (EntryPointNotFoundException)
+               {
+               }
             }
          }
          base.Dispose( disposing );

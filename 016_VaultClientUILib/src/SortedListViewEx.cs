@@ -716,8 +716,15 @@ namespace VaultClientUILib
 				// this test matches the one in the constructor.
 				if (_nComCtl32Ver < 6)
 				{
-					DeleteObject(_sortUpHbitmap);
-					DeleteObject(_sortDownHbitmap);
+					// Mono has no GDI32 DeleteObject; its bitmap handles are left to the process.
+					try
+					{
+						DeleteObject(_sortUpHbitmap);
+						DeleteObject(_sortDownHbitmap);
+					}
+					catch (EntryPointNotFoundException)
+					{
+					}
 				}
 			}
 			base.Dispose( disposing );

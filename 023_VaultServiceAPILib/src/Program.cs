@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using VaultLib;
-using sln2vault;
-using sln2vault.prj;
+using sln2vault = VaultServiceAPILib;
 
 namespace VaultServiceAPILib
 {

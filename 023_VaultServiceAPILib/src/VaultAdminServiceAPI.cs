@@ -10,10 +10,7 @@ namespace VaultServiceAPILib
 	using VaultLib;
 	using VaultServiceBase;
 	using VaultServiceSQL;
-	using GalviLioLib;
 	using MantisLib;
-	using VCDiff.Includes;
-	using VCDiff.Decoders;
 	using System.IO;
 
 	public class VaultAdminServiceAPI

@@ -12,7 +12,7 @@ using VaultLib;
 using VaultServiceBase;
 using VaultServiceSQL;
 using VaultPluginLib;
-using VSSOperations;
+using static VaultServiceAPILib.VSSOperations;
 
 
 using System.IO;

@@ -8,7 +8,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Text;
 using System.Web;
-using VssWeb;
 using Microsoft.Win32;
 using System.Xml.XPath;
 using System.Security.AccessControl;

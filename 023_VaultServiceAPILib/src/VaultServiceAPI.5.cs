@@ -10,11 +10,8 @@ using System.Web.SessionState;
 using System.Web.Caching;
 using System.Management;
 using VaultLib;
-using VaultLib.Lim2;
 using VaultServiceBase;
 using VaultServiceSQL;
-using VaultSvcs;
-using DragnetLib;
 using VaultPluginLib;
 
 namespace VaultServiceAPILib

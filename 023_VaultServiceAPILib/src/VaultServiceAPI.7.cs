@@ -14,7 +14,6 @@ using VaultLib;
 using VaultServiceBase;
 using VaultPluginLib;
 using VaultServiceSQL;
-using DragnetLib;
 using VCDiff;
 
 namespace VaultServiceAPILib

@@ -6,8 +6,6 @@ using System.Text;
 using System.Web;
 using VaultLib;
 using VaultServiceBase;
-using VaultServiceConst;
-using VaultServicePlugin;
 using VaultServiceSQL;
 
 namespace VaultServiceAPILib

@@ -9,7 +9,6 @@ using System.Web;
 using VaultPluginLib;
 using VaultServiceSQL;
 using VaultLib;
-using Dragnet.ServerComponents;
 using VaultServiceBase;
 
 namespace VaultServiceAPILib

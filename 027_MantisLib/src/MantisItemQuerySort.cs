@@ -20,6 +20,13 @@ namespace MantisLib
 		}
 
 		/// <summary>
+		/// Creates an ascending sort on the column.
+		/// </summary>
+		public MantisItemQuerySort(string column) : this(column, true)
+		{
+		}
+
+		/// <summary>
 		/// Creates a MantisItemQuerySort from the given values.
 		/// </summary>
 		public MantisItemQuerySort(string column, bool sortAscending)

@@ -9,6 +9,11 @@ namespace MantisLib
 	[Serializable]
 	public class MantisItemType
 	{
+		/// <summary>
+		/// ID of the item type a new item gets when none is chosen.
+		/// </summary>
+		public const int Bug = 1;
+
 		private int _id;
 		private string _label;
 		private DbStatus _status;

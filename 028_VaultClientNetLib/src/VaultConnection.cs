@@ -295,6 +295,21 @@ namespace VaultClientNetLib
 			return Svc.GetCheckOutListChanges( nRepID, ref nRevision, ref dtLastLockDate, out bRefreshList, out items, out released );
 		}
 
+		/// <summary>The user's options of a category (names and values in the same order).</summary>
+		public int GetUserOptions( int nCategoryID, ref string[] names, ref string[] values )
+		{
+			int nStatus = Svc.GetUserOptions( nCategoryID, ref names, ref values );
+			names = ( names != null ) ? names : new string[0];
+			values = ( values != null ) ? values : new string[0];
+			return nStatus;
+		}
+
+		/// <summary>Stores the user's options of a category.</summary>
+		public int SetUserOptions( int nCategoryID, string[] names, string[] values )
+		{
+			return Svc.SetUserOptions( nCategoryID, names, values );
+		}
+
 		#endregion
 
 		#region Status codes

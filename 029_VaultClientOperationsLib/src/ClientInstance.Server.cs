@@ -12,6 +12,20 @@ namespace VaultClientOperationsLib
 	public partial class ClientInstance
 	{
 		private VaultConnection _connection = null;
+		private UserOptions _userOptions = null;
+
+		/// <summary>The user's options (read from the server at login).</summary>
+		public UserOptions UserOptions
+		{
+			get
+			{
+				if ( _userOptions == null )
+				{
+					_userOptions = new UserOptions( _connection );
+				}
+				return _userOptions;
+			}
+		}
 
 		/// <summary>The connection to the server; null before Init.</summary>
 		public VaultConnection Connection
@@ -43,6 +57,15 @@ namespace VaultClientOperationsLib
 			if ( nStatus == 0 )
 			{
 				_strUserLogin = strUserLogin;
+				_userOptions = new UserOptions( _connection );
+				try
+				{
+					_userOptions.LoadFromServer();
+				}
+				catch ( Exception e )
+				{
+					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Warning, "The user options could not be read: " + e.Message ) );
+				}
 				SetConnectionState( ConnectionStateType.LoggedIn );
 			}
 			else

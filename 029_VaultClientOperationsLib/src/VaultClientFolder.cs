@@ -224,6 +224,56 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
+		/// The folder or file at a repository path (full, or relative to this folder); null if
+		/// absent. A folder wins over a file of the same name.
+		/// </summary>
+		public VaultClientTreeObject FindTreeObjectRecursive( string strPath )
+		{
+			VaultClientTreeObject ret = FindFolderRecursive( strPath );
+			if ( ret == null )
+			{
+				ret = FindFileRecursive( strPath );
+			}
+			return ret;
+		}
+
+		/// <summary>
+		/// The folder or file at a path of object IDs ("$/12/57", see ObjFullPath); null if absent.
+		/// </summary>
+		public VaultClientTreeObject FindTreeObjectRecursiveByObjPath( string strObjPath )
+		{
+			string[] parts = strObjPath.Replace( '\\', '/' ).Split( new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries );
+			string[] mine = ObjFullPath.Split( new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries );
+			if ( parts.Length < mine.Length )
+			{
+				return null;
+			}
+			for ( int i = 0; i < mine.Length; i++ )
+			{
+				if ( parts[i] != mine[i] )
+				{
+					return null;
+				}
+			}
+			VaultClientTreeObject o = this;
+			for ( int i = mine.Length; i < parts.Length && o != null; i++ )
+			{
+				long nID;
+				VaultClientFolder f = o as VaultClientFolder;
+				if ( f == null || long.TryParse( parts[i], out nID ) == false )
+				{
+					return null;
+				}
+				o = f._folders.Get( nID );
+				if ( o == null )
+				{
+					o = f._files.Get( nID );
+				}
+			}
+			return o;
+		}
+
+		/// <summary>
 		/// The first folder with the object ID nID in this folder's tree (this folder too).
 		/// </summary>
 		public VaultClientFolder FindFolderRecursive( long nID )

@@ -1,7 +1,7 @@
 #!/bin/bash
 # Stands in for SQL Server: starts PostgreSQL (as root), makes sure the role and database `vault`, the schemas sgmaster,
 # sgvault, sgdragnet, sgnotify, sgvaultindex and the domain public.tinyint exist, then starts the already built stand-in
-# (bin/Release/net48/SqlServer.exe, from `dotnet build stubs/SqlServer/SqlServer.csproj -c Release`) in the background
+# (bin/Release/net48/SqlServer.exe, else bin/Debug/net48/SqlServer.exe; from `dotnet build stubs/SqlServer/SqlServer.csproj -c Release`) in the background
 # and waits until its TDS port answers.
 # Settings (environment): SQLSERVER_PORT (default 1433), SQLSERVER_LOG (default /tmp/sqlserver-standin.log),
 # SQLSERVER_VERBOSE=1 logs every request.
@@ -10,6 +10,7 @@ HERE="$(cd "$(dirname "$0")" && pwd)"
 PORT="${SQLSERVER_PORT:-1433}"
 LOG="${SQLSERVER_LOG:-/tmp/sqlserver-standin.log}"
 EXE="$HERE/bin/Release/net48/SqlServer.exe"
+[ -f "$EXE" ] || EXE="$HERE/bin/Debug/net48/SqlServer.exe"
 [ -f "$EXE" ] || { echo "start.sh: $EXE is missing; build it first: dotnet build $HERE/SqlServer.csproj -c Release" >&2; exit 1; }
 
 port_open() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }

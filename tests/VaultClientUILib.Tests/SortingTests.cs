@@ -16,6 +16,8 @@ namespace VaultClientUILib.Tests
 		private static SortedListView MakeList(params string[][] rows)
 		{
 			SortedListView lv = new SortedListView();
+			// Mono's ListView sorts only once its window exists.
+			lv.CreateControl();
 			lv.Columns.Add("Name");
 			lv.Columns.Add("Value");
 			foreach (string[] row in rows)
@@ -71,6 +73,7 @@ namespace VaultClientUILib.Tests
 		{
 			using (SortedListViewEx lv = new SortedListViewEx())
 			{
+				lv.CreateControl();
 				ColumnHeader chName = lv.Columns.Add("Name");
 				ColumnHeader chDate = lv.Columns.Add("Date");
 				lv.SetColumnSortType(chDate, SortedListViewExComparer.SORTTYPE_DATE);
@@ -83,6 +86,34 @@ namespace VaultClientUILib.Tests
 				lv.AddColumnToSort(chName, SortOrder.Ascending, false);
 				lv.Sort();
 				Assert.Equal(new[] { "a", "b", "c" }, Column(lv, 0));
+			}
+		}
+
+		[Fact]
+		public void SortedListViewEx_SettingString_RestoresSortColumnsInANewList()
+		{
+			string strSettings;
+			using (SortedListViewEx lv = new SortedListViewEx())
+			{
+				ColumnHeader chName = lv.Columns.Add("Name");
+				ColumnHeader chDate = lv.Columns.Add("Date; modified");
+				lv.EnableMultiSort = true;
+				lv.UseStackBasedSort = true;
+				// Stack-based: the column added last becomes the primary sort.
+				lv.AddColumnToSort(chDate, SortOrder.Descending, true);
+				lv.AddColumnToSort(chName, SortOrder.Ascending, false);
+				strSettings = lv.GetSettingString();
+			}
+			using (SortedListViewEx lv = new SortedListViewEx())
+			{
+				ColumnHeader chName = lv.Columns.Add("Name");
+				ColumnHeader chDate = lv.Columns.Add("Date; modified");
+				lv.EnableMultiSort = true;
+				lv.UseStackBasedSort = true;
+				lv.SetSettingString(strSettings);
+				Assert.Equal(new[] { "Name", "Date; modified" }, lv.SortedColumns.Select(c => c.ColHeader.Text).ToArray());
+				Assert.Equal(SortOrder.Descending, lv.GetSortColumn(chDate).ColSortOrder);
+				Assert.Equal(SortOrder.Ascending, lv.GetSortColumn(chName).ColSortOrder);
 			}
 		}
 	}

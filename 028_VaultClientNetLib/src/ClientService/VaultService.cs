@@ -209,5 +209,25 @@ namespace VaultClientNetLib.ClientService
 			coRelList = ((VaultLib.VaultCheckOutRelease[])(results[5]));
 			return ((int)(results[0]));
 		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetUserOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetUserOptions(int nCategoryID, ref string[] names, ref string[] values)
+		{
+			object[] results = this.Invoke("GetUserOptions", new object[] {nCategoryID, names, values});
+			names = ((string[])(results[1]));
+			values = ((string[])(results[2]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/SetUserOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int SetUserOptions(int nCategoryID, string[] names, string[] values)
+		{
+			object[] results = this.Invoke("SetUserOptions", new object[] {nCategoryID, names, values});
+			return ((int)(results[0]));
+		}
 	}
 }

@@ -49,10 +49,6 @@ namespace SqlServer
 			_conn.Dispose();
 		}
 
-		/// <summary>Whether the client has a transaction open, and its descriptor.</summary>
-		public bool InClientTransaction { get { return _bClientTx; } }
-		public long Descriptor { get { return _nDescriptor; } }
-
 		void Exec(string sql)
 		{
 			using (NpgsqlCommand cmd = new NpgsqlCommand(sql, _conn))

@@ -1,5 +1,6 @@
 // Stands in for SQL Server: generic T-SQL to PostgreSQL rewriting of batch text (no product logic): statement splitting,
-// [name] -> name, db.dbo.x -> db.x, dbo.x -> x, N'..' -> '..', @p -> Npgsql parameters, and parsing of EXEC / DECLARE.
+// [name] -> name, db.dbo.x -> db.x, db..x -> db.x, dbo.x -> x, FROM ::f() -> FROM f(), N'..' -> '..', @p -> Npgsql parameters,
+// and parsing of EXEC / DECLARE / USE / SET options / BEGIN TRAN, COMMIT, ROLLBACK.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +29,7 @@ namespace SqlServer
 		static readonly Regex s_rxDbDbo = new Regex(@"(?<![\w.$])([A-Za-z_][\w$]*)\s*\.\s*dbo\s*\.\s*", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxDbDotDot = new Regex(@"(?<![\w.$])([A-Za-z_][\w$]*)\.\.(?=[A-Za-z_""])");
 		static readonly Regex s_rxDbo = new Regex(@"(?<![\w.$])dbo\s*\.\s*", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxFromColons = new Regex(@"(?<=\bFROM\s+)::", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxParam = new Regex(@"@@?[A-Za-z_#][\w#$@]*");
 
 		static bool IsIdentChar(char c)
@@ -180,6 +182,7 @@ namespace SqlServer
 				s = s_rxDbDbo.Replace(s, "$1.");
 				s = s_rxDbDotDot.Replace(s, "$1.");
 				s = s_rxDbo.Replace(s, "");
+				s = s_rxFromColons.Replace(s, "");
 				s = s_rxParam.Replace(s, m =>
 				{
 					if (m.Value.StartsWith("@@", StringComparison.Ordinal))

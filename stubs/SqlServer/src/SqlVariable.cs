@@ -9,7 +9,5 @@ namespace SqlServer
 		public string Name;
 		public object Value;
 		public TdsType Type;
-		public bool IsOutput;
-		public int Ordinal;
 	}
 }

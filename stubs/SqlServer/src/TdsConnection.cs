@@ -350,7 +350,7 @@ namespace SqlServer
 					for (int i = nFirst; i < ps.Count; i++)
 					{
 						string strVar = ps[i].Name.TrimStart('@').ToLowerInvariant();
-						vars[strVar] = new SqlVariable { Name = strVar, Value = ps[i].Value, Type = ps[i].Type, IsOutput = (ps[i].Status & 1) != 0, Ordinal = i };
+						vars[strVar] = new SqlVariable { Name = strVar, Value = ps[i].Value, Type = ps[i].Type };
 					}
 					_session.RunBatch((string)ps[0].Value, vars, w, TokenWriter.TOKEN_DONEINPROC);
 					foreach (SqlVariable v in vars.Values)
