@@ -15,7 +15,11 @@ namespace VaultLib
          /// <summary>The source-control product on its own (GetProductName).</summary>
          MODE_VAULT,
          /// <summary>The work-item tracking product (GetProductName).</summary>
-         MODE_DRAGNET
+         MODE_DRAGNET,
+         /// <summary>The source-control plugin a solution is bound to (solution rebinding).</summary>
+         Vault,
+         /// <summary>The work-item tracking plugin a solution is bound to (solution rebinding).</summary>
+         Fortress
       }
 
       /// <summary>
@@ -29,6 +33,14 @@ namespace VaultLib
       public static bool IsVaultStd()
       {
          return BUILD_MODE == Mode.VAULTSTD;
+      }
+
+      /// <summary>
+      /// True for the Professional edition.
+      /// </summary>
+      public static bool IsVaultPro()
+      {
+         return BUILD_MODE == Mode.VAULTPRO;
       }
 
       /// <summary>

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DragnetLib;
 using MantisLib;
 using AlleNo;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DraneVo;
 
 namespace GarroLix
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DraneVo;
 using System.Collections;
 using System.Web.UI.HtmlControls;
 
@@ -13,7 +12,7 @@ namespace GarroLix
     ToolboxData("<{0}:TypeListBox runat=server></{0}:TypeListBox>")]
 	public class TypeListBox : ListBox
 	{
-        private DraneVo.MantisItemTypeColl mTypes = new DraneVo.MantisItemTypeColl();
+        private MantisLib.MantisItemTypeColl mTypes = new MantisLib.MantisItemTypeColl();
         string _strDefaultText = string.Empty;
         public TypeListBox()
 		{

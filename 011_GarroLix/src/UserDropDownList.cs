@@ -4,7 +4,6 @@ using System.Web;
 using System.Collections;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using DraneVo;
 using System.Web.UI.HtmlControls;
 
 namespace GarroLix
@@ -14,7 +13,7 @@ namespace GarroLix
 	public class UserDropDownList : ListBox
 	{
         string _strDefaultText = "(none)";
-        DraneVo.MantisUserColl mUsers = new DraneVo.MantisUserColl();
+        MantisLib.MantisUserColl mUsers = new MantisLib.MantisUserColl();
         public UserDropDownList()
 		{
             this.Rows = 1;

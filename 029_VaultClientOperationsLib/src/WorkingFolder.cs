@@ -361,6 +361,66 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
+		/// Puts a version of file fetched from the server (in strFetchedPath, its content for
+		/// file's current version) into the working folder. A working file that was modified
+		/// (or that is not managed and differs) is kept with SkipFileIfModified; with None it is
+		/// kept too and, when the fetched version is newer than its baseline, the merge is left
+		/// to the user (Merged); with OverWrite it is backed up (see BackupFile) and replaced.
+		/// A replaced file gets the time sftt names and the writability mwt names, and becomes
+		/// the baseline. Returns true when the working file was replaced.
+		/// </summary>
+		public bool PlaceFetchedFile( VaultClientFile file, string strFetchedPath, MakeWritableType mwt, SetFileTimeType sftt, MergeType mt )
+		{
+			string strDisk = GetWorkingFilename( file );
+			if ( File.Exists( strDisk ) )
+			{
+				bool bChanged = HasManagedFile( file ) ? IsModified( file ) : new FileCRC32().GetCRC( strDisk ) != new FileCRC32().GetCRC( strFetchedPath );
+				if ( bChanged )
+				{
+					if ( mt == MergeType.SkipFileIfModified )
+					{
+						return false;
+					}
+					if ( mt != MergeType.OverWrite )
+					{
+						if ( HasManagedFile( file ) && GetBaselineVersion( file ) != file.ObjVerID )
+						{
+							SetMergePending( file, strFetchedPath );
+						}
+						return false;
+					}
+					BackupFile.MakeBackup( file, strDisk, GetDisplayVersion( file ), BackupFile.GetBackupLocation( this, file ) );
+				}
+				File.SetAttributes( strDisk, FileAttributes.Normal );
+			}
+			else
+			{
+				Directory.CreateDirectory( _strLocalFolderPath );
+			}
+			File.Copy( strFetchedPath, strDisk, true );
+			VaultDateTime dt = null;
+			switch ( sftt )
+			{
+				case SetFileTimeType.Current:
+					dt = VaultDateTime.Now;
+					break;
+				case SetFileTimeType.Modification:
+					dt = file.ModifiedDate;
+					break;
+				case SetFileTimeType.CheckIn:
+					dt = file.TxDate;
+					break;
+			}
+			if ( dt != null )
+			{
+				File.SetLastWriteTime( strDisk, dt.GetDateTime() );
+			}
+			SetBaseline( file );
+			MakeWritable( file, mwt );
+			return true;
+		}
+
+		/// <summary>
 		/// Sets the working file's read-only attribute as mwt says: Off leaves it read-only
 		/// unless the user has it checked out; If_Not_Exclusive makes it writable unless
 		/// another user holds an exclusive lock; CleanOnly and Files make it writable.

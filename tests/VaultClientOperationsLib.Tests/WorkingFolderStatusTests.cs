@@ -121,5 +121,28 @@ namespace VaultClientOperationsLib.Tests
 			Assert.Equal( WorkingFolderFileStatus.FileModified, wf.GetStatus( _file ) );
 			Assert.Equal( 2, wf.GetDisplayVersion( _file ) );
 		}
+
+		[Fact]
+		public void GetOntoAnEditKeepsItOrBacksItUp()
+		{
+			WorkingFolder wf = Fetched( "one" );
+			Edit( "one, mine" );
+			string strLatest = Path.Combine( _tmp.Path, "latest" );
+			File.WriteAllText( strLatest, "two" );
+			_file.ObjVerID = 71;
+
+			Assert.False( wf.PlaceFetchedFile( _file, strLatest, MakeWritableType.Off, SetFileTimeType.None, MergeType.SkipFileIfModified ) );
+			Assert.Equal( WorkingFolderFileStatus.NotLatestChanged, wf.GetStatus( _file ) );
+			Assert.False( wf.PlaceFetchedFile( _file, strLatest, MakeWritableType.Off, SetFileTimeType.None, MergeType.None ) );
+			Assert.Equal( WorkingFolderFileStatus.Merged, wf.GetStatus( _file ) );
+
+			Assert.True( wf.PlaceFetchedFile( _file, strLatest, MakeWritableType.Off, SetFileTimeType.None, MergeType.OverWrite ) );
+			Assert.Equal( "two", File.ReadAllText( Path.Combine( _strLocal, "a.txt" ) ) );
+			Assert.Equal( WorkingFolderFileStatus.Current, wf.GetStatus( _file ) );
+			Assert.True( ( File.GetAttributes( Path.Combine( _strLocal, "a.txt" ) ) & FileAttributes.ReadOnly ) != 0 );
+			BackupFile bf = Assert.Single( new BackupDirectory( Path.Combine( _strLocal, WorkingFolder.BackupFolderName ), _file ).GetBackupFiles() );
+			Assert.Equal( "one, mine", File.ReadAllText( bf.DiskPath ) );
+			Assert.Equal( "1", bf.DisplayVersion );
+		}
 	}
 }

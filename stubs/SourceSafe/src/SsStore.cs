@@ -89,6 +89,11 @@ namespace SourceSafe
 		/// </summary>
 		public static SsStore Load(string strIni)
 		{
+			if (strIni != null && Path.DirectorySeparatorChar == '/')
+			{
+				// A Windows path ("C:\\VSS\\srcsafe.ini" as an admin types it) under Mono.
+				strIni = strIni.Replace('\\', '/');
+			}
 			if (string.IsNullOrEmpty(strIni) || !File.Exists(strIni))
 			{
 				throw SsError.Raise(SsError.BAD_SRCSAFE_INI, "Cannot open srcsafe.ini: " + strIni);

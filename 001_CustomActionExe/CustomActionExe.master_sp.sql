@@ -1,0 +1,162 @@
+-- sgmaster stored procedures, as PostgreSQL procedures (see vault_sp.sql for the conventions).
+-- The installer splits this file on GO lines.
+DROP PROCEDURE IF EXISTS sgmaster.spchangepassword
+GO
+CREATE PROCEDURE sgmaster.spchangepassword(
+	userid integer DEFAULT NULL,
+	password text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	UPDATE sgmaster.users AS u SET password = coalesce(spchangepassword.password, ''), modifieddate = timezone('utc', now())
+		WHERE u.userid = spchangepassword.userid;
+	IF NOT FOUND THEN
+		returnvalue := 1;
+	END IF;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spgetactivedirectorydomains
+GO
+CREATE PROCEDURE sgmaster.spgetactivedirectorydomains(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT s.activedirectorydomains::text FROM sgmaster.sgmastersettings s LIMIT 1;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spsetactivedirectorydomains
+GO
+CREATE PROCEDURE sgmaster.spsetactivedirectorydomains(
+	domains text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	UPDATE sgmaster.sgmastersettings AS s SET activedirectorydomains = coalesce(domains, '');
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spgetemailsettings
+GO
+CREATE PROCEDURE sgmaster.spgetemailsettings(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT s.serverurl::text, s.smtpserver::text, s.smtpserverport::integer, s.smtpconnectiontimeout::integer,
+		s.smtpusessl::boolean, s.smtpauthenticationtype::integer, s.smtpusername::text, s.smtppassword::text,
+		s.emailfromaddress::text, s.digestsendtime::timestamp, s.digestlastsent::timestamp
+		FROM sgmaster.sgmastersettings s LIMIT 1;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spsetemailsettings
+GO
+CREATE PROCEDURE sgmaster.spsetemailsettings(
+	serverurl text DEFAULT NULL,
+	smtpserver text DEFAULT NULL,
+	smtpserverport integer DEFAULT NULL,
+	smtpconnectiontimeout integer DEFAULT NULL,
+	smtpusessl boolean DEFAULT NULL,
+	smtpauthenticationtype integer DEFAULT NULL,
+	smtpusername text DEFAULT NULL,
+	smtppassword text DEFAULT NULL,
+	emailfromaddress text DEFAULT NULL,
+	digestsendtime timestamp DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	UPDATE sgmaster.sgmastersettings AS s SET
+		serverurl = coalesce(spsetemailsettings.serverurl, s.serverurl),
+		smtpserver = coalesce(spsetemailsettings.smtpserver, s.smtpserver),
+		smtpserverport = coalesce(spsetemailsettings.smtpserverport, s.smtpserverport),
+		smtpconnectiontimeout = coalesce(spsetemailsettings.smtpconnectiontimeout, s.smtpconnectiontimeout),
+		smtpusessl = coalesce(spsetemailsettings.smtpusessl, s.smtpusessl),
+		smtpauthenticationtype = coalesce(spsetemailsettings.smtpauthenticationtype, s.smtpauthenticationtype),
+		smtpusername = coalesce(spsetemailsettings.smtpusername, s.smtpusername),
+		smtppassword = coalesce(spsetemailsettings.smtppassword, s.smtppassword),
+		emailfromaddress = coalesce(spsetemailsettings.emailfromaddress, s.emailfromaddress),
+		digestsendtime = coalesce(spsetemailsettings.digestsendtime, s.digestsendtime);
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spupdatedigestlastsent
+GO
+CREATE PROCEDURE sgmaster.spupdatedigestlastsent(
+	digestlastsent timestamp DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	UPDATE sgmaster.sgmastersettings AS s SET digestlastsent = coalesce(spupdatedigestlastsent.digestlastsent, timezone('utc', now()));
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spgetlogin
+GO
+CREATE PROCEDURE sgmaster.spgetlogin(
+	userid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT u.login::text FROM sgmaster.users u WHERE u.userid = spgetlogin.userid;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spgetgroupsforreporproj
+GO
+CREATE PROCEDURE sgmaster.spgetgroupsforreporproj(
+	id integer DEFAULT NULL,
+	jointype text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- Groups that were given access to a repository (jointype R) or to a work-item project (P).
+	IF upper(coalesce(jointype, 'R')) = 'R' THEN
+		OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
+				g.ownertype::text, coalesce(o.name, '')::text
+			FROM sgvault.tblrepositoryaccess a
+			JOIN sgmaster.groups g ON g.groupid = a.xid
+			LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
+			WHERE a.repid = spgetgroupsforreporproj.id AND a.jointype = 'G'
+			ORDER BY g.name;
+	ELSE
+		-- Work-item project access lives in the work-item database, which this server does not create.
+		OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
+				g.ownertype::text, ''::text
+			FROM sgmaster.groups g WHERE g.groupid IS NULL;
+	END IF;
+END
+$$
+GO

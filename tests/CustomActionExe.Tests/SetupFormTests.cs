@@ -1,0 +1,210 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using CustomActionExe;
+using VaultLib;
+using Xunit;
+
+namespace CustomActionExe.Tests
+{
+    /// <summary>
+    /// The installer form's own steps, driven through its private members (it is a WinForms
+    /// Form: run under xvfb-run).
+    /// </summary>
+    public class SetupFormTests : IDisposable
+    {
+        private readonly string _strDir = Path.Combine(Path.GetTempPath(), "cae-tests-" + Guid.NewGuid().ToString("N"));
+
+        public SetupFormTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_strDir, "VaultService", "VaultShadowFolder"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_strDir, true);
+        }
+
+        private static object Get(object o, string strField)
+        {
+            return typeof(SetupForm).GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        private static void Set(object o, string strField, object oValue)
+        {
+            typeof(SetupForm).GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, oValue);
+        }
+
+        private static object Call(object o, string strMethod, params object[] args)
+        {
+            try
+            {
+                return typeof(SetupForm).GetMethod(strMethod, BindingFlags.Instance | BindingFlags.NonPublic, null,
+                    Array.ConvertAll(args, a => a.GetType()), null).Invoke(o, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        private SetupForm NewForm(params string[] args)
+        {
+            return new SetupForm(args);
+        }
+
+        [Fact]
+        public void ReadCommandLineParameters_ParsesKeyValueArguments()
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            using (SetupForm f = NewForm("/TargetDir='" + strService + "'", "/ADMINPW=a=b", "/params=1", "/iisprocess=2", "/SqlServer=db1", "/dropdb"))
+            {
+                Assert.Equal(strService, Get(f, "_strVaultServiceDir"));
+                Assert.Equal(Path.Combine(strService, "VaultIndexService"), Get(f, "_strIndexServiceDir"));
+                Assert.Equal(Path.Combine(_strDir, "TelraRa"), Get(f, "_strWebDavDir"));
+                Assert.Equal("a", Get(f, "_adminPw"));
+                Assert.True((bool)Get(f, "_bSilent"));
+                Assert.True((bool)Get(f, "_bDropDb"));
+                Assert.Equal(2, Get(f, "_nAuthType"));
+                Assert.Equal("db1", Get(f, "_sqlServer"));
+            }
+        }
+
+        [Fact]
+        public void ReadCommandLineParameters_UnknownAuthTypeKeepsMachineAccount()
+        {
+            using (SetupForm f = NewForm("/iisprocess=7", "/params=yes"))
+            {
+                Assert.Equal(0, Get(f, "_nAuthType"));
+                Assert.False((bool)Get(f, "_bSilent"));
+            }
+        }
+
+        private XmlDocument WriteVaultWebConfig(bool bWindowsAuth, int nAuthType)
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            using (SetupForm f = NewForm("/targetdir=" + strService, "/sqlserver=db1", "/adminpw=S3cret&x", "/customname=DOM\\svc", "/custompw=pw<1>"))
+            {
+                Set(f, "_bWindowsAuth", bWindowsAuth);
+                Set(f, "_nAuthType", nAuthType);
+                Set(f, "_vaultUser", "sgvaultuser");
+                Set(f, "_netIdentityUser", "DOM\\svc");
+                Set(f, "_netIdentityPwd", "pw<1>");
+                Call(f, "ModifyWebDotConfig");
+                XmlDocument xdoc = new XmlDocument();
+                xdoc.Load(Path.Combine(strService, "Web.config"));
+                Assert.Equal(Get(f, "_guidSecurityToken").ToString(), AppSetting(xdoc, "SecurityToken"));
+                return xdoc;
+            }
+        }
+
+        private static string AppSetting(XmlDocument xdoc, string strKey)
+        {
+            XmlElement x = (XmlElement)xdoc.SelectSingleNode("/configuration/appSettings/add[@key='" + strKey + "']");
+            return (x == null) ? null : x.GetAttribute("value");
+        }
+
+        [Fact]
+        public void ModifyWebDotConfig_SqlLogin_WritesEncryptedPasswordAndKeys()
+        {
+            XmlDocument xdoc = WriteVaultWebConfig(false, 0);
+
+            string strConn = AppSetting(xdoc, "ConnectString");
+            Assert.StartsWith("Server=db1;Database=sgvault;User ID=sgvaultuser;pwd=", strConn);
+            string strPwd = strConn.Split(';')[3].Substring("pwd=".Length);
+            Assert.Equal("S3cret&x", new VaultServiceCrypt().Decrypt(strPwd));
+            Assert.Contains("Database=sgvaultindex;", AppSetting(xdoc, "SGIndex_ConnectString"));
+            Assert.Contains("Database=sgnotify;", AppSetting(xdoc, "SGNotify_ConnectString"));
+            Assert.Equal(Path.Combine(_strDir, "VaultService") + "\\Vault.config", AppSetting(xdoc, "ConfigPath"));
+
+            XmlElement mk = (XmlElement)xdoc.SelectSingleNode("/configuration/system.web/machineKey");
+            Assert.Matches("^[0-9A-F]{48}$", mk.GetAttribute("decryptionKey"));
+            Assert.Matches("^[0-9A-F]{128}$", mk.GetAttribute("validationKey"));
+            Assert.Null(xdoc.SelectSingleNode("//identity"));
+            Assert.Equal("2.0", ((XmlElement)xdoc.SelectSingleNode("/configuration/system.web/httpRuntime")).GetAttribute("requestValidationMode"));
+        }
+
+        [Fact]
+        public void ModifyWebDotConfig_WindowsAuthCustomAccount_UsesIntegratedSecurityAndImpersonates()
+        {
+            XmlDocument xdoc = WriteVaultWebConfig(true, 2);
+
+            Assert.Contains("Integrated Security=SSPI", AppSetting(xdoc, "ConnectString"));
+            Assert.DoesNotContain("UUUUUUUU", xdoc.OuterXml);
+            XmlElement id = (XmlElement)xdoc.SelectSingleNode("/configuration/system.web/identity");
+            Assert.Equal("true", id.GetAttribute("impersonate"));
+            Assert.Equal("DOM\\svc", id.GetAttribute("userName"));
+            Assert.Equal("pw<1>", id.GetAttribute("password"));
+        }
+
+        [Fact]
+        public void ModifyShadowFolderConfig_SetsLoginServerAndCachePath()
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            string strCfg = Path.Combine(strService, "VaultShadowFolder", "web.config");
+            File.WriteAllText(strCfg, "<configuration>\r\n  <appSettings>\r\n    <add key=\"shadowfolder_login\" value=\"\" />\r\n  </appSettings>\r\n  <system.web />\r\n</configuration>");
+            using (SetupForm f = NewForm("/targetdir=" + strService, "/adminpw=pw"))
+            {
+                Call(f, "ModifyShadowFolderConfig", true, "http://host/VaultService");
+                XmlDocument xdoc = new XmlDocument();
+                xdoc.Load(strCfg);
+                Assert.Equal("admin", AppSetting(xdoc, "shadowfolder_login"));
+                Assert.Equal("pw", new VaultCrypto("<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>").Decrypt(AppSetting(xdoc, "shadowfolder_password")));
+                Assert.Equal("http://host/VaultService", AppSetting(xdoc, "shadowfolder_vaultserver"));
+                Assert.Equal(Get(f, "_guidSecurityToken").ToString(), AppSetting(xdoc, "SecurityToken"));
+                Assert.NotNull(AppSetting(xdoc, "shadowfolder_cachepath"));
+            }
+        }
+
+        [Fact]
+        public void GetSqlCommandsFromFile_SplitsOnGoLinesAndDropsTextAfterTheLast()
+        {
+            using (SetupForm f = NewForm())
+            {
+                ArrayList al = (ArrayList)Call(f, "GetSqlCommandsFromFile", "SELECT 1\r\nGO\r\n\r\nGO\r\nSELECT 2 -- GOOD\r\nGO\r\nSELECT 3");
+                Assert.Equal(new object[] { "SELECT 1", "SELECT 2 -- GOOD" }, al.ToArray());
+            }
+        }
+
+        [Theory]
+        [InlineData("master_ddl.sql")]
+        [InlineData("vault_ddl.sql")]
+        [InlineData("index_ddl.sql")]
+        [InlineData("notify_ddl.sql")]
+        [InlineData("dragnet_ddl.sql")]
+        [InlineData("master_sp.sql")]
+        [InlineData("vault_sp.sql")]
+        [InlineData("index_sp.sql")]
+        [InlineData("notify_sp.sql")]
+        [InlineData("master_data.sql")]
+        [InlineData("vault_data.sql")]
+        [InlineData("index_data.sql")]
+        [InlineData("notify_data.sql")]
+        [InlineData("master_upgrade.sql")]
+        [InlineData("vault_upgrade.sql")]
+        [InlineData("index_upgrade.sql")]
+        [InlineData("notify_upgrade.sql")]
+        [InlineData("check-shares.sql")]
+        [InlineData("check-folder-entries.sql")]
+        public void EmbeddedScript_SplitsWithoutLosingTextAndKeepsCollationInAComment(string strName)
+        {
+            using (SetupForm f = NewForm())
+            {
+                string strSql = (string)Call(f, "GetFile", strName);
+                ArrayList al = (ArrayList)Call(f, "GetSqlCommandsFromFile", strSql);
+                Assert.NotEmpty(al);
+                string strLast = (string)al[al.Count - 1];
+                Assert.EndsWith(strLast + "\r\nGO", strSql.TrimEnd());
+                foreach (string strLine in strSql.Split('\n'))
+                {
+                    if (strLine.Contains("--INSTALL_USE CCCCCCCC"))
+                    {
+                        Assert.StartsWith("--", strLine.TrimStart());
+                    }
+                }
+            }
+        }
+    }
+}
