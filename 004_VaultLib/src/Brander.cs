@@ -81,6 +81,7 @@ namespace VaultLib
             case Mode.VAULTPRO:
                return "Vault Professional";
             case Mode.MODE_DRAGNET:
+            case Mode.Fortress:
                return "Fortress";
             default:
                return "Vault";
@@ -121,6 +122,14 @@ namespace VaultLib
             _instance = new Brander();
          }
          return _instance;
+      }
+
+      /// <summary>
+      /// The application icon for windows, made from getIconBitmap16().
+      /// </summary>
+      public System.Drawing.Icon getIcon()
+      {
+         return System.Drawing.Icon.FromHandle(getIconBitmap16().GetHicon());
       }
 
       /// <summary>

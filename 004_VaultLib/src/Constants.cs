@@ -22,5 +22,36 @@ namespace VaultLib
       public const int ERROR_DB_INTEGRITY_CONSTRAINT_ERROR = 547;
 
       private Constants() {}
+
+      /// <summary>No error (the data layer's success code).</summary>
+      public const int VAULT_E_NOERROR = 0;
+      /// <summary>An error of unknown kind.</summary>
+      public const int VAULT_E_UNKNOWN = 1260;
+      /// <summary>An item with the name exists already.</summary>
+      public const int VAULT_E_NAMEEXISTS = 1261;
+      /// <summary>No folder fits as the parent of the item.</summary>
+      public const int VAULT_E_NOSUITABLEPARENT = 1262;
+
+      /// <summary>The log level at which the data layer logs verbosely (the log manager's full level).</summary>
+      public const int VAULT_LOG_VERBOSE = 1;
+
+      /// <summary>Object version flag: a branch (the property bits of the tree rows).</summary>
+      public const int OBJVER_BRANCHED_FLAG = 4;
+      /// <summary>Object version flag: a snapshot.</summary>
+      public const int OBJVER_SNAPSHOT_FLAG = 8;
+      /// <summary>Object version flag: virtual.</summary>
+      public const int OBJVER_VIRTUAL_FLAG = 16;
+
+      /// <summary>The folder rights of an administrator (every right bit).</summary>
+      public const int ADMINISTER_RIGHTS = 7;
+
+      /// <summary>Transaction action of an added item (the tree objects' TxAction).</summary>
+      public const int VAULT_TX_ITEM_ADD = 2;
+      /// <summary>Transaction action of the root of an added branch.</summary>
+      public const int VAULT_TX_ITEM_TYPE_ADDBRANCHROOT = VAULT_TX_ITEM_ADD;
+      /// <summary>Transaction action of a branched item.</summary>
+      public const int VAULT_TX_ITEM_TYPE_BRANCH = 5;
+      /// <summary>Transaction item type (stored) of a folder added by branching.</summary>
+      public const int VAULT_TX_ADDED_BRANCH_FOLDER = (int)TX_ACTIONS.COPIED;
    }
 }

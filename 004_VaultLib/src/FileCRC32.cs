@@ -46,12 +46,22 @@ namespace VaultLib
          int nRead;
          while ((nRead = s.Read(buf, 0, buf.Length)) > 0)
          {
-            for (int i = 0; i < nRead; i++)
-            {
-               crc = _table[(crc ^ buf[i]) & 0xFF] ^ (crc >> 8);
-            }
+            crc = Update(crc, buf, nRead);
          }
          return crc ^ 0xFFFFFFFFu;
+      }
+
+      /// <summary>
+      /// Runs the first nCount bytes of buf through a CRC kept open: start with 0xFFFFFFFF and
+      /// XOR the end result with 0xFFFFFFFF.
+      /// </summary>
+      public static uint Update(uint crc, byte[] buf, int nCount)
+      {
+         for (int i = 0; i < nCount; i++)
+         {
+            crc = _table[(crc ^ buf[i]) & 0xFF] ^ (crc >> 8);
+         }
+         return crc;
       }
    }
 }

@@ -125,5 +125,147 @@ namespace VaultLib
          }
          return (long)Math.Round(dValue * factor);
       }
+
+      /// <summary>
+      /// Upper-case hex text of buf ("" for null).
+      /// </summary>
+      public static string GetHexString(byte[] buf)
+      {
+         return (buf == null) ? string.Empty : BitConverter.ToString(buf).Replace("-", string.Empty);
+      }
+
+      /// <summary>
+      /// Splits a 32-byte SHA-256 digest into the four bigints the index database stores it as
+      /// (bytes 0-7, 8-15, 16-23, 24-31, each big-endian); a null or short buffer gives zeros.
+      /// </summary>
+      public static void ConvertSHA256BufferToSqlInt64s(byte[] buf, out long[] arValues)
+      {
+         arValues = new long[4];
+         ConvertSHA256BufferInSqlInt64s(buf, ref arValues);
+      }
+
+      /// <summary>
+      /// As ConvertSHA256BufferToSqlInt64s, into the caller's array of (at least) four values.
+      /// </summary>
+      public static void ConvertSHA256BufferInSqlInt64s(byte[] buf, ref long[] arValues)
+      {
+         for (int i = 0; i < 4; i++)
+         {
+            long nValue = 0;
+            if (buf != null && buf.Length >= 32)
+            {
+               for (int j = 0; j < 8; j++)
+               {
+                  nValue = (nValue << 8) | buf[i * 8 + j];
+               }
+            }
+            arValues[i] = nValue;
+         }
+      }
+
+      /// <summary>
+      /// Values of the "is HTML" flag stored with work-item text (details, comments).
+      /// </summary>
+      public enum HTMLIsSelQueryNotificationValue
+      {
+         eDBFALSE = 0,
+         eDBTRUE = 1
+      }
+
+      /// <summary>
+      /// The repository access of a stored letter (N no access, U access, F full admin); anything
+      /// unknown is no access.
+      /// </summary>
+      public static VaultRepositoryAccess ParseRepositoryAccess(string strAccess)
+      {
+         switch ((strAccess ?? string.Empty).Trim().ToUpperInvariant())
+         {
+            case "U": return VaultRepositoryAccess.Access;
+            case "F": return VaultRepositoryAccess.FullAdmin;
+            default: return VaultRepositoryAccess.NoAccess;
+         }
+      }
+
+      /// <summary>
+      /// The letter stored for a repository access.
+      /// </summary>
+      public static string MapRepositoryAccess(VaultRepositoryAccess access)
+      {
+         return ((char)ParseRepositoryAccess(((char)access).ToString())).ToString();
+      }
+
+      /// <summary>
+      /// Where an access setting comes from, from its stored letter (U user, G group, A global
+      /// administrator, D or anything else the default).
+      /// </summary>
+      public static VaultAccessType ParseAccessType(string strType)
+      {
+         switch ((strType ?? string.Empty).Trim().ToUpperInvariant())
+         {
+            case "U": return VaultAccessType.ByUser;
+            case "G": return VaultAccessType.AllowedByGroup;
+            case "A": return VaultAccessType.GlobalAdmin;
+            default: return VaultAccessType.ByDefault;
+         }
+      }
+
+      /// <summary>
+      /// Splits a 16-byte MD5 digest into the two bigints the database stores it as (bytes 0-7
+      /// and 8-15, each big-endian); a null or short buffer gives zeros.
+      /// </summary>
+      public static void ConvertMD5BufferToSqlInt64s(byte[] buf, out long nHigh, out long nLow)
+      {
+         nHigh = 0;
+         nLow = 0;
+         if (buf == null || buf.Length < 16)
+         {
+            return;
+         }
+         for (int j = 0; j < 8; j++)
+         {
+            nHigh = (nHigh << 8) | buf[j];
+            nLow = (nLow << 8) | buf[8 + j];
+         }
+      }
+
+      /// <summary>
+      /// The MD5 of str (GetStringMD5HashCode) as the database's two bigints.
+      /// </summary>
+      public static void ConvertStringToMD5BufferSqlInt64s(string str, out long nHigh, out long nLow)
+      {
+         ConvertMD5BufferToSqlInt64s(GetStringMD5HashCode(str), out nHigh, out nLow);
+      }
+
+      /// <summary>
+      /// A hash of str that is the same in every process and run (the first four bytes of its
+      /// MD5, little-endian), unlike String.GetHashCode.
+      /// </summary>
+      public static int GetStringHashCode(string str)
+      {
+         return BitConverter.ToInt32(GetStringMD5HashCode(str), 0);
+      }
+
+      /// <summary>
+      /// True when both arrays are null, or have the same length and the same bytes.
+      /// </summary>
+      public static bool ArrayEquality(byte[] a, byte[] b)
+      {
+         if (a == null || b == null)
+         {
+            return a == b;
+         }
+         if (a.Length != b.Length)
+         {
+            return false;
+         }
+         for (int i = 0; i < a.Length; i++)
+         {
+            if (a[i] != b[i])
+            {
+               return false;
+            }
+         }
+         return true;
+      }
    }
 }

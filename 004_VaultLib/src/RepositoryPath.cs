@@ -108,5 +108,35 @@ namespace VaultLib
          }
          return strFolder.TrimEnd(Separator) + Separator + strName.TrimStart(Separator);
       }
+
+      /// <summary>
+      /// The path without the characters a repository path may not hold (invalid and control
+      /// characters), with repeated separators made one and no trailing separator.
+      /// </summary>
+      public static string CleanPath(string strPath)
+      {
+         if (strPath == null)
+         {
+            return null;
+         }
+         System.Text.StringBuilder sb = new System.Text.StringBuilder(strPath.Length);
+         foreach (char c in strPath)
+         {
+            if (char.IsControl(c) || Array.IndexOf(_arInvalidChars, c) >= 0)
+            {
+               continue;
+            }
+            if (c == Separator && sb.Length > 0 && sb[sb.Length - 1] == Separator)
+            {
+               continue;
+            }
+            sb.Append(c);
+         }
+         if (sb.Length > 1 && sb[sb.Length - 1] == Separator)
+         {
+            sb.Length--;
+         }
+         return sb.ToString();
+      }
    }
 }

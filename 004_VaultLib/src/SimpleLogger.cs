@@ -123,6 +123,59 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Writes an exception (its message and, when the logger includes stack traces, its stack)
+      /// under strLogClass.
+      /// </summary>
+      public void WriteLine(string strLogClass, Exception ex)
+      {
+         if (IsClassEnabled(strLogClass) && ex != null)
+         {
+            RealWriteLine(strLogClass, _bIncludeStackTraces ? ex.ToString() : ex.GetType().Name + ": " + ex.Message);
+         }
+      }
+
+      /// <summary>
+      /// Writes a message or an exception (with its stack) whatever classes are turned on, for
+      /// problems that must show in the log.
+      /// </summary>
+      public void WriteLine_Urgent(object oMessage)
+      {
+         if (oMessage != null)
+         {
+            RealWriteLine("Urgent", oMessage.ToString());
+         }
+      }
+
+      /// <summary>
+      /// Makes the shared logger the one the application settings describe: "logging" (true to
+      /// write), "logging_file" (the file; environment variables expanded; default
+      /// %TEMP%\strAppName.log), "logging_classes" (comma-separated classes to turn on, "all" for
+      /// every one) and "logging_stacktraces". Without the settings the logger stays disabled.
+      /// </summary>
+      public void ConfigureFromAppSettings(string strAppName)
+      {
+#pragma warning disable 618
+         System.Collections.Specialized.NameValueCollection settings = System.Configuration.ConfigurationSettings.AppSettings;
+#pragma warning restore 618
+         bool bEnable = string.Equals(settings["logging"], "true", StringComparison.OrdinalIgnoreCase);
+         string strFile = settings["logging_file"];
+         strFile = string.IsNullOrEmpty(strFile) ? Path.Combine(Path.GetTempPath(), strAppName + ".log") : Environment.ExpandEnvironmentVariables(strFile);
+         SimpleLogger log = new SimpleLogger(strFile, bEnable, string.Equals(settings["logging_stacktraces"], "true", StringComparison.OrdinalIgnoreCase), true);
+         string strClasses = settings["logging_classes"];
+         if (!string.IsNullOrEmpty(strClasses))
+         {
+            foreach (string strClass in strClasses.Split(','))
+            {
+               if (strClass.Trim().Length > 0)
+               {
+                  log.EnableClass(strClass.Trim());
+               }
+            }
+         }
+         SetInstance(log);
+      }
+
+      /// <summary>
       /// Appends one stamped line to the log file.
       /// </summary>
       protected virtual void RealWriteLine(string strLogClass, string strMessage)

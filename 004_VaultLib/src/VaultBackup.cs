@@ -16,5 +16,10 @@ namespace VaultLib
          get { return _strFileName; }
          set { _strFileName = value; }
       }
+
+      /// <summary>A description of the backup.</summary>
+      public string Description { get; set; }
+      /// <summary>When it was made.</summary>
+      public VaultDateTime BackupDate { get; set; }
    }
 }

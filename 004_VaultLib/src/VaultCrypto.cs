@@ -52,6 +52,16 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// The secret a key part kept in a program stands for. The parts are kept as plain text (no
+      /// hidden form is decoded), so this is the part itself, with surrounding white space
+      /// removed; null gives "".
+      /// </summary>
+      public static string GetStr(string strKeyPart)
+      {
+         return (strKeyPart == null) ? string.Empty : strKeyPart.Trim();
+      }
+
+      /// <summary>
       /// A new random 128-bit initial vector as Base64 (kept as the CryptoInitVector value).
       /// </summary>
       public static string GenerateInitialVector()

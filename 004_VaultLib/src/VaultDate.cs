@@ -14,5 +14,13 @@ namespace VaultLib
       {
          return new VaultDateTime(DateTime.MinValue, VaultDateTime.LocalKind);
       }
+
+      /// <summary>
+      /// True for null and for a value at DateTime.MinValue (the "no date" value).
+      /// </summary>
+      public static bool IsEmptyDate(VaultDateTime vdt)
+      {
+         return vdt == null || vdt.GetDateTime() == DateTime.MinValue;
+      }
    }
 }

@@ -52,6 +52,14 @@ namespace VaultLib
          get { return new VaultDateTime(DateTime.Now, LocalKind); }
       }
 
+      /// <summary>
+      /// A new value at DateTime.MinValue, local kind (the "never" value).
+      /// </summary>
+      public static VaultDateTime MinValue
+      {
+         get { return new VaultDateTime(DateTime.MinValue, LocalKind); }
+      }
+
       public int Year
       {
          get { return _dt.Year; }
@@ -75,6 +83,50 @@ namespace VaultLib
       public DayOfWeek DayOfWeek
       {
          get { return _dt.DayOfWeek; }
+      }
+
+      public int Hour
+      {
+         get { return _dt.Hour; }
+      }
+
+      public int Minute
+      {
+         get { return _dt.Minute; }
+      }
+
+      public int Second
+      {
+         get { return _dt.Second; }
+      }
+
+      /// <summary>
+      /// The date part in the current culture's short date format.
+      /// </summary>
+      public string ToShortDateString()
+      {
+         return _dt.ToShortDateString();
+      }
+
+      /// <summary>
+      /// The value as a UTC DateTime (how the databases store times).
+      /// </summary>
+      public DateTime ToUniversalDateTime()
+      {
+         return (_dt.Kind == DateTimeKind.Utc) ? _dt : _dt.ToUniversalTime();
+      }
+
+      /// <summary>
+      /// Compares two values in time; values of different kinds are both taken to UTC first.
+      /// </summary>
+      public static bool operator <(VaultDateTime vdt1, VaultDateTime vdt2)
+      {
+         return vdt1.Subtract(vdt2).Ticks < 0;
+      }
+
+      public static bool operator >(VaultDateTime vdt1, VaultDateTime vdt2)
+      {
+         return vdt1.Subtract(vdt2).Ticks > 0;
       }
 
       /// <summary>
@@ -105,6 +157,22 @@ namespace VaultLib
          return _dt.ToString();
       }
 
+      /// <summary>
+      /// The value in the given DateTime format (e.g. "d" for the short date).
+      /// </summary>
+      public string ToString(string strFormat)
+      {
+         return _dt.ToString(strFormat);
+      }
+
+      /// <summary>
+      /// This value less ts, of the same kind.
+      /// </summary>
+      public VaultDateTime Subtract(TimeSpan ts)
+      {
+         return new VaultDateTime(_dt.Subtract(ts), _dt.Kind);
+      }
+
       #region IXmlSerializable Members
 
       public XmlSchema GetSchema()
@@ -124,5 +192,81 @@ namespace VaultLib
       }
 
       #endregion
+
+      /// <summary>The kind of a date that is universal time.</summary>
+      public const DateTimeKind UtcKind = DateTimeKind.Utc;
+
+      /// <summary>
+      /// A universal-time date from a tick count (DateTime ticks, as stored); ToLocalTime gives
+      /// the local date.
+      /// </summary>
+      public VaultDateTime(long nTicks)
+      {
+         _dt = new DateTime(nTicks, UtcKind);
+      }
+
+      /// <summary>The earliest date SQL Server's datetime holds (1 January 1753).</summary>
+      public static VaultDateTime MinSQLValue
+      {
+         get { return new VaultDateTime(new DateTime(1753, 1, 1, 0, 0, 0), LocalKind); }
+      }
+
+      /// <summary>The latest date SQL Server's datetime holds (31 December 9999, 23:59:59.997).</summary>
+      public static VaultDateTime MaxSQLValue
+      {
+         get { return new VaultDateTime(new DateTime(9999, 12, 31, 23, 59, 59, 997), LocalKind); }
+      }
+
+      /// <summary>Today, at midnight local time.</summary>
+      public static VaultDateTime Today
+      {
+         get { return new VaultDateTime(DateTime.Today, LocalKind); }
+      }
+
+      /// <summary>The date's ticks.</summary>
+      public long Ticks
+      {
+         get { return _dt.Ticks; }
+      }
+
+      /// <summary>
+      /// A universal time read from the database, as the client's local time.
+      /// </summary>
+      public static VaultDateTime ConvertUtcToClientLocal(DateTime dtUtc)
+      {
+         return new VaultDateTime(DateTime.SpecifyKind(dtUtc, DateTimeKind.Utc).ToLocalTime(), LocalKind);
+      }
+
+      /// <summary>
+      /// The date nDays days later (earlier for a negative count).
+      /// </summary>
+      public VaultDateTime AddDays(double nDays)
+      {
+         return new VaultDateTime(_dt.AddDays(nDays), _dt.Kind);
+      }
+
+      /// <summary>
+      /// The date as local time.
+      /// </summary>
+      public VaultDateTime ToLocalTime()
+      {
+         return new VaultDateTime((_dt.Kind == DateTimeKind.Local) ? _dt : _dt.ToLocalTime(), LocalKind);
+      }
+
+      /// <summary>
+      /// The date as universal time.
+      /// </summary>
+      public VaultDateTime ToUniversalTime()
+      {
+         return new VaultDateTime(ToUniversalDateTime(), UtcKind);
+      }
+
+      /// <summary>
+      /// A date of the given kind, the kind given as its number (DateTimeKind: 0 unspecified,
+      /// 1 UTC, 2 local).
+      /// </summary>
+      public VaultDateTime(DateTime dt, int nKind) : this(dt, (DateTimeKind)nKind)
+      {
+      }
    }
 }

@@ -32,5 +32,14 @@ namespace VaultLib
       public bool Snapshot;
       public bool Branched;
       public bool Virtual;
+
+      /// <summary>
+      /// Values of Change.
+      /// </summary>
+      public sealed class ChangeType
+      {
+         public const int Add = VaultCommon.DeltaChangeType_Add;
+         public const int Delete = VaultCommon.DeltaChangeType_Delete;
+      }
    }
 }

@@ -13,5 +13,50 @@ namespace VaultLib
       public VaultFileDelta[] Files;
       /// <summary>The changed folders directly in the folder; null when none.</summary>
       public VaultFolderDelta[] Folders;
+
+      /// <summary>
+      /// Writes the folder, its files and (recursively) its folders to bw: for each object ID,
+      /// object version, version, name, other name, change, pinned-from version, modified and
+      /// transaction time (ticks, UTC; 0 when not set), ref count and the snapshot, branched and
+      /// virtual flags; files add length, CRC, EOL and mergeable; each list is preceded by its
+      /// count.
+      /// </summary>
+      public void Write(System.IO.BinaryWriter bw)
+      {
+         WriteObject(bw, this);
+         VaultFileDelta[] files = Files ?? new VaultFileDelta[0];
+         bw.Write(files.Length);
+         foreach (VaultFileDelta fd in files)
+         {
+            WriteObject(bw, fd);
+            bw.Write(fd.FileLength);
+            bw.Write(fd.FileCRC);
+            bw.Write(fd.EOL);
+            bw.Write(fd.Mergeable);
+         }
+         VaultFolderDelta[] folders = Folders ?? new VaultFolderDelta[0];
+         bw.Write(folders.Length);
+         foreach (VaultFolderDelta vfd in folders)
+         {
+            vfd.Write(bw);
+         }
+      }
+
+      private static void WriteObject(System.IO.BinaryWriter bw, VaultFSObjectDelta d)
+      {
+         bw.Write(d.ID);
+         bw.Write(d.ObjVerID);
+         bw.Write(d.Version);
+         bw.Write(d.Name ?? string.Empty);
+         bw.Write(d.Name2 ?? string.Empty);
+         bw.Write(d.Change);
+         bw.Write(d.PinFromObjVerID);
+         bw.Write((d.ModifiedDate != null) ? d.ModifiedDate.ToUniversalDateTime().Ticks : 0L);
+         bw.Write((d.TxDate != null) ? d.TxDate.ToUniversalDateTime().Ticks : 0L);
+         bw.Write(d.RefCount);
+         bw.Write(d.Snapshot);
+         bw.Write(d.Branched);
+         bw.Write(d.Virtual);
+      }
    }
 }

@@ -46,5 +46,26 @@ namespace VaultLib
          get { return _strPath; }
          set { _strPath = value; }
       }
+
+      /// <summary>
+      /// The rights nRights on folder nFolderID at strPath for user nUserID or group nGroupID.
+      /// </summary>
+      public VaultFolderRightsItem(long nFolderID, int nUserID, int nGroupID, uint nRights, string strPath)
+      {
+         _nFolderID = nFolderID;
+         _nUserID = nUserID;
+         _nGroupID = nGroupID;
+         FolderRights = nRights;
+         _strPath = strPath;
+      }
+
+      /// <summary>The rights bits.</summary>
+      public uint FolderRights { get; set; }
+      /// <summary>The repository.</summary>
+      public int RepID { get; set; }
+      /// <summary>The user's name.</summary>
+      public string UserName { get; set; }
+      /// <summary>The group's name.</summary>
+      public string GroupName { get; set; }
    }
 }

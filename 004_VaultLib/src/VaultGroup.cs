@@ -23,5 +23,20 @@ namespace VaultLib
          get { return _strName; }
          set { _strName = value; }
       }
+
+      /// <summary>
+      /// A group with the given ID, name and description.
+      /// </summary>
+      public VaultGroup(int nGroupID, string strName, string strDescription)
+      {
+         _nGroupID = nGroupID;
+         _strName = strName;
+         Description = strDescription;
+      }
+
+      /// <summary>A description of the group.</summary>
+      public string Description { get; set; }
+      /// <summary>The group's members.</summary>
+      public VaultUser[] GroupMembers { get; set; }
    }
 }

@@ -99,5 +99,52 @@ namespace VaultLib
          get { return _repDefaultAccess; }
          set { _repDefaultAccess = value; }
       }
+
+      /// <summary>
+      /// A repository as the repository list gives it (spgetrepositories' columns).
+      /// </summary>
+      public VaultRepositoryInfo(int nRepID, string strRepName, string strDescription, long nRevID, int nFileCount, int nFolderCount,
+                                 long nDbSize, bool bFolderSecurityEnabled, bool bRequireCheckInComments, bool bRequireExclusiveLocks,
+                                 int nDeletedCount, long nRootVersion, VaultRepositoryAccess repDefaultAccess)
+         : this(nRepID, null, strRepName, nRevID, bFolderSecurityEnabled, bRequireCheckInComments, bRequireExclusiveLocks, nRootVersion, repDefaultAccess)
+      {
+         Description = strDescription;
+         FileCount = nFileCount;
+         FolderCount = nFolderCount;
+         DbSize = nDbSize;
+         DeletedCount = nDeletedCount;
+      }
+
+      /// <summary>
+      /// A repository with all its figures (spgetrepositoryinfoall's columns).
+      /// </summary>
+      public VaultRepositoryInfo(int nRepID, string strRepName, string strDescription, long nRevID, int nFileCount, int nFolderCount,
+                                 long nDbSize, long nTreeSize, int nDeletedFileCount, int nDeletedFolderCount,
+                                 bool bFolderSecurityEnabled, bool bRequireCheckInComments, bool bRequireExclusiveLocks,
+                                 int nDeletedCount, long nRootVersion, VaultRepositoryAccess repDefaultAccess)
+         : this(nRepID, strRepName, strDescription, nRevID, nFileCount, nFolderCount, nDbSize, bFolderSecurityEnabled,
+                bRequireCheckInComments, bRequireExclusiveLocks, nDeletedCount, nRootVersion, repDefaultAccess)
+      {
+         TreeSize = nTreeSize;
+         DeletedFileCount = nDeletedFileCount;
+         DeletedFolderCount = nDeletedFolderCount;
+      }
+
+      /// <summary>The repository's description.</summary>
+      public string Description { get; set; }
+      /// <summary>Files in the current tree.</summary>
+      public int FileCount { get; set; }
+      /// <summary>Folders in the current tree.</summary>
+      public int FolderCount { get; set; }
+      /// <summary>Bytes the repository's file data takes in the database.</summary>
+      public long DbSize { get; set; }
+      /// <summary>Bytes of the files in the current tree.</summary>
+      public long TreeSize { get; set; }
+      /// <summary>Deleted objects.</summary>
+      public int DeletedCount { get; set; }
+      /// <summary>Deleted files.</summary>
+      public int DeletedFileCount { get; set; }
+      /// <summary>Deleted folders.</summary>
+      public int DeletedFolderCount { get; set; }
    }
 }

@@ -84,5 +84,8 @@ namespace VaultLib
          get { return _strSMTPFromAddress; }
          set { _strSMTPFromAddress = value; }
       }
+
+      /// <summary>When the daily digest e-mails are sent.</summary>
+      public VaultDateTime DigestSendTime { get; set; }
    }
 }

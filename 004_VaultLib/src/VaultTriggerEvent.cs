@@ -10,7 +10,17 @@ namespace VaultLib
    [XmlInclude(typeof(VaultTriggerEventLogin))]
    [XmlInclude(typeof(VaultTriggerEventLogout))]
    [XmlInclude(typeof(VaultTriggerEventEndTx))]
+   [XmlInclude(typeof(VaultTriggerEventBeginTx))]
    [XmlInclude(typeof(VaultTriggerEventCheckOutChange))]
+   [XmlInclude(typeof(VaultTriggerEventAddWorkItem))]
+   [XmlInclude(typeof(VaultTriggerEventModifyWorkItem))]
+   [XmlInclude(typeof(VaultTriggerEventDeleteWorkItem))]
+   [XmlInclude(typeof(VaultTriggerEventAddWorkItemComment))]
+   [XmlInclude(typeof(VaultTriggerEventModifyWorkItemComment))]
+   [XmlInclude(typeof(VaultTriggerEventDeleteWorkItemComment))]
+   [XmlInclude(typeof(VaultTriggerEventAddWorkItemAttachment))]
+   [XmlInclude(typeof(VaultTriggerEventModifyWorkItemAttachment))]
+   [XmlInclude(typeof(VaultTriggerEventDeleteWorkItemAttachment))]
    public class VaultTriggerEvent : IDisposable
    {
       /// <summary>

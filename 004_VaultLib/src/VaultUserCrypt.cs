@@ -12,6 +12,12 @@ namespace VaultLib
       private VaultUserCrypt() {}
 
       /// <summary>
+      /// The culture name stored texts (dates, numbers) are written in, so they read the same on
+      /// every machine.
+      /// </summary>
+      public const string EN_US = "en-US";
+
+      /// <summary>
       /// The stored form of a password: SHA-256 of the lower-case login and the password (UTF-8),
       /// as upper-case hex. The login salts the hash, so equal passwords of two users differ.
       /// </summary>

@@ -779,7 +779,7 @@ namespace VaultShadowFolder
 
 											// Since we may have switched working folders, we may still have some entries in the 
 											// cache that are invalid.  Remove them.
-											_ci.TreeCache.GetWorkingFolderAssignments( out strShadDirs, out strParsed );
+											_ci.TreeCache.GetWorkingFolderAssignments( ref strShadDirs, ref strParsed );
 											// Every existing working folder assignment is removed,
 											// so that only this association's mapping is active
 											// while its changes are scanned.
@@ -1008,7 +1008,7 @@ namespace VaultShadowFolder
 											SimpleLogger.Log.WriteLine( "shadowfolderdebug", "Locating Folder in Repository for " + _ci.Repository.RepName );
 
 											// Remove all WFA set on repository
-											_ci.TreeCache.GetWorkingFolderAssignments( out strShadDirs, out strParsed );
+											_ci.TreeCache.GetWorkingFolderAssignments( ref strShadDirs, ref strParsed );
 											// Assignments are reset for each association in turn,
 											// so the Get below writes only into that association's
 											// local path.

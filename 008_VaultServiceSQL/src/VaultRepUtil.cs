@@ -13,7 +13,7 @@ using VaultServiceBase;
 
 namespace VaultServiceSQL
 {
-	public class VaultRepUtil
+	public partial class VaultRepUtil
 	{
 		#region Private Classes
 

@@ -4,11 +4,9 @@ using System.Security.Cryptography;
 using System.Data.SqlClient;
 using System.Security.Principal;
 
-using DragnetLib;
 
 using VaultLib;
 using VaultPluginLib;
-using VaultLib.Plugin;
 
 namespace VaultServiceSQL
 {

@@ -12,7 +12,6 @@ using VaultLib;
 using VaultServiceBase;
 using VaultPluginLib;
 
-using Dragnet.Common.Diagnostics;
 using Vault = VaultServiceBase;
 
 namespace VaultServiceSQL

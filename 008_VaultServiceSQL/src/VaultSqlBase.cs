@@ -10,7 +10,7 @@ namespace VaultServiceSQL
 	/// Base class for all objects that derive broadly from the SQL class.
 	/// Contains utility API shared by all services.
 	/// </summary>
-	public class VaultSqlBase
+	public partial class VaultSqlBase
 	{
 		public VaultSqlBase()
 		{

@@ -10,7 +10,7 @@ namespace VaultServiceSQL
     /// <summary>
     /// Provides environment for database-specific stored procedure calls
     /// </summary>
-    public class VaultSqlConn
+    public partial class VaultSqlConn
     {
         #region Protected data...
 

@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 
 using VaultLib;
 using VaultServiceBase;
-using DragnetLib;
 
 namespace VaultServiceSQL
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using VaultLib;
-using VaultPlugin;
 using VaultServiceBase;
 
 namespace VaultServiceSQL

@@ -5146,7 +5146,7 @@ namespace AlleNo
 			return "<a href=" + strURL + ">" + val + "</a>";
 		}
 
-		public static string GenerateURL(string strPage, string[] args)
+		public static string GenerateURL(string strPage, params string[] args)
 		{
 			StringBuilder sbURL = new StringBuilder((strPage != null) ? strPage : string.Empty);
 
@@ -5169,7 +5169,7 @@ namespace AlleNo
 			return sbURL.ToString();
 		}
 
-		public static string GenerateProjURL(string strPage, string pid, string[] args)
+		public static string GenerateProjURL(string strPage, string pid, params string[] args)
 		{
 			StringBuilder sbURL = new StringBuilder();
 

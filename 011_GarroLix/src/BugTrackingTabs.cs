@@ -117,7 +117,7 @@ namespace GarroLix
                 try
                 {
                     MantisLib.MantisProjectColl mpc = null;
-                    AlleNo.Helpers.ListProjects(Page, ref mpc);
+                    AlleNo.Helpers.ListProjects(Page, out mpc);
 
                     foreach (MantisLib.MantisProject mptmp in mpc)
                     {
@@ -134,7 +134,7 @@ namespace GarroLix
                 }
             }
 
-            AlleNo.Helpers.ListUserPermissions(Page, ref userperms);
+            AlleNo.Helpers.ListUserPermissions(Page, out userperms);
 
             string str_projname = string.Empty;
 
@@ -161,7 +161,7 @@ namespace GarroLix
             HtmlGenericControl ulsummaries = null;
 
             string str_view = string.Empty;
-            AlleNo.Helpers.ListOpenInitView(Page, ref str_view);
+            AlleNo.Helpers.ListOpenInitView(Page, out str_view);
             // These four queries are stored in session under fixed keys; the Open and My Open tabs
             // pass those key names as "qg", so the keys and the tab URLs must stay in step.
             // Int32.Parse throws here if no project was found and "pid" is missing or not numeric.

@@ -149,17 +149,17 @@ namespace GarroLix
 			{
 				if(_bIsExternal)
 				{
-                    AlleNo.Helpers.ListCategories(Page, AlleNo.Helpers.GetExternalUserID(), ref mCats);
+                    AlleNo.Helpers.ListCategories(Page, AlleNo.Helpers.GetExternalUserID(), out mCats);
 				}
 				else
 				{
 					if (_nPid > 0)
 					{
-                        Helpers.ListCategories(this.Page.Session, _nPid, ref mCats);
+                        Helpers.ListCategories(this.Page.Session, _nPid, out mCats);
 					}
 					else
 					{
-                        Helpers.ListCategories(this.Page, ref mCats);
+                        Helpers.ListCategories(this.Page, out mCats);
 					}
 				}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using MantisLib;
 
 namespace GarroLix
 {

@@ -226,7 +226,7 @@ namespace GarroLix
                 s = HttpUtility.HtmlEncode(s);
             s = s.Replace("\r\n", "<br>");
             s = s.Replace("\n", "<br>");
-            s = AlleNo.Helpers.ParseNotation(s, ref notationIds, LinksOnly, !escape);
+            s = AlleNo.Helpers.ParseNotation(s, out notationIds, LinksOnly, !escape);
             Label l = new Label();
             HtmlTable t = new HtmlTable();
             HtmlTableRow r = new HtmlTableRow();

@@ -179,11 +179,11 @@ namespace GarroLix
 				// lists all.
 				if (_nPid > 0)
 				{
-					Helpers.ListMilestones(this.Page, _nPid, ref mMiles);
+					Helpers.ListMilestones(this.Page, _nPid, out mMiles);
 				}
 				else
 				{
-					Helpers.ListMilestones(this.Page, ref mMiles);
+					Helpers.ListMilestones(this.Page, out mMiles);
 				}
 
 				if(!this.Page.IsPostBack) 

@@ -67,7 +67,7 @@ namespace GarroLix
 			}
 			else
 			{
-				AlleNo.Helpers.ListOpenInitView(Page, ref _strSelectedTab);
+				AlleNo.Helpers.ListOpenInitView(Page, out _strSelectedTab);
 			}
 					
 			base.OnInit (e);
@@ -103,7 +103,7 @@ namespace GarroLix
 
             if (mStats == null)
             {
-                AlleNo.Helpers.ListItemStatusValues(Page, ref mStats);
+                AlleNo.Helpers.ListItemStatusValues(Page, out mStats);
             }
 
             MantisStatus mOpen = mStats.Find(2);

@@ -125,7 +125,7 @@ namespace GarroLix
 		{
 			// The platforms are fetched on every load, postbacks included, but the items are bound
 			// only on the first request and come back from view state afterwards.
-			Helpers.ListPlatforms(Page, ref mps);
+			Helpers.ListPlatforms(Page, out mps);
 
 			//Data Bind during the first render
 			if (!Page.IsPostBack)

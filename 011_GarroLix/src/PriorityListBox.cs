@@ -102,7 +102,7 @@ namespace GarroLix
         {
             // Priorities are loaded on every request but bound only on first load; postbacks
             // restore items from view state.
-            AlleNo.Helpers.ListItemPriorities(Page,ref mps);
+            AlleNo.Helpers.ListItemPriorities(Page,out mps);
             if (!Page.IsPostBack)
             {
                 this.DataSource = mps;

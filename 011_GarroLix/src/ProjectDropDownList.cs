@@ -137,7 +137,7 @@ namespace GarroLix
 		protected override void OnLoad(EventArgs e)
 		{
 			MantisProjectColl projects =null;
-			Helpers.ListProjects( Page, ref projects );
+			Helpers.ListProjects( Page, out projects );
 			// Inactive projects are skipped unless the project is the one selected through
 			// SelectedValue.
 			foreach( MantisProject prj in projects )

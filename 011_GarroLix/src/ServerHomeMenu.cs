@@ -55,10 +55,10 @@ namespace GarroLix
         {
             //get Userperms
             MantisLib.UserPermissions userperms = default(MantisLib.UserPermissions);
-            AlleNo.Helpers.ListUserPermissions(Page, ref userperms);
+            AlleNo.Helpers.ListUserPermissions(Page, out userperms);
 
             string str_view = string.Empty;
-            AlleNo.Helpers.ListOpenInitView(Page, ref str_view);
+            AlleNo.Helpers.ListOpenInitView(Page, out str_view);
             Page.Session["OpenItemsAll"] = AlleNo.Helpers.OpenItemsQuery(0, 0);
             Page.Session["MyOpenItemsAll"] = AlleNo.Helpers.MyOpenItemsQuery(0);
             Page.Session["UnresolvedItemsAll"] = AlleNo.Helpers.UnresolvedItemsQuery(0, 0);

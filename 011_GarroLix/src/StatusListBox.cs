@@ -105,12 +105,12 @@ namespace GarroLix
 		{
 			// Fetched on every load, but bound only on the first request; postbacks rely on the
 			// items kept in view state.
-			Helpers.ListItemStatusValues(Page, ref ms);
+			Helpers.ListItemStatusValues(Page, out ms);
 			//Data Bind during the first render
 			if (!Page.IsPostBack)
 			{
 				// The cast fails at run time unless the collection is an ArrayList.
-				DataSource = (System.Collections.ArrayList)ms; 
+				DataSource = new System.Collections.ArrayList(ms); 
 				try
 				{
 					DataBind();

@@ -205,7 +205,7 @@ namespace GarroLix
             try
             {
                 int nResult;
-                nResult = Helpers.ListAttachmentInfo(nUID, nMSID, nAttID, ref mi);
+                nResult = Helpers.ListAttachmentInfo(nUID, nMSID, nAttID, out mi);
 
                 if (nResult != 0)
                 {

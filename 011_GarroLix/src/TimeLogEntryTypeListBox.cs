@@ -115,7 +115,7 @@ namespace GarroLix
 		{
 			// Fetched on every load but bound only on the first request; on postback the items
 			// come back from view state.
-			AlleNo.Helpers.ListTimeLogEntryTypeVals(this.Page, ref mtlt);
+			AlleNo.Helpers.ListTimeLogEntryTypeVals(this.Page, out mtlt);
 			if(!this.Page.IsPostBack) 
 			{
 				this.DataSource = mtlt;

@@ -106,7 +106,7 @@ namespace GarroLix
         {
             // Time units are loaded on every request, but only bound on first load; on postback
             // the items come back from view state.
-            AlleNo.Helpers.ListTimeUnitVals(Page, ref mtu);
+            AlleNo.Helpers.ListTimeUnitVals(Page, out mtu);
             if (!Page.IsPostBack)
             {
                 this.DataSource = mtu;

@@ -101,7 +101,7 @@ namespace GarroLix
         protected override void OnLoad(EventArgs e)
         {
             
-            AlleNo.Helpers.ListTypes(this.Page, ref mTypes);
+            AlleNo.Helpers.ListTypes(this.Page, out mTypes);
 
             if (!this.Page.IsPostBack)
             {

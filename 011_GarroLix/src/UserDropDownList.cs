@@ -4,6 +4,7 @@ using System.Web;
 using System.Collections;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using MantisLib;
 using System.Web.UI.HtmlControls;
 
 namespace GarroLix
@@ -186,9 +187,9 @@ namespace GarroLix
             {
 
                 if (_bAllProjects)
-                    AlleNo.Helpers.AdminListUsers(this.Page, ref mUsers);
+                    AlleNo.Helpers.AdminListUsers(this.Page, out mUsers);
                 else
-                    AlleNo.Helpers.ListUsers(this.Page, ref mUsers);
+                    AlleNo.Helpers.ListUsers(this.Page, out mUsers);
 
                 if (!this.Page.IsPostBack)
                 {
@@ -219,7 +220,7 @@ namespace GarroLix
                             if (!found)
                             {
                                 MantisUser u = null;
-                                AlleNo.Helpers.GetUserInfo(this.Page, _nUserID, true, ref u);
+                                AlleNo.Helpers.GetUserInfo(this.Page, _nUserID, true, out u);
                                 users2.Add(u);
                                 users2.Sort();
                             }

@@ -187,17 +187,17 @@ namespace GarroLix
       {
         case RepeaterType.Platforms:
           MantisPlatformColl pc = new MantisPlatformColl();
-          Helpers.ListPlatforms(this.Page, ref pc);
+          Helpers.ListPlatforms(this.Page, out pc);
           this.DataSource = pc;
           break;
         case RepeaterType.Projects:
           MantisProjectColl pColl = new MantisProjectColl();
-          Helpers.ListProjects(this.Page, ref pColl);
+          Helpers.ListProjects(this.Page, out pColl);
           this.DataSource = pColl;
           break;
         case RepeaterType.ItemTypes:
           MantisItemTypeColl tColl = new MantisItemTypeColl();
-          Helpers.ListTypes(this.Page, ref tColl);
+          Helpers.ListTypes(this.Page, out tColl);
           this.DataSource = tColl;
           break;
         case RepeaterType.Users:
@@ -207,11 +207,11 @@ namespace GarroLix
           // AllProjects switches to the admin user listing.
           if (AllProjects == true)
           {
-            Helpers.AdminListUsers(this.Page, ref uColl);
+            Helpers.AdminListUsers(this.Page, out uColl);
           }
           else
           {
-            Helpers.ListUsers(this.Page, ref uColl);
+            Helpers.ListUsers(this.Page, out uColl);
           }
           MantisUserColl suColl = new MantisUserColl();          
           if (ShowInactive == false)
@@ -237,11 +237,11 @@ namespace GarroLix
           MantisCategoryColl cColl = new MantisCategoryColl();
           if (External == true)
           {
-            Helpers.ListCategories(this.Page, Helpers.GetExternalUserID(), ref cColl);
+            Helpers.ListCategories(this.Page, Helpers.GetExternalUserID(), out cColl);
           }
           else
           {
-            Helpers.ListCategories(this.Page, ref cColl);
+            Helpers.ListCategories(this.Page, out cColl);
           }
 
           // A null result is tolerated; a "(None)" entry with ID 0 is added only if none exists.
@@ -261,7 +261,7 @@ namespace GarroLix
         case RepeaterType.Milestones:
           MantisMilestoneColl msColl = new MantisMilestoneColl();
           MantisMilestoneColl afColl = new MantisMilestoneColl();
-          Helpers.ListMilestones(this.Page,ref msColl);
+          Helpers.ListMilestones(this.Page,out msColl);
           if (msColl != null)
           {
             if (ShowInactive == false)
@@ -290,13 +290,13 @@ namespace GarroLix
           break;
         case RepeaterType.Priorities:
           MantisPriorityColl mpColl = new MantisPriorityColl();
-          Helpers.ListItemPriorities(this.Page,ref mpColl);
+          Helpers.ListItemPriorities(this.Page,out mpColl);
           this.DataSource = mpColl;
           break;
         // Severities binds the item status values.
         case RepeaterType.Severities:
           MantisStatusColl msColl2 = new MantisStatusColl();
-          Helpers.ListItemStatusValues(this.Page,ref msColl2);
+          Helpers.ListItemStatusValues(this.Page,out msColl2);
           this.DataSource = msColl2;
           break;
       }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using VaultClientOperationsLib;
 using VaultLib;
 using VaultPluginLib;
-using VaultPluginLib.Types;
 
 namespace VaultIndexService
 {

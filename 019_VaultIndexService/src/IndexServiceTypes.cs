@@ -70,7 +70,7 @@ namespace VaultIndexService
 	/// <summary>
 	/// Class that stores the index status of a file.
 	/// </summary>
-	public class VaultClientFileIndexStatus
+	public partial class VaultClientFileIndexStatus
 	{
 		public VaultClientFile File { get; set; }
 		public int IndexStatus { get; set; }

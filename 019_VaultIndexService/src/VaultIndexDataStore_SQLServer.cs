@@ -12,6 +12,7 @@ using VaultClientNetLib;
 
 namespace VaultIndexService
 {
+#if VAULTINDEX_OLD_DATASTORE_INTERFACE // an older copy of IVaultIndexDataStore; IVaultIndexDataStore.cs holds the one built
     internal interface IVaultIndexDataStore
     {
         #region Query Methods
@@ -51,6 +52,7 @@ namespace VaultIndexService
         Boolean UpdateFileRefsFromHash(Int32 nRepID, ObjVerIDToRefCountHash h);
         #endregion
     }
+#endif
 
     internal static class VaultIndexDataStoreHelper
     {

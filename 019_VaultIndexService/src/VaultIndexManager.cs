@@ -32,6 +32,7 @@ namespace VaultIndexService
         internal enum RequestState
         {
             NEW = 0,
+            QUEUED,
             PROCESSING,
             CANCEL,
             COMPLETE

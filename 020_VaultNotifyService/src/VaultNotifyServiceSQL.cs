@@ -7,6 +7,7 @@ using System.Text;
 using System.Web;
 using VaultLib;
 using VaultPluginLib;
+using BitAndIntConverter = MantisLib.BitAndIntConverter;
 
 namespace VaultNotifyService
 {

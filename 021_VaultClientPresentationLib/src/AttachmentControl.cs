@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using MantisLib;
-using DragnetLib;
 
 namespace VaultClientPresentationLib
 {

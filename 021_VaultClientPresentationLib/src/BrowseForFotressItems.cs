@@ -614,7 +614,7 @@ namespace VaultClientPresentationLib
 		}
 
 
-        private void RunTagQuery(MantisItemQueryFilter2 query, string strTag)
+        private void RunTagQuery(MantisItemQueryFilter query, string strTag)
         {
             FortressNodeTag ft = null;
             if (treeViewProjects.SelectedNode != null)
@@ -766,7 +766,7 @@ namespace VaultClientPresentationLib
                 }
                 else
                 {
-                    MantisItemQueryFilter2 query = new MantisItemQueryFilter2();
+                    MantisItemQueryFilter query = new MantisItemQueryFilter();
                     query.KeywordAreas = 15;
                     query.Keywords = p;
 
@@ -850,12 +850,12 @@ namespace VaultClientPresentationLib
                 arr.Add(myopen);
 
 
-                SavedQuery2[] queries = null;
+                SavedQuery[] queries = null;
                 _gci.ListSavedDragnetQueries(p.PID, ref queries);
 
                 if (queries != null)
                 {
-                    foreach (SavedQuery2 q in queries)
+                    foreach (SavedQuery q in queries)
                     {
                         QueryTreeNode qnode = new QueryTreeNode(QueryActionType.SavedQuery, _gci, q.Name, p.ProjectName);
                         qnode.Tag = new FortressNodeTag(q.QueryID, p.PID, p.ProjectName);
@@ -972,12 +972,12 @@ namespace VaultClientPresentationLib
                         myopen.ContextMenuStrip = this.contextMenuStripChild;
                         arr.Add(myopen);
 
-                        SavedQuery2[] queries = null;
+                        SavedQuery[] queries = null;
                         _gci.ListSavedDragnetQueries(p.ID, ref queries);
 
                         if (queries != null)
                         {
-                            foreach (SavedQuery2 q in queries)
+                            foreach (SavedQuery q in queries)
                             {
                                 QueryTreeNode qnode = new QueryTreeNode(QueryActionType.SavedQuery, _gci, q.Name, p.Name);
                                 qnode.Tag = new FortressNodeTag(q.QueryID, p.ID, p.Name);
@@ -1166,7 +1166,7 @@ namespace VaultClientPresentationLib
             if (_gci != null)
             {
                 FortressNodeTag n = (FortressNodeTag)this.treeViewProjects.SelectedNode.Tag;
-                SavedQuery2 query = null;
+                SavedQuery query = null;
                 try
                 {
                     _gci.GetDragnetSavedQuery(n.QID, ref query);

@@ -3,7 +3,6 @@ using System.Web.Services.Protocols;
 
 using DevExpress.XtraTreeList.Nodes ;
 
-using VaultClientUILib.TriStateTreeView;
 
 namespace VaultClientPresentationLib
 {

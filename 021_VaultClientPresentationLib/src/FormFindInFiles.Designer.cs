@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using VaultClientUILib;
 using VaultClientOperationsLib;
 using VaultLib;
-using RepositoryExplorer;
 
 namespace VaultClientPresentationLib
 {

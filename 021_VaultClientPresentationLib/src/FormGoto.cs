@@ -1,4 +1,3 @@
-using DragnetLib;
 using MantisLib;
 using System;
 using System.Windows.Forms;
@@ -26,7 +25,7 @@ namespace VaultClientPresentationLib
             }
         }
 
-        public MantisItemQueryFilter2 QueryFilter
+        public MantisItemQueryFilter QueryFilter
         {
             get 
             {

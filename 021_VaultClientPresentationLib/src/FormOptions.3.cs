@@ -7,19 +7,13 @@ using VaultLib;
 using VaultClientOperationsLib;
 using VaultClientNetLib;
 using VaultClientUILib;
-using Resources;
 using Microsoft.Win32;
 
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraTreeList.Frames;
-using DevExpress.XtraTreeList.Painter;
-using DevExpress.XtraTreeList.Handler;
 using DevExpress.XtraTreeList.ViewInfo;
 using DevExpress.XtraTreeList.Columns;
-using DevExpress.XtraTreeList.Menu;
-using DevExpress.XtraTreeList.Data;
 
 namespace VaultClientPresentationLib
 {

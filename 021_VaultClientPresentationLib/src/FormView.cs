@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ResourceStrings = Autodesk.ProductDataManagement.Client.Presentation.Resources.DialogStrings;
 
 namespace VaultClientPresentationLib
 {
@@ -23,6 +22,8 @@ namespace VaultClientPresentationLib
 		private System.Windows.Forms.Button browsebutton;
 
 		private System.ComponentModel.IContainer components;
+		/// <summary>The dialog strings of this library (Resources.DialogStrings).</summary>
+		private static readonly System.Resources.ResourceManager ResourceStrings = Resources.DialogStrings;
 
 		public enum Properties
 		{
@@ -324,7 +325,7 @@ namespace VaultClientPresentationLib
 
 		private void buttonHelp_Click(object sender, EventArgs e)
 		{
-			Autodesk.ProductDataManagement.Client.Presentation.HelpManager.VaultShowHelp(this, Autodesk.ProductDataManagement.Client.Presentation.HelpButtonID.View);
+			HelpManager.VaultShowHelp(this, HelpButtonID.View);
 		}
 
 		/// <summary>

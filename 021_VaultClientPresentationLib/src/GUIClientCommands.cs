@@ -2,10 +2,8 @@ using System.Collections;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
 using VaultLib;
-using DragnetLib;
 using VaultClientUILib;
 using VaultClientNetLib;
-using ResourceStrings;
 
 namespace VaultClientPresentationLib
 {
@@ -143,7 +141,23 @@ public enum GUIClientThreadCommandType
 	BranchHistorical,
 	BranchLabelItem,
 	DeleteGhostFolder,
-	DeleteGhostFile
+	DeleteGhostFile,
+	/// <summary>
+	/// The commands the main window's own thread (VaultGUIClient's FormMain) posts and dispatches.
+	/// </summary>
+	InitClientThread,
+	JoinThread,
+	FormActivate,
+	Connect,
+	AutomaticConnect,
+	Disconnect,
+	ChangeRepository,
+	CheckIn,
+	Commit,
+	Shelve,
+	ViewShelvedChanges,
+	StatusSearchQuery,
+	TechSupport
 };
 
 /// <summary>

@@ -10,13 +10,11 @@ using System.Runtime.Serialization.Formatters.Soap;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Web.Services;
-using System.Web.Services.Descriptions;
 using Microsoft.Win32;
 using VaultLib;
 using VaultClientOperationsLib;
 using VaultClientUILib;
 using VaultClientPresentationLib.Properties;
-using VaultClientPresentationLib.Presentation;
 
 namespace VaultClientPresentationLib
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Collections;
 using System.IO;
-using RepositoryExplorer;
 using VaultLib;
 using VaultClientOperationsLib;
 using VaultClientNetLib;

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using DragnetLib;
 using MantisLib;
-using MantisLib.VaultAdapter;
 
 
 namespace VaultClientPresentationLib
@@ -17,7 +15,7 @@ namespace VaultClientPresentationLib
 			InitializeComponent();
 		}
 
-		public GuiClientQueryControl(SavedQuery2 sq, int pid,
+		public GuiClientQueryControl(SavedQuery sq, int pid,
 			FormMode mode, TabManager tabMgr,GUIClientInstance gci, FortressTreeNode node,IWin32Window owner) : base(pid, mode)
 		{
 			InitializeComponent();
@@ -39,7 +37,7 @@ namespace VaultClientPresentationLib
 		{
 			
 		}
-		public override int RunQuery(MantisItemQueryFilter2 qf,bool bSendDetails)
+		public override int RunQuery(MantisItemQueryFilter qf,bool bSendDetails)
 		{
 			GUIClientQueryResults cqr = new GUIClientQueryResults(_gci,qf,_tabMgr,_node,QueryActionType.None);			
 			// Each run opens a new results tab, with the current time in its document string.
@@ -55,7 +53,7 @@ namespace VaultClientPresentationLib
 		#endregion
 
 		#region Private Members
-		private SavedQuery2 _sq;
+		private SavedQuery _sq;
 		private TabManager _tabMgr;
 		private GUIClientInstance _gci;
 		private FormMode _mode;
@@ -64,7 +62,7 @@ namespace VaultClientPresentationLib
 		private IContainer components;
 		#endregion
 
-		public bool SaveQuery(ref SavedQuery2 query)
+		public bool SaveQuery(ref SavedQuery query)
 		{
 			try
 			{

@@ -3,7 +3,9 @@ using VaultClientOperationsLib;
 
 namespace VaultClientPresentationLib
 {
+#if GUIDISPLAYPROMPTCALLBACK_HERE // built from Events.2.cs
 	public delegate void GuiDisplayPromptCallback(string OperationName, string[] infoToDisplay, IWin32Window dialogOwner);
+#endif
 
 	public class GuiDisplayPrompt : DisplayPrompt
 	{

@@ -2,7 +2,6 @@ using VaultClientOperationsLib;
     using VaultClientNetLib;
     using VaultLib;
     using VaultClientUILib;
-    using VaultClientUILib.CustomControls;
     using System.Collections;
 using System;
 using System.Windows.Forms;

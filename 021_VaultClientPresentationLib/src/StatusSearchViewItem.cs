@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 
-using VaultClientPresentationLib.Resources;
-using VaultClientUILib.Utility;
 using VaultClientOperationsLib;
 using VaultLib;
 

@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using System.Windows.Forms;
 using VaultClientNetLib;
 using VaultClientUILib;
-using VaultClientUILib.CustomControls;
 using VaultClientPresentationLib;
 using VaultClientOperationsLib;
 using VaultLib;

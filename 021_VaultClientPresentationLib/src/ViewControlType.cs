@@ -4,7 +4,6 @@ using VaultClientOperationsLib;
 using VaultLib;
 using VaultClientUILib;
 using VaultClientNetLib;
-using ResourceStrings;
 
 namespace VaultClientPresentationLib
 {
@@ -45,6 +44,6 @@ namespace VaultClientPresentationLib
 	/// <summary>
 	/// Raised when a tag link is clicked, with the tag text and the query filter to run for it.
 	/// </summary>
-	public delegate void TagLinkClicked(MantisLib.MantisItemQueryFilter2 query, string strTag);
+	public delegate void TagLinkClicked(MantisLib.MantisItemQueryFilter query, string strTag);
 #pragma warning restore 1591
 }

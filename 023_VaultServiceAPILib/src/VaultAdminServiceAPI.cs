@@ -10,6 +10,7 @@ namespace VaultServiceAPILib
 	using VaultLib;
 	using VaultServiceBase;
 	using VaultServiceSQL;
+	using VaultPluginLib;
 	using MantisLib;
 	using System.IO;
 

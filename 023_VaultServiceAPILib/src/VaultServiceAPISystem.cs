@@ -23,7 +23,7 @@ namespace VaultServiceAPILib
 	/// <summary>
 	/// Factored methods and constants
 	/// </summary>
-	public class VaultServiceAPISystem
+	public partial class VaultServiceAPISystem
 	{
 		public VaultServiceAPISystem()
 		{

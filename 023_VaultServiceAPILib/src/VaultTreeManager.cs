@@ -438,7 +438,7 @@ namespace VaultServiceAPILib
 			{
 				// find out what the latest revision for this repository is
 				int nReturn = 1101;
-				nReturn = VaultSqlSCC.GetLatestRepositoryInfo(vsConn, nRepID, out verinfo);
+				nReturn = VaultSqlSCC.GetLatestRepositoryInfo(vsConn, nRepID, ref verinfo);
 				if(nReturn != Constants.ERROR_SUCCESS)
 					throw new VaultBuildTreeException(nReturn);
 			}
@@ -459,7 +459,7 @@ namespace VaultServiceAPILib
 			if (rep == null)
 			{
 				logger.LogMessage(VaultLogEntryType.Debugging, "TreeManager: Filling empty cache with current tree.");
-				VaultSqlSCC.GetRepositoryTree(vsConn, nRepID, verinfo.RevID, true, out rep);
+				VaultSqlSCC.GetRepositoryTree(vsConn, nRepID, verinfo.RevID, true, ref rep);
 				CacheNewCurrentTree(rep);
 				return rep;
 			}
@@ -477,7 +477,7 @@ namespace VaultServiceAPILib
 			if (rep.RevID != verinfo.RevID)
 			{
 				logger.LogMessage(VaultLogEntryType.Debugging, "TreeManager: getting new cache from database.  Cache RevID:" + rep.RevID.ToString() + " Repository RevID: " + verinfo.RevID.ToString() + ".\n" + new System.Diagnostics.StackTrace().ToString());
-				VaultSqlSCC.GetRepositoryTree(vsConn, nRepID, verinfo.RevID, true, out repTemp);
+				VaultSqlSCC.GetRepositoryTree(vsConn, nRepID, verinfo.RevID, true, ref repTemp);
 				// Cache the tree.  The cache manager has its own understanding about whether to cache these.
 				CacheNewCurrentTree(repTemp);
 			}
@@ -563,7 +563,7 @@ namespace VaultServiceAPILib
 			VaultRepositoryInfo verinfo = null;
 			try
 			{
-				int nReturnCode = VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, out verinfo);
+				int nReturnCode = VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref verinfo);
 				if(nReturnCode != Constants.ERROR_SUCCESS)
 					throw new VaultBuildTreeException(nReturnCode);
 			}

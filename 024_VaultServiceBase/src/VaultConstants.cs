@@ -104,7 +104,11 @@ namespace VaultServiceBase
 		/// The values start at 2, so 0 and 1 are not valid members.
 		/// </summary>
 		NamedPathHashLabel		= 2,
-		ObjIDPathHashLabel		= 3
+		ObjIDPathHashLabel		= 3,
+		/// <summary>
+		/// The format a label has when nothing says otherwise.
+		/// </summary>
+		VAULT_LBLFMT_DEF		= NamedPathHashLabel
 	}
 	#endregion WorkingDirectry
 }

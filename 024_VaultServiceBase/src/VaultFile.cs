@@ -7,6 +7,11 @@ namespace VaultServiceBase
 	/// </summary>
 	public class VaultFile : VaultFSObject
 	{
+		/// <summary>
+		/// EOL value of files with Unix line ends (LF), also used when none is stored.
+		/// </summary>
+		public const int EOL_UNIX = 2;
+
 		protected long			_nFileLength;
 		protected long			_nFileDeltaLength;
 		protected long			_nDeltaFileInfoIDLength;

@@ -26,6 +26,13 @@ namespace MantisLib
 		}
 
 		/// <summary>
+		/// Creates a category of no project with only an ID and a label (e.g. the "(None)" entry of a list).
+		/// </summary>
+		public MantisCategory(int id, string label) : this(id, 0, label, 0, null, 0, null, null)
+		{
+		}
+
+		/// <summary>
 		/// Creates a MantisCategory from the given values.
 		/// </summary>
 		public MantisCategory(int id, int projectID, string label, int developerID, string developerName, int resolverID, string resolverName, string projectName)
@@ -110,6 +117,14 @@ namespace MantisLib
 		{
 			get { return _projectName; }
 			set { _projectName = value; }
+		}
+
+		/// <summary>
+		/// Category label, HTML-encoded for writing into a page.
+		/// </summary>
+		public string LabelHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Label ?? string.Empty); }
 		}
 	}
 }

@@ -9,5 +9,12 @@ namespace MantisLib
 	[Serializable]
 	public class MantisCategoryColl : List<MantisCategory>
 	{
+		/// <summary>
+		/// The category with the ID; null when the list has none.
+		/// </summary>
+		public MantisCategory Find(int nID)
+		{
+			return Find(delegate(MantisCategory x) { return x.ID == nID; });
+		}
 	}
 }

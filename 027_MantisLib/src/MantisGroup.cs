@@ -7,7 +7,7 @@ namespace MantisLib
 	/// A user group, owned by a project (ProjectID) or global (0).
 	/// </summary>
 	[Serializable]
-	public class MantisGroup
+	public class MantisGroup : IComparable
 	{
 		private int _id;
 		private string _name;
@@ -98,6 +98,17 @@ namespace MantisLib
 		{
 			get { return _members; }
 			set { _members = value; }
+		}
+
+		/// <summary>
+		/// Orders by name, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisGroup other = obj as MantisGroup;
+			if (other == null)
+				return 1;
+			return string.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace MantisLib
 	/// An item type (bug, feature, ...).
 	/// </summary>
 	[Serializable]
-	public class MantisItemType
+	public class MantisItemType : IComparable
 	{
 		/// <summary>
 		/// ID of the item type a new item gets when none is chosen.
@@ -60,6 +60,25 @@ namespace MantisLib
 		{
 			get { return _status; }
 			set { _status = value; }
+		}
+
+		/// <summary>
+		/// Type label, HTML-encoded for writing into a page.
+		/// </summary>
+		public string LabelHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Label ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by label, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisItemType other = obj as MantisItemType;
+			if (other == null)
+				return 1;
+			return string.Compare(Label, other.Label, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace MantisLib
 	/// A project milestone.
 	/// </summary>
 	[Serializable]
-	public class MantisMilestone
+	public class MantisMilestone : IComparable
 	{
 		private int _id;
 		private string _name;
@@ -20,6 +20,14 @@ namespace MantisLib
 		/// Creates an empty MantisMilestone (XML serialization needs it).
 		/// </summary>
 		public MantisMilestone()
+		{
+		}
+
+		/// <summary>
+		/// Creates an active milestone of no project with only an ID and a name and no goal date
+		/// (e.g. the "(None)" entry of a list).
+		/// </summary>
+		public MantisMilestone(int id, string name) : this(id, name, null, MantisDate.EmptyDate(), true, 0)
 		{
 		}
 
@@ -88,6 +96,25 @@ namespace MantisLib
 		{
 			get { return _projectID; }
 			set { _projectID = value; }
+		}
+
+		/// <summary>
+		/// Milestone name, HTML-encoded for writing into a page.
+		/// </summary>
+		public string NameHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Name ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by name, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisMilestone other = obj as MantisMilestone;
+			if (other == null)
+				return 1;
+			return string.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

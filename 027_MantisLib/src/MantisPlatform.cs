@@ -7,7 +7,7 @@ namespace MantisLib
 	/// An item platform.
 	/// </summary>
 	[Serializable]
-	public class MantisPlatform
+	public class MantisPlatform : IComparable
 	{
 		private int _id;
 		private string _label;
@@ -55,6 +55,25 @@ namespace MantisLib
 		{
 			get { return _status; }
 			set { _status = value; }
+		}
+
+		/// <summary>
+		/// Platform label, HTML-encoded for writing into a page.
+		/// </summary>
+		public string LabelHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Label ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by label, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisPlatform other = obj as MantisPlatform;
+			if (other == null)
+				return 1;
+			return string.Compare(Label, other.Label, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

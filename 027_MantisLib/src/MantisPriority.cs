@@ -7,7 +7,7 @@ namespace MantisLib
 	/// An item priority.
 	/// </summary>
 	[Serializable]
-	public class MantisPriority
+	public class MantisPriority : IComparable
 	{
 		private int _id;
 		private string _label;
@@ -55,6 +55,25 @@ namespace MantisLib
 		{
 			get { return _status; }
 			set { _status = value; }
+		}
+
+		/// <summary>
+		/// Priority label, HTML-encoded for writing into a page.
+		/// </summary>
+		public string LabelHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Label ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by ID, the order the values were defined in (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisPriority other = obj as MantisPriority;
+			if (other == null)
+				return 1;
+			return ID.CompareTo(other.ID);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace MantisLib
 	/// A Fortress project.
 	/// </summary>
 	[Serializable]
-	public class MantisProject
+	public class MantisProject : IComparable
 	{
 		private int _id;
 		private string _name;
@@ -98,6 +98,33 @@ namespace MantisLib
 		{
 			get { return _publicGroups; }
 			set { _publicGroups = value; }
+		}
+
+		/// <summary>
+		/// Project name, HTML-encoded for writing into a page.
+		/// </summary>
+		public string NameHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Name ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Project description, HTML-encoded for writing into a page.
+		/// </summary>
+		public string DescriptionHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Description ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by name, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisProject other = obj as MantisProject;
+			if (other == null)
+				return 1;
+			return string.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

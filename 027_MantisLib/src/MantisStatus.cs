@@ -7,7 +7,7 @@ namespace MantisLib
 	/// An item status.
 	/// </summary>
 	[Serializable]
-	public class MantisStatus
+	public class MantisStatus : IComparable
 	{
 		private int _id;
 		private string _label;
@@ -66,6 +66,25 @@ namespace MantisLib
 		{
 			get { return _statusMeaning; }
 			set { _statusMeaning = value; }
+		}
+
+		/// <summary>
+		/// Status label, HTML-encoded for writing into a page.
+		/// </summary>
+		public string LabelHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Label ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by ID, the order the values were defined in (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisStatus other = obj as MantisStatus;
+			if (other == null)
+				return 1;
+			return ID.CompareTo(other.ID);
 		}
 	}
 }

@@ -10,6 +10,14 @@ namespace MantisLib
 	public class MantisStatusColl : List<MantisStatus>
 	{
 		/// <summary>
+		/// The status with the ID; null when the list has none.
+		/// </summary>
+		public MantisStatus Find(int nID)
+		{
+			return Find(delegate(MantisStatus x) { return x.ID == nID; });
+		}
+
+		/// <summary>
 		/// IDs of the statuses that mean the item is still open (not yet resolved).
 		/// </summary>
 		public int[] OpenStatuses()

@@ -7,7 +7,7 @@ namespace MantisLib
 	/// A kind of time log entry.
 	/// </summary>
 	[Serializable]
-	public class MantisTimeLogType
+	public class MantisTimeLogType : IComparable
 	{
 		private int _id;
 		private string _label;
@@ -66,6 +66,17 @@ namespace MantisLib
 		{
 			get { return _status; }
 			set { _status = value; }
+		}
+
+		/// <summary>
+		/// Orders by label, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisTimeLogType other = obj as MantisTimeLogType;
+			if (other == null)
+				return 1;
+			return string.Compare(Label, other.Label, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

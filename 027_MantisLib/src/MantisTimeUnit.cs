@@ -7,7 +7,7 @@ namespace MantisLib
 	/// A unit for time estimates and time log entries.
 	/// </summary>
 	[Serializable]
-	public class MantisTimeUnit
+	public class MantisTimeUnit : IComparable
 	{
 		private int _id;
 		private string _label;
@@ -66,6 +66,17 @@ namespace MantisLib
 		{
 			get { return _status; }
 			set { _status = value; }
+		}
+
+		/// <summary>
+		/// Orders by length in minutes (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisTimeUnit other = obj as MantisTimeUnit;
+			if (other == null)
+				return 1;
+			return Minutes.CompareTo(other.Minutes);
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace MantisLib
 	/// A Fortress user.
 	/// </summary>
 	[Serializable]
-	public class MantisUser
+	public class MantisUser : IComparable
 	{
 		private int _id;
 		private string _login;
@@ -159,6 +159,25 @@ namespace MantisLib
 		public void SetBlankPassword()
 		{
 			_password = string.Empty;
+		}
+
+		/// <summary>
+		/// Login name, HTML-encoded for writing into a page.
+		/// </summary>
+		public string LoginHtml
+		{
+			get { return System.Net.WebUtility.HtmlEncode(Login ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Orders by login, ignoring case (List.Sort uses it).
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			MantisUser other = obj as MantisUser;
+			if (other == null)
+				return 1;
+			return string.Compare(Login, other.Login, StringComparison.CurrentCultureIgnoreCase);
 		}
 	}
 }

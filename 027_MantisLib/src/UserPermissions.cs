@@ -36,5 +36,36 @@ namespace MantisLib
 			get { return _projectPermissions; }
 			set { _projectPermissions = value; }
 		}
+
+		/// <summary>
+		/// True for a member of the admin group and for a user with full access to some project (a
+		/// project administrator).
+		/// </summary>
+		public bool HasAdminRights
+		{
+			get
+			{
+				if (_adminGroupMember)
+					return true;
+				foreach (UserProjectPermissions upp in _projectPermissions.Values)
+				{
+					if (upp != null && upp.EffectivePermission == PermissionVal.FullAccess)
+						return true;
+				}
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// True when the user may add and change items of the project: a member of the admin group,
+		/// or a user whose permission on the project is Modify or more.
+		/// </summary>
+		public bool HasModifyAccess(int nProjectID)
+		{
+			if (_adminGroupMember)
+				return true;
+			UserProjectPermissions upp = _projectPermissions[nProjectID] as UserProjectPermissions;
+			return upp != null && upp.EffectivePermission >= PermissionVal.Modify;
+		}
 	}
 }

@@ -13,7 +13,7 @@ namespace VaultClientNetLib
 	/// session's cookies and the login token, and the base URL the upload and download pages
 	/// hang off ("http://host/VaultService").
 	/// </summary>
-	public class VaultConnection
+	public partial class VaultConnection
 	{
 		/// <summary>
 		/// What a connection is for: a person's client (Normal), an administrator's tools (All),
@@ -31,6 +31,12 @@ namespace VaultClientNetLib
 
 		/// <summary>The cookie the upload and download pages take the login token from (the server's AuthHeader setting).</summary>
 		public const string AUTH_COOKIE_NAME = "VaultAuth";
+
+		/// <summary>The page the files of a download are fetched from, below URLBase.</summary>
+		public const string DOWNLOAD_PAGE = "VaultFileDownload.aspx";
+
+		/// <summary>The query parameter naming the download (the server's DownloadQryParam setting).</summary>
+		public const string DOWNLOAD_QUERY_PARAM = "DownloadID";
 
 		private AccessLevelType _accessLevel;
 		private VaultService _svc = null;
@@ -308,6 +314,69 @@ namespace VaultClientNetLib
 		public int SetUserOptions( int nCategoryID, string[] names, string[] values )
 		{
 			return Svc.SetUserOptions( nCategoryID, names, values );
+		}
+
+		/// <summary>
+		/// Opens the stream of the files the server prepared for download strDownloadID (each a
+		/// stream header and its data; with bWithCRC each file's CRC-32 follows its data). The
+		/// server session's cookies and the login token go with the request.
+		/// </summary>
+		public HttpWebResponse GetDownloadFileStream( string strDownloadID, bool bWithCRC )
+		{
+			string strUrl = _strURLBase + "/" + DOWNLOAD_PAGE + "?" + DOWNLOAD_QUERY_PARAM + "=" + Uri.EscapeDataString( strDownloadID ) + ( bWithCRC ? "&CRC=1" : string.Empty );
+			HttpWebRequest req = (HttpWebRequest)WebRequest.Create( strUrl );
+			req.CookieContainer = Svc.CookieContainer;
+			req.Proxy = _proxy;
+			req.Method = "GET";
+			req.Timeout = Svc.Timeout;
+			return (HttpWebResponse)req.GetResponse();
+		}
+
+		/// <summary>Tells the server the download strDownloadID is over.</summary>
+		public int EndDownloadFiles( string strDownloadID )
+		{
+			return Svc.EndDownloadFiles( strDownloadID );
+		}
+
+		/// <summary>Changes the user's password.</summary>
+		public int ChangePassword( string strOldPassword, string strNewPassword )
+		{
+			int nStatus = Svc.ChangePassword( strOldPassword, strNewPassword );
+			if ( nStatus == 0 )
+			{
+				_strPassword = strNewPassword;
+			}
+			return nStatus;
+		}
+
+		/// <summary>Cloaks (bCloak) or uncloaks a repository folder for the user.</summary>
+		public int CloakObject( int nRepID, string strItemPath, bool bCloak )
+		{
+			return bCloak ? Svc.CloakObject( nRepID, strItemPath ) : Svc.UnCloakObject( nRepID, strItemPath );
+		}
+
+		/// <summary>The address the server mails the user's notifications to, and whether they hold diffs.</summary>
+		public int GetUserEmailOptions( ref string strEmailAddress, ref bool bIncludeDiffs )
+		{
+			return Svc.GetUserEmailOptions( ref strEmailAddress, ref bIncludeDiffs );
+		}
+
+		/// <summary>Sets the address the server mails the user's notifications to.</summary>
+		public int SetUserEmailOptions( string strEmailAddress, bool bIncludeDiffs )
+		{
+			return Svc.SetUserEmailOptions( strEmailAddress, bIncludeDiffs );
+		}
+
+		/// <summary>Checks out the files of requests (each response tells how it went).</summary>
+		public int CheckOutFiles( int nRepID, ref VaultRequestCheckOut[] requests )
+		{
+			return Svc.CheckOutFiles( nRepID, ref requests );
+		}
+
+		/// <summary>Undoes the check outs of requests (each response tells how it went).</summary>
+		public int UndoCheckOut( int nRepID, ref VaultRequestUndoCheckOut[] requests )
+		{
+			return Svc.UndoCheckOut( nRepID, ref requests );
 		}
 
 		#endregion

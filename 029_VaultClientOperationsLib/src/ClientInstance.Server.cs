@@ -13,6 +13,7 @@ namespace VaultClientOperationsLib
 	{
 		private VaultConnection _connection = null;
 		private UserOptions _userOptions = null;
+		private string _strEmailAddress = null;
 
 		/// <summary>The user's options (read from the server at login).</summary>
 		public UserOptions UserOptions
@@ -57,6 +58,7 @@ namespace VaultClientOperationsLib
 			if ( nStatus == 0 )
 			{
 				_strUserLogin = strUserLogin;
+				_strEmailAddress = null;
 				_userOptions = new UserOptions( _connection );
 				try
 				{
@@ -124,7 +126,62 @@ namespace VaultClientOperationsLib
 			string[] strCloaked;
 			_connection.ListCloakedObjects( _nActiveRepositoryID, out strCloaked );
 			_treeCache.SetCloakedPaths( strCloaked );
+			RefreshCheckOuts();
 			_treeCache.Save();
+		}
+
+		/// <summary>
+		/// Takes the check out changes since the cache's check out list revision: the list
+		/// the server sends replaces each file's record (or, when the server says so, the whole
+		/// list), a release takes that user's check out off the file.
+		/// </summary>
+		private void RefreshCheckOuts()
+		{
+			long nRevision = _treeCache.CheckOutListRevision;
+			VaultDateTime dtLockDate = ( _treeCache.CheckOutListLockDate != null ) ? _treeCache.CheckOutListLockDate : VaultDate.EmptyDate();
+			bool bRefreshList;
+			VaultCheckOutItem[] items;
+			VaultCheckOutRelease[] released;
+			_connection.GetCheckOutListChanges( _nActiveRepositoryID, ref nRevision, ref dtLockDate, out bRefreshList, out items, out released );
+			VaultClientCheckOutList list = _treeCache.CheckOuts;
+			if ( bRefreshList )
+			{
+				list.Clear();
+			}
+			if ( items != null )
+			{
+				foreach ( VaultCheckOutItem item in items )
+				{
+					System.Collections.Generic.List<VaultClientCheckOutUser> users = new System.Collections.Generic.List<VaultClientCheckOutUser>();
+					if ( item.CheckOutUsers != null )
+					{
+						foreach ( VaultCheckOutUser u in item.CheckOutUsers )
+						{
+							VaultClientFile file = ( Repository.Root != null ) ? Repository.Root.FindFileRecursive( item.FileID ) : null;
+							users.Add( new VaultClientCheckOutUser( u.Name, u.Hostname, u.LocalPath, ( file != null ) ? file.FullPath : string.Empty, u.LockType ) );
+						}
+					}
+					list.Set( new VaultClientCheckOutItem( item.FileID, users.ToArray() ) );
+				}
+			}
+			if ( released != null )
+			{
+				foreach ( VaultCheckOutRelease rel in released )
+				{
+					VaultClientCheckOutItem item = list.FindByID( rel.FileID );
+					if ( item != null )
+					{
+						System.Collections.Generic.List<VaultClientCheckOutUser> users = new System.Collections.Generic.List<VaultClientCheckOutUser>( item.CheckOutUsers );
+						users.RemoveAll( delegate( VaultClientCheckOutUser u )
+						{
+							return string.Compare( u.Name, rel.Name, StringComparison.OrdinalIgnoreCase ) == 0 && string.Compare( u.Hostname, rel.Hostname, StringComparison.OrdinalIgnoreCase ) == 0;
+						} );
+						list.Set( new VaultClientCheckOutItem( rel.FileID, users.ToArray() ) );
+					}
+				}
+			}
+			_treeCache.CheckOutListRevision = nRevision;
+			_treeCache.CheckOutListLockDate = dtLockDate;
 		}
 
 		/// <summary>
@@ -154,6 +211,50 @@ namespace VaultClientOperationsLib
 			}
 			VaultClientFolder f = ( Repository.Root != null ) ? Repository.Root.FindFolderRecursive( nFolderID ) : null;
 			return _connection.GetBranchStructure( _nActiveRepositoryID, ( f != null ) ? f.FullPath : null, nFolderID, nVersion, ref folder, true );
+		}
+
+		/// <summary>The repositories the user may see.</summary>
+		public void ListRepositories( ref VaultRepositoryInfo[] reps )
+		{
+			_connection.GetRepositories( out reps );
+		}
+
+		/// <summary>Changes the user's password; true when the server accepted it.</summary>
+		public bool ChangePassword( string strOldPassword, string strNewPassword )
+		{
+			return _connection.ChangePassword( strOldPassword, strNewPassword ) == 0;
+		}
+
+		/// <summary>
+		/// Cloaks (bCloak) or uncloaks a folder of the active repository and takes the
+		/// server's list of cloaked folders again.
+		/// </summary>
+		public void CloakOrUnCloak( string strRepPath, bool bCloak )
+		{
+			_connection.CloakObject( _nActiveRepositoryID, strRepPath, bCloak );
+			string[] strCloaked;
+			_connection.ListCloakedObjects( _nActiveRepositoryID, out strCloaked );
+			_treeCache.SetCloakedPaths( strCloaked );
+		}
+
+		/// <summary>
+		/// The address the server mails the user's notifications to (read from the server the
+		/// first time; the caller stores a change with Connection.SetUserEmailOptions).
+		/// </summary>
+		public string EmailAddress
+		{
+			get
+			{
+				if ( _strEmailAddress == null && _connection != null && _connection.Connected )
+				{
+					string strAddress = string.Empty;
+					bool bIncludeDiffs = false;
+					_connection.GetUserEmailOptions( ref strAddress, ref bIncludeDiffs );
+					_strEmailAddress = ( strAddress != null ) ? strAddress : string.Empty;
+				}
+				return _strEmailAddress;
+			}
+			set { _strEmailAddress = value; }
 		}
 	}
 }

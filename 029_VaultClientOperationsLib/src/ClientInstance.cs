@@ -235,6 +235,43 @@ namespace VaultClientOperationsLib
 			return ( wf != null ) ? wf.GetWorkingFilename( file ) : null;
 		}
 
+		private VaultClientCheckOutUser FindCheckOut( VaultClientFile file, bool bMine, bool bThisMachine, bool bExclusiveOnly )
+		{
+			VaultClientCheckOutItem item = ( _treeCache != null && file != null ) ? _treeCache.CheckOuts.FindByID( file.ID ) : null;
+			if ( item != null )
+			{
+				foreach ( VaultClientCheckOutUser u in item.CheckOutUsers )
+				{
+					bool bIsMe = string.Compare( u.Name, _strUserLogin, StringComparison.OrdinalIgnoreCase ) == 0;
+					if ( bIsMe == bMine
+						&& ( bThisMachine == false || string.Compare( u.Hostname, Environment.MachineName, StringComparison.OrdinalIgnoreCase ) == 0 )
+						&& ( bExclusiveOnly == false || u.LockType == VaultClientFile.EXCLUSIVE_LOCK ) )
+					{
+						return u;
+					}
+				}
+			}
+			return null;
+		}
+
+		/// <summary>True when the user has file checked out on this machine.</summary>
+		public bool IsCheckedOutByMeOnThisMachine( VaultClientFile file )
+		{
+			return FindCheckOut( file, true, true, false ) != null;
+		}
+
+		/// <summary>True when the user has file checked out on any machine.</summary>
+		public bool IsCheckedOutByMeOnAnyMachine( VaultClientFile file )
+		{
+			return FindCheckOut( file, true, false, false ) != null;
+		}
+
+		/// <summary>True when another user holds an exclusive check out of file.</summary>
+		public bool IsCheckedOutExclusiveByAnyoneButMe( VaultClientFile file )
+		{
+			return FindCheckOut( file, false, false, true ) != null;
+		}
+
 		#endregion
 
 		#region Change set

@@ -20,6 +20,8 @@ namespace VaultClientOperationsLib
 		private VaultClientRepository _repository = new VaultClientRepository();
 		private VaultDateTime _dtLastStructureGetTime = null;
 		private VaultClientCheckOutList _checkOuts = new VaultClientCheckOutList();
+		private long _nCheckOutListRevision = 0;
+		private VaultDateTime _dtCheckOutListLockDate = null;
 		private SortedDictionary<string, string> _workingFolders = new SortedDictionary<string, string>( StringComparer.OrdinalIgnoreCase );
 		private SortedDictionary<string, string> _labelWorkingFolders = new SortedDictionary<string, string>( StringComparer.OrdinalIgnoreCase );
 		private List<string> _cloakedPaths = new List<string>();
@@ -80,6 +82,20 @@ namespace VaultClientOperationsLib
 		public VaultClientCheckOutList CheckOuts
 		{
 			get { return _checkOuts; }
+		}
+
+		/// <summary>The server's check out list revision the CheckOuts are at (0: never fetched).</summary>
+		public long CheckOutListRevision
+		{
+			get { return _nCheckOutListRevision; }
+			set { _nCheckOutListRevision = value; }
+		}
+
+		/// <summary>The server time of the last lock change the CheckOuts know of.</summary>
+		public VaultDateTime CheckOutListLockDate
+		{
+			get { return _dtCheckOutListLockDate; }
+			set { _dtCheckOutListLockDate = value; }
 		}
 
 		/// <summary>The pending change set.</summary>
@@ -489,6 +505,7 @@ namespace VaultClientOperationsLib
 			}
 
 			StringBuilder sb = new StringBuilder();
+			sb.AppendFormat( "#\t{0}\t{1}\n", _nCheckOutListRevision, ( _dtCheckOutListLockDate != null ) ? _dtCheckOutListLockDate.GetDateTime().ToUniversalTime().Ticks : 0 );
 			foreach ( VaultClientCheckOutItem item in _checkOuts )
 			{
 				foreach ( VaultClientCheckOutUser u in item.CheckOutUsers )
@@ -536,7 +553,13 @@ namespace VaultClientOperationsLib
 				foreach ( string strLine in File.ReadAllLines( CacheMember_CheckOutList_Filename, Encoding.UTF8 ) )
 				{
 					string[] parts = strLine.Split( '\t' );
-					if ( parts.Length == 6 )
+					if ( parts.Length == 3 && parts[0] == "#" )
+					{
+						_nCheckOutListRevision = long.Parse( parts[1] );
+						long nTicks = long.Parse( parts[2] );
+						_dtCheckOutListLockDate = ( nTicks > 0 ) ? new VaultDateTime( new DateTime( nTicks, DateTimeKind.Utc ).ToLocalTime(), VaultDateTime.LocalKind ) : null;
+					}
+					else if ( parts.Length == 6 )
 					{
 						long nFileID = long.Parse( parts[0] );
 						if ( users.ContainsKey( nFileID ) == false )

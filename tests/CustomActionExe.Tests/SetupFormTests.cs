@@ -92,10 +92,19 @@ namespace CustomActionExe.Tests
                 Set(f, "_vaultUser", "sgvaultuser");
                 Set(f, "_netIdentityUser", "DOM\\svc");
                 Set(f, "_netIdentityPwd", "pw<1>");
+                Set(f, "_strVaultProDir", Directory.CreateDirectory(Path.Combine(_strDir, "VaultPro")).FullName);
                 Call(f, "ModifyWebDotConfig");
                 XmlDocument xdoc = new XmlDocument();
                 xdoc.Load(Path.Combine(strService, "Web.config"));
                 Assert.Equal(Get(f, "_guidSecurityToken").ToString(), AppSetting(xdoc, "SecurityToken"));
+
+                // The work-item application's Web.config shares the machine keys just made.
+                Call(f, "ModifyDragnetWebConfig");
+                XmlDocument xdrag = new XmlDocument();
+                xdrag.Load(Path.Combine(_strDir, "VaultPro", "Web.config"));
+                Assert.Contains("Database=sgmaster;", AppSetting(xdrag, "ConnectString-Master"));
+                Assert.Equal("2.0", ((XmlElement)xdrag.SelectSingleNode("/configuration/system.web/httpRuntime")).GetAttribute("requestValidationMode"));
+                Assert.Equal(xdoc.SelectSingleNode("//machineKey").OuterXml, xdrag.SelectSingleNode("//machineKey").OuterXml);
                 return xdoc;
             }
         }
@@ -123,7 +132,6 @@ namespace CustomActionExe.Tests
             Assert.Matches("^[0-9A-F]{48}$", mk.GetAttribute("decryptionKey"));
             Assert.Matches("^[0-9A-F]{128}$", mk.GetAttribute("validationKey"));
             Assert.Null(xdoc.SelectSingleNode("//identity"));
-            Assert.Equal("2.0", ((XmlElement)xdoc.SelectSingleNode("/configuration/system.web/httpRuntime")).GetAttribute("requestValidationMode"));
         }
 
         [Fact]
@@ -132,7 +140,7 @@ namespace CustomActionExe.Tests
             XmlDocument xdoc = WriteVaultWebConfig(true, 2);
 
             Assert.Contains("Integrated Security=SSPI", AppSetting(xdoc, "ConnectString"));
-            Assert.DoesNotContain("UUUUUUUU", xdoc.OuterXml);
+            Assert.DoesNotContain("User ID", AppSetting(xdoc, "ConnectString"));
             XmlElement id = (XmlElement)xdoc.SelectSingleNode("/configuration/system.web/identity");
             Assert.Equal("true", id.GetAttribute("impersonate"));
             Assert.Equal("DOM\\svc", id.GetAttribute("userName"));
@@ -163,8 +171,8 @@ namespace CustomActionExe.Tests
         {
             using (SetupForm f = NewForm())
             {
-                ArrayList al = (ArrayList)Call(f, "GetSqlCommandsFromFile", "SELECT 1\r\nGO\r\n\r\nGO\r\nSELECT 2 -- GOOD\r\nGO\r\nSELECT 3");
-                Assert.Equal(new object[] { "SELECT 1", "SELECT 2 -- GOOD" }, al.ToArray());
+                ArrayList al = (ArrayList)Call(f, "GetSqlCommandsFromFile", "SELECT 1\r\nGO\r\n\r\nSELECT 2 -- GO\r\nGO\r\nSELECT 3");
+                Assert.Equal(new object[] { "SELECT 1", "SELECT 2 -- GO" }, al.ToArray());
             }
         }
 

@@ -16,7 +16,7 @@ namespace VaultClientNetLib.ClientService
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
 	[System.Web.Services.WebServiceBindingAttribute(Name="VaultServiceSoap", Namespace="http://www.dorlaren.com/schemas/vault")]
-	public class VaultService : System.Web.Services.Protocols.SoapHttpClientProtocol 
+	public partial class VaultService : System.Web.Services.Protocols.SoapHttpClientProtocol 
 	{
 		
 		/// <remarks/>
@@ -142,91 +142,6 @@ namespace VaultClientNetLib.ClientService
 			object[] results = this.EndInvoke(asyncResult);
 			publicKey = ((byte[])(results[1]));
 			exponent = ((byte[])(results[2]));
-			return ((int)(results[0]));
-		}
-			/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetRepositories", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int GetRepositories(ref VaultLib.VaultRepositoryInfo[] reps)
-		{
-			object[] results = this.Invoke("GetRepositories", new object[] {reps});
-			reps = ((VaultLib.VaultRepositoryInfo[])(results[1]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetRepositoryInfo", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int GetRepositoryInfo(int nRepID, out VaultLib.VaultRepositoryInfo rep)
-		{
-			object[] results = this.Invoke("GetRepositoryInfo", new object[] {nRepID});
-			rep = ((VaultLib.VaultRepositoryInfo)(results[1]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetRepositoryStructure", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int GetRepositoryStructure(int nRepID, long nBaseRevision, long nTargetRevision, VaultLib.VaultDateTime dtLastClientSecurityCheck, ref VaultLib.VaultDateTime dtLatestServerSecurityCheck, ref long nReturnTargetRevision, ref VaultLib.VaultRepositoryDelta rd, bool bUseDBDeltaOnCacheMiss)
-		{
-			object[] results = this.Invoke("GetRepositoryStructure", new object[] {nRepID, nBaseRevision, nTargetRevision, dtLastClientSecurityCheck, dtLatestServerSecurityCheck, nReturnTargetRevision, rd, bUseDBDeltaOnCacheMiss});
-			dtLatestServerSecurityCheck = ((VaultLib.VaultDateTime)(results[1]));
-			nReturnTargetRevision = ((long)(results[2]));
-			rd = ((VaultLib.VaultRepositoryDelta)(results[3]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetFolderStructure", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int GetFolderStructure(int nRepID, string strItemPath, long nObjID, long nObjVersion, bool bWithCurrentName, ref VaultLib.VaultFolderDelta vfTreeBranchDelta)
-		{
-			object[] results = this.Invoke("GetFolderStructure", new object[] {nRepID, strItemPath, nObjID, nObjVersion, bWithCurrentName, vfTreeBranchDelta});
-			vfTreeBranchDelta = ((VaultLib.VaultFolderDelta)(results[1]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/ListCloakedObjects", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int ListCloakedObjects(int nRepID, ref string[][] CloakedObjectsArray)
-		{
-			object[] results = this.Invoke("ListCloakedObjects", new object[] {nRepID, CloakedObjectsArray});
-			CloakedObjectsArray = ((string[][])(results[1]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetCheckOutListChanges", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int GetCheckOutListChanges(int nRepID, ref long nCheckoutListRevision, ref VaultLib.VaultDateTime dtLastLockDate, out bool bRefreshList, out VaultLib.VaultCheckOutItem[] coList, out VaultLib.VaultCheckOutRelease[] coRelList)
-		{
-			object[] results = this.Invoke("GetCheckOutListChanges", new object[] {nRepID, nCheckoutListRevision, dtLastLockDate});
-			nCheckoutListRevision = ((long)(results[1]));
-			dtLastLockDate = ((VaultLib.VaultDateTime)(results[2]));
-			bRefreshList = ((bool)(results[3]));
-			coList = ((VaultLib.VaultCheckOutItem[])(results[4]));
-			coRelList = ((VaultLib.VaultCheckOutRelease[])(results[5]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetUserOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int GetUserOptions(int nCategoryID, ref string[] names, ref string[] values)
-		{
-			object[] results = this.Invoke("GetUserOptions", new object[] {nCategoryID, names, values});
-			names = ((string[])(results[1]));
-			values = ((string[])(results[2]));
-			return ((int)(results[0]));
-		}
-
-		/// <remarks/>
-		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
-		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/SetUserOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-		public int SetUserOptions(int nCategoryID, string[] names, string[] values)
-		{
-			object[] results = this.Invoke("SetUserOptions", new object[] {nCategoryID, names, values});
 			return ((int)(results[0]));
 		}
 	}

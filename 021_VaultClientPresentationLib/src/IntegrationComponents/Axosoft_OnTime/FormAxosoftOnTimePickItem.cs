@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using VaultClientOperationsLib.IntegrationComponents.Axosoft_OnTime;
 using VaultClientOperationsLib.IntegrationComponents.Axosoft_OnTime.DefectService;
-using VaultClientOperationsLib.IntegrationComponents.Axosoft_OnTime.SourceControlService;
 using VaultClientOperationsLib.IntegrationComponents.Axosoft_OnTime.WorkflowService;
 using DevExpress.XtraTreeList.Nodes;
 using System.Threading;

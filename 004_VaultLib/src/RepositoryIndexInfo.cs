@@ -1,0 +1,63 @@
+using System;
+
+namespace VaultLib
+{
+   /// <summary>
+   /// State of the find-in-files index of one repository.
+   /// </summary>
+   public class RepositoryIndexInfo
+   {
+      /// <summary>Index states, as the index database stores them.</summary>
+      public enum RepositoryIndexStatus
+      {
+         /// <summary>The repository is not indexed.</summary>
+         NotIndexed = 0,
+         /// <summary>The index is being built.</summary>
+         Indexing = 1,
+         /// <summary>The index is up to date.</summary>
+         Indexed = 2,
+         /// <summary>Indexing failed.</summary>
+         Error = 3,
+         /// <summary>No state recorded (the index service's names).</summary>
+         NotSet = -1,
+         STATUSNOTSET = NotSet,
+         Unknown = NotSet,
+         /// <summary>No change of state (a placeholder where only other values are updated).</summary>
+         Idle = NotSet,
+         /// <summary>Find in files is off for the repository (the index service's name of NotIndexed).</summary>
+         Off = NotIndexed,
+         /// <summary>The index service is building the index (a build found in this state after a restart is started again).</summary>
+         IndexActive = Indexing,
+         IndexCreationInProgress = Indexing,
+         /// <summary>The index is up to date and kept so (the index service's name of Indexed).</summary>
+         On = Indexed,
+         Failure = Error,
+         /// <summary>A build was asked for and waits for the index service.</summary>
+         IndexPendingCreation = 4,
+         /// <summary>Removal of the index was asked for and waits for the index service.</summary>
+         IndexPendingDeletion = 5,
+         /// <summary>Suspending the index was asked for and waits for the index service.</summary>
+         IndexSuspended = 6,
+         /// <summary>The index is suspended: kept, but no longer updated.</summary>
+         DisabledAndSuspended = 7,
+         /// <summary>The index is behind the repository and waits for an update.</summary>
+         IndexStale = 8
+      }
+      /// <summary>The repository's ID.</summary>
+      public int RepID;
+      /// <summary>The index state.</summary>
+      public RepositoryIndexStatus IndexStatus;
+      /// <summary>The error code of the last failure; 0 when none.</summary>
+      public int ErrorStatus;
+      /// <summary>Whether the index database holds data for the repository.</summary>
+      public bool DBDataExists;
+      /// <summary>The last transaction indexed.</summary>
+      public long LastTxID;
+      /// <summary>How far indexing has got, in percent.</summary>
+      public int PercentComplete;
+      /// <summary>Ticks of the last index update.</summary>
+      public long LastUpdateTicks;
+      /// <summary>The last status message of the indexer.</summary>
+      public string LastStatusMessage;
+   }
+}

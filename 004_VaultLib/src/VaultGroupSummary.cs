@@ -1,0 +1,25 @@
+using System;
+
+namespace VaultLib
+{
+   /// <summary>
+   /// A group as listed in the admin tool.
+   /// </summary>
+   public class VaultGroupSummary
+   {
+      /// <summary>The group's ID.</summary>
+      public int GroupID;
+      /// <summary>The group's name.</summary>
+      public string Name;
+      /// <summary>The group's description.</summary>
+      public string Description;
+      /// <summary>The owner's ID.</summary>
+      public int OwnerID;
+      /// <summary>The owner's kind (one letter).</summary>
+      public string OwnerType;
+      /// <summary>The owner's name.</summary>
+      public string OwnerName;
+      /// <summary>The group's access to the repository or project listed.</summary>
+      public VaultAccessInfo AccessInfo;
+   }
+}

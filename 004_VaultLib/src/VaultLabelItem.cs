@@ -1,0 +1,27 @@
+using System;
+
+namespace VaultLib
+{
+   /// <summary>
+   /// A request to label an item.
+   /// </summary>
+   public class VaultLabelItem
+   {
+      /// <summary>The label's name.</summary>
+      public string Label;
+      /// <summary>The item's path.</summary>
+      public string ItemPath;
+      /// <summary>The item version labelled.</summary>
+      public long ObjVerID;
+      /// <summary>The date the label is made at; empty for now.</summary>
+      public VaultDateTime LabelDate;
+      /// <summary>The label's comment.</summary>
+      public string Comment;
+      /// <summary>Whether the items below are labelled too.</summary>
+      public bool Recursive;
+      /// <summary>Whether the label comes from an import.</summary>
+      public bool IsImportLabel;
+      /// <summary>The item's path at import.</summary>
+      public string ImportItemPath;
+   }
+}

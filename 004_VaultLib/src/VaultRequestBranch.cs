@@ -1,0 +1,13 @@
+namespace VaultLib
+{
+   /// <summary>
+   /// A request to branch a folder (travels over SOAP).
+   /// </summary>
+   public class VaultRequestBranch : VaultRequestItem
+   {
+      public VaultRequestBranch()
+      {
+         _mtType = VaultRequestType.Branch;
+      }
+   }
+}

@@ -1,0 +1,16 @@
+namespace VaultLib
+{
+   /// <summary>
+   /// A request to branch a folder by copying it (travels over SOAP).
+   /// </summary>
+   public class VaultRequestCopyBranch : VaultRequestItem
+   {
+      public VaultRequestCopyBranch()
+      {
+         _mtType = VaultRequestType.CopyBranch;
+      }
+
+      /// <summary>Path of the new branch.</summary>
+      public string DestBranchPath;
+   }
+}

@@ -1,0 +1,16 @@
+namespace VaultLib
+{
+   /// <summary>
+   /// A request to snapshot a folder (travels over SOAP).
+   /// </summary>
+   public class VaultRequestSnapshot : VaultRequestItem
+   {
+      public VaultRequestSnapshot()
+      {
+         _mtType = VaultRequestType.Snapshot;
+      }
+
+      /// <summary>Path of the snapshot.</summary>
+      public string SnapshotPath;
+   }
+}

@@ -1,0 +1,168 @@
+namespace VaultClientNetLib.ClientService
+{
+	/// <remarks>The server methods the clients call besides login (VaultService.asmx's [WebMethod]s).</remarks>
+	public partial class VaultService
+	{
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetRepositories", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetRepositories(ref VaultLib.VaultRepositoryInfo[] reps)
+		{
+			object[] results = this.Invoke("GetRepositories", new object[] {reps});
+			reps = ((VaultLib.VaultRepositoryInfo[])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetRepositoryInfo", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetRepositoryInfo(int nRepID, out VaultLib.VaultRepositoryInfo rep)
+		{
+			object[] results = this.Invoke("GetRepositoryInfo", new object[] {nRepID});
+			rep = ((VaultLib.VaultRepositoryInfo)(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetRepositoryStructure", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetRepositoryStructure(int nRepID, long nBaseRevision, long nTargetRevision, VaultLib.VaultDateTime dtLastClientSecurityCheck, ref VaultLib.VaultDateTime dtLatestServerSecurityCheck, ref long nReturnTargetRevision, ref VaultLib.VaultRepositoryDelta rd, bool bUseDBDeltaOnCacheMiss)
+		{
+			object[] results = this.Invoke("GetRepositoryStructure", new object[] {nRepID, nBaseRevision, nTargetRevision, dtLastClientSecurityCheck, dtLatestServerSecurityCheck, nReturnTargetRevision, rd, bUseDBDeltaOnCacheMiss});
+			dtLatestServerSecurityCheck = ((VaultLib.VaultDateTime)(results[1]));
+			nReturnTargetRevision = ((long)(results[2]));
+			rd = ((VaultLib.VaultRepositoryDelta)(results[3]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetFolderStructure", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetFolderStructure(int nRepID, string strItemPath, long nObjID, long nObjVersion, bool bWithCurrentName, ref VaultLib.VaultFolderDelta vfTreeBranchDelta)
+		{
+			object[] results = this.Invoke("GetFolderStructure", new object[] {nRepID, strItemPath, nObjID, nObjVersion, bWithCurrentName, vfTreeBranchDelta});
+			vfTreeBranchDelta = ((VaultLib.VaultFolderDelta)(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/ListCloakedObjects", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int ListCloakedObjects(int nRepID, ref string[][] CloakedObjectsArray)
+		{
+			object[] results = this.Invoke("ListCloakedObjects", new object[] {nRepID, CloakedObjectsArray});
+			CloakedObjectsArray = ((string[][])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetCheckOutListChanges", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetCheckOutListChanges(int nRepID, ref long nCheckoutListRevision, ref VaultLib.VaultDateTime dtLastLockDate, out bool bRefreshList, out VaultLib.VaultCheckOutItem[] coList, out VaultLib.VaultCheckOutRelease[] coRelList)
+		{
+			object[] results = this.Invoke("GetCheckOutListChanges", new object[] {nRepID, nCheckoutListRevision, dtLastLockDate});
+			nCheckoutListRevision = ((long)(results[1]));
+			dtLastLockDate = ((VaultLib.VaultDateTime)(results[2]));
+			bRefreshList = ((bool)(results[3]));
+			coList = ((VaultLib.VaultCheckOutItem[])(results[4]));
+			coRelList = ((VaultLib.VaultCheckOutRelease[])(results[5]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetUserOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetUserOptions(int nCategoryID, ref string[] names, ref string[] values)
+		{
+			object[] results = this.Invoke("GetUserOptions", new object[] {nCategoryID, names, values});
+			names = ((string[])(results[1]));
+			values = ((string[])(results[2]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/SetUserOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int SetUserOptions(int nCategoryID, string[] names, string[] values)
+		{
+			object[] results = this.Invoke("SetUserOptions", new object[] {nCategoryID, names, values});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/EndDownloadFiles", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int EndDownloadFiles(string strDownloadID)
+		{
+			object[] results = this.Invoke("EndDownloadFiles", new object[] {strDownloadID});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/ChangePassword", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int ChangePassword(string strOldPass, string strNewPass)
+		{
+			object[] results = this.Invoke("ChangePassword", new object[] {strOldPass, strNewPass});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/CloakObject", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int CloakObject(int nRepID, string ItemPath)
+		{
+			object[] results = this.Invoke("CloakObject", new object[] {nRepID, ItemPath});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/UnCloakObject", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int UnCloakObject(int nRepID, string ItemPath)
+		{
+			object[] results = this.Invoke("UnCloakObject", new object[] {nRepID, ItemPath});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetUserEmailOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetUserEmailOptions(ref string emailAddress, ref bool includeDiffs)
+		{
+			object[] results = this.Invoke("GetUserEmailOptions", new object[] {emailAddress, includeDiffs});
+			emailAddress = ((string)(results[1]));
+			includeDiffs = ((bool)(results[2]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/SetUserEmailOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int SetUserEmailOptions(string emailAddress, bool includeDiffs)
+		{
+			object[] results = this.Invoke("SetUserEmailOptions", new object[] {emailAddress, includeDiffs});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/CheckOutFiles", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int CheckOutFiles(int nRepID, ref VaultLib.VaultRequestCheckOut[] vrcoCheckouts)
+		{
+			object[] results = this.Invoke("CheckOutFiles", new object[] {nRepID, vrcoCheckouts});
+			vrcoCheckouts = ((VaultLib.VaultRequestCheckOut[])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/UndoCheckOut", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int UndoCheckOut(int nRepID, ref VaultLib.VaultRequestUndoCheckOut[] requests)
+		{
+			object[] results = this.Invoke("UndoCheckOut", new object[] {nRepID, requests});
+			requests = ((VaultLib.VaultRequestUndoCheckOut[])(results[1]));
+			return ((int)(results[0]));
+		}
+	}
+}

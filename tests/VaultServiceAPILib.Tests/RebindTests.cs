@@ -1,0 +1,162 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Xml;
+using VaultServiceAPILib;
+using Xunit;
+
+// util's settings are static: these tests share one class so they never run at the same time.
+public class RebindTests : IDisposable
+{
+    const string MsBuildNs = "http://schemas.microsoft.com/developer/msbuild/2003";
+    readonly string _dir = Path.Combine(Path.GetTempPath(), "rebind-" + Guid.NewGuid().ToString("N"));
+    readonly ArrayList _errors = new ArrayList();
+
+    public RebindTests()
+    {
+        Directory.CreateDirectory(_dir);
+        util.Errors = _errors;
+        util.OutputFileSuffix = "";
+    }
+
+    public void Dispose()
+    {
+        util.OutputFileSuffix = "";
+        Directory.Delete(_dir, true);
+    }
+
+    string Write(string name, string text)
+    {
+        string path = Path.Combine(_dir, name);
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    static string CsProj(string sccFields) =>
+        "<Project xmlns=\"" + MsBuildNs + "\"><PropertyGroup><AssemblyName>A</AssemblyName>" + sccFields +
+        "</PropertyGroup><PropertyGroup><OutputType>Library</OutputType></PropertyGroup></Project>";
+
+    static string Field(XmlDocument doc, string name)
+    {
+        XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+        ns.AddNamespace("x", MsBuildNs);
+        XmlNode n = doc.SelectSingleNode("/x:Project/x:PropertyGroup/x:" + name, ns);
+        return n == null ? null : n.InnerText;
+    }
+
+    [Fact]
+    public void CsprojGetsTheRepositoryBindingInItsFirstPropertyGroup()
+    {
+        string path = Write("a.csproj", CsProj("<SccProjectName>SAK</SccProjectName><SccLocalPath>SAK</SccLocalPath>"));
+        prj p = new prj(path, false);
+        Assert.True(p.Valid);
+        Assert.True(p.Rewrite("A", "http://srv/VaultService", 3, "abc", false));
+
+        XmlDocument doc = new XmlDocument();
+        doc.Load(path);
+        Assert.Equal("3~abc", Field(doc, "SccLocalPath"));
+        Assert.Equal("http://srv/VaultService", Field(doc, "SccAuxPath"));
+        Assert.Equal(util.ProviderName(), Field(doc, "SccProvider"));
+        Assert.Equal("A", Field(doc, "SccProjectName"));
+        // The added fields carry the MSBuild namespace (no empty xmlns) and go to the first group.
+        Assert.DoesNotContain("xmlns=\"\"", File.ReadAllText(path));
+        Assert.Equal(5, doc.DocumentElement.FirstChild.ChildNodes.Count);
+    }
+
+    [Fact]
+    public void RemovingBindingsDropsAllFourFieldsButFailsUnwrittenWhenOneIsMissing()
+    {
+        string all = "<SccProjectName>A</SccProjectName><SccLocalPath>1~g</SccLocalPath><SccAuxPath>u</SccAuxPath><SccProvider>p</SccProvider>";
+        string path = Write("full.csproj", CsProj(all));
+        Assert.True(new prj(path, false).Rewrite("A", "http://srv", 3, "abc", true));
+        XmlDocument doc = new XmlDocument();
+        doc.Load(path);
+        Assert.Null(Field(doc, "SccProjectName"));
+        Assert.Null(Field(doc, "SccProvider"));
+
+        string partial = CsProj("<SccProjectName>A</SccProjectName><SccLocalPath>1~g</SccLocalPath>");
+        string path2 = Write("partial.csproj", partial);
+        Assert.False(new prj(path2, false).Rewrite("A", "http://srv", 3, "abc", true));
+        Assert.Equal(partial, File.ReadAllText(path2));
+        Assert.Contains(_errors.ToArray(), e => ((string)e).Contains("SccAuxPath"));
+    }
+
+    [Fact]
+    public void VcprojBindingsAreRootAttributesAndRemovalToleratesMissingOnes()
+    {
+        string path = Write("c.vcproj", "<?xml version=\"1.0\"?><VisualStudioProject Name=\"C\" SccProjectName=\"SAK\"><Files/></VisualStudioProject>");
+        Assert.True(new prj(path, false).Rewrite("C", "http://srv", 7, "g7", false));
+        XmlElement root = LoadRoot(path);
+        Assert.Equal("C", root.GetAttribute("SccProjectName"));
+        Assert.Equal("7~g7", root.GetAttribute("SccLocalPath"));
+        Assert.Equal("http://srv", root.GetAttribute("SccAuxPath"));
+
+        string path2 = Write("d.vcproj", "<VisualStudioProject Name=\"D\" SccProjectName=\"D\"><Files/></VisualStudioProject>");
+        Assert.True(new prj(path2, false).Rewrite("D", "http://srv", 7, "g7", true));
+        Assert.False(LoadRoot(path2).HasAttribute("SccProjectName"));
+    }
+
+    static XmlElement LoadRoot(string path)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.Load(path);
+        return doc.DocumentElement;
+    }
+
+    [Fact]
+    public void TestSuffixLeavesTheInputAndKeepsAnEarlierOutput()
+    {
+        string text = CsProj("<SccProjectName>SAK</SccProjectName>");
+        string path = Write("t.csproj", text);
+        util.OutputFileSuffix = ".test";
+        Assert.True(new prj(path, false).Rewrite("T", "http://srv", 1, "g", false));
+        Assert.Equal(text, File.ReadAllText(path));
+        string output = File.ReadAllText(path + ".test");
+        Assert.Contains("1~g", output);
+
+        Assert.True(new prj(path, false).Rewrite("T", "http://other", 2, "h", false));
+        Assert.Equal(output, File.ReadAllText(path + ".test"));
+    }
+
+    [Fact]
+    public void UnsupportedProjectTypeIsInvalid()
+    {
+        string path = Write("x.fsproj", "<Project/>");
+        Assert.False(new prj(path, false).Valid);
+        Assert.True(new prj(Path.Combine(_dir, "http://localhost/site/"), true).Valid);
+    }
+
+    [Fact]
+    public void DbpProjectReplacesSccLinesBeforeTheFirstFolder()
+    {
+        string path = Write("db.dbp", "# Microsoft Developer Studio Project File\r\nBegin DataProject = \"Db\"\r\n\tSccProjectName = \"old\"\r\n\tMSDTVersion = \"80\"\r\n\tBegin Folder = \"Scripts\"\r\n\tEnd\r\nEnd\r\n");
+        Assert.True(new prj(path, false).Valid);
+        new prj(path, false).Rewrite("Db", "http://srv", 5, "g5", false);
+        string[] lines = File.ReadAllLines(path);
+        Assert.DoesNotContain("\tSccProjectName = \"old\"", lines);
+        int folder = Array.IndexOf(lines, "\tBegin Folder = \"Scripts\"");
+        Assert.Equal("\tSccLocalPath = \"5~g5\"", lines[folder - 3]);
+        Assert.Equal("\tSccProvider = \"" + util.ProviderName() + "\"", lines[folder - 1]);
+    }
+
+    [Fact]
+    public void SccFileGivesServicePathAndRepositoryIdFromAuxPath()
+    {
+        string path = Write("a.vssscc", "\"\"\r\n{\r\n[$/Proj]\r\nSCC_Aux_Path = \"http://srv/VaultService|svc|rep:12\"\r\n; comment\r\n[$/Bad]\r\nSCC_Aux_Path = srv|svc|rep:x\r\n");
+        mssccprj scc = new mssccprj(path);
+        Assert.False(scc.Valid);     // the '"' and '{' lines are neither sections nor pairs
+
+        path = Write("b.vssscc", "[$/Proj]\r\nSCC_Aux_Path = http://srv|svc|rep:12\r\n; comment\r\n[$/Bad]\r\nSCC_Aux_Path = srv|svc|rep:x\r\n");
+        scc = new mssccprj(path);
+        Assert.True(scc.Valid);
+        int id;
+        Assert.True(scc.getRepositoryId("$/Proj", out id));
+        Assert.Equal(12, id);
+        string svc;
+        Assert.True(scc.getServicePath("$/Proj", out svc));
+        Assert.Equal("http://srv", svc);
+        Assert.False(scc.getRepositoryId("$/Bad", out id));
+        Assert.Equal(-1, id);
+        Assert.False(scc.getRepositoryId("$/None", out id));
+    }
+}
