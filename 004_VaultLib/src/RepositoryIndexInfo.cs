@@ -41,7 +41,15 @@ namespace VaultLib
          /// <summary>The index is suspended: kept, but no longer updated.</summary>
          DisabledAndSuspended = 7,
          /// <summary>The index is behind the repository and waits for an update.</summary>
-         IndexStale = 8
+         IndexStale = 8,
+         /// <summary>No status was read (the repository has no index record).</summary>
+         Null = NotSet,
+         /// <summary>The index is built and answers queries.</summary>
+         ReadyForQueries = Indexed,
+         /// <summary>Indexing failed.</summary>
+         IndexError = Error,
+         /// <summary>Nothing is indexed because the repository holds no files.</summary>
+         NotIndexedEmpty = 9
       }
       /// <summary>The repository's ID.</summary>
       public int RepID;
@@ -59,5 +67,7 @@ namespace VaultLib
       public long LastUpdateTicks;
       /// <summary>The last status message of the indexer.</summary>
       public string LastStatusMessage;
+      /// <summary>The repository's name (filled in by the server for display).</summary>
+      public string Repository;
    }
 }

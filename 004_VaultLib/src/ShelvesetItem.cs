@@ -35,5 +35,15 @@ namespace VaultLib
       public int IDEClientRowNum;
       /// <summary>The item's serialized change.</summary>
       public byte[] SerializedContents;
+      /// <summary>Token of the upload holding the item's content.</summary>
+      public string FileToken;
+      /// <summary>The content has been uploaded.</summary>
+      public bool FileUploaded;
+      /// <summary>Server file holding the uploaded content.</summary>
+      public string UploadedFilename;
+      /// <summary>Length of the full file.</summary>
+      public long FileLength;
+      /// <summary>CRC-32 of the full file.</summary>
+      public uint FileCRC;
    }
 }

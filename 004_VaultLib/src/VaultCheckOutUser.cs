@@ -48,5 +48,9 @@ namespace VaultLib
       public string MiscInfo { get; set; }
       /// <summary>Who made the check-out entry.</summary>
       public string CreateUser { get; set; }
+      /// <summary>Repository path of the checked-out file.</summary>
+      public string RepPath { get; set; }
+      /// <summary>Object id of the file's folder.</summary>
+      public long FolderID { get; set; }
    }
 }

@@ -23,5 +23,19 @@ namespace VaultLib
       public bool IsImportLabel;
       /// <summary>The item's path at import.</summary>
       public string ImportItemPath;
+      /// <summary>Result of applying the label (0: success).</summary>
+      public int LabelResult;
+
+      /// <summary>The item path as the server looks it up (lower case).</summary>
+      public string SearchItemPath
+      {
+         get { return (ItemPath == null) ? null : ItemPath.ToLowerInvariant(); }
+      }
+
+      /// <summary>Records the result of applying the label.</summary>
+      public void SetLabelResult(int nResult)
+      {
+         LabelResult = nResult;
+      }
    }
 }

@@ -41,5 +41,7 @@ namespace VaultLib
       public VaultDateTime ModDate { get; set; }
       /// <summary>The version's property bits.</summary>
       public uint Properties { get; set; }
+      /// <summary>Extended properties of the version, as {name, value} pairs (when asked for).</summary>
+      public string[][] ExtendedProps { get; set; }
    }
 }

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach the service's internal classes (manager, workers, data store contract).
+[assembly: InternalsVisibleTo("VaultShadowFolder.Tests")]
