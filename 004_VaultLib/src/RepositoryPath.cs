@@ -138,5 +138,42 @@ namespace VaultLib
          }
          return sb.ToString();
       }
+
+      /// <summary>
+      /// True when strPath is strAncestor or lies below it ("$/a" is an ancestor of "$/a" and
+      /// "$/a/b", not of "$/ab"). The comparison is exact: callers lowercase both for a
+      /// case-insensitive test.
+      /// </summary>
+      public static bool IsAncestorOf(string strAncestor, string strPath)
+      {
+         if (strAncestor == null || strPath == null)
+         {
+            return false;
+         }
+         string strA = NormalizeFolder(strAncestor);
+         string strP = NormalizeFolder(strPath);
+         if (strP == strA)
+         {
+            return true;
+         }
+         return strP.StartsWith(strA + Separator, StringComparison.Ordinal);
+      }
+
+      /// <summary>
+      /// The deepest folder both paths lie in or are: "$/a/b/c" and "$/a/d" give "$/a"; paths
+      /// with nothing in common give "". Names compare without regard to case; the result keeps
+      /// the case of strPath1.
+      /// </summary>
+      public static string GetCommonRoot(string strPath1, string strPath2)
+      {
+         string[] ar1 = NormalizeFolder(strPath1).Split(Separator);
+         string[] ar2 = NormalizeFolder(strPath2).Split(Separator);
+         int n = 0;
+         while (n < ar1.Length && n < ar2.Length && string.Compare(ar1[n], ar2[n], StringComparison.OrdinalIgnoreCase) == 0)
+         {
+            n++;
+         }
+         return string.Join(Separator.ToString(), ar1, 0, n);
+      }
    }
 }

@@ -268,5 +268,21 @@ namespace VaultLib
       public VaultDateTime(DateTime dt, int nKind) : this(dt, (DateTimeKind)nKind)
       {
       }
+
+      /// <summary>
+      /// The current universal time.
+      /// </summary>
+      public static VaultDateTime UtcNow
+      {
+         get { return new VaultDateTime(DateTime.UtcNow, UtcKind); }
+      }
+
+      /// <summary>
+      /// A copy of this date (dates are changeable, so a holder that keeps one takes a copy).
+      /// </summary>
+      public VaultDateTime Clone()
+      {
+         return new VaultDateTime(_dt, _dt.Kind);
+      }
    }
 }

@@ -50,5 +50,47 @@ namespace VaultLib
          }
          return sb.ToString();
       }
+
+      /// <summary>
+      /// The password a client sent encrypted with a one-time key: strRMKey is the base64 of a
+      /// 32-byte AES key followed by a 16-byte IV, strEncrypted the base64 of the password's UTF-16
+      /// bytes encrypted with them (CBC, PKCS7 padding). Null when the key or data are unusable.
+      /// </summary>
+      public static string DecryptPassword(string strEncrypted, string strRMKey)
+      {
+         try
+         {
+            byte[] arKey = System.Convert.FromBase64String(strRMKey);
+            byte[] arData = System.Convert.FromBase64String(strEncrypted);
+            if (arKey.Length != 48)
+            {
+               return null;
+            }
+            using (System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create())
+            {
+               byte[] arAesKey = new byte[32];
+               byte[] arIV = new byte[16];
+               System.Array.Copy(arKey, 0, arAesKey, 0, 32);
+               System.Array.Copy(arKey, 32, arIV, 0, 16);
+               aes.Key = arAesKey;
+               aes.IV = arIV;
+               aes.Mode = System.Security.Cryptography.CipherMode.CBC;
+               aes.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
+               using (System.Security.Cryptography.ICryptoTransform dec = aes.CreateDecryptor())
+               {
+                  byte[] arPlain = dec.TransformFinalBlock(arData, 0, arData.Length);
+                  return System.Text.Encoding.Unicode.GetString(arPlain);
+               }
+            }
+         }
+         catch (System.FormatException)
+         {
+            return null;
+         }
+         catch (System.Security.Cryptography.CryptographicException)
+         {
+            return null;
+         }
+      }
    }
 }

@@ -13,7 +13,15 @@ namespace VsipLib
 	public enum ConnectionType
 	{
 		IssueTracking = 1,
-		SourceCodeControl = 2
+		SourceCodeControl = 2,
+		// Names the callers use for the same two connections: source control
+		// (013 SourceControl, 025 Server/Repository), issue tracking (022 Itemtracker),
+		// and both at once (022 Both).
+		SourceControl = SourceCodeControl,
+		Server = SourceCodeControl,
+		Repository = SourceCodeControl,
+		Itemtracker = IssueTracking,
+		Both = IssueTracking | SourceCodeControl
 	}
 
 	public delegate void IssueTrackingInitHandler();

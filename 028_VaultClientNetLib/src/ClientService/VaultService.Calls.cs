@@ -164,5 +164,28 @@ namespace VaultClientNetLib.ClientService
 			requests = ((VaultLib.VaultRequestUndoCheckOut[])(results[1]));
 			return ((int)(results[0]));
 		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/BeginTx", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int BeginTx(int nRepID, string strComment, ref VaultLib.VaultRequestItem[] requests, out string strTxID)
+		{
+			object[] results = this.Invoke("BeginTx", new object[] {nRepID, strComment, requests});
+			requests = ((VaultLib.VaultRequestItem[])(results[1]));
+			strTxID = ((string)(results[2]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/EndTx", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int EndTx(string strTxID, int nTxAction, out VaultLib.VaultDateTime dtTxBegin, out long nNewRevision, out VaultLib.VaultResponseItem[] responses)
+		{
+			object[] results = this.Invoke("EndTx", new object[] {strTxID, nTxAction});
+			dtTxBegin = ((VaultLib.VaultDateTime)(results[1]));
+			nNewRevision = ((long)(results[2]));
+			responses = ((VaultLib.VaultResponseItem[])(results[3]));
+			return ((int)(results[0]));
+		}
 	}
 }

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using VaultClientOperationsLib;
+using VaultIndexService;
+using VaultLib;
+using Xunit;
+
+public class WorkQueueTests
+{
+	/// <summary>
+	/// Records the status changes the manager writes; every other call succeeds with no data.
+	/// </summary>
+	private class RecordingStore : IVaultIndexDataStore
+	{
+		public List<string> Calls = new List<string>();
+		public int GetRepositoryIndexSettings(int nRepID, out RepositoryIndexInfo rii) { rii = new RepositoryIndexInfo(); rii.RepID = nRepID; return 1; }
+		public int UpdateRepositoryIndexStatusMessage(int nRepID, string strStatusMsg, out string strOldStatusMsg) { strOldStatusMsg = null; return 0; }
+		public int CreateRepositoryIndexDataStorage(int nRepID, bool bPurgeExistingData) { return 0; }
+		public int RepositoryIndexPostBuildAction(int nRepID) { return 0; }
+		public int UpdateRepositoryIndexStatus(int nRepID, RepositoryIndexInfo.RepositoryIndexStatus risStatus, bool bPurgeExistingData, string strStatusMsg, long nLastTxID)
+		{
+			Calls.Add(string.Format("status {0} {1}", nRepID, risStatus));
+			return 0;
+		}
+		public int DeleteRepositoryIndexDataStorage(int nRepID) { return 0; }
+		public int UpdateRepositoryLastTxID(int nRepID, long nLastTxID) { return 0; }
+		public int ListFilesIndexStatus(int nRepID, IList<VaultClientFile> listFiles, out Dictionary<long, int> hashStatuses) { hashStatuses = null; return 0; }
+		public int ListObjVerIDLineHashes(int nRepID, long nObjVerID, out Dictionary<string, byte[]> hashLineHashes) { hashLineHashes = null; return 0; }
+		public int AddActivityLogItem(object oTxContext, int nRepID, int nLogType, long nObjID, string strItemPath, string strDescription, DateTime dtLogItem) { return 0; }
+		public int UpdateIndexStatus(object oTxContext, int nRepID, long nTxID, List<VaultClientFileIndexStatus> list) { return 0; }
+		public int AddUpdateIndexData(object oTxContext, int nRepID, long nTxID, ParsedFileBucket pfBucket, bool bProcessUnusedLineHashes) { return 0; }
+		public int DelIndexDataByObjVerIDs(object oTxContext, int nRepID, List<long> listObjVerIDs) { return 0; }
+		public int DeleteUnusedLineHashData(object oTxContext, int nRepID, ParsedFileBucket pfBucket) { return 0; }
+	}
+
+	private readonly RecordingStore _store = new RecordingStore();
+	private readonly VaultIndexManager _vim;
+
+	public WorkQueueTests()
+	{
+		_vim = new VaultIndexManager(_store, System.IO.Path.GetTempPath(), 1024, ".exe; dll");
+	}
+
+	private static RepositoryIndexStateChange Change(int nRepID, RepositoryIndexInfo.RepositoryIndexStatus ris, bool bPurge)
+	{
+		RepositoryIndexStateChange risc = new RepositoryIndexStateChange();
+		risc.RepID = nRepID;
+		risc.IndexStatus = ris;
+		risc.PurgeExistingData = bPurge;
+		return risc;
+	}
+
+	[Fact]
+	public void EndTxEventsOfARepositoryCollapseIntoOneQueuedUpdateToTheNewestTransaction()
+	{
+		_vim.EnqueueEndTxEvent(3, 10);
+		_vim.EnqueueEndTxEvent(3, 12);
+		_vim.EnqueueEndTxEvent(3, 11);
+		_vim.EnqueueEndTxEvent(4, 2);
+
+		List<IndexServiceProcessWorkRequestBase> list = _vim.GetWorkRequests();
+		Assert.Equal(2, list.Count);
+		IndexServiceUpdateIndexData upd = Assert.IsType<IndexServiceUpdateIndexData>(list[0]);
+		Assert.Equal(3, upd.RepID);
+		Assert.Equal(12L, upd.TxID);
+		Assert.Equal(IndexServiceProcessWorkRequestBase.ChangeStateOperation.UPDATE_INDEX, upd.Operation);
+		Assert.Equal(IndexServiceProcessWorkRequestBase.RequestState.QUEUED, upd.State);
+	}
+
+	[Fact]
+	public void BuildRequestIsRecordedAsPendingAndOnlyOneRequestPerRepositoryRunsAtATime()
+	{
+		_vim.EnqueueChgRepoStateItem(Change(5, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, true));
+		_vim.EnqueueEndTxEvent(5, 9);
+		_vim.EnqueueEndTxEvent(6, 1);
+
+		Assert.Contains("status 5 IndexPendingCreation", _store.Calls);
+		IndexServiceChangeState create = Assert.IsType<IndexServiceChangeState>(_vim.GetNextRunnableWorkRequest());
+		Assert.True(create.PurgeData);
+
+		// while the build runs, the repository's update waits and the other repository goes next
+		_vim.ChangeWorkRequestCurrentThread(create, new IndexServiceProcessWorkerThread(), true);
+		Assert.Equal(6, _vim.GetNextRunnableWorkRequest().RepID);
+
+		// the build step ends with more to do: it is run again before the update
+		_vim.ChangeWorkRequestCurrentThread(create, null, true);
+		Assert.Same(create, _vim.GetNextRunnableWorkRequest());
+
+		// a step ending without more work leaves the queue
+		_vim.ChangeWorkRequestCurrentThread(create, null, false);
+		Assert.Equal(IndexServiceProcessWorkRequestBase.RequestState.COMPLETE, create.State);
+		Assert.IsType<IndexServiceUpdateIndexData>(_vim.GetNextRunnableWorkRequest());
+	}
+
+	[Fact]
+	public void RemovalStopsARunningBuildAndDropsQueuedWork()
+	{
+		_vim.EnqueueChgRepoStateItem(Change(5, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, false));
+		IndexServiceProcessWorkRequestBase create = _vim.GetNextRunnableWorkRequest();
+		_vim.ChangeWorkRequestCurrentThread(create, new IndexServiceProcessWorkerThread(), true);
+		_vim.ChangeStateWorkRequest(create, IndexServiceProcessWorkRequestBase.RequestState.PROCESSING);
+		_vim.EnqueueEndTxEvent(5, 20);
+
+		RepositoryIndexStateChange remove = Change(5, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingDeletion, true);
+		_vim.EnqueueChgRepoStateItem(remove);
+
+		Assert.Same(remove, create.DeleteStateChangeRequest);
+		Assert.Single(_vim.GetWorkRequests());
+	}
+
+	[Fact]
+	public void RemovalOfAnIdleRepositoryIsQueuedAndStatesWithoutWorkAreIgnored()
+	{
+		_vim.EnqueueChgRepoStateItem(Change(8, RepositoryIndexInfo.RepositoryIndexStatus.On, false));
+		Assert.Empty(_vim.GetWorkRequests());
+		Assert.Empty(_store.Calls);
+
+		_vim.EnqueueChgRepoStateItem(Change(8, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingDeletion, true));
+		IndexServiceChangeState del = Assert.IsType<IndexServiceChangeState>(Assert.Single(_vim.GetWorkRequests()));
+		Assert.Equal(IndexServiceProcessWorkRequestBase.ChangeStateOperation.DELETE_INDEX, del.Operation);
+		Assert.True(del.PurgeData);
+	}
+
+	[Fact]
+	public void ExcludedExtensionsAreMatchedWithTheirDotAndWithoutCase()
+	{
+		Assert.True(_vim.ExcludedFileExtensions.ContainsKey(".EXE"));
+		Assert.True(_vim.ExcludedFileExtensions.ContainsKey(".dll"));
+		Assert.False(_vim.ExcludedFileExtensions.ContainsKey(".cs"));
+	}
+}
