@@ -4,6 +4,8 @@ set -u
 cd "$(dirname "$0")/.."
 if [ "$(id -u)" = 0 ]; then bash .ci/setup || exit 1; fi
 dotnet build Vault.sln -c Release -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed (build)"; exit 1; }
+# as root: PostgreSQL and the SQL Server stand-in (stubs/SqlServer) with the product's databases, for the database tests
+if [ "$(id -u)" = 0 ]; then bash stubs/SqlServer/start.sh && bash stubs/SqlServer/create-databases.sh || echo "tests/run.sh: the SQL Server stand-in did not start"; fi
 PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 passed=0; failed=0

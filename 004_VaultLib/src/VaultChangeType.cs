@@ -13,9 +13,9 @@ namespace VaultLib
       public const int Added = VaultCommon.DeltaChangeType_Add;
       /// <summary>Delta: the item was deleted.</summary>
       public const int Deleted = VaultCommon.DeltaChangeType_Delete;
-      /// <summary>Delta: the item was modified.</summary>
-      public const int Modified = 3;
-      /// <summary>Delta: the item was renamed.</summary>
+      /// <summary>Delta: the item was modified under the same name (VaultRepUtil.DiffFolderEntries).</summary>
+      public const int Modified = 5;
+      /// <summary>Delta: the item was modified and renamed.</summary>
       public const int Renamed = 4;
    }
 }

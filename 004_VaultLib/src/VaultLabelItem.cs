@@ -23,8 +23,8 @@ namespace VaultLib
       public bool IsImportLabel;
       /// <summary>The item's path at import.</summary>
       public string ImportItemPath;
-      /// <summary>Result of applying the label (0: success).</summary>
-      public int LabelResult;
+      /// <summary>Result of applying the label.</summary>
+      public VaultLabelResult LabelResult;
 
       /// <summary>The item path as the server looks it up (lower case).</summary>
       public string SearchItemPath
@@ -32,10 +32,19 @@ namespace VaultLib
          get { return (ItemPath == null) ? null : ItemPath.ToLowerInvariant(); }
       }
 
-      /// <summary>Records the result of applying the label.</summary>
-      public void SetLabelResult(int nResult)
+      /// <summary>Records the label made (its id).</summary>
+      public void SetLabelResult(long nLabelID)
       {
-         LabelResult = nResult;
+         LabelResult = new VaultLabelResult();
+         LabelResult.LabelID = nLabelID;
+      }
+
+      /// <summary>Records a name clash: the version and name the existing label is on.</summary>
+      public void SetLabelResult(long nOtherObjVerID, string strOtherObjName)
+      {
+         LabelResult = new VaultLabelResult();
+         LabelResult.OtherObjVerID = nOtherObjVerID;
+         LabelResult.OtherObjName = strOtherObjName;
       }
    }
 }

@@ -302,9 +302,8 @@ namespace VaultIndexService
 
             if (op != IndexServiceProcessWorkRequestBase.ChangeStateOperation.UPDATE_INDEX)
             {
-                string strOldMsg;
-                UpdateRepositoryIndexStatus(risc.RepID, risc.IndexStatus, risc.PurgeExistingData, "Waiting to be processed...", -1L);
-                UpdateRepositoryIndexStatusMessage(risc.RepID, "Waiting to be processed...", out strOldMsg);
+                // Only the state is recorded here; purging is left to the worker that carries the request out.
+                UpdateRepositoryIndexStatus(risc.RepID, risc.IndexStatus, false, "Waiting to be processed...", -1L);
             }
 
             lock (_lockWorkRequests)

@@ -13,7 +13,10 @@ namespace VaultNotifyService
         private string _strBodyHtml;
         private VaultDateTime _dtItemCreated;
 
-        public DigestItem(string strLogin, string strSubject, string strBody, string strBodyHtml, VaultDateTime dtCreated)
+        /// <summary>
+        /// A kept message, its parts in the order the data store passes them from its row (spgetdigestdetails columns 1, 0, 2, 3, 4: body, subject, HTML body, login, date kept).
+        /// </summary>
+        public DigestItem(string strBody, string strSubject, string strBodyHtml, string strLogin, VaultDateTime dtCreated)
         {
             _strUserLogin = strLogin;
             _strSubject = strSubject;

@@ -9,7 +9,7 @@ namespace VaultNotifyService
     /// A worker of the notification manager's pool. The manager marks it BUSY and queues one of its
     /// methods on the thread pool; when the work is done the worker returns itself to the pool.
     /// </summary>
-    internal class NotifyServiceProcessWorkerThread
+    public class NotifyServiceProcessWorkerThread
     {
         /// <summary>
         /// Whether the worker is free for the next request.

@@ -1,6 +1,6 @@
 namespace VaultNotifyService
 {
-    partial class VaultNotifyManager
+    public partial class VaultNotifyManager
     {
         /// <summary>
         /// A manager over the given data store that reads no settings and starts no threads: the

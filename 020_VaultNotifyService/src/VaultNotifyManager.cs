@@ -18,7 +18,7 @@ namespace VaultNotifyService
     /// <summary>
     /// Class that handles the activities of the DorlaRen Notification Service/Manager
     /// </summary>
-    partial class VaultNotifyManager : VaultPluginManagerBase
+    public partial class VaultNotifyManager : VaultPluginManagerBase
     {
         #region "Member Data"
         private static VaultNotifyManager _instance = null;

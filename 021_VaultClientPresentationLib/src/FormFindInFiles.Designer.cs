@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using VaultClientUILib;
 using VaultClientOperationsLib;
 using VaultLib;
+using static VaultClientPresentationLib.RepositoryExplorer;
 
 namespace VaultClientPresentationLib
 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Collections;
 using System.IO;
+using static VaultClientPresentationLib.RepositoryExplorer;
 using VaultLib;
 using VaultClientOperationsLib;
 using VaultClientNetLib;

@@ -7,13 +7,11 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
 using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
-using Vts;
 using MantisLib;
 using VaultClientPresentationLib;
 using VaultClientOperationsLib;
 using System.Runtime.InteropServices;
 using VaultClientNetLib;
-using DragnetLib;
 
 
 
@@ -252,7 +250,7 @@ namespace ValroNia.DragnetVsipClient
 					return Microsoft.VisualStudio.VSConstants.S_OK;
 				}
 
-				return (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_NOTSUPPORTED;
+				return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 			}
 
 			if(pguidCmdGroup.Equals(GuidList.guidDragnetVsipClientCmdSet))
@@ -317,13 +315,13 @@ namespace ValroNia.DragnetVsipClient
 				}
 			}
 
-			return (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_NOTSUPPORTED;
+			return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 		}
 
 
 		public int QueryStatusCommand(uint itemid, ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
 		{
-			int ret = (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			int ret = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 
 			if(pguidCmdGroup.Equals(GuidList.guidDragnetVsipClientCmdSet))
 			{
@@ -800,7 +798,7 @@ namespace ValroNia.DragnetVsipClient
 			{
 				Trace.WriteLine(string.Format("Ole Exec cmd id is {0}", nCmdID));
 			}
-			return (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_NOTSUPPORTED;
+			return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 		}
 
 
@@ -810,7 +808,7 @@ namespace ValroNia.DragnetVsipClient
 		/// </summary>
 		public int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
 		{
-			int ret = (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			int ret = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 
 			if(pguidCmdGroup.Equals(GuidList.guidDragnetVsipClientCmdSet))
 			{

@@ -11,14 +11,7 @@ using System.Windows.Forms;
 using System.ComponentModel.Design;
 
 using VaultClientPresentationLib;
-using DorlaRen.VsipProxyLib;
-using DorlaRen.VsipProxyLib.PIA;
-using DorlaRen.FortressCore.DragnetLib;
-using VaultClientQueryLib;
-using FortressCore.DragnetLib;
-using DorlaRen.FortressCore;
 using MantisLib;
-using DorlaRen.FortressCore.VaultClientNetLib.ObjectManager;
 
 using IServiceProvider = System.IServiceProvider;
 
@@ -669,7 +662,7 @@ namespace ValroNia.DragnetVsipClient
             // editor.
             node.MkDocument = null;
             node.EditorCaption = " - Query";
-            QueryEditorPane pane = new QueryEditorPane(sp, DragnetVsipClient.Package, node, FormMode.NEW, null);
+            QueryEditorPane pane = new QueryEditorPane(sp, DragnetVsipClient.Package, node, FormMode.Add, null);
             // _ddm is replaced with a manager for the target node. The previous manager is
             // dropped, so later Remove calls close only the most recent window.
             _ddm = new DragnetDocumentManager(node);
@@ -685,7 +678,7 @@ namespace ValroNia.DragnetVsipClient
 
             this.MkDocument = null;
             this.EditorCaption = " - " + sq.Name;
-            QueryEditorPane pane = new QueryEditorPane(sp, DragnetVsipClient.Package, this, FormMode.EDIT, sq);
+            QueryEditorPane pane = new QueryEditorPane(sp, DragnetVsipClient.Package, this, FormMode.Edit, sq);
             _ddm = new DragnetDocumentManager(this);
             uint flags = 0x500200;
             _ddm.Open(pane, out windowFrame, WindowFrameShowAction.Show, flags, "Edit");
@@ -708,7 +701,7 @@ namespace ValroNia.DragnetVsipClient
             node.Visible = false;
             node.EditorCaption = " - New Item";
             this.AddChild(node);
-            AddItemEditorPane pane = new AddItemEditorPane(sp, DragnetVsipClient.Package, node, FormMode.NEW, null);
+            AddItemEditorPane pane = new AddItemEditorPane(sp, DragnetVsipClient.Package, node, FormMode.Add, null);
             _ddm = new DragnetDocumentManager(node);
             _ddm.Open(pane, out windowFrame, WindowFrameShowAction.Show, String.Empty);
         }
@@ -925,7 +918,7 @@ namespace ValroNia.DragnetVsipClient
                 if (node.ProjectName == null || node.ProjectName == String.Empty)
                     node.ProjectName = fullDetails.Project;
                 uint flags = 0x500208;
-                AddItemEditorPane pane = new AddItemEditorPane(sp, DragnetVsipClient.Package, node, FormMode.EDIT, fullDetails);
+                AddItemEditorPane pane = new AddItemEditorPane(sp, DragnetVsipClient.Package, node, FormMode.Edit, fullDetails);
                 _ddm.Open(pane, out windowFrame, WindowFrameShowAction.Show, flags, fullDetails.ID.ToString());
             }
             else

@@ -2,9 +2,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Microsoft.VisualStudio.Shell.Interop;
 using IVsProject = Microsoft.VisualStudio.Shell.Interop.IVsProject;
-using HierarchyNode = Microsoft.VisualStudio.Package.HierarchyNode;
 using Microsoft.VisualStudio;
-using RepositoryLib;
 
 namespace ValroNia.DragnetVsipClient
 {

@@ -6,7 +6,6 @@ using VaultClientPresentationLib;
 using VsipLib;
 using FortressServiceInterfaces;
 using MantisLib;
-using RepositoryLib;
 
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;

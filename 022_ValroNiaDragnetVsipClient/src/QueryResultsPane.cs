@@ -197,13 +197,13 @@ namespace ValroNia.DragnetVsipClient
 				}
 			}
 
-			return (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 		}
 
 
 		int Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget.QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
 		{
-			int ret = (int)Microsoft.VisualStudio.VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			int ret = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 
 			if(pguidCmdGroup.Equals(GuidList.guidDragnetVsipClientCmdSet))
 			{

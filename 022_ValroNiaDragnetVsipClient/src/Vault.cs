@@ -7,7 +7,6 @@ using VaultClientOperationsLib;
 using VaultLib;
 using VaultClientPresentationLib;
 using VsipLib;
-using RepositoryLib;
 
 namespace ValroNia.DragnetVsipClient
 {

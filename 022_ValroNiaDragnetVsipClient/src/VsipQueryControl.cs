@@ -7,7 +7,6 @@ using VaultLib;
 using VsipLib;
 using FortressServiceInterfaces;
 using MantisLib;
-using RepositoryLib;
 
 
 namespace ValroNia.DragnetVsipClient

@@ -7,9 +7,6 @@ using VaultClientNetLib;
 using System.ComponentModel;
 using System.Drawing;
 
-using Vts;
-using DragnetLib;
-using FortressInterfaces;
 
 namespace ValroNia.DragnetVsipClient
 {

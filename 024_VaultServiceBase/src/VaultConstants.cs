@@ -79,7 +79,13 @@ namespace VaultServiceBase
 		Update			= 2,
 		IntentShared		= 3,
 		IntentExclusive	= 4,
-		Exclusive		= 5
+		Exclusive		= 5,
+		/// <summary>A transaction reads the check-out list while it commits; commits may share it.</summary>
+		SourceControlRequest	= Shared,
+		/// <summary>A check-out that is not from a shelveset announces it will change the list.</summary>
+		PreexclusiveNotShelved	= IntentExclusive,
+		/// <summary>The check-out list itself is changed (locks released).</summary>
+		LockListCheckout	= Exclusive
 	}
 	#endregion Active Locking Constants
 
@@ -108,7 +114,11 @@ namespace VaultServiceBase
 		/// <summary>
 		/// The format a label has when nothing says otherwise.
 		/// </summary>
-		VAULT_LBLFMT_DEF		= NamedPathHashLabel
+		VAULT_LBLFMT_DEF		= NamedPathHashLabel,
+		/// <summary>
+		/// Labels keyed by the MD5 hash of their path, the default format.
+		/// </summary>
+		Md5Based			= VAULT_LBLFMT_DEF
 	}
 	#endregion WorkingDirectry
 }

@@ -2,7 +2,6 @@ using System;
 
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
-using DorlaRen.Interop;
 
 namespace ValroNia.VaultVsipClient
 {

@@ -3,9 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
-using ValroNia.Vault.OperationsLib;
-using ValroNia.VaultLib;
-using ValroNia.VaultClientOperationsLib;
 
 namespace ValroNia.VaultVsipClient
 {

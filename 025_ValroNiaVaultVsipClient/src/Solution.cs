@@ -341,7 +341,7 @@ namespace ValroNia.VaultVsipClient
             get
             {
                 bool ret;
-                _property.Get(__VSPROPID2.VSPROPID_IsHiddenProject, out ret);
+                _property.Get(__VSPROPID2.VSPROPID_IsSolutionNodeHidden, out ret);
                 return ret;
             }
         }

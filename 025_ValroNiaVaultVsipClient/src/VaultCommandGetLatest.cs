@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 
-using DragnetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
 using VaultLib;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
 using VaultLib;
-using DragnetLib;
 using VaultClientNetLib;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;

@@ -9,15 +9,12 @@ using System.Windows.Forms;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Shell;
-using ValroNia.VaultVsipClientFilers;
 
 using VaultClientPresentationLib;
-using VaultClientPresentationLib.ChangeSetViewMetaData;
 using VaultClientOperationsLib;
 using VaultLib;
 using VaultPresentationLib;
 
-using Context=Microsoft.VisualStudio.Shell.Interop.Context;
 using Logger=VaultLib.Logger;
 
 

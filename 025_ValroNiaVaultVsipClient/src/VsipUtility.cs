@@ -12,7 +12,6 @@ namespace ValroNia.VaultVsipClient
     using System.Threading;
     using System.Diagnostics.CodeAnalysis;
 
-    using ValroNia.VaultClientOperationsWrapper;
 
     internal class VsipUtility
     {

@@ -9,22 +9,17 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
-using DorlaRen.FortressServices;
 using ValroNia.VaultVsipClient;
 using VaultClientNetLib;
-using VaultClientNetLib.VaultTask;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
-using VaultClientPresentationLib.FileList;
 using VaultLib;
-using DragnetLib;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using MessageBox = System.Windows.Forms.MessageBox;
-using Process = DragnetLib.Process;
 using MenuItem = System.Windows.Forms.MenuItem;
 
 namespace ValroNia.VaultVsipClient

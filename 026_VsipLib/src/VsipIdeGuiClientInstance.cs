@@ -3,7 +3,7 @@ using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
 using System.Windows.Forms;
-using VaultLib.SimpleLogger;
+using static VaultLib.SimpleLogger;
 
 namespace VsipLib
 {

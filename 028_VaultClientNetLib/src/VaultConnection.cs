@@ -379,6 +379,66 @@ namespace VaultClientNetLib
 			return Svc.UndoCheckOut( nRepID, ref requests );
 		}
 
+		/// <summary>The user's watchers (e-mail subscriptions) in a repository.</summary>
+		public int ListWatchers( int nRepID, ref VaultWatcher[] watchers )
+		{
+			return Svc.ListWatchers( nRepID, ref watchers );
+		}
+
+		/// <summary>Subscribes the user to changes below strPath.</summary>
+		public int SubscribeWatcher( int nRepID, string strPath, VaultWatcherType watcherType )
+		{
+			return Svc.SubscribeWatcher( nRepID, strPath, watcherType );
+		}
+
+		/// <summary>Ends the user's subscription to the object nObjID.</summary>
+		public int UnsubscribeWatcher( long nObjID, VaultWatcherType watcherType )
+		{
+			return Svc.UnsubscribeWatcher( nObjID, watcherType );
+		}
+
+		/// <summary>The server's version information (vsv comes back filled in).</summary>
+		public void GetServerVersionInfo( ref VaultServiceVersionBase vsv )
+		{
+			Svc.GetVersionInfo( ref vsv );
+		}
+
+		/// <summary>The deleted items below strPath (with bRecursive, in all folders below it).</summary>
+		public int ListDeletedObjects( int nRepID, string strPath, bool bRecursive, ref VaultDeletedObject[] items )
+		{
+			return Svc.ListDeletedObjects( nRepID, strPath, bRecursive, ref items );
+		}
+
+		/// <summary>Adds a label as the user nTxUserID (an import keeps the original author).</summary>
+		public int AddLabelImport( int nRepID, ref VaultLabelItem label, int nTxUserID )
+		{
+			return Svc.AddLabelImport( nRepID, ref label, nTxUserID );
+		}
+
+		/// <summary>The shelvesets of the user nUserID in a repository.</summary>
+		public int GetShelvesetList( int nUserID, int nRepID, ref ShelvesetSummary[] summaries )
+		{
+			return Svc.GetShelveSetList( nUserID, nRepID, ref summaries );
+		}
+
+		/// <summary>One shelveset with its items.</summary>
+		public int GetShelvesetDetails( int nUserID, int nRepID, string strName, ref ShelvesetDetails details )
+		{
+			return Svc.GetShelveSetDetails( nUserID, nRepID, strName, ref details );
+		}
+
+		/// <summary>Deletes a shelveset.</summary>
+		public int DeleteShelveset( int nUserID, int nRepID, string strName )
+		{
+			return Svc.DeleteShelveSet( nUserID, nRepID, strName );
+		}
+
+		/// <summary>Renames a shelveset; summary comes back as it is now.</summary>
+		public int RenameShelveset( int nUserID, int nRepID, string strName, string strNewName, ref ShelvesetSummary summary )
+		{
+			return Svc.RenameShelveSet( nUserID, nRepID, strName, strNewName, ref summary );
+		}
+
 		#endregion
 
 		#region Status codes

@@ -14,6 +14,7 @@ namespace VaultClientOperationsLib
 		private VaultConnection _connection = null;
 		private UserOptions _userOptions = null;
 		private string _strEmailAddress = null;
+		private VaultWatcher[] _watchers = new VaultWatcher[0];
 
 		/// <summary>The user's options (read from the server at login).</summary>
 		public UserOptions UserOptions
@@ -255,6 +256,49 @@ namespace VaultClientOperationsLib
 				return _strEmailAddress;
 			}
 			set { _strEmailAddress = value; }
+		}
+
+		/// <summary>The user's watchers in the active repository (as last read by RefreshWatchers).</summary>
+		public VaultWatcher[] SubscribedWatchers
+		{
+			get { return _watchers; }
+		}
+
+		/// <summary>Reads the user's watchers of the active repository from the server.</summary>
+		public void RefreshWatchers()
+		{
+			VaultWatcher[] watchers = new VaultWatcher[0];
+			_connection.ListWatchers( _nActiveRepositoryID, ref watchers );
+			_watchers = ( watchers != null ) ? watchers : new VaultWatcher[0];
+		}
+
+		/// <summary>True when the user watches the object nObjID; watcherType gets the kind.</summary>
+		public bool HasWatcher( long nObjID, out VaultWatcherType watcherType )
+		{
+			foreach ( VaultWatcher w in _watchers )
+			{
+				if ( w.ID == nObjID )
+				{
+					watcherType = w.WatcherType;
+					return true;
+				}
+			}
+			watcherType = default( VaultWatcherType );
+			return false;
+		}
+
+		/// <summary>Watches the item at strRepPath and reads the watchers again.</summary>
+		public void SubscribeWatcher( string strRepPath, VaultWatcherType watcherType )
+		{
+			_connection.SubscribeWatcher( _nActiveRepositoryID, strRepPath, watcherType );
+			RefreshWatchers();
+		}
+
+		/// <summary>Stops watching the object nObjID and reads the watchers again.</summary>
+		public void UnsubscribeWatcher( long nObjID, VaultWatcherType watcherType )
+		{
+			_connection.UnsubscribeWatcher( nObjID, watcherType );
+			RefreshWatchers();
 		}
 	}
 }

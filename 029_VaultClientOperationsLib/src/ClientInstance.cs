@@ -456,6 +456,19 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
+		/// Looks at the working copies again without asking the server: the checked out files
+		/// get their Modified, Unmodified or CheckedOutMissing items, and the listeners hear of it.
+		/// </summary>
+		public void LocalRefresh()
+		{
+			if ( HasActiveRepository )
+			{
+				InternalChangeSet_GetItems( true );
+				NotifyChangeSetItemsChanged();
+			}
+		}
+
+		/// <summary>
 		/// Takes one change out of the pending change set. Returns false when it was not there.
 		/// </summary>
 		public bool InternalChangeSet_Undo( ChangeSetItem item )

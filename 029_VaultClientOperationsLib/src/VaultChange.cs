@@ -10,7 +10,7 @@ namespace VaultClientOperationsLib
 		public const int unchanged	= 0;
 		public const int added		= 1;
 		public const int deleted	= 2;
-		public const int modified	= 3;
+		public const int modified	= 5;
 		public const int renamed	= 4;
 
 		private VaultChange()

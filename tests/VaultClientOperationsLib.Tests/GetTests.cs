@@ -26,6 +26,10 @@ namespace VaultClientOperationsLib.Tests
 		readonly string[] _versions = { null, "first version\n", "first version\nand a second line\n" };
 		byte[] _pendingDownload = null;
 		long _nLastBase = -1;
+		string _strCommitRequest = null;
+		string _strEndTx = null;
+		string _strUploadQuery = null;
+		byte[] _uploaded = null;
 
 		public GetTests()
 		{
@@ -79,7 +83,15 @@ namespace VaultClientOperationsLib.Tests
 					return;
 				}
 				byte[] buf;
-				if ( ctx.Request.Url.AbsolutePath.EndsWith( "/" + VaultConnection.DOWNLOAD_PAGE ) )
+				if ( ctx.Request.Url.AbsolutePath.EndsWith( "/" + VaultConnection.UPLOAD_PAGE ) )
+				{
+					MemoryStream ms = new MemoryStream();
+					ctx.Request.InputStream.CopyTo( ms );
+					_uploaded = ms.ToArray();
+					_strUploadQuery = ctx.Request.Url.Query;
+					buf = new byte[0];
+				}
+				else if ( ctx.Request.Url.AbsolutePath.EndsWith( "/" + VaultConnection.DOWNLOAD_PAGE ) )
 				{
 					buf = _pendingDownload ?? new byte[0];
 					_pendingDownload = null;
@@ -119,9 +131,28 @@ namespace VaultClientOperationsLib.Tests
 						strBody = "<" + strName + "Response xmlns=\"" + NS + "\"><" + strName + "Result>0</" + strName + "Result><" + strParam + "><" + strItem
 							+ "><ItemPath>$/a.txt</ItemPath><Response><Status>0</Status></Response></" + strItem + "></" + strParam + "></" + strName + "Response>";
 					}
+					else if ( strAction.EndsWith( "/BeginTx" ) )
+					{
+						_strCommitRequest = strRequest;
+						strBody = "<BeginTxResponse xmlns=\"" + NS + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><BeginTxResult>0</BeginTxResult><requests>"
+							+ "<VaultRequestItem xsi:type=\"VaultRequestCheckIn\"><ItemPath>$/a.txt</ItemPath><Response xsi:type=\"VaultResponseCheckIn\"><Status>0</Status><FileToken>up-1</FileToken></Response></VaultRequestItem>"
+							+ "</requests><strTxID>tx-1</strTxID></BeginTxResponse>";
+					}
+					else if ( strAction.EndsWith( "/EndTx" ) )
+					{
+						_strEndTx = strRequest;
+						strBody = "<EndTxResponse xmlns=\"" + NS + "\"><EndTxResult>0</EndTxResult><nNewRevision>7</nNewRevision></EndTxResponse>";
+					}
+					else if ( strAction.EndsWith( "/GetRepositoryStructure" ) )
+					{
+						strBody = "<GetRepositoryStructureResponse xmlns=\"" + NS + "\"><GetRepositoryStructureResult>0</GetRepositoryStructureResult><nReturnTargetRevision>7</nReturnTargetRevision>"
+							+ "<rd><Root><ID>1</ID><Name>$</Name><Change>3</Change><Files><VaultFileDelta><ID>5</ID><ObjVerID>3</ObjVerID><Version>2</Version><Name>a.txt</Name><Change>3</Change></VaultFileDelta></Files></Root><TargetRevision>7</TargetRevision></rd>"
+							+ "</GetRepositoryStructureResponse>";
+					}
 					else
 					{
-						strBody = "<EndDownloadFilesResponse xmlns=\"" + NS + "\"><EndDownloadFilesResult>0</EndDownloadFilesResult></EndDownloadFilesResponse>";
+						string strName = strAction.Substring( strAction.LastIndexOf( '/' ) + 1 );
+						strBody = "<" + strName + "Response xmlns=\"" + NS + "\"><" + strName + "Result>0</" + strName + "Result></" + strName + "Response>";
 					}
 					buf = Encoding.UTF8.GetBytes( "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" + strBody + "</soap:Body></soap:Envelope>" );
 					ctx.Response.ContentType = "text/xml; charset=utf-8";
@@ -198,6 +229,54 @@ namespace VaultClientOperationsLib.Tests
 			Assert.Equal( _versions[1], File.ReadAllText( strDisk ) );
 			Assert.True( ( File.GetAttributes( strDisk ) & FileAttributes.ReadOnly ) != 0 );
 			Assert.Equal( WorkingFolderFileStatus.Current, ci.GetWorkingFolder( f ).GetStatus( f ) );
+		}
+
+		[Fact]
+		public void CommitChecksInTheEditAsADeltaAndMakesItTheBaseline()
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, _tmp.Sub( "cache" ) );
+			ci.Login( _strBase, "joe", "pw" );
+			ci.SetActiveRepositoryID( 1, "joe", "guid-1", false, false );
+			VaultClientFolder root = new VaultClientFolder();
+			root.Name = "$";
+			root.ID = 1;
+			VaultClientFile f = new VaultClientFile();
+			f.Name = "a.txt";
+			f.ID = 5;
+			f.ObjVerID = 1;
+			f.Parent = root;
+			root.Files.Add( f );
+			ci.TreeCache.Repository.Root = root;
+			string strLocal = _tmp.Sub( "wf" );
+			string strDisk = Path.Combine( strLocal, "a.txt" );
+			ci.TreeCache.SetWorkingFolder( "$", strLocal );
+			ci.Get( f, false, MakeWritableType.Off, SetFileTimeType.Current, MergeType.None, null );
+			ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null );
+			File.WriteAllText( strDisk, "first version\nedited here\n" );
+
+			ChangeSetItemColl items = ci.InternalChangeSet_GetItems( true );
+			Assert.IsType<ChangeSetItem_Modified>( Assert.Single( items ) );
+			Assert.True( ci.Commit( items, "my change" ) );
+
+			Assert.Contains( "<ObjVerID>1</ObjVerID>", _strCommitRequest );
+			Assert.Contains( "<Comment>my change</Comment>", _strCommitRequest );
+			Assert.Contains( "TxID=tx-1", _strUploadQuery );
+			Assert.Contains( "FileID=up-1", _strUploadQuery );
+			Assert.Contains( "<nTxAction>1</nTxAction>", _strEndTx );
+			VCDiff.VCDiff dif = new VCDiff.VCDiff();
+			MemoryStream rebuilt = new MemoryStream();
+			dif.SetSource( new MemoryStream( Encoding.UTF8.GetBytes( _versions[1] ) ) );
+			dif.SetDelta( new MemoryStream( _uploaded ) );
+			dif.SetTarget( rebuilt );
+			Assert.True( dif.Apply() );
+			Assert.Equal( "first version\nedited here\n", Encoding.UTF8.GetString( rebuilt.ToArray() ) );
+
+			VaultClientFile fNew = ci.Repository.Root.FindFileRecursive( "$/a.txt" );
+			Assert.Equal( 3, fNew.ObjVerID );
+			Assert.Equal( WorkingFolderFileStatus.Current, ci.GetWorkingFolder( fNew ).GetStatus( fNew ) );
+			Assert.Empty( ci.InternalChangeSet_GetItems( false ) );
+			Assert.True( ( File.GetAttributes( strDisk ) & FileAttributes.ReadOnly ) != 0 );
 		}
 	}
 }

@@ -192,8 +192,9 @@ END
 $$
 GO
 -- The changes between two tree revisions of a repository, as rows: level, path hash, parent path hash, parent object id,
--- version id, object id, version, name, change (0 unchanged folder on the way to a change, 1 added, 2 deleted,
--- 3 changed), modified date, transaction date, pinned-from version, flags, mergeable, EOL, length, CRC.
+-- version id, object id, version, name, change (the client's codes: 1 added, 2 deleted, 4 changed and renamed, 5 changed
+-- under the same name, also for a folder on the way to a change), modified date, transaction date, pinned-from version,
+-- flags, mergeable, EOL, length, CRC.
 CREATE OR REPLACE FUNCTION sgvault.fndeltarows(p_baseroot bigint, p_targetroot bigint)
 RETURNS TABLE (treelevel integer, pathhash bytea, parentpathhash bytea, parentobjid bigint, objverid bigint, objid bigint, objversion bigint,
 	name text, change integer, moddate timestamp, txdate timestamp, pinfromobjverid bigint, flags smallint, mergeable smallint, eol smallint,
@@ -203,10 +204,11 @@ LANGUAGE sql STABLE AS $$
 	t AS (SELECT * FROM sgvault.fntree(p_targetroot)),
 	ch AS (
 		SELECT t.idpath, t.parentidpath, t.treelevel, t.objverid, t.pinfromobjverid,
-			CASE WHEN b.idpath IS NULL THEN 1 WHEN b.objverid <> t.objverid OR b.pinfromobjverid <> t.pinfromobjverid THEN 3 ELSE 0 END AS change
+			CASE WHEN b.idpath IS NULL THEN 1 WHEN b.objverid <> t.objverid OR b.pinfromobjverid <> t.pinfromobjverid THEN 3 ELSE 0 END AS change,
+			b.objverid AS baseobjverid
 		FROM t LEFT JOIN b ON b.idpath = t.idpath
 		UNION ALL
-		SELECT b.idpath, b.parentidpath, b.treelevel, b.objverid, b.pinfromobjverid, 2
+		SELECT b.idpath, b.parentidpath, b.treelevel, b.objverid, b.pinfromobjverid, 2, b.objverid
 		FROM b WHERE NOT EXISTS (SELECT 1 FROM t WHERE t.idpath = b.idpath)
 			AND EXISTS (SELECT 1 FROM t WHERE t.idpath = b.parentidpath)),
 	keep AS (
@@ -215,9 +217,12 @@ LANGUAGE sql STABLE AS $$
 			OR EXISTS (SELECT 1 FROM ch d WHERE d.change <> 0 AND d.idpath LIKE c.idpath || '/%'))
 	SELECT k.treelevel::integer, decode(md5(k.idpath), 'hex'), decode(md5(k.parentidpath), 'hex'),
 		coalesce(nullif(reverse(split_part(reverse(k.parentidpath), '/', 1)), ''), '0')::bigint,
-		v.objverid::bigint, v.objid::bigint, v.objversion::bigint, v.name::text, k.change::integer, v.moddate::timestamp, v.txdate::timestamp,
+		v.objverid::bigint, v.objid::bigint, v.objversion::bigint, v.name::text,
+		(CASE WHEN k.change IN (1, 2) THEN k.change WHEN bv.name IS DISTINCT FROM v.name THEN 4 ELSE 5 END)::integer,
+		v.moddate::timestamp, v.txdate::timestamp,
 		k.pinfromobjverid::bigint, (o.objtype | (o.properties & 28))::smallint, v.mergeable::smallint, v.eol::smallint, v.filelength::bigint, v.filecrc::integer
 	FROM keep k JOIN sgvault.tblfsobjectversions v ON v.objverid = k.objverid JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+		LEFT JOIN sgvault.tblfsobjectversions bv ON bv.objverid = k.baseobjverid
 	ORDER BY k.treelevel, k.idpath
 $$
 GO

@@ -187,5 +187,100 @@ namespace VaultClientNetLib.ClientService
 			responses = ((VaultLib.VaultResponseItem[])(results[3]));
 			return ((int)(results[0]));
 		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/ListWatchers", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int ListWatchers(int nRepID, ref VaultLib.VaultWatcher[] watchers)
+		{
+			object[] results = this.Invoke("ListWatchers", new object[] {nRepID, watchers});
+			watchers = ((VaultLib.VaultWatcher[])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/SubscribeWatcher", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int SubscribeWatcher(int nRepID, string strPath, VaultLib.VaultWatcherType watcherType)
+		{
+			object[] results = this.Invoke("SubscribeWatcher", new object[] {nRepID, strPath, watcherType});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/UnsubscribeWatcher", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int UnsubscribeWatcher(long objID, VaultLib.VaultWatcherType watcherType)
+		{
+			object[] results = this.Invoke("UnsubscribeWatcher", new object[] {objID, watcherType});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetVersionInfo", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public void GetVersionInfo(ref VaultLib.VaultServiceVersionBase vsv)
+		{
+			object[] results = this.Invoke("GetVersionInfo", new object[] {vsv});
+			vsv = ((VaultLib.VaultServiceVersionBase)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/ListDeletedObjects", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int ListDeletedObjects(int nRepID, string directoryPath, bool recursive, ref VaultLib.VaultDeletedObject[] deletedlist)
+		{
+			object[] results = this.Invoke("ListDeletedObjects", new object[] {nRepID, directoryPath, recursive, deletedlist});
+			deletedlist = ((VaultLib.VaultDeletedObject[])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/AddLabelImport", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int AddLabelImport(int nRepID, ref VaultLib.VaultLabelItem vLabel, int nTxUserID)
+		{
+			object[] results = this.Invoke("AddLabelImport", new object[] {nRepID, vLabel, nTxUserID});
+			vLabel = ((VaultLib.VaultLabelItem)(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetShelveSetList", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetShelveSetList(int userid, int repid, ref VaultLib.ShelvesetSummary[] ssSummaries)
+		{
+			object[] results = this.Invoke("GetShelveSetList", new object[] {userid, repid, ssSummaries});
+			ssSummaries = ((VaultLib.ShelvesetSummary[])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetShelveSetDetails", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetShelveSetDetails(int userid, int repid, string strShelveSetName, ref VaultLib.ShelvesetDetails ssDetails)
+		{
+			object[] results = this.Invoke("GetShelveSetDetails", new object[] {userid, repid, strShelveSetName, ssDetails});
+			ssDetails = ((VaultLib.ShelvesetDetails)(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/DeleteShelveSet", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int DeleteShelveSet(int userid, int repid, string strShelveSetName)
+		{
+			object[] results = this.Invoke("DeleteShelveSet", new object[] {userid, repid, strShelveSetName});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/RenameShelveSet", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int RenameShelveSet(int userid, int repid, string strShelveSetName, string strNewName, ref VaultLib.ShelvesetSummary ssSummary)
+		{
+			object[] results = this.Invoke("RenameShelveSet", new object[] {userid, repid, strShelveSetName, strNewName, ssSummary});
+			ssSummary = ((VaultLib.ShelvesetSummary)(results[1]));
+			return ((int)(results[0]));
+		}
 	}
 }

@@ -1,0 +1,13 @@
+namespace VaultLib
+{
+   /// <summary>
+   /// A history item that stands for a file or folder at a local path, with the repository item it maps to.
+   /// </summary>
+   public class ItemAtLocalPath : VaultHistoryItemBase
+   {
+      /// <summary>The repository path of the item.</summary>
+      public string VaultPath;
+      /// <summary>The repository object id of the item.</summary>
+      public long VaultID;
+   }
+}

@@ -1,0 +1,465 @@
+using System;
+using System.Collections;
+using System.Text;
+using System.Windows.Forms;
+using VaultClientOperationsLib;
+using VaultClientUILib;
+
+namespace VaultClientPresentationLib
+{
+	/// <summary>
+	/// The repository explorer view: the folder tree of the active repository on the left, the
+	/// files of the selected folder with their working folder status on the right.
+	/// </summary>
+	public class RepositoryExplorer : UserControl, IViewControl
+	{
+		/// <summary>
+		/// What the user has selected: nothing, files in the file list, or a folder in the tree.
+		/// </summary>
+		public enum SelectionStateType
+		{
+			None,
+			File,
+			Folder
+		}
+
+		/// <summary>
+		/// A snapshot of the explorer's selection, handed to the commands that act on it.
+		/// </summary>
+		public class RepositoryExplorerSelection
+		{
+			/// <summary>Files, folder or nothing.</summary>
+			public SelectionStateType SelectionState = SelectionStateType.None;
+			/// <summary>The folder selected in the tree (also set when files are selected: their folder).</summary>
+			public VaultClientFolder SelectedFolder;
+			/// <summary>The files selected in the file list; empty unless SelectionState is File.</summary>
+			public VaultClientFile[] SelectedFiles = new VaultClientFile[0];
+		}
+
+		private ClientInstance _clientInstance;
+		private SGTreeView _folderTree;
+		private SortedListView _fileList;
+		private Splitter _splitter;
+		private SelectionStateType _selectionState = SelectionStateType.None;
+		private bool _bAllowGhostedFolders = false;
+		private bool _bContextMenuVisible = true;
+		private bool _bEnableContextMenuShortcuts = true;
+
+		/// <summary>Raised whenever the selection changes between files, a folder and nothing.</summary>
+		public event EventHandler SelectionStateChanged;
+
+		/// <summary>
+		/// An explorer over the repository tree of clientInstance; Populate fills it.
+		/// </summary>
+		public RepositoryExplorer(ClientInstance clientInstance)
+		{
+			_clientInstance = clientInstance;
+
+			_folderTree = new SGTreeView();
+			_folderTree.Dock = DockStyle.Left;
+			_folderTree.Width = 250;
+			_folderTree.HideSelection = false;
+			_folderTree.PathSeparator = "/";
+			_folderTree.Name = "FolderTree";
+			_folderTree.BeforeExpand += new TreeViewCancelEventHandler(FolderTree_BeforeExpand);
+			_folderTree.AfterSelect += new TreeViewEventHandler(FolderTree_AfterSelect);
+
+			_splitter = new Splitter();
+			_splitter.Dock = DockStyle.Left;
+
+			_fileList = new SortedListView();
+			_fileList.Dock = DockStyle.Fill;
+			_fileList.View = View.Details;
+			_fileList.FullRowSelect = true;
+			_fileList.HideSelection = false;
+			_fileList.Name = "FileList";
+			_fileList.Columns.Add("Name", 200, HorizontalAlignment.Left);
+			_fileList.Columns.Add("Version", 60, HorizontalAlignment.Right);
+			_fileList.Columns.Add("Status", 120, HorizontalAlignment.Left);
+			_fileList.SelectedIndexChanged += new EventHandler(FileList_SelectedIndexChanged);
+
+			Controls.Add(_fileList);
+			Controls.Add(_splitter);
+			Controls.Add(_folderTree);
+		}
+
+		/// <summary>The folder tree.</summary>
+		public SGTreeView FolderTree
+		{
+			get { return _folderTree; }
+		}
+
+		/// <summary>The file list of the selected folder.</summary>
+		public SortedListView FileList
+		{
+			get { return _fileList; }
+		}
+
+		/// <summary>Whether ghost folders (on disk only) are listed in the tree.</summary>
+		public bool AllowGhostedFolders
+		{
+			get { return _bAllowGhostedFolders; }
+			set { _bAllowGhostedFolders = value; }
+		}
+
+		/// <summary>Whether the tree and list show their context menus.</summary>
+		public bool ContextMenuVisible
+		{
+			get { return _bContextMenuVisible; }
+			set
+			{
+				_bContextMenuVisible = value;
+				if (!value)
+				{
+					_folderTree.ContextMenu = null;
+					_fileList.ContextMenu = null;
+				}
+			}
+		}
+
+		/// <summary>Whether the context menus' shortcut keys are active.</summary>
+		public bool EnableContextMenuShortcuts
+		{
+			get { return _bEnableContextMenuShortcuts; }
+			set
+			{
+				_bEnableContextMenuShortcuts = value;
+				foreach (ContextMenu menu in new ContextMenu[] { _folderTree.ContextMenu, _fileList.ContextMenu })
+				{
+					if (menu != null)
+					{
+						foreach (MenuItem item in menu.MenuItems)
+						{
+							item.ShowShortcut = value;
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>Whether the file list is shown beside the tree (false: the tree alone).</summary>
+		public bool ShowFilesPart
+		{
+			get { return _fileList.Visible; }
+			set
+			{
+				_fileList.Visible = value;
+				_splitter.Visible = value;
+				_folderTree.Dock = value ? DockStyle.Left : DockStyle.Fill;
+			}
+		}
+
+		/// <summary>Files, folder or nothing.</summary>
+		public SelectionStateType SelectionState
+		{
+			get { return _selectionState; }
+		}
+
+		/// <summary>The files selected in the list, in list order.</summary>
+		public VaultClientFile[] SelectedFiles
+		{
+			get
+			{
+				ArrayList files = new ArrayList();
+				foreach (ListViewItem item in _fileList.SelectedItems)
+				{
+					if (item.Tag is VaultClientFile)
+					{
+						files.Add(item.Tag);
+					}
+				}
+				return (VaultClientFile[])files.ToArray(typeof(VaultClientFile));
+			}
+		}
+
+		/// <summary>The folder selected in the tree, or null.</summary>
+		public VaultClientFolder GetSelectedFolder()
+		{
+			return (_folderTree.SelectedNode != null) ? _folderTree.SelectedNode.Tag as VaultClientFolder : null;
+		}
+
+		/// <summary>A snapshot of the current selection.</summary>
+		public RepositoryExplorerSelection GetRepositoryExplorerSelection()
+		{
+			RepositoryExplorerSelection sel = new RepositoryExplorerSelection();
+			sel.SelectionState = _selectionState;
+			sel.SelectedFolder = GetSelectedFolder();
+			if (_selectionState == SelectionStateType.File)
+			{
+				sel.SelectedFiles = SelectedFiles;
+			}
+			return sel;
+		}
+
+		/// <summary>This is the repository explorer view.</summary>
+		public ViewControlType GetControlType()
+		{
+			return ViewControlType.RepositoryExplorer;
+		}
+
+		/// <summary>
+		/// Rebuilds the tree from the active repository's root, keeping the expanded folders and the
+		/// selection where those folders still exist.
+		/// </summary>
+		public void Populate()
+		{
+			string strSettings = GetSettingString();
+			_folderTree.BeginUpdate();
+			try
+			{
+				_folderTree.Nodes.Clear();
+				_fileList.Items.Clear();
+				VaultClientRepository repository = (_clientInstance != null && _clientInstance.TreeCache != null) ? _clientInstance.TreeCache.Repository : null;
+				if (repository != null && repository.Root != null)
+				{
+					_folderTree.Nodes.Add(MakeFolderNode(repository.Root));
+				}
+			}
+			finally
+			{
+				_folderTree.EndUpdate();
+			}
+			SetSettingString(strSettings);
+			if (_folderTree.SelectedNode == null && _folderTree.Nodes.Count > 0)
+			{
+				_folderTree.SelectedNode = _folderTree.Nodes[0];
+			}
+			UpdateSelectionState();
+		}
+
+		/// <summary>
+		/// The expanded folders and the selected folder as one string: paths separated by '|',
+		/// the selected folder first.
+		/// </summary>
+		public string GetSettingString()
+		{
+			ArrayList arrPaths = new ArrayList();
+			_folderTree.GetExpandedNodePaths(arrPaths);
+			StringBuilder sb = new StringBuilder(_folderTree.GetSelectedNodePath());
+			foreach (string strPath in arrPaths)
+			{
+				sb.Append('|').Append(strPath);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Restores what GetSettingString saved; unknown paths are skipped, null or empty does nothing.
+		/// </summary>
+		public void SetSettingString(string strSettings)
+		{
+			if (strSettings == null || strSettings.Length == 0)
+			{
+				return;
+			}
+			string[] arParts = strSettings.Split('|');
+			ArrayList arrExpanded = new ArrayList();
+			for (int i = 1; i < arParts.Length; i++)
+			{
+				ExpandPath(arParts[i]);
+				arrExpanded.Add(arParts[i]);
+			}
+			_folderTree.SetExpandedNodePaths(arrExpanded);
+			if (arParts[0].Length > 0)
+			{
+				ExpandPath(arParts[0]);
+				_folderTree.SetSelectedNodeByPath(arParts[0]);
+			}
+		}
+
+		/// <summary>
+		/// The text the file list shows for a working folder status.
+		/// </summary>
+		public static string GetWorkingFolderFileStatusAsString(WorkingFolderFileStatus status)
+		{
+			switch (status)
+			{
+				case WorkingFolderFileStatus.Current:
+				case WorkingFolderFileStatus.NotControlled:
+					return string.Empty;
+				case WorkingFolderFileStatus.FileModified:
+				case WorkingFolderFileStatus.FileCheckedOut:
+					return "Edited";
+				case WorkingFolderFileStatus.NotLatestRenegade:
+					return "Renegade";
+				case WorkingFolderFileStatus.NotLatestChanged:
+					return "Old";
+				case WorkingFolderFileStatus.Conflict:
+					return "Needs Merge";
+				case WorkingFolderFileStatus.Merged:
+					return "Merged";
+				case WorkingFolderFileStatus.LatestNotInWorkingFolder:
+				case WorkingFolderFileStatus.NotInWorkingFolder:
+					return "Missing";
+				case WorkingFolderFileStatus.Missing:
+					return "Missing";
+				case WorkingFolderFileStatus.NotManaged:
+					return "Unknown";
+				case WorkingFolderFileStatus.Pinned:
+					return "Pinned";
+				case WorkingFolderFileStatus.New:
+				case WorkingFolderFileStatus.NEW_EXTERNAL:
+					return "New";
+				case WorkingFolderFileStatus.LocalCheckedOut:
+					return "Checked Out";
+				case WorkingFolderFileStatus.LocalCheckedOutExclusive:
+					return "Checked Out (Exclusive)";
+				case WorkingFolderFileStatus.ObsoleteAndCheckedOutOther:
+					return "Obsolete";
+				default:
+					return status.ToString();
+			}
+		}
+
+		private TreeNode MakeFolderNode(VaultClientFolder folder)
+		{
+			TreeNode node = new TreeNode(folder.Parent == null ? folder.FullPath : folder.Name);
+			node.Tag = folder;
+			if (HasSubFolders(folder))
+			{
+				// A placeholder child shows the expander; BeforeExpand fills the real children.
+				node.Nodes.Add(new TreeNode());
+			}
+			return node;
+		}
+
+		private bool HasSubFolders(VaultClientFolder folder)
+		{
+			if (folder.Folders == null)
+			{
+				return false;
+			}
+			foreach (VaultClientFolder sub in folder.Folders)
+			{
+				if (_bAllowGhostedFolders || !sub.IsGhost)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private void FillChildren(TreeNode node)
+		{
+			if (node.Nodes.Count == 1 && node.Nodes[0].Tag == null)
+			{
+				node.Nodes.Clear();
+				VaultClientFolder folder = (VaultClientFolder)node.Tag;
+				ArrayList subs = new ArrayList();
+				foreach (VaultClientFolder sub in folder.Folders)
+				{
+					if (_bAllowGhostedFolders || !sub.IsGhost)
+					{
+						subs.Add(sub);
+					}
+				}
+				subs.Sort(new FolderNameComparer());
+				foreach (VaultClientFolder sub in subs)
+				{
+					node.Nodes.Add(MakeFolderNode(sub));
+				}
+			}
+		}
+
+		private void ExpandPath(string strPath)
+		{
+			// Fills the lazily built levels along strPath so the tree can find the node.
+			TreeNodeCollection nodes = _folderTree.Nodes;
+			string strSoFar = null;
+			foreach (string strPart in strPath.Split('/'))
+			{
+				strSoFar = (strSoFar == null) ? strPart : strSoFar + "/" + strPart;
+				TreeNode found = null;
+				foreach (TreeNode node in nodes)
+				{
+					if (string.Compare(node.FullPath, strSoFar, true) == 0)
+					{
+						found = node;
+						break;
+					}
+				}
+				if (found == null)
+				{
+					return;
+				}
+				FillChildren(found);
+				nodes = found.Nodes;
+			}
+		}
+
+		private void FillFileList(VaultClientFolder folder)
+		{
+			_fileList.BeginUpdate();
+			try
+			{
+				_fileList.Items.Clear();
+				if (folder == null || folder.Files == null)
+				{
+					return;
+				}
+				WorkingFolder wf = (_clientInstance != null) ? _clientInstance.GetWorkingFolder(folder) : null;
+				foreach (VaultClientFile file in folder.Files)
+				{
+					string strStatus = string.Empty;
+					if (wf != null)
+					{
+						strStatus = GetWorkingFolderFileStatusAsString(wf.GetStatus(file));
+					}
+					ListViewItem item = new ListViewItem(new string[] { file.Name, file.Version.ToString(), strStatus });
+					item.Tag = file;
+					_fileList.Items.Add(item);
+				}
+			}
+			finally
+			{
+				_fileList.EndUpdate();
+			}
+		}
+
+		private void UpdateSelectionState()
+		{
+			SelectionStateType newState;
+			if (_fileList.SelectedItems.Count > 0)
+			{
+				newState = SelectionStateType.File;
+			}
+			else if (GetSelectedFolder() != null)
+			{
+				newState = SelectionStateType.Folder;
+			}
+			else
+			{
+				newState = SelectionStateType.None;
+			}
+			_selectionState = newState;
+			if (SelectionStateChanged != null)
+			{
+				SelectionStateChanged(this, EventArgs.Empty);
+			}
+		}
+
+		private void FolderTree_BeforeExpand(object sender, TreeViewCancelEventArgs e)
+		{
+			FillChildren(e.Node);
+		}
+
+		private void FolderTree_AfterSelect(object sender, TreeViewEventArgs e)
+		{
+			FillFileList(e.Node.Tag as VaultClientFolder);
+			UpdateSelectionState();
+		}
+
+		private void FileList_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			UpdateSelectionState();
+		}
+
+		private class FolderNameComparer : IComparer
+		{
+			public int Compare(object x, object y)
+			{
+				return string.Compare(((VaultClientFolder)x).Name, ((VaultClientFolder)y).Name, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,26 @@
+#!/bin/bash
+# Stands in for the installer's database step (001_CustomActionExe) on the SQL Server stand-in's PostgreSQL: drops and
+# recreates the schemas sgmaster, sgvault, sgvaultindex, sgnotify (and an empty sgdragnet) and runs the product's scripts
+# 001_CustomActionExe/src/Scripts/{master,vault,index,notify}_{ddl,sp,data,upgrade}.sql in the installer's order through
+# psql, each split on its GO lines as the installer splits it. Run as root after start.sh (PostgreSQL must be up).
+# Settings (environment): SQLSERVER_PGDB (default vault).
+set -e
+HERE="$(cd "$(dirname "$0")" && pwd)"
+SCRIPTS="$HERE/../../001_CustomActionExe/src/Scripts"
+DB="${SQLSERVER_PGDB:-vault}"
+read -r _ _ PGPORT _ <<<"$(pg_lsclusters -h | head -1)"
+[ -n "$PGPORT" ] || { echo "create-databases.sh: no PostgreSQL cluster; run start.sh first" >&2; exit 1; }
+psql_vault() { su postgres -c "PGOPTIONS='-c client_min_messages=warning' psql -X -q -v ON_ERROR_STOP=1 -p $PGPORT -d $DB $*"; }
+
+echo "DROP SCHEMA IF EXISTS sgmaster, sgvault, sgvaultindex, sgnotify, sgdragnet CASCADE;" | psql_vault
+for db in master vault index notify; do
+	for part in ddl sp data upgrade; do
+		f="$SCRIPTS/${db}_${part}.sql"
+		[ -f "$f" ] || continue
+		# the installer sends each GO-separated batch on its own; psql gets them as one transaction per file
+		{ echo "SET ROLE vault;"; echo "BEGIN;"; sed -E 's/^[ \t]*GO[ \t]*\r?$/;/I' "$f"; echo ";"; echo "COMMIT;"; } | psql_vault >/dev/null \
+			|| { echo "create-databases.sh: $f failed" >&2; exit 1; }
+	done
+done
+echo "CREATE SCHEMA IF NOT EXISTS sgdragnet AUTHORIZATION vault;" | psql_vault
+echo "create-databases.sh: databases sgmaster, sgvault, sgvaultindex, sgnotify created in PostgreSQL database $DB"

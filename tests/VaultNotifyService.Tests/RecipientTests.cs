@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using VaultClientOperationsLib;
+using VaultLib;
+using VaultNotifyService;
+using VaultPluginLib;
+using Xunit;
+
+/// <summary>
+/// Who is told about a committed transaction: watchers of the changed objects or of a folder
+/// above them, subscribers of the change's request type, each only where they may read.
+/// </summary>
+public class RecipientTests
+{
+	private readonly FakeNotifyStore _store = new FakeNotifyStore();
+
+	private static VaultFileDelta File(long nID, string strName)
+	{
+		VaultFileDelta fd = new VaultFileDelta();
+		fd.ID = nID;
+		fd.Name = strName;
+		return fd;
+	}
+
+	private static VaultWatcher Watcher(int nUserID, long nID)
+	{
+		VaultWatcher w = new VaultWatcher();
+		w.UserID = nUserID;
+		w.ID = nID;
+		return w;
+	}
+
+	private static TxChangeDescription CheckIn(int nTxItemID)
+	{
+		TxChangeDescription tcd = new TxChangeDescription();
+		tcd.TxItemID = nTxItemID;
+		tcd.TxType = 1;
+		tcd.ChangeDescription = "Checked in";
+		return tcd;
+	}
+
+	/// <summary>
+	/// $ (1) / src (2) / a.cs (3), b.cs (4), both checked in; user 10 watches src, user 11 watches
+	/// b.cs, user 12 subscribes to check-ins.
+	/// </summary>
+	private Dictionary<int, Dictionary<string, List<UserChange>>> Walk()
+	{
+		VaultFolderDelta src = new VaultFolderDelta();
+		src.ID = 2;
+		src.Name = "src";
+		src.Files = new VaultFileDelta[] { File(3, "a.cs"), File(4, "b.cs") };
+		VaultFolderDelta root = new VaultFolderDelta();
+		root.ID = 1;
+		root.Name = "$";
+		root.Folders = new VaultFolderDelta[] { src };
+
+		List<long> listAncestorIDs = new List<long>();
+		Dictionary<long, List<VaultWatcher>> hashWatchers = new Dictionary<long, List<VaultWatcher>>();
+		hashWatchers[2] = new List<VaultWatcher> { Watcher(10, 2) };
+		hashWatchers[4] = new List<VaultWatcher> { Watcher(11, 4) };
+		Dictionary<int, List<int>> hashSubscriptions = new Dictionary<int, List<int>>();
+		hashSubscriptions[1] = new List<int> { 12 };
+		VaultTxDetail txDetails = new VaultTxDetail();
+		Dictionary<long, List<TxChangeDescription>> hashChangeDescriptions = new Dictionary<long, List<TxChangeDescription>>();
+		hashChangeDescriptions[3] = new List<TxChangeDescription> { CheckIn(100) };
+		hashChangeDescriptions[4] = new List<TxChangeDescription> { CheckIn(101) };
+		Dictionary<int, Dictionary<string, List<UserChange>>> hashChangeUsers = new Dictionary<int, Dictionary<string, List<UserChange>>>();
+		Dictionary<int, VaultUserSecurityRightsBase> hashRights = new Dictionary<int, VaultUserSecurityRightsBase>();
+
+		int nStatus = new VaultNotifyManager(_store).WalkRepositoryDelta(7, 55, root, "$", ref listAncestorIDs, ref hashWatchers, ref hashSubscriptions,
+		                                                                 ref txDetails, ref hashChangeDescriptions, ref hashChangeUsers, ref hashRights);
+		Assert.Equal(0, nStatus);
+		Assert.Empty(listAncestorIDs);
+		return hashChangeUsers;
+	}
+
+	[Fact]
+	public void WatchersOfAFolderOrFileAndSubscribersGetTheChangesBelowIt()
+	{
+		Dictionary<int, Dictionary<string, List<UserChange>>> hashChangeUsers = Walk();
+
+		Assert.Equal(new[] { 10, 11, 12 }, new SortedSet<int>(hashChangeUsers.Keys));
+		Assert.Equal(new[] { "$/src/a.cs", "$/src/b.cs" }, new SortedSet<string>(hashChangeUsers[10].Keys));
+		Assert.Equal(new[] { "$/src/b.cs" }, hashChangeUsers[11].Keys);
+		Assert.Equal(101, hashChangeUsers[11]["$/SRC/B.CS"][0].TxChgDesc.TxItemID);
+		Assert.Equal(new[] { "$/src/a.cs", "$/src/b.cs" }, new SortedSet<string>(hashChangeUsers[12].Keys));
+		// no rights are read while security is off
+		Assert.DoesNotContain(_store.Calls, c => c.StartsWith("GetUserSecurityRights"));
+	}
+
+	[Fact]
+	public void WithSecurityOnAUserIsNotToldAboutWhatHeMayNotRead()
+	{
+		_store.SecurityEnabled = true;
+		_store.Rights = (nUserID, vusrb) =>
+		{
+			vusrb.DefaultRight = 1; // read
+			if (nUserID == 11)
+			{
+				vusrb.VaultUserSecurityItems[Misc.GetStringMD5HashCodeHexString("$/src/b.cs")] =
+					new VaultUserSecurityRightItem(VaultUserSecurityRightsBase.DBSecurityTypeUser, 4, 11, "$/src/b.cs", 0);
+			}
+		};
+
+		Dictionary<int, Dictionary<string, List<UserChange>>> hashChangeUsers = Walk();
+
+		Assert.False(hashChangeUsers.ContainsKey(11));
+		Assert.Equal(2, hashChangeUsers[10].Count);
+		Assert.Equal(2, hashChangeUsers[12].Count);
+		// rights are read once per user
+		Assert.Single(_store.Calls, "GetUserSecurityRights 11");
+	}
+
+	[Fact]
+	public void CheckPermissionsNeedsReadOnlyWhenSecurityIsOn()
+	{
+		VaultUserSecurityRightsBase vusrb = new VaultUserSecurityRightsBase(5, false);
+		vusrb.DefaultRight = 0;
+		uint nRead = (uint)PermissionsUtils.enumRepositoryRight.enumRepositoryRightRead;
+		Assert.True(VaultNotifyManager.CheckPermissions(false, "$/a", nRead, vusrb));
+		Assert.False(VaultNotifyManager.CheckPermissions(true, "$/a", nRead, vusrb));
+		vusrb.DefaultRight = 6; // check in and add: includes read
+		Assert.True(VaultNotifyManager.CheckPermissions(true, "$/a", nRead, vusrb));
+	}
+}

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using System.Collections.Generic;
+using VaultLib;
+using VaultServiceBase;
+using VaultServiceSQL;
+using Xunit;
+
+namespace VaultServiceSQL.Tests
+{
+	/// <summary>
+	/// Runs 008's data access against the SQL Server stand-in (stubs/SqlServer) holding the product's databases, which
+	/// tests/run.sh starts as root (start.sh, create-databases.sh). Without it these tests fail.
+	/// </summary>
+	public class DatabaseTests
+	{
+		private const string ConnString = "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x";
+		private const int AdminID = 1;
+		internal static readonly string LogFile = Path.Combine(Path.GetTempPath(), "vsql-dbtests-" + Guid.NewGuid().ToString("N"), "server.log");
+
+		static DatabaseTests()
+		{
+			// the server's log manager, as 012 registers it at start (errors only)
+			ApplicationState.Instance["LogManager"] = VaultLogManager.CreateVaultLogManager(LogFile, 0, 0, true, false, null);
+		}
+
+		private static VaultSqlConn Open()
+		{
+			// the resource manager as 012's Global.asax builds it (DBResManagerRes)
+			ResourceManager rm = new ResourceManager("VaultServiceSQL.StringResources.VaultServiceDB", Assembly.Load("VaultServiceSQL"));
+			VaultSqlConn conn = VaultSqlBase.CreateSqlConnection(ConnString, 30, rm);
+			conn.OpenConn();
+			return conn;
+		}
+
+		private static int AddRepository(VaultSqlConn conn, string strName)
+		{
+			Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strName, AdminID, false));
+			VaultRepositoryInfoColl reps = null;
+			Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, AdminID, 0, true, ref reps));
+			foreach (VaultRepositoryInfo ri in reps)
+				if (ri.RepName == strName)
+					return ri.RepID;
+			return -1;
+		}
+
+		private static string NewName(string strPrefix)
+		{
+			return strPrefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+		}
+
+		[Fact]
+		public void AddRepository_IsListed()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				string strName = NewName("rep");
+				int nRepID = AddRepository(conn, strName);
+				Assert.True(nRepID > 0);
+
+				VaultRepositoryInfo info = new VaultRepositoryInfo();
+				Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
+				Assert.Equal(nRepID, info.RepID);
+				Assert.Equal(1110, VaultSqlSCC.GetLatestRepositoryInfo(conn, int.MaxValue, ref info));
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void Transaction_AddsFolderAndFile_WhoseContentsAndHistoryReadBack()
+		{
+			VaultSqlConn conn = Open();
+			string strTemp = Path.GetTempFileName();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("tx"));
+				byte[] content = new byte[10000];
+				for (int i = 0; i < content.Length; i++)
+					content[i] = (byte)(i * 7);
+				File.WriteAllBytes(strTemp, content);
+
+				Assert.True(conn.BeginTransaction());
+				long nTxID = 0;
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, "first", false, ref nTxID, ref dtBegin));
+
+				long nFolderID = 0, nFolderVerID = 0, nFolderVersion = 0;
+				Assert.Equal(0, VaultSqlSCC.AddFolder(conn, nRepID, "src", VaultDateTime.Now, nTxID, 1, "$/src", null,
+					ref nFolderID, ref nFolderVerID, ref nFolderVersion));
+				long nObjID = 0, nObjVerID = 0, nVersion = 0;
+				int nMergeable = 0, nEOL = 0;
+				byte[] fileptr = null;
+				Assert.Equal(0, VaultSqlSCC.AddFileInfo(conn, nRepID, "a.bin", content.Length, content.Length, 1234u, VaultDateTime.Now,
+					nTxID, 2, "$/src/a.bin", null, ref nObjID, ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
+				Assert.Equal(16, fileptr.Length);
+				Assert.Equal(0, VaultSqlSCC.StoreFileContentsInDB(conn, strTemp, content.Length, fileptr, 4096, false));
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+
+				MemoryStream ms = new MemoryStream();
+				uint nCRC = 0;
+				Assert.Equal(0, VaultSqlSCC.GetDeltaChainForFullFile(conn, nObjVerID, 3000, null, ms, null, null, ref nCRC));
+				Assert.Equal(content, ms.ToArray());
+
+				VaultObjectVersionInfoColl versions = null;
+				Assert.Equal(0, VaultSqlSCC.GetObjectVersionList(conn, AdminID, nObjID, 0, 0, ref versions));
+				Assert.Single(versions);
+				VaultObjectVersionInfo v = (VaultObjectVersionInfo)versions[0];
+				Assert.Equal(1, v.Version);
+				Assert.Equal(nTxID, v.OriginTxID);
+			}
+			finally
+			{
+				File.Delete(strTemp);
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void CheckOut_BlocksOtherUsersUntilReleased()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("co"));
+				Assert.True(conn.BeginTransaction());
+				long nTxID = 0;
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				long nObjID = 0, nObjVerID = 0, nVersion = 0;
+				int nMergeable = 0, nEOL = 0;
+				byte[] fileptr = null;
+				Assert.Equal(0, VaultSqlSCC.AddFileInfo(conn, nRepID, "b.txt", 0, 0, 0u, VaultDateTime.Now,
+					nTxID, 1, "$/b.txt", null, ref nObjID, ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+
+				string strXml = string.Format("<ROOT><i i=\"1\" o=\"{0}\" ov=\"1\" ct=\"2\" p=\"$/b.txt\"/></ROOT>", nObjID);
+				int nCOListID;
+				HybridDictionary hd;
+				Assert.Equal(0, VaultSqlSCC.CheckOutItems(conn, AdminID, nRepID, "hostA", strXml, "mine", null, out nCOListID, out hd));
+				Assert.Equal(0, (int)hd[1]);
+
+				// another user: refused while the exclusive checkout stands (status 8 -> 1592)
+				VaultSqlSCC.CheckOutItems(conn, 2, nRepID, "hostB", strXml, null, null, out nCOListID, out hd);
+				Assert.Equal(1592, (int)hd[1]);
+
+				int nReleasedListID;
+				Assert.Equal(0, VaultAdminSQL.ReleaseLocks(conn, nRepID, "hostA", AdminID, new List<long> { nObjID }, out nReleasedListID));
+				Assert.True(nReleasedListID > nCOListID);
+
+				VaultSqlSCC.CheckOutItems(conn, 2, nRepID, "hostB", strXml, null, null, out nCOListID, out hd);
+				Assert.Equal(0, (int)hd[1]);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void ProcedureErrorReturn_ReachesTheCaller()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				// spopentransaction returns 1 for a repository that does not exist; the C# reports its database error 1302
+				long nTxID = -5;
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(1302, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, int.MaxValue, null, false, ref nTxID, ref dtBegin));
+				Assert.Equal(-5, nTxID);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+	}
+}
