@@ -111,7 +111,7 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetProjectNode : DragnetNode
 	{
 		public DragnetProjectNode(DragnetNode root, string caption, int pid) 
-			: base(root, caption, VSConstants.VSITEMID_ROOT, 512, __VSHIERARCHYITEMSTATE.HIS_Expanded)
+			: base(root, caption, VSConstants.VSITEMID_ROOT, 512, (int)__VSHIERARCHYITEMSTATE.HIS_Expanded)
 		{
 			ProjID = pid;
 			// Children are built in the constructor because ID and ProjID are set by then, and
@@ -136,7 +136,7 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetQueriesFolder : DragnetNode
 	{
 		public DragnetQueriesFolder(DragnetNode root, uint parent, int projid) 
-			: base(root, "Queries", parent, 513, __VSHIERARCHYITEMSTATE.HIS_Expanded)
+			: base(root, "Queries", parent, 513, (int)__VSHIERARCHYITEMSTATE.HIS_Expanded)
 		{
 			ProjID = projid;
 			AddNodes();
@@ -168,7 +168,7 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetRecentFolder : DragnetNode
 	{
 		public DragnetRecentFolder(DragnetNode root, uint parent, int projid) 
-			: base(root, "Recent", parent, 0, __VSHIERARCHYITEMSTATE.HIS_Expanded)
+			: base(root, "Recent", parent, 0, (int)__VSHIERARCHYITEMSTATE.HIS_Expanded)
 		{
 			ProjID = projid;
 			AddNodes();
@@ -194,7 +194,7 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetSummariesFolder : DragnetNode
 	{
 		public DragnetSummariesFolder(DragnetNode root, uint parent, int projid) 
-			: base(root, "Summaries", parent, 0, __VSHIERARCHYITEMSTATE.HIS_Expanded)
+			: base(root, "Summaries", parent, 0, (int)__VSHIERARCHYITEMSTATE.HIS_Expanded)
 		{
 			ProjID = projid;
 			AddNodes();
@@ -215,7 +215,7 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetItemNode : DragnetNode
 	{
 		public DragnetItemNode(DragnetNode root, string caption, uint parent, int projid, int menuID)
-			: base(root, caption, parent, 0, __VSHIERARCHYITEMSTATE.HIS_Selected | __VSHIERARCHYITEMSTATE.HIS_Expanded)
+			: base(root, caption, parent, 0, (int)(__VSHIERARCHYITEMSTATE.HIS_Selected | __VSHIERARCHYITEMSTATE.HIS_Expanded))
 		{
 			ProjID = projid;
 		}
@@ -283,7 +283,7 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetActionQueryNode : DragnetNode
 	{
 		public DragnetActionQueryNode(DragnetNode root, string caption, uint parent, QueryAction action, int projid, int menuID)
-			: base(root, caption, parent, 0, __VSHIERARCHYITEMSTATE.HIS_Selected | __VSHIERARCHYITEMSTATE.HIS_Expanded)
+			: base(root, caption, parent, 0, (int)(__VSHIERARCHYITEMSTATE.HIS_Selected | __VSHIERARCHYITEMSTATE.HIS_Expanded))
 		{
 			ProjID = projid;
 			MenuID = menuID;

@@ -11,6 +11,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using VaultClientPresentationLib;
 using VaultClientOperationsLib;
+using MantisLib;
 
 namespace ValroNia.DragnetVsipClient
 {
