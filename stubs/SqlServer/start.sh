@@ -1,6 +1,7 @@
 #!/bin/bash
 # Stands in for SQL Server: starts PostgreSQL (as root), makes sure the role and database `vault`, the schemas sgmaster,
-# sgvault, sgdragnet, sgnotify, sgvaultindex and the domain public.tinyint exist, then starts the already built stand-in
+# sgvault, sgdragnet, sgnotify, sgvaultindex and the domain public.tinyint exist, loads SQL Server's system objects
+# (system.sql), then starts the already built stand-in
 # (bin/Release/net48/SqlServer.exe, else bin/Debug/net48/SqlServer.exe; from `dotnet build stubs/SqlServer/SqlServer.csproj -c Release`) in the background
 # and waits until its TDS port answers.
 # Settings (environment): SQLSERVER_PORT (default 1433), SQLSERVER_LOG (default /tmp/sqlserver-standin.log),
@@ -48,6 +49,8 @@ DO $$ BEGIN
 	END IF;
 END $$;
 SQL
+# SQL Server's own system objects (logins, users, sysdatabases, fn_helpcollations, SERVERPROPERTY ...)
+{ echo "SET ROLE vault;"; cat "$HERE/system.sql"; } | psql_pg -d vault
 
 ARGS=(--port "$PORT" --pg "Host=127.0.0.1;Port=$PGPORT;Database=vault;Username=vault;Password=vault")
 [ "${SQLSERVER_VERBOSE:-0}" = "1" ] && ARGS+=(--verbose)
