@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
 using VaultLib;
@@ -12,6 +13,198 @@ namespace VaultClientPresentationLib
 	public partial class GUIClientInstance : IDisposable
 	{
 		private bool _bDisposed = false;
+		private int _nBusyCount = 0;
+		private RepositoryExplorer _repositoryExplorer = null;
+
+		/// <summary>
+		/// The repository explorer view this instance made (CreateManagedViewControl), or null.
+		/// </summary>
+		public RepositoryExplorer Repository_Explorer
+		{
+			get { return _repositoryExplorer; }
+		}
+
+		/// <summary>
+		/// Makes a view this instance keeps up to date; null for a kind of view this library does
+		/// not make.
+		/// </summary>
+		public Control CreateManagedViewControl(ViewControlType type)
+		{
+			switch (type)
+			{
+				case ViewControlType.RepositoryExplorer:
+					_repositoryExplorer = new RepositoryExplorer(_clientInstance);
+					_repositoryExplorer.Populate();
+					return _repositoryExplorer;
+				default:
+					return null;
+			}
+		}
+
+		/// <summary>
+		/// Shows text in the status bar (a StatusMessageEvent to the listeners).
+		/// </summary>
+		public void SetStatus(string strStatus)
+		{
+			FireEvent(new StatusMessageEvent(strStatus));
+		}
+
+		/// <summary>
+		/// Marks the client busy; calls nest, and only the first raises BusyStateChangedEvent.
+		/// </summary>
+		public void SetBusy()
+		{
+			if (System.Threading.Interlocked.Increment(ref _nBusyCount) == 1)
+			{
+				FireEvent(new BusyStateChangedEvent(true));
+			}
+		}
+
+		/// <summary>
+		/// Ends one SetBusy; the last one raises BusyStateChangedEvent(false).
+		/// </summary>
+		public void SetUnBusy()
+		{
+			int nCount = System.Threading.Interlocked.Decrement(ref _nBusyCount);
+			if (nCount <= 0)
+			{
+				_nBusyCount = 0;
+				FireEvent(new BusyStateChangedEvent(false));
+			}
+		}
+
+		/// <summary>
+		/// Reports a progress message to the client's message listeners.
+		/// </summary>
+		public void EmitMessage(ProgressMessage msg)
+		{
+			if (_clientInstance != null)
+			{
+				_clientInstance.EmitMessage(msg);
+			}
+		}
+
+		/// <summary>
+		/// Tells the listeners whether a child window (dialog) is showing.
+		/// </summary>
+		public void SetChildVisible(ChildVisibleType state)
+		{
+			FireEvent(new ChildVisibleChangedEvent(state));
+		}
+
+		/// <summary>
+		/// Asks the views to reread the ghost (disk-only) folders under strFolderPath.
+		/// </summary>
+		public void NotifyGhostFolderRefreshNeeded(string strFolderPath)
+		{
+			FireEvent(new GhostFolderRefreshNeededEvent(strFolderPath));
+		}
+
+		/// <summary>
+		/// Selects the folder strFolderPath in the repository explorer, if there is one.
+		/// </summary>
+		public void SelectFolderInRepositoryExplorers(string strFolderPath)
+		{
+			if (_repositoryExplorer != null)
+			{
+				_repositoryExplorer.Populate();
+				_repositoryExplorer.SelectFolder(strFolderPath);
+			}
+		}
+
+		/// <summary>
+		/// A message box with an OK button, owned by the dialog owner.
+		/// </summary>
+		public DialogResult ShowMessageBox(string strText, string strCaption)
+		{
+			return ShowMessageBox(_dialogOwner, strText, strCaption);
+		}
+
+		/// <summary>
+		/// A message box with an OK button, owned by owner (on the owner's thread when needed).
+		/// </summary>
+		public DialogResult ShowMessageBox(IWin32Window owner, string strText, string strCaption)
+		{
+			Control invokeControl;
+			if (OwnerRequiresInvoke(owner, out invokeControl))
+			{
+				return (DialogResult)invokeControl.Invoke(new MessageBoxDelegate(MessageBox.Show),
+					new object[] { owner, strText, strCaption, MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1 });
+			}
+			SetChildVisible(ChildVisibleType.Modal);
+			try
+			{
+				return MessageBox.Show(owner, strText, strCaption);
+			}
+			finally
+			{
+				SetChildVisible(ChildVisibleType.None);
+			}
+		}
+
+		/// <summary>
+		/// Shows form modally over the dialog owner.
+		/// </summary>
+		public DialogResult ShowModalDialog(Form form)
+		{
+			SetChildVisible(ChildVisibleType.Modal);
+			try
+			{
+				return (_dialogOwner != null) ? form.ShowDialog(_dialogOwner) : form.ShowDialog();
+			}
+			finally
+			{
+				SetChildVisible(ChildVisibleType.None);
+			}
+		}
+
+		/// <summary>
+		/// Shows the dialog dialogType (a FormDialogBase made from the inputs table) over the dialog owner.
+		/// </summary>
+		public DialogResult InvokeDialog(Type dialogType, Hashtable inputs, out Hashtable outputs)
+		{
+			return InvokeDialog(_dialogOwner, dialogType, inputs, out outputs);
+		}
+
+		/// <summary>
+		/// Shows the dialog dialogType, made by its constructor taking the inputs table, modally
+		/// over owner; outputs is its GetDialogOutput() after OK, else null.
+		/// </summary>
+		public DialogResult InvokeDialog(IWin32Window owner, Type dialogType, Hashtable inputs, out Hashtable outputs)
+		{
+			outputs = null;
+			using (FormDialogBase dialog = (FormDialogBase)Activator.CreateInstance(dialogType, new object[] { inputs }))
+			{
+				DialogResult dr = (owner != null) ? dialog.ShowDialog(owner) : dialog.ShowDialog();
+				if (dr == DialogResult.OK)
+				{
+					outputs = dialog.GetDialogOutput();
+				}
+				return dr;
+			}
+		}
+
+		/// <summary>
+		/// Whether owner is a control of another thread, so that windows over it must be made
+		/// through invokeControl.Invoke.
+		/// </summary>
+		public bool OwnerRequiresInvoke(IWin32Window owner, out Control invokeControl)
+		{
+			invokeControl = owner as Control;
+			if (invokeControl == null && owner != null)
+			{
+				invokeControl = Control.FromHandle(owner.Handle);
+			}
+			return (invokeControl != null && invokeControl.InvokeRequired);
+		}
+
+		private void FireEvent(BaseEvent e)
+		{
+			if (_clientInstance != null && _clientInstance.EventEngine != null)
+			{
+				_clientInstance.EventEngine.fireEvent(e);
+			}
+		}
 
 		/// <summary>
 		/// Logs out of the server, if still connected, and lets the views go.

@@ -51,11 +51,11 @@ namespace VaultClientPresentationLib
     {
       get
       {
-        return ClientInstance.SelectionStateType;
+        return (RepositoryExplorer.SelectionStateType)ClientInstance.SelectionStateType;
       }
       set
       {
-        ClientInstance.SelectionStateType = value;
+        ClientInstance.SelectionStateType = (int)value;
       }
     }
 
@@ -63,7 +63,7 @@ namespace VaultClientPresentationLib
     {
       get
       {
-        return _clientInstance.CommitMode;
+        return (CommitModeType)_clientInstance.CommitMode;
       }
     }
 

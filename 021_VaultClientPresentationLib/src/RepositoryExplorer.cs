@@ -228,6 +228,16 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// Selects the folder strFolderPath in the tree, filling the levels above it; false when
+		/// there is no such folder.
+		/// </summary>
+		public bool SelectFolder(string strFolderPath)
+		{
+			ExpandPath(strFolderPath);
+			return _folderTree.SetSelectedNodeByPath(strFolderPath);
+		}
+
+		/// <summary>
 		/// The expanded folders and the selected folder as one string: paths separated by '|',
 		/// the selected folder first.
 		/// </summary>

@@ -220,3 +220,9 @@ BEGIN
 	DELETE FROM master.dbrolemembers m WHERE lower(m.dbname) = public.fn_currentdb() AND m.rolename = lower(sp_droprolemember.rolename) AND m.membername = lower(sp_droprolemember.membername);
 END
 $$;
+
+-- COUNT is int in SQL Server (COUNT_BIG is bigint): the stand-in rewrites count(...) in client SQL to count_int(...).
+CREATE OR REPLACE FUNCTION public.fn_count_step(n integer) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT n + 1';
+CREATE OR REPLACE FUNCTION public.fn_count_step(n integer, v anyelement) RETURNS integer LANGUAGE sql IMMUTABLE STRICT AS 'SELECT n + 1';
+CREATE OR REPLACE AGGREGATE public.count_int(*) (SFUNC = public.fn_count_step, STYPE = integer, INITCOND = '0');
+CREATE OR REPLACE AGGREGATE public.count_int(anyelement) (SFUNC = public.fn_count_step, STYPE = integer, INITCOND = '0');

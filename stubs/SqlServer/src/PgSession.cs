@@ -230,6 +230,31 @@ namespace SqlServer
 				w.EnvChangeBytes((byte)(bCommit ? 9 : 10), new byte[0], BitConverter.GetBytes(EndClientTransaction(bCommit)));
 				return;
 			}
+			string strBody = SqlDialect.BlockBody(stmt);
+			if (strBody != null)
+			{
+				RunBatch(strBody, vars, w, doneToken);
+				return;
+			}
+			string strCondition, strThen, strElse;
+			if (SqlDialect.ParseIf(stmt, out strCondition, out strThen, out strElse))
+			{
+				using (NpgsqlCommand cmd = RewrittenCommand("SELECT CASE WHEN (" + strCondition + ") THEN 1 ELSE 0 END", vars))
+				{
+					string strBranch = Convert.ToInt32(cmd.ExecuteScalar(), CultureInfo.InvariantCulture) == 1 ? strThen : strElse;
+					if (strBranch != null)
+						RunBatch(strBranch, vars, w, doneToken);
+				}
+				return;
+			}
+			string strLoginProc;
+			List<ProcArg> loginArgs;
+			if (SqlDialect.ParseLogin(stmt, out strLoginProc, out loginArgs))
+			{
+				Dictionary<string, object> loginOutputs;
+				CallProcedure(strLoginProc, loginArgs, w, doneToken, out loginOutputs);
+				return;
+			}
 			List<SqlVariable> declared = SqlDialect.ParseDeclare(stmt);
 			if (declared != null)
 			{
@@ -262,19 +287,8 @@ namespace SqlServer
 					vars[strStatusVar].Value = nStatus;
 				return;
 			}
-			using (NpgsqlCommand cmd = new NpgsqlCommand())
+			using (NpgsqlCommand cmd = RewrittenCommand(stmt, vars))
 			{
-				cmd.Connection = _conn;
-				cmd.CommandText = SqlDialect.Rewrite(stmt, strName =>
-				{
-					SqlVariable v;
-					if (!vars.TryGetValue(strName, out v))
-						return null;
-					string strParam = "p_" + strName;
-					if (!cmd.Parameters.Contains(strParam))
-						cmd.Parameters.Add(new NpgsqlParameter(strParam, ToPg(v.Value)));
-					return strParam;
-				});
 				long nAffected;
 				List<ResultSet> results = ReadResults(cmd, out nAffected);
 				foreach (ResultSet rs in results)
@@ -282,6 +296,24 @@ namespace SqlServer
 				if (results.Count == 0 && nAffected >= 0)
 					w.Done(doneToken, TokenWriter.DONE_MORE | TokenWriter.DONE_COUNT, 0, nAffected);
 			}
+		}
+
+		/// <summary>A statement rewritten for PostgreSQL, its @variables bound as parameters.</summary>
+		NpgsqlCommand RewrittenCommand(string stmt, Dictionary<string, SqlVariable> vars)
+		{
+			NpgsqlCommand cmd = new NpgsqlCommand();
+			cmd.Connection = _conn;
+			cmd.CommandText = SqlDialect.Rewrite(stmt, strName =>
+			{
+				SqlVariable v;
+				if (!vars.TryGetValue(strName, out v))
+					return null;
+				string strParam = "p_" + strName;
+				if (!cmd.Parameters.Contains(strParam))
+					cmd.Parameters.Add(new NpgsqlParameter(strParam, ToPg(v.Value)));
+				return strParam;
+			});
+			return cmd;
 		}
 
 		/// <summary>A client value as Npgsql takes it.</summary>
@@ -427,11 +459,13 @@ namespace SqlServer
 				sb.Append(string.Join(", ", items)).Append(')');
 				cmd.CommandText = sb.ToString();
 				long nAffected;
-				// a procedure runs in its own database, as in SQL Server: its schema comes first while it runs
+				// a procedure runs in its own database, as in SQL Server: its schema comes first while it runs; a system
+				// procedure (in public, system.sql) runs in the database it is called in (the three-part name's, else the current)
 				string strCurrent = Database;
-				bool bOtherSchema = sig.Schema != strCurrent.ToLowerInvariant();
+				string strRunIn = sig.Schema == "public" ? strSchema : sig.Schema;
+				bool bOtherSchema = strRunIn != strCurrent.ToLowerInvariant();
 				if (bOtherSchema)
-					SetDatabase(sig.Schema);
+					SetDatabase(strRunIn);
 				try
 				{
 					results = ReadResults(cmd, out nAffected);

@@ -1,6 +1,7 @@
 // Stands in for SQL Server: generic T-SQL to PostgreSQL rewriting of batch text (no product logic): statement splitting,
 // [name] -> name, db.dbo.x -> db.x, db..x -> db.x, dbo.x -> x, FROM ::f() -> FROM f(), N'..' -> '..', @p -> Npgsql parameters,
-// and parsing of EXEC / DECLARE / USE / SET options / BEGIN TRAN, COMMIT, ROLLBACK.
+// nvarchar/nchar/ntext -> varchar/char/text, count( -> count_int( (int, as in SQL Server), db..sysusers -> fn_sysusers('db') (system.sql), and parsing of EXEC / DECLARE /
+// USE / SET options / BEGIN TRAN, COMMIT, ROLLBACK / IF .. ELSE / BEGIN .. END blocks / CREATE, ALTER, DROP LOGIN.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,6 +31,9 @@ namespace SqlServer
 		static readonly Regex s_rxDbDotDot = new Regex(@"(?<![\w.$])([A-Za-z_][\w$]*)\.\.(?=[A-Za-z_""])");
 		static readonly Regex s_rxDbo = new Regex(@"(?<![\w.$])dbo\s*\.\s*", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxFromColons = new Regex(@"(?<=\bFROM\s+)::", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxNationalType = new Regex(@"(?<![\w.$""])n(varchar|char|text)\b", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxCount = new Regex(@"(?<![\w.$""])count\s*\(", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxSysUsers = new Regex(@"(?<![\w.$])(?:([A-Za-z_][\w$]*)\s*\.\s*)?sysusers\b", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxParam = new Regex(@"@@?[A-Za-z_#][\w#$@]*");
 
 		static bool IsIdentChar(char c)
@@ -140,16 +144,205 @@ namespace SqlServer
 			return pieces;
 		}
 
+		static readonly Regex s_rxBlockWord = new Regex(@"\b(BEGIN|CASE|END)\b", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxStatementBegin = new Regex(@"\G\s*($|;|(TRAN|TRANSACTION|WORK|DISTRIBUTED|ISOLATION)\b)", RegexOptions.IgnoreCase);
+
+		/// <summary>Follows T-SQL blocks (BEGIN ... END, CASE ... END) through a piece of code; a BEGIN that starts a
+		/// transaction (BEGIN TRAN, or BEGIN alone) opens none.</summary>
+		static int BlockDepth(string strCode, int nDepth)
+		{
+			foreach (Match m in s_rxBlockWord.Matches(strCode))
+			{
+				if (m.Index > 0 && (IsIdentChar(strCode[m.Index - 1]) || strCode[m.Index - 1] == '.' || strCode[m.Index - 1] == '@'))
+					continue;
+				string strWord = m.Value.ToUpperInvariant();
+				if (strWord == "END")
+				{
+					if (nDepth > 0)
+						nDepth--;
+				}
+				else if (strWord == "CASE" || !s_rxStatementBegin.IsMatch(strCode, m.Index + m.Length))
+					nDepth++;
+			}
+			return nDepth;
+		}
+
+		struct Word
+		{
+			public string Text;
+			public int Pos;
+			public int Parens;
+		}
+
+		/// <summary>The words (identifiers, keywords) of a statement with their positions and parenthesis depth; literals,
+		/// quoted and bracketed names and comments are skipped.</summary>
+		static List<Word> Words(string s)
+		{
+			List<Word> words = new List<Word>();
+			int nParens = 0, i = 0, n = s.Length;
+			while (i < n)
+			{
+				char c = s[i];
+				if (c == '\'' || c == '"' || c == '[')
+				{
+					char cEnd = c == '[' ? ']' : c;
+					int j = i + 1;
+					while (j < n && !(s[j] == cEnd && !(j + 1 < n && s[j + 1] == cEnd)))
+						j += s[j] == cEnd ? 2 : 1;
+					i = j + 1;
+				}
+				else if (c == '-' && i + 1 < n && s[i + 1] == '-')
+				{
+					int j = s.IndexOf('\n', i);
+					i = j < 0 ? n : j;
+				}
+				else if (c == '/' && i + 1 < n && s[i + 1] == '*')
+				{
+					int j = s.IndexOf("*/", i + 2, StringComparison.Ordinal);
+					i = j < 0 ? n : j + 2;
+				}
+				else if (c == '(') { nParens++; i++; }
+				else if (c == ')') { nParens--; i++; }
+				else if ((char.IsLetter(c) || c == '_') && (i == 0 || (!IsIdentChar(s[i - 1]) && s[i - 1] != '@' && s[i - 1] != '.' && s[i - 1] != '#')))
+				{
+					int j = i;
+					while (j < n && IsIdentChar(s[j]))
+						j++;
+					words.Add(new Word { Text = s.Substring(i, j - i).ToUpperInvariant(), Pos = i, Parens = nParens });
+					i = j;
+				}
+				else
+					i++;
+			}
+			return words;
+		}
+
+		static readonly HashSet<string> s_statementStarts = new HashSet<string>
+		{
+			"BEGIN", "EXEC", "EXECUTE", "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DROP", "SET", "PRINT", "RAISERROR",
+			"RETURN", "DECLARE", "USE", "IF", "GRANT", "REVOKE", "DENY", "TRUNCATE"
+		};
+
+		/// <summary>
+		/// Parses IF condition statement [ELSE statement]: the condition runs up to the first statement keyword outside
+		/// parentheses; a statement is a BEGIN ... END block or runs up to the ELSE of this IF. Returns false when the
+		/// statement is no IF.
+		/// </summary>
+		public static bool ParseIf(string stmt, out string strCondition, out string strThen, out string strElse)
+		{
+			strCondition = strThen = strElse = null;
+			List<Word> words = Words(stmt);
+			if (words.Count < 2 || words[0].Text != "IF" || words[0].Pos != stmt.Length - stmt.TrimStart().Length)
+				return false;
+			int k = 1;
+			while (k < words.Count && !(words[k].Parens == 0 && s_statementStarts.Contains(words[k].Text)))
+				k++;
+			if (k == words.Count)
+				throw new StandInException(102, "Incorrect syntax near the end of the IF statement.");
+			strCondition = stmt.Substring(words[0].Pos + 2, words[k].Pos - words[0].Pos - 2).Trim();
+			int nDepth = 0, nElse = -1;
+			for (int j = k; j < words.Count && nElse < 0; j++)
+			{
+				Word wd = words[j];
+				if (wd.Parens != 0)
+					continue;
+				if (wd.Text == "CASE" || (wd.Text == "BEGIN" && !s_rxStatementBegin.IsMatch(stmt, wd.Pos + 5)))
+					nDepth++;
+				else if (wd.Text == "END" && nDepth > 0)
+					nDepth--;
+				else if (wd.Text == "ELSE" && nDepth == 0)
+					nElse = j;
+				else if (wd.Text == "IF" && j > k && nDepth == 0)
+					break;	// a nested IF takes the ELSE that follows
+			}
+			if (nElse < 0)
+				strThen = stmt.Substring(words[k].Pos).Trim();
+			else
+			{
+				strThen = stmt.Substring(words[k].Pos, words[nElse].Pos - words[k].Pos).Trim();
+				strElse = stmt.Substring(words[nElse].Pos + 4).Trim();
+			}
+			return true;
+		}
+
+		static readonly Regex s_rxBlock = new Regex(@"^\s*BEGIN\b(?!\s*($|;|(TRAN|TRANSACTION|WORK|DISTRIBUTED|ISOLATION)\b))(?<body>.*)\bEND\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+		/// <summary>The statements of a BEGIN ... END block, or null when the statement is no block.</summary>
+		public static string BlockBody(string stmt)
+		{
+			Match m = s_rxBlock.Match(stmt);
+			return m.Success ? m.Groups["body"].Value : null;
+		}
+
+		static readonly Regex s_rxLogin = new Regex(@"^\s*(?<verb>CREATE|ALTER|DROP)\s+LOGIN\s+(?<name>\[(?:[^\]]|\]\])*\]|[^\s\[\]]+)(?<rest>.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+		/// <summary>
+		/// CREATE LOGIN name {FROM WINDOWS | WITH PASSWORD = '..' [, DEFAULT_DATABASE = db] ...}, ALTER LOGIN name WITH
+		/// PASSWORD = '..', DROP LOGIN name: as the system procedure that does the same (sp_addlogin, sp_grantlogin,
+		/// sp_password, sp_droplogin) and its arguments. Returns false for other statements.
+		/// </summary>
+		public static bool ParseLogin(string stmt, out string strProc, out List<ProcArg> args)
+		{
+			strProc = null;
+			args = null;
+			Match m = s_rxLogin.Match(stmt);
+			if (!m.Success)
+				return false;
+			string strName = m.Groups["name"].Value;
+			if (strName.StartsWith("[", StringComparison.Ordinal))
+				strName = strName.Substring(1, strName.Length - 2).Replace("]]", "]");
+			string strRest = m.Groups["rest"].Value;
+			Match mPwd = Regex.Match(strRest, @"\bPASSWORD\s*=\s*N?'((?:[^']|'')*)'", RegexOptions.IgnoreCase);
+			Match mDb = Regex.Match(strRest, @"\bDEFAULT_DATABASE\s*=\s*\[?([^\s,\]]+)\]?", RegexOptions.IgnoreCase);
+			args = new List<ProcArg> { new ProcArg { Name = "loginame", Value = strName } };
+			switch (m.Groups["verb"].Value.ToUpperInvariant())
+			{
+				case "CREATE":
+					if (Regex.IsMatch(strRest, @"^\s*FROM\s+WINDOWS\b", RegexOptions.IgnoreCase))
+						strProc = "sp_grantlogin";
+					else if (mPwd.Success)
+					{
+						strProc = "sp_addlogin";
+						args.Add(new ProcArg { Name = "passwd", Value = mPwd.Groups[1].Value.Replace("''", "'") });
+						if (mDb.Success)
+							args.Add(new ProcArg { Name = "defdb", Value = mDb.Groups[1].Value });
+					}
+					break;
+				case "ALTER":
+					if (mPwd.Success)
+					{
+						strProc = "sp_password";
+						args.Add(new ProcArg { Name = "new", Value = mPwd.Groups[1].Value.Replace("''", "'") });
+					}
+					break;
+				default:
+					strProc = "sp_droplogin";
+					break;
+			}
+			if (strProc == null)
+				throw new StandInException(102, "Incorrect syntax near '" + strRest.Trim() + "'.");
+			return true;
+		}
+
 		/// <summary>Splits a batch at top-level semicolons and GO lines; returns the non-empty statements.</summary>
 		public static List<string> Split(string sql)
 		{
 			List<string> list = new List<string>();
 			StringBuilder sb = new StringBuilder();
 			bool bHasCode = false;
+			int nBlock = 0;
 			foreach (Piece p in Scan(sql))
 			{
+				if (p.Kind == Kind.Code)
+					nBlock = BlockDepth(p.Text, nBlock);
+				if (p.Kind == Kind.Semicolon && nBlock > 0)
+				{
+					sb.Append(';');
+					continue;
+				}
 				if (p.Kind == Kind.Semicolon || p.Kind == Kind.Go)
 				{
+					nBlock = 0;
 					if (bHasCode)
 						list.Add(sb.ToString().Trim());
 					sb.Clear();
@@ -183,6 +376,9 @@ namespace SqlServer
 				s = s_rxDbDotDot.Replace(s, "$1.");
 				s = s_rxDbo.Replace(s, "");
 				s = s_rxFromColons.Replace(s, "");
+				s = s_rxNationalType.Replace(s, "$1");
+				s = s_rxCount.Replace(s, "count_int(");
+				s = s_rxSysUsers.Replace(s, m => "fn_sysusers(" + (m.Groups[1].Success ? "'" + m.Groups[1].Value.ToLowerInvariant() + "'" : "fn_currentdb()") + ")");
 				s = s_rxParam.Replace(s, m =>
 				{
 					if (m.Value.StartsWith("@@", StringComparison.Ordinal))
