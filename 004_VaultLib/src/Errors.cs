@@ -20,6 +20,8 @@ namespace VaultLib
       BadGroupID = 1405,
       BadUser = 1406,
       UserExists = 1108,
-      BadMilestoneName = 1109
+      BadMilestoneName = 1109,
+      /// <summary>No error (the admin pages' name of Success).</summary>
+      NONE = Success
    }
 }

@@ -7,6 +7,11 @@ namespace VaultLib
    /// </summary>
    public class KeywordFile
    {
+      /// <summary>Empty markers, for the XML serializer (the type travels in VaultRepositoryOptions).</summary>
+      public KeywordFile()
+      {
+      }
+
       /// <summary>Markers for the given extension.</summary>
       public KeywordFile(string strExtension, string strCommentStart, string strCommentEnd)
       {

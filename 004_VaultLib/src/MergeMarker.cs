@@ -7,6 +7,10 @@ namespace VaultLib
    /// </summary>
    public class MergeMarker
    {
+      /// <summary>An empty MergeMarker, for the XML serializer (the type travels over SOAP).</summary>
+      public MergeMarker()
+      {
+      }
       /// <summary>Marker nMarkerID in repository nRepID from object nOrigObjID into nDestObjID.</summary>
       public MergeMarker(int nMarkerID, int nRepID, long nOrigObjID, long nDestObjID)
       {

@@ -267,5 +267,23 @@ namespace VaultLib
          }
          return true;
       }
+
+      /// <summary>
+      /// True for null, "" and a string of white space only.
+      /// </summary>
+      public static bool stringIsBlank(string str)
+      {
+         return str == null || str.Trim().Length == 0;
+      }
+
+      /// <summary>
+      /// The user's own folder for the product's local data (DorlaRen\Vault under the local
+      /// application data folder), as the local settings use; it is not created here.
+      /// </summary>
+      public static string GetUserFolderInLocalDataDir()
+      {
+         string strBase = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+         return System.IO.Path.Combine(System.IO.Path.Combine(strBase, "DorlaRen"), "Vault");
+      }
    }
 }

@@ -49,7 +49,14 @@ namespace VaultLib
          /// <summary>Indexing failed.</summary>
          IndexError = Error,
          /// <summary>Nothing is indexed because the repository holds no files.</summary>
-         NotIndexedEmpty = 9
+         NotIndexedEmpty = 9,
+         /// <summary>The admin pages' names: ready for queries, ready with its removal pending, being built, waiting to be built, unknown, behind the repository.</summary>
+         READY = Indexed,
+         READY_DELETING = IndexPendingDeletion,
+         INDEXING = Indexing,
+         INQUEUE = IndexPendingCreation,
+         UNKNOWN = NotSet,
+         OUT_OF_SYNC = IndexStale
       }
       /// <summary>The repository's ID.</summary>
       public int RepID;

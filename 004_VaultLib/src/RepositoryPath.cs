@@ -175,5 +175,13 @@ namespace VaultLib
          }
          return string.Join(Separator.ToString(), ar1, 0, n);
       }
+
+      /// <summary>
+      /// The file name of a file's full path: "$/a/b.txt" gives "b.txt" (see GetLeafName).
+      /// </summary>
+      public static string GetFile(string strPath)
+      {
+         return GetLeafName(strPath);
+      }
    }
 }

@@ -147,6 +147,18 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Formats strFormat with arArgs (when there are any) and writes it as WriteLine_Urgent
+      /// does.
+      /// </summary>
+      public void WriteLine_Urgent(string strFormat, params object[] arArgs)
+      {
+         if (strFormat != null)
+         {
+            RealWriteLine("Urgent", (arArgs != null && arArgs.Length > 0) ? string.Format(strFormat, arArgs) : strFormat);
+         }
+      }
+
+      /// <summary>
       /// Makes the shared logger the one the application settings describe: "logging" (true to
       /// write), "logging_file" (the file; environment variables expanded; default
       /// %TEMP%\strAppName.log), "logging_classes" (comma-separated classes to turn on, "all" for

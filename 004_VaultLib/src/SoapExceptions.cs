@@ -12,5 +12,28 @@ namespace VaultLib
       {
          return string.Format("The server refused the request (status {0}).", nStatusCode);
       }
+
+      /// <summary>How often AsyncRetry tries a call before it lets the call's exception through.</summary>
+      public const int AsyncRetryCount = 3;
+
+      /// <summary>
+      /// Runs fnCall and returns its status; a call that throws (for instance while a parallel
+      /// request holds the data it needs) is tried again after a short pause, up to
+      /// AsyncRetryCount times in all, and the last try's exception is thrown.
+      /// </summary>
+      public static int AsyncRetry(System.Func<int> fnCall)
+      {
+         for (int nTry = 1; ; nTry++)
+         {
+            try
+            {
+               return fnCall();
+            }
+            catch (System.Exception) when (nTry < AsyncRetryCount)
+            {
+               System.Threading.Thread.Sleep(100 * nTry);
+            }
+         }
+      }
    }
 }

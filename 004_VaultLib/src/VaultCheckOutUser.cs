@@ -52,5 +52,11 @@ namespace VaultLib
       public string RepPath { get; set; }
       /// <summary>Object id of the file's folder.</summary>
       public long FolderID { get; set; }
+
+      /// <summary>When the item was checked out (the same as CheckOutDate; not sent over SOAP).</summary>
+      public VaultDateTime LockedWhen
+      {
+         get { return CheckOutDate; }
+      }
    }
 }

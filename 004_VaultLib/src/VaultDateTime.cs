@@ -284,5 +284,20 @@ namespace VaultLib
       {
          return new VaultDateTime(_dt, _dt.Kind);
       }
+
+      /// <summary>
+      /// A local date at midnight.
+      /// </summary>
+      public VaultDateTime(int nYear, int nMonth, int nDay) : this(nYear, nMonth, nDay, 0, 0, 0)
+      {
+      }
+
+      /// <summary>
+      /// The date part (time of day 00:00), as a DateTime of the same kind.
+      /// </summary>
+      public DateTime Date
+      {
+         get { return _dt.Date; }
+      }
    }
 }

@@ -41,5 +41,11 @@ namespace VaultLib
       public long ObjVerID { get; set; }
       /// <summary>That version's modification time.</summary>
       public VaultDateTime ModDate { get; set; }
+
+      /// <summary>The object's type flags (the same as Type; bit 0x1 marks a folder; not sent over SOAP).</summary>
+      public int Properties
+      {
+         get { return Type; }
+      }
    }
 }

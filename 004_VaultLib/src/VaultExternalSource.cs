@@ -21,5 +21,24 @@ namespace VaultLib
       public string ImpersonatedUser;
       /// <summary>That user's password.</summary>
       public string ImpersonatedPassword;
+
+      /// <summary>The kind of external source a SourceSafe database is (the only kind the admin pages add).</summary>
+      public const short SourceSafeType = 1;
+
+      /// <summary>
+      /// The display name of an external source kind.
+      /// </summary>
+      public static string GetName(short nExternalType)
+      {
+         return (nExternalType == SourceSafeType) ? "Visual SourceSafe" : string.Format("Unknown ({0})", nExternalType);
+      }
+
+      /// <summary>
+      /// The short name of an external source kind, for column headers.
+      /// </summary>
+      public static string GetShortName(short nExternalType)
+      {
+         return (nExternalType == SourceSafeType) ? "VSS" : string.Format("Unknown ({0})", nExternalType);
+      }
    }
 }

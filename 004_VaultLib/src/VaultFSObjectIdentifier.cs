@@ -7,6 +7,11 @@ namespace VaultLib
    /// </summary>
    public class VaultFSObjectIdentifier
    {
+      /// <summary>An empty one (for SOAP).</summary>
+      public VaultFSObjectIdentifier()
+      {
+      }
+
       /// <summary>The object nID at version nVersion (object version nObjVerID).</summary>
       public VaultFSObjectIdentifier(long nID, long nObjVerID, long nVersion)
       {

@@ -21,5 +21,14 @@ namespace VaultLib
       public string OwnerName;
       /// <summary>The group's access to the repository or project listed.</summary>
       public VaultAccessInfo AccessInfo;
+
+      /// <summary>
+      /// The group's fully-qualified name: a group owned by a repository or project is named
+      /// after its owner ("Owner\Group"); a group without owner name goes by its own name.
+      /// </summary>
+      public string FullName
+      {
+         get { return string.IsNullOrEmpty(OwnerName) ? Name : OwnerName + "\\" + Name; }
+      }
    }
 }

@@ -7,6 +7,11 @@ namespace VaultLib
    /// </summary>
    public class VaultLabelPromotion
    {
+      /// <summary>An empty one (for SOAP).</summary>
+      public VaultLabelPromotion()
+      {
+      }
+
       /// <summary>A promotion into label nLabelID by user nUserID at dtModDate.</summary>
       public VaultLabelPromotion(long nLabelID, int nUserID, string strUserLogin, VaultDateTime dtModDate, string strComment, string strMiscInfo)
       {

@@ -7,6 +7,11 @@ namespace VaultLib
    /// </summary>
    public class VaultLabelPromotionItem
    {
+      /// <summary>An empty one (for SOAP).</summary>
+      public VaultLabelPromotionItem()
+      {
+      }
+
       /// <summary>The item strItemName (object nID, version nObjVerID) changed as nChangeType at strItemPath.</summary>
       public VaultLabelPromotionItem(string strItemName, long nID, long nObjVerID, long nVersion, int nChangeType, string strItemPath)
       {

@@ -8,6 +8,11 @@ namespace VaultLib
    public class VaultObjectProperties
    {
       /// <summary>Properties of object nObjID at version nObjVerID.</summary>
+      /// <summary>An empty set of properties (for SOAP).</summary>
+      public VaultObjectProperties()
+      {
+      }
+
       public VaultObjectProperties(long nObjID, long nObjVerID, string strName, VaultDateTime dtModDate, VaultDateTime dtCreateDate, long nLatestVersion, long nSize, string strComment)
       {
          ObjID = nObjID;

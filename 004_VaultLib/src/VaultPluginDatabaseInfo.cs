@@ -15,6 +15,10 @@ namespace VaultLib
          /// <summary>In the repository database (repository plugins).</summary>
          DatabaseProjectTable = 1
       }
+      /// <summary>An empty VaultPluginDatabaseInfo, for the XML serializer (the type travels over SOAP).</summary>
+      public VaultPluginDatabaseInfo()
+      {
+      }
       /// <summary>A plugin record.</summary>
       public VaultPluginDatabaseInfo(DatabaseOrigins dbo, byte[] bufURLHash, string strName, string strURL, ulong nRegisteredEventMask, bool bActive)
       {

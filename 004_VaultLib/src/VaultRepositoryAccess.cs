@@ -7,6 +7,8 @@ namespace VaultLib
    {
       NoAccess = 'N',
       Access = 'U',
-      FullAdmin = 'F'
+      FullAdmin = 'F',
+      /// <summary>A user outside the repository: one without access to it.</summary>
+      Outsider = NoAccess
    }
 }

@@ -22,7 +22,11 @@ namespace VaultWebLib {
 			Ignore = 5,
 			Yes = 6,
 			No = 7,
-			Error = 8
+			Error = 8,
+			// the names the find-in-files dialog reports its buttons by
+			BUTTON_OK = OK,
+			BUTTON_CANCEL = Cancel,
+			BUTTON_ERROR = Error
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace VaultWebLib
 			{
 				VssOps = new VaultServiceAPILib.VSSOperations();
 				VaultLib.VaultExternalSource[] ves = null;
-				VaultServiceAPILib.VaultServiceAPI.ListExternalSources(ref ves);
+				VaultServiceAPILib.VaultServiceAPI.ListExternalSources(out ves);
 				string path = null;
 				string username = null;
 				string password = null;

@@ -144,7 +144,7 @@ namespace VaultWebLib
 			try
 			{
 				VaultExternalSource[] xss = null;
-				if(VaultServiceAPI.ListExternalSources(ref xss) != 0)
+				if(VaultServiceAPI.ListExternalSources(out xss) != 0)
 					return new ArrayList();
 
 				ArrayList list = new ArrayList();

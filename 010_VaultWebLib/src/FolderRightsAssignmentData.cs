@@ -133,7 +133,7 @@ namespace VaultWebLib
                     // Only the inherited collection is read below; it is relied on to also contain
                     // the rows assigned at this folder, since those are detected by matching
                     // paths.
-                    int status = VaultAdminServiceAPI.ListRightsByFolder(Helpers.RequestedRepID(), path, out directRights, out inheritedRights);
+                    int status = VaultAdminServiceAPI.ListRightsByFolder(Helpers.RequestedRepID(), path, ref directRights, ref inheritedRights);
                     if (status != 0) throw new Exception("An error occurred getting rights by folder: " + Helpers.ErrorMessage(status));
 
                     VaultGroupSummary[] groupSummaries = Helpers.GroupSummaries();
@@ -245,7 +245,7 @@ namespace VaultWebLib
                 {
                     VaultFolderRightsItemColl directRights = new VaultFolderRightsItemColl();
                     VaultFolderRightsItemColl inheritedRights = new VaultFolderRightsItemColl();
-                    int status = VaultAdminServiceAPI.ListRightsByFolder(Helpers.RequestedRepID(), path, out directRights, out inheritedRights);
+                    int status = VaultAdminServiceAPI.ListRightsByFolder(Helpers.RequestedRepID(), path, ref directRights, ref inheritedRights);
                     if (status != 0) throw new Exception("An error occured getting rights by folder: " + Helpers.ErrorMessage(status));
 
                     VaultUserColl users;
@@ -386,7 +386,7 @@ namespace VaultWebLib
 
                 VaultFolderRightsItemColl rights = new VaultFolderRightsItemColl();
                 // The status is not checked; a failed call leaves whatever the collection holds.
-                VaultAdminServiceAPI.ListRightsByUser(Helpers.RequestedUID(System.Web.HttpContext.Current.Request), out rights);
+                VaultAdminServiceAPI.ListRightsByUser(Helpers.RequestedUID(System.Web.HttpContext.Current.Request), ref rights);
                 foreach (VaultFolderRightsItem item in rights)
                 {
                     // The ID and Name fields hold the repository ID and repository name here, not
@@ -420,7 +420,7 @@ namespace VaultWebLib
                 ArrayList retval = new ArrayList();
 
                 VaultFolderRightsItemColl rights = new VaultFolderRightsItemColl();
-                VaultAdminServiceAPI.ListRightsByGroup(Helpers.RequestedGID(), out rights);
+                VaultAdminServiceAPI.ListRightsByGroup(Helpers.RequestedGID(), ref rights);
                 foreach (VaultFolderRightsItem item in rights)
                 {
                     retval.Add(new FolderRightsAssignmentData(

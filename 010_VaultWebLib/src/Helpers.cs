@@ -453,7 +453,7 @@ namespace VaultWebLib {
             System.Collections.Generic.List<string> urls = null;
             // The first registered URL is used, and null is returned when the lookup fails or
             // finds nothing.
-            if ((0 == VaultServiceAPILib.VaultServiceAPISystem.GetPluginURLs(null, strPluginName, true, ref urls)) && (null != urls) && (0 < urls.Count))
+            if ((0 == VaultServiceAPILib.VaultServiceAPISystem.GetPluginURLs(null, strPluginName, true, out urls)) && (null != urls) && (0 < urls.Count))
             {
                 strURL = urls[0];
             }

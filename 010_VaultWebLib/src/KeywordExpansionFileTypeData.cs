@@ -27,7 +27,7 @@ namespace VaultWebLib {
         public static object            Select() {
             try {
                 VaultRepositoryOptions options = new VaultRepositoryOptions(); options.RepID = Helpers.RequestedRepID(); int e = VaultAdminServiceAPI.ListRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
 
                 ArrayList list = new ArrayList();
                 foreach (KeywordFile kf in options.KeywordExpansionInfo) list.Add(new KeywordExpansionFileTypeData(kf.Extension, kf.CommentStart, kf.CommentEnd));
@@ -41,7 +41,7 @@ namespace VaultWebLib {
             try
             {
                 VaultRepositoryOptions options = new VaultRepositoryOptions(); options.RepID = Helpers.RequestedRepID(); int e = VaultAdminServiceAPI.ListRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
 
                 // This sizes the result one smaller than the current list, so it assumes exactly
                 // one entry matches fileExtension; with no match the copy overruns and throws, and
@@ -57,7 +57,7 @@ namespace VaultWebLib {
                 options.KeywordExpansionInfo = list;
 
                 e = VaultAdminServiceAPI.SetRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred saving Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred saving Repository Options: " + Helpers.ErrorMessage(e));
             }
             catch (Exception e) { VaultLogManager.Instance.LogException(e); }
         }
@@ -75,7 +75,7 @@ namespace VaultWebLib {
                 if (commentStart == null) { commentStart = ""; }
                 if (commentEnd == null) { commentEnd = ""; }
                 VaultRepositoryOptions options = new VaultRepositoryOptions(); options.RepID = Helpers.RequestedRepID(); int e = VaultAdminServiceAPI.ListRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
 
                 // Only the first entry with a matching extension is changed; if none matches, the
                 // options are still saved unchanged and true is returned.
@@ -85,7 +85,7 @@ namespace VaultWebLib {
                 }
 
                 e = VaultAdminServiceAPI.SetRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred saving Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred saving Repository Options: " + Helpers.ErrorMessage(e));
 
                 return true;
             }
@@ -97,7 +97,7 @@ namespace VaultWebLib {
             try
             {
                 VaultRepositoryOptions options = new VaultRepositoryOptions(); options.RepID = Helpers.RequestedRepID(); int e = VaultAdminServiceAPI.ListRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred loading Repository Options: " + Helpers.ErrorMessage(e));
 
                 // Appends the new type at the end without checking for an existing entry with the
                 // same extension, so duplicates are possible.
@@ -107,7 +107,7 @@ namespace VaultWebLib {
                 options.KeywordExpansionInfo = list;
 
                 e = VaultAdminServiceAPI.SetRepositoryOptions(options);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred saving Repository Options: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred saving Repository Options: " + Helpers.ErrorMessage(e));
             }
             catch (Exception e) { VaultLogManager.Instance.LogException(e); }
         }

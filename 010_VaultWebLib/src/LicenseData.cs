@@ -25,7 +25,7 @@ namespace VaultWebLib {
         public static object        Select() {
             try {
                 // A failed serial lookup gives an empty list without logging.
-                VaultStringColl s; if (VaultAdminServiceAPI.GetSerialNums(out s) != VaultLib.Errors.NONE)return new ArrayList();
+                VaultStringColl s; if (VaultAdminServiceAPI.GetSerialNums(out s) != (int)VaultLib.Errors.NONE)return new ArrayList();
 
                 ArrayList ret = new ArrayList();
                 foreach (string sd in s)

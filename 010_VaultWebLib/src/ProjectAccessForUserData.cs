@@ -48,7 +48,7 @@ namespace VaultWebLib {
                 ArrayList list = new ArrayList();
                 VaultUserColl userList;
                 int e = VaultAdminServiceAPI.GetProjectUsers(Helpers.RequestedPID(), hideInactive, false, out userList);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting Project Users: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting Project Users: " + Helpers.ErrorMessage(e));
 
                 VaultGroupSummary[] groups = Helpers.GroupSummaries();
                 foreach (VaultUser user in userList)
@@ -66,7 +66,7 @@ namespace VaultWebLib {
         }
 
         public static void          Delete(int UserID) {
-            try { int e = VaultAdminServiceAPI.RemoveProjectAccess(Helpers.RequestedPID(), UserID, false); if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred removing project access: " + Helpers.ErrorMessage(e));
+            try { int e = VaultAdminServiceAPI.RemoveProjectAccess(Helpers.RequestedPID(), UserID, false); if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred removing project access: " + Helpers.ErrorMessage(e));
             } catch (Exception e) { VaultLogManager.Instance.LogException(e); }
         }
 
@@ -76,7 +76,7 @@ namespace VaultWebLib {
                 // Unknown text, including null, maps to no access.
                 switch (rights) { case "Full Admin": a = MantisLib.PermissionVal.FULLACCESS; break; case "Read Only": a = MantisLib.PermissionVal.READONLY; break; case "Modify": a = MantisLib.PermissionVal.MODIFY; break; default: a = MantisLib.PermissionVal.NOACCESS; break; }
                 int e = VaultAdminServiceAPI.AddProjectAccess(Helpers.RequestedPID(), UserID, false, a);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred adding repository access: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred adding repository access: " + Helpers.ErrorMessage(e));
                 return true;
             }
             catch (Exception e) { VaultLogManager.Instance.LogException(e); return false; }
@@ -91,11 +91,11 @@ namespace VaultWebLib {
                 // Projects are listed for user 1 rather than the requested user; the requested
                 // user's rights come from the permission lookup below.
                 int e = VaultAdminServiceAPI.GetUserProjects(1, false, out projectList);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting repositories: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting repositories: " + Helpers.ErrorMessage(e));
 
                 MantisLib.UserPermissions userPermissions = new MantisLib.UserPermissions(Helpers.RequestedUID(System.Web.HttpContext.Current.Request));
                 e = VaultAdminServiceAPI.ListUserPermissions(Helpers.RequestedUID(System.Web.HttpContext.Current.Request), userPermissions);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting user repositories: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting user repositories: " + Helpers.ErrorMessage(e));
 
                 foreach (MantisLib.MantisProject proj in projectList)
                 {

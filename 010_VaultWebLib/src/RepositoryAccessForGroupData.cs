@@ -36,7 +36,7 @@ namespace VaultWebLib {
                 ArrayList list = new ArrayList();
                 VaultGroupSummary[] groups;
                 int e = VaultAdminServiceAPI.GetGroupsWithAssignmentsForRep(Helpers.RequestedRepID(), out groups);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting Groups for Repository: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting Groups for Repository: " + Helpers.ErrorMessage(e));
                 // Group 1 is skipped from this list; the rights are never marked as repository
                 // default here.
                 foreach (VaultGroupSummary group in groups) { if ((int)group.GroupID == 1) continue; list.Add(new RepositoryAccessForGroupData((int)group.GroupID, group.FullName, group.AccessInfo.AccessLevel, false)); }
@@ -47,7 +47,7 @@ namespace VaultWebLib {
         }
 
         public static void          Delete(int GroupID) {
-            try { int e = VaultAdminServiceAPI.RemoveRepositoryAccess(Helpers.RequestedRepID(), GroupID, true); if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred removing Repository Access: " + Helpers.ErrorMessage(e));
+            try { int e = VaultAdminServiceAPI.RemoveRepositoryAccess(Helpers.RequestedRepID(), GroupID, true); if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred removing Repository Access: " + Helpers.ErrorMessage(e));
             } catch (Exception e) { VaultLogManager.Instance.LogException(e); }
         }
 
@@ -58,7 +58,7 @@ namespace VaultWebLib {
                 switch (rights) { case "Full Admin": a = VaultRepositoryAccess.FullAdmin; break; case "Access": a = VaultRepositoryAccess.Access; break; default: a = VaultRepositoryAccess.NoAccess; break; }
                 // The true argument marks the id as a group; the user versions pass false.
                 int e = VaultAdminServiceAPI.AddRepositoryAccess(Helpers.RequestedRepID(), GroupID, true, a);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred adding repository access: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred adding repository access: " + Helpers.ErrorMessage(e));
                 return true;
             }
             catch (Exception e) { VaultLogManager.Instance.LogException(e); return false; }
@@ -66,7 +66,7 @@ namespace VaultWebLib {
 
         public static void Insert(int gid, VaultLib.VaultRepositoryAccess access)
         {
-            try { int e = VaultAdminServiceAPI.AddRepositoryAccess(Helpers.RequestedRepID(), gid, true, access); if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred adding Repository Access: " + Helpers.ErrorMessage(e));
+            try { int e = VaultAdminServiceAPI.AddRepositoryAccess(Helpers.RequestedRepID(), gid, true, access); if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred adding Repository Access: " + Helpers.ErrorMessage(e));
             } catch (Exception e) { VaultLogManager.Instance.LogException(e); }
         }
 
@@ -78,7 +78,7 @@ namespace VaultWebLib {
                 ArrayList list = new ArrayList();
                 ArrayList foo;
                 int e = VaultAdminServiceAPI.ListRepAccessByGroup(Helpers.RequestedGID(), out foo);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting repository access by group: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting repository access by group: " + Helpers.ErrorMessage(e));
                 // Repository names are looked up per entry by id, and entries granted by default
                 // are labelled as such through Rights.
                 foreach (VaultAccessInfo ai in foo) { list.Add(new RepositoryAccessForGroupData(ai.ID, Helpers.RepName(ai.ID), ai.AccessLevel, ai.AccessType == VaultAccessType.ByDefault)); }
@@ -142,7 +142,7 @@ namespace VaultWebLib {
                 ArrayList list = new ArrayList();
                 VaultUserColl userList;
                 int e = VaultAdminServiceAPI.GetRepositoryUsers(Helpers.RequestedRepID(), hideInactive, false, out userList);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting Repository Users: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting Repository Users: " + Helpers.ErrorMessage(e));
 
                 VaultGroupSummary[] groups = Helpers.GroupSummaries();
                 foreach (VaultUser user in userList)
@@ -160,7 +160,7 @@ namespace VaultWebLib {
         }
 
         public static void          Delete(int UserID) {
-            try { int e = VaultAdminServiceAPI.RemoveRepositoryAccess(Helpers.RequestedRepID(), UserID, false); if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred removing repository access: " + Helpers.ErrorMessage(e));
+            try { int e = VaultAdminServiceAPI.RemoveRepositoryAccess(Helpers.RequestedRepID(), UserID, false); if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred removing repository access: " + Helpers.ErrorMessage(e));
             } catch (Exception e) { VaultLogManager.Instance.LogException(e); }
         }
 
@@ -169,7 +169,7 @@ namespace VaultWebLib {
                 VaultRepositoryAccess a;
                 switch (rights) { case "Full Admin": a = VaultRepositoryAccess.FullAdmin; break; case "Access": a = VaultRepositoryAccess.Access; break; default: a = VaultRepositoryAccess.NoAccess; break; }
                 int e = VaultAdminServiceAPI.AddRepositoryAccess(Helpers.RequestedRepID(), UserID, false, a);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred adding repository access: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred adding repository access: " + Helpers.ErrorMessage(e));
                 return true;
             }
             catch (Exception e) { VaultLogManager.Instance.LogException(e); return false; }
@@ -182,15 +182,15 @@ namespace VaultWebLib {
                 ArrayList list = new ArrayList();
                 VaultRepositoryInfoColl repositoryList;
                 int e = VaultAdminServiceAPI.GetRepositories(VaultLib.VaultRepositoryInfoSortOrder.ID, out repositoryList);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting repositories: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting repositories: " + Helpers.ErrorMessage(e));
 
                 VaultRepositoryInfoColl userRepositories;
                 e = VaultAdminServiceAPI.GetUserRepositories(Helpers.RequestedUID(System.Web.HttpContext.Current.Request), out userRepositories);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting user repositories: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting user repositories: " + Helpers.ErrorMessage(e));
 
                 VaultRepositoryInfoColl adminRepositories;
                 e = VaultAdminServiceAPI.GetUserRepositories(Helpers.RequestedUID(System.Web.HttpContext.Current.Request), true, out adminRepositories);
-                if (e != VaultLib.Errors.NONE) throw new Exception("An error occurred getting user admin repositories: " + Helpers.ErrorMessage(e));
+                if (e != (int)VaultLib.Errors.NONE) throw new Exception("An error occurred getting user admin repositories: " + Helpers.ErrorMessage(e));
 
                 foreach (VaultRepositoryInfo repInfo in repositoryList)
                 {

@@ -22,7 +22,7 @@ namespace VaultWebLib {
                 VaultRepositoryInfoColl repositoryList;
                 // Asks only for repositories this logged-in user administers (the true argument);
                 // a failure code returns an empty list silently.
-                if (VaultAdminServiceAPI.GetUserRepositories(Helpers.LoggedInUserID(), true, out repositoryList) != VaultLib.Errors.NONE) return list;
+                if (VaultAdminServiceAPI.GetUserRepositories(Helpers.LoggedInUserID(), true, out repositoryList) != (int)VaultLib.Errors.NONE) return list;
                 foreach (VaultRepositoryInfo ri in repositoryList) list.Add(new RepositoryData(ri.RepID, ri.RepName));
                 return list;
             }

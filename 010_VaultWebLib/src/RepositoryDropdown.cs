@@ -64,7 +64,7 @@ namespace VaultWebLib {
 				int uid = VaultServiceAPISystem.GetSessionUserID();
 
 				VaultRepositoryInfoColl repColl = null;
-				int result = VaultServiceAPI.GetRepositories(uid, out repColl);
+				int result = VaultServiceAPI.GetRepositories(uid, ref repColl);
 				if (result == 0 && repColl != null) {
 					Repositories = repColl;
 

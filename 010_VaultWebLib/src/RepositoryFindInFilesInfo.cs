@@ -92,7 +92,7 @@ namespace VaultWebLib
                     };
 
             Dictionary<int, RepositoryIndexInfo> repIndexInfoSet = null;
-            int nStatus = VaultServiceAPILib.VaultAdminServiceAPI.ListRepositoryIndexInfoByStatus(repcache, indexStatusses, ref repIndexInfoSet);
+            int nStatus = VaultServiceAPILib.VaultAdminServiceAPI.ListRepositoryIndexInfoByStatus(repcache, indexStatusses, out repIndexInfoSet);
             if (nStatus == (int)VaultLib.VaultErrorCodes.ERR_OK)
             {
                 foreach (KeyValuePair<int, RepositoryIndexInfo> pair in repIndexInfoSet)

@@ -248,7 +248,7 @@ namespace VaultWebLib
 
                     // llookup the user\passwords
                     VaultExternalSource[] externalSources = null;
-                    VaultServiceAPI.ListExternalSources(ref externalSources);
+                    VaultServiceAPI.ListExternalSources(out externalSources);
                     string path = null;
                     string user = null;
                     string password = null;
@@ -333,7 +333,7 @@ namespace VaultWebLib
         {
             VaultSqlConn _sqlConn = null;       // let API create it from the connpool pool
 
-            int err = VaultServiceAPISystem.GetOpenSqlConn(ref _sqlConn);
+            int err = VaultServiceAPISystem.GetOpenSqlConn(out _sqlConn);
             if (err != 0)
                 return false;
             

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using VaultPluginLib;
 using VaultServiceAPILib;
 using VaultServiceBase;
+using VaultShadowFolder;
 
 namespace VaultWebLib
 {

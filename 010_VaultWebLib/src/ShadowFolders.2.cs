@@ -10,7 +10,15 @@ namespace VaultWebLib
 	{
 		Error,
 		Warning,
-		Success
+		Success,
+		// the names the admin and web client pages use for the same three kinds
+		ERROR = Error,
+		ErrorMessage = Error,
+		WARNING = Warning,
+		AttentionMessage = Warning,
+		SUCCESS = Success,
+		SuccessfulOperationMessage = Success,
+		Information = Success
 	}
 }
 

@@ -18,7 +18,7 @@ namespace VaultWebLib
         public static List<VaultPluginDatabaseInfo> SelectVaultPluginDatabaseInfo()
         {
             List<VaultPluginDatabaseInfo> lstVPDI = null;
-            VaultAdminServiceAPI.ListSystemPlugins(ref lstVPDI);
+            VaultAdminServiceAPI.ListSystemPlugins(out lstVPDI);
             return lstVPDI;
         }
     } // END class VaultPluginDatabaseInfoDataSource

@@ -5,12 +5,13 @@ namespace VaultWebLib {
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
     using System.ComponentModel;
+    using VaultShadowFolder;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Web.Services.WebServiceBindingAttribute(Name="VaultShadowFolderServiceSoap", Namespace="http://www.dorlaren.com/schemas/vaultplugin/")]
-    public class VaultShadowFolderService : System.Web.Services.Protocols.SoapHttpClientProtocol {
+    public partial class VaultShadowFolderService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         private System.Threading.SendOrPostCallback AddShadowFolderAssociationOperationCompleted;
         

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
+using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultLib;
 
@@ -15,6 +16,53 @@ namespace VaultClientPresentationLib
 		private bool _bDisposed = false;
 		private int _nBusyCount = 0;
 		private RepositoryExplorer _repositoryExplorer = null;
+		private GUIEventEngine _guiEventEngine = null;
+
+		/// <summary>
+		/// Makes the client instance (for the access level accessLevel) whose dialogs are owned by
+		/// dialogOwner; its events reach the listeners of EventEngine on their own threads.
+		/// </summary>
+		public void Init(IWin32Window dialogOwner, VaultConnection.AccessLevelType accessLevel)
+		{
+			_dialogOwner = dialogOwner;
+			_clientInstance = new ClientInstance();
+			_clientInstance.Init(accessLevel);
+			_guiEventEngine = new GUIEventEngine(_clientInstance.EventEngine);
+		}
+
+		/// <summary>
+		/// The events of the client and of this instance, delivered on each listener's thread.
+		/// </summary>
+		public GUIEventEngine EventEngine
+		{
+			get { return _guiEventEngine; }
+		}
+
+		/// <summary>
+		/// Selects file's folder and then file in the repository explorer, if there is one.
+		/// </summary>
+		public void FindFileInRepositoryExplorers(VaultClientFile file)
+		{
+			if (_repositoryExplorer != null && file != null && file.Parent != null)
+			{
+				_repositoryExplorer.SelectFolder(file.Parent.FullPath);
+				foreach (ListViewItem item in _repositoryExplorer.FileList.Items)
+				{
+					item.Selected = (item.Tag == file) || (item.Tag is VaultClientFile && ((VaultClientFile)item.Tag).ID == file.ID);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Selects folder in the repository explorer, if there is one.
+		/// </summary>
+		public void FindFolderInRepositoryExplorers(VaultClientFolder folder)
+		{
+			if (_repositoryExplorer != null && folder != null)
+			{
+				_repositoryExplorer.SelectFolder(folder.FullPath);
+			}
+		}
 
 		/// <summary>
 		/// The repository explorer view this instance made (CreateManagedViewControl), or null.
@@ -182,6 +230,14 @@ namespace VaultClientPresentationLib
 				}
 				return dr;
 			}
+		}
+
+		/// <summary>
+		/// Whether the dialog owner is a control of another thread (see the overload).
+		/// </summary>
+		public bool OwnerRequiresInvoke(out Control invokeControl)
+		{
+			return OwnerRequiresInvoke(_dialogOwner, out invokeControl);
 		}
 
 		/// <summary>

@@ -348,7 +348,7 @@ namespace VaultClientPresentationLib
                 continue;
               
               // get the latest version
-              wf.RetrieveLatestVersionForDiffOrMerge(file);
+              _clientInstance.RetrieveLatestVersionForDiffOrMerge(file);
             }
 
             // resolve the merge status.
@@ -563,7 +563,7 @@ namespace VaultClientPresentationLib
                 // a working folder had to have been removed to get a matching ghost folder.  refresh ghost lists
                 WorkingFolder wf = _clientInstance.GetWorkingFolder(f);
                 if(wf != null)
-                  wf.LastGhostFolderUpdate = VaultDateTime.MinValue;
+                  wf.LastGhostFolderUpdate = VaultDateTime.MinValue.GetDateTime();
                 NotifyGhostFolderRefreshNeeded(f.FullPath);
               }
             }
@@ -610,7 +610,7 @@ namespace VaultClientPresentationLib
             // a new working folder having been set may have implications on ghost folder creation
             WorkingFolder wf = _clientInstance.GetWorkingFolder(f);
             if(wf != null)
-              wf.LastGhostFolderUpdate = VaultDateTime.MinValue;
+              wf.LastGhostFolderUpdate = VaultDateTime.MinValue.GetDateTime();
             NotifyGhostFolderRefreshNeeded(f.FullPath);
           }
         }
@@ -816,7 +816,7 @@ namespace VaultClientPresentationLib
               WorkingFolder wf = _clientInstance.GetWorkingFolder( file );
               if ( null != wf )
               {
-                if(wf.Exists(file))
+                if(File.Exists(wf.GetWorkingFilename(file)))
                 {
                   if (!somethingModified)
                     somethingModified = wf.IsModified(file);

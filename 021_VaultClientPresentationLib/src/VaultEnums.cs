@@ -58,9 +58,9 @@ namespace VaultClientPresentationLib
 		public class ValueRestrictions
 		{
 			/// <summary>The bits holding the sort column.</summary>
-			public const uint EVENTMASK = 0x0000FFFF;
+			public const uint EVENTMASK = 0x7FFF0000;
 			/// <summary>Set for a descending sort.</summary>
-			public const uint DESCENDING = 0x00010000;
+			public const uint DESCENDING = 0x80000000;
 		}
 	}
 }

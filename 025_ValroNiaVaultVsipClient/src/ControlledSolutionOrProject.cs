@@ -3,6 +3,8 @@ using System.IO;
 using System.Windows.Forms;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
+using VaultLib;
+using VaultClientOperationsLib;
 
 namespace ValroNia.VaultVsipClient
 {

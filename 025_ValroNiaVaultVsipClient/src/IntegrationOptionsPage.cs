@@ -15,7 +15,7 @@ namespace ValroNia.VaultVsipClient
     public class IntegrationOptionsPage : DialogPage
     {
         #region Private data
-        private IntegrationOptionsControl page;
+        private OptionsControl page;
         #endregion Private data
 
         #region Public methods
@@ -29,7 +29,7 @@ namespace ValroNia.VaultVsipClient
                 // instance the user edited.
                 if (page == null)
                 {
-                    page = new IntegrationOptionsControl();
+                    page = new OptionsControl();
                     // Pins the control to the top-left corner of the page area.
                     page.Location = new Point(0, 0);
                 }

@@ -8,7 +8,6 @@ using VaultClientNetLib;
 using VaultClientPresentationLib;
 using VaultLib;
 using VaultClientOperationsLib;
-using SDM = VaultClientPresentationLib.StandardDialogsManager;
 
 using ValroNia.VaultVsipClient;
 

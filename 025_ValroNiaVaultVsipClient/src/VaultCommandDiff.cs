@@ -7,7 +7,6 @@ using Microsoft.VisualStudio.OLE.Interop;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
 using System.IO;
-using VaultClientPresentationLib.RepositoryExplorer;
 
 namespace ValroNia.VaultVsipClient
 {

@@ -13,9 +13,7 @@ using Microsoft.VisualStudio.Shell;
 using VaultClientPresentationLib;
 using VaultClientOperationsLib;
 using VaultLib;
-using VaultPresentationLib;
 
-using Logger=VaultLib.Logger;
 
 
 namespace ValroNia.VaultVsipClient

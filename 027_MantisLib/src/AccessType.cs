@@ -8,6 +8,8 @@ namespace MantisLib
 	/// </summary>
 	public enum AccessType
 	{
+		/// <summary>No access filter (the default of a query filter).</summary>
+		Any = -1,
 		Private = 0,
 		Public = 1
 	}

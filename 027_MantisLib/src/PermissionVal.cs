@@ -11,6 +11,19 @@ namespace MantisLib
 		NoAccess = 0,
 		ReadOnly = 1,
 		Modify = 2,
-		FullAccess = 3
+		FullAccess = 3,
+		/// <summary>The admin pages' names of the four rights.</summary>
+		NOACCESS = NoAccess,
+		READONLY = ReadOnly,
+		MODIFY = Modify,
+		FULLACCESS = FullAccess,
+		NoAccessPermission = NoAccess,
+		ReadOnlyPermission = ReadOnly,
+		ModifyPermission = Modify,
+		FullAdminPermission = FullAccess,
+		/// <summary>The rights as the Vault admin pages show them (Read Only, Modify, Full Admin).</summary>
+		VRead = ReadOnly,
+		VModify = Modify,
+		VAdmin = FullAccess
 	}
 }

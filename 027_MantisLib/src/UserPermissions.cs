@@ -10,6 +10,7 @@ namespace MantisLib
 	public class UserPermissions
 	{
 		private bool _adminGroupMember;
+		private int _userID;
 		private System.Collections.Hashtable _projectPermissions = new System.Collections.Hashtable();
 
 		/// <summary>
@@ -17,6 +18,23 @@ namespace MantisLib
 		/// </summary>
 		public UserPermissions()
 		{
+		}
+
+		/// <summary>
+		/// Creates the (still empty) permissions of user nUserID, for the server to fill in.
+		/// </summary>
+		public UserPermissions(int nUserID)
+		{
+			_userID = nUserID;
+		}
+
+		/// <summary>
+		/// The user the permissions belong to.
+		/// </summary>
+		public int UserID
+		{
+			get { return _userID; }
+			set { _userID = value; }
 		}
 
 		/// <summary>

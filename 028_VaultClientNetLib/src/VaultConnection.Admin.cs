@@ -1,6 +1,7 @@
 using System;
 
 using VaultClientNetLib.ClientService;
+using VaultAuth = VaultClientNetLib.ClientService.VaultAuth;
 using VaultLib;
 
 namespace VaultClientNetLib

@@ -47,6 +47,18 @@ namespace VaultClientNetLib
 		/// </summary>
 		public void UploadFile( string strTxID, string strFileToken, string strPath )
 		{
+			using ( FileStream fs = new FileStream( strPath, FileMode.Open, FileAccess.Read ) )
+			{
+				UploadFile( strTxID, strFileToken, fs, fs.Length );
+			}
+		}
+
+		/// <summary>
+		/// Sends nLength bytes of sIn, from its current position, for the file strFileToken of
+		/// transaction strTxID (see the other overload).
+		/// </summary>
+		public void UploadFile( string strTxID, string strFileToken, Stream sIn, long nLength )
+		{
 			string strUrl = _strURLBase + "/" + UPLOAD_PAGE + "?" + TX_QUERY_PARAM + "=" + Uri.EscapeDataString( strTxID ) + "&" + FILE_QUERY_PARAM + "=" + Uri.EscapeDataString( strFileToken );
 			HttpWebRequest req = (HttpWebRequest)WebRequest.Create( strUrl );
 			req.CookieContainer = Svc.CookieContainer;
@@ -54,12 +66,20 @@ namespace VaultClientNetLib
 			req.Method = "POST";
 			req.ContentType = "application/octet-stream";
 			req.Timeout = Svc.Timeout;
-			using ( FileStream fs = new FileStream( strPath, FileMode.Open, FileAccess.Read ) )
+			req.ContentLength = nLength;
+			using ( Stream s = req.GetRequestStream() )
 			{
-				req.ContentLength = fs.Length;
-				using ( Stream s = req.GetRequestStream() )
+				byte[] buf = new byte[64 * 1024];
+				long nLeft = nLength;
+				while ( nLeft > 0 )
 				{
-					VaultStreamCopy.CopyStream( fs, s, 64 * 1024 );
+					int nRead = sIn.Read( buf, 0, (int)Math.Min( buf.Length, nLeft ) );
+					if ( nRead <= 0 )
+					{
+						throw new EndOfStreamException( "The content of " + strFileToken + " ends early." );
+					}
+					s.Write( buf, 0, nRead );
+					nLeft -= nRead;
 				}
 			}
 			using ( HttpWebResponse resp = (HttpWebResponse)req.GetResponse() )

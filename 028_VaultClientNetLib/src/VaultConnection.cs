@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Web.Services.Protocols;
 
 using VaultClientNetLib.ClientService;
+using VaultAuth = VaultClientNetLib.ClientService.VaultAuth;
 using VaultLib;
 
 namespace VaultClientNetLib

@@ -87,6 +87,21 @@ namespace VaultClientOperationsLib
 			get { return _strFilename; }
 		}
 
+		/// <summary>The name of the file that was backed up (as Filename).</summary>
+		public string Name
+		{
+			get { return _strFilename; }
+		}
+
+		/// <summary>
+		/// True when the backed up edit was based on a known version (the working folder had a
+		/// baseline for the file when the backup was made), so a restore can be compared with it.
+		/// </summary>
+		public bool HasBaselineVersion
+		{
+			get { return _nVersion > 0; }
+		}
+
 		/// <summary>When the backup was made, as text.</summary>
 		public string DisplayDate
 		{

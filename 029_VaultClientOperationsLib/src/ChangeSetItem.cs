@@ -21,6 +21,8 @@ namespace VaultClientOperationsLib
 		protected VaultDateTime _time;
 		protected string _comment;
 		protected string _properties;
+		[NonSerialized]
+		protected VaultRequestItem _request;
 
 		protected ChangeSetItem( VaultDateTime time, string comment, string properties )
 		{
@@ -47,6 +49,16 @@ namespace VaultClientOperationsLib
 		{
 			get { return _properties; }
 			set { _properties = ( value != null ) ? value : string.Empty; }
+		}
+
+		/// <summary>
+		/// The server request the item was last committed with (its Response says how the
+		/// server took it); null before a commit.
+		/// </summary>
+		public VaultRequestItem Request
+		{
+			get { return _request; }
+			set { _request = value; }
 		}
 
 		/// <summary>The kind of change.</summary>

@@ -10,6 +10,22 @@ namespace VaultClientOperationsLib
 	[System.Serializable]
 	public class ChangeSetItemColl : ArrayList
 	{
+		public ChangeSetItemColl()
+		{
+		}
+
+		/// <summary>An empty list with room for nCapacity items.</summary>
+		public ChangeSetItemColl( int nCapacity ) : base( nCapacity )
+		{
+		}
+
+		/// <summary>The item at nIndex.</summary>
+		public new ChangeSetItem this[int nIndex]
+		{
+			get { return (ChangeSetItem)base[nIndex]; }
+			set { base[nIndex] = value; }
+		}
+
 		/// <summary>
 		/// The newest time among the items (null for an empty list): the change set's date.
 		/// </summary>

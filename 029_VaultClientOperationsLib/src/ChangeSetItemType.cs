@@ -4,7 +4,9 @@ namespace VaultClientOperationsLib
 	/// <summary>
 	/// The kind of a pending change (ChangeSetItem.Type). The first seven came from the
 	/// server object model (VaultServiceBase), which never used them; the client needs the
-	/// rest for the other kinds of change.
+	/// rest for the other kinds of change. The names of a transaction's history (Add,
+	/// PinItem, MoveBranchObject, ...) are the same kinds as the pending changes' (a folder
+	/// export writes one and its import reads the other).
 	/// </summary>
 	public enum ChangeSetItemType
 	{
@@ -31,19 +33,19 @@ namespace VaultClientOperationsLib
 		ChangeExtProperties	= 20,
 		ChangeFileProperties	= 21,
 		ChangeFileAttribute	= 22,
-		ChangeProperties	= 23,
+		ChangeProperties	= ChangeFileProperties,
 		SystemDeleteFolder	= 24,
-		Add			= 25,
+		Add			= AddFile,
 		Added			= 26,
 		Edited			= 27,
 		CheckIn			= 28,
 		MakeCheckin		= 29,
 		Update			= 30,
-		PinItem			= 31,
-		UnpinItem		= 32,
-		MoveBranchObject	= 33,
-		DeleteBranch		= 34,
-		SnapshotBranch		= 35,
+		PinItem			= Pin,
+		UnpinItem		= Unpin,
+		MoveBranchObject	= Move,
+		DeleteBranch		= DeleteFolder,
+		SnapshotBranch		= Snapshot,
 		UpgradeBranch		= 36,
 		UpgradeCheckIn		= 37,
 		UpgradeLabel		= 38,

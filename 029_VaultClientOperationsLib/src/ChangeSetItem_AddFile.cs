@@ -33,6 +33,7 @@ namespace VaultClientOperationsLib
 		public string RepositoryPath
 		{
 			get { return _repositoryPath; }
+			set { _repositoryPath = value; }
 		}
 
 		/// <summary>The local file to add.</summary>

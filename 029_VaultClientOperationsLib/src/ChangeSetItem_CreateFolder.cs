@@ -31,6 +31,7 @@ namespace VaultClientOperationsLib
 		public string RepositoryPath
 		{
 			get { return _repositoryPath; }
+			set { _repositoryPath = value; }
 		}
 
 		protected override void WriteMemberData( BinaryWriter bw, ushort version )

@@ -9,7 +9,7 @@ namespace VaultClientOperationsLib
 	/// Deletes a file from the repository.
 	/// </summary>
 	[Serializable]
-	public class ChangeSetItem_DeleteFile : ChangeSetItem
+	public partial class ChangeSetItem_DeleteFile : ChangeSetItem
 	{
 		protected long _fileID;
 		protected string _repositoryPath;

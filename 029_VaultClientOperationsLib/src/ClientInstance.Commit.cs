@@ -140,6 +140,7 @@ namespace VaultClientOperationsLib
 			bool bOK = true;
 			for ( int i = 0; i < requests.Length; i++ )
 			{
+				txRequests[i].Item.Request = requests[i];
 				int nStatus = ( requests[i] != null && requests[i].Response != null ) ? requests[i].Response.Status : -1;
 				if ( nStatus != 0 )
 				{
@@ -174,6 +175,7 @@ namespace VaultClientOperationsLib
 			_connection.EndTx( strTxID, bOK ? VaultTxAction.Commit : VaultTxAction.Abort, out dtBegin, out nNewRevision, out responses );
 			if ( bOK )
 			{
+				_nLastCommitRevision = nNewRevision;
 				EmitMessage( new ProgressMessage( "Committed at revision " + nNewRevision.ToString() + "." ) );
 			}
 			return bOK;

@@ -166,6 +166,20 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		private VaultGetResponse[] Download( VaultClientFile[] files, bool bWholeFiles, BaselineOf baselineOf, PlaceFile place )
 		{
+			return Download( files, bWholeFiles, baselineOf, place, null );
+		}
+
+		/// <summary>
+		/// Starts a download of requests; strDownloadID names it. Each request gets its response.
+		/// </summary>
+		private delegate void BeginFetch( VaultRequestGetFile[] requests, ref string strDownloadID );
+
+		/// <summary>
+		/// Download (see the other overload), the download started by begin (null: the files of
+		/// the active repository, BeginDownloadFiles).
+		/// </summary>
+		private VaultGetResponse[] Download( VaultClientFile[] files, bool bWholeFiles, BaselineOf baselineOf, PlaceFile place, BeginFetch begin )
+		{
 			VaultGetResponse[] ret = new VaultGetResponse[files.Length];
 			if ( files.Length == 0 )
 			{
@@ -183,7 +197,14 @@ namespace VaultClientOperationsLib
 				requests[i].BaseObjVerID = ( baselines[i] != null ) ? BaselineObjVerID( baselines[i] ) : 0;
 			}
 			string strDownloadID = string.Empty;
-			_connection.BeginDownloadFiles( _nActiveRepositoryID, ref requests, ref strDownloadID );
+			if ( begin != null )
+			{
+				begin( requests, ref strDownloadID );
+			}
+			else
+			{
+				_connection.BeginDownloadFiles( _nActiveRepositoryID, ref requests, ref strDownloadID );
+			}
 
 			Dictionary<string, int> pending = new Dictionary<string, int>();
 			for ( int i = 0; i < files.Length; i++ )

@@ -128,6 +128,17 @@ namespace VaultClientOperationsLib
 			_connection.ListCloakedObjects( _nActiveRepositoryID, out strCloaked );
 			_treeCache.SetCloakedPaths( strCloaked );
 			RefreshCheckOuts();
+			if ( _treeCache.RepositoryOptions == null )
+			{
+				try
+				{
+					RefreshRepositoryOptions();
+				}
+				catch ( Exception e )
+				{
+					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Warning, "The repository's options could not be read: " + e.Message ) );
+				}
+			}
 			_treeCache.Save();
 		}
 

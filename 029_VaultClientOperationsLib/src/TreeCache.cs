@@ -28,12 +28,24 @@ namespace VaultClientOperationsLib
 		private ChangeSetItemColl _changeSetItems = new ChangeSetItemColl();
 		private string _strChangeSetComment = string.Empty;
 		private string _strCommitDialogBugInfo = string.Empty;
+		[NonSerialized]
+		private VaultRepositoryOptions _repositoryOptions = null;
 		private int _nChangeSetChangesDepth = 0;
 
 		/// <summary>
 		/// The cache kept in strLocalStoragePath (made if missing); what was saved there is
 		/// read back.
 		/// </summary>
+		/// <summary>
+		/// The repository's options as the server last gave them (ClientInstance.Refresh reads
+		/// them); null before.
+		/// </summary>
+		public VaultRepositoryOptions RepositoryOptions
+		{
+			get { return _repositoryOptions; }
+			set { _repositoryOptions = value; }
+		}
+
 		public TreeCache( string strLocalStoragePath )
 		{
 			_strLocalStoragePath = strLocalStoragePath;

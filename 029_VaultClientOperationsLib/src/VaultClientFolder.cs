@@ -9,6 +9,7 @@ namespace VaultClientOperationsLib
 	/// </summary>
 	public class VaultClientFolder : VaultClientTreeObject
 	{
+		private bool _bLabeled = false;
 		private VaultClientFileColl _files = new VaultClientFileColl();
 		private VaultClientFolderColl _folders = new VaultClientFolderColl();
 		private string _strGhostFolderDiskPath = null;
@@ -145,6 +146,16 @@ namespace VaultClientOperationsLib
 		public VaultClientFolderColl Folders
 		{
 			get { return _folders; }
+		}
+
+		/// <summary>
+		/// True for a folder of a label's tree (a folder as a label recorded it, not one of the
+		/// repository's current tree).
+		/// </summary>
+		public bool Labeled
+		{
+			get { return _bLabeled; }
+			set { _bLabeled = value; }
 		}
 
 		/// <summary>True for a folder on disk that the repository does not have.</summary>

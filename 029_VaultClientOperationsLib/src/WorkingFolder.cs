@@ -114,10 +114,10 @@ namespace VaultClientOperationsLib
 			get { return _folder; }
 		}
 
-		/// <summary>True when the local folder exists.</summary>
-		public bool Exists
+		/// <summary>True when the file's working copy is on disk in the local folder.</summary>
+		public bool Exists( VaultClientFile file )
 		{
-			get { return Directory.Exists( _strLocalFolderPath ); }
+			return File.Exists( GetWorkingFilename( file ) );
 		}
 
 		/// <summary>When the folder's ghosts (local items the repository lacks) were last listed.</summary>

@@ -74,7 +74,7 @@ public class WorkQueueTests
 		_vim.EnqueueEndTxEvent(5, 9);
 		_vim.EnqueueEndTxEvent(6, 1);
 
-		Assert.Contains("status 5 IndexPendingCreation", _store.Calls);
+		Assert.Contains(string.Format("status 5 {0}", RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation), _store.Calls);
 		IndexServiceChangeState create = Assert.IsType<IndexServiceChangeState>(_vim.GetNextRunnableWorkRequest());
 		Assert.True(create.PurgeData);
 

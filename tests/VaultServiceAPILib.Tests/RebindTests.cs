@@ -159,4 +159,35 @@ public class RebindTests : IDisposable
         Assert.Equal(-1, id);
         Assert.False(scc.getRepositoryId("$/None", out id));
     }
+
+    [Fact]
+    public void RebindSolution_BindsEachProject_AndReplacesTheMsscciSection()
+    {
+        string dir = _dir;
+        Directory.CreateDirectory(Path.Combine(dir, "A"));
+        File.WriteAllText(Path.Combine(dir, "A", "A.csproj"), "<Project xmlns=\"" + MsBuildNs + "\"><PropertyGroup><AssemblyName>A</AssemblyName>" +
+            "<SccProjectName>SAK</SccProjectName><SccLocalPath>SAK</SccLocalPath><SccAuxPath>SAK</SccAuxPath><SccProvider>SAK</SccProvider></PropertyGroup></Project>");
+        string sln = Path.Combine(dir, "S.sln");
+        File.WriteAllLines(sln, new string[] {
+            "Microsoft Visual Studio Solution File, Format Version 9.00",
+            "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A/A.csproj\", \"{153F8205-A4BD-4298-A4A7-C42DEC1292DD}\"",
+            "EndProject",
+            "Global",
+            "\tGlobalSection(SourceCodeControl) = preSolution",
+            "\t\tSccNumberOfProjects = 1",
+            "\t\tSccProjectUniqueName0 = A/A.csproj",
+            "\tEndGlobalSection",
+            "EndGlobal" });
+
+        ArrayList errors = new ArrayList();
+        Program.RebindSolution(sln, "http://srv/VaultService", 3, "abc", false, errors);
+
+        Assert.Empty(errors);
+        string strSln = File.ReadAllText(sln);
+        Assert.DoesNotContain("SourceCodeControl", strSln);
+        Assert.Contains("GlobalSection(" + util.PersistenceKey() + ")", strSln);
+        Assert.Contains("SccLocalPath = 3~abc", strSln);
+        string strPrj = File.ReadAllText(Path.Combine(dir, "A", "A.csproj"));
+        Assert.Contains("<SccAuxPath>http://srv/VaultService</SccAuxPath>", strPrj);
+    }
 }

@@ -19,7 +19,7 @@ namespace VaultServiceSQL.Tests
 	{
 		private const string ConnString = "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x";
 		private const int AdminID = 1;
-		internal static readonly string LogFile = Path.Combine(Path.GetTempPath(), "vsql-dbtests-" + Guid.NewGuid().ToString("N"), "server.log");
+		private static readonly string LogFile = Path.Combine(Path.GetTempPath(), "vsql-dbtests-" + Guid.NewGuid().ToString("N"), "server.log");
 
 		static DatabaseTests()
 		{
@@ -86,6 +86,12 @@ namespace VaultServiceSQL.Tests
 					content[i] = (byte)(i * 7);
 				File.WriteAllBytes(strTemp, content);
 
+				VaultRepositoryInfo info = new VaultRepositoryInfo();
+				Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
+				long nBaseRevID = info.RevID;
+				VaultRepository rep = null;
+				VaultSqlSCC.GetRepositoryTree(conn, nRepID, nBaseRevID, false, ref rep);
+
 				Assert.True(conn.BeginTransaction());
 				long nTxID = 0;
 				VaultDateTime dtBegin = VaultDateTime.Now;
@@ -101,8 +107,24 @@ namespace VaultServiceSQL.Tests
 					nTxID, 2, "$/src/a.bin", null, ref nObjID, ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
 				Assert.Equal(16, fileptr.Length);
 				Assert.Equal(0, VaultSqlSCC.StoreFileContentsInDB(conn, strTemp, content.Length, fileptr, 4096, false));
+				// the tree change, as the commit saves it: a new root version holding the folder, which holds the file
+				HybridDictionary hdBubbles;
+				Assert.Equal(0, VaultSqlSCC.CreateBubbleFolders(conn, nRepID, nTxID,
+					string.Format("<root><f id=\"{0}\" ov=\"{1}\"/></root>", rep.Root.ID, rep.Root.ObjVerID), out hdBubbles));
+				long nNewRootVerID = ((long[])hdBubbles[rep.Root.ID])[1];
+				Assert.Equal(0, VaultSqlSCC.SaveFoldersEntryDeltas(conn, string.Format(
+					"<root><i bf=\"{0}\" tf=\"{1}\" te=\"{2}\"/><i tf=\"{2}\" te=\"{3}\"/></root>", rep.Root.ObjVerID, nNewRootVerID, nFolderVerID, nObjVerID)));
 				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
 				Assert.True(conn.CommitTransaction());
+
+				// the delta's change codes are the client's: 1 added, 5 changed under the same name
+				VaultRepositoryDelta delta;
+				Assert.Equal(0, VaultSqlSCC.GetRepositoryTreeDelta(conn, nRepID, null, nBaseRevID, nTxID, out delta));
+				Assert.Equal(5, delta.Root.Change);
+				VaultFolderDelta vfdSrc = delta.Root.Folders[0];
+				Assert.Equal("src", vfdSrc.Name);
+				Assert.Equal(1, vfdSrc.Change);
+				Assert.Equal(1, vfdSrc.Files[0].Change);
 
 				MemoryStream ms = new MemoryStream();
 				uint nCRC = 0;

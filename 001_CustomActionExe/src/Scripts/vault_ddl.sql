@@ -201,6 +201,18 @@ CREATE TABLE sgvault.tblfsobjectshares (
 	sharedate timestamp NOT NULL DEFAULT timezone('utc', now())
 )
 GO
+-- Where a branched or snapshot object came from (written by the branch and snapshot procedures): the source object and
+-- version, the transaction and the kind (4 branch, 8 snapshot).
+CREATE TABLE sgvault.tblbranchorigins (
+	objid bigint PRIMARY KEY REFERENCES sgvault.tblfsobjects (objid) ON DELETE CASCADE,
+	sourceobjid bigint NOT NULL,
+	sourceobjverid bigint NOT NULL,
+	txid bigint NOT NULL,
+	branchtype smallint NOT NULL DEFAULT 4
+)
+GO
+CREATE INDEX ixbranchorigins_source ON sgvault.tblbranchorigins (sourceobjid)
+GO
 -- Checkout lists: one change counter per repository (the list id), one row per locked object and user.
 CREATE TABLE sgvault.tblcheckoutlists (
 	repid integer PRIMARY KEY REFERENCES sgvault.tblrepositories (repid) ON DELETE CASCADE,
@@ -321,6 +333,41 @@ CREATE TABLE sgvault.tbllabels (
 	recursive boolean NOT NULL DEFAULT true,
 	labelformat integer NOT NULL DEFAULT 1,
 	lastchange timestamp NOT NULL DEFAULT timezone('utc', now())
+)
+GO
+-- Label promotions: a promoted label keeps its own item list (tbllabelitems, copied from the labelled version's tree
+-- at the first promotion, then changed by each promotion); each promotion and its items are recorded.
+CREATE TABLE sgvault.tbllabelitems (
+	labelid bigint NOT NULL REFERENCES sgvault.tbllabels (labelid) ON DELETE CASCADE,
+	idpath text NOT NULL,
+	parentidpath text NOT NULL,
+	treelevel integer NOT NULL,
+	objverid bigint NOT NULL,
+	pinfromobjverid bigint NOT NULL DEFAULT 0,
+	name text NULL,
+	PRIMARY KEY (labelid, idpath)
+)
+GO
+CREATE TABLE sgvault.tbllabelpromotions (
+	promotionid bigserial PRIMARY KEY,
+	labelid bigint NOT NULL REFERENCES sgvault.tbllabels (labelid) ON DELETE CASCADE,
+	userid integer NOT NULL,
+	promotedate timestamp NOT NULL,
+	comment text NULL,
+	miscinfo text NULL
+)
+GO
+CREATE TABLE sgvault.tbllabelpromotionitems (
+	promotionid bigint NOT NULL REFERENCES sgvault.tbllabelpromotions (promotionid) ON DELETE CASCADE,
+	itemno integer NOT NULL,
+	changetype smallint NOT NULL,
+	treelevel integer NOT NULL,
+	parentidpath text NOT NULL,
+	objid bigint NOT NULL,
+	objversion bigint NOT NULL,
+	objverid bigint NOT NULL,
+	name text NOT NULL,
+	PRIMARY KEY (promotionid, itemno)
 )
 GO
 CREATE TABLE sgvault.tbldeletions (

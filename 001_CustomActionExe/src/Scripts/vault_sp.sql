@@ -4433,7 +4433,7 @@ BEGIN
 		returnvalue := 1;
 		RETURN;
 	END IF;
-	retval := CASE WHEN EXISTS (SELECT 1 FROM sgvault.tbllabels l CROSS JOIN LATERAL sgvault.fntree(l.objverid) t
+	retval := CASE WHEN EXISTS (SELECT 1 FROM sgvault.tbllabels l CROSS JOIN LATERAL sgvault.fnlabeltree(l.labelid) t
 		JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
 		WHERE l.labelid = spobjidinlabel.labelid AND v.objid = spobjidinlabel.objid) THEN 1 ELSE 0 END;
 END
@@ -4478,7 +4478,7 @@ BEGIN
 	rootobjid := v_l.objid;
 	lastchange := v_l.lastchange;
 	OPEN rs1 FOR SELECT v_l.fullpath::text, v_l.objid::text;
-	OPEN rs2 FOR SELECT * FROM sgvault.fntreerows(v_l.objverid);
+	OPEN rs2 FOR SELECT * FROM sgvault.fnlabelrows(v_l.labelid);
 END
 $$
 GO
@@ -5070,6 +5070,864 @@ BEGIN
 		OPEN c FOR SELECT d.* FROM sgvault.fndeltarows(NULL, v_root) d
 			WHERE split_part(r.idpath, '/', d.treelevel + 1) = d.objid::text;
 	END LOOP;
+END
+$$
+GO
+-- Share hints: every place of the given objects in the current tree of a repository (deletionid 0) and every place they
+-- were deleted from (deletionid of tbldeletions): parent path hash (MD5 of the parent's object-id path), object id, the
+-- version id there, the holding folder's id and version id, the parent's object-id path, when the object came there
+-- (its share date, else when it was added or deleted), deletion id.
+CREATE OR REPLACE FUNCTION sgvault.fnsharehints(p_repid integer, p_objids bigint[])
+RETURNS TABLE (parentpathhash bytea, objid bigint, objverid bigint, folderobjid bigint, folderobjverid bigint, parentpath text,
+	sharedate timestamp, deletionid bigint)
+LANGUAGE sql STABLE AS $$
+	WITH t AS (SELECT * FROM sgvault.fntree(sgvault.fnrootobjverat(p_repid, 0)))
+	SELECT h.* FROM (
+		SELECT decode(md5(t.parentidpath), 'hex'), v.objid::bigint, t.objverid::bigint,
+			reverse(split_part(reverse(t.parentidpath), '/', 1))::bigint, t.parentobjverid::bigint, t.parentidpath::text,
+			coalesce((SELECT max(s.sharedate) FROM sgvault.tblfsobjectshares s WHERE s.objid = v.objid
+				AND s.folderobjid = reverse(split_part(reverse(t.parentidpath), '/', 1))::bigint),
+				(SELECT x.txdate FROM sgvault.tbltransactions x JOIN sgvault.tblfsobjects o ON o.createtxid = x.txid WHERE o.objid = v.objid),
+				v.txdate)::timestamp,
+			0::bigint
+		FROM t JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+		WHERE t.treelevel > 0 AND v.objid = ANY (p_objids)
+		UNION ALL
+		SELECT decode(md5(coalesce(f.idpath, d.ownerfolderid::text)), 'hex'), d.objid::bigint, d.objverid::bigint, d.ownerfolderid::bigint,
+			coalesce(f.objverid, 0)::bigint, coalesce(f.idpath, d.ownerfolderid::text)::text,
+			coalesce((SELECT max(s.sharedate) FROM sgvault.tblfsobjectshares s WHERE s.objid = d.objid AND s.folderobjid = d.ownerfolderid),
+				d.deletedate)::timestamp,
+			d.deletionid::bigint
+		FROM sgvault.tbldeletions d
+		LEFT JOIN LATERAL (SELECT t.idpath, t.objverid FROM t JOIN sgvault.tblfsobjectversions fv ON fv.objverid = t.objverid
+			WHERE fv.objid = d.ownerfolderid LIMIT 1) f ON true
+		WHERE d.repid = p_repid AND NOT d.undeleted AND d.objid = ANY (p_objids)
+	) h (parentpathhash, objid, objverid, folderobjid, folderobjverid, parentpath, sharedate, deletionid)
+	ORDER BY h.objid, h.parentpath, h.deletionid
+$$
+GO
+-- The object ids an XML list names (items: id = object id; also o, oid or objid).
+CREATE OR REPLACE FUNCTION sgvault.fnxmlobjids(p_xml text) RETURNS bigint[] LANGUAGE sql IMMUTABLE AS $$
+	SELECT coalesce(array_agg(x.id), '{}'::bigint[]) FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(p_xml, ''), '<root/>'))
+		COLUMNS id bigint PATH '(@id|@o|@oid|@objid)[1]') x WHERE x.id IS NOT NULL
+$$
+GO
+-- Copies the tree below one folder (or file) version as new objects, for a branch (p_flag 4) or a snapshot (p_flag 8):
+-- every object once (an object that sits in several places is shared in the copy the same way), each with a first
+-- version made by the transaction (the root named p_rootname), the file data, extended properties and folder rights of
+-- its source; objects in p_exclude are left out with everything below them. The folder entries of the copies are
+-- written; the copy's root is linked into its new parent folder by the transaction's folder entry deltas. Returns the
+-- root's new version id and, in p_rights, how many folder rights were copied.
+CREATE OR REPLACE FUNCTION sgvault.fnbranchtree(p_repid integer, p_srcroot bigint, p_txid bigint, p_rootname text, p_moddate timestamp,
+	p_flag integer, p_exclude bigint[], OUT p_newroot bigint, OUT p_rights integer)
+LANGUAGE plpgsql AS $$
+DECLARE
+	r record;
+	v_objid bigint;
+	v_objverid bigint;
+	v_srcrootobjid bigint;
+BEGIN
+	CREATE TEMP TABLE IF NOT EXISTS tmpbranchmap (oldobjid bigint, oldobjverid bigint, newobjid bigint, newobjverid bigint) ON COMMIT DROP;
+	DELETE FROM tmpbranchmap;
+	SELECT v.objid INTO v_srcrootobjid FROM sgvault.tblfsobjectversions v WHERE v.objverid = p_srcroot;
+	FOR r IN SELECT DISTINCT ON (v.objid) v.*, o.objtype, o.properties AS objproperties, t.treelevel
+			FROM sgvault.fntree(p_srcroot) t
+			JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+			JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+			WHERE NOT (string_to_array(t.idpath, '/')::bigint[] && coalesce(p_exclude, '{}'::bigint[]))
+			ORDER BY v.objid, t.treelevel LOOP
+		INSERT INTO sgvault.tblfsobjects AS o (repid, objtype, createtxid, properties)
+			VALUES (p_repid, r.objtype, p_txid, ((r.objproperties & ~12) | p_flag)::smallint) RETURNING o.objid INTO v_objid;
+		INSERT INTO sgvault.tblfsobjectversions AS v (objid, objversion, name, origintxid, moddate, txdate, filelength, filecrc, deltalength,
+				fulldeltalength, mergeable, eol, properties, miscinfo)
+			VALUES (v_objid, 1, CASE WHEN r.objid = v_srcrootobjid AND coalesce(p_rootname, '') <> '' THEN p_rootname ELSE r.name END, p_txid,
+				coalesce(p_moddate, r.moddate), sgvault.fnutcnow(), r.filelength, r.filecrc, r.deltalength, r.fulldeltalength, r.mergeable,
+				r.eol, r.properties, r.miscinfo)
+			RETURNING v.objverid INTO v_objverid;
+		INSERT INTO sgvault.tblfiledata (fileptr, objverid, datatype, datalength, filedata)
+			SELECT sgvault.fnnewdataptr(), v_objverid, d.datatype, d.datalength, d.filedata FROM sgvault.tblfiledata d WHERE d.objverid = r.objverid;
+		INSERT INTO sgvault.tblfsobjectextproperties (objverid, propname, propvalue)
+			SELECT v_objverid, p.propname, p.propvalue FROM sgvault.tblfsobjectextproperties p WHERE p.objverid = r.objverid;
+		INSERT INTO sgvault.tbltransactionfsobjectversions (txid, objid, lastobjversion) VALUES (p_txid, v_objid, 1);
+		INSERT INTO sgvault.tblbranchorigins (objid, sourceobjid, sourceobjverid, txid, branchtype) VALUES (v_objid, r.objid, r.objverid, p_txid, p_flag);
+		INSERT INTO tmpbranchmap VALUES (r.objid, r.objverid, v_objid, v_objverid);
+	END LOOP;
+	-- the entries of the copied folders: the copies of the source entries that were copied
+	INSERT INTO sgvault.tblfolderentries (folderobjverid, entryobjid, entryobjverid, pinfromobjverid)
+		SELECT f.newobjverid, c.newobjid, c.newobjverid, 0
+		FROM tmpbranchmap f
+		JOIN sgvault.tblfolderentries e ON e.folderobjverid = f.oldobjverid
+		JOIN tmpbranchmap c ON c.oldobjid = e.entryobjid;
+	-- an object copied once but placed several times is a share in the copy: one share record per further place
+	INSERT INTO sgvault.tblfsobjectshares (objid, sourceobjid, sourceversion, folderobjid, pathhash, name, sharedate)
+		SELECT m.newobjid, m.newobjid, 1, reverse(split_part(reverse(t.parentidpath), '/', 1))::bigint, decode(md5(t.idpath), 'hex'),
+			v.name, sgvault.fnutcnow()
+		FROM (SELECT t.*, row_number() OVER (PARTITION BY t.objverid ORDER BY t.treelevel, t.idpath) AS n FROM sgvault.fntree(
+			(SELECT m.newobjverid FROM tmpbranchmap m WHERE m.oldobjverid = p_srcroot)) t) t
+		JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+		JOIN tmpbranchmap m ON m.newobjverid = t.objverid
+		WHERE t.n > 1;
+	INSERT INTO sgvault.tblsecurityrights (repid, objid, userid, groupid, rights)
+		SELECT s.repid, m.newobjid, s.userid, s.groupid, s.rights FROM sgvault.tblsecurityrights s JOIN tmpbranchmap m ON m.oldobjid = s.objid;
+	GET DIAGNOSTICS p_rights = ROW_COUNT;
+	IF p_rights > 0 THEN
+		UPDATE sgvault.tblrepositories AS rp SET lastsecuritychange = sgvault.fnutcnow() WHERE rp.repid = p_repid;
+	END IF;
+	SELECT m.newobjverid INTO p_newroot FROM tmpbranchmap m WHERE m.oldobjverid = p_srcroot;
+END
+$$
+GO
+-- The source of a branch or snapshot: the version remembered for the session's transaction item
+-- (spcreatesessionbranchsandbox), else the first XML item naming one (ov = version id, or id = object id: its version at
+-- the repository's current revision), else the version at the item path ('$/a/b') in the current tree.
+CREATE OR REPLACE FUNCTION sgvault.fnbranchsource(p_sessionid text, p_repid integer, p_txitem integer, p_xml text, p_itempath text)
+RETURNS bigint LANGUAGE sql STABLE AS $$
+	SELECT coalesce(
+		(SELECT b.objverid FROM sgvault.tblsessionbranchsandbox b WHERE b.sessionid = p_sessionid AND b.repid = p_repid
+			AND b.txitem = coalesce(p_txitem, 0)),
+		(SELECT coalesce(x.ov, sgvault.fnobjverat(x.id, r.currenttxid))
+			FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(p_xml, ''), '<root/>'))
+				COLUMNS ov bigint PATH 'attribute::ov', id bigint PATH 'attribute::id') x
+			CROSS JOIN sgvault.tblrepositories r WHERE r.repid = p_repid AND (x.ov IS NOT NULL OR x.id IS NOT NULL) LIMIT 1),
+		(SELECT t.objverid FROM sgvault.fntree(sgvault.fnrootobjverat(p_repid, 0)) t WHERE lower(t.fullpath) = lower(rtrim(p_itempath, '/'))
+			LIMIT 1))
+$$
+GO
+-- A branch replaces a shared object at the place p_itempath ('$/a/b') reaches it: the share record of that place goes.
+CREATE OR REPLACE FUNCTION sgvault.fnendshareatpath(p_repid integer, p_srcobjverid bigint, p_itempath text) RETURNS void LANGUAGE sql AS $$
+	DELETE FROM sgvault.tblfsobjectshares s
+	USING sgvault.fntree(sgvault.fnrootobjverat(p_repid, 0)) t, sgvault.tblfsobjectversions v
+	WHERE v.objverid = p_srcobjverid AND s.objid = v.objid AND t.objverid = p_srcobjverid AND lower(t.fullpath) = lower(rtrim(p_itempath, '/'))
+		AND s.folderobjid = reverse(split_part(reverse(t.parentidpath), '/', 1))::bigint
+$$
+GO
+-- The objects an XML list leaves out of a branch (items: ex = object id).
+CREATE OR REPLACE FUNCTION sgvault.fnbranchexclusions(p_xml text) RETURNS bigint[] LANGUAGE sql IMMUTABLE AS $$
+	SELECT coalesce(array_agg(x.ex), '{}'::bigint[]) FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(p_xml, ''), '<root/>'))
+		COLUMNS ex bigint PATH 'attribute::ex') x WHERE x.ex IS NOT NULL
+$$
+GO
+-- The share hints of a copied tree, in the layout the tree builder keys them by: object id, version id, holding folder id,
+-- holding folder version id, parent path hash; one row per place of every object that sits in more than one place.
+CREATE OR REPLACE FUNCTION sgvault.fntreesharehints(p_root bigint)
+RETURNS TABLE (objid bigint, objverid bigint, folderobjid bigint, folderobjverid bigint, parentpathhash bytea)
+LANGUAGE sql STABLE AS $$
+	SELECT v.objid::bigint, t.objverid::bigint, reverse(split_part(reverse(t.parentidpath), '/', 1))::bigint, t.parentobjverid::bigint,
+		decode(md5(t.parentidpath), 'hex')
+	FROM (SELECT t.*, count(*) OVER (PARTITION BY t.objverid) AS n FROM sgvault.fntree(p_root) t) t
+	JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+	WHERE t.n > 1 AND t.treelevel > 0
+	ORDER BY v.objid, t.parentidpath
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spgetobjidsortedsharehints
+GO
+CREATE PROCEDURE sgvault.spgetobjidsortedsharehints(
+	repid integer DEFAULT NULL,
+	xml text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- The share hints of the objects listed (items: id = object id), sorted by object id: parent path hash, object id,
+	-- version id, holding folder id, its version id, parent object-id path, share date, deletion id (0 for a place in the
+	-- current tree).
+	OPEN rs1 FOR SELECT * FROM sgvault.fnsharehints(repid, sgvault.fnxmlobjids(xml));
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spsharefsobject
+GO
+CREATE PROCEDURE sgvault.spsharefsobject(
+	repid integer DEFAULT NULL,
+	xml text DEFAULT NULL,
+	objverid bigint DEFAULT NULL,
+	folderobjverid bigint DEFAULT NULL,
+	moddate timestamp DEFAULT NULL,
+	txid bigint DEFAULT NULL,
+	txitem integer DEFAULT NULL,
+	itempath text DEFAULT NULL,
+	txcomment text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	r record;
+	v_date timestamp := coalesce(moddate, sgvault.fnutcnow());
+BEGIN
+	-- Records shares (items: id = shared object id, f = id of the folder it is shared into, n = its name there,
+	-- ph = hex MD5 of the object-id path of the new place (default: of the folder's path and the object id),
+	-- sid/sv = the object and version it was shared from (default: the object itself, its newest version)). The entry
+	-- itself comes with the transaction's folder entry deltas. With objverid (the shared version) the share is also the
+	-- transaction item txitem (type 6, share; folderobjverid = the version of the folder it went into). Returns 1 when an
+	-- object or folder does not exist in the repository.
+	FOR r IN SELECT x.* FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(xml, ''), '<root/>'))
+			COLUMNS id bigint PATH '(@id|@o|@objid)[1]', f bigint PATH '(@f|@fid|@folderobjid)[1]', n text PATH '(@n|@name)[1]',
+				ph text PATH 'attribute::ph', sid bigint PATH 'attribute::sid', sv bigint PATH 'attribute::sv') x LOOP
+		IF NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjects o WHERE o.objid = r.id AND o.repid = spsharefsobject.repid)
+				OR NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjects o WHERE o.objid = r.f AND o.repid = spsharefsobject.repid) THEN
+			returnvalue := 1;
+			RETURN;
+		END IF;
+		DELETE FROM sgvault.tblfsobjectshares s WHERE s.objid = r.id AND s.folderobjid = r.f;
+		INSERT INTO sgvault.tblfsobjectshares (objid, sourceobjid, sourceversion, folderobjid, pathhash, name, sharedate)
+			SELECT r.id, coalesce(r.sid, r.id), coalesce(r.sv, (SELECT max(v.objversion) FROM sgvault.tblfsobjectversions v WHERE v.objid = coalesce(r.sid, r.id)), 0),
+				r.f, coalesce(decode(nullif(r.ph, ''), 'hex'),
+					decode(md5(coalesce((SELECT t.idpath FROM sgvault.fntree(sgvault.fnrootobjverat(spsharefsobject.repid, 0)) t
+						JOIN sgvault.tblfsobjectversions fv ON fv.objverid = t.objverid WHERE fv.objid = r.f LIMIT 1), r.f::text) || '/' || r.id::text), 'hex')),
+				coalesce(r.n, (SELECT v.name FROM sgvault.tblfsobjectversions v WHERE v.objid = r.id ORDER BY v.objversion DESC LIMIT 1), ''),
+				v_date;
+	END LOOP;
+	IF coalesce(objverid, 0) <> 0 THEN
+		PERFORM sgvault.fntxdetail(txid, txitem, itempath, 6::smallint, objverid, coalesce(folderobjverid, 0), txcomment);
+	END IF;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spsharebranchshareremoval
+GO
+CREATE PROCEDURE sgvault.spsharebranchshareremoval(
+	repid integer DEFAULT NULL,
+	objid bigint DEFAULT NULL,
+	folderobjid bigint DEFAULT NULL,
+	xml text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	v_n integer;
+BEGIN
+	-- A share is branched (the place in folderobjid gets its own copy): its share record goes. With parent paths
+	-- (items: p = the object-id path of a parent folder) only the records of those places go. Rows: the folders that
+	-- still share the object. Returns 1 when the object has no share record there.
+	DELETE FROM sgvault.tblfsobjectshares s USING sgvault.tblfsobjects o
+		WHERE o.objid = s.objid AND o.repid = spsharebranchshareremoval.repid AND s.objid = spsharebranchshareremoval.objid
+			AND s.folderobjid = spsharebranchshareremoval.folderobjid
+			AND (coalesce(xml, '') = '' OR s.pathhash IN (SELECT decode(md5(x.p || '/' || spsharebranchshareremoval.objid::text), 'hex')
+				FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS p text PATH '(@p|@path)[1]') x WHERE x.p IS NOT NULL)
+				OR NOT EXISTS (SELECT 1 FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS p text PATH '(@p|@path)[1]') x WHERE x.p IS NOT NULL));
+	GET DIAGNOSTICS v_n = ROW_COUNT;
+	IF v_n = 0 THEN
+		returnvalue := 1;
+	END IF;
+	OPEN rs1 FOR SELECT DISTINCT s.folderobjid::bigint FROM sgvault.tblfsobjectshares s
+		WHERE s.objid = spsharebranchshareremoval.objid ORDER BY 1;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spgetpathchangeaffecteditems
+GO
+CREATE PROCEDURE sgvault.spgetpathchangeaffecteditems(
+	repid integer DEFAULT NULL,
+	objid bigint DEFAULT NULL,
+	ownerfolderid bigint DEFAULT NULL,
+	xml text DEFAULT NULL,
+	xmlshares text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	rs2 refcursor := 'rs2';
+	rs3 refcursor := 'rs3';
+	v_objs bigint[];
+BEGIN
+	-- What a coming move, rename or delete of objid (in folder ownerfolderid) touches: the object and everything below it
+	-- in the current tree, and the objects listed in xml (items: id = object id). Result sets: the cloaks on them (user,
+	-- 0, object id, cloak hash, cloaked path), the folder rights assigned to them (object id, user, group, path, rights),
+	-- the share hints of them and of the objects listed in xmlshares (object id, holding folder id, parent path hash,
+	-- parent object-id path, deletion id, share date, version id, holding folder version id).
+	SELECT coalesce(array_agg(DISTINCT v.objid), '{}'::bigint[]) INTO v_objs
+		FROM sgvault.fntree(sgvault.fnrootobjverat(repid, 0)) t JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+		WHERE (string_to_array(t.idpath, '/')::bigint[]) @> ARRAY[objid]
+			AND (coalesce(ownerfolderid, 0) = 0 OR '/' || t.idpath || '/' LIKE '%/' || ownerfolderid::text || '/' || objid::text || '/%');
+	v_objs := v_objs || ARRAY[objid] || sgvault.fnxmlobjids(xml);
+	OPEN rs1 FOR SELECT c.userid::integer, 0::integer, c.objid::bigint, c.cloakhash::bytea, c.absolutepath::text
+		FROM sgvault.tblcloakedpaths c WHERE c.repid = spgetpathchangeaffecteditems.repid AND c.objid = ANY (v_objs)
+		ORDER BY c.absolutepath;
+	OPEN rs2 FOR SELECT s.objid::bigint, coalesce(s.userid, 0)::integer, coalesce(s.groupid, 0)::integer,
+			coalesce(sgvault.fnobjpath(s.objid), '')::text, s.rights::integer
+		FROM sgvault.tblsecurityrights s WHERE s.repid = spgetpathchangeaffecteditems.repid AND s.objid = ANY (v_objs)
+		ORDER BY s.objid;
+	OPEN rs3 FOR SELECT h.objid, h.folderobjid, h.parentpathhash, h.parentpath, h.deletionid, h.sharedate, h.objverid, h.folderobjverid
+		FROM sgvault.fnsharehints(repid, v_objs || sgvault.fnxmlobjids(xmlshares)) h
+		WHERE h.objid IN (SELECT s.objid FROM sgvault.tblfsobjectshares s) OR h.objid = ANY (sgvault.fnxmlobjids(xmlshares));
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spbranchfolder
+GO
+CREATE PROCEDURE sgvault.spbranchfolder(
+	sessionid text DEFAULT NULL,
+	repid integer DEFAULT NULL,
+	txid bigint DEFAULT NULL,
+	txitem integer DEFAULT NULL,
+	txtype public.tinyint DEFAULT NULL,
+	txbegin timestamp DEFAULT NULL,
+	itempath text DEFAULT NULL,
+	rootname text DEFAULT NULL,
+	xml text DEFAULT NULL,
+	moddate timestamp DEFAULT NULL,
+	txcomment text DEFAULT NULL,
+	INOUT copiedsecurityrights integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	rs2 refcursor := 'rs2';
+	rs3 refcursor := 'rs3';
+	v_src bigint;
+	v_copy record;
+BEGIN
+	-- Branches a folder: the source folder version (fnbranchsource: the session's sandbox for txitem, else xml items
+	-- ov/id, else the folder at itempath) is copied as new branched objects (fnbranchtree; items ex = objects left out), the root named rootname.
+	-- moddate given: every copy gets it; else each keeps its source's. Transaction item txitem records the branch
+	-- (type txtype, the new root version and the source version); where itempath reaches a shared source, that share
+	-- ends (the branch takes its place). Result sets: the root (legacy modification time
+	-- (UTC seconds), the new root's pin: 0), the share hints of the copy, the copy's folder rows (spgetrepositorytree
+	-- layout). Return codes (TX_BRANCH_ERROR): 4 no such source folder, 6 no name.
+	v_src := sgvault.fnbranchsource(sessionid, repid, txitem, xml, itempath);
+	IF v_src IS NULL OR NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+			WHERE v.objverid = v_src AND o.repid = spbranchfolder.repid AND o.objtype = 1) THEN
+		returnvalue := 4;
+		RETURN;
+	END IF;
+	IF coalesce(trim(rootname), '') = '' THEN
+		returnvalue := 6;
+		RETURN;
+	END IF;
+	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, rootname, moddate, 4, sgvault.fnbranchexclusions(xml));
+	PERFORM sgvault.fnendshareatpath(repid, v_src, itempath);
+	copiedsecurityrights := v_copy.p_rights;
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, coalesce(txtype, 12)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	OPEN rs1 FOR SELECT floor(extract(epoch FROM coalesce(moddate, txbegin, sgvault.fnutcnow())))::bigint, 0::bigint;
+	OPEN rs2 FOR SELECT * FROM sgvault.fntreesharehints(v_copy.p_newroot);
+	OPEN rs3 FOR SELECT * FROM sgvault.fntreerows(v_copy.p_newroot);
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spbranchfile
+GO
+CREATE PROCEDURE sgvault.spbranchfile(
+	sessionid text DEFAULT NULL,
+	repid integer DEFAULT NULL,
+	txid bigint DEFAULT NULL,
+	txitem integer DEFAULT NULL,
+	txtype public.tinyint DEFAULT NULL,
+	txbegin timestamp DEFAULT NULL,
+	itempath text DEFAULT NULL,
+	rootname text DEFAULT NULL,
+	xml text DEFAULT NULL,
+	moddate timestamp DEFAULT NULL,
+	txcomment text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	v_src bigint;
+	v_copy record;
+BEGIN
+	-- Branches a file, as spbranchfolder does a folder. One row: version id, object id, version, name, flags, modified
+	-- date, transaction date, mergeable, EOL, length, CRC, delta length. Return codes: 4 no such source file, 6 no name.
+	v_src := sgvault.fnbranchsource(sessionid, repid, txitem, xml, itempath);
+	IF v_src IS NULL OR NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+			WHERE v.objverid = v_src AND o.repid = spbranchfile.repid AND o.objtype = 2) THEN
+		returnvalue := 4;
+		RETURN;
+	END IF;
+	IF coalesce(trim(rootname), '') = '' THEN
+		returnvalue := 6;
+		RETURN;
+	END IF;
+	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, rootname, moddate, 4, NULL);
+	PERFORM sgvault.fnendshareatpath(repid, v_src, itempath);
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, coalesce(txtype, 12)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	OPEN rs1 FOR SELECT v.objverid::bigint, v.objid::bigint, v.objversion::bigint, v.name::text, (o.objtype | (o.properties & 28))::smallint,
+			v.moddate::timestamp, v.txdate::timestamp, v.mergeable::smallint, v.eol::smallint, v.filelength::bigint, v.filecrc::integer,
+			v.deltalength::bigint
+		FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid WHERE v.objverid = v_copy.p_newroot;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spbranchfsobjects
+GO
+CREATE PROCEDURE sgvault.spbranchfsobjects(
+	repid integer DEFAULT NULL,
+	rootobjverid bigint DEFAULT NULL,
+	xml text DEFAULT NULL,
+	miscinfo1 text DEFAULT NULL,
+	parentpath text DEFAULT NULL,
+	moddate timestamp DEFAULT NULL,
+	txid bigint DEFAULT NULL,
+	txitem integer DEFAULT NULL,
+	itempath text DEFAULT NULL,
+	txtype public.tinyint DEFAULT NULL,
+	txcomment text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	v_copy record;
+BEGIN
+	-- Branches (txtype 1) or snapshots (other types) the tree below version rootobjverid (items: ex = objects left out),
+	-- the root named miscinfo1 when given, into the folder at parentpath. Rows, the root first: kind (1 root, 0 other),
+	-- error (0), flags, object id, version id, version, name, mergeable, EOL, length, CRC, delta length, pinned parent
+	-- version (0). Return code 4: no such version.
+	IF NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+			WHERE v.objverid = rootobjverid AND o.repid = spbranchfsobjects.repid) THEN
+		returnvalue := 4;
+		OPEN rs1 FOR SELECT 1::integer, 4::integer;
+		RETURN;
+	END IF;
+	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, rootobjverid, txid, miscinfo1, moddate,
+		CASE WHEN coalesce(txtype, 1) = 1 THEN 4 ELSE 8 END, sgvault.fnbranchexclusions(xml));
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, coalesce(txtype, 1)::smallint, v_copy.p_newroot, rootobjverid, txcomment, miscinfo1, parentpath);
+	OPEN rs1 FOR SELECT (CASE WHEN t.treelevel = 0 THEN 1 ELSE 0 END)::integer, 0::integer, t.flags, t.objid, t.objverid, t.objversion, t.name,
+			t.mergeable, t.eol, t.filelength, t.filecrc, t.deltalength, 0::bigint
+		FROM sgvault.fntreerows(v_copy.p_newroot) t;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spcreatesnapshot
+GO
+CREATE PROCEDURE sgvault.spcreatesnapshot(
+	repid integer DEFAULT NULL,
+	objid bigint DEFAULT NULL,
+	objverid bigint DEFAULT NULL,
+	moddate timestamp DEFAULT NULL,
+	labelname text DEFAULT NULL,
+	txid bigint DEFAULT NULL,
+	txitem integer DEFAULT NULL,
+	itempath text DEFAULT NULL,
+	txcomment text DEFAULT NULL,
+	miscinfo1 text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	rs2 refcursor := 'rs2';
+	v_src bigint;
+	v_copy record;
+BEGIN
+	-- A snapshot of a folder: its version objverid (0: its version at the repository's current revision) is copied as
+	-- snapshot objects (fnbranchtree), the root named labelname; transaction item txitem records it. Result sets: the
+	-- share hints of the copy, its folder rows. Return code 1: no such folder version, 6: no name.
+	v_src := CASE WHEN coalesce(objverid, 0) <> 0 THEN objverid
+		ELSE (SELECT sgvault.fnobjverat(spcreatesnapshot.objid, r.currenttxid) FROM sgvault.tblrepositories r WHERE r.repid = spcreatesnapshot.repid) END;
+	IF v_src IS NULL OR NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+			WHERE v.objverid = v_src AND o.repid = spcreatesnapshot.repid AND (coalesce(spcreatesnapshot.objid, 0) = 0 OR v.objid = spcreatesnapshot.objid)) THEN
+		returnvalue := 1;
+		RETURN;
+	END IF;
+	IF coalesce(trim(labelname), '') = '' THEN
+		returnvalue := 6;
+		RETURN;
+	END IF;
+	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, labelname, moddate, 8, NULL);
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 12::smallint, v_copy.p_newroot, v_src, txcomment, miscinfo1);
+	OPEN rs1 FOR SELECT * FROM sgvault.fntreesharehints(v_copy.p_newroot);
+	OPEN rs2 FOR SELECT * FROM sgvault.fntreerows(v_copy.p_newroot);
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spgetallbranchobjids
+GO
+CREATE PROCEDURE sgvault.spgetallbranchobjids(
+	objid bigint DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- The objects branched from objid, and the branches of those, and so on.
+	OPEN rs1 FOR WITH RECURSIVE b(objid) AS (
+			SELECT o.objid FROM sgvault.tblbranchorigins o WHERE o.sourceobjid = spgetallbranchobjids.objid
+			UNION
+			SELECT o.objid FROM sgvault.tblbranchorigins o JOIN b ON o.sourceobjid = b.objid)
+		SELECT b.objid::bigint FROM b ORDER BY 1;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spgetallbranchpoints
+GO
+CREATE PROCEDURE sgvault.spgetallbranchpoints(
+	repid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- Every branch made in the repository (not snapshots): source object, its type flags, source version id, branch
+	-- object, the branch's first version id, transaction.
+	OPEN rs1 FOR SELECT b.sourceobjid::bigint, (s.objtype | (s.properties & 28))::smallint, b.sourceobjverid::bigint, b.objid::bigint,
+			(SELECT v.objverid FROM sgvault.tblfsobjectversions v WHERE v.objid = b.objid ORDER BY v.objversion LIMIT 1)::bigint, b.txid::bigint
+		FROM sgvault.tblbranchorigins b JOIN sgvault.tblfsobjects o ON o.objid = b.objid JOIN sgvault.tblfsobjects s ON s.objid = b.sourceobjid
+		WHERE o.repid = spgetallbranchpoints.repid AND b.branchtype = 4
+		ORDER BY b.txid, b.objid;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.splistbackups
+GO
+CREATE PROCEDURE sgvault.splistbackups(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	-- The databases are schemas of one PostgreSQL database here: backups are made and listed with the database server's
+	-- own tools (pg_dump), which SQL cannot run, not through the service (as sprestoredatabases).
+	RAISE EXCEPTION 'Listing backups through the service is not supported; back up and restore the database with pg_dump and pg_restore.';
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spcreatebackup
+GO
+CREATE PROCEDURE sgvault.spcreatebackup(
+	filename text DEFAULT NULL,
+	description text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	-- A backup file is written by the database server's own tools (pg_dump), which SQL cannot run.
+	RAISE EXCEPTION 'Backing up to % through the service is not supported; back up the database with pg_dump.', coalesce(filename, '');
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spdeletebackup
+GO
+CREATE PROCEDURE sgvault.spdeletebackup(
+	filename text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	RAISE EXCEPTION 'Deleting the backup % through the service is not supported; backups are files of pg_dump.', coalesce(filename, '');
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.splistalluserworkitemnotificationcriteria
+GO
+CREATE PROCEDURE sgvault.splistalluserworkitemnotificationcriteria(
+	userid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- The work item projects a user gets e-mail about (the notification service's project subscriptions of all item
+	-- types): project id, project name (its id: the work item projects are not in these databases), e-mail action.
+	OPEN rs1 FOR SELECT p.projectid::integer, p.projectid::text, p.notifyaction::integer
+		FROM sgnotify.projectsubscriptions p WHERE p.userid = splistalluserworkitemnotificationcriteria.userid AND p.itemtypeid = 0
+		ORDER BY p.projectid;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spupdateemailnotification
+GO
+CREATE PROCEDURE sgvault.spupdateemailnotification(
+	uid integer DEFAULT NULL,
+	projectid integer DEFAULT NULL,
+	enabled boolean DEFAULT NULL,
+	emailaction integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	-- Turns a user's e-mail about a work item project on (with the action emailaction) or off: the notification
+	-- service's project subscription of all item types.
+	IF coalesce(enabled, false) THEN
+		UPDATE sgnotify.projectsubscriptions AS p SET notifyaction = coalesce(emailaction, 0)
+			WHERE p.userid = uid AND p.projectid = spupdateemailnotification.projectid AND p.itemtypeid = 0;
+		IF NOT FOUND THEN
+			INSERT INTO sgnotify.projectsubscriptions (projectid, userid, itemtypeid, notifyaction) VALUES (projectid, uid, 0, coalesce(emailaction, 0));
+		END IF;
+	ELSE
+		DELETE FROM sgnotify.projectsubscriptions p WHERE p.userid = uid AND p.projectid = spupdateemailnotification.projectid AND p.itemtypeid = 0;
+	END IF;
+END
+$$
+GO
+-- The MD5 of an ASCII text (an object-id path) as the service computes it (of its UTF-16 bytes), as its two bigints
+-- (bytes 0-7 and 8-15, big-endian).
+CREATE OR REPLACE FUNCTION sgvault.fnmd5u16(p_text text, OUT hi bigint, OUT lo bigint) LANGUAGE sql IMMUTABLE AS $$
+	SELECT ('x' || substr(h, 1, 16))::bit(64)::bigint, ('x' || substr(h, 17, 16))::bit(64)::bigint
+	FROM (SELECT md5(decode(regexp_replace(encode(convert_to(p_text, 'UTF8'), 'hex'), '(..)', '\100', 'g'), 'hex')) AS h) x
+$$
+GO
+-- The tree a label fixes, in the layout of fntree: the promoted label's own item list, else the tree of the labelled version.
+CREATE OR REPLACE FUNCTION sgvault.fnlabeltree(p_labelid bigint)
+RETURNS TABLE (treelevel integer, parentobjverid bigint, objverid bigint, pinfromobjverid bigint, fullpath text, idpath text, parentidpath text)
+LANGUAGE sql STABLE AS $$
+	WITH RECURSIVE t(treelevel, parentobjverid, objverid, pinfromobjverid, fullpath, idpath, parentidpath) AS (
+		SELECT 0, 0::bigint, i.objverid, i.pinfromobjverid, coalesce(i.name, v.name), i.idpath, ''::text
+		FROM sgvault.tbllabelitems i JOIN sgvault.tblfsobjectversions v ON v.objverid = i.objverid
+		WHERE i.labelid = p_labelid AND i.treelevel = 0
+		UNION ALL
+		SELECT t.treelevel + 1, t.objverid, i.objverid, i.pinfromobjverid, t.fullpath || '/' || coalesce(i.name, v.name), i.idpath, t.idpath
+		FROM t JOIN sgvault.tbllabelitems i ON i.labelid = p_labelid AND i.parentidpath = t.idpath
+		JOIN sgvault.tblfsobjectversions v ON v.objverid = i.objverid
+	)
+	SELECT * FROM t
+	UNION ALL
+	SELECT f.* FROM sgvault.tbllabels l CROSS JOIN LATERAL sgvault.fntree(l.objverid) f
+	WHERE l.labelid = p_labelid AND NOT EXISTS (SELECT 1 FROM sgvault.tbllabelitems i WHERE i.labelid = p_labelid)
+$$
+GO
+-- The folder rows of a label's tree, in the layout of fntreerows.
+CREATE OR REPLACE FUNCTION sgvault.fnlabelrows(p_labelid bigint)
+RETURNS TABLE (treelevel integer, parentpathhash bytea, parentobjverid bigint, objverid bigint, objid bigint, objversion bigint,
+	name text, name2 text, flags smallint, pinfromobjverid bigint, moddate timestamp, txdate timestamp, filelength bigint,
+	filecrc integer, deltalength bigint, mergeable smallint, eol smallint, pathhash bytea)
+LANGUAGE sql STABLE AS $$
+	SELECT t.treelevel::integer, decode(md5(t.parentidpath), 'hex'), t.parentobjverid::bigint, v.objverid::bigint, v.objid::bigint,
+		v.objversion::bigint, reverse(split_part(reverse(t.fullpath), '/', 1))::text, reverse(split_part(reverse(t.fullpath), '/', 1))::text,
+		(o.objtype | (o.properties & 28))::smallint, t.pinfromobjverid::bigint,
+		v.moddate::timestamp, v.txdate::timestamp, v.filelength::bigint, v.filecrc::integer, v.deltalength::bigint,
+		v.mergeable::smallint, v.eol::smallint, decode(md5(t.idpath), 'hex')
+	FROM sgvault.fnlabeltree(p_labelid) t
+	JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+	JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+	ORDER BY t.treelevel, t.fullpath
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.sppromotelabel
+GO
+CREATE PROCEDURE sgvault.sppromotelabel(
+	userid integer DEFAULT NULL,
+	repid integer DEFAULT NULL,
+	labelid bigint DEFAULT NULL,
+	objid bigint DEFAULT NULL,
+	label text DEFAULT NULL,
+	oldlabel text DEFAULT NULL,
+	trackchanges boolean DEFAULT NULL,
+	xml text DEFAULT NULL,
+	labeldate timestamp DEFAULT NULL,
+	INOUT lastchange timestamp DEFAULT NULL,
+	INOUT rootpath text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	v_l sgvault.tbllabels;
+	v_other sgvault.tbllabels;
+	r record;
+	v_parent text;
+	v_path text;
+	v_promotion bigint;
+	v_now timestamp := sgvault.fnutcnow();
+BEGIN
+	-- Renames a label (oldlabel -> label) and promotes items into or out of it. xml items (in tree order, a folder before
+	-- what is below it): t = 1 add, 2 remove; l = tree level; pph1/pph2 = the service's MD5 of the object-id path of the
+	-- parent folder in the label (fnmd5u16); id, v, ov = object, version, version id; n = name. The first promotion
+	-- copies the labelled tree into the label's own item list. lastchange must be the label's last change (else 7: the
+	-- label changed meanwhile, read it again) and becomes the new one. Return codes: 6 no such label on the object,
+	-- 8 the new name is used by another label of the object (rootpath: its path), 5 an added item's parent folder is not
+	-- in the label. With trackchanges the promotion is recorded (spgetlabelpromotions).
+	SELECT l.* INTO v_l FROM sgvault.tbllabels l WHERE l.labelid = sppromotelabel.labelid AND l.repid = sppromotelabel.repid
+		AND (coalesce(sppromotelabel.objid, 0) = 0 OR l.objid = sppromotelabel.objid) FOR UPDATE;
+	IF v_l.labelid IS NULL THEN
+		returnvalue := 6;
+		RETURN;
+	END IF;
+	-- datetime keeps 1/300 s: a value that went through the client compares to within that
+	IF lastchange IS NOT NULL AND abs(extract(epoch FROM v_l.lastchange - lastchange)) > 0.004 THEN
+		returnvalue := 7;
+		RETURN;
+	END IF;
+	IF oldlabel IS NOT NULL AND lower(oldlabel) <> lower(coalesce(label, oldlabel)) THEN
+		SELECT l.* INTO v_other FROM sgvault.tbllabels l WHERE l.repid = v_l.repid AND l.objid = v_l.objid AND lower(l.label) = lower(sppromotelabel.label)
+			AND l.labelid <> v_l.labelid;
+		IF v_other.labelid IS NOT NULL THEN
+			rootpath := v_other.fullpath;
+			returnvalue := 8;
+			RETURN;
+		END IF;
+		UPDATE sgvault.tbllabels AS l SET label = sppromotelabel.label WHERE l.labelid = v_l.labelid;
+	END IF;
+	IF labeldate IS NOT NULL THEN
+		UPDATE sgvault.tbllabels AS l SET labeldate = sppromotelabel.labeldate WHERE l.labelid = v_l.labelid;
+	END IF;
+	IF coalesce(xml, '') <> '' THEN
+		IF NOT EXISTS (SELECT 1 FROM sgvault.tbllabelitems i WHERE i.labelid = v_l.labelid) THEN
+			INSERT INTO sgvault.tbllabelitems (labelid, idpath, parentidpath, treelevel, objverid, pinfromobjverid)
+				SELECT DISTINCT ON (t.idpath) v_l.labelid, t.idpath, t.parentidpath, t.treelevel, t.objverid, t.pinfromobjverid FROM sgvault.fntree(v_l.objverid) t;
+		END IF;
+		IF coalesce(trackchanges, false) THEN
+			INSERT INTO sgvault.tbllabelpromotions AS p (labelid, userid, promotedate) VALUES (v_l.labelid, coalesce(userid, 0), v_now)
+				RETURNING p.promotionid INTO v_promotion;
+		END IF;
+		FOR r IN SELECT x.*, row_number() OVER () AS itemno FROM XMLTABLE('/*/*' PASSING xmlparse(document xml)
+				COLUMNS t integer PATH 'attribute::t', l integer PATH 'attribute::l', pph1 bigint PATH 'attribute::pph1',
+					pph2 bigint PATH 'attribute::pph2', id bigint PATH 'attribute::id', v bigint PATH 'attribute::v',
+					ov bigint PATH 'attribute::ov', n text PATH 'attribute::n') x LOOP
+			SELECT i.idpath INTO v_parent FROM sgvault.tbllabelitems i CROSS JOIN LATERAL sgvault.fnmd5u16(i.idpath) h
+				WHERE i.labelid = v_l.labelid AND h.hi = coalesce(r.pph1, 0) AND h.lo = coalesce(r.pph2, 0) LIMIT 1;
+			IF v_parent IS NULL THEN
+				IF r.t = 2 THEN
+					CONTINUE;	-- removed already, with the folder above it
+				END IF;
+				returnvalue := 5;
+				RETURN;
+			END IF;
+			v_path := v_parent || '/' || r.id::text;
+			IF r.t = 2 THEN
+				DELETE FROM sgvault.tbllabelitems i WHERE i.labelid = v_l.labelid AND (i.idpath = v_path OR i.idpath LIKE v_path || '/%');
+			ELSE
+				INSERT INTO sgvault.tbllabelitems AS i (labelid, idpath, parentidpath, treelevel, objverid, pinfromobjverid, name)
+					VALUES (v_l.labelid, v_path, v_parent, coalesce(r.l, array_length(string_to_array(v_path, '/'), 1) - 1), r.ov, 0, nullif(r.n, ''))
+					ON CONFLICT ON CONSTRAINT tbllabelitems_pkey DO UPDATE SET objverid = excluded.objverid, name = excluded.name;
+			END IF;
+			IF v_promotion IS NOT NULL THEN
+				INSERT INTO sgvault.tbllabelpromotionitems (promotionid, itemno, changetype, treelevel, parentidpath, objid, objversion, objverid, name)
+					VALUES (v_promotion, r.itemno, coalesce(r.t, 1), coalesce(r.l, 0), v_parent, r.id, coalesce(r.v, 0), coalesce(r.ov, 0), coalesce(r.n, ''));
+			END IF;
+		END LOOP;
+	END IF;
+	lastchange := v_now;
+	UPDATE sgvault.tbllabels AS l SET lastchange = v_now WHERE l.labelid = v_l.labelid;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spgetlabelpromotions
+GO
+CREATE PROCEDURE sgvault.spgetlabelpromotions(
+	repid integer DEFAULT NULL,
+	labelid bigint DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+	rs2 refcursor := 'rs2';
+BEGIN
+	-- The recorded promotions of a label: user, login, date, comment, misc info; then their items, by promotion: user,
+	-- date, change type (1 add, 2 remove), tree level, the service's MD5s of the parent's and the item's object-id paths
+	-- (32 bytes), MD5 of the item's object-id path, name, object, version id, version, the item's path in the label.
+	-- Return 1 when there is no such label.
+	IF NOT EXISTS (SELECT 1 FROM sgvault.tbllabels l WHERE l.labelid = spgetlabelpromotions.labelid AND l.repid = spgetlabelpromotions.repid) THEN
+		returnvalue := 1;
+	END IF;
+	OPEN rs1 FOR SELECT p.userid::integer, coalesce(u.login, '')::text, p.promotedate::timestamp, coalesce(p.comment, '')::text, p.miscinfo::text
+		FROM sgvault.tbllabelpromotions p JOIN sgvault.tbllabels l ON l.labelid = p.labelid LEFT JOIN sgmaster.users u ON u.userid = p.userid
+		WHERE p.labelid = spgetlabelpromotions.labelid AND l.repid = spgetlabelpromotions.repid
+		ORDER BY p.promotedate, p.promotionid;
+	OPEN rs2 FOR SELECT p.userid::integer, p.promotedate::timestamp, i.changetype::integer, i.treelevel::integer,
+			(int8send(ph.hi) || int8send(ph.lo) || int8send(h.hi) || int8send(h.lo))::bytea, (int8send(h.hi) || int8send(h.lo))::bytea,
+			i.name::text, i.objid::bigint, i.objverid::bigint, i.objversion::bigint,
+			(l.fullpath || coalesce((SELECT substr(t.fullpath, strpos(t.fullpath || '/', '/')) FROM sgvault.fnlabeltree(l.labelid) t
+				WHERE t.idpath = i.parentidpath LIMIT 1), '') || '/' || i.name)::text
+		FROM sgvault.tbllabelpromotionitems i JOIN sgvault.tbllabelpromotions p ON p.promotionid = i.promotionid
+		JOIN sgvault.tbllabels l ON l.labelid = p.labelid
+		CROSS JOIN LATERAL sgvault.fnmd5u16(i.parentidpath) ph CROSS JOIN LATERAL sgvault.fnmd5u16(i.parentidpath || '/' || i.objid::text) h
+		WHERE p.labelid = spgetlabelpromotions.labelid AND l.repid = spgetlabelpromotions.repid
+		ORDER BY p.promotedate, p.promotionid, i.itemno;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spconvertlabelpathstoobjidpaths
+GO
+CREATE PROCEDURE sgvault.spconvertlabelpathstoobjidpaths(
+	repid integer DEFAULT NULL,
+	labelid bigint DEFAULT NULL,
+	xml text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- The object-id paths ('/' and the ids from the label's root down) of paths in a label (items: i = entry, p = the
+	-- item's path, from the label's root folder name or from its repository path). Rows: entry, object-id path; paths
+	-- not in the label give no row.
+	OPEN rs1 FOR SELECT DISTINCT ON (x.i) x.i::integer, ('/' || t.idpath)::text
+		FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(xml, ''), '<root/>'))
+			COLUMNS i integer PATH '(@i|@idx)[1]', p text PATH '(@p|@path)[1]') x
+		JOIN sgvault.tbllabels l ON l.labelid = spconvertlabelpathstoobjidpaths.labelid AND l.repid = spconvertlabelpathstoobjidpaths.repid
+		JOIN sgvault.fnlabeltree(l.labelid) t ON lower(rtrim(x.p, '/')) IN (lower(t.fullpath),
+			lower(l.fullpath || substr(t.fullpath, strpos(t.fullpath || '/', '/'))))
+		ORDER BY x.i, t.treelevel;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spchecklabelfiles
+GO
+CREATE PROCEDURE sgvault.spchecklabelfiles(
+	repid integer DEFAULT NULL,
+	labelid bigint DEFAULT NULL,
+	xml text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- The versions a label holds of files (items: i = entry, c = depth of the parent folder, h1/h2 = the service's MD5 of
+	-- the parent's object-id path (preferred when the file is in the label more than once), id = object). Rows: entry,
+	-- tree level, object, pinned-from version, version id, version, length, CRC, modified date, transaction date, EOL,
+	-- delta length. Files not in the label give no row; return 1 when there is no such label.
+	IF NOT EXISTS (SELECT 1 FROM sgvault.tbllabels l WHERE l.labelid = spchecklabelfiles.labelid AND l.repid = spchecklabelfiles.repid) THEN
+		returnvalue := 1;
+	END IF;
+	OPEN rs1 FOR SELECT DISTINCT ON (x.i) x.i::integer, t.treelevel::integer, v.objid::bigint, t.pinfromobjverid::bigint, v.objverid::bigint,
+			v.objversion::bigint, v.filelength::bigint, v.filecrc::integer, v.moddate::timestamp, v.txdate::timestamp, v.eol::smallint,
+			v.deltalength::bigint
+		FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(xml, ''), '<root/>'))
+			COLUMNS i integer PATH '(@i|@idx)[1]', h1 bigint PATH 'attribute::h1', h2 bigint PATH 'attribute::h2', id bigint PATH '(@id|@o)[1]') x
+		JOIN sgvault.tbllabels l ON l.labelid = spchecklabelfiles.labelid AND l.repid = spchecklabelfiles.repid
+		JOIN sgvault.fnlabeltree(l.labelid) t ON true
+		JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid AND v.objid = x.id
+		JOIN sgvault.tblfsobjects o ON o.objid = v.objid AND o.objtype = 2
+		CROSS JOIN LATERAL sgvault.fnmd5u16(t.parentidpath) h
+		ORDER BY x.i, (h.hi = coalesce(x.h1, 0) AND h.lo = coalesce(x.h2, 0)) DESC, t.treelevel;
 END
 $$
 GO

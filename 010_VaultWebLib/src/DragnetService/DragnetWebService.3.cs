@@ -75,9 +75,9 @@ namespace VaultWebLib.DragnetService {
         
         private void OnGetSavedQueryOperationCompleted(object arg) {
             // With no subscriber the outcome, including any error, is dropped without notice.
-            if ((this.GetSavedQueryCompleted != null)) {
+            if ((this.getSavedQueryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.GetSavedQueryCompleted(this, new GetSavedQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getSavedQueryCompletedField(this, new GetSavedQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -121,9 +121,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnListSavedQueriesOperationCompleted(object arg) {
-            if ((this.ListSavedQueriesCompleted != null)) {
+            if ((this.listSavedQueriesCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ListSavedQueriesCompleted(this, new ListSavedQueriesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.listSavedQueriesCompletedField(this, new ListSavedQueriesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -159,9 +159,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnDeleteQueryOperationCompleted(object arg) {
-            if ((this.DeleteQueryCompleted != null)) {
+            if ((this.deleteQueryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.DeleteQueryCompleted(this, new DeleteQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteQueryCompletedField(this, new DeleteQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -196,9 +196,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnModifyQueryOperationCompleted(object arg) {
-            if ((this.ModifyQueryCompleted != null)) {
+            if ((this.modifyQueryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ModifyQueryCompleted(this, new ModifyQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.modifyQueryCompletedField(this, new ModifyQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -247,9 +247,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnSaveQueryOperationCompleted(object arg) {
-            if ((this.SaveQueryCompleted != null)) {
+            if ((this.saveQueryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.SaveQueryCompleted(this, new SaveQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.saveQueryCompletedField(this, new SaveQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -282,9 +282,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnGetLoggedInUserIDOperationCompleted(object arg) {
-            if ((this.GetLoggedInUserIDCompleted != null)) {
+            if ((this.getLoggedInUserIDCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.GetLoggedInUserIDCompleted(this, new GetLoggedInUserIDCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getLoggedInUserIDCompletedField(this, new GetLoggedInUserIDCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -329,9 +329,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnLoginPlainTextOperationCompleted(object arg) {
-            if ((this.LoginPlainTextCompleted != null)) {
+            if ((this.loginPlainTextCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.LoginPlainTextCompleted(this, new LoginPlainTextCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.loginPlainTextCompletedField(this, new LoginPlainTextCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -364,9 +364,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnCheckLoggedInOperationCompleted(object arg) {
-            if ((this.CheckLoggedInCompleted != null)) {
+            if ((this.checkLoggedInCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.CheckLoggedInCompleted(this, new CheckLoggedInCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.checkLoggedInCompletedField(this, new CheckLoggedInCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -399,11 +399,11 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnLogoutOperationCompleted(object arg) {
-            if ((this.LogoutCompleted != null)) {
+            if ((this.logoutCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
                 // With no results to carry, plain AsyncCompletedEventArgs is used. Only Error,
                 // Cancelled and UserState reach the handler.
-                this.LogoutCompleted(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.logoutCompletedField(this, new System.ComponentModel.AsyncCompletedEventArgs(invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -439,9 +439,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnListProjectsOperationCompleted(object arg) {
-            if ((this.ListProjectsCompleted != null)) {
+            if ((this.listProjectsCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ListProjectsCompleted(this, new ListProjectsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.listProjectsCompletedField(this, new ListProjectsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

@@ -10,13 +10,9 @@ namespace VaultWebLib.DragnetService {
     
     
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(MantisLib.ItemPost))]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(MantisLib.ItemFieldBase))]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(MarshalByRefObject))]
-    [System.Web.Services.WebServiceBindingAttribute(Name="DragnetWebServiceSoap", Namespace="http://www.dorlaren.com/schemas/dragnet")]
     public partial class DragnetWebService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <remarks/>
@@ -41,9 +37,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnListUsersOperationCompleted(object arg) {
-            if ((this.ListUsersCompleted != null)) {
+            if ((this.listUsersCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ListUsersCompleted(this, new ListUsersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.listUsersCompletedField(this, new ListUsersCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -85,9 +81,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnListMilestonesOperationCompleted(object arg) {
-            if ((this.ListMilestonesCompleted != null)) {
+            if ((this.listMilestonesCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ListMilestonesCompleted(this, new ListMilestonesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.listMilestonesCompletedField(this, new ListMilestonesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -132,9 +128,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnGetMilestoneOperationCompleted(object arg) {
-            if ((this.GetMilestoneCompleted != null)) {
+            if ((this.getMilestoneCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.GetMilestoneCompleted(this, new GetMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getMilestoneCompletedField(this, new GetMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -177,9 +173,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnModifyMilestoneOperationCompleted(object arg) {
-            if ((this.ModifyMilestoneCompleted != null)) {
+            if ((this.modifyMilestoneCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ModifyMilestoneCompleted(this, new ModifyMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.modifyMilestoneCompletedField(this, new ModifyMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -222,9 +218,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnAddMilestoneOperationCompleted(object arg) {
-            if ((this.AddMilestoneCompleted != null)) {
+            if ((this.addMilestoneCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.AddMilestoneCompleted(this, new AddMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.addMilestoneCompletedField(this, new AddMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -267,9 +263,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnDeleteMilestoneOperationCompleted(object arg) {
-            if ((this.DeleteMilestoneCompleted != null)) {
+            if ((this.deleteMilestoneCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.DeleteMilestoneCompleted(this, new DeleteMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteMilestoneCompletedField(this, new DeleteMilestoneCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -311,9 +307,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnListCategoriesOperationCompleted(object arg) {
-            if ((this.ListCategoriesCompleted != null)) {
+            if ((this.listCategoriesCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ListCategoriesCompleted(this, new ListCategoriesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.listCategoriesCompletedField(this, new ListCategoriesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -358,9 +354,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnGetCategoryOperationCompleted(object arg) {
-            if ((this.GetCategoryCompleted != null)) {
+            if ((this.getCategoryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.GetCategoryCompleted(this, new GetCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.getCategoryCompletedField(this, new GetCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -403,9 +399,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnModifyCategoryOperationCompleted(object arg) {
-            if ((this.ModifyCategoryCompleted != null)) {
+            if ((this.modifyCategoryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ModifyCategoryCompleted(this, new ModifyCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.modifyCategoryCompletedField(this, new ModifyCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -448,9 +444,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnAddCategoryOperationCompleted(object arg) {
-            if ((this.AddCategoryCompleted != null)) {
+            if ((this.addCategoryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.AddCategoryCompleted(this, new AddCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.addCategoryCompletedField(this, new AddCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -493,9 +489,9 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnDeleteCategoryOperationCompleted(object arg) {
-            if ((this.DeleteCategoryCompleted != null)) {
+            if ((this.deleteCategoryCompletedField != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.DeleteCategoryCompleted(this, new DeleteCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.deleteCategoryCompletedField(this, new DeleteCategoryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

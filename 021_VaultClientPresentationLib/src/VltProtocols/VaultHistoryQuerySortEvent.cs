@@ -6,11 +6,11 @@ namespace VltProtocols
 	/// </summary>
 	public enum VaultHistoryQuerySortEvent
 	{
-		hqsNameAscending = 1,
-		hqsUserAscending = 2,
-		hqsDateAscending = 3,
-		hqsVersionAscending = 4,
-		hqsActionAscending = 5,
-		hqsCommentAscending = 6
+		hqsNameAscending = 0x00010000,
+		hqsUserAscending = 0x00020000,
+		hqsDateAscending = 0x00030000,
+		hqsVersionAscending = 0x00040000,
+		hqsActionAscending = 0x00050000,
+		hqsCommentAscending = 0x00060000
 	}
 }

@@ -45,5 +45,34 @@ namespace VaultClientNetLib.ClientService
 			return ((int)(results[0]));
 		}
 
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetLabelStructure", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetLabelStructure(int nRepID, string strItemPath, ref long nLabelID, ref string strLabel, string strLabelSubPath, out string[] arLabelPaths, out string[] arObjLabelPaths, out long nRootID, out VaultLib.VaultDateTime dtLastModified, out VaultLib.VaultRepositoryDelta rd, out VaultLib.VaultFileDelta fd)
+		{
+			object[] results = this.Invoke("GetLabelStructure", new object[] {nRepID, strItemPath, nLabelID, strLabel, strLabelSubPath});
+			nLabelID = ((long)(results[1]));
+			strLabel = ((string)(results[2]));
+			arLabelPaths = ((string[])(results[3]));
+			arObjLabelPaths = ((string[])(results[4]));
+			nRootID = ((long)(results[5]));
+			dtLastModified = ((VaultLib.VaultDateTime)(results[6]));
+			rd = ((VaultLib.VaultRepositoryDelta)(results[7]));
+			fd = ((VaultLib.VaultFileDelta)(results[8]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/BeginDownloadLabelFiles", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int BeginDownloadLabelFiles(int nRepID, string strPathToLabelItem, long nLabelID, ref VaultLib.VaultRequestGetFile[] requests, ref string strDownloadID)
+		{
+			object[] results = this.Invoke("BeginDownloadLabelFiles", new object[] {nRepID, strPathToLabelItem, nLabelID, requests, strDownloadID});
+			requests = ((VaultLib.VaultRequestGetFile[])(results[1]));
+			strDownloadID = ((string)(results[2]));
+			return ((int)(results[0]));
+		}
+
 	}
 }

@@ -1,0 +1,35 @@
+namespace VaultWebLib.DragnetService {
+    
+    
+    /// <summary>
+    /// Results of an asynchronous GetProject call on the DragnetWebService proxy.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public class GetProjectCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal GetProjectCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        /// <remarks/>
+        public int Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((int)(this.results[0]));
+            }
+        }
+        
+        /// <remarks/>
+        public MantisLib.MantisProject mProject {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((MantisLib.MantisProject)(this.results[1]));
+            }
+        }
+    }
+}

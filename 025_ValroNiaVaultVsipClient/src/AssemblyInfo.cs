@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach the client's internal classes (tree, settings files).
+[assembly: InternalsVisibleTo("VaultVsipClient.Tests")]

@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using VaultLib;
+using VaultServiceAPILib;
+using VaultServiceBase;
+using VaultServiceSQL;
+using Xunit;
+
+// Commits through the engine as EndTx does, against the SQL Server stand-in that tests/run.sh starts
+// (stubs/SqlServer); without it these tests fail, as VaultServiceSQL.Tests' database tests do.
+public class CommitTests : IDisposable
+{
+    const string ConnString = "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x";
+    readonly string _dir = Path.Combine(Path.GetTempPath(), "commit-" + Guid.NewGuid().ToString("N"));
+
+    public CommitTests()
+    {
+        TestServer.Init();
+        Directory.CreateDirectory(_dir);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_dir, true);
+    }
+
+    static VaultSqlConn Open()
+    {
+        ResourceManager rm = new ResourceManager("VaultServiceSQL.StringResources.VaultServiceDB", Assembly.Load("VaultServiceSQL"));
+        VaultSqlConn conn = VaultSqlBase.CreateSqlConnection(ConnString, 30, rm);
+        conn.OpenConn();
+        return conn;
+    }
+
+    static VaultRepository Tree(VaultSqlConn conn, int nRepID)
+    {
+        VaultRepositoryInfo info = new VaultRepositoryInfo();
+        Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
+        VaultRepository rep = null;
+        VaultSqlSCC.GetRepositoryTree(conn, nRepID, info.RevID, false, ref rep);
+        return rep;
+    }
+
+    // one transaction as EndTx runs it: the requests on a copy of the tree, then SaveRepository
+    static void Commit(VaultSqlConn conn, int nRepID, Func<VaultTransactionContainer, int> requests)
+    {
+        VaultRepository rep = Tree(conn, nRepID);
+        Assert.True(conn.BeginTransaction());
+        long nTxID = 0;
+        VaultDateTime dtBegin = VaultDateTime.Now;
+        Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, 1, nRepID, "test", false, ref nTxID, ref dtBegin));
+        VaultTransactionContainer c = new VaultTransactionContainer();
+        c.SQLConn = conn;
+        c.TxID = nTxID;
+        c.UserID = 1;
+        c.Hostname = "host";
+        c.dtBeginTx = dtBegin;
+        c.IntermediateTx = new VaultIntTx();
+        c.Rep = rep.ReferenceCopy(nTxID, c.NewParentPaths);
+
+        Assert.Equal(0, requests(c));
+        Assert.Equal(0, VaultServiceAPI.SaveRepository(c, rep, c.Rep));
+        Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, 1, nRepID, nTxID));
+        Assert.True(conn.CommitTransaction());
+    }
+
+    static T Req<T>(string path) where T : VaultRequestItem, new()
+    {
+        T r = new T();
+        r.ItemPath = path;
+        return r;
+    }
+
+    [Fact]
+    public void AddCheckInRenameMoveDelete_EachCommitIsInTheSavedTree()
+    {
+        VaultSqlConn conn = Open();
+        try
+        {
+            string strRepName = "commit" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strRepName, 1, false));
+            VaultRepositoryInfoColl reps = null;
+            Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, 1, 0, true, ref reps));
+            int nRepID = 0;
+            foreach (VaultRepositoryInfo ri in reps)
+                if (ri.RepName == strRepName)
+                    nRepID = ri.RepID;
+
+            // the upload: the whole file as a delta against nothing, as clients send it
+            string strFile = Path.Combine(_dir, "a.txt"), strDelta = Path.Combine(_dir, "a.vcd"), strEmpty = Path.Combine(_dir, "empty");
+            File.WriteAllText(strFile, "hello transaction\n");
+            File.WriteAllBytes(strEmpty, new byte[0]);
+            using (FileStream fsBase = File.OpenRead(strEmpty))
+            using (FileStream fsTarget = File.OpenRead(strFile))
+            using (FileStream fsDelta = File.Create(strDelta))
+                Assert.Equal(0, VaultDelta.DeltaCreate(fsBase, fsTarget, fsDelta));
+            uint nCRC = new FileCRC32().GetCRC(strFile);
+            Assert.Equal(0, VaultDelta.CheckCRCForAddFile(strDelta, nCRC));
+
+            VaultRequestAddFile af = Req<VaultRequestAddFile>("$/src/a.txt");
+            af.FileLength = new FileInfo(strFile).Length;
+            af.FileCRC = nCRC;
+            af.FileUploaded = true;
+            af.UploadedFilename = strDelta;
+            Commit(conn, nRepID, c =>
+            {
+                c.TxItem = 1;
+                int s = VaultTransaction.PreCheckProcessAddFolder(0, Req<VaultRequestAddFolder>("$/src"), true, new VaultResponseAddFolder(), c);
+                c.TxItem = 2;
+                return VaultTransaction.ProcessAddFile(s, af, new VaultResponseAddFile(), c);
+            });
+
+            VaultRepository rep = Tree(conn, nRepID);
+            VaultFSObjects list;
+            int pins;
+            Assert.Equal(0, rep.GetObjectsByPath("$/src/a.txt", out list, out pins));
+            Assert.Equal(af.FileLength, ((VaultFile)list[2]).FileLength);
+
+            // a check-in: the delta from the stored version and the whole new file
+            string strNew = Path.Combine(_dir, "a2.txt"), strFwd = Path.Combine(_dir, "a2.vcd"), strFull = Path.Combine(_dir, "a2full.vcd");
+            File.WriteAllText(strNew, "hello transaction, second version\n");
+            using (FileStream fsBase = File.OpenRead(strFile))
+            using (FileStream fsTarget = File.OpenRead(strNew))
+            using (FileStream fsDelta = File.Create(strFwd))
+                Assert.Equal(0, VaultDelta.DeltaCreate(fsBase, fsTarget, fsDelta));
+            using (FileStream fsBase = File.OpenRead(strEmpty))
+            using (FileStream fsTarget = File.OpenRead(strNew))
+            using (FileStream fsDelta = File.Create(strFull))
+                Assert.Equal(0, VaultDelta.DeltaCreate(fsBase, fsTarget, fsDelta));
+            VaultRequestCheckIn ci = Req<VaultRequestCheckIn>("$/src/a.txt");
+            ci.ID = list[2].ID;
+            ci.ObjVerID = list[2].ObjVerID;
+            ci.FileLength = new FileInfo(strNew).Length;
+            ci.FileCRC = new FileCRC32().GetCRC(strNew);
+            ci.FileUploaded = true;
+            ci.UploadedFilename = strFwd;
+            ci.NewFullDeltaFileName = strFull;
+            Commit(conn, nRepID, c =>
+            {
+                c.TxItem = 1;
+                int s = VaultTransaction.ProcessCheckIn(0, ci, new VaultResponseCheckIn(), c);
+                Assert.Single(c.UndoCheckouts);
+                return s;
+            });
+            rep = Tree(conn, nRepID);
+            Assert.Equal(0, rep.GetObjectsByPath("$/src/a.txt", out list, out pins));
+            Assert.Equal(2, list[2].Version);
+            Assert.Equal(ci.FileLength, ((VaultFile)list[2]).FileLength);
+
+            // a rename, then a move and a delete that name the item by its old path
+            Commit(conn, nRepID, c =>
+            {
+                VaultRequestRename rn = Req<VaultRequestRename>("$/src");
+                rn.NewName = "lib";
+                c.TxItem = 1;
+                int s = VaultTransaction.PreCheckProcessRename(0, rn, true, c);
+                c.TxItem = 2;
+                s = VaultTransaction.PreCheckProcessAddFolder(s, Req<VaultRequestAddFolder>("$/dst"), true, new VaultResponseAddFolder(), c);
+                VaultRequestMove mv = Req<VaultRequestMove>("$/src/a.txt");
+                mv.DestFolderPath = "$/dst";
+                c.TxItem = 3;
+                return VaultTransaction.PreCheckProcessMove(s, mv, true, c);
+            });
+            rep = Tree(conn, nRepID);
+            Assert.Equal(0, rep.GetObjectsByPath("$/dst/a.txt", out list, out pins));
+            Assert.Equal(2, list[2].Version);
+            Assert.Equal(0, rep.GetObjectsByPath("$/lib", out list, out pins));
+            Assert.Null(((VaultFolder)list[1]).FolderEntries);
+
+            VaultResponseDelete del = new VaultResponseDelete();
+            Commit(conn, nRepID, c =>
+            {
+                c.TxItem = 1;
+                return VaultTransaction.PreCheckProcessDelete(0, Req<VaultRequestDelete>("$/dst/a.txt"), del, true, c);
+            });
+            rep = Tree(conn, nRepID);
+            Assert.NotEqual(0, rep.GetObjectsByPath("$/dst/a.txt", out list, out pins));
+            Assert.True(del.DeletionID > 0);
+        }
+        finally
+        {
+            conn.CloseConn();
+        }
+    }
+}
