@@ -5,6 +5,7 @@ namespace VaultLib
    /// <summary>
    /// Properties of a repository object version, as the properties dialog shows them.
    /// </summary>
+   [System.Xml.Serialization.XmlInclude(typeof(VaultFolderProperties))]
    public class VaultObjectProperties
    {
       /// <summary>Properties of object nObjID at version nObjVerID.</summary>

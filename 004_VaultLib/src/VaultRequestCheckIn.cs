@@ -3,7 +3,7 @@ namespace VaultLib
    /// <summary>
    /// A request to check in a file (travels over SOAP).
    /// </summary>
-   public class VaultRequestCheckIn : VaultRequestItem
+   public class VaultRequestCheckIn : VaultRequestAddFile
    {
       public VaultRequestCheckIn()
       {
@@ -15,29 +15,5 @@ namespace VaultLib
 
       /// <summary>Object version the change is based on.</summary>
       public long ObjVerID;
-
-      /// <summary>Comment of the change.</summary>
-      public string Comment;
-
-      /// <summary>CRC-32 of the file's full content.</summary>
-      public uint FileCRC;
-
-      /// <summary>Length of the full file.</summary>
-      public long FileLength;
-
-      /// <summary>Length of the uploaded delta.</summary>
-      public long FileDeltaLength;
-
-      /// <summary>Modification time of the file.</summary>
-      public VaultDateTime TimeStamp;
-
-      /// <summary>The content has been uploaded.</summary>
-      public bool FileUploaded;
-
-      /// <summary>Server file holding the uploaded delta.</summary>
-      public string UploadedFilename;
-
-      /// <summary>Server file holding the delta from an empty file, when one was made.</summary>
-      public string NewFullDeltaFileName;
    }
 }

@@ -3,7 +3,7 @@ namespace VaultLib
    /// <summary>
    /// A request to branch a folder by copying it (travels over SOAP).
    /// </summary>
-   public class VaultRequestCopyBranch : VaultRequestItem
+   public class VaultRequestCopyBranch : VaultRequestBranch
    {
       public VaultRequestCopyBranch()
       {

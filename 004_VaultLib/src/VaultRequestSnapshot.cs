@@ -3,7 +3,7 @@ namespace VaultLib
    /// <summary>
    /// A request to snapshot a folder (travels over SOAP).
    /// </summary>
-   public class VaultRequestSnapshot : VaultRequestItem
+   public class VaultRequestSnapshot : VaultRequestBranch
    {
       public VaultRequestSnapshot()
       {

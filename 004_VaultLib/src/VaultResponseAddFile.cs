@@ -5,8 +5,10 @@ namespace VaultLib
    /// </summary>
    public class VaultResponseAddFile : VaultResponseItem
    {
+      /// <summary>A response with a new token, under which the client uploads the file's content.</summary>
       public VaultResponseAddFile()
       {
+         FileToken = System.Guid.NewGuid().ToString();
       }
 
       /// <summary>Token of the upload the file content comes from.</summary>

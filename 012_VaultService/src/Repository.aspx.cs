@@ -99,7 +99,7 @@ namespace VaultService
 
         protected System.Web.UI.WebControls.View ViewBatchApplySetting;
 
-        protected VaultService.BatchApplyRepositorySetting BatchApplyRepositorySetting;
+        protected global::VaultService.BatchApplyRepositorySetting BatchApplyRepositorySetting;
 
         protected System.Web.UI.WebControls.View ViewErrorAddingRepository;
 

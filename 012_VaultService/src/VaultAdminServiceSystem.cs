@@ -6,7 +6,6 @@ using VaultLib;
 using VaultServiceSQL;
 using VaultServiceBase;
 using VaultServiceAPILib;
-using DragnetLib;
 
 namespace VaultService
 {

@@ -15,7 +15,6 @@ using VaultServiceAPILib;
 using System.Web.Configuration;
 using VaultWebLib;
 using VaultServiceBase;
-using VaultPluginClientLib.Passwords;
 using System.Net.Security;
 using System.Reflection;
 

@@ -21,11 +21,15 @@ namespace VaultService {
     /// <summary>
     /// Summary description for VaultService
     /// </summary>
+#if VAULTSERVICE3_ATTRIBUTES // the service attributes are built from VaultService.cs
     [WebService(Namespace="http://www.dorlaren.com/schemas/vault")]
     [WebServiceBinding(ConformsTo=WsiProfiles.BasicProfile1_1)]
-    public class VaultService : System.Web.Services.WebService 
+#endif
+    public partial class VaultService : System.Web.Services.WebService 
     {
+#if VAULTSERVICE3_ATTRIBUTES // _authHdr is built from VaultService.cs
         public VaultAuth _authHdr;
+#endif
 
         #region Stream Manipulation Calls
         /// <summary>

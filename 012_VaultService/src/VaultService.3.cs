@@ -9,7 +9,6 @@ using VaultLib;
 using VaultServiceSQL;
 using VaultServiceBase;
 using VaultServiceAPILib;
-using VaultSvrPluginClient;
 
 namespace VaultService
 {

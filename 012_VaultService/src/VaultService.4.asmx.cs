@@ -6,18 +6,21 @@ using System.Web.Services;
 using System.Web.Services.Protocols;
 using VaultLib;
 using VaultServiceAPILib;
-using VaultWeb;
 using System.Collections.Generic;
 using VaultServiceBase;
 
 namespace VaultService
 {
+#if VAULTSERVICE4_REPEATS // attributes (another XML namespace), _authHdr and components are built from VaultService.cs
     [WebService(Namespace = "http://www.vendor.example/schemas/vault"), WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    public class VaultService : System.Web.Services.WebService
+#endif
+    public partial class VaultService : System.Web.Services.WebService
     {
+#if VAULTSERVICE4_REPEATS
         public VaultAuth _authHdr;
 
         private System.ComponentModel.IContainer components = null;
+#endif
 
         
         [WebMethod(EnableSession=true, Description="Begin process of downloading a shelved file or files"), SoapHeader("_authHdr", Direction=SoapHeaderDirection.In, Required=true)]

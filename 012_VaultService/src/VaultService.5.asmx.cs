@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
-using Vault;
 using VaultServiceAPILib;
 using VaultServiceBase;
 using VaultServiceSQL;

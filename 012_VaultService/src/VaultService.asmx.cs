@@ -5,7 +5,6 @@ using VaultLib;
 using VaultServiceBase;
 using System.Web.Services.Protocols;
 using VaultServiceAPILib;
-using VaultService.Controls;
 using System.Web.Configuration;
 using System.Data.Common;
 

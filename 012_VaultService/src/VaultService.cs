@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Diagnostics;
 using VaultLib;
 using VaultServiceSQL;
-using DragnetService;
 using VaultServiceBase;
 using VaultServiceAPILib;
 

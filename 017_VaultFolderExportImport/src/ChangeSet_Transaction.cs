@@ -16,8 +16,8 @@ namespace VaultFolderExportImport
 	{
 		private long _nTxID;
 		private int _nTxUserID;
-		private VaultDateTime _dtBeginTx = VaultDate.EmptyDate();
-		private VaultDateTime _dtEndTx = VaultDate.EmptyDate();
+		private VaultDateTime _dtBeginTx = VaultLib.VaultDate.EmptyDate();
+		private VaultDateTime _dtEndTx = VaultLib.VaultDate.EmptyDate();
 		private string _strComment;
 
 		private void InitData (long nTxID, int nTxUserID, VaultDateTime dtBeginTx, VaultDateTime dtEndTx, string strComment)

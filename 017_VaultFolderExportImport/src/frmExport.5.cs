@@ -9,8 +9,6 @@ namespace VaultFolderExportImport
   using System.Runtime.InteropServices;
   using System.Threading;
   using VaultClientNetLib;
-  using VaultClientNetLib.TreeCache;
-  using VaultClientNetLib.VaultClientTreeCache;
   using VaultClientOperationsLib;
   using VaultClientPresentationLib;
   using VaultClientUILib;
@@ -19,6 +17,7 @@ namespace VaultFolderExportImport
 
   public partial class frmExport : FormShiftQuery
   {
+#if FRMEXPORT_5_FIELDS // these fields repeat frmExport.cs; that copy is built
     private System.Windows.Forms.ProgressBar progressBar1;
     private System.Windows.Forms.TextBox textBoxProcessing;
     private System.Windows.Forms.PictureBox pictureBoxExport;
@@ -100,6 +99,7 @@ namespace VaultFolderExportImport
     /// </summary>
     private Stack _stack;
     private HybridDictionary _hdTempTxToExport;
+#endif
 
     /// <summary>
     /// Drives the export as a state machine: each call looks at _esCurrentState, updates the

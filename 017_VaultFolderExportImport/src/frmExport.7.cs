@@ -13,6 +13,7 @@ namespace VaultFolderExportImport
 {
     public partial class frmExport : FormShiftQuery
     {
+#if FRMEXPORT_7_EXPORTSTATE // repeats frmExport.ExportState in frmExport.cs; that copy is built
         private enum ExportState
         {
             Initialize = 0,
@@ -31,6 +32,7 @@ namespace VaultFolderExportImport
             Complete,
             ErrorOccurred
         };
+#endif
         public class UnsuportedOperationWithinNamespaceChangeException : Exception
         {
             public UnsuportedOperationWithinNamespaceChangeException(string operation, string path)

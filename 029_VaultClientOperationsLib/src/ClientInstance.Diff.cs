@@ -72,12 +72,21 @@ namespace VaultClientOperationsLib
 			return sb.Append( str, nStart, str.Length - nStart ).ToString();
 		}
 
-		/// <summary>The properties of the folder strPath at the object version nObjVerID.</summary>
-		public VaultObjectProperties GetFolderProperties( string strPath, long nObjVerID )
+		/// <summary>
+		/// The properties of the folder strPath at the object version nObjVerID (with its file
+		/// and folder counts when the server gives them).
+		/// </summary>
+		public VaultFolderProperties GetFolderProperties( string strPath, long nObjVerID )
 		{
-			VaultObjectProperties props = new VaultObjectProperties();
+			VaultObjectProperties props = new VaultFolderProperties();
 			CheckStatus( _connection.Service.GetObjectProperties( _nActiveRepositoryID, strPath, nObjVerID, ref props ), "GetObjectProperties" );
-			return props;
+			VaultFolderProperties ret = props as VaultFolderProperties;
+			if ( ret == null && props != null )
+			{
+				ret = new VaultFolderProperties( props.ObjID, props.ObjVerID, props.Name, props.ModDate, props.CreateDate, props.LatestVersion, 0, 0, props.Size, props.Comment );
+				ret.LabeledOrigin = props.LabeledOrigin;
+			}
+			return ret;
 		}
 
 		/// <summary>

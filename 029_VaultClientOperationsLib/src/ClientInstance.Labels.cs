@@ -87,7 +87,12 @@ namespace VaultClientOperationsLib
 				File.Copy( strFetched, strDisk, true );
 			}, delegate( VaultRequestGetFile[] requests, ref string strDownloadID )
 			{
-				CheckStatus( _connection.Service.BeginDownloadLabelFiles( _nActiveRepositoryID, strLabelItemPath, nLabelID, ref requests, ref strDownloadID ), "BeginDownloadLabelFiles" );
+				VaultRequestGetFile[] answered = (VaultRequestGetFile[])requests.Clone();
+				CheckStatus( _connection.Service.BeginDownloadLabelFiles( _nActiveRepositoryID, strLabelItemPath, nLabelID, ref answered, ref strDownloadID ), "BeginDownloadLabelFiles" );
+				for ( int i = 0; i < requests.Length; i++ )
+				{
+					requests[i].Response = answered[i].Response;
+				}
 			} );
 		}
 	}

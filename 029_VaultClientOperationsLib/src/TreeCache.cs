@@ -479,6 +479,15 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
+		/// Forgets the kept bug list, keeping bMarkCompleted as the commit dialog's choice to
+		/// mark the bugs completed.
+		/// </summary>
+		public void ResetCommitDialogBugInfo( bool bMarkCompleted )
+		{
+			SetCommitDialogBugInfo( string.Empty, bMarkCompleted, false );
+		}
+
+		/// <summary>
 		/// Forgets the kept bug tracking entries.
 		/// </summary>
 		public void ResetCommitDialogBugInfo()

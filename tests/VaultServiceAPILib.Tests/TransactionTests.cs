@@ -139,7 +139,7 @@ public class TransactionTests
 
         ci.ObjVerID = 29;
         Assert.Equal((int)VaultStatusCode.CheckInError, VaultTransaction.PreCheckCheckIn(0, ci, null, resp, c));
-        Assert.Null(resp.FileToken);
+        Assert.False(c.IntermediateTx.AddedFiles.Contains(resp.FileToken));
 
         ci.ObjVerID = 30;
         Assert.Equal(0, VaultTransaction.PreCheckCheckIn(0, ci, null, resp, c));

@@ -9,7 +9,6 @@ using VaultServiceAPILib;
 using VaultLib; 
 using System.Configuration; 
 using MantisLib; 
-using DragnetLib; 
 using VaultWebLib; 
 
 namespace VaultService.VaultWeb

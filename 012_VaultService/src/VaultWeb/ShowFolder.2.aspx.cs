@@ -39,6 +39,7 @@ namespace VaultService.VaultWeb {
 			this.WebMenu1.NotifyRefreshCache += new System.EventHandler(this.WebMenu1_NotifyRefreshCache);
             this.ButtonDo.Click += new System.EventHandler(this.ButtonDo_Click);
 			this.Load += new System.EventHandler(this.Page_Load);
+			this.Load += new System.EventHandler(this.ShowGrid_Load);
 		}
 		#endregion
 
@@ -92,7 +93,7 @@ namespace VaultService.VaultWeb {
 
 			}
 		}
-		private string GetCopiedString(string path, string target, VaultWebLib.VaultRepository rep) {
+		private string GetCopiedString(string path, string target, VaultRepository rep) {
 			VaultFSObjects node;
 			int foundDepth;
 			string type = Global.VaultObjectFolder;

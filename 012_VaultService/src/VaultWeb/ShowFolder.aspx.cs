@@ -11,7 +11,7 @@ using VaultServiceBase;
 
 namespace VaultService.VaultWeb
 {
-    public class ShowFolder : VaultWebLib.VaultPage
+    public partial class ShowFolder : VaultWebLib.VaultPage
     {
         protected ShowFolderGrid ShowFolderGrid1;
 
@@ -19,7 +19,7 @@ namespace VaultService.VaultWeb
 
         private VaultRepository currentRep = null;
 
-        private void Page_Load(object sender, System.EventArgs e)
+        private void ShowGrid_Load(object sender, System.EventArgs e) // joined into the Load event by ShowFolder.2.aspx.cs
         {
             Page.Title = "Browse Repository Folder";
             int repid = ((VaultWebMaster)Page.Master).RepID;
@@ -47,6 +47,7 @@ namespace VaultService.VaultWeb
             ShowFolderGrid1.DisplayGrid(((VaultWebMaster)Page.Master).RepID, path, currentRep);
         }
 
+#if SHOWFOLDER_DESIGNER_REPEAT // OnInit and InitializeComponent are built from ShowFolder.2.aspx.cs
         #region Web Form Designer generated code
         protected override void OnInit(EventArgs e)
         {
@@ -65,5 +66,6 @@ namespace VaultService.VaultWeb
 
         }
         #endregion
+#endif
     }
 }
