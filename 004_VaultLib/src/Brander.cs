@@ -113,6 +113,30 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// The icon the server's web pages name as their shortcut icon.
+      /// </summary>
+      public static string FavIconName
+      {
+         get { return (BUILD_MODE == Mode.VAULTSTD) ? "favicon.ico" : "favicon_pro.ico"; }
+      }
+
+      /// <summary>
+      /// The product's web site, which the licence page links to.
+      /// </summary>
+      public static string ProductURL
+      {
+         get { return "http://www.dorlaren.com/vault"; }
+      }
+
+      /// <summary>
+      /// The start page of the server's help (under its help/ folder).
+      /// </summary>
+      public static string HtmlHelpFilename
+      {
+         get { return (BUILD_MODE == Mode.VAULTSTD) ? "vaultserver.html" : "vaultproserver.html"; }
+      }
+
+      /// <summary>
       /// The one Brander, for the instance members (the edition's images).
       /// </summary>
       public static Brander getInstance()
@@ -139,6 +163,14 @@ namespace VaultLib
       public System.Drawing.Bitmap getIconBitmap16()
       {
          return new System.Drawing.Bitmap(16, 16);
+      }
+
+      /// <summary>
+      /// The 32x32 application icon as a bitmap (a blank placeholder image, as getIconBitmap16).
+      /// </summary>
+      public System.Drawing.Bitmap getIconBitmap32()
+      {
+         return new System.Drawing.Bitmap(32, 32);
       }
    }
 }

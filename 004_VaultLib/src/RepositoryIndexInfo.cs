@@ -56,7 +56,24 @@ namespace VaultLib
          INDEXING = Indexing,
          INQUEUE = IndexPendingCreation,
          UNKNOWN = NotSet,
-         OUT_OF_SYNC = IndexStale
+         OUT_OF_SYNC = IndexStale,
+         /// <summary>The admin Find in Files page's names: being built, suspending asked for.</summary>
+         Building = Indexing,
+         SuspendBuildRequested = IndexSuspended,
+         /// <summary>The batch Find in Files control's names: turning indexing on (a new build), turning it off (removal).</summary>
+         RepositoryIndexStatus_Re_Enabling = IndexPendingCreation,
+         RepositoryIndexStatus_Disabling = IndexPendingDeletion
+      }
+
+      /// <summary>
+      /// The status with the number nStatus (as stored or posted by a page); NotSet for a
+      /// number that is no status.
+      /// </summary>
+      public static RepositoryIndexStatus ConvertIntToRepositoryIndexStatus(int nStatus)
+      {
+         if (System.Enum.IsDefined(typeof(RepositoryIndexStatus), nStatus))
+            return (RepositoryIndexStatus)nStatus;
+         return RepositoryIndexStatus.NotSet;
       }
       /// <summary>The repository's ID.</summary>
       public int RepID;

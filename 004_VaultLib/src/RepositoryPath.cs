@@ -73,6 +73,15 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Orders two paths as AreEqual matches them (case and a trailing "/" ignored): below 0
+      /// when strPath1 sorts first, 0 when they name the same item.
+      /// </summary>
+      public static int Compare(string strPath1, string strPath2)
+      {
+         return string.Compare(NormalizeFolder(strPath1), NormalizeFolder(strPath2), StringComparison.OrdinalIgnoreCase);
+      }
+
+      /// <summary>
       /// The folder holding the item: "$/a/b" gives "$/a", "$/a" gives "$"; the root and a path
       /// without "/" give "".
       /// </summary>
@@ -183,5 +192,37 @@ namespace VaultLib
       {
          return GetLeafName(strPath);
       }
-   }
+   
+      /// <summary>
+      /// IsAncestorOf, comparing without regard to case when bIgnoreCase is set.
+      /// </summary>
+      public static bool IsAncestorOf(string strAncestor, string strPath, bool bIgnoreCase)
+      {
+         if (bIgnoreCase && strAncestor != null && strPath != null)
+         {
+            return IsAncestorOf(strAncestor.ToLowerInvariant(), strPath.ToLowerInvariant());
+         }
+         return IsAncestorOf(strAncestor, strPath);
+      }
+
+      /// <summary>
+      /// The number of separators in the path (a trailing one not counted): "$" gives 0,
+      /// "$/a/b" gives 2.
+      /// </summary>
+      public static int GetPathDepthBySlashes(string strPath)
+      {
+         int nCount = 0;
+         if (strPath != null)
+         {
+            foreach (char c in NormalizeFolder(strPath))
+            {
+               if (c == Separator)
+               {
+                  nCount++;
+               }
+            }
+         }
+         return nCount;
+      }
+}
 }

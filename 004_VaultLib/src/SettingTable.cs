@@ -173,5 +173,18 @@ namespace VaultLib
             sb.Append(c);
          }
       }
+
+      /// <summary>
+      /// location moved so that a window of size placed there lies on the screen nearest to it
+      /// (within its working area, top-left corner first when the window is larger), so that a
+      /// position saved on a monitor that is gone still opens on screen.
+      /// </summary>
+      public static System.Drawing.Point EnsureOnDesktop(System.Drawing.Point location, System.Drawing.Size size)
+      {
+         System.Drawing.Rectangle rcArea = System.Windows.Forms.Screen.FromRectangle(new System.Drawing.Rectangle(location, size)).WorkingArea;
+         int nX = Math.Max(rcArea.Left, Math.Min(location.X, rcArea.Right - size.Width));
+         int nY = Math.Max(rcArea.Top, Math.Min(location.Y, rcArea.Bottom - size.Height));
+         return new System.Drawing.Point(nX, nY);
+      }
    }
 }

@@ -68,6 +68,14 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// The file the log is appended to; null when the logger writes nowhere.
+      /// </summary>
+      public string LogFilePath
+      {
+         get { return _strLogFilePath; }
+      }
+
+      /// <summary>
       /// Turns on the lines of one log class; "all" turns on every class.
       /// </summary>
       public void EnableClass(string strLogClass)

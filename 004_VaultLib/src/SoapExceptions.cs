@@ -5,6 +5,49 @@ namespace VaultLib
    /// </summary>
    public class SoapExceptions
    {
+      /// <summary>The call succeeded.</summary>
+      public const int SOAP_error_ok = Vault.erOK;
+      /// <summary>The login succeeded, but the password must be changed.</summary>
+      public const int SOAP_error_password_no_match = Vault.erPasswordNeedsReset;
+      /// <summary>More full users are active than the licences allow.</summary>
+      public const int SOAP_error_users_exceed_flex = VaultServiceCodes.WARNING_OVERLIMIT;
+      /// <summary>More web-only users are active than the licences allow.</summary>
+      public const int SOAP_error_webusers_exceed_flex = VaultServiceCodes.WARNING_OVERLIMIT_SERVER;
+      /// <summary>The licence has expired.</summary>
+      public const int SOAP_error_bad_license = VaultServiceCodes.WARNING_EXPIRED;
+
+      /// <summary>
+      /// The status code a server SOAP fault carries: its message starts with the code and
+      /// " : " (as the server's VaultSoapException writes it); -1 when ex carries none.
+      /// </summary>
+      public static int GetSoapExceptionStatusCodeInt(System.Exception ex)
+      {
+         int nCode;
+         string strMsg = (ex != null) ? ex.Message : null;
+         if (strMsg != null)
+         {
+            int nEnd = strMsg.IndexOf(" : ");
+            string strCode = (nEnd >= 0) ? strMsg.Substring(0, nEnd) : strMsg;
+            int nStart = strCode.LastIndexOf("--> ");
+            if (nStart >= 0)
+               strCode = strCode.Substring(nStart + 4);
+            if (int.TryParse(strCode.Trim(), out nCode))
+               return nCode;
+         }
+         return -1;
+      }
+
+      /// <summary>
+      /// The text of a server SOAP fault: the text of its status code, or the fault's message
+      /// when it carries no code.
+      /// </summary>
+      public static string GetSoapExceptionErrorMessage(System.Exception ex)
+      {
+         int nCode = GetSoapExceptionStatusCodeInt(ex);
+         if (nCode != -1)
+            return GetSoapExceptionMessage(nCode);
+         return (ex != null) ? ex.Message : string.Empty;
+      }
       /// <summary>
       /// The text of a server status code, for a message to the user or the log.
       /// </summary>

@@ -42,5 +42,27 @@ namespace VaultLib
       {
          get { return _nStatusCode; }
       }
-   }
+   
+      /// <summary>
+      /// An error with a status code only; the message names the code.
+      /// </summary>
+      public VaultClientException(int nStatusCode) : this("Error " + nStatusCode.ToString(), nStatusCode)
+      {
+      }
+
+      /// <summary>
+      /// An error with a status code caused by e (e's message is the message).
+      /// </summary>
+      public VaultClientException(int nStatusCode, Exception e) : this((e != null) ? e.Message : "Error " + nStatusCode.ToString(), nStatusCode, e)
+      {
+      }
+
+      /// <summary>
+      /// An error with the given message and status code, caused by e.
+      /// </summary>
+      public VaultClientException(string strMessage, int nStatusCode, Exception e) : base(strMessage, e)
+      {
+         _nStatusCode = nStatusCode;
+      }
+}
 }

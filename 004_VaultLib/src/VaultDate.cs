@@ -22,5 +22,13 @@ namespace VaultLib
       {
          return vdt == null || vdt.GetDateTime() == DateTime.MinValue;
       }
-   }
+   
+      /// <summary>
+      /// The "no date" value as a DateTime (DateTime.MinValue).
+      /// </summary>
+      public static DateTime EmptyDateTime()
+      {
+         return DateTime.MinValue;
+      }
+}
 }

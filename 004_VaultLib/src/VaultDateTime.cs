@@ -130,6 +130,14 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Orders two values in time (as the operators compare them): below 0 when vdt1 is earlier.
+      /// </summary>
+      public static int Compare(VaultDateTime vdt1, VaultDateTime vdt2)
+      {
+         return vdt1.Subtract(vdt2).Ticks.CompareTo(0L);
+      }
+
+      /// <summary>
       /// The wrapped value, with its kind.
       /// </summary>
       public DateTime GetDateTime()
@@ -299,5 +307,11 @@ namespace VaultLib
       {
          get { return _dt.Date; }
       }
-   }
+   
+      /// <summary>The time of day in the short form of the current culture.</summary>
+      public string ToShortTimeString()
+      {
+         return _dt.ToShortTimeString();
+      }
+}
 }

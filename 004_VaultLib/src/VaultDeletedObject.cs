@@ -47,5 +47,46 @@ namespace VaultLib
       {
          get { return Type; }
       }
-   }
+   
+      /// <summary>
+      /// Writes the deleted object to a stream (a format number 2, then the members; dates as UTC
+      /// ticks, 0 for none); ReadVersion2 reads it back.
+      /// </summary>
+      public void WriteVersion2(System.IO.BinaryWriter bw)
+      {
+         bw.Write((ushort)2);
+         bw.Write(Type);
+         bw.Write(DeletionID);
+         bw.Write(Name ?? string.Empty);
+         bw.Write(FullPath ?? string.Empty);
+         bw.Write((DeletionDate != null) ? DeletionDate.ToUniversalTime().Ticks : 0L);
+         bw.Write(ID);
+         bw.Write(ObjVerID);
+         bw.Write((ModDate != null) ? ModDate.ToUniversalTime().Ticks : 0L);
+      }
+
+      /// <summary>
+      /// Reads a deleted object that WriteVersion2 wrote.
+      /// </summary>
+      public static VaultDeletedObject ReadVersion2(System.IO.BinaryReader br)
+      {
+         ushort nVersion = br.ReadUInt16();
+         if (nVersion != 2)
+         {
+            throw new System.IO.InvalidDataException("Unknown deleted object format " + nVersion.ToString());
+         }
+         VaultDeletedObject vdo = new VaultDeletedObject();
+         vdo.Type = br.ReadInt32();
+         vdo.DeletionID = br.ReadInt64();
+         vdo.Name = br.ReadString();
+         vdo.FullPath = br.ReadString();
+         long nTicks = br.ReadInt64();
+         vdo.DeletionDate = (nTicks != 0) ? new VaultDateTime(nTicks).ToLocalTime() : null;
+         vdo.ID = br.ReadInt64();
+         vdo.ObjVerID = br.ReadInt64();
+         nTicks = br.ReadInt64();
+         vdo.ModDate = (nTicks != 0) ? new VaultDateTime(nTicks).ToLocalTime() : null;
+         return vdo;
+      }
+}
 }

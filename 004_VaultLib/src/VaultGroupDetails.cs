@@ -23,5 +23,22 @@ namespace VaultLib
       public VaultUser[] GroupMembers;
       /// <summary>The group's shares.</summary>
       public VaultGroupShare[] Shares;
+
+      /// <summary>
+      /// The permission the group's share of type cShareType ('R' repository, 'P' project) with
+      /// ID nShareID gives; SP_NONE when the group is not shared there.
+      /// </summary>
+      public VaultGroupSharePermission Permission(char cShareType, int nShareID)
+      {
+         if (Shares != null)
+         {
+            foreach (VaultGroupShare share in Shares)
+            {
+               if (share != null && share.ShareType == cShareType && share.ShareID == nShareID)
+                  return share.SharePermission;
+            }
+         }
+         return VaultGroupSharePermission.SP_NONE;
+      }
    }
 }

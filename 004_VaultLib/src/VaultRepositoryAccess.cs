@@ -9,6 +9,8 @@ namespace VaultLib
       Access = 'U',
       FullAdmin = 'F',
       /// <summary>A user outside the repository: one without access to it.</summary>
-      Outsider = NoAccess
+      Outsider = NoAccess,
+      /// <summary>Read and write access (the external-user page's name for Access).</summary>
+      ReadWrite = Access
    }
 }

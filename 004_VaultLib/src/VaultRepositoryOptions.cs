@@ -35,5 +35,9 @@ namespace VaultLib
       public string[] MergeableFileExtensions;
       /// <summary>Comment markers per extension for keyword expansion.</summary>
       public KeywordFile[] KeywordExpansionInfo;
+      /// <summary>The largest request the server accepts, in bytes (from the server's MaxRequestLength setting).</summary>
+      public long MaxRequestLengthBytes;
+      /// <summary>The repository's integration connections, as the server lists them.</summary>
+      public string[] IntegrationConnections;
    }
 }

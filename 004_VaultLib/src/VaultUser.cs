@@ -33,6 +33,32 @@ namespace VaultLib
       }
 
       /// <summary>The user's ID.</summary>
+      /// <summary>
+      /// A user with all its settings, as the admin pages add one: active or not (Status
+      /// nStatus, or -1 when inactive), its default rights, folder rights and groups.
+      /// </summary>
+      public VaultUser(int nUserID, string strLogin, string strName, string strPassword, string strEmail, string strDescription,
+         bool bActive, int nStatus, uint nDefaultRights, VaultFolderRightsItem[] arFolderRights, VaultGroup[] arGroups,
+         UserAuthType authType, string strAuthDomain, VaultUserType userType)
+      {
+         UserID = nUserID;
+         _strLogin = strLogin;
+         Name = strName;
+         Password = strPassword;
+         Email = strEmail;
+         Description = strDescription;
+         isActive = bActive;
+         Status = bActive ? nStatus : -1;
+         DefaultRights = nDefaultRights;
+         FolderRights = arFolderRights;
+         BelongToGroups = arGroups;
+         AuthType = authType;
+         AuthDomain = strAuthDomain;
+         UserType = userType;
+      }
+
+      /// <summary>The user's folder rights assignments.</summary>
+      public VaultFolderRightsItem[] FolderRights { get; set; }
       public int UserID { get; set; }
       /// <summary>The user's full name.</summary>
       public string Name { get; set; }

@@ -10,12 +10,19 @@ namespace VaultLib
       /// <summary>Adds one option.</summary>
       public void Add(string strName, string strValue)
       {
-         nameList.Add(strName);
-         valueList.Add(strValue);
+         nameList = Append(nameList, strName);
+         valueList = Append(valueList, strValue);
       }
-      /// <summary>The option names.</summary>
-      public System.Collections.ArrayList nameList = new System.Collections.ArrayList();
+      private static string[] Append(string[] ar, string str)
+      {
+         string[] arNew = new string[ar.Length + 1];
+         ar.CopyTo(arNew, 0);
+         arNew[ar.Length] = str;
+         return arNew;
+      }
+      /// <summary>The option names (the web service returns them as they are).</summary>
+      public string[] nameList = new string[0];
       /// <summary>The option values, in the order of nameList.</summary>
-      public System.Collections.ArrayList valueList = new System.Collections.ArrayList();
+      public string[] valueList = new string[0];
    }
 }

@@ -45,7 +45,7 @@ namespace VaultService
 
             // If we're on the error page (which uses the same master page in a clever fashion), make
             // absolutely sure the admin tree is disabled.
-            if (this.Page is VaultService.Error)
+            if (this.Page is global::VaultService.Error)
             {
                 this.AdminTree0.Visible = false;
             }

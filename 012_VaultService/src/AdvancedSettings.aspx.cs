@@ -63,7 +63,7 @@ namespace VaultService
                     );
                 }
                 string activeDirectoryDomains = null;
-                result = VaultServiceAPILib.VaultAdminServiceAPI.GetActiveDirectoryDomains(ref activeDirectoryDomains);
+                result = VaultServiceAPILib.VaultAdminServiceAPI.GetActiveDirectoryDomains(out activeDirectoryDomains);
                 if (result != 0)
                 {
                     throw new Exception(

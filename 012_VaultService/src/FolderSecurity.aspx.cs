@@ -76,7 +76,7 @@ namespace VaultService {
 			VaultFolderRightsItemColl succeededRep = new VaultFolderRightsItemColl();
 			VaultFolderRightsItemColl failedRep = new VaultFolderRightsItemColl();
 
-			int result = VaultAdminServiceAPI.GetGroupsForRep(RepID, ref groups);
+			int result = VaultAdminServiceAPI.GetGroupsForRep(RepID, out groups);
 			// Both calls run before either result is checked; when both fail, only the group-list
 			// error is shown.
 			int failedresult = VaultAdminServiceAPI.ListRightsByFolder(RepID, WebRepository1.SelectedPath, ref succeededRep, ref failedRep);

@@ -133,7 +133,7 @@ namespace VaultService
                 else
                 {
                     VaultGroupDetails g = null;
-                    int status = VaultAdminServiceAPI.GetGroupDetails(this.GID, ref g);
+                    int status = VaultAdminServiceAPI.GetGroupDetails(this.GID, out g);
                     if (status != 0)
                     {
                         this.ShowErrorMessage("An error occurred loading the group details: " + Helpers.ErrorMessage(status));
@@ -334,7 +334,7 @@ namespace VaultService
             {
                 //Edit group
                 VaultGroupDetails g = null;
-                int status = VaultAdminServiceAPI.GetGroupDetails(this.GID, ref g);
+                int status = VaultAdminServiceAPI.GetGroupDetails(this.GID, out g);
                 if (status != 0)
                 {
                     this.ShowErrorMessage("An error occurred: " + Helpers.ErrorMessage(status));

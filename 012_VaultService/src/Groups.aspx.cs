@@ -93,7 +93,7 @@ namespace VaultService
 			if (Request.Params["delete"] != null)
 			{
 				DeletionID = int.Parse(Request.Params["delete"]);
-				res = VaultAdminServiceAPI.GetGroupDetails(DeletionID, ref vgd);
+				res = VaultAdminServiceAPI.GetGroupDetails(DeletionID, out vgd);
 				if (res!=SoapExceptions.SOAP_error_ok || vgd == null)
 				{
 					Title = "Error";

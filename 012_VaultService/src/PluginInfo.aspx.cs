@@ -87,7 +87,7 @@ namespace VaultService
                         // FormatException.
                         byte[] bHash = Convert.FromBase64String(HttpUtility.HtmlDecode(id));
                         VaultPluginDatabaseInfo plInfo = null;
-                        int iRetVal = VaultAdminServiceAPI.GetSystemPluginByNameAndHash(eplDBOrigin, HttpUtility.HtmlDecode(nm), bHash, ref plInfo);
+                        int iRetVal = VaultAdminServiceAPI.GetSystemPluginByNameAndHash(eplDBOrigin, HttpUtility.HtmlDecode(nm), bHash, out plInfo);
                         if(iRetVal == 0)
                         {
                             // The original hash and name go into hidden fields because

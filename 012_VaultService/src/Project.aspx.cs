@@ -68,7 +68,7 @@ public class Project : VaultPage
             {
                 RemoteDragnetService svc = new RemoteDragnetService();
                 MantisProject proj = null;
-                int theStatus = svc.GetProject(PID, ref proj);
+                int theStatus = svc.GetProject(PID, out proj);
                 if ( theStatus != DragnetErrorCodes.DRAGNET_SUCCESS )
                 {
                     show_error ( "Error: Invalid or Unknown Project" );

@@ -95,7 +95,7 @@ namespace VaultService
                 else
                 {
                     // if they only have one project, redirect them to it
-                    int rv = VaultAdminServiceAPI.GetUserProjects(LoggedInUserID, true, ref nPDList);
+                    int rv = VaultAdminServiceAPI.GetUserProjects(LoggedInUserID, true, out nPDList);
                     if (rv == 0 && nPDList != null && nPDList.Count == 1)
                     {
                         // The redirect passes true, which ends the request, so nothing after it

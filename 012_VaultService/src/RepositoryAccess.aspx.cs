@@ -199,8 +199,8 @@ namespace VaultService
             // The dropdown lists groups that have no assignment in this repository. Group 1 is
             // always left out.
             VaultGroupSummary[] allGroups = null, assignedGroups = null;
-            int allResult = VaultAdminServiceAPI.GetGroupsForRep(base.RepID, ref allGroups);
-            int assignedResult = VaultAdminServiceAPI.GetGroupsWithAssignmentsForRep(base.RepID, ref assignedGroups);
+            int allResult = VaultAdminServiceAPI.GetGroupsForRep(base.RepID, out allGroups);
+            int assignedResult = VaultAdminServiceAPI.GetGroupsWithAssignmentsForRep(base.RepID, out assignedGroups);
             if (allResult != 0 || assignedResult != 0)
             {
                 if (allResult != 0)

@@ -101,7 +101,7 @@ namespace VaultService
             if (!IsPostBack)
             {
                 string domains = null;
-                int result = VaultAdminServiceAPI.GetActiveDirectoryDomains(ref domains);
+                int result = VaultAdminServiceAPI.GetActiveDirectoryDomains(out domains);
                 if (result != 0)
                 {
                     throw new Exception("An error occurred loading the Active Directory domains list: " + Helpers.ErrorMessage(result));

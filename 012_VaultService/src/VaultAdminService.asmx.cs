@@ -74,7 +74,7 @@ namespace VaultService
 			VaultServiceAPISystem.LogMessage(VaultLogEntryType.Informational, "Admin ASMX: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " started.");
 			
 			int loginResult = VaultServiceAPISystem.DoLogin( false, true, Session, strHostname, username, 
-				strEncryptedPassword, strRMKey, out strAuthToken );
+				strEncryptedPassword, strRMKey, ref strAuthToken );
 			
 			VaultServiceAPISystem.LogMessage(VaultLogEntryType.Informational, "Admin ASMX: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " finished.");
 		
@@ -179,7 +179,7 @@ namespace VaultService
 
 			try
 			{
-				retval = VaultAdminServiceAPI.GetRepositories(nUserID, out repInfoColl);
+				retval = VaultAdminServiceAPI.GetRepositories(nUserID, ref repInfoColl);
 			}  
 			// This exception will be our way of telling the client
 			// something bad, but handled, happened in the server.
@@ -235,7 +235,8 @@ namespace VaultService
 			
 			try
 			{
-				retval = VaultAdminServiceAPI.GetRepositoryInfoAll(nRepID, out vrInfo);
+				vrInfo = null;
+				retval = VaultAdminServiceAPI.GetRepositoryInfoAll(nRepID, ref vrInfo);
 			}
 			catch (VaultDbException vdbe)
 			{
@@ -556,7 +557,7 @@ namespace VaultService
 			{
 				VaultFolderRightsItemColl vfriColl = null;
 				VaultFolderRightsItemColl vfriCollOwner = null;
-				retval = VaultAdminServiceAPI.ListRightsByFolder(nRepID, strPath, out vfriColl, out vfriCollOwner);
+				retval = VaultAdminServiceAPI.ListRightsByFolder(nRepID, strPath, ref vfriColl, ref vfriCollOwner);
 				foreach(VaultFolderRightsItem vfri in vfriCollOwner)
 				{					
 					vfriColl.Add(vfri);
@@ -608,7 +609,7 @@ namespace VaultService
 			try
 			{
 				VaultFolderRightsItemColl vfriColl = null;
-				retval = VaultAdminServiceAPI.ListRightsByUser(nUserIDToList, out vfriColl);
+				retval = VaultAdminServiceAPI.ListRightsByUser(nUserIDToList, ref vfriColl);
 				vRights = (VaultFolderRightsItem[])vfriColl.ToArray(typeof(VaultFolderRightsItem));
 			}
 			catch (VaultDbException vdbe)
@@ -655,7 +656,7 @@ namespace VaultService
 			try
 			{
 				VaultFolderRightsItemColl vfriColl = null;
-				retval = VaultAdminServiceAPI.ListRightsByGroup(nGroupID, out vfriColl);
+				retval = VaultAdminServiceAPI.ListRightsByGroup(nGroupID, ref vfriColl);
 				vRights = (VaultFolderRightsItem[])vfriColl.ToArray(typeof(VaultFolderRightsItem));
 			}
 			catch (VaultDbException vdbe)
@@ -790,7 +791,7 @@ namespace VaultService
 			try
 			{
 				VaultUserColl vaultUserColl = new VaultUserColl();
-				retval = VaultAdminServiceAPI.GetUserList(out vaultUserColl);
+				retval = VaultAdminServiceAPI.GetUserList(ref vaultUserColl);
 				vUsers = (VaultUser[])vaultUserColl.ToArray(typeof(VaultUser));
 			}
 			catch (VaultDbException vdbe)
@@ -1037,7 +1038,7 @@ namespace VaultService
 			try
 			{
 				VaultGroupColl vaultGroupColl = new VaultGroupColl();
-				retval = VaultAdminServiceAPI.GetGroupList(out vaultGroupColl);
+				retval = VaultAdminServiceAPI.GetGroupList(ref vaultGroupColl);
 				vGroups = (VaultGroup[])vaultGroupColl.ToArray(typeof(VaultGroup));
 			}
 			catch (VaultDbException vdbe)
@@ -1458,7 +1459,8 @@ namespace VaultService
 
 			try
 			{
-				retval = VaultServiceAPISystem.GetRSAKey(out strKey);
+				strKey = null;
+				retval = VaultServiceAPISystem.GetRSAKey(ref strKey);
 			}
 			catch(VaultSoapException vse)
 			{
@@ -1605,7 +1607,8 @@ namespace VaultService
 			
 			try
 			{
-				retval = VaultAdminServiceAPI.GetConnectString(strKey, out bufBob);
+				bufBob = null;
+				retval = VaultAdminServiceAPI.GetConnectString(strKey, ref bufBob);
 			}
 			catch (VaultDbException vdbe)
 			{
@@ -2090,7 +2093,9 @@ namespace VaultService
 		[SoapHeader("_authHdr", Direction=SoapHeaderDirection.In, Required=true)]
 		public int GetPublicKey(out byte[] publicKey, out byte[] exponent)
 		{
-			return VaultServiceAPISystem.GetPublicKey(out publicKey, out exponent);
+			exponent = null;
+			publicKey = null;
+			return VaultServiceAPISystem.GetPublicKey(ref publicKey, ref exponent);
 		}
 
 		[WebMethod(EnableSession=true, Description="Retrieve folder objects, txids, and 'top level branch info' for folder export.")]
@@ -2366,7 +2371,7 @@ namespace VaultService
 			
 			int nUserID = VaultServiceAPISystem.GetSessionUserID();
 			retval = VaultServiceAPI.PromoteLabelItems(nUserID, nRepID, strItemPath, false, nLabelID, strLabelName, vlpi, VaultDate.EmptyDate(), false,
-				out dtLastChange, out nIdxFailed, out strRootPathConflict);
+				ref dtLastChange, out nIdxFailed, out strRootPathConflict);
 
 			strMessage = VaultServiceAPISystem.GetLogEvent("PromoteLabelItems") + VaultServiceAPISystem.GetErrorString(retval);
 			VaultServiceAPISystem.LogMessage(retval == VaultServiceCodes.Success ? VaultLogEntryType.Informational : VaultLogEntryType.Error, strMessage);

@@ -151,7 +151,7 @@ namespace VaultService
             // Domains are read only if everything above succeeded.
             if (theStatus == VaultErrorCodes.ERROR_SUCCESS)
             {
-                theStatus = VaultAdminServiceAPI.GetActiveDirectoryDomains(ref domains);
+                theStatus = VaultAdminServiceAPI.GetActiveDirectoryDomains(out domains);
                 if (theStatus == VaultErrorCodes.ERROR_SUCCESS)
                 {
                     vOptions.ActiveDirectoryDomains = domains;

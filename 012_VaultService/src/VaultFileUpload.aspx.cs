@@ -55,7 +55,7 @@ namespace VaultService
                     {
                         // A -1 from ValidateToken means invalid. Any exception is also treated as
                         // an invalid login.
-                        bIsValidToken = !(VaultService.VaultServiceSystem.ValidateToken(CookieAuth.Value) == -1);
+                        bIsValidToken = !(global::VaultService.VaultServiceSystem.ValidateToken(CookieAuth.Value) == -1);
                     }
                     catch
                     {
@@ -362,7 +362,7 @@ namespace VaultService
 
                                         if (iStatus == (int)ServiceErrors.vsSuccess)
                                         {
-                                            VaultRequestType reqType = vraAddFileReq.Type;
+                                            int reqType = vraAddFileReq.Type;
 
                                             // vrtAddFile has its uploaded file's CRC checked
                                             // vrtCheckIn has its modified file processed

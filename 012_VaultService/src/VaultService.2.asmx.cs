@@ -54,7 +54,7 @@ namespace VaultService
 			VaultNameValueCollection nvc = null;
 			try
 			{
-				nResult = VaultServiceAPI.GetExtObjectProperties(nUserID, nRepID, strItemPath, nObjVerID, out nvc);
+				nResult = VaultServiceAPI.GetExtObjectProperties(nUserID, nRepID, strItemPath, nObjVerID, ref nvc);
 			}
 			catch (VaultDbException de)
 			{
@@ -251,7 +251,7 @@ namespace VaultService
 			{
 				// Any exception here is swallowed, so nResult keeps its initial FAILED value and
 				// the caller gets a generic failure, not the exception text.
-				nResult = VaultServiceAPI.GetObjVerIDTreeRevOrigin(nRepID, nUserID, nObjVerIDs, out nOriginTreeRevIDs);
+				nResult = VaultServiceAPI.GetObjVerIDTreeRevOrigin(nRepID, nUserID, nObjVerIDs, ref nOriginTreeRevIDs);
 			}
 			catch
 			{
@@ -690,7 +690,7 @@ namespace VaultService
 
 			StringCollection sc = null;
 			StringCollection oc = null;
-			nResult = VaultServiceAPI.GetLabelStructureDelta(nUserID, nRepID, strItemPath, ref nLabelID, ref strLabel, strLabelSubPath, out nRootID, ref dtLastModified, out sc, out oc, out rd, out fd, out dnld);
+			nResult = VaultServiceAPI.GetLabelStructureDelta(nUserID, nRepID, strItemPath, ref nLabelID, ref strLabel, strLabelSubPath, out nRootID, out dtLastModified, out sc, out oc, out rd, out fd, out dnld);
 			// The label paths and the download are kept for both RESULT_OK and LABEL_CHANGED, so
 			// both results give the client the same output shape.
 			if (((int) AppCodeErrors.RESULT_OK == nResult) || ((int) AppCodeResults.LABEL_CHANGED == nResult))
@@ -847,7 +847,7 @@ namespace VaultService
 			
 			// The promotion goes to the API with an empty label date and the import flag false;
 			// ImportPromoteLabelItems passes the label date and true instead.
-			nResult = VaultServiceAPI.PromoteLabelItems(nUserID, nRepID, strItemPath, true, nLabelID, strLabelName, vlpi, VaultDate.EmptyDate(), false, out dtLastChange, out nIdxFailed, out strRootPathConflict);
+			nResult = VaultServiceAPI.PromoteLabelItems(nUserID, nRepID, strItemPath, true, nLabelID, strLabelName, vlpi, VaultDate.EmptyDate(), false, ref dtLastChange, out nIdxFailed, out strRootPathConflict);
 
 			strLogMessage = VaultServiceAPISystem.GetLogEvent("PromoteLabelItems")
 				+ VaultServiceAPISystem.GetErrorString(nResult);
@@ -920,7 +920,7 @@ namespace VaultService
 				vlpi,
 				labelDate,
 				true,
-				out dtLastChange,
+				ref dtLastChange,
 				out nIdxFailed,
 				out strRootPathConflict
 			);

@@ -47,7 +47,7 @@ namespace VaultService
 
 			VaultServiceAPISystem.LogMessage(VaultLogEntryType.Debug, "ASMX: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " started.");
 
-			nRetVal = VaultServiceAPI.GetRepositoryFolderDelta(nUserID, nRepID, strItemPath, nObjID, nObjVersion, bWithCurrentName, ref vfTreeBranchDelta);
+			nRetVal = VaultServiceAPI.GetRepositoryFolderDelta(nUserID, nRepID, strItemPath, nObjID, nObjVersion, bWithCurrentName, out vfTreeBranchDelta);
 
 			// The outcome is logged before the throw so failures reach the log too.
 			strMsg = VaultServiceAPISystem.GetLogEvent("GetFolderStructure") + VaultServiceAPISystem.GetErrorString(nRetVal);
@@ -632,7 +632,7 @@ namespace VaultService
 					// prepare list of files
 					try
 					{
-						nRetVal = VaultServiceAPI.PrepareGetFiles(nUserID, nRepID, requests, false, false, out strDownloadID, out dnld);
+						nRetVal = VaultServiceAPI.PrepareGetFiles(nUserID, nRepID, requests, false, false, ref strDownloadID, ref dnld);
 						// The download is stored only on success, so a failed preparation leaves
 						// the slot empty and the client can retry.
 						if (nRetVal == 0)

@@ -69,7 +69,7 @@ namespace VaultService {
 
                     // create a new download handler here
                     nRet = VaultServiceAPI.PrepareGetLabelFiles(nUserID, nRepID, strPathToLabelItem, nLabelID, 
-                        requests, ref strDownloadID, out handler);
+                        requests, out strDownloadID, out handler);
 
                     // if immediately successful, store the download handler
                     if (nRet == VaultError.Success)
@@ -358,7 +358,7 @@ namespace VaultService {
 			int nUserID = VaultServiceAPISystem.GetSessionUserID();
 
 			// call the business logic
-            nRet = VaultServiceAPI.ListWatchers(nRepID, nUserID, out watchers);
+            nRet = VaultServiceAPI.ListWatchers(nRepID, nUserID, ref watchers);
 
             // log
             strLogMessage = MethodBase.GetCurrentMethod().Name + " returned " 
@@ -395,7 +395,7 @@ namespace VaultService {
         [WebMethod(EnableSession = true, Description = "Get the public key for the server.")]
         public int GetPublicKey(ref byte[] publicKey, ref byte[] exponent)
         {
-            return (VaultServiceAPISystem.GetPublicKey(out publicKey, out exponent));
+            return (VaultServiceAPISystem.GetPublicKey(ref publicKey, ref exponent));
         }
         #endregion
 
@@ -647,7 +647,7 @@ namespace VaultService {
             }
 
             VaultServiceAPISystem.LogMessage(VaultLogEntryType.INFO, "ASMX: " + MethodBase.GetCurrentMethod().Name + " started.");
-            nRet = VaultServiceAPI.GetShelveSetList(userid, repid, out ssSummaries);
+            nRet = VaultServiceAPI.GetShelveSetList(userid, repid, ref ssSummaries);
 
             // log
             strLogMessage = MethodBase.GetCurrentMethod().Name + " returned: " + VaultServiceAPISystem.GetErrorString(nRet);
@@ -687,7 +687,7 @@ namespace VaultService {
             // the current user is the one the session was authenticated as
             int nUserID = VaultServiceAPISystem.GetSessionUserID();
 
-            nRet = VaultServiceAPI.RenameShelveSet(nUserID, repid, strShelveSetName, strNewName, out ssSummary);
+            nRet = VaultServiceAPI.RenameShelveSet(nUserID, repid, strShelveSetName, strNewName, ref ssSummary);
 
             // log
             strLogMessage = MethodBase.GetCurrentMethod().Name + " returned: " + VaultServiceAPISystem.GetErrorString(nRet);
@@ -722,7 +722,7 @@ namespace VaultService {
 
             VaultServiceAPISystem.LogMessage(VaultLogEntryType.INFO, "ASMX: " + MethodBase.GetCurrentMethod().Name + " started.");
 
-            nRet = VaultServiceAPI.GetShelveSetDetails(authUserID, userid, repid, strShelveSetName, out ssDetails);
+            nRet = VaultServiceAPI.GetShelveSetDetails(authUserID, userid, repid, strShelveSetName, ref ssDetails);
 
             // log
             strLogMessage = MethodBase.GetCurrentMethod().Name + " returned: " + VaultServiceAPISystem.GetErrorString(nRet);

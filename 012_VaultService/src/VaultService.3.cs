@@ -634,7 +634,7 @@ namespace VaultService
 			// cast back to int on the way out, which fits only while it is at most int.MaxValue.
 			long nTmpRowsRetrieved = 0;
 
-            retVal = VaultServiceAPI.BeginVersionHistoryQuery(nRepID, nUserID, (long)nRowLimit, nStartVersion, hqr, ref nTmpRowsRetrieved, ref hq, ref firstHistoryItem);
+            retVal = VaultServiceAPI.BeginVersionHistoryQuery(nRepID, nUserID, (long)nRowLimit, nStartVersion, hqr, out nTmpRowsRetrieved, out hq, ref firstHistoryItem);
             nRowsRetrieved = (int)nTmpRowsRetrieved;
 
             // Once the count is converted, storing the query and returning the token follow the

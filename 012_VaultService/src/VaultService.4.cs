@@ -280,7 +280,7 @@ namespace VaultService
             VaultDateTime dtEndTime = VaultDate.EmptyDate();
 			// The session user is passed apart from nTxUserID: the first is the caller, and the
 			// second returns the user who made the transaction.
-			int nRetval = VaultServiceAPI.GetTxItemDetail ( nRepID, nUserID, nTxID, ref dtBeginTime, ref dtEndTime, ref nTxUserID, ref strTxUserLogin, ref strChangeSetComment, ref coll );
+			int nRetval = VaultServiceAPI.GetTxItemDetail ( nRepID, nUserID, nTxID, out dtBeginTime, out dtEndTime, out nTxUserID, out strTxUserLogin, out strChangeSetComment, out coll );
             
 			// The array stays null when the call succeeds with no collection, so clients must
 			// handle a null item list.
@@ -348,7 +348,7 @@ namespace VaultService
 			int nCallingUserID = VaultServiceAPISystem.GetSessionUserID();
 
             VaultTxDetailHistoryItemColl coll = null;
-			int nRetval = VaultServiceAPI.GetTxItemDetail ( nRepID, nCallingUserID, nTxID, ref dtTxBegin, ref dtTxEnd, ref nUserID, ref strLogin, ref strChangeSetComment, ref coll );
+			int nRetval = VaultServiceAPI.GetTxItemDetail ( nRepID, nCallingUserID, nTxID, out dtTxBegin, out dtTxEnd, out nUserID, out strLogin, out strChangeSetComment, out coll );
             
 			if (nRetval == (int)VaultServiceStatusCodes.VSC_Success && coll != null)
                 vtdhiItems = (VaultTxDetailHistoryItem[])coll.ToArray(typeof(VaultTxDetailHistoryItem));
@@ -626,7 +626,7 @@ namespace VaultService
 				List<string> lConnections = null;
 				// This reads vOptions.RepID, so it must come after ListRepositoryOptions has
 				// filled the options object.
-				VaultServiceAPI.GetIntegrations( vOptions.RepID, true, ref lConnections );
+				VaultServiceAPI.GetIntegrations( vOptions.RepID, true, out lConnections );
 			   
 				// Integration connections are set only when at least one exists; otherwise the
 				// field keeps whatever value it already had.

@@ -262,7 +262,7 @@ namespace VaultService
 
                 if (nco != null)
                 {
-                    nRetVal = VaultServiceAPI.GetNotificationCriteriaOptions(nUserID, nRepID, ref nco);
+                    nRetVal = VaultServiceAPI.GetNotificationCriteriaOptions(nUserID, nRepID, out nco);
                 }
 			}
 

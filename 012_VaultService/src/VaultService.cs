@@ -291,7 +291,7 @@ namespace VaultService
 			{
 				// The session is passed in so the login can store its state there for later calls
 				// on the same session.
-				retStatus = VaultServiceAPISystem.DoLogin( false, false, Session, strHostname, username, strEncryptedPassword, strRMKey, out strAuthToken );
+				retStatus = VaultServiceAPISystem.DoLogin( false, false, Session, strHostname, username, strEncryptedPassword, strRMKey, ref strAuthToken );
 			}
 			catch (System.Exception ex)
 			{
@@ -355,12 +355,12 @@ namespace VaultService
 			// auth check.
 			int nSessionUserID = VaultServiceAPISystem.GetSessionUserID(); 
 			VaultServiceAPISystem.LogMessage(VaultLogEntryType.Information, "ASMX: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " started.");
-			VaultRepositoryInfoColl vecRIC;
+			VaultRepositoryInfoColl vecRIC = null;
 			reps = null;
 
 			try
 			{
-				nStatus = VaultServiceAPI.GetRepositories(nSessionUserID, out vecRIC );
+				nStatus = VaultServiceAPI.GetRepositories(nSessionUserID, ref vecRIC );
 			}
 			catch (VaultDbException ex)
 			{
@@ -469,12 +469,12 @@ namespace VaultService
 			
 			int nSessionUserID = VaultServiceAPISystem.GetSessionUserID(); 
 			VaultServiceAPISystem.LogMessage(VaultLogEntryType.Information, "ASMX: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " started.");
-			VaultBranchPointInfoColl points_collection;
+			VaultBranchPointInfoColl points_collection = null;
 			points = null;
 
 			try
 			{
-				nStatus = VaultServiceAPI.ListAllBranchPoints(nSessionUserID, repid, out points_collection);
+				nStatus = VaultServiceAPI.ListAllBranchPoints(nSessionUserID, repid, ref points_collection);
 			}
 			catch (VaultDbException ex)
 			{
@@ -533,14 +533,14 @@ namespace VaultService
 
             int nSessionUserID = VaultServiceAPISystem.GetSessionUserID();
             VaultServiceAPISystem.LogMessage(VaultLogEntryType.Information, "ASMX: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " started.");
-            VaultObjectVersionInfoColl objInfoColl;
+            VaultObjectVersionInfoColl objInfoColl = null;
             versions = null;
 
             try
             {
                 // The extra argument 0 is passed unchanged to
                 // VaultServiceAPI.GetObjectVersionList.
-                nStatus = VaultServiceAPI.GetObjectVersionList(nSessionUserID, nObjID, nStartVersion, bGetExtendedProps, 0, out objInfoColl);
+                nStatus = VaultServiceAPI.GetObjectVersionList(nSessionUserID, nObjID, nStartVersion, bGetExtendedProps, 0, ref objInfoColl);
             }
             catch (VaultDbException ex)
             {
@@ -605,7 +605,7 @@ namespace VaultService
             try
             {
                 VaultUserColl vecUsers = new VaultUserColl();
-                nStatus = VaultServiceAPI.GetUserList(out vecUsers);
+                nStatus = VaultServiceAPI.GetUserList(ref vecUsers);
                 // Runs even when nStatus is non-zero; a null collection would throw here and be
                 // reported through the generic handler.
                 vUsers = (VaultUser[])vecUsers.ToArray(typeof(VaultUser));
@@ -673,7 +673,7 @@ namespace VaultService
 				VaultIntDnld vint;
                 // nTargetRevision is passed as an out argument here, so the value sent by the
                 // client is overwritten and never used as input.
-                nStatus = VaultServiceAPI.GetRepositoryTreeDelta((VaultTreeManager)ApplicationState.Instance["TreeManager"], bAdmin, nSessionUserID, nRepID, nBaseRevision, dtLastClientSecurityCheck, bUseDBDeltaOnCacheMiss, true, out dtLatestServerSecurityCheck, out nTargetRevision, out rd, out vint);
+                nStatus = VaultServiceAPI.GetRepositoryTreeDelta((VaultTreeManager)ApplicationState.Instance["TreeManager"], bAdmin, nSessionUserID, nRepID, nBaseRevision, dtLastClientSecurityCheck, bUseDBDeltaOnCacheMiss, true, ref dtLatestServerSecurityCheck, ref nTargetRevision, out rd, out vint);
 				if (nStatus == 0)
 				{
 					// The client only sees the target revision through this ref parameter, and

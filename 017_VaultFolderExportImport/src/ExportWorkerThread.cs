@@ -475,10 +475,10 @@ namespace VaultFolderExportImport
 							this._ci.ActiveRepositoryID, 
 							vcrRep.RevID, 
 							nLastTxID, 
-							ref nLastTxID, 
+							out nLastTxID, 
 							this._ci.TreeCache.LastStructureGetTime, 
-							ref clientResponse, 
-							ref repDelta);
+							out clientResponse, 
+							out repDelta);
 
 					this._ci.TreeCache.LastStructureGetTime = clientResponse;
 					retCode = 0;
@@ -573,10 +573,10 @@ namespace VaultFolderExportImport
 												this._ci.ActiveRepositoryID, 
 												repWorking.RevID, 
 												nLastTxID, 
-												ref nLastTxID, 
+												out nLastTxID, 
 												this._ci.TreeCache.LastStructureGetTime, 
-												ref clientResponse, 
-												ref repDeltaForTx);
+												out clientResponse, 
+												out repDeltaForTx);
 
 						this._ci.TreeCache.LastStructureGetTime = clientResponse;
 						repWorking.Update(repDeltaForTx, null);

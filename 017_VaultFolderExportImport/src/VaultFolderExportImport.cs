@@ -98,7 +98,8 @@ namespace VaultFolderExportImport
         FailTXIDFromDependentCopyBranch,
         FailTXIDFromDependentPin,
         FailTXIDFromDependentRollback,
-        FailTXIDFromDependentSnapshot
+        FailTXIDFromDependentSnapshot,
+        SuccessContinue = Success
     }
 
 

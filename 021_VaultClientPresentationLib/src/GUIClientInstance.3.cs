@@ -35,7 +35,7 @@ namespace VaultClientPresentationLib {
                     Client.VaultClientFile treeObject = ClientInstance.TreeCache.Repository.Root.FindFileRecursive( h.Name );
                     if ( treeObject == null ) {
                         if ( h is Vault.VaultHistoryItem ) {
-                            treeObject = ClientInstance.TreeCache.Repository.Root.FindFileRecursive( ( (Vault.VaultHistoryItem) h ).HistoricName );
+                            treeObject = ClientInstance.TreeCache.Repository.Root.FindFileRecursive( ( (Vault.VaultHistoryItem)(object) h ).HistoricName );
                             if ( treeObject == null ) {
                                 ShowMessageBox( vhgcc.Owner, String.Format( Resources.DialogStrings.GetString( "Message_ObjectNotFound" ), h.Version.ToString(), h.Name ),
                                     Vault.Brander.CompanyWithProductName );
@@ -57,7 +57,7 @@ namespace VaultClientPresentationLib {
                     file.ObjVerID = h.ObjVerID;
                     file.TxDate = h.TxDate;
                     if ( h is Vault.VaultHistoryItem ) {
-                        string name = ( (Vault.VaultHistoryItem) h ).HistoricName;
+                        string name = ( (Vault.VaultHistoryItem)(object) h ).HistoricName;
                         // Only the last path segment is kept. For example, "$/a/b/old.txt" becomes
                         // "old.txt". When there is no '/', LastIndexOf returns -1, so the index
                         // becomes 0 and the whole string is kept.
@@ -329,7 +329,7 @@ namespace VaultClientPresentationLib {
                     singleFile = ClientInstance.TreeCache.Repository.Root.FindFileRecursive( h.Name );
                     if ( singleFile == null ) {
                         if ( h is Vault.VaultHistoryItem ) {
-                            singleFile = ClientInstance.TreeCache.Repository.Root.FindFileRecursive( ( (Vault.VaultHistoryItem) h ).HistoricName );
+                            singleFile = ClientInstance.TreeCache.Repository.Root.FindFileRecursive( ( (Vault.VaultHistoryItem)(object) h ).HistoricName );
                             if ( singleFile == null ) {
                                 ShowMessageBox( vhgcc.Owner, String.Format( VaultClientPresentationLib.Resources.DialogStrings.GetString( "Message_ObjectNotFound" ), h.Version.ToString(), h.Name ), Vault.Brander.CompanyWithProductName );
                                 return ( false );
@@ -347,7 +347,7 @@ namespace VaultClientPresentationLib {
                     file.ObjVerID = h.ObjVerID;
                     file.TxDate = h.TxDate;
                     if ( h is Vault.VaultHistoryItem ) {
-                        string name = ( (Vault.VaultHistoryItem) h ).HistoricName;
+                        string name = ( (Vault.VaultHistoryItem)(object) h ).HistoricName;
                         int index = name.LastIndexOf( '/' ) + 1;
                         file.Name = name.Substring( index );
                     }

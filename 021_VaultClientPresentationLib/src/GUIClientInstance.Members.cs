@@ -17,6 +17,9 @@ namespace VaultClientPresentationLib
 		private int _nBusyCount = 0;
 		private RepositoryExplorer _repositoryExplorer = null;
 		private GUIEventEngine _guiEventEngine = null;
+		private int _nErrorQueueDepth = 0;
+		private System.Text.StringBuilder _sbQueuedErrors = new System.Text.StringBuilder();
+		private IWin32Window _queuedErrorsOwner = null;
 
 		/// <summary>
 		/// Makes the client instance (for the access level accessLevel) whose dialogs are owned by
@@ -87,6 +90,69 @@ namespace VaultClientPresentationLib
 				default:
 					return null;
 			}
+		}
+
+		/// <summary>
+		/// Removes a view made by CreateManagedViewControl from its parent and disposes it.
+		/// </summary>
+		public void DestroyManagedViewControl(Control view)
+		{
+			if (view == null)
+			{
+				return;
+			}
+			if (view == _repositoryExplorer)
+			{
+				_repositoryExplorer = null;
+			}
+			if (view.Parent != null)
+			{
+				view.Parent.Controls.Remove(view);
+			}
+			view.Dispose();
+		}
+
+		/// <summary>
+		/// Brings the client's tree up to date before a dialog works on it: when logged in with an
+		/// active repository, the changes are fetched from the server.
+		/// </summary>
+		public void PreWorkCheckList()
+		{
+			if (_clientInstance != null && IsLoggedIn() && _clientInstance.HasActiveRepository)
+			{
+				_clientInstance.Refresh();
+			}
+		}
+
+		/// <summary>
+		/// Fetches the repository's changes from the server and redraws the repository explorer.
+		/// </summary>
+		public void Refresh()
+		{
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			try
+			{
+				if (_clientInstance != null && _clientInstance.HasActiveRepository)
+				{
+					_clientInstance.Refresh();
+				}
+				if (_repositoryExplorer != null)
+				{
+					_repositoryExplorer.Populate();
+				}
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
+
+		private bool IsLoggedIn()
+		{
+			return _clientInstance.ConnectionStateType == ConnectionStateType.Connected
+				|| _clientInstance.ConnectionStateType == ConnectionStateType.LoggedIn;
 		}
 
 		/// <summary>
@@ -191,6 +257,176 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// From now until the matching EndQueueingErrorMessages, command errors are gathered and
+		/// shown together at the end; calls nest.
+		/// </summary>
+		public void BeginQueueingErrorMessages()
+		{
+			_nErrorQueueDepth++;
+		}
+
+		/// <summary>
+		/// Ends one BeginQueueingErrorMessages; the last one shows the gathered errors in one box.
+		/// </summary>
+		public void EndQueueingErrorMessages()
+		{
+			if (_nErrorQueueDepth > 0)
+			{
+				_nErrorQueueDepth--;
+			}
+			if (_nErrorQueueDepth == 0 && _sbQueuedErrors.Length > 0)
+			{
+				string strErrors = _sbQueuedErrors.ToString().TrimEnd();
+				_sbQueuedErrors.Length = 0;
+				ShowMessageBox(_queuedErrorsOwner != null ? _queuedErrorsOwner : _dialogOwner, strErrors, Brander.CompanyWithProductName);
+				_queuedErrorsOwner = null;
+			}
+		}
+
+		/// <summary>
+		/// Tells the user a command failed with e (gathered while errors are queued).
+		/// </summary>
+		public void ShowCommandException(Exception e, IWin32Window owner)
+		{
+			SimpleLogger.Log.WriteLine_Urgent(e);
+			string strMessage = (e.InnerException != null) ? e.Message + Environment.NewLine + e.InnerException.Message : e.Message;
+			if (_nErrorQueueDepth > 0)
+			{
+				_sbQueuedErrors.AppendLine(strMessage);
+				if (_queuedErrorsOwner == null)
+				{
+					_queuedErrorsOwner = owner;
+				}
+				return;
+			}
+			ShowMessageBox(owner, strMessage, Brander.CompanyWithProductName);
+		}
+
+		/// <summary>
+		/// Tells the user a command failed with e, over the dialog owner.
+		/// </summary>
+		public void ShowCommandException(Exception e)
+		{
+			ShowCommandException(e, _dialogOwner);
+		}
+
+		/// <summary>
+		/// Whether Shift is held down (which opens the command dialogs that are turned off).
+		/// </summary>
+		public bool ParentWindowReportsShiftKeyIsDown()
+		{
+			return (Control.ModifierKeys & Keys.Shift) == Keys.Shift;
+		}
+
+		/// <summary>
+		/// Whether Shift is held down while owner is the active window (the key state is the same
+		/// for every window of the session).
+		/// </summary>
+		public bool ParentWindowReportsShiftKeyIsDown(IWin32Window owner)
+		{
+			return ParentWindowReportsShiftKeyIsDown();
+		}
+
+		/// <summary>
+		/// The working folder of folder, its local directory created when missing; null when the
+		/// folder has no working folder.
+		/// </summary>
+		public WorkingFolder CreateWorkingFolder(VaultClientFolder folder)
+		{
+			WorkingFolder wf = _clientInstance.GetWorkingFolder(folder);
+			if (wf != null && !System.IO.Directory.Exists(wf.GetLocalFolderPath()))
+			{
+				System.IO.Directory.CreateDirectory(wf.GetLocalFolderPath());
+			}
+			return wf;
+		}
+
+		/// <summary>
+		/// The working folder of file's folder, its local directory created when missing.
+		/// </summary>
+		public WorkingFolder CreateWorkingFolder(VaultClientFile file)
+		{
+			return CreateWorkingFolder(file.Parent);
+		}
+
+		/// <summary>
+		/// Asks whether the modified working file strOrigFile is replaced by the fetched version,
+		/// kept, or left as it is for a later merge, and whether the answer holds for the rest of
+		/// the get; false cancels the get (GuiPromptForOverwriteCallback).
+		/// </summary>
+		public bool PromptForOverwrite(WorkingFolder wf, VaultClientFile file, string strOrigFile, string strNewFile, ref MergeType merge, ref bool applyToAll, IWin32Window dialogOwner)
+		{
+			using (Form prompt = new Form())
+			{
+				Label text = new Label();
+				CheckBox all = new CheckBox();
+				Button overwrite = new Button();
+				Button keep = new Button();
+				Button later = new Button();
+				Button cancel = new Button();
+				prompt.Text = Brander.CompanyWithProductName;
+				prompt.FormBorderStyle = FormBorderStyle.FixedDialog;
+				prompt.StartPosition = FormStartPosition.CenterParent;
+				prompt.ClientSize = new System.Drawing.Size(420, 110);
+				text.SetBounds(10, 10, 400, 40);
+				text.Text = strOrigFile + " has been modified. Replace it with the version from the repository?";
+				all.SetBounds(10, 52, 400, 20);
+				all.Text = "Do this for all modified files";
+				overwrite.SetBounds(10, 78, 95, 23);
+				overwrite.Text = "Overwrite";
+				overwrite.DialogResult = DialogResult.Yes;
+				keep.SetBounds(110, 78, 95, 23);
+				keep.Text = "Do not overwrite";
+				keep.DialogResult = DialogResult.No;
+				later.SetBounds(210, 78, 95, 23);
+				later.Text = "Merge later";
+				later.DialogResult = DialogResult.Ignore;
+				cancel.SetBounds(310, 78, 95, 23);
+				cancel.Text = "Cancel";
+				cancel.DialogResult = DialogResult.Cancel;
+				prompt.Controls.AddRange(new Control[] { text, all, overwrite, keep, later, cancel });
+				prompt.CancelButton = cancel;
+				DialogResult dr = (dialogOwner != null) ? prompt.ShowDialog(dialogOwner) : prompt.ShowDialog();
+				switch (dr)
+				{
+					case DialogResult.Yes:
+						merge = MergeType.OverWrite;
+						break;
+					case DialogResult.No:
+						merge = MergeType.SkipFileIfModified;
+						break;
+					case DialogResult.Ignore:
+						merge = MergeType.None;
+						break;
+					default:
+						return false;
+				}
+				applyToAll = all.Checked;
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Shows form modally over owner (or the dialog owner when owner is null).
+		/// </summary>
+		public DialogResult ShowModalDialog(Form form, IWin32Window owner)
+		{
+			if (owner == null)
+			{
+				return ShowModalDialog(form);
+			}
+			SetChildVisible(ChildVisibleType.Modal);
+			try
+			{
+				return form.ShowDialog(owner);
+			}
+			finally
+			{
+				SetChildVisible(ChildVisibleType.None);
+			}
+		}
+
+		/// <summary>
 		/// Shows form modally over the dialog owner.
 		/// </summary>
 		public DialogResult ShowModalDialog(Form form)
@@ -272,7 +508,7 @@ namespace VaultClientPresentationLib
 				return;
 			}
 			_bDisposed = true;
-			if (_clientInstance != null && _clientInstance.ConnectionStateType == ConnectionStateType.Connected)
+			if (_clientInstance != null && IsLoggedIn())
 			{
 				_clientInstance.Logout();
 			}

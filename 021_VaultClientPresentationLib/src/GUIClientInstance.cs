@@ -816,7 +816,7 @@ namespace VaultClientPresentationLib
               WorkingFolder wf = _clientInstance.GetWorkingFolder( file );
               if ( null != wf )
               {
-                if(File.Exists(wf.GetWorkingFilename(file)))
+                if(wf.Exists(file))
                 {
                   if (!somethingModified)
                     somethingModified = wf.IsModified(file);

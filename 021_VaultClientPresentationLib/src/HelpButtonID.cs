@@ -105,7 +105,8 @@ namespace VaultClientPresentationLib
 		BrowseWorkItems,
 		Shelve,
 		ShelveDetails,
-		Unshelve
+		Unshelve,
+		GettingStartedWithVault
 	};
 #pragma warning restore 1591
 }

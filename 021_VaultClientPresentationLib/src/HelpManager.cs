@@ -405,6 +405,9 @@ namespace VaultClientPresentationLib
 					case HelpButtonID.VSSUsers:
 						LaunchVaultHelp(dialogOwner, IDH_VSS_vs_Vault);
 						break;
+					case HelpButtonID.GettingStartedWithVault:
+						LaunchVaultHelp(dialogOwner, IDH_Vault_Overview);
+						break;
 					case HelpButtonID.FogBugz:
 						LaunchVaultHelp(dialogOwner, IDH_FogBugz);
 						break;

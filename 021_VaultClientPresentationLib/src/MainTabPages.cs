@@ -14,6 +14,13 @@ namespace VaultClientPresentationLib
 		StatusSearchView,
 		EmailView,
 		NotificationsView,
-		FindInFilesResults
+		FindInFilesResults,
+		/// <summary>
+		/// The main window's tabs as VaultGUIClient's FormMain reports them to the search view.
+		/// </summary>
+		PendingChangeSet,
+		Messages,
+		Search,
+		Unknown
 	}
 }

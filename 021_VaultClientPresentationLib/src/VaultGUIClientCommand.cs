@@ -74,6 +74,11 @@ namespace VaultClientPresentationLib
 		AddThisFolder,
 		AddThisFile,
 		DeleteGhostFolder,
-		DeleteGhostFile
+		DeleteGhostFile,
+		/// <summary>
+		/// The main window's Check In (the repository explorer's selection) and Commit (the pending change set).
+		/// </summary>
+		CheckIn,
+		Commit
 	};
 }

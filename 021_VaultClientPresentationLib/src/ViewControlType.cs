@@ -37,7 +37,13 @@ namespace VaultClientPresentationLib
 		RepositorySearchView,
 		EmailView,
 		NotificationsView,
-		FindInFilesResultsView
+		FindInFilesResultsView,
+		/// <summary>
+		/// The status bar panels of the main window: user name, security level, connection state.
+		/// </summary>
+		ClientUsernameStatusBarView,
+		ClientSecurityStatusBarView,
+		ClientConnectedStatusBarView
 	}
 
 #pragma warning disable 1591

@@ -1,4 +1,5 @@
 using System.Security.Cryptography.X509Certificates;
+using VaultLib;
 
 namespace VaultClientNetLib
 {
@@ -21,6 +22,42 @@ namespace VaultClientNetLib
 				case X509ChainStatusFlags.PartialChain: return GetCertificateProblemMessage( unchecked((int)0x800B0109) );
 				default: return status.StatusInformation;
 			}
+		}
+
+		/// <summary>
+		/// The server's version information into vsv (the server sends the base type's fields).
+		/// </summary>
+		public void GetServerVersionInfo( ref VaultServiceVersion vsv )
+		{
+			VaultServiceVersionBase vsvBase = vsv;
+			Svc.GetVersionInfo( ref vsvBase );
+			VaultServiceVersion full = vsvBase as VaultServiceVersion;
+			if ( full != null )
+			{
+				vsv = full;
+			}
+			else if ( vsvBase != null && vsv != null )
+			{
+				foreach ( System.Reflection.FieldInfo fi in typeof( VaultServiceVersionBase ).GetFields() )
+				{
+					fi.SetValue( vsv, fi.GetValue( vsvBase ) );
+				}
+				foreach ( System.Reflection.PropertyInfo pi in typeof( VaultServiceVersionBase ).GetProperties() )
+				{
+					if ( pi.CanRead && pi.CanWrite && pi.GetIndexParameters().Length == 0 )
+					{
+						pi.SetValue( vsv, pi.GetValue( vsvBase, null ), null );
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The serial numbers installed on the server (the server's status is returned).
+		/// </summary>
+		public int ListSerialNumbers( ref string[] serials )
+		{
+			return Svc.ListSerialNums( ref serials );
 		}
 	}
 }

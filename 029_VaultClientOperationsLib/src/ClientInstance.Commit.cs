@@ -304,6 +304,18 @@ namespace VaultClientOperationsLib
 					txRequests.Add( Plain( r, item ) );
 					break;
 				}
+				case ChangeSetItemType.ChangeFileProperties:
+					txRequests.Add( Plain( NewRequest<VaultRequestChangeProperty>( ( (ChangeSetItem_ChangeFileProperties)item ).RepositoryPath ), item ) );
+					break;
+				case ChangeSetItemType.ChangeExtProperties:
+				{
+					ChangeSetItem_ChangeExtProperties ext = (ChangeSetItem_ChangeExtProperties)item;
+					VaultRequestChangeExtProperty r = NewRequest<VaultRequestChangeExtProperty>( ext.RepositoryItemPath );
+					r.Comment = strComment;
+					r.NameValuePairs = ext.NameValuePairs;
+					txRequests.Add( Plain( r, item ) );
+					break;
+				}
 				default:
 					throw new InvalidOperationException( "A " + item.TypeString + " change cannot be committed." );
 			}

@@ -14,6 +14,15 @@ namespace VaultClientOperationsLib
 		private OnTimeIntegrationComponent _onTime = null;
 
 		/// <summary>
+		/// Starts the integrations afresh: the next GetOnTimeIntegrationComponent builds its
+		/// connection from the user's options as they are now (after the options changed).
+		/// </summary>
+		public void InitIntegrationComponentFramework()
+		{
+			_onTime = null;
+		}
+
+		/// <summary>
 		/// The connection to the tracker of integration type nType, configured by the user's
 		/// options; null for another type or while the user has not turned it on.
 		/// </summary>

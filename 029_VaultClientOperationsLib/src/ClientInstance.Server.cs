@@ -46,6 +46,7 @@ namespace VaultClientOperationsLib
 				Init( _accessLevel );
 			}
 			SetConnectionState( ConnectionStateType.AttemptingConnect );
+			_historyFavorites = null;
 			int nStatus;
 			try
 			{

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace VaultClientOperationsLib
 {
@@ -85,6 +87,55 @@ namespace VaultClientOperationsLib
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Saves p under its name (replacing a profile of that name); the password is kept, protected
+		/// for the current user, only with RememberPassword.
+		/// </summary>
+		public void SaveProfile( Profile p )
+		{
+			if ( p == null || p.Name == null || p.Name.Trim().Length == 0 || p.Name.IndexOf( '|' ) >= 0 )
+			{
+				throw new ArgumentException( "A profile needs a name without '|'." );
+			}
+			string strName = p.Name.Trim();
+			DeleteProfile( strName );
+			ArrayList names = ListProfiles();
+			names.Add( strName );
+			LocalSettings.SetString( ListKey, string.Join( "|", (string[])names.ToArray( typeof( string ) ) ) );
+			LocalSettings.SetString( Key( strName, "Server" ), p.Server );
+			LocalSettings.SetString( Key( strName, "UserName" ), p.UserName );
+			LocalSettings.SetBool( Key( strName, "RememberPassword" ), p.RememberPassword );
+			LocalSettings.SetString( Key( strName, "Password" ), ( p.RememberPassword && !string.IsNullOrEmpty( p.Password ) )
+				? Convert.ToBase64String( ProtectedData.Protect( Encoding.UTF8.GetBytes( p.Password ), null, DataProtectionScope.CurrentUser ) ) : string.Empty );
+			LocalSettings.SetString( Key( strName, "Repository" ), p.Repository );
+			LocalSettings.SetBool( Key( strName, "AutoChooseRepository" ), p.AutoChooseRepository );
+		}
+
+		/// <summary>
+		/// Removes the profile named strName (names compared without regard to case) and its fields.
+		/// </summary>
+		public void DeleteProfile( string strName )
+		{
+			ArrayList kept = new ArrayList();
+			foreach ( string strSaved in ListProfiles() )
+			{
+				if ( string.Compare( strSaved, strName, true ) == 0 )
+				{
+					foreach ( string strField in new string[] { "Server", "UserName", "Password", "Repository" } )
+					{
+						LocalSettings.SetString( Key( strSaved, strField ), string.Empty );
+					}
+					LocalSettings.SetBool( Key( strSaved, "RememberPassword" ), false );
+					LocalSettings.SetBool( Key( strSaved, "AutoChooseRepository" ), false );
+				}
+				else
+				{
+					kept.Add( strSaved );
+				}
+			}
+			LocalSettings.SetString( ListKey, string.Join( "|", (string[])kept.ToArray( typeof( string ) ) ) );
 		}
 
 		private static string Key( string strName, string strField )

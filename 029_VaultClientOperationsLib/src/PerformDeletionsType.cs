@@ -1,18 +1,18 @@
 namespace VaultClientOperationsLib
 {
 	/// <summary>
-	/// What a get does with the working copy of an item deleted from the repository (the user
-	/// option DeleteLocally holds one of the first three).
+	/// What a get does with a working file whose repository file was deleted (the user option
+	/// "DeleteLocally").
 	/// </summary>
 	public enum PerformDeletionsType
 	{
-		/// <summary>Leave the working copy.</summary>
+		/// <summary>The working file is kept.</summary>
 		DoNotRemoveWorkingCopy = 0,
-		/// <summary>Delete the working copy.</summary>
-		RemoveWorkingCopy = 1,
-		/// <summary>Delete the working copy only when it was not modified.</summary>
-		RemoveWorkingCopyIfUnmodified = 2,
-		/// <summary>Do what the DeleteLocally option says, without asking.</summary>
+		/// <summary>The working file is removed when it was not modified.</summary>
+		RemoveWorkingCopyIfUnmodified = 1,
+		/// <summary>The working file is removed.</summary>
+		RemoveWorkingCopy = 2,
+		/// <summary>The client's own setting decides, without asking.</summary>
 		ON_VaultClientSettings_Silently = 3
 	}
 }

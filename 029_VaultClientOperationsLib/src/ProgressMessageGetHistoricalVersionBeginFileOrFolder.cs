@@ -1,11 +1,12 @@
 namespace VaultClientOperationsLib
 {
 	/// <summary>
-	/// A get of version nVersion of the item strPath starts.
+	/// Reported around a get of other versions than the latest: "Getting version {0} of {1}..."
 	/// </summary>
 	public class ProgressMessageGetHistoricalVersionBeginFileOrFolder : ProgressMessage
 	{
-		public ProgressMessageGetHistoricalVersionBeginFileOrFolder( long nVersion, string strPath ) : base( "Getting version " + nVersion.ToString() + " of " + strPath + "..." )
+		/// <summary>The message for the arguments given.</summary>
+		public ProgressMessageGetHistoricalVersionBeginFileOrFolder( long nVersion, string strPath ) : base( MessageLevel.Information, string.Format( "Getting version {0} of {1}...", nVersion, strPath ) )
 		{
 		}
 	}

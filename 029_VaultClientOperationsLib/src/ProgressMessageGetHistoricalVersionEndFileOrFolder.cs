@@ -1,11 +1,12 @@
 namespace VaultClientOperationsLib
 {
 	/// <summary>
-	/// A get of version nVersion of the item strPath has ended.
+	/// Reported around a get of other versions than the latest: "Got version {0} of {1}."
 	/// </summary>
 	public class ProgressMessageGetHistoricalVersionEndFileOrFolder : ProgressMessage
 	{
-		public ProgressMessageGetHistoricalVersionEndFileOrFolder( long nVersion, string strPath ) : base( "Got version " + nVersion.ToString() + " of " + strPath + "." )
+		/// <summary>The message for the arguments given.</summary>
+		public ProgressMessageGetHistoricalVersionEndFileOrFolder( long nVersion, string strPath ) : base( MessageLevel.Information, string.Format( "Got version {0} of {1}.", nVersion, strPath ) )
 		{
 		}
 	}

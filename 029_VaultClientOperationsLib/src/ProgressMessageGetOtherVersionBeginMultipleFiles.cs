@@ -1,11 +1,12 @@
 namespace VaultClientOperationsLib
 {
 	/// <summary>
-	/// A get of other versions of several files starts.
+	/// Reported around a get of other versions of several files: "Getting other versions of the selected files..."
 	/// </summary>
 	public class ProgressMessageGetOtherVersionBeginMultipleFiles : ProgressMessage
 	{
-		public ProgressMessageGetOtherVersionBeginMultipleFiles() : base( "Getting other versions of the selected files..." )
+		/// <summary>The message.</summary>
+		public ProgressMessageGetOtherVersionBeginMultipleFiles() : base( MessageLevel.Information, "Getting other versions of the selected files..." )
 		{
 		}
 	}

@@ -1,11 +1,12 @@
 namespace VaultClientOperationsLib
 {
 	/// <summary>
-	/// A get of other versions of several files has ended.
+	/// Reported around a get of other versions of several files: "Finished getting other versions of the selected files."
 	/// </summary>
 	public class ProgressMessageGetOtherVersionEndMultipleFiles : ProgressMessage
 	{
-		public ProgressMessageGetOtherVersionEndMultipleFiles() : base( "Got other versions of the selected files." )
+		/// <summary>The message.</summary>
+		public ProgressMessageGetOtherVersionEndMultipleFiles() : base( MessageLevel.Information, "Finished getting other versions of the selected files." )
 		{
 		}
 	}

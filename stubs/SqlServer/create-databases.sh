@@ -1,6 +1,6 @@
 #!/bin/bash
 # Stands in for the installer's database step (001_CustomActionExe) on the SQL Server stand-in's PostgreSQL: drops and
-# recreates the schemas sgmaster, sgvault, sgvaultindex, sgnotify (and an empty sgdragnet) and runs the product's scripts
+# recreates the schemas sgmaster, sgvault, sgvaultindex, sgnotify , sgdragnet and runs the product's scripts
 # 001_CustomActionExe/src/Scripts/{master,vault,index,notify}_{ddl,sp,data,upgrade}.sql in the installer's order through
 # psql, each split on its GO lines as the installer splits it. Run as root after start.sh (PostgreSQL must be up).
 # Settings (environment): SQLSERVER_PGDB (default vault).
@@ -13,7 +13,7 @@ read -r _ _ PGPORT _ <<<"$(pg_lsclusters -h | head -1)"
 psql_vault() { su postgres -c "PGOPTIONS='-c client_min_messages=warning' psql -X -q -v ON_ERROR_STOP=1 -p $PGPORT -d $DB $*"; }
 
 echo "DROP SCHEMA IF EXISTS sgmaster, sgvault, sgvaultindex, sgnotify, sgdragnet CASCADE;" | psql_vault
-for db in master vault index notify; do
+for db in master dragnet vault index notify; do
 	for part in ddl sp data upgrade; do
 		f="$SCRIPTS/${db}_${part}.sql"
 		[ -f "$f" ] || continue
@@ -23,4 +23,4 @@ for db in master vault index notify; do
 	done
 done
 echo "CREATE SCHEMA IF NOT EXISTS sgdragnet AUTHORIZATION vault;" | psql_vault
-echo "create-databases.sh: databases sgmaster, sgvault, sgvaultindex, sgnotify created in PostgreSQL database $DB"
+echo "create-databases.sh: databases sgmaster, sgdragnet, sgvault, sgvaultindex, sgnotify created in PostgreSQL database $DB"

@@ -138,6 +138,13 @@ namespace VaultClientOperationsLib.Tests
 							+ "<VaultRequestItem xsi:type=\"VaultRequestCheckIn\"><ItemPath>$/a.txt</ItemPath><Response xsi:type=\"VaultResponseCheckIn\"><Status>0</Status><FileToken>up-1</FileToken></Response></VaultRequestItem>"
 							+ "</requests><strTxID>tx-1</strTxID></BeginTxResponse>";
 					}
+					else if ( strAction.EndsWith( "/BeginTxImport" ) )
+					{
+						_strCommitRequest = strRequest;
+						strBody = "<BeginTxImportResponse xmlns=\"" + NS + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><BeginTxImportResult>0</BeginTxImportResult><requests>"
+							+ "<VaultRequestItem xsi:type=\"VaultRequestAddFile\"><ItemPath>$/b.txt</ItemPath><Response xsi:type=\"VaultResponseAddFile\"><Status>0</Status><FileToken>up-2</FileToken></Response></VaultRequestItem>"
+							+ "</requests><strTxID>tx-2</strTxID></BeginTxImportResponse>";
+					}
 					else if ( strAction.EndsWith( "/EndTx" ) )
 					{
 						_strEndTx = strRequest;
@@ -229,6 +236,31 @@ namespace VaultClientOperationsLib.Tests
 			Assert.Equal( _versions[1], File.ReadAllText( strDisk ) );
 			Assert.True( ( File.GetAttributes( strDisk ) & FileAttributes.ReadOnly ) != 0 );
 			Assert.Equal( WorkingFolderFileStatus.Current, ci.GetWorkingFolder( f ).GetStatus( f ) );
+		}
+
+		[Fact]
+		public void AnImportCommitSendsTheExportedDeltaInTheExportedAuthorsName()
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, _tmp.Sub( "cache" ) );
+			ci.Login( _strBase, "joe", "pw" );
+			ci.SetActiveRepositoryID( 1, "joe", "guid-1", false, false );
+			byte[] delta = Delta( null, "imported\n" );
+			MemoryStream export = new MemoryStream();
+			export.Write( new byte[] { 9, 9, 9 }, 0, 3 );
+			export.Write( delta, 0, delta.Length );
+			export.Write( new byte[] { 7, 7 }, 0, 2 );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_AddFile_Import( VaultDateTime.Now, 8, 1, 80, 9, 0, delta.Length, 0, 3, 0, export, "c", "", "$/b.txt" ) );
+
+			long nEnd = 0;
+			int[] nStatus = new int[] { 1, 1 };
+			Assert.True( ci.Commit_FolderImport( items, VaultDateTime.Now, 42, "imported", ref nEnd, ref nStatus ) );
+			Assert.Contains( "<nTxUserID>42</nTxUserID>", _strCommitRequest );
+			Assert.Equal( delta, _uploaded );
+			Assert.Equal( 7, nEnd );
+			Assert.Equal( new int[] { 0, 0 }, nStatus );
+			Assert.Equal( 0, items[0].Request.Response.Status );
 		}
 
 		[Fact]

@@ -84,7 +84,7 @@ namespace VaultService.Admin {
                 VSSOperations op = new VSSOperations();
 
                 VaultLib.VaultExternalSource[] external_source = null;
-                VaultServiceAPILib.VaultServiceAPI.ListExternalSources(ref external_source);
+                VaultServiceAPILib.VaultServiceAPI.ListExternalSources(out external_source);
                 string strPath = null;
                 string strUserPath = null;
                 string strPassword = null;

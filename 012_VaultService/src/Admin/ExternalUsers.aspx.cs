@@ -185,7 +185,7 @@ namespace VaultService.Admin {
             {
                 int externalID = int.Parse(this.Request.QueryString["externalID"]);
                 VaultLib.VaultExternalSource[] external_source = null;
-                VaultServiceAPILib.VaultServiceAPI.ListExternalSources(ref external_source);
+                VaultServiceAPILib.VaultServiceAPI.ListExternalSources(out external_source);
                 foreach (VaultLib.VaultExternalSource es in external_source)
                 {
                     if (es.ExternalID == externalID)
@@ -242,7 +242,7 @@ namespace VaultService.Admin {
             VaultServiceAPILib.VSSOperations operations = new VaultServiceAPILib.VSSOperations();
 
             VaultLib.VaultExternalSource[] externalSources = null;
-            VaultServiceAPILib.VaultServiceAPI.ListExternalSources(ref externalSources);
+            VaultServiceAPILib.VaultServiceAPI.ListExternalSources(out externalSources);
             String externalPath = null;
             String externalUser = null;
             String externalUserPassword = null;

@@ -33,7 +33,7 @@ namespace VaultService.Admin
 
             int result;
             VaultGroupDetails groupDetails = null;
-            result = VaultAdminServiceAPI.GetGroupDetails(GID, ref groupDetails);
+            result = VaultAdminServiceAPI.GetGroupDetails(GID, out groupDetails);
             if (result != 0 || groupDetails == null)
             {
                 throw (new Exception("An error occurred getting Group Details: "

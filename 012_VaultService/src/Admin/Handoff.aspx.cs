@@ -39,7 +39,7 @@ namespace VaultService.Admin
 
             Helpers.RequireGlobalAdmin();
             VaultRepositoryInfoColl r = null;
-            VaultServiceAPI.GetRepositories(VaultServiceAPISystem.GetSessionUserID(), out r);
+            VaultServiceAPI.GetRepositories(VaultServiceAPISystem.GetSessionUserID(), ref r);
 
             string keepSelection = DropDownList1.SelectedValue;
             DropDownList1.Items.Clear();
@@ -125,7 +125,7 @@ namespace VaultService.Admin
             if (result == 0)
             {
                 VaultRepositoryInfoColl r = null;
-                VaultServiceAPI.GetRepositories(VaultServiceAPISystem.GetSessionUserID(), out r);
+                VaultServiceAPI.GetRepositories(VaultServiceAPISystem.GetSessionUserID(), ref r);
                 DropDownList1.Items.Clear();
                 foreach (VaultRepositoryInfo repInfo in r)
                 {

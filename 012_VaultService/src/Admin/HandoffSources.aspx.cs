@@ -104,7 +104,7 @@ namespace VaultService.Admin
             else
             {
                 VaultExternalSource[] eSources = null;
-                VaultServiceAPI.ListExternalSources(ref eSources);
+                VaultServiceAPI.ListExternalSources(out eSources);
                 foreach (VaultExternalSource es in eSources)
                 {
                     // If no source has the stored ID, newExternalSource stays null and the
@@ -204,7 +204,7 @@ namespace VaultService.Admin
             LinkButton CurLB = (LinkButton)sender;
             int eid = int.Parse(CurLB.CommandArgument);
             VaultExternalSource[] eSources = null;
-            VaultServiceAPI.ListExternalSources(ref eSources);
+            VaultServiceAPI.ListExternalSources(out eSources);
             foreach (VaultExternalSource es in eSources)
             {
                 if (es.ExternalID == eid)

@@ -92,7 +92,7 @@ namespace VaultService.Admin
                 {
 					RemoteDragnetService ws = new RemoteDragnetService();
 					MantisLib.MantisMilestone theMilestone = null;
-					int retVal = ws.GetMilestone(this.PID, mID, ref theMilestone);
+					int retVal = ws.GetMilestone(this.PID, mID, out theMilestone);
 					if (retVal != 0)
 					{
                         this.show_error("Error: Invalid or Unknown Milestone ID for Project \'" + HttpUtility.HtmlEncode(pName) + "\'");

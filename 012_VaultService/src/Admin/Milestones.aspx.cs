@@ -84,7 +84,7 @@ namespace VaultService.Admin
         {
             RemoteDragnetService service = new RemoteDragnetService();
             MantisMilestone[] milestones = null;
-            int rc = service.ListMilestones(pid, ref milestones);
+            int rc = service.ListMilestones(pid, out milestones);
 
             // A nonzero code from the service means failure; both a failed fetch and an unknown ID
             // throw, never returning null.

@@ -71,7 +71,7 @@ namespace VaultService.Admin
                 admin.InnerPageTitle = Title;
                 {
                     VaultServerEmailOptions options = null;
-                    int status = VaultAdminServiceAPI.GetServerEmailOptions(ref options);
+                    int status = VaultAdminServiceAPI.GetServerEmailOptions(out options);
 
                     if( status == 0 && options != null && options.ServerURL != string.Empty)
                     {

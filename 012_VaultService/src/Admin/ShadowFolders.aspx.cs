@@ -130,7 +130,7 @@ namespace VaultService.Admin
 				VaultTreeManager treeManager = (VaultTreeManager) ApplicationState.Instance["TreeManager"];
 
 				VaultRepository repository = null;
-				treeManager.GetCurrentTree(RepID, ref repository);
+				treeManager.GetCurrentTree(RepID, out repository);
 
 				VaultFSObjects objs;
 				int error;

@@ -72,7 +72,7 @@ namespace VaultService.Admin
             VaultTreeManager ctm = (VaultTreeManager)ApplicationState.Instance["TreeManager"];
 
             VaultRepository rep = null;
-            ctm.GetCurrentTree(repid, ref rep);
+            ctm.GetCurrentTree(repid, out rep);
 
             int theResultCode = 0;
             VaultFSObjects objs = null;

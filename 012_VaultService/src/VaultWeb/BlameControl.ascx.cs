@@ -37,7 +37,7 @@ namespace VaultService.VaultWeb
       long endversion = iversion;
       int iReturn = VaultServiceAPI.Blame(repid, userid, strPath,
         ref startversion, ref endversion,
-        out vblamenodes);
+        ref vblamenodes);
 
       if (iReturn == 1205)
       {

@@ -1243,7 +1243,7 @@ namespace VaultService.VaultWeb
 
                     ShelvesetDetails ssDetails = null;
 
-                    int nRet = VaultServiceAPI.GetShelveSetList(m_shelvesetOwnerID, m_nFileRepositoryID, out shelvesets);
+                    int nRet = VaultServiceAPI.GetShelveSetList(m_shelvesetOwnerID, m_nFileRepositoryID, ref shelvesets);
 
                     if (nRet == VaultConstants.NO_ERROR && shelvesets != null)
                     {
@@ -1252,7 +1252,7 @@ namespace VaultService.VaultWeb
                         {
                             if (summary.ShelvesetId == m_ssid)
                             {
-                                nRet = VaultServiceAPI.GetShelveSetDetails(nUserID, m_shelvesetOwnerID, m_nFileRepositoryID, summary.Name, out ssDetails);
+                                nRet = VaultServiceAPI.GetShelveSetDetails(nUserID, m_shelvesetOwnerID, m_nFileRepositoryID, summary.Name, ref ssDetails);
                                 if (nRet == VaultConstants.NO_ERROR)
                                 {
                                     found = true;

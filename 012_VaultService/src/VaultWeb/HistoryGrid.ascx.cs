@@ -80,7 +80,7 @@ namespace VaultService.VaultWeb
 
                 int nSessionUserID = VaultServiceAPISystem.GetSessionUserID();
                 VaultHistoryItem[] vHiItems = null;
-                int nGetError = VaultServiceAPILib.VaultServiceAPI.GetHistoryForWeb(nSessionUserID, _nRepID, _strPath, out vHiItems);
+                int nGetError = VaultServiceAPILib.VaultServiceAPI.GetHistoryForWeb(nSessionUserID, _nRepID, _strPath, ref vHiItems);
                 // Any nonzero result is an error code; it is logged and shown instead of the grid.
                 if (nGetError == 0)
                 {

@@ -38,7 +38,7 @@ namespace VaultService.VaultWeb
 			VaultServiceAPILib.VaultTreeManager _vaultTreeManager = (VaultServiceAPILib.VaultTreeManager)ApplicationState.Instance["TreeManager"];
 			
             VaultRepository rep = null;
-            _vaultTreeManager.GetCurrentTree(repID, ref rep);
+            _vaultTreeManager.GetCurrentTree(repID, out rep);
 
             // rep must be set by GetCurrentTree; an unknown repository ID would make RepName
             // throw.

@@ -84,7 +84,7 @@ namespace VaultService.VaultWeb {
 
 			VaultTreeManager mngr = (VaultTreeManager)ApplicationState.Instance["TreeManager"];
             rep = null;
-			mngr.GetCurrentTree(_repid, ref rep);
+			mngr.GetCurrentTree(_repid, out rep);
 			RecentCheckinItem[] items = null;
 			
 			WebCommon.GetTxHistory(rep.RepID, rep.Root.ID, days, ref items);

@@ -85,7 +85,7 @@ namespace VaultService.VaultWeb
 
         ShelvesetSummary[] vshelvesetSummaries = null;
 
-        int iReturn = VaultServiceAPI.GetShelveSetList(shelvesetownerID, repID, out vshelvesetSummaries);
+        int iReturn = VaultServiceAPI.GetShelveSetList(shelvesetownerID, repID, ref vshelvesetSummaries);
 
         if (iReturn == 0 && vshelvesetSummaries != null)
         {
@@ -95,7 +95,7 @@ namespace VaultService.VaultWeb
             if (ss.ShelvesetId == shelvesetID)
             {
               VaultLib.ShelvesetDetails vshelvesetDetails = null;
-              iReturn = VaultServiceAPI.GetShelveSetDetails(Helpers.LoggedInUserID(), shelvesetownerID, repID, ss.Name, out vshelvesetDetails);
+              iReturn = VaultServiceAPI.GetShelveSetDetails(Helpers.LoggedInUserID(), shelvesetownerID, repID, ss.Name, ref vshelvesetDetails);
 
               if (iReturn == 0)
               {

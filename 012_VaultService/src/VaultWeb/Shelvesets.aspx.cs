@@ -120,7 +120,7 @@ namespace VaultService.VaultWeb
             }
 
             this.DropDownUserList.Items.Clear();
-            ArrayList userlist = UserData.Select(CheckBoxHideInactiveUsers.Checked, "-1", "Login");
+            ArrayList userlist = (ArrayList)UserData.Select(CheckBoxHideInactiveUsers.Checked, "-1", "Login");
 
             foreach (UserData ud in userlist)
             {
@@ -146,9 +146,9 @@ namespace VaultService.VaultWeb
                 UserID = 0;
             }
 
-            ShelvesetSummary[] shelvesetSummaries;
+            ShelvesetSummary[] shelvesetSummaries = null;
 
-            int alRet = VaultServiceAPI.GetShelveSetList(UserID, RepID, out shelvesetSummaries);
+            int alRet = VaultServiceAPI.GetShelveSetList(UserID, RepID, ref shelvesetSummaries);
 
             ArrayList al = new ArrayList();
             if (alRet == 0 && shelvesetSummaries != null)

@@ -86,7 +86,7 @@ namespace VaultService.VaultWeb
 
             VaultSqlConn theConn = null;
 
-            int rc = VaultServiceAPISystem.GetOpenSqlConn(ref theConn);
+            int rc = VaultServiceAPISystem.GetOpenSqlConn(out theConn);
             if (rc != 0)
             {
                 LabelError.Text = "Could not open database connection.";

@@ -77,13 +77,13 @@ namespace VaultService.VaultWeb
 
             VaultIntHistoryQuery iHistQry = null;
             VaultTxHistoryItem firstItem = null;
-            int status = VaultServiceAPI.BeginVersionHistoryQuery(repid, userid, 1000, 1, qrReq, out ctReqRows, out iHistQry, out firstItem);
+            int status = VaultServiceAPI.BeginVersionHistoryQuery(repid, userid, 1000, 1, qrReq, out ctReqRows, out iHistQry, ref firstItem);
             if (status == 0 && ctReqRows > 0)
             {
                 VaultTxHistoryItem[] vTxHistoryReq = null;
                 // The row range is inclusive, so ctReqRows - 1 is the last row. For example, 5
                 // rows fetch indexes 0 to 4.
-                status = VaultServiceAPI.GetVersionHistoryQueryItems(iHistQry, 0, ctReqRows - 1, out vTxHistoryReq);
+                status = VaultServiceAPI.GetVersionHistoryQueryItems(iHistQry, 0, ctReqRows - 1, ref vTxHistoryReq);
                 if (status == 0)
                 {
                     for (int itemIndex = 0; itemIndex < vTxHistoryReq.Length; itemIndex++)
@@ -143,7 +143,7 @@ namespace VaultService.VaultWeb
             qrReq.EndDate = VaultDateTime.Now;
             VaultTxHistoryItem firstItem = null;
             
-            int status = VaultServiceAPI.BeginVersionHistoryQuery(repid, userid, 1000, 1, qrReq, out ctReqRows, out iHistQry, out firstItem);
+            int status = VaultServiceAPI.BeginVersionHistoryQuery(repid, userid, 1000, 1, qrReq, out ctReqRows, out iHistQry, ref firstItem);
             if(status != 0)
             {
                 return status;
@@ -155,7 +155,7 @@ namespace VaultService.VaultWeb
             {
                 // This array is replaced by the out parameter of the next call.
                 items = new VaultTxHistoryItem[ctReqRows];
-                status = VaultServiceAPI.GetVersionHistoryQueryItems(iHistQry, 0, ctReqRows - 1, out items);
+                status = VaultServiceAPI.GetVersionHistoryQueryItems(iHistQry, 0, ctReqRows - 1, ref items);
                 if(status != 0)
                 {
                     return status;

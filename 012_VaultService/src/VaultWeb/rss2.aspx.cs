@@ -22,7 +22,8 @@ namespace VaultService.VaultWeb
 		private string Login(string strUsername, string strPassword, out string strAuthToken)
 		{
 			int err = 0;
-			err = VaultServiceAPISystem.DoLogin(true, false, Session, Request.Url.Host, strUsername, strPassword, null, out strAuthToken );
+			strAuthToken = null;
+			err = VaultServiceAPISystem.DoLogin(true, false, Session, Request.Url.Host, strUsername, strPassword, null, ref strAuthToken );
 			switch ( err )
 			{
 				case 0:
@@ -85,8 +86,8 @@ namespace VaultService.VaultWeb
 				{
 					VaultRepositoryInfo work = null;
 
-					VaultRepositoryInfoColl repinfocoll;
-					err = VaultServiceAPILib.VaultServiceAPI.GetRepositories(iUserID, out repinfocoll);
+					VaultRepositoryInfoColl repinfocoll = null;
+					err = VaultServiceAPILib.VaultServiceAPI.GetRepositories(iUserID, ref repinfocoll);
 					if ( err == VaultError.Success && repinfocoll != null )
 					{
 						if ( szRepName == null ) // no name provided.  Use the first one
@@ -112,12 +113,12 @@ namespace VaultService.VaultWeb
 						err = VaultServiceAPISystem.GetOpenSqlConn(out conn);
 						
 						VaultRepository repo = null;
-						VaultServiceAPISystem.GetCurrentTree(conn, work.RepID, out repo);
+						VaultServiceAPISystem.GetCurrentTree(conn, work.RepID, ref repo);
 						conn.CloseConn();
 
-						VaultTxHistoryItem[] arTxHistItems;
-						VaultTxDetailHistoryItemColl[] arTxDetHistItems;
-						err = WebCommon.GetTxHistory(work.RepID, repo.Root.ID, days, out arTxHistItems, out arTxDetHistItems);
+						VaultTxHistoryItem[] arTxHistItems = null;
+						VaultTxDetailHistoryItemColl[] arTxDetHistItems = null;
+						err = WebCommon.GetTxHistory(work.RepID, repo.Root.ID, days, ref arTxHistItems, ref arTxDetHistItems);
 						if ( err == VaultError.Success )
 						{
 							XmlTextWriter writer = new XmlTextWriter(Response.Output);

@@ -1,6 +1,6 @@
 namespace VaultClientNetLib.ClientService
 {
-	/// <remarks>Object and repository properties, and saving shelvesets (VaultService.asmx's [WebMethod]s).</remarks>
+	/// <remarks>Object and repository properties, shelvesets and history favorites (VaultService.asmx's [WebMethod]s).</remarks>
 	public partial class VaultService
 	{
 		/// <remarks/>
@@ -52,6 +52,44 @@ namespace VaultClientNetLib.ClientService
 			object[] results = this.Invoke("BeginDownloadShelvedFiles", new object[] {repid, ssid, requests, strDownloadID});
 			requests = ((VaultLib.VaultRequestGetShelvedFile[])(results[1]));
 			strDownloadID = ((string)(results[2]));
+			return ((int)(results[0]));
+		}
+
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetHistoryFavorites", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetHistoryFavorites(ref VaultLib.VaultHistoryFavorite[] vhFavs, bool bSendDetails)
+		{
+			object[] results = this.Invoke("GetHistoryFavorites", new object[] {vhFavs, bSendDetails});
+			vhFavs = ((VaultLib.VaultHistoryFavorite[])(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/AddHistoryFavorite", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int AddHistoryFavorite(VaultLib.VaultHistoryFavorite hfv)
+		{
+			object[] results = this.Invoke("AddHistoryFavorite", new object[] {hfv});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/DeleteHistoryFavorite", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int DeleteHistoryFavorite(int[] nFavIDs)
+		{
+			object[] results = this.Invoke("DeleteHistoryFavorite", new object[] {nFavIDs});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/ModifyHistoryFavorite", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int ModifyHistoryFavorite(VaultLib.VaultHistoryFavorite hfv)
+		{
+			object[] results = this.Invoke("ModifyHistoryFavorite", new object[] {hfv});
 			return ((int)(results[0]));
 		}
 
