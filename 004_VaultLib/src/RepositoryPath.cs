@@ -194,6 +194,14 @@ namespace VaultLib
       }
    
       /// <summary>
+      /// The name of the last item of a path: "$/a/b" gives "b" (see GetLeafName).
+      /// </summary>
+      public static string GetFolderName(string strPath)
+      {
+         return GetLeafName(strPath);
+      }
+
+      /// <summary>
       /// IsAncestorOf, comparing without regard to case when bIgnoreCase is set.
       /// </summary>
       public static bool IsAncestorOf(string strAncestor, string strPath, bool bIgnoreCase)

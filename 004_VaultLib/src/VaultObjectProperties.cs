@@ -45,7 +45,13 @@ namespace VaultLib
       public string LabeledOrigin;
       /// <summary>The paths the object is shared at.</summary>
       public string[] SharedPaths;
-      /// <summary>The kinds of the shared paths.</summary>
-      public int[] Types;
+      /// <summary>The kind bits of an object's properties (VaultDeletedObject.Properties).</summary>
+      public enum Types
+      {
+         /// <summary>The object is a folder.</summary>
+         Folder = 1,
+         /// <summary>The object is a file.</summary>
+         File = 2
+      }
    }
 }

@@ -324,7 +324,7 @@ namespace VaultClientPresentationLib
                                     {
                                         // Resetting the ghost-folder timestamp forces the next
                                         // ghost-folder refresh to rescan the new folder.
-                                        wf.LastGhostFolderUpdate = VaultLib.VaultDateTime.MinValue;
+                                        wf.LastGhostFolderUpdate = VaultLib.VaultDateTime.MinValue.GetDateTime();
                                     }
                                     #endregion
 

@@ -20,6 +20,139 @@ namespace VaultClientPresentationLib
 		private int _nErrorQueueDepth = 0;
 		private System.Text.StringBuilder _sbQueuedErrors = new System.Text.StringBuilder();
 		private IWin32Window _queuedErrorsOwner = null;
+		private int _nFolderPropertiesTab = 0;
+
+		/// <summary>The tab the folder properties dialog showed last (it opens there again).</summary>
+		public int FolderPropertiesTab
+		{
+			get { return _nFolderPropertiesTab; }
+			set { _nFolderPropertiesTab = value; }
+		}
+
+		/// <summary>
+		/// A new empty folder below the system's temporary folder, for copies the user looks at.
+		/// </summary>
+		public string MakeTempPath()
+		{
+			string strPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "VaultTemp"), Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(strPath);
+			return strPath;
+		}
+
+		/// <summary>
+		/// Opens the local file strPath in the viewer the options name ("CustomViewer" unless
+		/// "UseDefaultViewer"), or else in the program the system associates with it.
+		/// </summary>
+		public void ViewLocalFile(string strPath)
+		{
+			string strViewer = (_clientInstance != null) ? _clientInstance.UserOptions.GetString("CustomViewer") : null;
+			bool bDefault = (_clientInstance == null) || _clientInstance.UserOptions.GetBool("UseDefaultViewer") || string.IsNullOrEmpty(strViewer);
+			try
+			{
+				if (bDefault)
+				{
+					System.Diagnostics.Process.Start(strPath);
+				}
+				else
+				{
+					System.Diagnostics.Process.Start(strViewer, "\"" + strPath + "\"");
+				}
+			}
+			catch (Exception e)
+			{
+				ShowCommandException(e);
+			}
+		}
+
+		/// <summary>
+		/// The diff program for the file strFileName (null for folders) and its arguments: the
+		/// program and arguments of the local settings ("DiffApp", "DiffArgs"; the arguments
+		/// default to the two paths). False, after telling the user, when no program is set.
+		/// </summary>
+		public bool GetDiffApp(string strFileName, out string appName, out string appArgs, IWin32Window owner)
+		{
+			appName = LocalSettings.GetString("DiffApp");
+			appArgs = LocalSettings.GetString("DiffArgs");
+			if (string.IsNullOrEmpty(appName))
+			{
+				ShowMessageBox(owner, "No diff program is set. Choose one in the options (Diff/Merge).", Brander.CompanyWithProductName);
+				return false;
+			}
+			if (string.IsNullOrEmpty(appArgs))
+			{
+				appArgs = "\"" + ClientInstance.DIFF_ARG_LEFT_PATH + "\" \"" + ClientInstance.DIFF_ARG_RIGHT_PATH + "\"";
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Runs the diff program on the backup copy strBackupPath (left) and file's working copy (right).
+		/// </summary>
+		public bool DiffBackup(VaultClientFile file, string strBackupPath)
+		{
+			string appName;
+			string appArgs;
+			if (!GetDiffApp(file.Name, out appName, out appArgs, _dialogOwner))
+			{
+				return false;
+			}
+			WorkingFolder wf = _clientInstance.GetWorkingFolder(file);
+			if (wf == null)
+			{
+				ShowMessageBox(string.Format(Resources.DialogStrings.GetString("Message_NoLocalVersion"), file.Name), Brander.CompanyWithProductName);
+				return false;
+			}
+			string strWorking = wf.GetWorkingFilename(file);
+			appArgs = _clientInstance.ReplaceDiffArgs(appArgs, strBackupPath, "Backup: " + System.IO.Path.GetFileName(strBackupPath), strWorking, "Working: " + strWorking);
+			try
+			{
+				System.Diagnostics.Process.Start(appName, appArgs);
+				return true;
+			}
+			catch (Exception e)
+			{
+				ShowCommandException(e);
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Brings the deleted items back (committed at once in automatic commit mode, else kept in
+		/// the pending change set).
+		/// </summary>
+		public bool Undelete(VaultDeletedObject[] items)
+		{
+			if (items == null || items.Length == 0)
+			{
+				return false;
+			}
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			try
+			{
+				ChangeSetItemColl coll = new ChangeSetItemColl();
+				foreach (VaultDeletedObject item in items)
+				{
+					coll.Add(new ChangeSetItem_Undelete(VaultDateTime.Now, string.Empty, string.Empty, item.ID, item.FullPath, item.DeletionID));
+				}
+				bool result = _clientInstance.InternalChangeSet_Append(coll);
+				if (CommitMode == CommitModeType.Automatic)
+				{
+					result = _clientInstance.Commit(coll);
+				}
+				return result;
+			}
+			catch (Exception e)
+			{
+				ShowCommandException(e);
+				return false;
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
 
 		/// <summary>
 		/// Makes the client instance (for the access level accessLevel) whose dialogs are owned by

@@ -72,7 +72,7 @@ namespace VaultClientOperationsLib
 		{
 			get
 			{
-				string strType = Type.ToString();
+				string strType = TypeName( Type );
 				System.Text.StringBuilder sb = new System.Text.StringBuilder();
 				for ( int i = 0; i < strType.Length; i++ )
 				{
@@ -84,6 +84,22 @@ namespace VaultClientOperationsLib
 				}
 				return sb.ToString();
 			}
+		}
+
+		/// <summary>
+		/// The pending change name of a kind: the first declared name of its value (a kind
+		/// also named as history names it, Add for AddFile, keeps its pending change name).
+		/// </summary>
+		private static string TypeName( ChangeSetItemType type )
+		{
+			foreach ( System.Reflection.FieldInfo fi in typeof( ChangeSetItemType ).GetFields( System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static ) )
+			{
+				if ( (ChangeSetItemType)fi.GetValue( null ) == type )
+				{
+					return fi.Name;
+				}
+			}
+			return type.ToString();
 		}
 
 		/// <summary>The name of the item the change is about (the leaf of its path).</summary>

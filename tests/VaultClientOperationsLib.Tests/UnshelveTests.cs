@@ -67,6 +67,13 @@ namespace VaultClientOperationsLib.Tests
 		}
 
 		[Fact]
+		public void AKindAlsoNamedAsHistoryNamesItKeepsItsPendingChangeName()
+		{
+			Assert.Equal( ChangeSetItemType.Add, ChangeSetItemType.AddFile );
+			Assert.Equal( "Add File", new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, "/x/a.txt", "$/a.txt" ).TypeString );
+		}
+
+		[Fact]
 		public void AnImportedAddRecordsWhereItsDeltaLengthIsSoAWriterCanPatchIt()
 		{
 			ChangeSetItem_AddFile_Import add = new ChangeSetItem_AddFile_Import( VaultDateTime.Now, 7, 2, 70, 100, 1234, 50, 0, 0, 99, null, "c", "", "$/a.txt" );

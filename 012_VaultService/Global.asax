@@ -1,0 +1,1 @@
+<%@ Application Inherits="VaultService.Global" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="VaultService.VaultFileUpload" EnableSessionState="True" EnableViewState="false" %>
