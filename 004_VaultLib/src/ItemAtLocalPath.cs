@@ -9,5 +9,9 @@ namespace VaultLib
       public string VaultPath;
       /// <summary>The repository object id of the item.</summary>
       public long VaultID;
+      /// <summary>The item's local path.</summary>
+      public string LocalPath;
+      /// <summary>How a diff program titles the local item.</summary>
+      public string Caption;
    }
 }

@@ -167,6 +167,16 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Writes the formatted message, then the exception (as WriteLine_Urgent(object) writes
+      /// it), whatever classes are turned on.
+      /// </summary>
+      public void WriteLine_Urgent(Exception ex, string strFormat, params object[] arArgs)
+      {
+         WriteLine_Urgent(strFormat, arArgs);
+         WriteLine_Urgent((object)ex);
+      }
+
+      /// <summary>
       /// Makes the shared logger the one the application settings describe: "logging" (true to
       /// write), "logging_file" (the file; environment variables expanded; default
       /// %TEMP%\strAppName.log), "logging_classes" (comma-separated classes to turn on, "all" for

@@ -112,12 +112,12 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// The path made of object IDs from the root ("$/12/57"), which stays the same when
+		/// The path made of object IDs from the root ("1/12/57"), which stays the same when
 		/// an object on the way is renamed.
 		/// </summary>
 		public string ObjFullPath
 		{
-			get { return ( _parent == null ) ? "$" : _parent.ObjFullPath + "/" + _nID.ToString(); }
+			get { return ( _parent == null ) ? _nID.ToString() : _parent.ObjFullPath + "/" + _nID.ToString(); }
 		}
 
 		public override string ToString()
