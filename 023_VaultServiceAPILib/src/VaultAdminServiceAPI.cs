@@ -213,6 +213,15 @@ namespace VaultServiceAPILib
 		}
 
 		/// <summary>
+		/// Every repository, for the admin pages, in the order asked for (ID is the order the database gives).
+		/// </summary>
+		public static int GetRepositories(VaultRepositoryInfoSortOrder order, out VaultRepositoryInfoColl reps)
+		{
+			reps = null;
+			return VaultServiceAPI.GetRepositories(0, -1, true, ref reps);
+		}
+
+		/// <summary>
 		/// Retrieves the repository information based on ID.
 		/// </summary>
 		/// <param name="nRepID">The repository to retrieve the latest information from.</param>

@@ -153,6 +153,18 @@ namespace ValroNia.VaultVsipClient
             return string.Format("Project {0}", Name);
         }
 
+        /// <summary>
+        /// Forgets what the wrapper has read of the project (its file path) and has the project
+        /// redraw its source control glyphs, after its files changed on disk.
+        /// </summary>
+        public void Refresh()
+        {
+            InvalidateFilePath();
+            IVsSccProject2 sccProject = _hierarchy as IVsSccProject2;
+            if (sccProject != null)
+                VsipUtility.LogErrorIfFailed(sccProject.SccGlyphChanged(0, null, null, null));
+        }
+
         #endregion
 
         #region Kind of project

@@ -73,7 +73,7 @@ namespace ValroNia.VaultVsipClient
 			{
 				// Commands needing a server are hidden outright only when every project is
 				// offline; one online project keeps them visible.
-				if (this.ControlledProject.Manager.AllProjectsOffline())
+				if (ControlledProject.Manager.AllProjectsOffline())
 				{
 					return OLECMDF.OLECMDF_INVISIBLE;
 				}

@@ -1,0 +1,17 @@
+<%@ Page Language="C#" MasterPageFile="~/AdminMaster.Master" Inherits="VaultService.PluginInfo" Title="Plugin" %>
+<asp:Content ID="ContentPluginInfo" ContentPlaceHolderID="ContentPlaceHolderOnAdminMaster" runat="server">
+	<div id="divMessage" runat="server"></div>
+	<asp:Label ID="LabelMessage" runat="server" />
+	<asp:Label ID="LabelError" runat="server" />
+	<asp:DropDownList ID="DropDownListDatabaseOrigin" runat="server"></asp:DropDownList>
+	<asp:TextBox ID="TextBoxName" runat="server" />
+	<asp:TextBox ID="TextBoxURL" runat="server" />
+	<asp:DropDownList ID="DropDownListEvents" runat="server"></asp:DropDownList>
+	<asp:CheckBox ID="CheckBoxActive" runat="server" />
+	<asp:HiddenField ID="HiddenFieldURLHash" runat="server" />
+	<asp:HiddenField ID="HiddenFieldName" runat="server" />
+	<asp:Button ID="ButtonSave" runat="server" Text="Save" OnClick="ButtonSave_Click" />
+	<asp:Button ID="ButtonCancel" runat="server" Text="Cancel" OnClick="ButtonCancel_Click" />
+	<asp:Button ID="ButtonReturn" runat="server" Text="Return" OnClick="ButtonReturn_Click" />
+	<asp:MultiView ID="MultiViewPlugin" runat="server" ActiveViewIndex="0"><asp:View ID="MultiViewPluginView0" runat="server" /><asp:View ID="MultiViewPluginView1" runat="server" /></asp:MultiView>
+</asp:Content>
