@@ -285,5 +285,57 @@ namespace VaultLib
          string strBase = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
          return System.IO.Path.Combine(System.IO.Path.Combine(strBase, "DorlaRen"), "Vault");
       }
+
+      /// <summary>
+      /// Whether strValue holds a space, tab or other white-space character.
+      /// </summary>
+      public static bool StringContainsWhitespace(string strValue)
+      {
+         if (strValue != null)
+         {
+            foreach (char c in strValue)
+            {
+               if (char.IsWhiteSpace(c))
+               {
+                  return true;
+               }
+            }
+         }
+         return false;
+      }
+
+      /// <summary>
+      /// Deletes the file strPath, clearing its read-only attribute first; a missing file is no error.
+      /// </summary>
+      public static void DeleteFileEvenIfReadOnly(string strPath)
+      {
+         if (System.IO.File.Exists(strPath))
+         {
+            System.IO.File.SetAttributes(strPath, System.IO.FileAttributes.Normal);
+            System.IO.File.Delete(strPath);
+         }
+      }
+
+      /// <summary>
+      /// Deletes the folder strPath with everything below it, read-only files included; a
+      /// missing folder is no error.
+      /// </summary>
+      public static void DeleteDirectoryRecursivelyIncludingReadOnly(string strPath)
+      {
+         if (!System.IO.Directory.Exists(strPath))
+         {
+            return;
+         }
+         foreach (string strFile in System.IO.Directory.GetFiles(strPath))
+         {
+            DeleteFileEvenIfReadOnly(strFile);
+         }
+         foreach (string strDir in System.IO.Directory.GetDirectories(strPath))
+         {
+            DeleteDirectoryRecursivelyIncludingReadOnly(strDir);
+         }
+         System.IO.File.SetAttributes(strPath, System.IO.FileAttributes.Directory);
+         System.IO.Directory.Delete(strPath, false);
+      }
    }
 }

@@ -16,5 +16,13 @@ namespace VaultClientPresentationLib
 			get { return _controllingThread; }
 			set { _controllingThread = value; }
 		}
+
+		/// <summary>
+		/// True when the instance has a worker thread (ControllingThread is set).
+		/// </summary>
+		public bool HasControllingThread
+		{
+			get { return _controllingThread != null; }
+		}
 	}
 }

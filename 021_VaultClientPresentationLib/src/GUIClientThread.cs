@@ -222,7 +222,13 @@ namespace VaultClientPresentationLib
 					return _gci.DisconnectFromServer();
 
 				case GUIClientThreadCommandType.ChangeRepository:
+					// The user's choice from the menu: the dialog always shows.
 					return _gci.ChooseRepository(true, null);
+
+				case GUIClientThreadCommandType.ChooseRepository:
+					// Choosing again (after clearing the cache): the profile's or last repository
+					// is taken without a dialog when it can be.
+					return _gci.ChooseRepository(false, null);
 
 				case GUIClientThreadCommandType.Refresh:
 					_gci.Refresh();

@@ -27,6 +27,18 @@ namespace MantisLib
 		}
 
 		/// <summary>
+		/// A new attachment of the message nMsgID: the file strLocalPath, named strFileName, with
+		/// strDescription.
+		/// </summary>
+		public MantisItemAttachmentFullDetail(int nMsgID, string strFileName, string strLocalPath, string strDescription)
+		{
+			_msgID = nMsgID;
+			_fileName = strFileName;
+			_localPath = strLocalPath;
+			_description = strDescription;
+		}
+
+		/// <summary>
 		/// Attachment ID.
 		/// </summary>
 		public int AttID

@@ -114,7 +114,7 @@ namespace VaultService.Admin
         Guid gdSecurityToken = Helpers.GetSecurityToken("SecurityToken");
 
         //  Call Web Service to change the repository state
-        VaultIndexService vpvis = new VaultIndexService();
+        VaultPluginClientLib.VaultIndexService.VaultIndexService vpvis = new VaultPluginClientLib.VaultIndexService.VaultIndexService();
         vpvis.Url = Helpers.GetVaultIndexServiceURL(Request);
 
         int nReturn = 1;

@@ -178,7 +178,7 @@ namespace VaultService.Admin
                     string solLoadPath = ((HiddenField)r.Cells[1].FindControl("HiddenPathOnDisk")).Value;
                     if (File.Exists(solLoadPath + ".test"))
                     {
-                        int reqID = VaultServiceAPI.CreateRequestCheckIn(this.WebRepository1.GetRepID(),
+                        VaultRequestCheckIn reqID = VaultServiceAPI.CreateRequestCheckIn(this.WebRepository1.GetRepID(),
                                                                          repPath, solLoadPath, solLoadPath + ".test");
                         requests.Add(reqID);
                     }

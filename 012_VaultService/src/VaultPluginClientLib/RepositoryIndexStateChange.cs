@@ -5,7 +5,6 @@ namespace VaultPluginClientLib.VaultIndexService {
     /// A requested change of a repository's find-in-files state, as 019's VaultIndexService takes it.
     /// </summary>
     [System.SerializableAttribute()]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.sourcegear.com/schemas/vaultplugin/")]
     public class RepositoryIndexStateChange {
         /// <summary>The repository.</summary>
         public int RepID = -1;

@@ -1,0 +1,26 @@
+using System;
+using VaultLib;
+
+namespace ValroNia.VaultVsipClient
+{
+	/// <summary>
+	/// The status codes the client compares login, get and server fault results with.
+	/// </summary>
+	internal static class DPSBase
+	{
+		internal static class StatusCode
+		{
+			/// <summary>The call succeeded.</summary>
+			public const int OK = VaultServiceCodes.Success;
+			/// <summary>The login succeeded, but more users are active than the licences allow.</summary>
+			public const int SERVER_LICENSE_OVER_CONNECTED = VaultServiceCodes.WARNING_OVERLIMIT;
+			/// <summary>The proxy between client and server wants credentials (HTTP 407).</summary>
+			public const int ProxyAuthenticationFailed = 407;
+			/// <summary>
+			/// A get found the working file already as the repository has it. The client sets it
+			/// itself; no server sends it (server codes are not negative, and -1 means "no code").
+			/// </summary>
+			public const int INTERNAL_FILE_NOT_CHANGED = -2;
+		}
+	}
+}
