@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="VaultService.VaultFileDownload" EnableSessionState="True" EnableViewState="false" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="VaultService.VaultFileDownload" EnableSessionState="True" EnableViewState="false" %>

@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="VaultService.VaultFileUpload" EnableSessionState="True" EnableViewState="false" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="VaultService.VaultFileUpload" EnableSessionState="True" EnableViewState="false" %>

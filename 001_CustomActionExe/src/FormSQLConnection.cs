@@ -532,7 +532,7 @@ namespace CustomActionExe
 				string sConnectString = null;
 				System.Data.SqlClient.SqlConnectionStringBuilder builder = new System.Data.SqlClient.SqlConnectionStringBuilder();
 				builder.ApplicationName = "DorlaRen Vault Server Installation";
-				builder["Connection Reset"] = false;
+				// "Connection Reset" is left out: the SqlClient that Mono runs rejects that keyword.
 				builder.DataSource = textBoxServer.Text;
 				if (rbWindowsAuth.Checked)
 				{

@@ -724,12 +724,12 @@ namespace CustomActionExe
 						// identity user.
 						_vaultUser = _netIdentityUser;
 
-						connectionString = string.Format( "Application Name='{0} Server Installation'; Connection Reset='false'; Server={1}; Integrated Security='true'", Brander.CompanyWithProductName, _sqlServer );
+						connectionString = string.Format( "Application Name='{0} Server Installation'; Server={1}; Integrated Security='true'", Brander.CompanyWithProductName, _sqlServer );
 						_myConn = new SqlConnection( connectionString );
 					}
 					else
 					{
-						connectionString = string.Format( "Application Name='{0} Server Installation'; Connection Reset='false'; Server={1}; Database={2}; UID={3}; PWD={4}", Brander.CompanyWithProductName, _sqlServer, MASTER_DB, _sqlLogin, _sqlPw );
+						connectionString = string.Format( "Application Name='{0} Server Installation'; Server={1}; Database={2}; UID={3}; PWD={4}", Brander.CompanyWithProductName, _sqlServer, MASTER_DB, _sqlLogin, _sqlPw );
 						_myConn = new SqlConnection( connectionString );
 					}
 					

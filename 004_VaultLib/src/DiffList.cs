@@ -25,7 +25,7 @@ namespace VaultLib
          Compare(m_left_file.m_lines, m_right_file.m_lines);
       }
 
-      private void Compare(string[] a, string[] b)
+      private void Compare(FileLine[] a, FileLine[] b)
       {
          int n = a.Length, m = b.Length, max = n + m, offset = max + 1;
          int[] v = new int[2 * max + 3];
@@ -38,7 +38,7 @@ namespace VaultLib
             {
                int x = (k == -d || (k != d && v[offset + k - 1] < v[offset + k + 1])) ? v[offset + k + 1] : v[offset + k - 1] + 1;
                int y = x - k;
-               while (x < n && y < m && a[x] == b[y])
+               while (x < n && y < m && a[x].m_text == b[y].m_text)
                {
                   x++;
                   y++;

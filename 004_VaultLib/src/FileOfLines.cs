@@ -8,14 +8,17 @@ namespace VaultLib
    public class FileOfLines
    {
       /// <summary>The file's lines, without their line ends.</summary>
-      public string[] m_lines;
+      public FileLine[] m_lines;
 
       /// <summary>
       /// Reads the file at strPath (the encoding is taken from its byte order mark, else UTF-8).
       /// </summary>
       public FileOfLines(string strPath)
       {
-         m_lines = File.ReadAllLines(strPath);
+         string[] arText = File.ReadAllLines(strPath);
+         m_lines = new FileLine[arText.Length];
+         for (int i = 0; i < arText.Length; i++)
+            m_lines[i] = new FileLine(arText[i]);
       }
    }
 }

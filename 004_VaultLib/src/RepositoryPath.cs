@@ -232,5 +232,33 @@ namespace VaultLib
          }
          return nCount;
       }
+
+      /// <summary>
+      /// True for the root ("$" or "$/").
+      /// </summary>
+      public static bool IsRootPath(string strPath)
+      {
+         return strPath != null && NormalizeFolder(strPath) == Root;
+      }
+
+      /// <summary>
+      /// The item's name: "$/a/b" gives "b"; the root has none and gives "".
+      /// </summary>
+      public static string GetName(string strPath)
+      {
+         return IsRootPath(strPath) ? string.Empty : GetLeafName(strPath);
+      }
+
+      /// <summary>
+      /// The names along the path, the root first: "$/a/b/" gives { "$", "a", "b" }.
+      /// </summary>
+      public static string[] GetParts(string strPath)
+      {
+         if (strPath == null)
+         {
+            return new string[0];
+         }
+         return NormalizeFolder(strPath).Split(new char[] { Separator }, StringSplitOptions.RemoveEmptyEntries);
+      }
 }
 }

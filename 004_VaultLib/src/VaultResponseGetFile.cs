@@ -8,6 +8,7 @@ namespace VaultLib
    {
       public VaultResponseGetFile()
       {
+         FileToken = System.Guid.NewGuid().ToString();
       }
 
       /// <summary>An answer with the given status.</summary>

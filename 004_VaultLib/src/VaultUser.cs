@@ -84,5 +84,14 @@ namespace VaultLib
       public VaultGroup[] BelongToGroups { get; set; }
       /// <summary>The user's access to the repository or project listed.</summary>
       public VaultAccessInfo AccessInfo { get; set; }
+
+      /// <summary>
+      /// Orders users by ID: 0 for the same user, below 0 when this one comes first; a missing
+      /// user comes before any.
+      /// </summary>
+      public int CompareTo(VaultUser other)
+      {
+         return (other == null) ? 1 : UserID.CompareTo(other.UserID);
+      }
    }
 }

@@ -156,6 +156,8 @@ namespace VaultService
             string vaultHiExt = String.Format("*.{0}", VaultServiceAPILib.VaultServiceAPISystem.GetResourceString("VaultHistoryIndexFileExtension"));
             string vaultHqExt = String.Format("*.{0}", VaultServiceAPILib.VaultServiceAPISystem.GetResourceString("VaultHistoryQueryFileExtension"));
 
+            // the installer creates the working directory; a configured one that is missing (e.g. under /tmp) is made here
+            try { Directory.CreateDirectory(workingFolder); } catch { }
             try
             {
                 filesToDelete[0] = Directory.GetFiles(workingFolder, vaultFileExt);

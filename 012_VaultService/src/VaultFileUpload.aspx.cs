@@ -208,6 +208,7 @@ namespace VaultService
                                             {
                                                 // now pass this information off to the delta processor
                                                 iStatus = VaultDelta.CheckCRCForAddFile(siShelvesetItem.UploadedFilename, siShelvesetItem.FileCRC);
+                                                siShelvesetItem.FileUploaded = (iStatus == (int)ServiceErrors.vsSuccess);
                                             }
                                             catch (Exception ex)
                                             {
@@ -398,6 +399,8 @@ namespace VaultService
                                                     vitIntTx.RepID,
                                                     (VaultRequestCheckIn)vraAddFileReq);
                                             }
+                                            // the upload has been processed: EndTx takes the file
+                                            vraAddFileReq.FileUploaded = (iStatus == (int)ServiceErrors.vsSuccess);
                                         }
                                     }
                                 }

@@ -14,6 +14,12 @@ namespace VaultClientUILib
 		private int _nInitCount = 0;
 
 		/// <summary>
+		/// Whether the strip scrolls its tabs when they don't fit; the tab control already does, so the
+		/// designer's setting is only kept.
+		/// </summary>
+		public bool AutoScroll { get; set; }
+
+		/// <summary>
 		/// Raised after an item was added, removed or selected.
 		/// </summary>
 		public event TabStripItemChangedHandler TabStripItemSelectionChanged;

@@ -376,10 +376,8 @@ namespace VaultClientPresentationLib
 		#region Combined Checkin/Browse functionality
 
 		#region events/callbacks interfaces..
-		public delegate void ProjectTreeCreated();
 		public event ProjectTreeCreated NotifyProjectTreeCreated;
 
-		public delegate void EnableDisableMenuItems(bool bEnable);
 		public event EnableDisableMenuItems NotifyEnableDisableMenuItems;
         #endregion
 

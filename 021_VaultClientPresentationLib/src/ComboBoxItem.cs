@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 
 namespace VaultClientPresentationLib
@@ -44,7 +45,9 @@ namespace VaultClientPresentationLib
 			for (int i = 0; i < combo.Items.Count; i++)
 			{
 				ComboBoxItem item = combo.Items[i] as ComboBoxItem;
-				if (item != null && object.Equals(item.Tag, value))
+				// A stored number selects the entry whose enum value it is (options keep enums as numbers).
+				if (item != null && (object.Equals(item.Tag, value)
+					|| (item.Tag is Enum && value is int && Convert.ToInt32(item.Tag) == (int)value)))
 				{
 					combo.SelectedIndex = i;
 					return true;

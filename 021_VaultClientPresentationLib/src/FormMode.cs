@@ -15,6 +15,11 @@ namespace VaultClientPresentationLib
 		Add,
 		Edit,
 		Results,
-		Query
+		Query,
+		/// <summary>
+		/// A new entry (the query editor's name for Add: it asks for a name on save). The same
+		/// value as Add, since the callers open new queries with Add.
+		/// </summary>
+		New = Add
 	}
 }

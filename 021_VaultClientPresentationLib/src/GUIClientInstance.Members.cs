@@ -220,6 +220,10 @@ namespace VaultClientPresentationLib
 					_repositoryExplorer = new RepositoryExplorer(_clientInstance);
 					_repositoryExplorer.Populate();
 					return _repositoryExplorer;
+				case ViewControlType.StatusSearchView:
+					return new StatusSearchView(this);
+				case ViewControlType.ChangeSetViewWithWorkItems:
+					return new ChangeSetViewWithWorkItems(this);
 				default:
 					return null;
 			}

@@ -31,6 +31,8 @@ namespace VaultServiceAPILib
 			bool bEncrypted)
 		{
 			string strConfigPath = ConfigurationManager.AppSettings["ConfigPath"];
+			// a relative ConfigPath names a file in the application's folder
+			if (strConfigPath != null && !System.IO.Path.IsPathRooted(strConfigPath)) strConfigPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strConfigPath);
 			string strRetVal = null;
 
 			try
@@ -233,6 +235,7 @@ namespace VaultServiceAPILib
 				// ret stays 1.
 				XmlDocument xdCfg = null;
 				string strConfigPath = ConfigurationManager.AppSettings["ConfigPath"];
+				if (strConfigPath != null && !System.IO.Path.IsPathRooted(strConfigPath)) strConfigPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, strConfigPath);
 				if(strConfigPath != null)
 				{
 					XmlTextReader xrFile = new XmlTextReader(strConfigPath);

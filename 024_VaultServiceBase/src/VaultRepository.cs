@@ -247,6 +247,42 @@ namespace VaultServiceBase
 		}
 
 		/// <summary>
+		/// Follows strPath down from the root as far as its names exist (names compare without
+		/// regard to case). fsoList holds the objects found, the root first; nFoundDepth is their
+		/// count, so it equals RepositoryPath.GetParts(strPath).Length when the whole path exists.
+		/// nID is the deepest object's ID and strCachedPath its path; both are null, and the
+		/// list empty, when not even the root matches.
+		/// </summary>
+		public void FindClosestMatchingPath(string strPath, out VaultFSObjects fsoList, out int nFoundDepth, out int? nID, out string strCachedPath)
+		{
+			fsoList = new VaultFSObjects();
+			nFoundDepth = 0;
+			nID = null;
+			strCachedPath = null;
+
+			string[] arParts = RepositoryPath.GetParts(strPath);
+			if (_vfRoot == null || arParts.Length == 0 || !_vfRoot.MatchName(arParts[0]))
+				return;
+
+			VaultFSObject fso = _vfRoot;
+			fsoList.Add(fso);
+			strCachedPath = arParts[0];
+			for (int n = 1; n < arParts.Length; n++)
+			{
+				// only a folder has entries to look further in
+				VaultFolder vfParent = fso as VaultFolder;
+				VaultFSObject fsoNext = (vfParent == null) ? null : vfParent.GetFolderEntry(arParts[n]);
+				if (fsoNext == null)
+					break;
+				fso = fsoNext;
+				fsoList.Add(fso);
+				strCachedPath = RepositoryPath.Combine(strCachedPath, fso.Name);
+			}
+			nFoundDepth = fsoList.Count;
+			nID = (int)fso.ID;
+		}
+
+		/// <summary>
 		/// Private function that have been held inline until I get a chance to clean it up.
 		/// Creates a copy of a child file.
 		/// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Design;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -56,6 +57,13 @@ namespace ValroNia.VaultVsipClient
 		{
 			base.Initialize();
 			_instance = this;
+
+			// The provider service answers the shell's glyph and binding calls; registering it
+			// makes this client the solution's source control provider.
+			((IServiceContainer)this).AddService(typeof(SccProviderService), SccProviderService.Instance, true);
+			IVsRegisterScciProvider registerProvider = GetService(typeof(IVsRegisterScciProvider)) as IVsRegisterScciProvider;
+			if (registerProvider != null)
+				VsipUtility.LogErrorIfFailed(registerProvider.RegisterSourceControlProvider(GuidList.guidPkg), "Registering the source control provider");
 
 			// The idle loop runs the tasks other threads queue for the UI thread.
 			IOleComponentManager mgr = GetService(typeof(SOleComponentManager)) as IOleComponentManager;

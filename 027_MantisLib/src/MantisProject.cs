@@ -7,9 +7,8 @@ namespace MantisLib
 	/// A Fortress project.
 	/// </summary>
 	[Serializable]
-	public class MantisProject : IComparable
+	public class MantisProject : ItemFieldBase, IComparable
 	{
-		private int _id;
 		private string _name;
 		private string _description;
 		private bool _active;
@@ -29,21 +28,12 @@ namespace MantisLib
 		/// </summary>
 		public MantisProject(int id, string name, string description, bool active, bool allowExternalSubmission, bool allowPublicItems)
 		{
-			_id = id;
+			ID = id;
 			_name = name;
 			_description = description;
 			_active = active;
 			_allowExternalSubmission = allowExternalSubmission;
 			_allowPublicItems = allowPublicItems;
-		}
-
-		/// <summary>
-		/// Project ID.
-		/// </summary>
-		public int ID
-		{
-			get { return _id; }
-			set { _id = value; }
 		}
 
 		/// <summary>

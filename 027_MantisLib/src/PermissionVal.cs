@@ -24,6 +24,11 @@ namespace MantisLib
 		/// <summary>The rights as the Vault admin pages show them (Read Only, Modify, Full Admin).</summary>
 		VRead = ReadOnly,
 		VModify = Modify,
-		VAdmin = FullAccess
+		VAdmin = FullAccess,
+		/// <summary>The project-access page's names, by the order of its rights list (No Access, Read Only, Modify, Full Admin).</summary>
+		PermissionInherit = NoAccess,
+		PermissionReadOnly = ReadOnly,
+		PermissionDeny = Modify,
+		PermissionAccess = FullAccess
 	}
 }

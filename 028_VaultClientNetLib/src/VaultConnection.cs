@@ -182,7 +182,7 @@ namespace VaultClientNetLib
 			if ( nStatus == 0 )
 			{
 				svc.VaultAuthValue.Token = strToken;
-				svc.CookieContainer.Add( new Uri( svc.Url ), new Cookie( AUTH_COOKIE_NAME, strToken ) );
+				svc.CookieContainer.Add( new Uri( strBase + "/" ), new Cookie( AUTH_COOKIE_NAME, strToken ) );
 				_svc = svc;
 				_strURLBase = strBase;
 				_strUserLogin = strUserLogin;

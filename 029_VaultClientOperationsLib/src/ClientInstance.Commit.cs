@@ -172,7 +172,12 @@ namespace VaultClientOperationsLib
 					}
 				}
 			}
-			_connection.EndTx( strTxID, bOK ? VaultTxAction.Commit : VaultTxAction.Abort, out dtBegin, out nNewRevision, out responses );
+			int nEndStatus = _connection.EndTx( strTxID, bOK ? VaultTxAction.Commit : VaultTxAction.Abort, out dtBegin, out nNewRevision, out responses );
+			if ( bOK && nEndStatus != 0 )
+			{
+				EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Error, "The commit failed: " + VaultConnection.GetSoapExceptionMessage( nEndStatus ) ) );
+				bOK = false;
+			}
 			if ( bOK )
 			{
 				_nLastCommitRevision = nNewRevision;

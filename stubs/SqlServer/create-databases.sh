@@ -3,7 +3,10 @@
 # recreates the schemas sgmaster, sgvault, sgvaultindex, sgnotify , sgdragnet and runs the product's scripts
 # 001_CustomActionExe/src/Scripts/{master,vault,index,notify}_{ddl,sp,data,upgrade}.sql in the installer's order through
 # psql, each split on its GO lines as the installer splits it. Run as root after start.sh (PostgreSQL must be up).
-# Settings (environment): SQLSERVER_PGDB (default vault).
+# Then stores the admin password as the installer does (SetupForm: VaultUserCrypt.HashPassword("admin", pw) and
+# UPDATE sgmaster.users SET password=... WHERE userid=1), with VaultLib's own HashPassword run by Mono's csharp shell
+# (VaultLib must be built; else the password stays empty and the admin can't log in).
+# Settings (environment): SQLSERVER_PGDB (default vault), VAULT_ADMIN_PASSWORD (default admin).
 set -e
 HERE="$(cd "$(dirname "$0")" && pwd)"
 SCRIPTS="$HERE/../../001_CustomActionExe/src/Scripts"
@@ -23,4 +26,11 @@ for db in master dragnet vault index notify; do
 	done
 done
 echo "CREATE SCHEMA IF NOT EXISTS sgdragnet AUTHORIZATION vault;" | psql_vault
+VAULTLIB="$HERE/../../004_VaultLib/bin/Release/net48/VaultLib.dll"
+if [ -f "$VAULTLIB" ]; then
+	HASH="$(VAULT_ADMIN_PASSWORD="${VAULT_ADMIN_PASSWORD:-admin}" csharp -r:"$VAULTLIB" -e 'print(VaultLib.VaultUserCrypt.HashPassword("admin", System.Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD")));')"
+	echo "UPDATE sgmaster.users SET password = '$HASH' WHERE userid = 1;" | psql_vault
+else
+	echo "create-databases.sh: $VAULTLIB is not built; the admin password stays unset" >&2
+fi
 echo "create-databases.sh: databases sgmaster, sgdragnet, sgvault, sgvaultindex, sgnotify created in PostgreSQL database $DB"

@@ -3362,12 +3362,10 @@ SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
 BEGIN
-	-- returns 0 when objverid is a version of objid (created up to txid); 1 otherwise.
-	IF NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+	-- returns 1 when objverid is a version of objid (created up to txid); 0 otherwise (008 reads 1 as "owns").
+	returnvalue := CASE WHEN EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 			WHERE v.objverid = spobjownsobjverid.objverid AND v.objid = spobjownsobjverid.objid AND o.repid = spobjownsobjverid.repid
-			AND (coalesce(txid, 0) <= 0 OR v.origintxid <= txid)) THEN
-		returnvalue := 1;
-	END IF;
+			AND (coalesce(txid, 0) <= 0 OR v.origintxid <= txid)) THEN 1 ELSE 0 END;
 END
 $$
 GO

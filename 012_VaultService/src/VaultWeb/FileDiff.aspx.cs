@@ -1241,7 +1241,7 @@ namespace VaultService.VaultWeb
 
                     ShelvesetSummary[] shelvesets = null;
 
-                    ShelvesetDetails ssDetails = null;
+                    VaultLib.ShelvesetDetails ssDetails = null;
 
                     int nRet = VaultServiceAPI.GetShelveSetList(m_shelvesetOwnerID, m_nFileRepositoryID, ref shelvesets);
 

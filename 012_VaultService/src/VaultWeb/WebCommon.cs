@@ -15,6 +15,38 @@ namespace VaultService.VaultWeb
 	{
         public WebCommon() { }
 
+        /// <summary>
+        /// The logged-in user's login and e-mail address ("" for what is unknown).
+        /// </summary>
+        public static void GetUserAndEmail(out string strUser, out string strEmail)
+        {
+            strUser = String.Empty;
+            strEmail = String.Empty;
+            VaultUser user = VaultLoginInfo.Current.LoginVaultUser;
+            if (user != null)
+            {
+                strUser = user.Login ?? String.Empty;
+                strEmail = user.Email ?? String.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The logged-in user's login.
+        /// </summary>
+        public static void GetUserAndEmail(out string strUser)
+        {
+            string strEmail;
+            GetUserAndEmail(out strUser, out strEmail);
+        }
+
+        /// <summary>
+        /// The address the current request came from.
+        /// </summary>
+        public static string GetClientIP()
+        {
+            return HttpContext.Current.Request.UserHostAddress;
+        }
+
         public static void ShowHeader(Page page, string title, string heading)
         {
         }

@@ -10,7 +10,7 @@ namespace VaultClientNetLib.DragnetService
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
 	[System.Web.Services.WebServiceBindingAttribute(Name="DragnetWebServiceSoap", Namespace="http://www.dorlaren.com/schemas/dragnet")]
-	public class DragnetWebService : SoapHttpClientProtocol
+	public partial class DragnetWebService : SoapHttpClientProtocol
 	{
 		/// <remarks/>
 		public VaultLib.VaultAuth VaultAuthValue;

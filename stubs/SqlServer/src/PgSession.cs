@@ -71,6 +71,27 @@ namespace SqlServer
 			Database = strDatabase;
 		}
 
+		/// <summary>DROP DATABASE: empties the database's schema (a database exists while its schema holds tables, see
+		/// master.sysdatabases in system.sql) and removes the database's users and role members.</summary>
+		void DropDatabase(string strDatabase)
+		{
+			string strName = strDatabase.ToLowerInvariant();
+			if (strName == "master")
+				throw new StandInException(3708, "Cannot drop the database 'master' because it is a system database.");
+			using (NpgsqlCommand cmd = new NpgsqlCommand("SELECT public.db_id(@s)", _conn))
+			{
+				cmd.Parameters.AddWithValue("s", strName);
+				if (cmd.ExecuteScalar() is DBNull)
+					throw new StandInException(3701, "Cannot drop the database '" + strDatabase + "', because it does not exist or you do not have permission.");
+			}
+			using (NpgsqlCommand cmd = new NpgsqlCommand("DROP SCHEMA " + QuoteIdent(strName) + " CASCADE; CREATE SCHEMA " + QuoteIdent(strName)
+				+ "; DELETE FROM master.dbusers WHERE lower(dbname) = @s; DELETE FROM master.dbrolemembers WHERE lower(dbname) = @s", _conn))
+			{
+				cmd.Parameters.AddWithValue("s", strName);
+				cmd.ExecuteNonQuery();
+			}
+		}
+
 		/// <summary>Takes the PostgreSQL notices (RAISE NOTICE) raised since the last call.</summary>
 		public List<string> TakeNotices()
 		{
@@ -216,6 +237,12 @@ namespace SqlServer
 				string strOld = Database;
 				SetDatabase(strUse);
 				w.EnvChange(1, strUse, strOld);
+				return;
+			}
+			string strDrop = SqlDialect.DropDatabase(stmt);
+			if (strDrop != null)
+			{
+				DropDatabase(strDrop);
 				return;
 			}
 			if (SqlDialect.IsBeginTran(stmt))

@@ -1,7 +1,8 @@
 // Stands in for SQL Server: generic T-SQL to PostgreSQL rewriting of batch text (no product logic): statement splitting,
 // [name] -> name, db.dbo.x -> db.x, db..x -> db.x, dbo.x -> x, FROM ::f() -> FROM f(), N'..' -> '..', @p -> Npgsql parameters,
 // nvarchar/nchar/ntext -> varchar/char/text, count( -> count_int( (int, as in SQL Server), db..sysusers -> fn_sysusers('db') (system.sql), and parsing of EXEC / DECLARE /
-// USE / SET options / BEGIN TRAN, COMMIT, ROLLBACK / IF .. ELSE / BEGIN .. END blocks / CREATE, ALTER, DROP LOGIN.
+// USE / SET options / ALTER DATABASE .. SET options (ignored) / DROP DATABASE / BEGIN TRAN, COMMIT, ROLLBACK / IF .. ELSE /
+// BEGIN .. END blocks / CREATE, ALTER, DROP LOGIN.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -421,6 +422,8 @@ namespace SqlServer
 		}
 
 		static readonly Regex s_rxSetOption = new Regex(@"^\s*SET\s+(NOCOUNT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|XACT_ABORT|TEXTSIZE|DATEFORMAT|DATEFIRST|LANGUAGE|LOCK_TIMEOUT|DEADLOCK_PRIORITY|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS|ROWCOUNT|NOEXEC|FMTONLY|NO_BROWSETABLE|STATISTICS\s+\w+|TRANSACTION\s+ISOLATION)\b", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxAlterDatabaseSet = new Regex(@"^\s*ALTER\s+DATABASE\s+\S+\s+SET\s", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxDropDatabase = new Regex(@"^\s*DROP\s+DATABASE\s+\[?([A-Za-z_][\w$#]*)\]?\s*$", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxUse = new Regex(@"^\s*USE\s+\[?([A-Za-z_][\w$#]*)\]?\s*$", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxBegin = new Regex(@"^\s*(BEGIN\s+TRAN(SACTION)?(\s+\w+)?|BEGIN(\s+WORK)?|START\s+TRANSACTION)\s*$", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxCommit = new Regex(@"^\s*(COMMIT|END)(\s+(TRAN|TRANSACTION|WORK))?(\s+\w+)?\s*$", RegexOptions.IgnoreCase);
@@ -437,10 +440,18 @@ namespace SqlServer
 			"print", "raiserror", "if", "while", "return", "use", "go", "start", "abort", "open", "save"
 		};
 
-		public static bool IsIgnoredSet(string stmt) { return s_rxSetOption.IsMatch(stmt); }
+		/// <summary>SET session options and ALTER DATABASE .. SET database options (PostgreSQL has neither): no-ops.</summary>
+		public static bool IsIgnoredSet(string stmt) { return s_rxSetOption.IsMatch(stmt) || s_rxAlterDatabaseSet.IsMatch(stmt); }
 		public static bool IsBeginTran(string stmt) { return s_rxBegin.IsMatch(stmt); }
 		public static bool IsCommitTran(string stmt) { return s_rxCommit.IsMatch(stmt); }
 		public static bool IsRollbackTran(string stmt) { return s_rxRollback.IsMatch(stmt); }
+
+		/// <summary>The database of a DROP DATABASE statement, or null.</summary>
+		public static string DropDatabase(string stmt)
+		{
+			Match m = s_rxDropDatabase.Match(stmt);
+			return m.Success ? m.Groups[1].Value : null;
+		}
 
 		/// <summary>The database of a USE statement, or null.</summary>
 		public static string UseDatabase(string stmt)

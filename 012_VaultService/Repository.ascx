@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="VaultService.WebRepository" %>
+<vwl:RepositoryDataSource ID="RepositoryDataSource1" runat="server" />
+<vwl:RepositoryTree ID="RepositoryTree1" runat="server" />

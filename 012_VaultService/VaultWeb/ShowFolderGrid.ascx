@@ -1,0 +1,29 @@
+<%@ Control Language="C#" Inherits="VaultService.VaultWeb.ShowFolderGrid" %>
+<%@ Register TagPrefix="vs" TagName="HistoryGrid" Src="~/VaultWeb/HistoryGrid.ascx" %>
+<vwl:CustomCaption ID="cc1" runat="server">
+	<asp:Label ID="LabelError" runat="server" Visible="false" />
+	<asp:DataGrid ID="DataGridFolders" runat="server" AutoGenerateColumns="false">
+		<Columns>
+			<asp:TemplateColumn HeaderText="Name">
+				<ItemTemplate>
+					<a href='GetFile.aspx?repid=<%# _repID %>&amp;path=<%# HttpUtility.UrlEncode(GetFile(((VaultServiceBase.VaultFSObject)Container.DataItem).Name)) %>&amp;version=-1'><%# HttpUtility.HtmlEncode(((VaultServiceBase.VaultFSObject)Container.DataItem).Name) %></a>
+				</ItemTemplate>
+			</asp:TemplateColumn>
+			<asp:TemplateColumn HeaderText="Size">
+				<ItemTemplate><%# GetFileSize(Container.DataItem) %></ItemTemplate>
+			</asp:TemplateColumn>
+			<asp:TemplateColumn HeaderText="Version">
+				<ItemTemplate><%# ((VaultServiceBase.VaultFSObject)Container.DataItem).Version %></ItemTemplate>
+			</asp:TemplateColumn>
+			<asp:TemplateColumn HeaderText="Modified">
+				<ItemTemplate><%# ((VaultServiceBase.VaultFSObject)Container.DataItem).ModifiedDate %></ItemTemplate>
+			</asp:TemplateColumn>
+			<asp:TemplateColumn HeaderText="History">
+				<ItemTemplate><a href='<%# GetURL(Container.DataItem) %>'>History</a></ItemTemplate>
+			</asp:TemplateColumn>
+		</Columns>
+	</asp:DataGrid>
+	<asp:Panel ID="PanelHistory" runat="server" Visible="false">
+		<vs:HistoryGrid ID="HistoryGrid1" runat="server" />
+	</asp:Panel>
+</vwl:CustomCaption>

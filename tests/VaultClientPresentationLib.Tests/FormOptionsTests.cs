@@ -1,0 +1,51 @@
+using VaultClientOperationsLib;
+using VaultClientPresentationLib;
+using Xunit;
+
+namespace VaultClientPresentationLib.Tests
+{
+	public class FormOptionsTests
+	{
+		private class OptionsForm : FormOptions
+		{
+			public OptionsForm(UserOptions uo) : base(null, uo)
+			{
+			}
+
+			public void Load(UserOptions uo)
+			{
+				SetFormData(uo);
+			}
+		}
+
+		[Fact]
+		public void OptionsLoadedIntoTheDialogAreSavedBackAsStored()
+		{
+			UserOptions uo = new UserOptions(null);
+			uo.SetString("UndoLocalCopy", ((int)LocalCopyType.ReplaceAndTouch).ToString());
+			uo.SetString("OverrideNativeEOL", "2");
+			uo.SetString("MaximumSizeForCRCsUnits", "MB");
+			uo.SetString("HistoryDiff", ((int)DiffAgainstType.ds_Contextual_Prev_Version).ToString());
+			uo.SetString("LabelDiff", ((int)DiffAgainstType.ds_Contextual_Prev_Version).ToString());
+			uo.SetString("WorkingDiff", ((int)DiffAgainstType.ds_LastCheckedIn).ToString());
+			uo.SetString("NotifyAppRefresh", "300");
+			uo.SetString("UseDefaultEditor", "False");
+
+			using (OptionsForm form = new OptionsForm(uo))
+			{
+				form.Load(uo);
+				UserOptionsCollection saved = form.FormData;
+
+				Assert.Equal(((int)LocalCopyType.ReplaceAndTouch).ToString(), saved.GetOption("UndoLocalCopy"));
+				Assert.Equal("2", saved.GetOption("OverrideNativeEOL"));
+				Assert.Equal("MB", saved.GetOption("MaximumSizeForCRCsUnits"));
+				Assert.Equal(((int)DiffAgainstType.ds_Contextual_Prev_Version).ToString(), saved.GetOption("HistoryDiff"));
+				Assert.Equal(((int)DiffAgainstType.ds_Contextual_Prev_Version).ToString(), saved.GetOption("LabelDiff"));
+				Assert.Equal(((int)DiffAgainstType.ds_LastCheckedIn).ToString(), saved.GetOption("WorkingDiff"));
+				Assert.Equal("300", saved.GetOption("NotifyAppRefresh"));
+				// No custom editor is named, so the default editor is saved whatever was stored.
+				Assert.Equal("True", saved.GetOption("UseDefaultEditor"));
+			}
+		}
+	}
+}
