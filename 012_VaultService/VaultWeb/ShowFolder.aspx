@@ -7,7 +7,7 @@
 	<asp:Label ID="LabelError" runat="server" Visible="false" />
 	<vs:UpGoButton ID="UpGoButton1" runat="server" />
 	<vs:WebMenu ID="WebMenu1" runat="server" />
-	<vs:RepExplorer ID="RepExplorer2" runat="server" />
+	<vs:RepExplorer ID="RepExplorer2" runat="server" Visible="false" />
 	<asp:Button ID="ButtonDo" runat="server" Text="OK" Visible="false" />
 	<vs:ShowFolderGrid ID="ShowFolderGrid1" runat="server" />
 </asp:Content>

@@ -201,7 +201,7 @@ namespace VaultService.VaultWeb {
 			}
 		}
 		protected void Page_Load(object sender, System.EventArgs e) {
-			string strPath = (string)ViewState["SelectedPath"];
+			string strPath = (string)ViewState["SelectedPath"] ?? ((VaultWebMaster)Master).SelectedRepPath;
 			
 			LabelError.Enabled = false;
 			LabelError.Visible = false;

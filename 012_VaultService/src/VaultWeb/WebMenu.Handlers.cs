@@ -10,11 +10,11 @@ namespace VaultService.VaultWeb {
 		/// </summary>
 		public event EventHandler NotifyRefreshCache;
 
-		/// <summary>The item chosen on the folder page ("" when there is no folder page).</summary>
+		/// <summary>The item the folder page shows, the one its own actions (paste, delete, zip) work on.</summary>
 		private string SelectedPath {
 			get {
-				ShowFolder page = Page as ShowFolder;
-				return (page == null) ? String.Empty : (page.GetSelectedPath() ?? String.Empty);
+				VaultWebMaster master = Page.Master as VaultWebMaster;
+				return (master == null) ? String.Empty : (master.SelectedRepPath ?? String.Empty);
 			}
 		}
 

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Web.Services.Protocols;
+
+using VaultClientNetLib;
+using VaultClientNetLib.ClientService;
+using VaultClientOperationsLib;
+using VaultLib;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// The server jobs as a user runs them: the client core (ClientInstance over VaultConnection) against
+	/// 012's VaultService.asmx and upload/download pages under the web host, over the SQL Server stand-in.
+	/// tests/run.sh (as root) creates the databases, starts the host and gives its address in VAULT_E2E_URL.
+	/// </summary>
+	public class ServerJobTests : IDisposable
+	{
+		readonly string _strDir = Path.Combine( Path.GetTempPath(), "e2e-" + Guid.NewGuid().ToString( "N" ) );
+
+		public void Dispose()
+		{
+			try { Directory.Delete( _strDir, true ); } catch ( Exception ) { }
+		}
+
+		/// <summary>The admin service's Login and AddRepository calls, as the admin tool sends them.</summary>
+		class AdminProxy : VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapDocumentMethod( NS + "/Login", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int Login( string strHostname, bool bUseFullFiles, string username, string strEncryptedPassword, string strRMKey, ref string strAuthToken )
+			{
+				object[] results = Invoke( "Login", new object[] { strHostname, bUseFullFiles, username, strEncryptedPassword, strRMKey, strAuthToken } );
+				strAuthToken = (string)results[1];
+				return (int)results[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int AddRepository( string strRepName, bool bSecEnabled )
+			{
+				return (int)Invoke( "AddRepository", new object[] { strRepName, bSecEnabled } )[0];
+			}
+		}
+
+		/// <summary>Collects the client's progress messages (the GUI's message pane).</summary>
+		class Messages
+		{
+			public readonly System.Text.StringBuilder Text = new System.Text.StringBuilder();
+
+			public void HandleEvent( MessageEvent e )
+			{
+				Text.AppendLine( e.Message.ToString() );
+			}
+		}
+
+		[Fact]
+		public void AddCommitGetCheckOutCheckInAndHistoryRoundTrip()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Messages msgs = new Messages();
+			ci.EventEngine.addListener( msgs, typeof( MessageEvent ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+
+			// a new repository through the admin service, after the admin tool's own login
+			string strRepName = "e2e" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			Assert.NotNull( rep );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+
+			// add a folder and a file, commit
+			string strSrc = Path.Combine( _strDir, "src" );
+			Directory.CreateDirectory( strSrc );
+			File.WriteAllText( Path.Combine( strSrc, "a.txt" ), "first version\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, "a.txt" ), "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items, "added a.txt" ), msgs.Text.ToString() );
+
+			// get it into a working folder
+			string strWork = Path.Combine( _strDir, "work" );
+			Directory.CreateDirectory( strWork );
+			ci.TreeCache.SetWorkingFolder( "$/docs", strWork );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.NotNull( f );
+			VaultGetResponse gr = Assert.Single( ci.Get( f, true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null ) );
+			Assert.True( gr.Response != null && gr.Response.Status == ClientInstance.STATUS_READY_FOR_DOWNLOAD, msgs.Text + ( gr.Response != null ? "status " + gr.Response.Status : "no response" ) );
+			string strLocal = Path.Combine( strWork, "a.txt" );
+			Assert.Equal( "first version\n", File.ReadAllText( strLocal ) );
+
+			// check out, change, check in
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing" ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "second version\n" );
+			ChangeSetItemColl changes = ci.InternalChangeSet_GetItems( true );
+			Assert.IsType<ChangeSetItem_Modified>( Assert.Single( changes ) );
+			Assert.True( ci.Commit( changes, "changed a.txt" ), msgs.Text.ToString() );
+
+			// the second version comes back from the server
+			f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 2, f.Version );
+			string strOther = Path.Combine( _strDir, "other" );
+			Directory.CreateDirectory( strOther );
+			ci.GetToNonWorkingFolder( f, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/docs", strOther, null );
+			Assert.Equal( "second version\n", File.ReadAllText( Path.Combine( strOther, "a.txt" ) ) );
+
+			// history of the file shows both versions with their comments
+			VaultHistoryQueryRequest req = new VaultHistoryQueryRequest();
+			req.RepID = rep.RepID;
+			req.TopID = f.ID;
+			req.TopName = "$/docs/a.txt";
+			req.IsFolder = false;
+			req.BeginDate = new VaultDateTime( 2000, 1, 1 );
+			req.EndDate = new VaultDateTime( 2100, 1, 1 );
+			req.Sorts = new long[] { 0 };
+			int nRows = 0;
+			string strToken = null;
+			Assert.Equal( 0, ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
+			VaultHistoryItem[] hist = null;
+			Assert.Equal( 0, ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref hist ) );
+			ci.Connection.EndHistoryQuery( strToken );
+			Assert.Contains( hist, h => h.Version == 1 && h.Comment == "added a.txt" );
+			Assert.Contains( hist, h => h.Version == 2 && h.Comment == "changed a.txt" );
+
+			ci.Logout();
+			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );
+		}
+	}
+}
