@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="VaultService.Help" %>
+<%@ Page Language="C#" Inherits="VaultService.Help" AutoEventWireup="false" %>

@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="VaultService.VaultWeb.BlameControl" %>
+<%@ Control Language="C#" Inherits="VaultService.VaultWeb.BlameControl" AutoEventWireup="false" %>
 <vwl:CustomCaption ID="cc1" runat="server">
 	<asp:Label ID="LabelError" runat="server" Visible="false" />
 	<asp:DataGrid ID="DataGridSummary" runat="server" AutoGenerateColumns="false">

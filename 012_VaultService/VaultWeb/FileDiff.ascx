@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="VaultService.VaultWeb.FileDiff" %>
+<%@ Control Language="C#" Inherits="VaultService.VaultWeb.FileDiff" AutoEventWireup="false" %>
 <asp:Label ID="LabelError" runat="server" />
 <table>
 	<tr>

@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="VaultService.VaultWeb.GetFile" %>
+<%@ Page Language="C#" Inherits="VaultService.VaultWeb.GetFile" AutoEventWireup="false" %>

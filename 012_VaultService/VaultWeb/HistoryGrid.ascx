@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="VaultService.VaultWeb.HistoryGrid" %>
+<%@ Control Language="C#" Inherits="VaultService.VaultWeb.HistoryGrid" AutoEventWireup="false" %>
 <vwl:CustomCaption ID="cc1" runat="server">
 	<asp:Label ID="LabelError" runat="server" Visible="false" />
 	<asp:DataGrid ID="DataGridHistoryItems" runat="server" AutoGenerateColumns="false">

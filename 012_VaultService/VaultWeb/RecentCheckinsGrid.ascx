@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="VaultService.VaultWeb.RecentCheckinsGrid" %>
+<%@ Control Language="C#" Inherits="VaultService.VaultWeb.RecentCheckinsGrid" AutoEventWireup="false" %>
 <asp:Label ID="LabelError" runat="server" Visible="false" />
 <asp:DataList ID="DataList1" runat="server">
 	<ItemTemplate>

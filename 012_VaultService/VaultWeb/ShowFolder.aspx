@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/VaultWeb/VaultWebMaster.master" Inherits="VaultService.VaultWeb.ShowFolder" Title="Browse Repository Folder" %>
+<%@ Page Language="C#" MasterPageFile="~/VaultWeb/VaultWebMaster.master" Inherits="VaultService.VaultWeb.ShowFolder" Title="Browse Repository Folder" AutoEventWireup="false" %>
 <%@ Register TagPrefix="vs" TagName="RepExplorer" Src="~/UserControls/RepExplorer.ascx" %>
 <%@ Register TagPrefix="vs" TagName="UpGoButton" Src="~/UserControls/UpGoButton.ascx" %>
 <%@ Register TagPrefix="vs" TagName="WebMenu" Src="~/VaultWeb/WebMenu.ascx" %>

@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="VaultService.VaultWeb.ShowFolderGrid" %>
+<%@ Control Language="C#" Inherits="VaultService.VaultWeb.ShowFolderGrid" AutoEventWireup="false" %>
 <%@ Register TagPrefix="vs" TagName="HistoryGrid" Src="~/VaultWeb/HistoryGrid.ascx" %>
 <vwl:CustomCaption ID="cc1" runat="server">
 	<asp:Label ID="LabelError" runat="server" Visible="false" />

@@ -1,1 +1,1 @@
-<%@ Page Language="C#" Inherits="VaultService.VaultWeb.rss2" %>
+<%@ Page Language="C#" Inherits="VaultService.VaultWeb.rss2" AutoEventWireup="false" %>

@@ -75,8 +75,8 @@ namespace VaultClientPresentationLib
 			{
 				if (_type == DiffRepType.File)
 				{
-					VaultClientFile[] files = _explorer.SelectedFiles;
-					return (files.Length > 0) ? files[0].FullPath : null;
+					VaultClientFile[] files = _explorer.GetRepositoryExplorerSelection().SelectedFiles;
+					return (files != null && files.Length > 0) ? files[0].FullPath : null;
 				}
 				VaultClientFolder folder = _explorer.GetSelectedFolder();
 				return (folder != null) ? folder.FullPath : null;

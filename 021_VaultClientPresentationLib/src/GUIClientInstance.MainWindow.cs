@@ -43,6 +43,18 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// Stops the operation the worker thread (ControllingThread) is running; nothing happens
+		/// when it runs none.
+		/// </summary>
+		public void Abort()
+		{
+			if (_controllingThread != null)
+			{
+				_controllingThread.AbortCurrentCommand();
+			}
+		}
+
+		/// <summary>
 		/// The About box: the product's name and the program's version, over the dialog owner.
 		/// </summary>
 		public void About()

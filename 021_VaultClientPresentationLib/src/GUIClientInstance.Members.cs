@@ -212,7 +212,7 @@ namespace VaultClientPresentationLib
 		/// Makes a view this instance keeps up to date; null for a kind of view this library does
 		/// not make.
 		/// </summary>
-		public Control CreateManagedViewControl(ViewControlType type)
+		public object CreateManagedViewControl(ViewControlType type)
 		{
 			switch (type)
 			{
@@ -224,6 +224,18 @@ namespace VaultClientPresentationLib
 					return new StatusSearchView(this);
 				case ViewControlType.ChangeSetViewWithWorkItems:
 					return new ChangeSetViewWithWorkItems(this);
+				case ViewControlType.MessagesView:
+					return new MessagesView(this);
+				case ViewControlType.NotificationsView:
+					return new NotificationsView(this);
+				case ViewControlType.FindInFilesResultsView:
+					return new FindInFilesResultsView(this);
+				case ViewControlType.ClientUsernameStatusBarView:
+					return new UsernameStatusBarPanel(this);
+				case ViewControlType.ClientSecurityStatusBarView:
+					return new SecurityStatusBarPanel(this);
+				case ViewControlType.ClientConnectedStatusBarView:
+					return new ConnectedStateStatusBarPanel(this);
 				default:
 					return null;
 			}

@@ -23,6 +23,8 @@ namespace VaultClientPresentationLib
 		private Hashtable _htResults = new Hashtable();
 		private long _nLastCommandID = 0;
 		private bool _bRunning = true;
+		private Thread _thread = null;
+		private GUIClientThreadCommand _cmdCurrent = null;
 
 		#endregion
 
@@ -46,6 +48,7 @@ namespace VaultClientPresentationLib
 			// keep the program alive once the main window is gone.
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.IsBackground = true;
+			threadClass._thread = thread;
 			try
 			{
 				GUIClientInstance gci = new GUIClientInstance();
@@ -124,6 +127,23 @@ namespace VaultClientPresentationLib
 			}
 		}
 
+		/// <summary>
+		/// Stops the command the worker is running, if any (the main window's Abort); the worker
+		/// goes on with the next command. Returns whether a command was stopped.
+		/// </summary>
+		public bool AbortCurrentCommand()
+		{
+			lock (_queueCommands)
+			{
+				if (_cmdCurrent == null || _thread == null || _thread == Thread.CurrentThread)
+				{
+					return false;
+				}
+				_thread.Abort();
+				return true;
+			}
+		}
+
 		#endregion
 
 		#region worker
@@ -148,11 +168,33 @@ namespace VaultClientPresentationLib
 				bool bRet = false;
 				try
 				{
+					lock (_queueCommands)
+					{
+						_cmdCurrent = cmd;
+					}
 					bRet = Execute(cmd);
+					// Cleared inside the try: an abort can only reach the worker while the command
+					// counts as running.
+					lock (_queueCommands)
+					{
+						_cmdCurrent = null;
+					}
+				}
+				catch (ThreadAbortException)
+				{
+					// Abort stops only the running command, not the worker.
+					Thread.ResetAbort();
+					_cmdCurrent = null;
+					if (_gci != null)
+					{
+						_gci.EmitMessage(new ProgressMessage(ProgressMessage.MessageLevel.Warning,
+							String.Format("The {0} command was aborted.", cmd.Type)));
+					}
 				}
 				catch (Exception e)
 				{
 					// One failing command must not end the worker: the error goes to the messages.
+					_cmdCurrent = null;
 					SimpleLogger.Log.WriteLine(null, "GUI client command " + cmd.Type.ToString() + " failed", e);
 					if (_gci != null)
 					{

@@ -117,21 +117,18 @@ namespace VaultClientPresentationLib
 			}
 		}
 
-		/// <summary>Whether the context menus' shortcut keys are active.</summary>
-		public bool EnableContextMenuShortcuts
+		/// <summary>Makes the context menus' shortcut keys active (the main window calls it once its
+		/// own menus are built).</summary>
+		public void EnableContextMenuShortcuts()
 		{
-			get { return _bEnableContextMenuShortcuts; }
-			set
+			_bEnableContextMenuShortcuts = true;
+			foreach (ContextMenu menu in new ContextMenu[] { _folderTree.ContextMenu, _fileList.ContextMenu })
 			{
-				_bEnableContextMenuShortcuts = value;
-				foreach (ContextMenu menu in new ContextMenu[] { _folderTree.ContextMenu, _fileList.ContextMenu })
+				if (menu != null)
 				{
-					if (menu != null)
+					foreach (MenuItem item in menu.MenuItems)
 					{
-						foreach (MenuItem item in menu.MenuItems)
-						{
-							item.ShowShortcut = value;
-						}
+						item.ShowShortcut = true;
 					}
 				}
 			}
@@ -155,8 +152,14 @@ namespace VaultClientPresentationLib
 			get { return _selectionState; }
 		}
 
+		/// <summary>The list's selected rows; each row's Tag is its VaultClientFile.</summary>
+		public ListView.SelectedListViewItemCollection SelectedFiles
+		{
+			get { return _fileList.SelectedItems; }
+		}
+
 		/// <summary>The files selected in the list, in list order.</summary>
-		public VaultClientFile[] SelectedFiles
+		private VaultClientFile[] SelectedFileArray
 		{
 			get
 			{
@@ -186,7 +189,7 @@ namespace VaultClientPresentationLib
 			sel.SelectedFolder = GetSelectedFolder();
 			if (_selectionState == SelectionStateType.File)
 			{
-				sel.SelectedFiles = SelectedFiles;
+				sel.SelectedFiles = SelectedFileArray;
 			}
 			return sel;
 		}
