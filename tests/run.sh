@@ -12,7 +12,7 @@ PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 passed=0; failed=0
 for dll in tests/*/bin/Release/net48/*.Tests.dll; do
-	out=$(MONO_IOMAP=all MONO_XMLSERIALIZER_THS=no timeout 600 xvfb-run -a mono "$RUNNER" "$dll" -nologo -noshadow 2>&1)
+	out=$(MONO_IOMAP=all MONO_XMLSERIALIZER_THS=no timeout 600 xvfb-run -a mono "$RUNNER" "$dll" -nologo -noshadow -parallel none 2>&1)
 	echo "$out" | grep -v '^\s*$'
 	line=$(echo "$out" | grep -E "Total: [0-9]+" | tail -1)
 	if [ -z "$line" ]; then failed=$((failed+1)); continue; fi

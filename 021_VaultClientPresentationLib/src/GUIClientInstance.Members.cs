@@ -223,7 +223,8 @@ namespace VaultClientPresentationLib
 				case ViewControlType.StatusSearchView:
 					return new StatusSearchView(this);
 				case ViewControlType.ChangeSetViewWithWorkItems:
-					return new ChangeSetViewWithWorkItems(this);
+					_changeSetView = new ChangeSetViewWithWorkItems(this);
+					return _changeSetView;
 				case ViewControlType.MessagesView:
 					return new MessagesView(this);
 				case ViewControlType.NotificationsView:
@@ -253,6 +254,10 @@ namespace VaultClientPresentationLib
 			if (view == _repositoryExplorer)
 			{
 				_repositoryExplorer = null;
+			}
+			if (view == _changeSetView)
+			{
+				_changeSetView = null;
 			}
 			if (view.Parent != null)
 			{

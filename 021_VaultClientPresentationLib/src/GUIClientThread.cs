@@ -256,6 +256,30 @@ namespace VaultClientPresentationLib
 					}
 					return true;
 
+				case GUIClientThreadCommandType.Connect:
+					return _gci.Connect(false);
+
+				case GUIClientThreadCommandType.AutomaticConnect:
+					return _gci.Connect(true);
+
+				case GUIClientThreadCommandType.GetLatestVersion:
+					return _gci.GetLatestVersion(selection);
+
+				case GUIClientThreadCommandType.CheckOut:
+					return _gci.CheckOut(selection);
+
+				case GUIClientThreadCommandType.UndoCheckOut:
+					return _gci.UndoCheckOut(selection);
+
+				case GUIClientThreadCommandType.AddFiles:
+					return _gci.AddFiles(selection);
+
+				case GUIClientThreadCommandType.CheckIn:
+					return _gci.CheckIn(selection);
+
+				case GUIClientThreadCommandType.Commit:
+					return _gci.Commit();
+
 				case GUIClientThreadCommandType.Disconnect:
 					if (_gci.ClientInstance.ConnectionStateType != ConnectionStateType.Connected)
 					{

@@ -1,0 +1,505 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using VaultLib;
+using VaultClientOperationsLib;
+using VaultClientNetLib;
+
+namespace VaultClientPresentationLib
+{
+	/// <summary>
+	/// The main window's commands that GUIClientThread runs: connecting, get latest version,
+	/// check out / undo check out, adding files and committing pending changes.
+	/// </summary>
+	public partial class GUIClientInstance : IDisposable
+	{
+		/// <summary>
+		/// The service path FormConnect appends to a server given without a path.
+		/// </summary>
+		public const string ServiceString = "/VaultService";
+
+		private ChangeSetViewWithWorkItems _changeSetView = null;
+
+		#region Connect
+
+		/// <summary>
+		/// Logs in and chooses the repository. With bAutomatic, the last profile is used without the
+		/// connect dialog when automatic login is on and the profile keeps its password; otherwise
+		/// FormConnect asks. Returns false when cancelled or refused (the client is then logged out).
+		/// </summary>
+		public bool Connect(bool bAutomatic)
+		{
+			string strProfile = LocalSettings.GetString("LastProfileName");
+			string strURL = null, strUser = null, strPassword = null;
+			bool bAutomaticLogin = LocalSettings.GetBool("AutomaticLogin");
+
+			LoginProfiles.Profile profile = string.IsNullOrEmpty(strProfile) ? null : new LoginProfiles(_clientInstance).GetProfile(strProfile);
+			if (bAutomatic && bAutomaticLogin && profile != null && profile.RememberPassword)
+			{
+				strURL = profile.Server;
+				strUser = profile.UserName;
+				strPassword = profile.Password;
+			}
+			else if (bAutomatic)
+			{
+				// Nothing to log in with: the user connects from the menu.
+				return false;
+			}
+			else
+			{
+				Hashtable inputs = new Hashtable();
+				Hashtable outputs = null;
+				inputs[FormConnect.Properties.ServiceString] = ServiceString;
+				inputs[FormConnect.Properties.ClientInstance] = _clientInstance;
+				inputs[FormConnect.Properties.Profile] = strProfile;
+				inputs[FormConnect.Properties.AutomaticLogin] = bAutomaticLogin;
+				if (_dialogOwner == null)
+				{
+					inputs[FormConnect.Properties.StartPosition] = FormStartPosition.CenterScreen;
+				}
+				if (InvokeDialog(typeof(FormConnect), inputs, out outputs) != DialogResult.OK)
+				{
+					return false;
+				}
+				strURL = (string)outputs[FormConnect.Properties.URL];
+				strUser = (string)outputs[FormConnect.Properties.Username];
+				strPassword = (string)outputs[FormConnect.Properties.Password];
+				strProfile = (string)outputs[FormConnect.Properties.Profile];
+				_exactServerString = (string)outputs[FormConnect.Properties.ExactServerString];
+				LocalSettings.SetString("LastProfileName", strProfile ?? string.Empty);
+				LocalSettings.SetBool("AutomaticLogin", (bool)outputs[FormConnect.Properties.AutomaticLogin]);
+			}
+
+			return LoginAndChooseRepository(strURL, strUser, strPassword, strProfile);
+		}
+
+		/// <summary>
+		/// Logs in to strURL as strUser and opens the repository (of strProfile, or the last one);
+		/// a refused login or no repository logs out again.
+		/// </summary>
+		public bool LoginAndChooseRepository(string strURL, string strUser, string strPassword, string strProfile)
+		{
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			int nStatus;
+			try
+			{
+				nStatus = _clientInstance.Login(strURL, strUser, strPassword);
+			}
+			catch (Exception e)
+			{
+				_clientInstance.Logout();
+				LocalSettings.SetBool("AutomaticLogin", false);
+				ShowCommandException(e);
+				return false;
+			}
+			finally
+			{
+				SetUnBusy();
+			}
+			if (nStatus != 0)
+			{
+				_clientInstance.Logout();
+				ShowMessageBox(String.Format("The login to {0} failed (status {1}).", strURL, nStatus), Brander.CompanyWithProductName);
+				return false;
+			}
+			if (string.IsNullOrEmpty(_exactServerString))
+			{
+				_exactServerString = strURL;
+			}
+			if (!ChooseRepository(false, strProfile))
+			{
+				_clientInstance.Logout();
+				return false;
+			}
+			return true;
+		}
+
+		#endregion
+
+		#region Get latest version
+
+		/// <summary>
+		/// Gets the latest version of the selected files, or of the selected folder, into their
+		/// working folder, asking for one when none is set. FormGetLatestVersion shows when the
+		/// user options ask for it or Shift is held.
+		/// </summary>
+		public bool GetLatestVersion(RepositoryExplorer.RepositoryExplorerSelection selection)
+		{
+			if (selection == null || !_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			bool bFolder = selection.SelectedFiles.Length == 0;
+			VaultClientFolder folder = bFolder ? selection.SelectedFolder : (VaultClientFolder)selection.SelectedFiles[0].Parent;
+			if (folder == null)
+			{
+				return false;
+			}
+			string strWorkingFolder = _clientInstance.TreeCache.GetBestWorkingFolder(folder);
+			if (strWorkingFolder == null)
+			{
+				SetWorkingFolder(folder, _dialogOwner);
+				strWorkingFolder = _clientInstance.TreeCache.GetBestWorkingFolder(folder);
+				if (strWorkingFolder == null)
+				{
+					return false;
+				}
+			}
+
+			UserOptions opts = _clientInstance.UserOptions;
+			bool bDialogNeeded = opts.GetBool(bFolder ? "ShowGetLatestFolder" : "ShowGetLatestFile");
+			bool bRecursive = opts.GetBool("Recursive");
+			SetFileTimeType sftt = (SetFileTimeType)opts.GetInt("FileTime");
+			MergeType mt = (MergeType)opts.GetInt("Merge");
+			MakeWritableType mwt = (MakeWritableType)opts.GetInt("MakeWritable");
+			bool bPrompt = opts.GetBool("PromptForOverwrite");
+			string strDestination = null;
+
+			if (bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
+			{
+				Hashtable inprop = new Hashtable();
+				Hashtable outprop = null;
+				inprop.Add(FormGetLatestVersion.Properties.To, strWorkingFolder);
+				inprop.Add(FormGetLatestVersion.Properties.Recursive, bFolder && bRecursive);
+				inprop.Add(FormGetLatestVersion.Properties.EnableRecursive, bFolder);
+				inprop.Add(FormGetLatestVersion.Properties.OnlyShowWithShift, !bDialogNeeded);
+				inprop.Add(FormGetLatestVersion.Properties.SetFileTime, sftt);
+				inprop.Add(FormGetLatestVersion.Properties.Merge, mt);
+				inprop.Add(FormGetLatestVersion.Properties.DisableMerge, false);
+				inprop.Add(FormGetLatestVersion.Properties.MakeWritable, mwt);
+				inprop.Add(FormGetLatestVersion.Properties.PromptForOverwrite, bPrompt);
+				inprop.Add(FormGetLatestVersion.Properties.PerformDeletions, (PerformDeletionsType)opts.GetInt("DeleteLocally"));
+				if (InvokeDialog(typeof(FormGetLatestVersion), inprop, out outprop) != DialogResult.OK)
+				{
+					return false;
+				}
+				string strTo = (string)outprop[FormGetLatestVersion.Properties.To];
+				if (string.Compare(strTo, strWorkingFolder, true) != 0)
+				{
+					strDestination = strTo;
+				}
+				bRecursive = (bool)outprop[FormGetLatestVersion.Properties.Recursive];
+				sftt = (SetFileTimeType)outprop[FormGetLatestVersion.Properties.SetFileTime];
+				mt = (MergeType)outprop[FormGetLatestVersion.Properties.Merge];
+				mwt = (MakeWritableType)outprop[FormGetLatestVersion.Properties.MakeWritable];
+				bPrompt = (bool)outprop[FormGetLatestVersion.Properties.PromptForOverwrite];
+				bool bShow = !(bool)outprop[FormGetLatestVersion.Properties.OnlyShowWithShift];
+				if (bShow != bDialogNeeded)
+				{
+					opts.SetBool(bFolder ? "ShowGetLatestFolder" : "ShowGetLatestFile", bShow);
+					opts.SaveToServer();
+				}
+			}
+
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("DeterminingFilesToDownload"));
+			try
+			{
+				GuiOverwritePrompt prompt = bPrompt ? new GuiOverwritePrompt(mt, new GuiPromptForOverwriteCallback(PromptForOverwrite), _dialogOwner) : null;
+				if (bFolder)
+				{
+					if (strDestination == null)
+						_clientInstance.Get(folder, bRecursive, false, mwt, sftt, mt, prompt);
+					else
+						_clientInstance.GetToNonWorkingFolder(folder, bRecursive, false, mt == MergeType.OverWrite, mwt, sftt, strDestination, prompt);
+				}
+				else
+				{
+					if (strDestination == null)
+						_clientInstance.Get(selection.SelectedFiles, false, mwt, sftt, mt, prompt);
+					else
+						_clientInstance.GetToNonWorkingFolder(selection.SelectedFiles, false, mt == MergeType.OverWrite, mwt, sftt, folder.FullPath, strDestination, prompt);
+				}
+				return true;
+			}
+			catch (GetLatestVersionFailedException)
+			{
+				ShowMessageBox(Resources.DialogStrings.GetString("GetLatestVersionFailed_Message"), Brander.CompanyWithProductName);
+				return false;
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
+
+		#endregion
+
+		#region Check out / undo check out
+
+		/// <summary>
+		/// Checks out the selected files (or the selected folder's files) with the lock type and
+		/// comment from FormCheckOut (shown when the options ask for it or Shift is held), then gets
+		/// them when the working copy is missing.
+		/// </summary>
+		public bool CheckOut(RepositoryExplorer.RepositoryExplorerSelection selection)
+		{
+			if (selection == null || !_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			bool bFolder = selection.SelectedFiles.Length == 0;
+			if (bFolder && selection.SelectedFolder == null)
+			{
+				return false;
+			}
+			UserOptions opts = _clientInstance.UserOptions;
+			bool bDialogNeeded = opts.GetBool(bFolder ? "ShowCheckOutFolder" : "ShowCheckOutFile");
+			bool bExclusive = opts.GetBool("ExclusiveLocks");
+			bool bRecursive = opts.GetBool("Recursive");
+			string strComment = null;
+
+			if (bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
+			{
+				Hashtable inprop = new Hashtable();
+				Hashtable outprop = null;
+				inprop.Add(FormCheckOut.Properties.OnlyShowWithShift, !bDialogNeeded);
+				inprop.Add(FormCheckOut.Properties.EnableExclusiveLock, true);
+				inprop.Add(FormCheckOut.Properties.RequestExclusiveLock, bExclusive);
+				inprop.Add(FormCheckOut.Properties.EnableRecursive, bFolder);
+				inprop.Add(FormCheckOut.Properties.Recursive, bFolder && bRecursive);
+				inprop.Add(FormCheckOut.Properties.SetFileTime, (SetFileTimeType)opts.GetInt("FileTime"));
+				inprop.Add(FormCheckOut.Properties.Merge, (MergeType)opts.GetInt("Merge"));
+				inprop.Add(FormCheckOut.Properties.Comment, string.Empty);
+				if (InvokeDialog(typeof(FormCheckOut), inprop, out outprop) != DialogResult.OK)
+				{
+					return false;
+				}
+				bExclusive = (bool)outprop[FormCheckOut.Properties.RequestExclusiveLock];
+				bRecursive = (bool)outprop[FormCheckOut.Properties.Recursive];
+				strComment = (string)outprop[FormCheckOut.Properties.Comment];
+				bool bShow = !(bool)outprop[FormCheckOut.Properties.OnlyShowWithShift];
+				if (bShow != bDialogNeeded)
+				{
+					opts.SetBool(bFolder ? "ShowCheckOutFolder" : "ShowCheckOutFile", bShow);
+					opts.SaveToServer();
+				}
+			}
+
+			byte nLockType = bExclusive ? VaultCheckOutTypes.Exclusive : VaultCheckOutTypes.CheckOut;
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			try
+			{
+				VaultClientFileColl files;
+				if (bFolder)
+				{
+					if (_clientInstance.TreeCache.GetBestWorkingFolder(selection.SelectedFolder) == null)
+					{
+						SetWorkingFolder(selection.SelectedFolder, _dialogOwner);
+					}
+					_clientInstance.CheckOut(selection.SelectedFolder, bRecursive, nLockType, strComment, out files);
+				}
+				else
+				{
+					if (_clientInstance.TreeCache.GetBestWorkingFolder((VaultClientFolder)selection.SelectedFiles[0].Parent) == null)
+					{
+						SetWorkingFolder((VaultClientFolder)selection.SelectedFiles[0].Parent, _dialogOwner);
+					}
+					_clientInstance.CheckOut(selection.SelectedFiles, nLockType, strComment);
+				}
+				return true;
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
+
+		/// <summary>
+		/// Releases the check outs of the selected files (or the selected folder's files, recursively),
+		/// putting back the local copy as the DoWithLocalCopy option says.
+		/// </summary>
+		public bool UndoCheckOut(RepositoryExplorer.RepositoryExplorerSelection selection)
+		{
+			if (selection == null || !_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			VaultClientFile[] files = selection.SelectedFiles;
+			if (files.Length == 0 && selection.SelectedFolder != null)
+			{
+				ArrayList al = new ArrayList();
+				CollectCheckedOutFiles(selection.SelectedFolder, al);
+				files = (VaultClientFile[])al.ToArray(typeof(VaultClientFile));
+			}
+			if (files.Length == 0)
+			{
+				return false;
+			}
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			try
+			{
+				_clientInstance.UndoCheckOut(files, (LocalCopyType)_clientInstance.UserOptions.GetInt("DoWithLocalCopy"));
+				return true;
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
+
+		private void CollectCheckedOutFiles(VaultClientFolder folder, ArrayList files)
+		{
+			foreach (VaultClientFile f in folder.Files)
+			{
+				if (_clientInstance.TreeCache.CheckOuts.FindByID(f.ID) != null)
+				{
+					files.Add(f);
+				}
+			}
+			foreach (VaultClientFolder sub in folder.Folders)
+			{
+				CollectCheckedOutFiles(sub, files);
+			}
+		}
+
+		#endregion
+
+		#region Add files
+
+		/// <summary>
+		/// Asks for files on disk and pends their adds under the selected folder; with automatic
+		/// commit mode they are committed at once.
+		/// </summary>
+		public bool AddFiles(RepositoryExplorer.RepositoryExplorerSelection selection)
+		{
+			if (selection == null || selection.SelectedFolder == null || !_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			string[] arPaths = null;
+			using (OpenFileDialog dlg = new OpenFileDialog())
+			{
+				dlg.Multiselect = true;
+				dlg.Title = "Add Files to " + selection.SelectedFolder.FullPath;
+				string strWorkingFolder = _clientInstance.TreeCache.GetBestWorkingFolder(selection.SelectedFolder);
+				if (strWorkingFolder != null && Directory.Exists(strWorkingFolder))
+				{
+					dlg.InitialDirectory = strWorkingFolder;
+				}
+				if (((_dialogOwner != null) ? dlg.ShowDialog(_dialogOwner) : dlg.ShowDialog()) != DialogResult.OK)
+				{
+					return false;
+				}
+				arPaths = dlg.FileNames;
+			}
+			return AddFiles(selection.SelectedFolder, arPaths);
+		}
+
+		/// <summary>
+		/// Pends the adds of the disk files arPaths into folder (committed at once in automatic
+		/// commit mode).
+		/// </summary>
+		public bool AddFiles(VaultClientFolder folder, string[] arPaths)
+		{
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			foreach (string strPath in arPaths)
+			{
+				items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strPath, folder.FullPath + "/" + Path.GetFileName(strPath)));
+			}
+			if (!_clientInstance.InternalChangeSet_Append(items))
+			{
+				return false;
+			}
+			if (CommitMode == CommitModeType.Automatic)
+			{
+				return CommitItems(items);
+			}
+			return true;
+		}
+
+		#endregion
+
+		#region Check in / commit
+
+		/// <summary>
+		/// The pending change set view the window shows, if it was made by CreateManagedViewControl.
+		/// </summary>
+		public ChangeSetViewWithWorkItems ChangeSetView
+		{
+			get { return _changeSetView; }
+		}
+
+		/// <summary>
+		/// Commits the pending changes: through the change set view (its selection, comment and
+		/// work items) when there is one, else all of them.
+		/// </summary>
+		public bool Commit()
+		{
+			if (!_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			if (_changeSetView != null && !_changeSetView.IsDisposed)
+			{
+				if (_changeSetView.InvokeRequired)
+					_changeSetView.Invoke(new MethodInvoker(_changeSetView.CommitSelectedItems));
+				else
+					_changeSetView.CommitSelectedItems();
+				return true;
+			}
+			return CommitItems(_clientInstance.InternalChangeSet_GetItems(true));
+		}
+
+		/// <summary>
+		/// Commits the pending changes on the selected files (or anywhere under the selected folder).
+		/// </summary>
+		public bool CheckIn(RepositoryExplorer.RepositoryExplorerSelection selection)
+		{
+			if (selection == null || !_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			ArrayList alPaths = new ArrayList();
+			foreach (VaultClientFile f in selection.SelectedFiles)
+			{
+				alPaths.Add(f.FullPath);
+			}
+			string strFolder = (alPaths.Count == 0 && selection.SelectedFolder != null) ? selection.SelectedFolder.FullPath + "/" : null;
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			foreach (ChangeSetItem item in _clientInstance.InternalChangeSet_GetItems(true))
+			{
+				string strPath = item.DisplayRepositoryPath;
+				if (alPaths.Contains(strPath) || (strFolder != null && strPath != null && (strPath + "/").StartsWith(strFolder, StringComparison.OrdinalIgnoreCase)))
+				{
+					items.Add(item);
+				}
+			}
+			return CommitItems(items);
+		}
+
+		private bool CommitItems(ChangeSetItemColl items)
+		{
+			if (items.Count == 0)
+			{
+				ShowMessageBox("There is nothing to commit.", Brander.CompanyWithProductName);
+				return false;
+			}
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			try
+			{
+				bool bRet = _clientInstance.Commit(items);
+				if (bRet)
+				{
+					_clientInstance.InternalChangeSet_ResetComment();
+				}
+				return bRet;
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
+
+		#endregion
+	}
+}
