@@ -59,7 +59,7 @@ namespace VaultClientPresentationLib
 					{
 						// Queues delivery on the control's thread, then blocks until the event is
 						// signalled, so listeners still receive events one at a time and in order.
-						ctrlToInvoke.BeginInvoke(new FireEventDelegate(FireEventPrivate), new object[] {o, e});
+						ctrlToInvoke.BeginInvoke(new FireEventDelegate(FireEventAndSignal), new object[] {o, e});
 						e.Wait();
 					}
 					else
@@ -72,6 +72,15 @@ namespace VaultClientPresentationLib
 		}
 
 		private delegate void FireEventDelegate(object o, BaseEvent e);
+
+		/// <summary>
+		/// Delivers e to o on o's thread, then releases the sender waiting in fireEvent.
+		/// </summary>
+		private void FireEventAndSignal(object o, BaseEvent e)
+		{
+			FireEventPrivate(o, e);
+			e.Signal();
+		}
 
 		private void FireEventPrivate(object o, BaseEvent e)
 		{

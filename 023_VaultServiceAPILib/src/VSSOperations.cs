@@ -648,8 +648,9 @@ namespace VaultServiceAPILib
 
 		private static bool Is64BitMode()
 		{
-			// An IntPtr is 8 bytes only in a 64-bit process.
-			return Marshal.SizeOf( typeof( IntPtr ) ) == 8;
+			// An IntPtr is 8 bytes only in a 64-bit process. The limit is the 32-bit COM server's; under Mono
+			// there is no COM and the SourceSafe database is reached in-process, so it doesn't apply.
+			return Marshal.SizeOf( typeof( IntPtr ) ) == 8 && Type.GetType( "Mono.Runtime" ) == null;
 		}
 
 		// Copied from the older VSSOperations2005Hack File with minor modifications.
