@@ -21,6 +21,22 @@ namespace VaultClientPresentationLib
 
 		private ChangeSetViewWithWorkItems _changeSetView = null;
 
+		/// <summary>
+		/// Redraws the repository explorer from the tree cache, on the explorer's own thread.
+		/// </summary>
+		public void PopulateRepositoryExplorer()
+		{
+			RepositoryExplorer explorer = _repositoryExplorer;
+			if (explorer == null || explorer.IsDisposed)
+			{
+				return;
+			}
+			if (explorer.IsHandleCreated && explorer.InvokeRequired)
+				explorer.Invoke(new MethodInvoker(explorer.Populate));
+			else
+				explorer.Populate();
+		}
+
 		#region Connect
 
 		/// <summary>
@@ -113,6 +129,7 @@ namespace VaultClientPresentationLib
 				_clientInstance.Logout();
 				return false;
 			}
+			PopulateRepositoryExplorer();
 			return true;
 		}
 
@@ -212,6 +229,7 @@ namespace VaultClientPresentationLib
 					else
 						_clientInstance.GetToNonWorkingFolder(selection.SelectedFiles, false, mt == MergeType.OverWrite, mwt, sftt, folder.FullPath, strDestination, prompt);
 				}
+				PopulateRepositoryExplorer();
 				return true;
 			}
 			catch (GetLatestVersionFailedException)
@@ -301,6 +319,7 @@ namespace VaultClientPresentationLib
 					}
 					_clientInstance.CheckOut(selection.SelectedFiles, nLockType, strComment);
 				}
+				PopulateRepositoryExplorer();
 				return true;
 			}
 			finally
@@ -336,6 +355,7 @@ namespace VaultClientPresentationLib
 			try
 			{
 				_clientInstance.UndoCheckOut(files, (LocalCopyType)_clientInstance.UserOptions.GetInt("DoWithLocalCopy"));
+				PopulateRepositoryExplorer();
 				return true;
 			}
 			finally
@@ -443,6 +463,7 @@ namespace VaultClientPresentationLib
 					_changeSetView.Invoke(new MethodInvoker(_changeSetView.CommitSelectedItems));
 				else
 					_changeSetView.CommitSelectedItems();
+				PopulateRepositoryExplorer();
 				return true;
 			}
 			return CommitItems(_clientInstance.InternalChangeSet_GetItems(true));
@@ -491,6 +512,7 @@ namespace VaultClientPresentationLib
 				{
 					_clientInstance.InternalChangeSet_ResetComment();
 				}
+				PopulateRepositoryExplorer();
 				return bRet;
 			}
 			finally

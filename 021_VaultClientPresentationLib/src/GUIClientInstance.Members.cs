@@ -291,10 +291,7 @@ namespace VaultClientPresentationLib
 				{
 					_clientInstance.Refresh();
 				}
-				if (_repositoryExplorer != null)
-				{
-					_repositoryExplorer.Populate();
-				}
+				PopulateRepositoryExplorer();
 			}
 			finally
 			{
