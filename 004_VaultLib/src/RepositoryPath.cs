@@ -260,5 +260,21 @@ namespace VaultLib
          }
          return NormalizeFolder(strPath).Split(new char[] { Separator }, StringSplitOptions.RemoveEmptyEntries);
       }
+
+      /// <summary>
+      /// The path of strPath below strFolder, without a leading separator: "$/a" and "$/a/b/c.txt"
+      /// give "b/c.txt"; the folder itself gives "". A path not below strFolder gives null.
+      /// Names compare without regard to case when bIgnoreCase is set.
+      /// </summary>
+      public static string GetRelativePath(string strFolder, string strPath, bool bIgnoreCase)
+      {
+         if (!IsAncestorOf(strFolder, strPath, bIgnoreCase))
+         {
+            return null;
+         }
+         string strF = NormalizeFolder(strFolder);
+         string strP = NormalizeFolder(strPath);
+         return strP.Length == strF.Length ? string.Empty : strP.Substring(strF.Length + 1);
+      }
 }
 }

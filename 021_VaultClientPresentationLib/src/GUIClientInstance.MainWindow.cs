@@ -17,11 +17,13 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The server address as the user typed it when connecting (shown in the main window's
-		/// title); null before the first connection.
+		/// title); null before the first connection. Set by callers that connect on their own
+		/// (the IDE package binds the server it logged into).
 		/// </summary>
 		public string ExactServerString
 		{
 			get { return _exactServerString; }
+			set { _exactServerString = value; }
 		}
 
 		/// <summary>

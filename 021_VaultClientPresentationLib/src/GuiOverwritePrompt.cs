@@ -23,6 +23,14 @@ namespace VaultClientPresentationLib
 			_dialogOwner = dialogOwner;
 		}
 
+		/// <summary>
+		/// A prompt starting with the choice merge, asking through promptFunc with dialogs that have
+		/// no owner window (callers outside the client's main window, such as the IDE package).
+		/// </summary>
+		public GuiOverwritePrompt(MergeType merge, GuiPromptForOverwriteCallback promptFunc) : this(merge, promptFunc, null)
+		{
+		}
+
 		/// <summary>Whether the user chose to use the last answer for every further file.</summary>
 		public bool ApplyToAll
 		{

@@ -7,6 +7,7 @@ using Microsoft.VisualStudio.OLE.Interop;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
 using System.IO;
+using static VaultClientPresentationLib.RepositoryExplorer;
 
 namespace ValroNia.VaultVsipClient
 {

@@ -38,6 +38,12 @@ namespace VaultClientOperationsLib
 			get { return _newName; }
 		}
 
+		/// <summary>The item's path before the rename.</summary>
+		public string OldRepositoryPath
+		{
+			get { return _oldRepositoryPath; }
+		}
+
 		public override string SourceReposPath
 		{
 			get { return _oldRepositoryPath; }

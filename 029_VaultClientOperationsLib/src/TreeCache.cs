@@ -20,7 +20,6 @@ namespace VaultClientOperationsLib
 		private VaultClientRepository _repository = new VaultClientRepository();
 		private VaultDateTime _dtLastStructureGetTime = null;
 		private VaultClientCheckOutList _checkOuts = new VaultClientCheckOutList();
-		private long _nCheckOutListRevision = 0;
 		private VaultDateTime _dtCheckOutListLockDate = null;
 		private SortedDictionary<string, string> _workingFolders = new SortedDictionary<string, string>( StringComparer.OrdinalIgnoreCase );
 		private SortedDictionary<string, string> _labelWorkingFolders = new SortedDictionary<string, string>( StringComparer.OrdinalIgnoreCase );
@@ -99,8 +98,8 @@ namespace VaultClientOperationsLib
 		/// <summary>The server's check out list revision the CheckOuts are at (0: never fetched).</summary>
 		public long CheckOutListRevision
 		{
-			get { return _nCheckOutListRevision; }
-			set { _nCheckOutListRevision = value; }
+			get { return _checkOuts.Revision; }
+			set { _checkOuts.Revision = value; }
 		}
 
 		/// <summary>The server time of the last lock change the CheckOuts know of.</summary>
@@ -526,7 +525,7 @@ namespace VaultClientOperationsLib
 			}
 
 			StringBuilder sb = new StringBuilder();
-			sb.AppendFormat( "#\t{0}\t{1}\n", _nCheckOutListRevision, ( _dtCheckOutListLockDate != null ) ? _dtCheckOutListLockDate.GetDateTime().ToUniversalTime().Ticks : 0 );
+			sb.AppendFormat( "#\t{0}\t{1}\n", _checkOuts.Revision, ( _dtCheckOutListLockDate != null ) ? _dtCheckOutListLockDate.GetDateTime().ToUniversalTime().Ticks : 0 );
 			foreach ( VaultClientCheckOutItem item in _checkOuts )
 			{
 				foreach ( VaultClientCheckOutUser u in item.CheckOutUsers )
@@ -576,7 +575,7 @@ namespace VaultClientOperationsLib
 					string[] parts = strLine.Split( '\t' );
 					if ( parts.Length == 3 && parts[0] == "#" )
 					{
-						_nCheckOutListRevision = long.Parse( parts[1] );
+						_checkOuts.Revision = long.Parse( parts[1] );
 						long nTicks = long.Parse( parts[2] );
 						_dtCheckOutListLockDate = ( nTicks > 0 ) ? new VaultDateTime( new DateTime( nTicks, DateTimeKind.Utc ).ToLocalTime(), VaultDateTime.LocalKind ) : null;
 					}

@@ -7,6 +7,17 @@ namespace VaultClientOperationsLib
 	/// </summary>
 	public class VaultClientCheckOutList : ArrayList
 	{
+		private long _nRevision = 0;
+
+		/// <summary>
+		/// The server's check out list revision this list reflects (0 before the first refresh).
+		/// </summary>
+		public long Revision
+		{
+			get { return _nRevision; }
+			set { _nRevision = value; }
+		}
+
 		/// <summary>
 		/// The check out record of the file nFileID, or null when nobody has it checked out.
 		/// </summary>

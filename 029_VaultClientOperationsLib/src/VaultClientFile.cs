@@ -11,9 +11,9 @@ namespace VaultClientOperationsLib
 	public class VaultClientFile : VaultClientTreeObject
 	{
 		/// <summary>Check out lock kind: only one user may hold the file.</summary>
-		public const int EXCLUSIVE_LOCK = 2;
+		public const byte EXCLUSIVE_LOCK = 2;
 		/// <summary>Check out lock kind: several users may hold the file.</summary>
-		public const int NON_EXCLUSIVE_LOCK = 1;
+		public const byte NON_EXCLUSIVE_LOCK = 1;
 
 		private long _nFileLength = 0;
 		private uint _nFileCRC = 0;
