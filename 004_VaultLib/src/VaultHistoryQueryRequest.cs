@@ -31,7 +31,7 @@ namespace VaultLib
          /// <summary>No date filter.</summary>
          NONE = 0,
          /// <summary>The last IncludePastDays days.</summary>
-         INCLUDE_PAST = 1
+         INCLUDE_PAST = 4
       }
       /// <summary>How the comment filters the results.</summary>
       public enum ENUM_TXCOMMENTFILTERMODE

@@ -14,6 +14,7 @@ namespace VaultLib
       /// <summary>An answer with the given status.</summary>
       public VaultResponseGetFile(int nStatus) : base(nStatus)
       {
+         FileToken = System.Guid.NewGuid().ToString();
       }
 
       /// <summary>Object id of the file.</summary>

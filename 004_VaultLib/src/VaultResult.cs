@@ -36,6 +36,6 @@ namespace VaultLib
       /// <summary>Adding to the cache failed.</summary>
       public const int CacheAddFailed = 1712;
       /// <summary>The client must fetch the whole file again.</summary>
-      public const int ResetFile = 1713;
+      public const int ResetFile = 1590;
    }
 }

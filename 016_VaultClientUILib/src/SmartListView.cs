@@ -303,18 +303,21 @@ namespace VaultClientUILib
       {
          int LVM_FIRST = 0x1000;
          int LVM_SETCOLUMNORDERARRAY = (LVM_FIRST + 58);
-         return SendMessage(this.Handle, LVM_SETCOLUMNORDERARRAY, orders.Length, orders);
+         // Mono's ListView doesn't answer LVM_SETCOLUMNORDERARRAY; DisplayIndex does the same.
+         for (int i = 0; i < orders.Length; i++) Columns[orders[i]].DisplayIndex = i;
+         return true;
       }
       /// <summary>
       /// Element i is the index of the column shown at position i; with no columns the array is
-      /// empty. Reading Handle creates the native control if it doesn't exist yet.
+      /// empty. Read from the columns' DisplayIndex, so no native control is needed.
       /// </summary>
       public int[] GetColumnDisplayOrder()
       {
          int LVM_FIRST = 0x1000;
          int LVM_GETCOLUMNORDERARRAY = (LVM_FIRST + 59);
          int[] orders = new int[Columns.Count];
-         SendMessage(this.Handle, LVM_GETCOLUMNORDERARRAY, this.Columns.Count, orders);
+         // Mono's ListView doesn't answer LVM_GETCOLUMNORDERARRAY (the array stayed all 0s).
+         foreach (ColumnHeader ch in this.Columns) orders[ch.DisplayIndex] = ch.Index;
          return orders;
       }
 

@@ -2200,6 +2200,7 @@ namespace VaultGUIClient
 			threadClass.GUIClientInstance.EventEngine.addListener(this, typeof(ProgressChangedEvent));
 			threadClass.GUIClientInstance.EventEngine.addListener(this, typeof(ActiveRepositoryChangedEvent));
 			threadClass.GUIClientInstance.EventEngine.addListener(this, typeof(ClientInstanceDataChangedEvent));
+			threadClass.GUIClientInstance.FortressBrowserCreator = delegate(GUIClientInstance gci) { return new DockContentBrowseFortressItems(gci) { HideOnClose = true }; };
 		}
 		#endregion
 		#region BeginAutomaticLogin

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
@@ -46,6 +47,9 @@ namespace VaultClientPresentationLib
 		private CheckBox checkBoxOnlyShowWithShift;
 		private Button buttonOK;
 		private Button buttonCancel;
+		private CheckedListBox checkedListBoxFiles;
+		private CheckBox checkBoxPromptForOverwrite;
+		private bool _bUserCanChangeShowDlg = true;
 
 		/// <summary>
 		/// The dialog for the inputs in inputParams (missing options keep their defaults).
@@ -70,6 +74,124 @@ namespace VaultClientPresentationLib
 				labelFileTime.Visible = comboBoxFileTime.Visible = labelMerge.Visible = comboBoxMerge.Visible = false;
 				checkBoxOnlyShowWithShift.Visible = false;
 			}
+		}
+
+		/// <summary>
+		/// The IDE's dialog: the files of allFilePaths listed with check boxes (those in
+		/// checkedFilePaths checked), above the options of the check out and the get that follows,
+		/// which start at the IDE client's user options. The "show this dialog" box shows only
+		/// with bUserCanChangeShowDlgOption.
+		/// </summary>
+		public FormCheckOut(bool bUserCanChangeShowDlgOption, IList<string> allFilePaths, ICollection<string> checkedFilePaths)
+			: this(IdeInputs())
+		{
+			const int nListHeight = 130;
+			_bUserCanChangeShowDlg = bUserCanChangeShowDlgOption;
+			checkedListBoxFiles = new CheckedListBox();
+			checkBoxPromptForOverwrite = new CheckBox();
+			SuspendLayout();
+			foreach (Control c in Controls)
+			{
+				c.Top += nListHeight;
+			}
+			checkedListBoxFiles.SetBounds(12, 12, 420, nListHeight - 12);
+			checkedListBoxFiles.CheckOnClick = true;
+			checkedListBoxFiles.HorizontalScrollbar = true;
+			if (allFilePaths != null)
+			{
+				foreach (string strPath in allFilePaths)
+				{
+					checkedListBoxFiles.Items.Add(strPath, checkedFilePaths != null && checkedFilePaths.Contains(strPath));
+				}
+			}
+			// Files only: the recursive box's place takes the overwrite prompt of the get.
+			checkBoxRecursive.Visible = false;
+			checkBoxPromptForOverwrite.Bounds = checkBoxRecursive.Bounds;
+			checkBoxPromptForOverwrite.Text = "Prompt before overwriting modified local files";
+			ClientInstance ci = GUIClientInstance.IdeClientInstance;
+			UserOptions opts = (ci != null) ? ci.UserOptions : null;
+			checkBoxPromptForOverwrite.Checked = (opts == null) || opts.GetBool("PromptForOverwrite");
+			checkBoxOnlyShowWithShift.Visible = bUserCanChangeShowDlgOption;
+			checkBoxOnlyShowWithShift.Checked = (opts != null) && !opts.GetBool("ShowCheckOutVsipFiles");
+			Controls.AddRange(new Control[] { checkedListBoxFiles, checkBoxPromptForOverwrite });
+			ClientSize = new Size(ClientSize.Width, ClientSize.Height + nListHeight);
+			ResumeLayout(false);
+		}
+
+		/// <summary>
+		/// The inputs of the IDE's dialog from the IDE client's user options; a repository that
+		/// requires exclusive locks fixes the exclusive box on.
+		/// </summary>
+		private static Hashtable IdeInputs()
+		{
+			Hashtable inputs = new Hashtable();
+			ClientInstance ci = GUIClientInstance.IdeClientInstance;
+			UserOptions opts = (ci != null) ? ci.UserOptions : null;
+			if (opts != null)
+			{
+				bool bRequired = ci.TreeCache != null && ci.TreeCache.RepositoryOptions != null && ci.TreeCache.RepositoryOptions.ExclusiveLocksRequired;
+				inputs[Properties.RequestExclusiveLock] = bRequired || opts.GetBool("ExclusiveLocks");
+				inputs[Properties.EnableExclusiveLock] = !bRequired;
+				inputs[Properties.SetFileTime] = (SetFileTimeType)opts.GetInt("FileTime");
+				inputs[Properties.Merge] = (MergeType)opts.GetInt("Merge");
+			}
+			return inputs;
+		}
+
+		/// <summary>The paths of the files left checked in the IDE's dialog, in list order.</summary>
+		public IList<string> GetCheckedFilePaths()
+		{
+			List<string> paths = new List<string>();
+			if (checkedListBoxFiles != null)
+			{
+				foreach (object item in checkedListBoxFiles.CheckedItems)
+				{
+					paths.Add((string)item);
+				}
+			}
+			return paths;
+		}
+
+		/// <summary>Whether the IDE shows this dialog at every check out (the ShowCheckOutVsipFiles option).</summary>
+		public bool ShowCheckOutVsipFiles
+		{
+			get { return !checkBoxOnlyShowWithShift.Checked; }
+		}
+
+		/// <summary>Whether the dialog offered the "show this dialog" choice.</summary>
+		public bool UserCanChangeShowCheckOutDlgOption
+		{
+			get { return _bUserCanChangeShowDlg; }
+		}
+
+		/// <summary>Whether the get after the check out asks before overwriting modified files.</summary>
+		public bool PromptBeforeOverwrite
+		{
+			get { return checkBoxPromptForOverwrite != null && checkBoxPromptForOverwrite.Checked; }
+		}
+
+		/// <summary>What the get after the check out does with modified local files.</summary>
+		public MergeType MergeType
+		{
+			get { return (MergeType)((ComboBoxItem)comboBoxMerge.SelectedItem).Tag; }
+		}
+
+		/// <summary>Whether the check out is exclusive.</summary>
+		public bool ExclusiveLocks
+		{
+			get { return checkBoxExclusive.Checked; }
+		}
+
+		/// <summary>The file times of the files got after the check out.</summary>
+		public SetFileTimeType FileTimeType
+		{
+			get { return (SetFileTimeType)((ComboBoxItem)comboBoxFileTime.SelectedItem).Tag; }
+		}
+
+		/// <summary>The check-out comment.</summary>
+		public string CheckoutComment
+		{
+			get { return textBoxComment.Text; }
 		}
 
 		private void InitializeComponent()

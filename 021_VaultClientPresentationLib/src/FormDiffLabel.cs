@@ -85,7 +85,7 @@ namespace VaultClientPresentationLib
 		{
 			try
 			{
-				FillLabels(QueryLabels());
+				FillLabels(QueryLabels(_gci.ClientInstance, _strRepPath, _nObjID));
 			}
 			catch (Exception ex)
 			{
@@ -95,16 +95,15 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// The labels of the item, its own and inherited ones, fetched FETCH_ROWS at a time; the
-		/// query is closed in any case.
+		/// The labels of the item strRepPath (nObjID), its own and inherited ones, fetched
+		/// FETCH_ROWS at a time; the query is closed in any case.
 		/// </summary>
-		private ArrayList QueryLabels()
+		internal static ArrayList QueryLabels(ClientInstance ci, string strRepPath, long nObjID)
 		{
 			ArrayList labels = new ArrayList();
 			long nRows, nRowsRecursive;
 			string strToken;
-			ClientInstance ci = _gci.ClientInstance;
-			ci.BeginLabelQuery(_strRepPath, _nObjID, false, true, -1, out nRows, out nRowsRecursive, out strToken);
+			ci.BeginLabelQuery(strRepPath, nObjID, false, true, -1, out nRows, out nRowsRecursive, out strToken);
 			try
 			{
 				for (long nBegin = 0; nBegin < nRows; nBegin += FETCH_ROWS)

@@ -75,7 +75,7 @@ namespace VaultClientPresentationLib
 		{
 		}
 
-		private FormOptions(GUIClientInstance gci, VaultClientOperationsLib.UserOptions uo, OptionsOrigin origin)
+		internal FormOptions(GUIClientInstance gci, VaultClientOperationsLib.UserOptions uo, OptionsOrigin origin)
 		{
 			_gci = gci;
 			_optionsOrigin = origin;
@@ -346,7 +346,7 @@ namespace VaultClientPresentationLib
 			}
 			if (StartOptions != null)
 			{
-				if (_optionsOrigin == OptionsOrigin.fromVaultInstance && _gci != null && _gci.ClientInstance != null && _gci.ClientInstance.Connection != null)
+				if (_optionsOrigin != OptionsOrigin.fromParent && _gci != null && _gci.ClientInstance != null && _gci.ClientInstance.Connection != null)
 				{
 					StartOptions.SaveOnlyTheseOptions(col);
 				}

@@ -112,7 +112,7 @@ namespace VaultClientPresentationLib
         /// Records where the options came from: handed in by the caller, or read from the running
         /// client instance. This decides where the edited values are written back.
         /// </summary>
-        private enum OptionsOrigin { fromParent, fromVaultInstance };
+        public enum OptionsOrigin { fromParent, fromVaultInstance, VsipWindow };
         private OptionsOrigin _optionsOrigin;
         /// <summary>
         /// The options as they were before any edit, kept so changes can be compared or rolled back

@@ -140,9 +140,9 @@ namespace VaultClientPresentationLib
 		/// <summary>
 		/// Gets the latest version of the selected files, or of the selected folder, into their
 		/// working folder, asking for one when none is set. FormGetLatestVersion shows when the
-		/// user options ask for it or Shift is held.
+		/// user options ask for it, Shift is held or bForceDialog.
 		/// </summary>
-		public bool GetLatestVersion(RepositoryExplorer.RepositoryExplorerSelection selection)
+		public bool GetLatestVersion(RepositoryExplorer.RepositoryExplorerSelection selection, bool bForceDialog)
 		{
 			if (selection == null || !_clientInstance.HasActiveRepository)
 			{
@@ -174,7 +174,7 @@ namespace VaultClientPresentationLib
 			bool bPrompt = opts.GetBool("PromptForOverwrite");
 			string strDestination = null;
 
-			if (bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
+			if (bForceDialog || bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
 			{
 				Hashtable inprop = new Hashtable();
 				Hashtable outprop = null;
@@ -331,7 +331,7 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Releases the check outs of the selected files (or the selected folder's files, recursively),
-		/// putting back the local copy as the DoWithLocalCopy option says.
+		/// putting back the local copy as the UndoLocalCopy option says.
 		/// </summary>
 		public bool UndoCheckOut(RepositoryExplorer.RepositoryExplorerSelection selection)
 		{
@@ -354,7 +354,7 @@ namespace VaultClientPresentationLib
 			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
 			try
 			{
-				_clientInstance.UndoCheckOut(files, (LocalCopyType)_clientInstance.UserOptions.GetInt("DoWithLocalCopy"));
+				_clientInstance.UndoCheckOut(files, (LocalCopyType)_clientInstance.UserOptions.GetInt(OptionKeys.UndoLocalCopy));
 				PopulateRepositoryExplorer();
 				return true;
 			}

@@ -164,6 +164,10 @@ namespace VaultClientPresentationLib
 			_clientInstance = new ClientInstance();
 			_clientInstance.Init(accessLevel);
 			_guiEventEngine = new GUIEventEngine(_clientInstance.EventEngine);
+			if (_isVsipIDE)
+			{
+				_ideInstance = this;
+			}
 		}
 
 		/// <summary>

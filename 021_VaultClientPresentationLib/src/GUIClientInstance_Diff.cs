@@ -114,6 +114,7 @@ namespace VaultClientPresentationLib
                     {
                         v_RefFileTobe.ID = tgt.ID;
                         v_RefFileTobe.Version = tgt.Version;
+                        v_RefFileTobe.ObjVerID = tgt.ObjVerID;
                         v_RefFileTobe.TxDate = tgt.TxDate;
                     }
                     // The parent folder's repository path is used as the local path for the

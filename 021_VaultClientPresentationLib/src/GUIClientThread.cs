@@ -280,6 +280,12 @@ namespace VaultClientPresentationLib
 				case GUIClientThreadCommandType.Commit:
 					return _gci.Commit();
 
+				case GUIClientThreadCommandType.Shelve:
+					{
+						ShelveCommand shelve = (ShelveCommand)cmd.Argument;
+						return _gci.ShelveChangeSetView(shelve.Items, shelve.IDEInfos);
+					}
+
 				case GUIClientThreadCommandType.Disconnect:
 					if (_gci.ClientInstance.ConnectionStateType != ConnectionStateType.Connected)
 					{
@@ -318,6 +324,16 @@ namespace VaultClientPresentationLib
 
 				case GUIClientThreadCommandType.ChangePassword:
 					return _gci.ChangePassword();
+
+				case GUIClientThreadCommandType.Options:
+					return _gci.Options(FormOptions.OptionsOrigin.fromVaultInstance);
+
+				case GUIClientThreadCommandType.Diff:
+					return _gci.DiffFromRepExplorer(false, selection);
+
+				case GUIClientThreadCommandType.Blame:
+					_gci.Blame((selection != null && selection.SelectedFiles.Length > 0) ? selection.SelectedFiles[0].FullPath : null);
+					return true;
 
 				default:
 					// A command this client instance does not carry out: say so in the messages.

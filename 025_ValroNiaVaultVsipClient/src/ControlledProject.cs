@@ -415,7 +415,7 @@ namespace ValroNia.VaultVsipClient
 					continue;
 				VaultClientFile clientFile = ci.Repository.Root.FindFileRecursive(repositoryFilePath);
 				if (clientFile != null)
-					ci.UpdateKnownChanges_File(clientFile.Parent, diskFile, false);
+					ci.UpdateKnownChanges_File(clientFile.Parent, clientFile.FullPath, false);
 			}
 			if (notifyChangeSetItemsChanged)
 				ci.NotifyChangeSetItemsChanged();

@@ -116,6 +116,28 @@ namespace ValroNia.VaultVsipClient
 		}
 
 		/// <summary>
+		/// Loads again the solution and every loaded project whose file is among diskPaths: the
+		/// client has rewritten those files on disk while changes to them were ignored, so the
+		/// shell still holds their old content.
+		/// </summary>
+		public static void ReloadProjects(IList<string> diskPaths)
+		{
+			bool bReloadSolution = false;
+			foreach (string diskPath in diskPaths)
+			{
+				if (VaultLib.Misc.stringIsBlank(diskPath))
+					continue;
+				if (Solution.IsSolutionFile(diskPath))
+					bReloadSolution = true;
+				else if (Project.GetByName(diskPath) != null)
+					Project.ReOpen(diskPath);
+			}
+			// Reopening the solution loads every project again, so it comes last.
+			if (bReloadSolution)
+				Solution.Instance.Reload();
+		}
+
+		/// <summary>
 		/// Watches every ignored file again.
 		/// </summary>
 		public void Clear()

@@ -603,6 +603,50 @@ namespace ValroNia.VaultVsipClient
                 Path.GetFileName(oldSourcePath), 1, new string[] { oldSourcePath }, IntPtr.Zero, result));
         }
 
+        /// <summary>
+        /// Moves a folder item back to where it came from, as undoing a folder move does: the
+        /// folder item at oldDestPath leaves the project (its files stay on disk) and the folder
+        /// at oldSourcePath, with what it holds, comes in under the item of its parent folder (the
+        /// project root when that folder has no item).
+        /// </summary>
+        public void MoveFolderNode(uint itemid, string oldDestPath, string oldSourcePath)
+        {
+            EnvDTE.ProjectItem folderItem = GetExtObject(itemid) as EnvDTE.ProjectItem;
+            if (folderItem == null)
+                throw new InvalidOperationException(string.Format("{0} cannot move its folder {1}.", this, oldDestPath));
+
+            EnvDTE.ProjectItems parentItems = null;
+            VSITEMSELECTION parent = GetFolderNode(Path.GetDirectoryName(oldSourcePath.TrimEnd('\\', '/')));
+            if (parent.itemid != 0u && parent.itemid != VSConstants.VSITEMID_ROOT)
+            {
+                EnvDTE.ProjectItem parentItem = GetExtObject(parent.itemid) as EnvDTE.ProjectItem;
+                if (parentItem != null)
+                    parentItems = parentItem.ProjectItems;
+            }
+            if (parentItems == null)
+            {
+                EnvDTE.Project dteProject = GetExtObject(VSConstants.VSITEMID_ROOT) as EnvDTE.Project;
+                if (dteProject == null)
+                    throw new InvalidOperationException(string.Format("{0} cannot move its folder {1}.", this, oldDestPath));
+                parentItems = dteProject.ProjectItems;
+            }
+
+            Logger.Log.WriteLine("VSIP IDE", "Moving folder node {0} back to {1}", oldDestPath, oldSourcePath);
+            folderItem.Remove();
+            parentItems.AddFromDirectory(oldSourcePath);
+        }
+
+        /// <summary>
+        /// The automation object of an item of the project (the project itself for the root).
+        /// </summary>
+        private object GetExtObject(uint itemid)
+        {
+            object extObject;
+            if (ErrorHandler.Failed(_hierarchy.GetProperty(itemid, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject)))
+                return null;
+            return extObject;
+        }
+
         #endregion
     }
 }

@@ -1821,7 +1821,7 @@ namespace ValroNia.VaultVsipClient
 								if (localWorkingFolder != null)
 								{
 									VaultClientOperationsLib.WorkingFolderFileStatus status = localWorkingFolder.GetStatus(file);
-									if (status == VaultClientOperationsLib.WorkingFolderFileStatus.NotControlled)
+									if (status == VaultClientOperationsLib.WorkingFolderFileStatus.NotManaged)
 									{
 										unknownFiles.Add(new UnknownFile(file, s, Path.GetDirectoryName(s)));
 									}

@@ -21,6 +21,8 @@ namespace ValroNia.VaultVsipClient
 	[DefaultRegistryRoot(@"Software\Microsoft\VisualStudio\9.0")]
 	[ProvideOptionPage(typeof(OptionsDialogue), "Source Control", "Vault", 0, 0, true)]
 	[ProvideToolWindow(typeof(PendingChangesPane))]
+	[ProvideService(typeof(SccProviderService))]
+	[SourceControlRegistration("VaultVsipClient", "Vault")]
 	[Guid(GuidList.guidPkgString)]
 	public sealed class VaultVsipClient : Package, IOleComponent
 	{
@@ -76,6 +78,51 @@ namespace ValroNia.VaultVsipClient
 				crinfo[0].uIdleTimeInterval = 500;
 				VsipUtility.LogErrorIfFailed(mgr.FRegisterComponent(this, crinfo, out _componentId) != 0 ? VSConstants.S_OK : VSConstants.E_FAIL, "Registering for idle time");
 			}
+
+			// Each menu command builds its command object when the shell asks for its state and
+			// again when it is chosen, so it always sees the current selection.
+			OleMenuCommandService mcs = GetService(typeof(IMenuCommandService)) as OleMenuCommandService;
+			if (mcs != null)
+			{
+				AddCommand(mcs, PkgCmdIDList.cmdidOpenFromVault, delegate { return new VaultCommandOpen(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidAddSolution, delegate { return new VaultCommandAddSolution(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidChangeBindings, delegate { return new VaultCommandChangeBindings(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidGoOnline, delegate { return new VaultCommandOnline(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidGetLatest, delegate { return new VaultCommandGetLatest(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidCheckOut, delegate { return new VaultCommandCheckout(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidUndoCheckOut, delegate { return new VaultCommandUndoCheckout(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidCheckIn, delegate { return new VaultCommandCheckin(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidCommitAll, delegate { return new VaultCommandCommitAll(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidDiff, delegate { return new VaultCommandDiff(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidShowBlame, delegate { return new VaultCommandShowBlame(); });
+				AddCommand(mcs, PkgCmdIDList.cmdidRefresh, delegate { return new VaultCommandRefresh(); });
+				mcs.AddCommand(new MenuCommand(delegate { ShowPendingChanges(); }, new CommandID(GuidList.guidCmdSet, PkgCmdIDList.cmdidPendingChanges)));
+			}
+		}
+
+		private delegate VaultCommand CreateCommand();
+
+		private static void AddCommand(OleMenuCommandService mcs, int nID, CreateCommand create)
+		{
+			OleMenuCommand cmd = new OleMenuCommand(delegate { create().Perform(); }, new CommandID(GuidList.guidCmdSet, nID));
+			cmd.BeforeQueryStatus += delegate(object sender, EventArgs e)
+			{
+				OLECMDF state = create().Availability;
+				cmd.Supported = (state & OLECMDF.OLECMDF_SUPPORTED) != 0;
+				cmd.Enabled = (state & OLECMDF.OLECMDF_ENABLED) != 0;
+				cmd.Visible = (state & OLECMDF.OLECMDF_INVISIBLE) == 0;
+			};
+			mcs.AddCommand(cmd);
+		}
+
+		/// <summary>
+		/// Shows the pending changes tool window, creating it the first time.
+		/// </summary>
+		internal void ShowPendingChanges()
+		{
+			ToolWindowPane pane = FindToolWindow(typeof(PendingChangesPane), 0, true);
+			if (pane != null && pane.Frame != null)
+				ErrorHandler.ThrowOnFailure(((IVsWindowFrame)pane.Frame).Show());
 		}
 
 		protected override void Dispose(bool disposing)

@@ -14,7 +14,24 @@ namespace VaultClientNetLib
 		/// <summary>The page of the work item service below DragnetURLBase.</summary>
 		public const string DRAGNET_SERVICE_PAGE = "DragnetWebService.asmx";
 
+		/// <summary>The cookie the server keeps the ID of the connection's session in.</summary>
+		public const string SESSION_COOKIE_NAME = "ASP.NET_SessionId";
+
 		private DragnetWebService _dragnetSvc = null;
+
+		/// <summary>
+		/// The server's ID of the session this connection logged in on (the server records it
+		/// with the login); null when the server sent none.
+		/// </summary>
+		public string SessionID
+		{
+			get
+			{
+				VaultClientNetLib.ClientService.VaultService svc = Svc;
+				Cookie c = svc.CookieContainer.GetCookies( new Uri( svc.Url ) )[SESSION_COOKIE_NAME];
+				return ( c != null ) ? c.Value : null;
+			}
+		}
 
 		/// <summary>
 		/// The base URL of the server's work item service ("http://host/VaultPro"): the
@@ -34,15 +51,16 @@ namespace VaultClientNetLib
 		}
 
 		/// <summary>
-		/// The proxy of the work item service, sending this connection's login ticket (made on
-		/// first use after each login).
+		/// The proxy of the work item service, sending this connection's server session ID as
+		/// its login ticket (made on first use after each login).
 		/// </summary>
 		public DragnetWebService DragnetServiceInstance
 		{
 			get
 			{
 				VaultClientNetLib.ClientService.VaultService svc = Svc;
-				if ( _dragnetSvc == null || _dragnetSvc.VaultAuthValue.VaultSessionID != svc.VaultAuthValue.Token )
+				string strSessionID = SessionID;
+				if ( _dragnetSvc == null || _dragnetSvc.VaultAuthValue.VaultSessionID != strSessionID )
 				{
 					DragnetWebService d = new DragnetWebService();
 					d.Url = DragnetURLBase + "/" + DRAGNET_SERVICE_PAGE;
@@ -50,7 +68,7 @@ namespace VaultClientNetLib
 					d.Proxy = _proxy;
 					d.Timeout = svc.Timeout;
 					d.VaultAuthValue = new VaultLib.VaultAuth();
-					d.VaultAuthValue.VaultSessionID = svc.VaultAuthValue.Token;
+					d.VaultAuthValue.VaultSessionID = strSessionID;
 					_dragnetSvc = d;
 				}
 				return _dragnetSvc;

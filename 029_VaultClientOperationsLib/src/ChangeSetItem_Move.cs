@@ -14,6 +14,8 @@ namespace VaultClientOperationsLib
 		protected long _objectID;
 		protected string _oldRepositoryPath;
 		protected string _newOwnerPath;
+		[NonSerialized]
+		private VaultClientTreeObject _affectedTreeObject = null;
 
 		public ChangeSetItem_Move( VaultDateTime time, string comment, string properties, long objectID, string oldRepositoryPath, string newOwnerPath ) : base( time, comment, properties )
 		{
@@ -42,6 +44,16 @@ namespace VaultClientOperationsLib
 		public string OldRepositoryPath
 		{
 			get { return _oldRepositoryPath; }
+		}
+
+		/// <summary>
+		/// The file or folder that moves, as the client's tree holds it (set when the client
+		/// hands out the pending change set); null when the tree does not hold it.
+		/// </summary>
+		public VaultClientTreeObject AffectedTreeObject
+		{
+			get { return _affectedTreeObject; }
+			internal set { _affectedTreeObject = value; }
 		}
 
 		public override string SourceReposPath

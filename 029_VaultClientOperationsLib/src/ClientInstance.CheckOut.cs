@@ -100,9 +100,11 @@ namespace VaultClientOperationsLib
 		/// Undoes this user's check outs of files on this machine, then treats each working
 		/// copy as localCopy says: Leave or Edit keep it (Leave makes it read-only again unless
 		/// files are fetched writable), Replace puts the baseline back (ReplaceAndTouch with the
-		/// current time), Delete removes it, Latest gets the current version over it.
+		/// current time), Delete removes it, Latest gets the current version over it. A check
+		/// out the server refuses to undo is told in the messages. Returns true when the server
+		/// undid every check out.
 		/// </summary>
-		public VaultResponseItem[] UndoCheckOut( VaultClientFile[] files, LocalCopyType localCopy )
+		public bool UndoCheckOut( VaultClientFile[] files, LocalCopyType localCopy )
 		{
 			VaultRequestUndoCheckOut[] requests = new VaultRequestUndoCheckOut[files.Length];
 			for ( int i = 0; i < files.Length; i++ )
@@ -120,6 +122,7 @@ namespace VaultClientOperationsLib
 				ret[i] = ( requests[i] != null && requests[i].Response != null ) ? requests[i].Response : new VaultResponseItem( -1 );
 				if ( ret[i].Status != 0 )
 				{
+					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Error, "The check out of " + files[i].FullPath + " could not be undone: " + VaultConnection.GetSoapExceptionMessage( ret[i].Status ) ) );
 					continue;
 				}
 				SetMyCheckOut( files[i], 0, null, false );
@@ -177,7 +180,7 @@ namespace VaultClientOperationsLib
 			{
 				Get( latest.ToArray(), true, _wfOptions.MakeWritable, (SetFileTimeType)_wfOptions.FileTime, MergeType.OverWrite, null );
 			}
-			return ret;
+			return Array.TrueForAll( ret, delegate( VaultResponseItem r ) { return r.Status == 0; } );
 		}
 	}
 }

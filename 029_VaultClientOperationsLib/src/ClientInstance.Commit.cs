@@ -43,6 +43,29 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		public bool Commit( ChangeSetItemColl items, string strComment )
 		{
+			return CommitItems( items, strComment, false, false );
+		}
+
+		/// <summary>
+		/// Commits items with the pending change set's comment (see Commit(items, comment)).
+		/// With bKeepCheckedOut the checked in files are checked out again (with the lock they
+		/// had) and unmodified check outs are kept; with bCheckInUnmodified unmodified checked
+		/// out files are sent as new versions instead of being released. nRevision gets the
+		/// revision the commit made (it is left as it is when nothing was sent).
+		/// </summary>
+		public bool Commit( ChangeSetItemColl items, bool bKeepCheckedOut, bool bCheckInUnmodified, ref long nRevision )
+		{
+			_nLastCommitRevision = 0;
+			bool bRet = CommitItems( items, null, bKeepCheckedOut, bCheckInUnmodified );
+			if ( bRet && _nLastCommitRevision != 0 )
+			{
+				nRevision = _nLastCommitRevision;
+			}
+			return bRet;
+		}
+
+		private bool CommitItems( ChangeSetItemColl items, string strComment, bool bKeepCheckedOut, bool bCheckInUnmodified )
+		{
 			if ( strComment == null )
 			{
 				strComment = _treeCache.ChangeSetComment;
@@ -50,19 +73,26 @@ namespace VaultClientOperationsLib
 			List<TxRequest> txRequests = new List<TxRequest>();
 			List<VaultClientFile> unmodified = new List<VaultClientFile>();
 			List<ChangeSetItem> done = new List<ChangeSetItem>();
+			Dictionary<long, int> lockTypes = new Dictionary<long, int>();
 			string strTempFolder = Path.Combine( Path.GetTempPath(), "vaultcommit-" + Guid.NewGuid().ToString( "N" ) );
 			Directory.CreateDirectory( strTempFolder );
 			try
 			{
 				foreach ( ChangeSetItem item in items )
 				{
-					if ( item is ChangeSetItem_Unmodified )
+					if ( item is ChangeSetItem_Unmodified && bCheckInUnmodified == false )
 					{
 						VaultClientFile f = ( Repository.Root != null ) ? Repository.Root.FindFileRecursive( ( (ChangeSetItem_Unmodified)item ).FileID ) : null;
-						if ( f != null )
+						if ( f != null && bKeepCheckedOut == false )
 						{
 							unmodified.Add( f );
 						}
+						done.Add( item );
+					}
+					else if ( item is ChangeSetItem_Unmodified )
+					{
+						ChangeSetItem_Unmodified unmod = (ChangeSetItem_Unmodified)item;
+						AddRequests( new ChangeSetItem_Modified( unmod.Time, unmod.Comment, unmod.Properties, unmod.FileID, unmod.FileObjVerID, unmod.DiskFile, unmod.RepositoryPath ), strComment, strTempFolder, txRequests );
 						done.Add( item );
 					}
 					else if ( item is ChangeSetItem_CheckedOutMissing )
@@ -76,6 +106,14 @@ namespace VaultClientOperationsLib
 					}
 				}
 
+				foreach ( TxRequest r in txRequests )
+				{
+					VaultClientCheckOutUser co = ( r.Request is VaultRequestCheckIn ) ? FindCheckOut( Repository.Root.FindFileRecursive( ( (VaultRequestCheckIn)r.Request ).ID ), true, true, false ) : null;
+					if ( co != null )
+					{
+						lockTypes[( (VaultRequestCheckIn)r.Request ).ID] = co.LockType;
+					}
+				}
 				if ( txRequests.Count > 0 && RunTransaction( txRequests, strComment ) == false )
 				{
 					return false;
@@ -105,6 +143,10 @@ namespace VaultClientOperationsLib
 					}
 				}
 			}
+			if ( bKeepCheckedOut )
+			{
+				CheckOutAgain( lockTypes );
+			}
 			if ( unmodified.Count > 0 )
 			{
 				UndoCheckOut( unmodified.ToArray(), LocalCopyType.Leave );
@@ -122,6 +164,39 @@ namespace VaultClientOperationsLib
 			_treeCache.Save();
 			NotifyChangeSetItemsChanged();
 			return true;
+		}
+
+		/// <summary>
+		/// Checks out again the checked in files of lockTypes (file ID, lock it had); a check
+		/// out the server refuses is reported as a message.
+		/// </summary>
+		private void CheckOutAgain( Dictionary<long, int> lockTypes )
+		{
+			foreach ( KeyValuePair<long, int> kv in lockTypes )
+			{
+				VaultClientFile f = Repository.Root.FindFileRecursive( kv.Key );
+				if ( f == null )
+				{
+					continue;
+				}
+				string strError = null;
+				try
+				{
+					VaultResponseItem[] responses = CheckOut( f, (byte)kv.Value, null );
+					if ( responses[0].Status != 0 && responses[0].Status != STATUS_READY_FOR_DOWNLOAD )
+					{
+						strError = VaultConnection.GetSoapExceptionMessage( responses[0].Status );
+					}
+				}
+				catch ( CheckOutFailedException e )
+				{
+					strError = e.Message;
+				}
+				if ( strError != null )
+				{
+					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Warning, f.FullPath + " was checked in but could not be checked out again: " + strError ) );
+				}
+			}
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 using VaultClientNetLib;
@@ -108,13 +109,14 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// Brings the active repository's tree up to the server's latest revision, and the
-		/// cloaked paths with it, then saves the cache.
+		/// cloaked paths with it, then saves the cache. Returns false (nothing refreshed) without
+		/// an active repository or a connection.
 		/// </summary>
-		public void Refresh()
+		public bool Refresh()
 		{
 			if ( HasActiveRepository == false || _connection == null || _connection.Connected == false )
 			{
-				return;
+				return false;
 			}
 			long nNewRevision;
 			VaultDateTime dtLastCheck;
@@ -141,6 +143,7 @@ namespace VaultClientOperationsLib
 				}
 			}
 			_treeCache.Save();
+			return true;
 		}
 
 		/// <summary>
@@ -199,11 +202,14 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// Applies a delta the caller fetched to the active repository's tree, which reaches
-		/// nNewRevision (when above 0).
+		/// nNewRevision (when above 0). Working copies of files the delta renames, moves or
+		/// deletes are kept as pending local changes (see PerformPendingServerNamespaceChanges).
 		/// </summary>
 		public void Refresh( VaultRepositoryDelta delta, long nNewRevision )
 		{
+			Dictionary<string, PendingLocalChange> before = WorkingCopyPaths();
 			Repository.Update( delta, false );
+			RecordPendingLocalChanges( before );
 			if ( nNewRevision > 0 )
 			{
 				Repository.RevID = nNewRevision;

@@ -62,6 +62,16 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		public long Shelve( string strName, string strComment, ChangeSetItemColl items, bool bReplace )
 		{
+			return Shelve( strName, strComment, items, bReplace, null );
+		}
+
+		/// <summary>
+		/// Shelve as above; caretLines are the lines (1 and up; others unknown) the IDE's carets
+		/// are on, by the disk path of the open document (null: none). An added or edited file
+		/// open there keeps its line as the item's IDEClientRowNum, which unshelving hands back.
+		/// </summary>
+		public long Shelve( string strName, string strComment, ChangeSetItemColl items, bool bReplace, IDictionary<string, int> caretLines )
+		{
 			ShelvesetDetails ss = new ShelvesetDetails();
 			ss.Name = strName;
 			ss.Comment = ( strComment != null ) ? strComment : string.Empty;
@@ -98,6 +108,7 @@ namespace VaultClientOperationsLib
 					si.FileToken = Guid.NewGuid().ToString( "N" );
 					si.FileLength = new FileInfo( arDiskFiles[i] ).Length;
 					si.FileCRC = new FileCRC32().GetCRC( arDiskFiles[i] );
+					si.IDEClientRowNum = CaretLine( caretLines, arDiskFiles[i] );
 				}
 				else
 				{
@@ -130,6 +141,24 @@ namespace VaultClientOperationsLib
 			long nShelvesetID;
 			CheckStatus( _connection.EndSaveShelveSet( strShelveID, out nShelvesetID ), "EndSaveShelveSet" );
 			return nShelvesetID;
+		}
+
+		/// <summary>The caret line caretLines has for the disk file strDiskFile; 0 when none is known.</summary>
+		private static int CaretLine( IDictionary<string, int> caretLines, string strDiskFile )
+		{
+			if ( caretLines != null )
+			{
+				string strFull = Path.GetFullPath( strDiskFile );
+				foreach ( KeyValuePair<string, int> kv in caretLines )
+				{
+					if ( kv.Value > 0 && string.IsNullOrEmpty( kv.Key ) == false
+						&& string.Compare( Path.GetFullPath( kv.Key ), strFull, StringComparison.OrdinalIgnoreCase ) == 0 )
+					{
+						return kv.Value;
+					}
+				}
+			}
+			return 0;
 		}
 
 		/// <summary>

@@ -399,6 +399,7 @@ namespace VaultClientOperationsLib
 					ncAdd.HasNamespaceConflict = true;
 				}
 			}
+			FindAffectedTreeObject( toAdd );
 			pending.Add( toAdd );
 			return true;
 		}
@@ -426,7 +427,26 @@ namespace VaultClientOperationsLib
 			}
 			ChangeSetItemColl ret = new ChangeSetItemColl();
 			ret.AddRange( pending );
+			foreach ( ChangeSetItem item in ret )
+			{
+				FindAffectedTreeObject( item );
+			}
 			return ret;
+		}
+
+		/// <summary>
+		/// Gives a pending move the object of the tree it moves (found at its old path, else by
+		/// its ID).
+		/// </summary>
+		private void FindAffectedTreeObject( ChangeSetItem item )
+		{
+			ChangeSetItem_Move move = item as ChangeSetItem_Move;
+			if ( move != null && Repository != null && Repository.Root != null )
+			{
+				VaultClientTreeObject o = Repository.Root.FindTreeObjectRecursive( move.OldRepositoryPath );
+				move.AffectedTreeObject = ( o != null && o.ID == move.ObjectID ) ? o
+					: (VaultClientTreeObject)Repository.Root.FindFolderRecursive( move.ObjectID ) ?? Repository.Root.FindFileRecursive( move.ObjectID );
+			}
 		}
 
 		private static void UpdateKnownChanges_File( ChangeSetItemColl pending, WorkingFolder wf, VaultClientFile file )

@@ -133,6 +133,15 @@ namespace VaultClientOperationsLib
 			return _strLocalFolderPath;
 		}
 
+		/// <summary>
+		/// The local folder of a working folder (null for none), where a caller wants the
+		/// folder's path.
+		/// </summary>
+		public static implicit operator string( WorkingFolder wf )
+		{
+			return ( (object)wf != null ) ? wf._strLocalFolderPath : null;
+		}
+
 		/// <summary>Where the file is (or would be) in the local folder.</summary>
 		public string GetWorkingFilename( VaultClientFile file )
 		{
@@ -213,6 +222,35 @@ namespace VaultClientOperationsLib
 			{
 				Save();
 			}
+		}
+
+		/// <summary>
+		/// Hands the baseline of the file nFileID (its record and kept copies) to wfTarget,
+		/// after the file's working copy was moved into wfTarget's local folder. Returns false
+		/// when this folder has no baseline of it.
+		/// </summary>
+		public bool MoveBaselineTo( WorkingFolder wfTarget, long nFileID )
+		{
+			Baseline b;
+			if ( wfTarget == null || _baselines.TryGetValue( nFileID, out b ) == false )
+			{
+				return false;
+			}
+			if ( string.Compare( wfTarget._strStatePath, _strStatePath, StringComparison.OrdinalIgnoreCase ) == 0 )
+			{
+				return true;
+			}
+			Directory.CreateDirectory( wfTarget._strStatePath );
+			foreach ( string strCopy in Directory.GetFiles( _strStatePath, nFileID.ToString() + "_*" ) )
+			{
+				File.Copy( strCopy, Path.Combine( wfTarget._strStatePath, Path.GetFileName( strCopy ) ), true );
+			}
+			wfTarget._baselines[nFileID] = b;
+			wfTarget.Save();
+			RemoveBaselineCopies( nFileID );
+			_baselines.Remove( nFileID );
+			Save();
+			return true;
 		}
 
 		private void RemoveBaselineCopies( long nFileID )

@@ -17,7 +17,8 @@ namespace VaultServiceSQL.Tests
 	/// </summary>
 	public class DatabaseTests
 	{
-		private const string ConnString = "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x";
+		// the stand-in's port as start.sh takes it (SQLSERVER_PORT, default 1433)
+		private static readonly string ConnString = "Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=sgvault;User ID=sa;Password=x";
 		private const int AdminID = 1;
 		private static readonly string LogFile = Path.Combine(Path.GetTempPath(), "vsql-dbtests-" + Guid.NewGuid().ToString("N"), "server.log");
 
@@ -180,6 +181,53 @@ namespace VaultServiceSQL.Tests
 
 				VaultSqlSCC.CheckOutItems(conn, 2, nRepID, "hostB", strXml, null, null, out nCOListID, out hd);
 				Assert.Equal(0, (int)hd[1]);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void LabelQuery_PagedFromZeroAsTheCallersPage_ReturnsEveryLabel()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("lq"));
+				Assert.True(conn.BeginTransaction());
+				long nTxID = 0;
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				long nObjID = 0, nObjVerID = 0, nVersion = 0;
+				int nMergeable = 0, nEOL = 0;
+				byte[] fileptr = null;
+				Assert.Equal(0, VaultSqlSCC.AddFileInfo(conn, nRepID, "l.txt", 0, 0, 0u, VaultDateTime.Now,
+					nTxID, 1, "$/l.txt", null, ref nObjID, ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+				for (int i = 0; i < 3; i++)
+				{
+					VaultLabelItem vli = new VaultLabelItem();
+					vli.Label = "L" + i;
+					vli.ItemPath = "$/l.txt";
+					vli.ObjVerID = nObjVerID;
+					long nLabelID, nLabelObjID;
+					string strRoot;
+					Assert.Equal(0, VaultSqlSCC.AddLabel(conn, nRepID, AdminID, vli, out nLabelID, out nLabelObjID, out strRoot));
+				}
+
+				// rows are numbered from 0 (017's export and the service page them 0 .. count - 1)
+				long nRows, nRowsRecursive;
+				string strToken;
+				Assert.Equal(0, VaultSqlSCC.BeginLabelQuery(conn, "lqsession", nRepID, AdminID, 0, "$/l.txt", nObjID, 2, false, false, 2, 0, 0,
+					out nRows, out nRowsRecursive, out strToken));
+				Assert.Equal(3, nRows);
+				VaultLabelItemCollX items;
+				Assert.Equal(0, VaultSqlSCC.GetLabelQueryResults(conn, "lqsession", strToken, 1, 0, nRows - 1, out items));
+				Assert.Equal(3, items.Count);
+				Assert.Equal(0, VaultSqlSCC.GetLabelQueryResults(conn, "lqsession", strToken, 1, 0, 0, out items));
+				Assert.Single(items);
 			}
 			finally
 			{

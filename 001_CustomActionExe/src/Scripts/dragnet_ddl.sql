@@ -603,7 +603,8 @@ BEGIN
 END
 $$
 GO
--- the login of a session; 51006 for an unknown session
+-- the login of a session, or of a live Vault login whose server session ID (sgvault.tblsessions) is the ticket;
+-- 51006 for an unknown session
 DROP PROCEDURE IF EXISTS sgdragnet.spcheckauth
 GO
 CREATE PROCEDURE sgdragnet.spcheckauth(
@@ -618,6 +619,9 @@ DECLARE
 	nuid integer;
 BEGIN
 	SELECT s.userid INTO nuid FROM sgdragnet.tblsessions s WHERE s.authtoken = spcheckauth.authtoken;
+	IF nuid IS NULL THEN
+		SELECT v.userid INTO nuid FROM sgvault.tblsessions v WHERE v.sessionid = spcheckauth.authtoken;
+	END IF;
 	IF nuid IS NULL THEN
 		login := NULL;
 		returnvalue := 51006;

@@ -3231,6 +3231,32 @@ BEGIN
 END
 $$
 GO
+-- The history item type (VaultHistoryItem.HistItemType, as VaultWeb's history page and the client read it) of a
+-- transaction item of type p_txtype (the codes the procedures store) on object p_objid whose other version belongs to
+-- p_otherobjid: 70 created, 60 checked in (230 rolled back: the other version is the same file's), 80 deleted,
+-- 130 moved, 180 renamed, 190 shared, 150 pinned, 220 unpinned, 140 obliterated, 210 undeleted, 160 property changed,
+-- 20 branched (copied, or a branch stored with the client's request type 11: the other version is another object's;
+-- the service shows it as 30, branched from), 50 branched from a share, 90 labeled; 0 (unknown) else.
+CREATE OR REPLACE FUNCTION sgvault.fnhistitemtype(p_txtype integer, p_objid bigint, p_otherobjid bigint) RETURNS smallint LANGUAGE sql IMMUTABLE AS $$
+	SELECT (CASE
+		WHEN p_txtype = 1 THEN 70
+		WHEN p_txtype = 2 THEN CASE WHEN p_otherobjid = p_objid THEN 230 ELSE 60 END
+		WHEN p_txtype = 3 THEN 80
+		WHEN p_txtype = 4 THEN 130
+		WHEN p_txtype = 5 THEN 180
+		WHEN p_txtype = 6 THEN 190
+		WHEN p_txtype = 7 THEN 150
+		WHEN p_txtype IN (8, 22, 23) THEN 220
+		WHEN p_txtype = 9 THEN 140
+		WHEN p_txtype = 10 THEN 210
+		WHEN p_txtype = 11 THEN CASE WHEN p_otherobjid <> p_objid THEN 20 ELSE 160 END
+		WHEN p_txtype = 12 THEN 20
+		WHEN p_txtype IN (13, 14) THEN 50
+		WHEN p_txtype IN (15, 17, 18, 19) THEN 90
+		WHEN p_txtype = 21 THEN 230
+		ELSE 0 END)::smallint
+$$
+GO
 DROP PROCEDURE IF EXISTS sgvault.spqueryhistory
 GO
 CREATE PROCEDURE sgvault.spqueryhistory(
@@ -3263,33 +3289,77 @@ DECLARE
 	rs1 refcursor := 'rs1';
 	v_root bigint;
 	v_rev bigint;
+	v_from timestamp;
+	v_to timestamp;
 BEGIN
-	-- The history of an item, and of everything below a folder when recursive: one row per change of an item.
+	-- The history of an item, and of everything below a folder when recursive: one row per change of an item (its
+	-- transaction items) and per change inside a folder (its folder history items).
 	-- Columns: object id, version, version id, flags, name, name at the time, login, user name, transaction,
-	-- transaction date, change type, misc 1, misc 2, comment, date. Filters: users, change types and name substrings
-	-- (comma-separated lists), dates, comments; at most rowlimit rows, newest first.
+	-- transaction date, history item type (fnhistitemtype), misc 1, misc 2, comment, date. Filters: user ids, transaction
+	-- item types and name substrings (lists split on splitchar), dates, comments; at most rowlimit rows, newest first.
+	-- Dates as 008 sends them (the history filter's options, label filters and "in the past N days"): both = between
+	-- begindate and enddate; begindate alone = up to it (Before, before a label); enddate alone = from it on (After,
+	-- since a label, the past N days: end date today - N). SQL Server's least date (1753-01-01, a favorite's "no date")
+	-- counts as none. The rows are gathered in a temporary table so that the history item type is a column of the tinyint domain.
 	SELECT coalesce(nullif(txid, 0), r.currenttxid) INTO v_rev FROM sgvault.tblrepositories r WHERE r.repid = spqueryhistory.repid;
 	v_root := sgvault.fnobjverat(objid, v_rev);
-	OPEN rs1 FOR SELECT v.objid::bigint, v.objversion::bigint, v.objverid::bigint, o.objtype::smallint, cur.name::text, v.name::text,
-				coalesce(u.login, '')::text, coalesce(u.name, '')::text, t.txid::bigint, t.txdate::timestamp,
-				d.txtype, d.miscinfo1::text, d.miscinfo2::text, coalesce(d.comment, t.comment)::text, t.txbegin::timestamp
-			FROM sgvault.fntree(v_root) tr
+	IF begindate < '1753-01-02' THEN begindate := NULL; END IF;
+	IF enddate < '1753-01-02' THEN enddate := NULL; END IF;
+	IF begindate IS NOT NULL AND enddate IS NOT NULL THEN
+		v_from := begindate;
+		v_to := enddate;
+	ELSE
+		v_from := enddate;
+		v_to := begindate;
+	END IF;
+	CREATE TEMP TABLE IF NOT EXISTS tmphistoryrows (objid bigint, objversion bigint, objverid bigint, objtype smallint, name text,
+		histname text, login text, username text, txid bigint, txdate timestamp, histitemtype public.tinyint, miscinfo1 text,
+		miscinfo2 text, comment text, txbegin timestamp) ON COMMIT DROP;
+	DELETE FROM tmphistoryrows;
+	INSERT INTO tmphistoryrows
+		WITH items AS MATERIALIZED (
+			SELECT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
 			JOIN sgvault.tblfsobjectversions cur ON cur.objverid = tr.objverid
 			JOIN sgvault.tblfsobjects o ON o.objid = cur.objid
-			JOIN sgvault.tblfsobjectversions v ON v.objid = cur.objid
+			WHERE tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1),
+		h AS (
+			SELECT v.objid, v.objversion, v.objverid, i.objtype, i.name, v.name AS histname, d.txid, d.txtype,
+				sgvault.fnhistitemtype(d.txtype, v.objid, ov.objid) AS histtype, d.itempath, d.miscinfo1, d.miscinfo2, d.comment,
+				ov.objid AS otherobjid
+			FROM items i JOIN sgvault.tblfsobjectversions v ON v.objid = i.objid
 			JOIN sgvault.tbltransactiondetails d ON d.itemobjverid = v.objverid
-			JOIN sgvault.tbltransactions t ON t.txid = d.txid AND t.committed
+			LEFT JOIN sgvault.tblfsobjectversions ov ON ov.objverid = nullif(d.otherobjverid, 0)
+			UNION ALL
+			SELECT hi.objid, hi.objversion, coalesce(v.objverid, 0), i.objtype, i.name, coalesce(v.name, i.name), hi.txid, d.txtype,
+				hi.histitemtype::smallint, NULL, hi.miscinfo1, hi.miscinfo2, d.comment, NULL
+			FROM items i JOIN sgvault.tblhistoryitems hi ON hi.objid = i.objid
+			LEFT JOIN sgvault.tblfsobjectversions v ON v.objid = hi.objid AND v.objversion = hi.objversion
+			LEFT JOIN sgvault.tbltransactiondetails d ON d.txid = hi.txid AND d.txitem = hi.txitem)
+		SELECT h.objid::bigint, h.objversion::bigint, h.objverid::bigint, h.objtype::smallint, h.name::text, h.histname::text,
+				coalesce(u.login, '')::text, coalesce(u.name, '')::text, t.txid::bigint, t.txdate::timestamp, h.histtype,
+				(CASE WHEN h.itempath IS NULL THEN h.miscinfo1
+					WHEN h.histtype = 20 THEN coalesce(sgvault.fnobjpath(h.otherobjid), h.miscinfo1)
+					WHEN h.histtype = 180 THEN h.miscinfo2
+					WHEN h.histtype IN (80, 190, 210) THEN coalesce(h.miscinfo1, h.itempath)
+					ELSE h.miscinfo1 END)::text,
+				(CASE WHEN h.itempath IS NULL THEN h.miscinfo2
+					WHEN h.histtype = 20 THEN h.itempath
+					WHEN h.histtype = 180 THEN h.miscinfo1
+					ELSE h.miscinfo2 END)::text,
+				coalesce(h.comment, t.comment)::text, t.txbegin::timestamp
+			FROM h
+			JOIN sgvault.tbltransactions t ON t.txid = h.txid AND t.committed
 			LEFT JOIN sgmaster.users u ON u.userid = t.userid
-			WHERE (tr.treelevel = 0 OR (coalesce(recursive, false) OR tr.treelevel = 1))
-				AND (userfilterlist IS NULL OR t.userid::text = ANY (string_to_array(replace(userfilterlist, ' ', ''), coalesce(splitchar, ','))))
-				AND (itemtypelist IS NULL OR d.txtype::text = ANY (string_to_array(replace(itemtypelist, ' ', ''), coalesce(splitchar, ','))))
-				AND (begindate IS NULL OR t.txdate >= begindate) AND (enddate IS NULL OR t.txdate <= enddate)
-				AND (NOT coalesce(musthavecomment, false) OR coalesce(d.comment, t.comment, '') <> '')
-				AND (txcomment IS NULL OR coalesce(d.comment, t.comment, '') ILIKE '%' || txcomment || '%')
+			WHERE (userfilterlist IS NULL OR t.userid::text = ANY (string_to_array(replace(userfilterlist, ' ', ''), coalesce(splitchar, ','))))
+				AND (itemtypelist IS NULL OR h.txtype::text = ANY (string_to_array(replace(itemtypelist, ' ', ''), coalesce(splitchar, ','))))
+				AND (v_from IS NULL OR t.txdate >= v_from) AND (v_to IS NULL OR t.txdate <= v_to)
+				AND (NOT coalesce(musthavecomment, false) OR coalesce(h.comment, t.comment, '') <> '')
+				AND (txcomment IS NULL OR coalesce(h.comment, t.comment, '') ILIKE '%' || txcomment || '%')
 				AND (namefilterlist IS NULL OR EXISTS (SELECT 1 FROM regexp_split_to_table(namefilterlist, coalesce(splitchar, ',')) nf
-					WHERE nf <> '' AND lower(v.name) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')))
-		ORDER BY t.txdate DESC, v.objid
+					WHERE nf <> '' AND lower(h.histname) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')))
+		ORDER BY t.txdate DESC, h.objid
 		LIMIT CASE WHEN coalesce(rowlimit, 0) > 0 THEN rowlimit END;
+	OPEN rs1 FOR SELECT r.* FROM tmphistoryrows r ORDER BY r.txdate DESC, r.objid;
 END
 $$
 GO
@@ -4507,13 +4577,13 @@ DECLARE
 	v_path text;
 BEGIN
 	-- Collects the labels of an object (result set 1) and, when recursive, the labels of the objects below it (result set 2)
-	-- for the session; the rows are read with spgetlabelqueryresults and dropped by spendlabelquery.
+	-- for the session, rows numbered from 0 as the callers page them; the rows are read with spgetlabelqueryresults and dropped by spendlabelquery.
 	labelqueryid := gen_random_uuid();
 	v_path := coalesce(fullpath, sgvault.fnobjpath(objid), '');
 	INSERT INTO sgvault.tbllabelqueryresults (queryid, sessionid, resultset, rownum, labelid, objid, objverid, labeldate, userid, label, labelpath,
 			currentpath, comment, lastchange, objtype, objversion, txid)
 		SELECT labelqueryid, coalesce(sessionid, ''), CASE WHEN l.objid = spbeginlabelquery.objid THEN 1 ELSE 2 END,
-			row_number() OVER (PARTITION BY (l.objid = spbeginlabelquery.objid) ORDER BY l.labeldate DESC),
+			row_number() OVER (PARTITION BY (l.objid = spbeginlabelquery.objid) ORDER BY l.labeldate DESC) - 1,
 			l.labelid, l.objid, l.objverid, l.labeldate, l.userid, l.label, l.fullpath, coalesce(sgvault.fnobjpath(l.objid), l.fullpath), l.comment,
 			l.lastchange, o.objtype, v.objversion, v.origintxid
 		FROM sgvault.tbllabels l JOIN sgvault.tblfsobjects o ON o.objid = l.objid JOIN sgvault.tblfsobjectversions v ON v.objverid = l.objverid
@@ -4540,7 +4610,7 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- Rows beginrange .. endrange of a result set of a label query: label type (1 the object's, 2 below it), label id,
+	-- Rows beginrange .. endrange (from 0, both included) of a result set of a label query: label type (1 the object's, 2 below it), label id,
 	-- labelled object, transaction, object id, flags, version, version id, date, user, name, login, label, creation path,
 	-- label path, current path, number of changes, last change, comment.
 	OPEN rs1 FOR SELECT q.resultset::smallint, q.labelid::bigint, q.objid::bigint, q.txid::bigint, q.objid::bigint, q.objtype::smallint,
@@ -4548,7 +4618,7 @@ BEGIN
 			q.label::text, q.labelpath::text, q.labelpath::text, q.currentpath::text, 0::integer, q.lastchange::timestamp, q.comment::text
 		FROM sgvault.tbllabelqueryresults q LEFT JOIN sgmaster.users u ON u.userid = q.userid
 		WHERE q.queryid = labelqueryid AND q.sessionid = coalesce(sessionid, '') AND q.resultset = coalesce(queryresultset, 1)
-			AND q.rownum BETWEEN coalesce(beginrange, 1) AND coalesce(nullif(endrange, 0), 9223372036854775807)
+			AND q.rownum BETWEEN coalesce(beginrange, 0) AND coalesce(endrange, 9223372036854775807)
 		ORDER BY q.rownum;
 END
 $$
@@ -5909,23 +5979,31 @@ DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
 	-- The versions a label holds of files (items: i = entry, c = depth of the parent folder, h1/h2 = the service's MD5 of
-	-- the parent's object-id path (preferred when the file is in the label more than once), id = object). Rows: entry,
-	-- tree level, object, pinned-from version, version id, version, length, CRC, modified date, transaction date, EOL,
-	-- delta length. Files not in the label give no row; return 1 when there is no such label.
+	-- the parent's object-id path (preferred when the file is in the label more than once), id = object), one row per entry
+	-- in entry order as the service (023 ProcessCheckLabelResults) reads it: entry, status of the entry (0 found; 1212, the
+	-- data layer's VAULTERR_FILE_NOT_EXIST, when the label holds no version of the file, the other columns then 0), object,
+	-- pinned-from version, version id, version, length, CRC, modified date, transaction date, EOL, delta length.
+	-- Return 1 when there is no such label.
 	IF NOT EXISTS (SELECT 1 FROM sgvault.tbllabels l WHERE l.labelid = spchecklabelfiles.labelid AND l.repid = spchecklabelfiles.repid) THEN
 		returnvalue := 1;
 	END IF;
-	OPEN rs1 FOR SELECT DISTINCT ON (x.i) x.i::integer, t.treelevel::integer, v.objid::bigint, t.pinfromobjverid::bigint, v.objverid::bigint,
-			v.objversion::bigint, v.filelength::bigint, v.filecrc::integer, v.moddate::timestamp, v.txdate::timestamp, v.eol::smallint,
-			v.deltalength::bigint
+	OPEN rs1 FOR WITH lf AS MATERIALIZED (
+			SELECT t.treelevel, t.pinfromobjverid, t.parentidpath, v.objid, v.objverid, v.objversion, v.filelength, v.filecrc, v.moddate,
+				v.txdate, v.eol, v.deltalength
+			FROM sgvault.tbllabels l
+			JOIN sgvault.fnlabeltree(l.labelid) t ON true
+			JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+			JOIN sgvault.tblfsobjects o ON o.objid = v.objid AND o.objtype = 2
+			WHERE l.labelid = spchecklabelfiles.labelid AND l.repid = spchecklabelfiles.repid)
+		SELECT x.i::integer, CASE WHEN f.objverid IS NULL THEN 1212 ELSE 0 END::integer, coalesce(f.objid, x.id, 0)::bigint,
+			coalesce(f.pinfromobjverid, 0)::bigint, coalesce(f.objverid, 0)::bigint, coalesce(f.objversion, 0)::bigint,
+			coalesce(f.filelength, 0)::bigint, coalesce(f.filecrc, 0)::integer, coalesce(f.moddate, '1900-01-01')::timestamp,
+			coalesce(f.txdate, '1900-01-01')::timestamp, coalesce(f.eol, 0)::smallint, coalesce(f.deltalength, 0)::bigint
 		FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(xml, ''), '<root/>'))
 			COLUMNS i integer PATH '(@i|@idx)[1]', h1 bigint PATH 'attribute::h1', h2 bigint PATH 'attribute::h2', id bigint PATH '(@id|@o)[1]') x
-		JOIN sgvault.tbllabels l ON l.labelid = spchecklabelfiles.labelid AND l.repid = spchecklabelfiles.repid
-		JOIN sgvault.fnlabeltree(l.labelid) t ON true
-		JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid AND v.objid = x.id
-		JOIN sgvault.tblfsobjects o ON o.objid = v.objid AND o.objtype = 2
-		CROSS JOIN LATERAL sgvault.fnmd5u16(t.parentidpath) h
-		ORDER BY x.i, (h.hi = coalesce(x.h1, 0) AND h.lo = coalesce(x.h2, 0)) DESC, t.treelevel;
+		LEFT JOIN LATERAL (SELECT lf.* FROM lf CROSS JOIN LATERAL sgvault.fnmd5u16(lf.parentidpath) h WHERE lf.objid = x.id
+			ORDER BY (h.hi = coalesce(x.h1, 0) AND h.lo = coalesce(x.h2, 0)) DESC, lf.treelevel LIMIT 1) f ON true
+		ORDER BY x.i;
 END
 $$
 GO
