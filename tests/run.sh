@@ -6,8 +6,8 @@ if [ "$(id -u)" = 0 ]; then bash .ci/setup || exit 1; fi
 dotnet build Vault.sln -c Release -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed (build)"; exit 1; }
 # as root: PostgreSQL and the SQL Server stand-in (stubs/SqlServer) with the product's databases, for the database tests
 if [ "$(id -u)" = 0 ]; then bash stubs/SqlServer/start.sh && bash stubs/SqlServer/create-databases.sh || echo "tests/run.sh: the SQL Server stand-in did not start"; fi
-# as root: the server (012) under the web host on a free port, for tests/EndToEnd.Tests (VAULT_E2E_URL); stopped at the end
-if [ "$(id -u)" = 0 ]; then E2E_PORT=$((20000 + RANDOM % 20000)); bash stubs/WebHost/webhost.sh --port $E2E_PORT --app /VaultService:$PWD/012_VaultService >/dev/null && export VAULT_E2E_URL=http://127.0.0.1:$E2E_PORT/VaultService; fi
+# as root: the server (012) and the work-item service (032) under the web host on a free port, for tests/EndToEnd.Tests (VAULT_E2E_URL); stopped at the end
+if [ "$(id -u)" = 0 ]; then E2E_PORT=$((20000 + RANDOM % 20000)); bash stubs/WebHost/webhost.sh --port $E2E_PORT --app /VaultService:$PWD/012_VaultService --app /VaultPro:$PWD/032_DragnetWebService >/dev/null && export VAULT_E2E_URL=http://127.0.0.1:$E2E_PORT/VaultService; fi
 PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 passed=0; failed=0

@@ -20,7 +20,7 @@ namespace VaultLib
       /// <summary>The user lacks the right the operation needs.</summary>
       PermissionDenied = 1604,
       /// <summary>The item already has a label of that name.</summary>
-      LabelNameExists = 1605,
+      LabelNameExists = 1901,
       /// <summary>The label does not exist.</summary>
       LabelNonexistant = 1606,
       /// <summary>Checking in an item failed.</summary>

@@ -28,6 +28,31 @@ namespace VaultClientPresentationLib
 			_listResults.Columns.Add("Text", 500, HorizontalAlignment.Left);
 			Controls.Add(_listResults);
 			_gci.EventEngine.addListener(this, typeof(ClientInstanceDataChangedEvent));
+			_gci.EventEngine.addListener(this, typeof(FindInFilesResultsEvent));
+		}
+
+		/// <summary>
+		/// Shows a job's results: a row per matching line, each file at each of its paths.
+		/// </summary>
+		private void HandleEvent(FindInFilesResultsEvent e)
+		{
+			_listResults.BeginUpdate();
+			_listResults.Items.Clear();
+			foreach (VaultLib.FindInFilesData data in e.Results)
+			{
+				string[] arPaths = (data.FolderPaths != null && data.FolderPaths.Length > 0) ? data.FolderPaths : new string[] { string.Empty };
+				foreach (string strFolder in arPaths)
+				{
+					string strFile = (strFolder.Length > 0) ? VaultLib.RepositoryPath.NormalizeFolder(strFolder) + "/" + data.FileName : data.FileName;
+					foreach (VaultLib.FindInFilesLineData line in (data.FindInFileLines ?? new VaultLib.FindInFilesLineData[0]))
+					{
+						ListViewItem row = new ListViewItem(new string[] { strFile, line.LineNumber.ToString(), line.LineData });
+						row.Tag = data;
+						_listResults.Items.Add(row);
+					}
+				}
+			}
+			_listResults.EndUpdate();
 		}
 
 		private void HandleEvent(ClientInstanceDataChangedEvent e)
@@ -43,6 +68,7 @@ namespace VaultClientPresentationLib
 			if (disposing && _gci != null && _gci.EventEngine != null)
 			{
 				_gci.EventEngine.removeListener(this, typeof(ClientInstanceDataChangedEvent));
+				_gci.EventEngine.removeListener(this, typeof(FindInFilesResultsEvent));
 				_gci = null;
 			}
 			base.Dispose(disposing);

@@ -131,7 +131,7 @@ namespace VaultClientPresentationLib
 			{
 				return;
 			}
-			using (HistoryFilter dlg = new HistoryFilter(_gci, HistoryDialogMode.EditFavorite, null))
+			using (HistoryFilter dlg = new HistoryFilter(_gci, HistoryDialogMode.EditFavorite, _gci.GetHistoryFilterUsers(this)))
 			{
 				dlg.FavoriteName = fav.Name;
 				dlg.FormData = fav.QueryRequest;

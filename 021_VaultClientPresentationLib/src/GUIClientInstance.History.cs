@@ -101,7 +101,7 @@ namespace VaultClientPresentationLib
 		/// </summary>
 		internal VaultHistoryQueryRequest ShowHistoryFilter(VaultHistoryQueryRequest hqr, IWin32Window owner)
 		{
-			using (HistoryFilter dlg = new HistoryFilter(this, HistoryDialogMode.HistoryQuery, null))
+			using (HistoryFilter dlg = new HistoryFilter(this, HistoryDialogMode.HistoryQuery, GetHistoryFilterUsers(owner)))
 			{
 				dlg.FormData = hqr;
 				DialogResult result = ShowModalDialog(dlg, owner);
@@ -129,6 +129,23 @@ namespace VaultClientPresentationLib
 					}
 				}
 				return ret;
+			}
+		}
+
+		/// <summary>
+		/// The server's users for the history filter's user list (logins with the IDs the server
+		/// filters by); null, after reporting why over owner, when the server does not list them.
+		/// </summary>
+		internal VaultUser[] GetHistoryFilterUsers(IWin32Window owner)
+		{
+			try
+			{
+				return _clientInstance.GetUserList();
+			}
+			catch (Exception e)
+			{
+				ShowCommandException(e, owner);
+				return null;
 			}
 		}
 

@@ -90,12 +90,11 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Who changed each line of the file at strPath: the blame window, which is not part of
-		/// this build (the user is told so, as for the other missing windows).
+		/// Who changed each line of the file at strPath (a repository path): the blame window.
 		/// </summary>
 		public void Blame(string strPath)
 		{
-			ShowMessageBox(String.Format("The {0} is not part of this build.", "blame window"), Brander.CompanyWithProductName);
+			ShowBlame(strPath);
 		}
 
 		/// <summary>

@@ -312,6 +312,18 @@ namespace VaultClientPresentationLib
 				case GUIClientThreadCommandType.Delete:
 					return _gci.Delete(selection);
 
+				case GUIClientThreadCommandType.Rename:
+					return _gci.Rename(selection);
+
+				case GUIClientThreadCommandType.Move:
+					return _gci.Move(selection);
+
+				case GUIClientThreadCommandType.DetectFiles:
+					return _gci.DetectFiles(selection);
+
+				case GUIClientThreadCommandType.Properties:
+					return _gci.ShowProperties(selection);
+
 				case GUIClientThreadCommandType.SetWorkingFolder:
 					return _gci.SetWorkingFolder(selection);
 
@@ -321,6 +333,18 @@ namespace VaultClientPresentationLib
 				case GUIClientThreadCommandType.ResolveMergeStatus:
 					_gci.ResolveMergeStatus(selection);
 					return true;
+
+				case GUIClientThreadCommandType.Merge:
+					return _gci.Merge(selection);
+
+				case GUIClientThreadCommandType.MergeFromCSV:
+					return _gci.Merge(cmd.Argument as VaultClientFile);
+
+				case GUIClientThreadCommandType.MergeBranches:
+					return _gci.MergeBranches(selection);
+
+				case GUIClientThreadCommandType.Label:
+					return _gci.Label(selection);
 
 				case GUIClientThreadCommandType.ChangePassword:
 					return _gci.ChangePassword();
@@ -334,6 +358,54 @@ namespace VaultClientPresentationLib
 				case GUIClientThreadCommandType.Blame:
 					_gci.Blame((selection != null && selection.SelectedFiles.Length > 0) ? selection.SelectedFiles[0].FullPath : null);
 					return true;
+
+				case GUIClientThreadCommandType.LineHistory:
+					_gci.LineHistory(selection);
+					return true;
+
+				case GUIClientThreadCommandType.Share:
+					return _gci.Share(selection);
+
+				case GUIClientThreadCommandType.Branch:
+					return _gci.Branch(selection);
+
+				case GUIClientThreadCommandType.Snapshot:
+					return _gci.Snapshot(selection);
+
+				case GUIClientThreadCommandType.Pin:
+					return _gci.Pin(selection);
+
+				case GUIClientThreadCommandType.UnPin:
+					return _gci.UnPin(selection);
+
+				case GUIClientThreadCommandType.Cloak:
+					return _gci.Cloak(selection);
+
+				case GUIClientThreadCommandType.UnCloak:
+					return _gci.UnCloak(selection);
+
+				case GUIClientThreadCommandType.View:
+					return _gci.View(cmd.Argument as ViewCommand);
+
+				case GUIClientThreadCommandType.Edit:
+					return _gci.Edit(selection);
+
+				case GUIClientThreadCommandType.ViewShelvedChanges:
+				case GUIClientThreadCommandType.FindShelveset:
+					return _gci.ViewShelvedChanges();
+
+				case GUIClientThreadCommandType.Unshelve:
+					return _gci.Unshelve();
+
+				case GUIClientThreadCommandType.ShelveAll:
+					return _gci.ShelveAll();
+
+				case GUIClientThreadCommandType.FindInFiles:
+					return _gci.FindInFiles(selection);
+
+				case GUIClientThreadCommandType.TechSupport:
+				case GUIClientThreadCommandType.ViewTechSupport:
+					return _gci.TechSupport();
 
 				default:
 					// A command this client instance does not carry out: say so in the messages.

@@ -17,6 +17,7 @@ namespace VaultClientPresentationLib
 		private GUIClientInstance gci;
 		private HistoryDialogMode _mode;
 		private string _strFavoriteName = string.Empty;
+		private Hashtable _usersByLogin = new Hashtable();
 
 		/// <summary>The repository object the query starts at.</summary>
 		public long TopID;
@@ -26,16 +27,24 @@ namespace VaultClientPresentationLib
 		public bool IsFolder;
 
 		/// <summary>
-		/// The dialog for gci's client in mode mode, offering the users userLogins for the user filter.
+		/// The dialog for gci's client in mode mode, offering the server's users (their logins,
+		/// each with its UserID, by which the server filters) for the user filter.
 		/// </summary>
-		public HistoryFilter(GUIClientInstance gci, HistoryDialogMode mode, string[] userLogins)
+		public HistoryFilter(GUIClientInstance gci, HistoryDialogMode mode, VaultUser[] users)
 		{
 			this.gci = gci;
 			_mode = mode;
 			InitializeComponent();
-			if (userLogins != null)
+			if (users != null)
 			{
-				listBoxUsersUserList.Items.AddRange(userLogins);
+				foreach (VaultUser vu in users)
+				{
+					if (vu != null && vu.Login != null && !_usersByLogin.ContainsKey(vu.Login))
+					{
+						_usersByLogin[vu.Login] = vu;
+						listBoxUsersUserList.Items.Add(vu.Login);
+					}
+				}
 			}
 			foreach (ComboBox combo in new ComboBox[] { comboBoxSort1Field, comboBoxSort2Field, comboBoxSort3Field })
 			{
@@ -129,9 +138,8 @@ namespace VaultClientPresentationLib
 				ArrayList users = new ArrayList();
 				foreach (object o in listBoxUsersUserList.SelectedItems)
 				{
-					VaultUser vu = new VaultUser();
-					vu.Login = o.ToString();
-					users.Add(vu);
+					// the listed user: its UserID is what the server filters by
+					users.Add(_usersByLogin[o.ToString()]);
 				}
 				hqr.Users = (VaultUser[])users.ToArray(typeof(VaultUser));
 			}

@@ -487,6 +487,8 @@ namespace VaultClientPresentationLib
                 SHFILEINFO fileInfo = new SHFILEINFO();
                 // The type name is read from fileInfo only when this return check passes.
                 // Otherwise an empty type is returned.
+                try
+                {
                 if (0 <= (int)SHGetFileInfo(strFilename
                     , FILE_ATTRIBUTE_NORMAL
                     , ref fileInfo
@@ -494,6 +496,11 @@ namespace VaultClientPresentationLib
                     , (SHGFI_Flags.SHGFI_TYPENAME | SHGFI_Flags.SHGFI_USEFILEATTRIBUTES)))
                 {
                     strType = fileInfo.szTypeName;
+                }
+                }
+                catch (DllNotFoundException)
+                {
+                    // Without the shell (Mono off Windows) the type stays empty.
                 }
             }
 

@@ -294,6 +294,7 @@ public static int BeginTx(int nTxUserID, int nRepID, VaultDateTime dtBeginTx, st
 
                                                 case VaultRequestType.Branch:
                                                 case VaultRequestType.CreateFolderBranch:
+                                                case VaultRequestType.CopyBranch:
                                                 case VaultRequestType.Snapshot:
                                                     VaultResponseItem b = new VaultResponseItem();
                                                     // Branch, folder branch and snapshot share one

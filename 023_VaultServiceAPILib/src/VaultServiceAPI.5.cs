@@ -316,6 +316,7 @@ namespace VaultServiceAPILib
                                                         break;
                                                     case ( int )VaultRequestType.CreateSnapShot:
                                                     case ( int )VaultRequestType.BranchFolder:
+                                                    case ( int )VaultRequestType.CopyBranch:
                                                     case ( int )VaultRequestType.RollbackVersion:
                                                         VaultResponseItem vResponseBranchType = new VaultResponseItem();
                                                         vResponseBranchType.Status = nStatus = VaultTransaction.PreCheckProcessBranchOrSnapshot(nStatus, VaultLoginInfo.Current.SessionID, (VaultRequestBranch)vitReqI, true, containerTrans);

@@ -48,6 +48,8 @@ namespace VaultServiceAPILib
 		private const byte HIST_MOVED_TO = 120;
 		private const byte HIST_MOVED_FROM = 130;
 		private const byte HIST_PINNED = 150;
+		private const byte HIST_UNPINNED = 220;
+		private const byte HIST_BRANCHED = (byte)VaultChangeType.BRANCH;
 
 		// TxAction flags a reference copy carries until the object is changed
 		private const int REF_COPY_FLAGS = VaultObjMoveFlags.MakeCopy | VaultObjMoveFlags.ReplaceFolderEntries | VaultObjMoveFlags.CompressRevParents;
@@ -609,8 +611,9 @@ namespace VaultServiceAPILib
 		}
 
 		/// <summary>
-		/// Unpins an item: VaultRepUtil.UpdateUnpinnedItem puts the latest version back in the
-		/// tree copy.
+		/// Unpins an item: its latest version (the shared object when the item is shared, else
+		/// loaded through VaultRepUtil.GetObject) takes the pinned one's place in the tree copy.
+		/// The pinned object belongs to the current tree and is not changed.
 		/// </summary>
 		public static int PreCheckProcessUnpin(int s, VaultRequestUnpin req, bool bCommit, VaultTransactionContainer container)
 		{
@@ -619,36 +622,47 @@ namespace VaultServiceAPILib
 
 			VaultFolder vfOwner = null;
 			VaultFSObject fso = null;
-			int nStatus = GetItemForChange(req.ItemPath, container, out vfOwner, out fso);
+			int nStatus = GetItemForChange(req.ItemPath, true, container, out vfOwner, out fso);
 			if (nStatus != 0)
 				return nStatus;
 			if (fso.PinFromObjVerID == 0)
 				return ERR_INVALID_ARGUMENT;	// not pinned
 
-			VaultFolders vfParents = new VaultFolders(1);
-			vfParents.Add(vfOwner);
-			VaultFSObject fsoLatest = fso;
-			nStatus = VaultRepUtil.UpdateUnpinnedItem(container.Rep.RevID, ref fsoLatest, vfOwner, container.Rep, container.SQLConn,
-				container.UserID, false, container.NewParentPaths, container.TxModifiedItems, vfParents);
-			if (nStatus == 0)
+			VaultShareFolderEntry vsfe = SharedEntry(container, fso.ID);
+			VaultFSObject fsoLatest = (vsfe != null) ? vsfe.FSObject : null;
+			if (fsoLatest == null)
 			{
+				long nLatest = 0;
+				nStatus = VaultSqlSCC.GetCurrentObjVerID(container.SQLConn, container.UserID, container.Rep.RepID, fso.ID, ref nLatest);
+				if (nStatus != 0)
+					return nStatus;
+				fsoLatest = VaultRepUtil.GetObject(nLatest, fso.Type, container.Rep.RepID, container.Rep.RevID, container.SQLConn,
+					container.UserID, true, container.TxModifiedItems);
+				if (fsoLatest == null || fsoLatest.ID != fso.ID)
+					return ERR_OBJECT_NOT_FOUND;
 				fsoLatest.PinFromObjVerID = 0;
-				fsoLatest.TxAction = FSOTransactionType.UnPin;
-				fsoLatest.SetTxDirectModified(true, container.TxModifiedItems);
-				Bubble(container, vfOwner);
 			}
+			ReplaceInFolder(container, vfOwner, fso, fsoLatest, FSOTransactionType.UnPin);
+			if (vsfe != null)
+				vsfe.AddOwner(vfOwner);
+			vfOwner.AddBubbleHistoryItem(HIST_UNPINNED, container.TxID, container.TxItem, fso.Name, fso.ObjVerID.ToString());
 			return nStatus;
 		}
 
 		/// <summary>
-		/// Branches a shared item where req.ItemPath reaches it (share branch), or copies a folder
-		/// for a snapshot or version rollback: VaultSqlSCC.BranchFolder/BranchFile make the new
-		/// objects, which replace the shared one in the folder of the path.
+		/// Branches a shared item where req.ItemPath reaches it (share branch): VaultSqlSCC.BranchFolder/
+		/// BranchFile make the new objects, which replace the shared one in the folder of the path.
+		/// A copy branch (VaultRequestCopyBranch) or snapshot (VaultRequestSnapshot) instead makes
+		/// the copy of req.ItemPath at the request's new path (PreCheckProcessCopy).
 		/// </summary>
 		public static int PreCheckProcessBranchOrSnapshot(int s, string strSessionID, VaultRequestBranch req, bool bCommit, VaultTransactionContainer container)
 		{
 			if (s != 0)
 				return s;
+			if (req is VaultRequestCopyBranch)
+				return PreCheckProcessCopy(strSessionID, req, ((VaultRequestCopyBranch)req).DestBranchPath, bCommit, container);
+			if (req is VaultRequestSnapshot)
+				return PreCheckProcessCopy(strSessionID, req, ((VaultRequestSnapshot)req).SnapshotPath, bCommit, container);
 
 			VaultFolder vfOwner = null;
 			VaultFSObject fso = null;
@@ -690,6 +704,96 @@ namespace VaultServiceAPILib
 			{
 				vsfe.RemoveOwner(vfOwner);
 				ReplaceInFolder(container, vfOwner, fso, fsoBranch, req.Type);
+			}
+			return nStatus;
+		}
+
+		/// <summary>
+		/// Copies the item at req.ItemPath to strNewPath, which must be free: a copy branch through
+		/// VaultSqlSCC.BranchFolder/BranchFile (new objects whose history continues from the source
+		/// as a branch), a snapshot of a folder through VaultSqlSCC.CreateSnapshot. The copy is
+		/// added to its new folder, which gets a branch history item naming the source.
+		/// </summary>
+		private static int PreCheckProcessCopy(string strSessionID, VaultRequestBranch req, string strNewPath, bool bCommit, VaultTransactionContainer container)
+		{
+			if (strNewPath == null || !RepositoryPath.IsValid(strNewPath))
+				return ERR_INVALID_ARGUMENT;
+			strNewPath = VaultServiceSQLSystem.MakeCheckedPath(strNewPath);
+			if (RepositoryPath.AreEqual(req.ItemPath, strNewPath) || RepositoryPath.IsAncestorOf(req.ItemPath, strNewPath))
+				return ERR_INVALID_ARGUMENT;
+
+			VaultFSObjects fsoPath = null;
+			int nStatus = CheckExisting(req.ItemPath, RIGHTS_CHECKIN, true, container, out fsoPath);
+			if (nStatus != 0)
+				return nStatus;
+			VaultFSObject fso = fsoPath[fsoPath.Count - 1];
+			if (fsoPath.Count < 2)
+				return ERR_INVALID_ARGUMENT;	// the whole repository is not copied
+			bool bSnapshot = (req is VaultRequestSnapshot);
+			if (bSnapshot && !fso.IsFolder())
+				return ERR_PATH_NOT_FOLDER;
+
+			VaultFolder vfParent = null;
+			string strName = null;
+			nStatus = CheckNewItem(strNewPath, container, out vfParent, out strName);
+			if (nStatus != 0)
+				return nStatus;
+
+			VaultFSObject fsoCopy = null;
+			if (!bCommit)
+			{
+				// a stand-in, so later requests of the transaction find the path
+				fsoCopy = fso.IsFolder() ? (VaultFSObject)new VaultFolder() : new VaultFile();
+				fsoCopy.Name = strName;
+			}
+			else if (bSnapshot)
+			{
+				VaultFolder vfOut = null;
+				Hashtable htShares = null, htShareHints = null;
+				nStatus = VaultSqlSCC.CreateSnapshot(container.SQLConn, container.Rep.RepID, fso.ID, fso.ObjVerID, container.dtBeginTx, strName,
+					container.TxID, container.TxItem, strNewPath, Comment(null, container), req.ItemPath, container.TxModifiedItems,
+					out vfOut, out htShares, out htShareHints);
+				if (nStatus == 0 && container.Rep.SharedItems != null)
+				{
+					foreach (DictionaryEntry de in htShares)
+					{
+						if (!container.Rep.SharedItems.ContainsKey(de.Key))
+							container.Rep.SharedItems[de.Key] = de.Value;
+					}
+				}
+				fsoCopy = vfOut;
+			}
+			else
+			{
+				// the source is named by its version, so the new path is what the transaction item records
+				string strXml = String.Format("<branch><s ov=\"{0}\"/></branch>", fso.ObjVerID);
+				if (fso.IsFolder())
+				{
+					int nCopiedRights = 0;
+					VaultFolder vfOut = null;
+					nStatus = VaultSqlSCC.BranchFolder(container.SQLConn, strSessionID, container.Rep.RepID, container.Rep.SharedItems, container.TxModifiedItems,
+						container.TxID, container.TxItem, (byte)Constants.VAULT_TX_ADDED_BRANCH_FOLDER, container.dtBeginTx, strNewPath, strName, strXml,
+						BranchingModTime.Same, (VaultFolder)fso, Comment(null, container), out nCopiedRights, out vfOut);
+					if (nCopiedRights > 0)
+						container.RefreshSecurityAssignments = true;
+					fsoCopy = vfOut;
+				}
+				else
+				{
+					VaultFile vfOut = null;
+					nStatus = VaultSqlSCC.BranchFile(container.SQLConn, strSessionID, container.Rep.RepID, container.Rep.SharedItems, container.TxModifiedItems,
+						container.TxID, container.TxItem, (byte)Constants.VAULT_TX_ADDED_BRANCH_FOLDER, container.dtBeginTx, strNewPath, strName, strXml,
+						BranchingModTime.Same, (VaultFile)fso, Comment(null, container), out vfOut);
+					fsoCopy = vfOut;
+				}
+			}
+
+			if (nStatus == 0 && fsoCopy == null)
+				nStatus = ERR_OBJECT_NOT_FOUND;
+			if (nStatus == 0)
+			{
+				fsoCopy.Name = strName;
+				AddToFolder(container, vfParent, fsoCopy, req.Type, HIST_BRANCHED, req.ItemPath);
 			}
 			return nStatus;
 		}
@@ -885,6 +989,14 @@ namespace VaultServiceAPILib
 		/// </summary>
 		private static int CheckExisting(string strPath, uint nRights, VaultTransactionContainer container, out VaultFSObjects fsoPath)
 		{
+			return CheckExisting(strPath, nRights, false, container, out fsoPath);
+		}
+
+		/// <summary>
+		/// As above; with bOwnPin a pin on the item itself is allowed (unpin, a copy of a pinned item).
+		/// </summary>
+		private static int CheckExisting(string strPath, uint nRights, bool bOwnPin, VaultTransactionContainer container, out VaultFSObjects fsoPath)
+		{
 			fsoPath = null;
 			if (container.Rep == null)
 				return ERR_PATH_NOT_FOLDER;
@@ -896,7 +1008,7 @@ namespace VaultServiceAPILib
 			int nStatus = container.Rep.GetObjectsByPath(strCurrent, out fsoPath, out nPinCount);
 			if (nStatus != 0)
 				return ERR_OBJECT_NOT_FOUND;
-			if (nPinCount > 0)
+			if (nPinCount > 0 && !(bOwnPin && nPinCount == 1 && fsoPath[fsoPath.Count - 1].PinFromObjVerID != 0))
 				return 1212;	// pinned items are not changed (VaultRepository.GetReferenceCopiesByPath)
 			if (!HasRights(container, strCurrent, nRights))
 				return ERR_ACCESS_DENIED;
@@ -934,10 +1046,18 @@ namespace VaultServiceAPILib
 		/// </summary>
 		private static int GetItemForChange(string strPath, VaultTransactionContainer container, out VaultFolder vfOwner, out VaultFSObject fso)
 		{
+			return GetItemForChange(strPath, false, container, out vfOwner, out fso);
+		}
+
+		/// <summary>
+		/// As above; with bOwnPin the item itself may be pinned (unpin).
+		/// </summary>
+		private static int GetItemForChange(string strPath, bool bOwnPin, VaultTransactionContainer container, out VaultFolder vfOwner, out VaultFSObject fso)
+		{
 			vfOwner = null;
 			fso = null;
 			VaultFSObjects fsoPath = null;
-			int nStatus = CheckExisting(strPath, RIGHTS_MODIFY, container, out fsoPath);
+			int nStatus = CheckExisting(strPath, RIGHTS_MODIFY, bOwnPin, container, out fsoPath);
 			if (nStatus != 0)
 				return nStatus;
 			if (fsoPath.Count < 2)
@@ -1013,11 +1133,19 @@ namespace VaultServiceAPILib
 		/// </summary>
 		private static void AddToFolder(VaultTransactionContainer container, VaultFolder vfParent, VaultFSObject fsoNew, int nTxAction)
 		{
+			AddToFolder(container, vfParent, fsoNew, nTxAction, HIST_ADDED, null);
+		}
+
+		/// <summary>
+		/// As above, with the folder's history item of the given type (strMisc2: its second text).
+		/// </summary>
+		private static void AddToFolder(VaultTransactionContainer container, VaultFolder vfParent, VaultFSObject fsoNew, int nTxAction, byte nHistItemType, string strMisc2)
+		{
 			fsoNew.TxDate = container.dtBeginTx;
 			fsoNew.TxAction = nTxAction;
 			fsoNew.SetTxDirectModified(true, container.TxModifiedItems);
 			vfParent.AddFolderEntry(container.NewParentPaths, fsoNew);
-			vfParent.AddBubbleHistoryItem(HIST_ADDED, container.TxID, container.TxItem, fsoNew.Name, null);
+			vfParent.AddBubbleHistoryItem(nHistItemType, container.TxID, container.TxItem, fsoNew.Name, strMisc2);
 			Bubble(container, vfParent);
 		}
 

@@ -17,10 +17,11 @@ namespace ValroNia.VaultVsipClient
 			/// <summary>The proxy between client and server wants credentials (HTTP 407).</summary>
 			public const int ProxyAuthenticationFailed = 407;
 			/// <summary>
-			/// A get found the working file already as the repository has it. The client sets it
-			/// itself; no server sends it (server codes are not negative, and -1 means "no code").
+			/// The status a get leaves on a file it fetched and put in place
+			/// (ClientInstance.STATUS_READY_FOR_DOWNLOAD, 1590); the other get callers
+			/// (AsyncGet, VaultCommandCheckout) accept it beside OK as well.
 			/// </summary>
-			public const int INTERNAL_FILE_NOT_CHANGED = -2;
+			public const int INTERNAL_FILE_NOT_CHANGED = VaultClientOperationsLib.ClientInstance.STATUS_READY_FOR_DOWNLOAD;
 		}
 	}
 }

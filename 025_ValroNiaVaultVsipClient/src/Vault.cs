@@ -2367,7 +2367,7 @@ namespace ValroNia.VaultVsipClient
 			else if (item is VaultClientOperationsLib.ChangeSetItem_Rollback)
 				repositoryPath = RepositoryPath.GetFolder(((VaultClientOperationsLib.ChangeSetItem_Rollback)item).RepositoryPath);
 			else if (item is VaultClientOperationsLib.ChangeSetItem_ChangeFileProperties)
-				repositoryPath = RepositoryPath.GetFolder(((VaultClientOperationsLib.ChangeSetItem_Rollback)item).RepositoryPath);
+				repositoryPath = RepositoryPath.GetFolder(((VaultClientOperationsLib.ChangeSetItem_ChangeFileProperties)item).RepositoryPath);
 			else if (item is VaultClientOperationsLib.ChangeSetItem_ChangeExtProperties)
 				repositoryPath = ((VaultClientOperationsLib.ChangeSetItem_ChangeExtProperties)item).RepositoryItemPath;
 			else if (item is VaultClientOperationsLib.ChangeSetItem_CheckedOutMissing)

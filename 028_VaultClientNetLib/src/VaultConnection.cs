@@ -287,7 +287,8 @@ namespace VaultClientNetLib
 			strPaths = new string[( cloaked != null ) ? cloaked.Length : 0];
 			for ( int i = 0; i < strPaths.Length; i++ )
 			{
-				strPaths[i] = ( cloaked[i] != null && cloaked[i].Length > 0 ) ? cloaked[i][cloaked[i].Length - 1] : string.Empty;
+				// each row is { path, object ID } (the server's name/value pairs)
+				strPaths[i] = ( cloaked[i] != null && cloaked[i].Length > 0 ) ? cloaked[i][0] : string.Empty;
 			}
 			return nStatus;
 		}

@@ -23,14 +23,16 @@ namespace VaultClientOperationsLib
 		public const string DIFF_ARG_RIGHT_LABEL = "%RIGHT_LABEL%";
 
 		/// <summary>
-		/// Gets the version of file that the object stands for (a version from its history, as
-		/// its ObjVerID says) into strLocalFolder, below which it keeps its place relative to
-		/// strRepFolderPath. An existing file there is replaced.
+		/// Gets the version of file that its display version (Version) names into strLocalFolder,
+		/// below which it keeps its place relative to strRepFolderPath: the server looks the
+		/// version up by the object and its version number. An existing file there is replaced.
 		/// </summary>
 		public VaultGetResponse[] GetByDisplayVersionToNonWorkingFolder( VaultClientFile file, MakeWritableType mwt, SetFileTimeType sftt,
 			string strRepFolderPath, string strLocalFolder, OverwritePrompt prompt )
 		{
-			return GetToNonWorkingFolder( file, true, true, mwt, sftt, ( strRepFolderPath != null ) ? strRepFolderPath : file.Parent.FullPath, strLocalFolder, prompt );
+			VaultClientFile byVersion = new VaultClientFile( file );
+			byVersion.ObjVerID = 0;
+			return GetToNonWorkingFolder( byVersion, true, true, mwt, sftt, ( strRepFolderPath != null ) ? strRepFolderPath : file.Parent.FullPath, strLocalFolder, prompt );
 		}
 
 		/// <summary>
@@ -104,7 +106,8 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// Looks at the working copy of the file strFilePath in folder again: when it is checked
+		/// Looks at the working copy of the file at the repository path strFilePath (full, or
+		/// relative to folder) again: when it is checked
 		/// out here, its Modified, Unmodified or CheckedOutMissing item is brought up to date
 		/// (bNotify: and the listeners hear of it).
 		/// </summary>

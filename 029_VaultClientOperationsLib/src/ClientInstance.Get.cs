@@ -29,8 +29,11 @@ namespace VaultClientOperationsLib
 		{
 			return Download( files, false, delegate( VaultClientFile file )
 			{
+				// A missing working file comes whole: from a baseline at the latest version the
+				// server would send nothing.
 				WorkingFolder wf = GetWorkingFolder( file );
-				return ( wf != null && wf.HasManagedFile( file ) && File.Exists( wf.GetBaselineFilename( file.ID, wf.GetBaselineVersion( file ) ) ) )
+				return ( wf != null && wf.HasManagedFile( file ) && File.Exists( wf.GetBaselineFilename( file.ID, wf.GetBaselineVersion( file ) ) )
+					&& File.Exists( wf.GetWorkingFilename( file ) ) )
 					? wf.GetBaselineFilename( file.ID, wf.GetBaselineVersion( file ) ) : null;
 			}, delegate( VaultClientFile file, string strFetched )
 			{
@@ -180,6 +183,17 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		private VaultGetResponse[] Download( VaultClientFile[] files, bool bWholeFiles, BaselineOf baselineOf, PlaceFile place, BeginFetch begin )
 		{
+			return Download( files, bWholeFiles, baselineOf, place, begin, false );
+		}
+
+		/// <summary>
+		/// Download as above; with bShelved the files are shelved ones, which the server keeps
+		/// and sends as they were uploaded (a VCDIFF delta from nothing): the CRC and length it
+		/// gives for them are those of the bytes it stores, so they are checked against the bytes
+		/// received, not against the rebuilt file.
+		/// </summary>
+		private VaultGetResponse[] Download( VaultClientFile[] files, bool bWholeFiles, BaselineOf baselineOf, PlaceFile place, BeginFetch begin, bool bShelved )
+		{
 			VaultGetResponse[] ret = new VaultGetResponse[files.Length];
 			if ( files.Length == 0 )
 			{
@@ -194,6 +208,7 @@ namespace VaultClientOperationsLib
 				requests[i].ItemPath = files[i].FullPath;
 				requests[i].ObjID = files[i].ID;
 				requests[i].TargetObjVerID = files[i].ObjVerID;
+				requests[i].Version = files[i].Version;
 				requests[i].BaseObjVerID = ( baselines[i] != null ) ? BaselineObjVerID( baselines[i] ) : 0;
 			}
 			string strDownloadID = string.Empty;
@@ -233,6 +248,8 @@ namespace VaultClientOperationsLib
 						string strToken = null;
 						string strCurrent = null;
 						int nPiece = 0;
+						uint nReceivedCRC = 0xFFFFFFFFu;
+						long nReceived = 0;
 						while ( true )
 						{
 							string strPiece = Path.Combine( strTempFolder, "piece" );
@@ -250,7 +267,7 @@ namespace VaultClientOperationsLib
 							}
 							if ( strToken != null && strPieceToken != strToken )
 							{
-								FinishDownloadedFile( pending, ret, files, strToken, strCurrent, place );
+								FinishDownloadedFile( pending, ret, files, strToken, strCurrent, place, bShelved, nReceived, nReceivedCRC ^ 0xFFFFFFFFu );
 								nGot++;
 								strToken = null;
 							}
@@ -267,6 +284,13 @@ namespace VaultClientOperationsLib
 								}
 								strToken = strPieceToken;
 								strCurrent = baselines[i];
+								nReceivedCRC = 0xFFFFFFFFu;
+								nReceived = 0;
+							}
+							if ( bShelved )
+							{
+								nReceived += nBytes;
+								nReceivedCRC = UpdateCRC( nReceivedCRC, strPiece );
 							}
 							string strNext = Path.Combine( strTempFolder, "rebuilt" + ( nPiece++ ).ToString() );
 							Rebuild( strCurrent, strPiece, strNext );
@@ -299,18 +323,40 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// Checks a rebuilt file against the CRC the server gave for it and puts it in place.
+		/// Checks a rebuilt file against the CRC the server gave for it and puts it in place. A
+		/// shelved file (bShelved) is checked by the nReceived bytes received and their CRC
+		/// nReceivedCRC instead, when the server gives a length (it reports the length and CRC
+		/// the shelveset item carries; an item that carries none, length 0, has none to check).
 		/// </summary>
-		private void FinishDownloadedFile( Dictionary<string, int> pending, VaultGetResponse[] ret, VaultClientFile[] files, string strToken, string strRebuilt, PlaceFile place )
+		private void FinishDownloadedFile( Dictionary<string, int> pending, VaultGetResponse[] ret, VaultClientFile[] files, string strToken, string strRebuilt, PlaceFile place,
+			bool bShelved, long nReceived, uint nReceivedCRC )
 		{
 			int i = pending[strToken];
 			pending.Remove( strToken );
 			VaultResponseGetFile resp = (VaultResponseGetFile)ret[i].Response;
-			if ( new FileCRC32().GetCRC( strRebuilt ) != resp.FileCRC )
+			if ( bShelved ? ( resp.FileLength != 0 && ( nReceived != resp.FileLength || nReceivedCRC != resp.FileCRC ) )
+				: new FileCRC32().GetCRC( strRebuilt ) != resp.FileCRC )
 			{
-				throw new GetLatestVersionFailedException( "The rebuilt " + files[i].FullPath + " does not match the server's CRC." );
+				throw new GetLatestVersionFailedException( ( bShelved ? "The downloaded " : "The rebuilt " ) + files[i].FullPath + " does not match the server's CRC." );
 			}
 			place( files[i], strRebuilt );
+		}
+
+		/// <summary>
+		/// The running CRC-32 nCRC (not yet finished) carried on over the bytes of strFile.
+		/// </summary>
+		private static uint UpdateCRC( uint nCRC, string strFile )
+		{
+			byte[] buf = new byte[64 * 1024];
+			using ( FileStream fs = new FileStream( strFile, FileMode.Open, FileAccess.Read ) )
+			{
+				int nRead;
+				while ( ( nRead = fs.Read( buf, 0, buf.Length ) ) > 0 )
+				{
+					nCRC = FileCRC32.Update( nCRC, buf, nRead );
+				}
+			}
+			return nCRC;
 		}
 
 		/// <summary>

@@ -128,7 +128,9 @@ namespace VaultClientOperationsLib
 				{
 					if ( arDiskFiles[i] != null )
 					{
-						// The content goes as a VCDIFF delta from nothing, as a commit sends it.
+						// The content goes as a VCDIFF delta from nothing, as a commit sends it: the
+						// server checks it against FileCRC (the full file's) and keeps the delta as
+						// sent, handing it back as such on download (see Download, bShelved).
 						TxRequest r = FileRequest( new VaultRequestAddFile(), arItems[i].RepositoryPath, arDiskFiles[i], null, ss.Comment, strTempFolder, items[i] );
 						_connection.UploadShelvedFile( strShelveID, arItems[i].FileToken, r.DeltaFile );
 					}
@@ -290,7 +292,7 @@ namespace VaultClientOperationsLib
 				{
 					requests[i].Response = shelved[i].Response;
 				}
-			} );
+			}, true );
 		}
 	}
 }

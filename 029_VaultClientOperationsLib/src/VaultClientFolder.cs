@@ -89,6 +89,19 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		public void ApplyDelta( VaultFolderDelta fd )
 		{
+			ApplyDelta( fd, false );
+		}
+
+		/// <summary>
+		/// As ApplyDelta(fd); with bWholeTree the entry lists the whole folder (a delta from an
+		/// empty tree), so files and folders it does not list are removed here and below.
+		/// </summary>
+		public void ApplyDelta( VaultFolderDelta fd, bool bWholeTree )
+		{
+			if ( bWholeTree )
+			{
+				RemoveUnlisted( fd );
+			}
 			if ( fd.Files != null )
 			{
 				foreach ( VaultFileDelta fileDelta in fd.Files )
@@ -130,8 +143,47 @@ namespace VaultClientOperationsLib
 					else
 					{
 						f.Assign( folderDelta );
-						f.ApplyDelta( folderDelta );
+						f.ApplyDelta( folderDelta, bWholeTree );
 					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Removes the files and folders whose objects the entry fd does not list (ghosts stay).
+		/// </summary>
+		private void RemoveUnlisted( VaultFolderDelta fd )
+		{
+			System.Collections.Hashtable htListed = new System.Collections.Hashtable();
+			if ( fd.Files != null )
+			{
+				foreach ( VaultFileDelta fileDelta in fd.Files )
+				{
+					htListed[fileDelta.ID] = fileDelta;
+				}
+			}
+			for ( int i = _files.Count - 1; i >= 0; i-- )
+			{
+				VaultClientFile f = (VaultClientFile)_files[i];
+				if ( f.IsGhost == false && htListed.ContainsKey( f.ID ) == false )
+				{
+					_files.RemoveAt( i );
+				}
+			}
+			htListed.Clear();
+			if ( fd.Folders != null )
+			{
+				foreach ( VaultFolderDelta folderDelta in fd.Folders )
+				{
+					htListed[folderDelta.ID] = folderDelta;
+				}
+			}
+			for ( int i = _folders.Count - 1; i >= 0; i-- )
+			{
+				VaultClientFolder f = (VaultClientFolder)_folders[i];
+				if ( f.IsGhost == false && htListed.ContainsKey( f.ID ) == false )
+				{
+					_folders.RemoveAt( i );
 				}
 			}
 		}

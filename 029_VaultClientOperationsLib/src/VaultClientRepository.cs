@@ -82,7 +82,8 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// Applies delta to the tree and takes its target revision. A tree with no root, or
-		/// a delta whose root is another object, takes the delta's root as a new tree. When
+		/// a delta whose root is another object, takes the delta's root as a new tree; a delta
+		/// from revision 0 holds the whole tree, so entries it does not list are removed. When
 		/// tcSaveTo is given the tree is saved to it afterwards.
 		/// </summary>
 		public void Update( VaultRepositoryDelta delta, TreeCache tcSaveTo )
@@ -95,8 +96,10 @@ namespace VaultClientOperationsLib
 				}
 				else
 				{
+					// a delta from revision 0 (the server diffed against an empty tree) lists the
+					// whole tree: what it does not list is gone (a branch replaces a shared entry)
 					_root.Assign( delta.Root );
-					_root.ApplyDelta( delta.Root );
+					_root.ApplyDelta( delta.Root, delta.BaseRevision == 0 );
 				}
 			}
 			if ( delta.TargetRevision > 0 )

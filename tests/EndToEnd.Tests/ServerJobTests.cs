@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Web.Services.Protocols;
 
 using VaultClientNetLib;
@@ -139,6 +140,21 @@ namespace EndToEnd.Tests
 			ci.Connection.EndHistoryQuery( strToken );
 			Assert.Contains( hist, h => h.Version == 1 && h.Comment == "added a.txt" );
 			Assert.Contains( hist, h => h.Version == 2 && h.Comment == "changed a.txt" );
+
+			// the history filter's user list: filtering by admin's UserID keeps the rows, by an ID of no user drops them
+			VaultUser[] users = ci.GetUserList();
+			VaultUser admin = Assert.Single( users, u => u.Login == "admin" );
+			Assert.True( admin.UserID > 0 );
+			req.Users = new VaultUser[] { admin };
+			Assert.Equal( 0, ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
+			ci.Connection.EndHistoryQuery( strToken );
+			Assert.Equal( hist.Length, nRows );
+			VaultUser nobody = new VaultUser();
+			nobody.UserID = users.Max( u => u.UserID ) + 1;
+			req.Users = new VaultUser[] { nobody };
+			Assert.Equal( 0, ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
+			ci.Connection.EndHistoryQuery( strToken );
+			Assert.Equal( 0, nRows );
 
 			ci.Logout();
 			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );

@@ -28,6 +28,7 @@ namespace VaultClientOperationsLib.Tests
 		long _nLastBase = -1;
 		string _strCommitRequest = null;
 		string _strEndTx = null;
+		string _strShelveRequest = null;
 		string _strUploadQuery = null;
 		byte[] _uploaded = null;
 
@@ -123,6 +124,18 @@ namespace VaultClientOperationsLib.Tests
 							+ "<BaseObjVerID>" + nBase + "</BaseObjVerID><TargetObjVerID>" + nTarget + "</TargetObjVerID></VaultRequestGetFile></requests>"
 							+ "<strDownloadID>dl-1</strDownloadID></BeginDownloadFilesResponse>";
 					}
+					else if ( strAction.EndsWith( "/BeginDownloadShelvedFiles" ) )
+					{
+						// as the server: the bytes kept are those uploaded; length and CRC are the request item's
+						MemoryStream ms = new MemoryStream();
+						new VaultStreamHeader( _uploaded.Length, "tok-s", 1, 1 ).WriteToStream( ms );
+						ms.Write( _uploaded, 0, _uploaded.Length );
+						_pendingDownload = ms.ToArray();
+						strBody = "<BeginDownloadShelvedFilesResponse xmlns=\"" + NS + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><BeginDownloadShelvedFilesResult>0</BeginDownloadShelvedFilesResult>"
+							+ "<requests><VaultRequestGetShelvedFile><ItemPath>$/a.txt</ItemPath><Response xsi:type=\"VaultResponseGetFile\"><Status>1590</Status><FileToken>tok-s</FileToken>"
+							+ Regex.Match( strRequest, "<FileLength>\\d+</FileLength><FileCRC>\\d+</FileCRC>" ).Value + "</Response></VaultRequestGetShelvedFile></requests>"
+							+ "<strDownloadID>dl-2</strDownloadID></BeginDownloadShelvedFilesResponse>";
+					}
 					else if ( strAction.EndsWith( "/CheckOutFiles" ) || strAction.EndsWith( "/UndoCheckOut" ) )
 					{
 						string strName = strAction.Substring( strAction.LastIndexOf( '/' ) + 1 );
@@ -144,6 +157,15 @@ namespace VaultClientOperationsLib.Tests
 						strBody = "<BeginTxImportResponse xmlns=\"" + NS + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><BeginTxImportResult>0</BeginTxImportResult><requests>"
 							+ "<VaultRequestItem xsi:type=\"VaultRequestAddFile\"><ItemPath>$/b.txt</ItemPath><Response xsi:type=\"VaultResponseAddFile\"><Status>0</Status><FileToken>up-2</FileToken></Response></VaultRequestItem>"
 							+ "</requests><strTxID>tx-2</strTxID></BeginTxImportResponse>";
+					}
+					else if ( strAction.EndsWith( "/BeginSaveShelveSet" ) )
+					{
+						_strShelveRequest = strRequest;
+						strBody = "<BeginSaveShelveSetResponse xmlns=\"" + NS + "\"><BeginSaveShelveSetResult>0</BeginSaveShelveSetResult><strShelveID>sv-1</strShelveID></BeginSaveShelveSetResponse>";
+					}
+					else if ( strAction.EndsWith( "/EndSaveShelveSet" ) )
+					{
+						strBody = "<EndSaveShelveSetResponse xmlns=\"" + NS + "\"><EndSaveShelveSetResult>0</EndSaveShelveSetResult><ssid>12</ssid></EndSaveShelveSetResponse>";
 					}
 					else if ( strAction.EndsWith( "/EndTx" ) )
 					{
@@ -205,6 +227,35 @@ namespace VaultClientOperationsLib.Tests
 		}
 
 		[Fact]
+		public void GetOfAMissingWorkingFileAsksForTheWholeFile()
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, _tmp.Sub( "cache" ) );
+			ci.Login( _strBase, "joe", "pw" );
+			ci.SetActiveRepositoryID( 1, "joe", "guid-1", false, false );
+			VaultClientFolder root = new VaultClientFolder();
+			root.Name = "$";
+			VaultClientFile f = new VaultClientFile();
+			f.Name = "a.txt";
+			f.ID = 5;
+			f.ObjVerID = 1;
+			f.Parent = root;
+			root.Files.Add( f );
+			ci.TreeCache.Repository.Root = root;
+			string strDisk = Path.Combine( _tmp.Sub( "wf" ), "a.txt" );
+			ci.TreeCache.SetWorkingFolder( "$", Path.GetDirectoryName( strDisk ) );
+			ci.Get( f, false, MakeWritableType.Off, SetFileTimeType.Current, MergeType.None, null );
+			File.SetAttributes( strDisk, FileAttributes.Normal );
+			File.Delete( strDisk );
+			Assert.Equal( WorkingFolderFileStatus.Missing, ci.GetWorkingFolder( f ).GetStatus( f ) );
+
+			ci.Get( f, false, MakeWritableType.Off, SetFileTimeType.Current, MergeType.None, null );
+			Assert.Equal( 0, _nLastBase );
+			Assert.Equal( _versions[1], File.ReadAllText( strDisk ) );
+			Assert.Equal( WorkingFolderFileStatus.Current, ci.GetWorkingFolder( f ).GetStatus( f ) );
+		}
+
+		[Fact]
 		public void UndoCheckOutWithReplacePutsTheBaselineBackReadOnly()
 		{
 			ClientInstance ci = new ClientInstance();
@@ -261,6 +312,57 @@ namespace VaultClientOperationsLib.Tests
 			Assert.Equal( 7, nEnd );
 			Assert.Equal( new int[] { 0, 0 }, nStatus );
 			Assert.Equal( 0, items[0].Request.Response.Status );
+		}
+
+		[Fact]
+		public void ShelveKeepsTheCaretLineOfEachFileOpenInTheIDE()
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, _tmp.Sub( "cache" ) );
+			ci.Login( _strBase, "joe", "pw" );
+			ci.SetActiveRepositoryID( 1, "joe", "guid-1", false, false );
+			string strOpen = Path.Combine( _tmp.Sub( "wf" ), "open.txt" );
+			string strClosed = Path.Combine( _tmp.Sub( "wf" ), "closed.txt" );
+			File.WriteAllText( strOpen, "open\n" );
+			File.WriteAllText( strClosed, "closed\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strOpen, "$/open.txt" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strClosed, "$/closed.txt" ) );
+			System.Collections.Generic.Dictionary<string, int> caretLines = new System.Collections.Generic.Dictionary<string, int>();
+			caretLines[strOpen] = 42;
+
+			Assert.Equal( 12, ci.Shelve( "wip", "c", items, false, caretLines ) );
+			MatchCollection rows = Regex.Matches( _strShelveRequest, "<IDEClientRowNum>(\\d+)</IDEClientRowNum>" );
+			Assert.Equal( 2, rows.Count );
+			Assert.Equal( "42", rows[0].Groups[1].Value );
+			Assert.Equal( "0", rows[1].Groups[1].Value );
+		}
+
+		[Fact]
+		public void UnshelveChecksTheServersCRCAgainstTheBytesItKeptNotTheRebuiltFile()
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, _tmp.Sub( "cache" ) );
+			ci.Login( _strBase, "joe", "pw" );
+			ci.SetActiveRepositoryID( 1, "joe", "guid-1", false, false );
+			string strDisk = Path.Combine( _tmp.Sub( "wf" ), "a.txt" );
+			File.WriteAllText( strDisk, "shelved\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strDisk, "$/a.txt" ) );
+			ci.Shelve( "wip", "c", items, false );
+			File.Delete( strDisk );
+
+			ShelvesetItem si = new ShelvesetItem();
+			si.RepositoryPath = "$/a.txt";
+			si.FileLength = _uploaded.Length;
+			si.FileCRC = new FileCRC32().GetCRC( new MemoryStream( _uploaded ) );
+			UnshelveItem ui = new UnshelveItem( items[0], si );
+			ui.NonWorkingFolderPath = Path.GetDirectoryName( strDisk );
+			ci.Unshelve( ui, false, MakeWritableType.FileGetReadWrite, SetFileTimeType.Current, MergeType.None );
+			Assert.Equal( "shelved\n", File.ReadAllText( strDisk ) );
+
+			si.FileCRC++;
+			Assert.Throws<GetLatestVersionFailedException>( () => ci.Unshelve( ui, true, MakeWritableType.FileGetReadWrite, SetFileTimeType.Current, MergeType.None ) );
 		}
 
 		[Fact]

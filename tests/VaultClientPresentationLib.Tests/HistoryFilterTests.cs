@@ -14,7 +14,7 @@ namespace VaultClientPresentationLib.Tests
 		{
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
-			using (HistoryFilter dlg = new HistoryFilter(gci, HistoryDialogMode.HistoryQuery, new string[] { "ann", "bob" }))
+			using (HistoryFilter dlg = new HistoryFilter(gci, HistoryDialogMode.HistoryQuery, new VaultUser[] { new VaultUser(3, "ann", 0, 0), new VaultUser(4, "bob", 0, 0) }))
 			{
 				dlg.FormData = hqr;
 				return dlg.FormData;
@@ -57,6 +57,7 @@ namespace VaultClientPresentationLib.Tests
 			Assert.Equal(new DateTime(2021, 1, 2), got.BeginDate.GetDateTime().Date);
 			Assert.Equal(new DateTime(2021, 2, 3), got.EndDate.GetDateTime().Date);
 			Assert.Equal(new string[] { "ann" }, got.Users.Select(u => u.Login).ToArray());
+			Assert.Equal(new int[] { 3 }, got.Users.Select(u => u.UserID).ToArray());
 			Assert.Equal(new string[] { "cs", "txt" }, got.Substrings);
 			Assert.Equal((int)CommentFilterType.Substring, got.CommentFilter);
 			Assert.Equal("fix", got.CommentSubstring);

@@ -127,6 +127,14 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(1, vfdSrc.Change);
 				Assert.Equal(1, vfdSrc.Files[0].Change);
 
+				// the items read back (GetTxDetail) as the request types 017's export switches on: 5 add folder, 3 add file
+				int nUserID; string strLogin, strComment; VaultDateTime dtTxBegin, dtTxEnd; VaultTxDetailHistoryItemColl items;
+				Assert.Equal(0, VaultSqlSCC.GetTxItemDetail(conn, nRepID, nTxID, out nUserID, out strLogin, out dtTxBegin, out dtTxEnd, out strComment, out items));
+				// and VaultWeb names them (VaultRequestType.GetRequestTypeName)
+				int[] types = { ((VaultTxDetailHistoryItem)items[0]).RequestType, ((VaultTxDetailHistoryItem)items[1]).RequestType };
+				Assert.Equal(new[] { 5, 3 }, types);
+				Assert.Equal("Add File", VaultRequestType.GetRequestTypeName(types[1]));
+
 				MemoryStream ms = new MemoryStream();
 				uint nCRC = 0;
 				Assert.Equal(0, VaultSqlSCC.GetDeltaChainForFullFile(conn, nObjVerID, 3000, null, ms, null, null, ref nCRC));

@@ -164,9 +164,39 @@ BEGIN
 END
 $$
 GO
+-- The request type (VaultRequestType) a transaction item reads as (the folder export (017), the notify service (020) and
+-- VaultWeb read these codes), for a stored item type p_txtype (the TX_ACTIONS codes the procedures store) of object
+-- p_objid (p_objtype: its type with its branch (4) and snapshot (8) property bits) whose other version belongs to p_otherobjid:
+-- 1 checked in, 3 file added, 5 folder added, 6 shared, 9 deleted, 11 snapshot, 12 moved, 13 pinned, 14 unpinned,
+-- 15 renamed, 16 undeleted, 17 obliterated, 20 copied (branch), 21 branched from a share, 22 property changed, 23 rolled
+-- back, 24 extended property changed, 26 destroyed; 0 (no request: labels, promotions) else.
+CREATE OR REPLACE FUNCTION sgvault.fnnotifyrequesttype(p_txtype integer, p_objtype integer, p_objid bigint, p_otherobjid bigint)
+RETURNS smallint LANGUAGE sql IMMUTABLE AS $$
+	SELECT (CASE
+		WHEN p_txtype = 1 THEN CASE WHEN p_objtype & 3 = 1 THEN 5 ELSE 3 END
+		WHEN p_txtype = 2 THEN CASE WHEN p_otherobjid = p_objid THEN 23 ELSE 1 END
+		WHEN p_txtype = 3 THEN 9
+		WHEN p_txtype = 4 THEN 12
+		WHEN p_txtype = 5 THEN 15
+		WHEN p_txtype = 6 THEN 6
+		WHEN p_txtype = 7 THEN 13
+		WHEN p_txtype IN (8, 22, 23) THEN 14
+		WHEN p_txtype = 9 THEN 17
+		WHEN p_txtype = 10 THEN 16
+		WHEN p_txtype = 11 THEN CASE WHEN p_otherobjid IS NULL THEN 22 WHEN p_otherobjid = p_objid THEN 24 ELSE 21 END
+		WHEN p_txtype = 12 THEN CASE WHEN p_objtype & 8 = 8 THEN 11 ELSE 20 END
+		WHEN p_txtype IN (13, 14) THEN 21
+		WHEN p_txtype = 20 THEN 26
+		WHEN p_txtype = 21 THEN 23
+		ELSE 0 END)::smallint
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.pgettxitemcursors(bigint, integer)
+GO
 -- Opens the three result sets of a transaction's details as cursors rs<p_first>, rs<p_first+1>, rs<p_first+2>: the
--- header (begin, end, user, login, name, comment), the items, and the folder history items.
-CREATE OR REPLACE PROCEDURE sgvault.pgettxitemcursors(p_txid bigint, p_first integer)
+-- header (begin, end, user, login, name, comment), the items, and the folder history items. p_notify: each item's type
+-- is its request type (fnnotifyrequesttype, as every caller reads it) instead of the stored one.
+CREATE OR REPLACE PROCEDURE sgvault.pgettxitemcursors(p_txid bigint, p_first integer, p_notify boolean DEFAULT false)
 LANGUAGE plpgsql AS $$
 DECLARE
 	c1 refcursor := 'rs' || p_first;
@@ -175,11 +205,22 @@ DECLARE
 BEGIN
 	OPEN c1 FOR SELECT t.txbegin::timestamp, t.txdate::timestamp, t.userid::integer, coalesce(u.login, '')::text, coalesce(u.name, '')::text, t.comment::text
 		FROM sgvault.tbltransactions t LEFT JOIN sgmaster.users u ON u.userid = t.userid WHERE t.txid = p_txid;
+	-- the item types as a table column of the tinyint domain (a computed one reaches the client as smallint)
+	CREATE TEMP TABLE IF NOT EXISTS tmptxitemtypes (txitem integer, txtype public.tinyint) ON COMMIT DROP;
+	DELETE FROM tmptxitemtypes;
+	INSERT INTO tmptxitemtypes
+		SELECT d.txitem, CASE WHEN p_notify THEN sgvault.fnnotifyrequesttype(d.txtype, o.objtype | (o.properties & 12), v.objid, ov.objid) ELSE d.txtype END
+		FROM sgvault.tbltransactiondetails d
+		LEFT JOIN sgvault.tblfsobjectversions v ON v.objverid = d.itemobjverid
+		LEFT JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+		LEFT JOIN sgvault.tblfsobjectversions ov ON ov.objverid = d.otherobjverid
+		WHERE d.txid = p_txid;
 	OPEN c2 FOR SELECT d.txitem::integer, coalesce(v.objid, 0)::bigint, coalesce(v.objversion, 0)::bigint, d.itemobjverid::bigint,
-			coalesce(o.objtype, 0)::smallint, d.txtype, d.itempath::text, coalesce(d.miscinfo2, d.itempath)::text, d.comment::text,
+			coalesce(o.objtype, 0)::smallint, n.txtype, d.itempath::text, coalesce(d.miscinfo2, d.itempath)::text, d.comment::text,
 			coalesce(v.name, '')::text, nullif(d.otherobjverid, 0)::bigint, coalesce(v.moddate, t.txdate)::timestamp,
 			coalesce(v.mergeable, 0)::smallint, coalesce(v.eol, 0)::smallint, ov.objid::bigint, ov.objversion::bigint
 		FROM sgvault.tbltransactiondetails d JOIN sgvault.tbltransactions t ON t.txid = d.txid
+		JOIN tmptxitemtypes n ON n.txitem = d.txitem
 		LEFT JOIN sgvault.tblfsobjectversions v ON v.objverid = d.itemobjverid
 		LEFT JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 		LEFT JOIN sgvault.tblfsobjectversions ov ON ov.objverid = d.otherobjverid
@@ -238,7 +279,7 @@ CREATE OR REPLACE FUNCTION sgvault.fnsavehistoryfavoriteitems(p_favoriteid integ
 	WHERE x.t IS NOT NULL
 $$
 GO
--- Shelvesets of a user in a repository (or the one named): id, name, creator, repository, date, common ancestor path,
+-- Shelvesets of a user (-1: of all users) in a repository (or the one named): id, name, creator, repository, date, common ancestor path,
 -- ancestor object path, comment, creator login.
 CREATE OR REPLACE FUNCTION sgvault.fnshelvesets(p_repid integer, p_userid integer, p_name text)
 RETURNS TABLE (ssid bigint, name text, userid integer, repid integer, shelvedate timestamp, ancestorfullpath text, ancestorobjpath text,
@@ -246,7 +287,7 @@ RETURNS TABLE (ssid bigint, name text, userid integer, repid integer, shelvedate
 LANGUAGE sql STABLE AS $$
 	SELECT s.ssid, s.name, s.userid, s.repid, s.shelvedate, s.ancestorfullpath, s.ancestorobjpath, coalesce(s.comment, ''), coalesce(u.login, '')
 	FROM sgvault.tblshelvesets s LEFT JOIN sgmaster.users u ON u.userid = s.userid
-	WHERE s.repid = p_repid AND s.userid = p_userid AND (p_name IS NULL OR lower(s.name) = lower(p_name))
+	WHERE s.repid = p_repid AND (s.userid = p_userid OR p_userid = -1) AND (p_name IS NULL OR lower(s.name) = lower(p_name))
 	ORDER BY s.shelvedate DESC
 $$
 GO
@@ -3291,12 +3332,23 @@ DECLARE
 	v_rev bigint;
 	v_from timestamp;
 	v_to timestamp;
+	v_order text := '';
+	v_sort text;
+	v_n bigint;
+	v_col bigint;
+	v_desc boolean;
+	v_expr text;
 BEGIN
 	-- The history of an item, and of everything below a folder when recursive: one row per change of an item (its
 	-- transaction items) and per change inside a folder (its folder history items).
 	-- Columns: object id, version, version id, flags, name, name at the time, login, user name, transaction,
 	-- transaction date, history item type (fnhistitemtype), misc 1, misc 2, comment, date. Filters: user ids, transaction
-	-- item types and name substrings (lists split on splitchar), dates, comments; at most rowlimit rows, newest first.
+	-- item types and name substrings (lists split on splitchar), dates, comments; at most rowlimit rows.
+	-- Label rows (showlabels, which 008 sends false when an action filter leaves labels out; or an item type list asking for
+	-- CREATE_LABEL, 15): one per label of an item: type 90 (labeled), misc 1 the label, misc 2 its path, the label's date,
+	-- user and comment, transaction 0. Order: sortlist (008's Sorts entries, comma-separated: the column in bits 16-30,
+	-- 1 name, 2 user, 3 date, 4 version, 5 action, 6 comment; bit 31 set = descending; all column bits set (0x7FFF) = the
+	-- column in the low word, descending, as the web history asks, 0x7FFF0003), then newest first.
 	-- Dates as 008 sends them (the history filter's options, label filters and "in the past N days"): both = between
 	-- begindate and enddate; begindate alone = up to it (Before, before a label); enddate alone = from it on (After,
 	-- since a label, the past N days: end date today - N). SQL Server's least date (1753-01-01, a favorite's "no date")
@@ -3316,12 +3368,15 @@ BEGIN
 		histname text, login text, username text, txid bigint, txdate timestamp, histitemtype public.tinyint, miscinfo1 text,
 		miscinfo2 text, comment text, txbegin timestamp) ON COMMIT DROP;
 	DELETE FROM tmphistoryrows;
-	INSERT INTO tmphistoryrows
-		WITH items AS MATERIALIZED (
-			SELECT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
+	CREATE TEMP TABLE IF NOT EXISTS tmphistoryobjects (objid bigint, name text, objtype smallint) ON COMMIT DROP;
+	DELETE FROM tmphistoryobjects;
+	INSERT INTO tmphistoryobjects
+		SELECT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
 			JOIN sgvault.tblfsobjectversions cur ON cur.objverid = tr.objverid
 			JOIN sgvault.tblfsobjects o ON o.objid = cur.objid
-			WHERE tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1),
+			WHERE tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1;
+	INSERT INTO tmphistoryrows
+		WITH items AS (SELECT * FROM tmphistoryobjects),
 		h AS (
 			SELECT v.objid, v.objversion, v.objverid, i.objtype, i.name, v.name AS histname, d.txid, d.txtype,
 				sgvault.fnhistitemtype(d.txtype, v.objid, ov.objid) AS histtype, d.itempath, d.miscinfo1, d.miscinfo2, d.comment,
@@ -3356,10 +3411,38 @@ BEGIN
 				AND (NOT coalesce(musthavecomment, false) OR coalesce(h.comment, t.comment, '') <> '')
 				AND (txcomment IS NULL OR coalesce(h.comment, t.comment, '') ILIKE '%' || txcomment || '%')
 				AND (namefilterlist IS NULL OR EXISTS (SELECT 1 FROM regexp_split_to_table(namefilterlist, coalesce(splitchar, ',')) nf
-					WHERE nf <> '' AND lower(h.histname) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')))
-		ORDER BY t.txdate DESC, h.objid
-		LIMIT CASE WHEN coalesce(rowlimit, 0) > 0 THEN rowlimit END;
-	OPEN rs1 FOR SELECT r.* FROM tmphistoryrows r ORDER BY r.txdate DESC, r.objid;
+					WHERE nf <> '' AND lower(h.histname) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')));
+	IF coalesce(showlabels, true) OR '15' = ANY (string_to_array(replace(coalesce(itemtypelist, ''), ' ', ''), coalesce(splitchar, ','))) THEN
+		INSERT INTO tmphistoryrows
+			SELECT l.objid::bigint, coalesce(v.objversion, 0)::bigint, l.objverid::bigint, i.objtype, i.name, coalesce(v.name, i.name)::text,
+				coalesce(u.login, '')::text, coalesce(u.name, '')::text, 0::bigint, l.labeldate::timestamp, 90::public.tinyint, l.label::text, l.fullpath::text,
+				l.comment::text, l.labeldate::timestamp
+			FROM tmphistoryobjects i JOIN sgvault.tbllabels l ON l.objid = i.objid AND l.repid = spqueryhistory.repid
+			LEFT JOIN sgvault.tblfsobjectversions v ON v.objverid = l.objverid
+			LEFT JOIN sgmaster.users u ON u.userid = l.userid
+			WHERE (userfilterlist IS NULL OR l.userid::text = ANY (string_to_array(replace(userfilterlist, ' ', ''), coalesce(splitchar, ','))))
+				AND (v_from IS NULL OR l.labeldate >= v_from) AND (v_to IS NULL OR l.labeldate <= v_to)
+				AND (NOT coalesce(musthavecomment, false) OR coalesce(l.comment, '') <> '')
+				AND (txcomment IS NULL OR coalesce(l.comment, '') ILIKE '%' || txcomment || '%')
+				AND (namefilterlist IS NULL OR EXISTS (SELECT 1 FROM regexp_split_to_table(namefilterlist, coalesce(splitchar, ',')) nf
+					WHERE nf <> '' AND lower(coalesce(v.name, i.name)) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')));
+	END IF;
+	FOREACH v_sort IN ARRAY string_to_array(replace(coalesce(sortlist, ''), ' ', ''), coalesce(splitchar, ',')) LOOP
+		CONTINUE WHEN v_sort !~ '^[0-9]{1,18}$';
+		v_n := v_sort::bigint;
+		v_col := (v_n >> 16) & 32767;
+		v_desc := (v_n & 2147483648) <> 0;
+		IF v_col = 32767 THEN
+			v_col := v_n & 65535;
+			v_desc := true;
+		END IF;
+		v_expr := CASE v_col WHEN 1 THEN 'lower(r.name)' WHEN 2 THEN 'lower(r.login)' WHEN 3 THEN 'r.txdate' WHEN 4 THEN 'r.objversion'
+			WHEN 5 THEN 'r.histitemtype' WHEN 6 THEN 'lower(coalesce(r.comment, ''''))' END;
+		CONTINUE WHEN v_expr IS NULL;
+		v_order := v_order || v_expr || CASE WHEN v_desc THEN ' DESC, ' ELSE ' ASC, ' END;
+	END LOOP;
+	OPEN rs1 FOR EXECUTE 'SELECT r.* FROM tmphistoryrows r ORDER BY ' || v_order || 'r.txdate DESC, r.objid LIMIT $1'
+		USING CASE WHEN coalesce(rowlimit, 0) > 0 THEN rowlimit END;
 END
 $$
 GO
@@ -3885,7 +3968,8 @@ BEGIN
 		returnvalue := 1;
 		RETURN;
 	END IF;
-	CALL sgvault.pgettxitemcursors(txid, 1);
+	-- the item types as request types (VaultRequestType), as 017's export, VaultWeb and 021 read them
+	CALL sgvault.pgettxitemcursors(txid, 1, true);
 END
 $$
 GO
@@ -3901,14 +3985,14 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- The repository of a transaction (id, name), then the transaction as spgettxitems.
+	-- The repository of a transaction (id, name), then the transaction as spgettxitems (its item types as request types).
 	OPEN rs1 FOR SELECT r.repid::integer, r.name::text FROM sgvault.tbltransactions t JOIN sgvault.tblrepositories r ON r.repid = t.repid
 		WHERE t.txid = spgettxitemsbytxid.txid;
 	IF NOT EXISTS (SELECT 1 FROM sgvault.tbltransactions t WHERE t.txid = spgettxitemsbytxid.txid) THEN
 		returnvalue := 1;
 		RETURN;
 	END IF;
-	CALL sgvault.pgettxitemcursors(txid, 2);
+	CALL sgvault.pgettxitemcursors(txid, 2, true);
 END
 $$
 GO
@@ -4396,18 +4480,18 @@ AS $$
 DECLARE
 	v_existing sgvault.tbllabels;
 BEGIN
-	-- Labels one version of an object (a folder version fixes its whole subtree). Return 2 when the label name is already
-	-- used on the object; labelid and rootpath then describe that label.
+	-- Labels one version of an object (a folder version fixes its whole subtree). Return 1 when the label name is already
+	-- used on the object (labelid, rootpath and objid then describe that label), 2 when the version doesn't exist.
 	SELECT v.objid INTO objid FROM sgvault.tblfsobjectversions v WHERE v.objverid = spaddobjectlabel.objverid;
 	IF objid IS NULL THEN
-		returnvalue := 1;
+		returnvalue := 2;
 		RETURN;
 	END IF;
 	SELECT l.* INTO v_existing FROM sgvault.tbllabels l WHERE l.repid = spaddobjectlabel.repid AND l.objid = spaddobjectlabel.objid AND lower(l.label) = lower(spaddobjectlabel.label);
 	IF v_existing.labelid IS NOT NULL THEN
 		labelid := v_existing.labelid;
 		rootpath := v_existing.fullpath;
-		returnvalue := 2;
+		returnvalue := 1;
 		RETURN;
 	END IF;
 	INSERT INTO sgvault.tbllabels AS l (repid, objid, objverid, userid, labeldate, label, fullpath, comment, recursive)
@@ -5464,7 +5548,7 @@ BEGIN
 	-- Branches a folder: the source folder version (fnbranchsource: the session's sandbox for txitem, else xml items
 	-- ov/id, else the folder at itempath) is copied as new branched objects (fnbranchtree; items ex = objects left out), the root named rootname.
 	-- moddate given: every copy gets it; else each keeps its source's. Transaction item txitem records the branch
-	-- (type txtype, the new root version and the source version); where itempath reaches a shared source, that share
+	-- (type DELINK, the new root version and the source version); where itempath reaches a shared source, that share
 	-- ends (the branch takes its place). Result sets: the root (legacy modification time
 	-- (UTC seconds), the new root's pin: 0), the share hints of the copy, the copy's folder rows (spgetrepositorytree
 	-- layout). Return codes (TX_BRANCH_ERROR): 4 no such source folder, 6 no name.
@@ -5481,7 +5565,9 @@ BEGIN
 	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, rootname, moddate, 4, sgvault.fnbranchexclusions(xml));
 	PERFORM sgvault.fnendshareatpath(repid, v_src, itempath);
 	copiedsecurityrights := v_copy.p_rights;
-	PERFORM sgvault.fntxdetail(txid, txitem, itempath, coalesce(txtype, 12)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	-- The item is stored as TX_ACTIONS.DELINK (14: the shared item became a branch of its own), which 008's history filter
+	-- asks for under Branch (UNSHARE, DELINK); txtype is the request's type (VaultRequestType), which the tx item does not keep.
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 14::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
 	OPEN rs1 FOR SELECT floor(extract(epoch FROM coalesce(moddate, txbegin, sgvault.fnutcnow())))::bigint, 0::bigint;
 	OPEN rs2 FOR SELECT * FROM sgvault.fntreesharehints(v_copy.p_newroot);
 	OPEN rs3 FOR SELECT * FROM sgvault.fntreerows(v_copy.p_newroot);
@@ -5512,7 +5598,7 @@ DECLARE
 	v_src bigint;
 	v_copy record;
 BEGIN
-	-- Branches a file, as spbranchfolder does a folder. One row: version id, object id, version, name, flags, modified
+	-- Branches a file, as spbranchfolder does a folder (stored as DELINK, 14). One row: version id, object id, version, name, flags, modified
 	-- date, transaction date, mergeable, EOL, length, CRC, delta length. Return codes: 4 no such source file, 6 no name.
 	v_src := sgvault.fnbranchsource(sessionid, repid, txitem, xml, itempath);
 	IF v_src IS NULL OR NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
@@ -5526,7 +5612,7 @@ BEGIN
 	END IF;
 	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, rootname, moddate, 4, NULL);
 	PERFORM sgvault.fnendshareatpath(repid, v_src, itempath);
-	PERFORM sgvault.fntxdetail(txid, txitem, itempath, coalesce(txtype, 12)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 14::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
 	OPEN rs1 FOR SELECT v.objverid::bigint, v.objid::bigint, v.objversion::bigint, v.name::text, (o.objtype | (o.properties & 28))::smallint,
 			v.moddate::timestamp, v.txdate::timestamp, v.mergeable::smallint, v.eol::smallint, v.filelength::bigint, v.filecrc::integer,
 			v.deltalength::bigint

@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using System.Web.Services.Protocols;
+using System.Windows.Forms;
+
+using VaultClientNetLib;
+using VaultClientNetLib.ClientService;
+using VaultClientOperationsLib;
+using VaultClientPresentationLib;
+using VaultLib;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// The GUI client's View, Edit, Shelve All and Find in Files commands (GUIClientInstance) against
+	/// the server under the web host (VAULT_E2E_URL). Each dialog is answered with OK (a name typed, the first row chosen).
+	/// </summary>
+	public class ViewFindTests : IDisposable
+	{
+		readonly string _strDir = Path.Combine( Path.GetTempPath(), "e2evf-" + Guid.NewGuid().ToString( "N" ) );
+
+		public void Dispose()
+		{
+			try { Directory.Delete( _strDir, true ); } catch ( Exception ) { }
+		}
+
+		class AdminProxy : VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapDocumentMethod( NS + "/Login", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int Login( string strHostname, bool bUseFullFiles, string username, string strEncryptedPassword, string strRMKey, ref string strAuthToken )
+			{
+				object[] results = Invoke( "Login", new object[] { strHostname, bUseFullFiles, username, strEncryptedPassword, strRMKey, strAuthToken } );
+				strAuthToken = (string)results[1];
+				return (int)results[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int AddRepository( string strRepName, bool bSecEnabled )
+			{
+				return (int)Invoke( "AddRepository", new object[] { strRepName, bSecEnabled } )[0];
+			}
+		}
+
+		/// <summary>Answers the topmost dialog: types a name into empty text boxes, picks the first row of lists, presses OK.</summary>
+		static void AnswerDialogs( object sender, EventArgs e )
+		{
+			Form top = null;
+			foreach ( Form form in Application.OpenForms )
+			{
+				if ( form.Modal && form.Visible && form.IsHandleCreated )
+				{
+					top = form;
+				}
+			}
+			if ( top != null )
+			{
+				Answer( top );
+				top.DialogResult = DialogResult.OK;
+			}
+		}
+
+		static void Answer( Control parent )
+		{
+			foreach ( Control c in parent.Controls )
+			{
+				if ( c is TextBox && c.Text.Length == 0 && !( (TextBox)c ).ReadOnly )
+				{
+					c.Text = "vf-shelf";
+				}
+				else if ( c is ListView && ( (ListView)c ).Items.Count > 0 )
+				{
+					( (ListView)c ).Items[0].Selected = true;
+				}
+				Answer( c );
+			}
+		}
+
+		class Messages
+		{
+			public readonly System.Text.StringBuilder Text = new System.Text.StringBuilder();
+
+			public void HandleEvent( MessageEvent e )
+			{
+				Text.AppendLine( e.Message.ToString() );
+			}
+		}
+
+		static string WaitForFile( string strPath )
+		{
+			for ( int i = 0; i < 100 && !File.Exists( strPath ); i++ )
+			{
+				System.Threading.Thread.Sleep( 100 );
+			}
+			System.Threading.Thread.Sleep( 200 );
+			return File.ReadAllText( strPath );
+		}
+
+		[Fact]
+		public void ViewEditShelveAllAndFindInFiles()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Messages msgs = new Messages();
+			ci.EventEngine.addListener( msgs, typeof( MessageEvent ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			string strRepName = "e2evf" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+
+			Directory.CreateDirectory( _strDir );
+			string strSrc = Path.Combine( _strDir, "a.txt" );
+			File.WriteAllText( strSrc, "hello find\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strSrc, "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items, "added a.txt" ) );
+
+			// the viewer and editor: a script that copies the file it is given
+			string strSeen = Path.Combine( _strDir, "seen.txt" );
+			string strProgram = Path.Combine( _strDir, "program.sh" );
+			File.WriteAllText( strProgram, "#!/bin/sh\ncp \"$1\" \"" + strSeen + "\"\n" );
+			System.Diagnostics.Process.Start( "chmod", "+x " + strProgram ).WaitForExit();
+			ci.UserOptions.SetBool( "ShowView", true );
+			ci.UserOptions.SetBool( "UseDefaultViewer", false );
+			ci.UserOptions.SetString( "CustomViewer", strProgram );
+			ci.UserOptions.SetBool( "ShowEdit", true );
+			ci.UserOptions.SetBool( "UseDefaultEditor", false );
+			ci.UserOptions.SetString( "CustomEditor", strProgram );
+
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				// View without a working folder (FormView answered): the latest version is fetched to a temporary folder
+				RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+				VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+				sel.SelectedFolder = (VaultClientFolder)f.Parent;
+				sel.SelectedFiles = new VaultClientFile[] { f };
+				Assert.True( gci.View( new ViewCommand( sel ) ) );
+				Assert.Equal( "hello find\n", WaitForFile( strSeen ) );
+				File.Delete( strSeen );
+
+				// Edit (FormEdit answered, check out ticked) checks the file out and fetches its working copy first
+				string strWork = Path.Combine( _strDir, "work" );
+				Directory.CreateDirectory( strWork );
+				ci.TreeCache.SetWorkingFolder( "$/docs", strWork );
+				Assert.True( gci.Edit( sel ) );
+				Assert.Equal( "hello find\n", WaitForFile( strSeen ) );
+				Assert.True( ci.GetWorkingFolder( f ).IsCheckedOutByMeOnThisMachine( f ) );
+
+				// Shelve All: the pending change goes to a shelveset under the name typed
+				string strLocal = Path.Combine( strWork, "a.txt" );
+				File.SetAttributes( strLocal, FileAttributes.Normal );
+				File.WriteAllText( strLocal, "shelved edit\n" );
+				Assert.True( gci.ShelveAll() );
+				ShelvesetSummary[] summaries = null;
+				ci.Connection.GetShelvesetList( -1, rep.RepID, ref summaries ); // -1: all users, as FindShelvesetControl asks
+				Assert.Contains( summaries, s => s.Name == "vf-shelf" );
+				Assert.True( gci.ViewShelvedChanges() );
+
+				// Unshelve (the shelveset picked, the conflicting check out released): the shelved content comes back
+				Assert.True( gci.Unshelve() );
+				Assert.Equal( "shelved edit\n", File.ReadAllText( strLocal ) );
+				Assert.True( gci.TechSupport() );
+
+				// no index service here: find in files says it isn't available
+				Assert.False( gci.FindInFiles( sel ) );
+				Assert.Contains( "Find in files is not available", msgs.Text.ToString() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+		}
+	}
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web.Services.Protocols;
+using System.Windows.Forms;
+using VaultClientNetLib;
+using VaultClientOperationsLib;
+using VaultClientPresentationLib;
+using VaultLib;
+using Xunit;
+
+namespace VaultClientPresentationLib.Tests
+{
+	/// <summary>
+	/// Rename, move, detect new files and folder properties (undelete) as the main window runs them,
+	/// against the server under the web host (VAULT_E2E_URL, set by tests/run.sh as root); a timer
+	/// answers each dialog as the user would.
+	/// </summary>
+	public class NamespaceCommandTests : IDisposable
+	{
+		readonly string _strDir = Path.Combine(Path.GetTempPath(), "nscmd-" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			try { Directory.Delete(_strDir, true); } catch (Exception) { }
+		}
+
+		/// <summary>The admin service's Login and AddRepository, for a repository of the test's own.</summary>
+		class AdminProxy : VaultClientNetLib.ClientService.VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapDocumentMethod(NS + "/Login", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+			public int Login(string strHostname, bool bUseFullFiles, string username, string strEncryptedPassword, string strRMKey, ref string strAuthToken)
+			{
+				object[] results = Invoke("Login", new object[] { strHostname, bUseFullFiles, username, strEncryptedPassword, strRMKey, strAuthToken });
+				strAuthToken = (string)results[1];
+				return (int)results[0];
+			}
+
+			[SoapHeader("VaultAuthValue")]
+			[SoapDocumentMethod(NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+			public int AddRepository(string strRepName, bool bSecEnabled)
+			{
+				return (int)Invoke("AddRepository", new object[] { strRepName, bSecEnabled })[0];
+			}
+		}
+
+		/// <summary>Runs command while a timer hands each new dialog to answer.</summary>
+		static bool WithDialogs(Func<bool> command, Action<Form> answer)
+		{
+			HashSet<Form> seen = new HashSet<Form>();
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach (Form f in Application.OpenForms)
+					{
+						if (f.Visible && seen.Add(f))
+						{
+							answer(f);
+							return;
+						}
+					}
+				};
+				timer.Start();
+				return command();
+			}
+		}
+
+		static T Find<T>(Control parent, Predicate<T> match) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				T t = c as T;
+				if (t != null && match(t))
+					return t;
+				t = Find(c, match);
+				if (t != null)
+					return t;
+			}
+			return null;
+		}
+
+		static RepositoryExplorer.RepositoryExplorerSelection Select(ClientInstance ci, string strFile, string strFolder)
+		{
+			RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+			if (strFile != null)
+			{
+				VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive(strFile);
+				Assert.NotNull(f);
+				sel.SelectedFiles = new VaultClientFile[] { f };
+				sel.SelectedFolder = f.Parent;
+				sel.SelectionState = RepositoryExplorer.SelectionStateType.File;
+			}
+			else
+			{
+				sel.SelectedFolder = ci.TreeCache.Repository.Root.FindFolderRecursive(strFolder);
+				Assert.NotNull(sel.SelectedFolder);
+				sel.SelectionState = RepositoryExplorer.SelectionStateType.Folder;
+			}
+			return sel;
+		}
+
+		/// <summary>The repository's tree as a new client reads it from the server.</summary>
+		VaultClientFolder ServerTree(string strURL, string strPassword, VaultRepositoryInfo rep)
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, Guid.NewGuid().ToString("N")));
+			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
+			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+			VaultClientFolder root = ci.TreeCache.Repository.Root;
+			ci.Logout();
+			return root;
+		}
+
+		[Fact]
+		public void RenameMoveDetectNewFilesAndUndeleteFromFolderProperties()
+		{
+			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init(null, VaultConnection.AccessLevelType.Normal);
+			ClientInstance ci = gci.ClientInstance;
+			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
+			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
+			string strRepName = "ns" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			Assert.Equal(0, adm.AddRepository(strRepName, false));
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories(ref reps);
+			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
+			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+
+			string strSrc = Path.Combine(_strDir, "src");
+			Directory.CreateDirectory(strSrc);
+			File.WriteAllText(Path.Combine(strSrc, "a.txt"), "a\n");
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ns"));
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ns/sub"));
+			items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, Path.Combine(strSrc, "a.txt"), "$/ns/a.txt"));
+			Assert.True(ci.Commit(items), "first commit");
+
+			// rename a.txt to b.txt, then move it into sub
+			Assert.True(WithDialogs(() => gci.Rename(Select(ci, "$/ns/a.txt", null)), f => { ((FormTextInput)f).Input = "b.txt"; f.DialogResult = DialogResult.OK; }), "rename");
+			Assert.NotNull(ci.TreeCache.Repository.Root.FindFileRecursive("$/ns/b.txt"));
+			Assert.True(WithDialogs(() => gci.Move(Select(ci, "$/ns/b.txt", null)), f => { ((FormTextInput)f).Input = "$/ns/sub"; f.DialogResult = DialogResult.OK; }), "move");
+			VaultClientFolder server = ServerTree(strURL, strPassword, rep);
+			Assert.Null(server.FindFileRecursive("$/ns/b.txt"));
+			VaultClientFile moved = server.FindFileRecursive("$/ns/sub/b.txt");
+			Assert.NotNull(moved);
+
+			// the file's properties sheet
+			string strShown = null;
+			Assert.True(WithDialogs(() => gci.ShowProperties(Select(ci, "$/ns/sub/b.txt", null)), f => { strShown = ((RepositoryExplorerFileProperties)Find<PropertyGrid>(f, g => true).SelectedObject).FullPath; f.Close(); }), "file properties");
+			Assert.Equal("$/ns/sub/b.txt", strShown);
+
+			// a file on disk in the working folder that the repository lacks is found and added
+			string strWork = Path.Combine(_strDir, "work");
+			Directory.CreateDirectory(strWork);
+			ci.TreeCache.SetWorkingFolder("$/ns", strWork);
+			File.WriteAllText(Path.Combine(strWork, "new.txt"), "new\n");
+			Assert.True(WithDialogs(() => gci.DetectFiles(Select(ci, null, "$/ns")), f =>
+			{
+				ListViewItem li = Assert.Single(((FormDetectNewFiles)f).Explorer.ListViewFiles.Items.Cast<ListViewItem>());
+				Assert.Equal("new.txt", li.Text);
+				li.Checked = true;
+				f.DialogResult = DialogResult.OK;
+			}), "detect new files");
+			Assert.True(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/new.txt") != null, "new.txt was not added");
+
+			// a deleted file comes back through the folder properties' deleted items
+			items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_DeleteFile(VaultDateTime.Now, null, null, moved.ID, moved.FullPath));
+			Assert.True(ci.Commit(items), "delete");
+			Assert.Null(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/b.txt"));
+			Assert.True(WithDialogs(() => gci.ShowProperties(Select(ci, null, "$/ns/sub")), f =>
+			{
+				Find<TabControl>(f, t => true).SelectedIndex = 1;
+				ListView deleted = Find<ListView>(f, l => l.Items.Count > 0 && l.Items[0].Tag is VaultDeletedObject);
+				Assert.Equal("b.txt", Assert.Single(deleted.Items.Cast<ListViewItem>()).Text);
+				deleted.Items[0].Selected = true;
+				Find<Button>(f, b => b.Text == "Undelete").PerformClick();
+				f.Close();
+			}), "folder properties");
+			Assert.True(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/b.txt") != null, "b.txt was not undeleted");
+			ci.Logout();
+		}
+	}
+}

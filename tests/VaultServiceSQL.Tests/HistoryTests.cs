@@ -1,0 +1,164 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using VaultLib;
+using VaultServiceBase;
+using VaultServiceSQL;
+using Xunit;
+
+namespace VaultServiceSQL.Tests
+{
+	/// <summary>
+	/// 008's history query (spqueryhistory) and the transaction items the notify service (020) reads, against the
+	/// SQL Server stand-in as DatabaseTests runs it.
+	/// </summary>
+	public class HistoryTests
+	{
+		private static readonly string ConnString = "Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=sgvault;User ID=sa;Password=x";
+		private const int AdminID = 1;
+
+		static HistoryTests()
+		{
+			if (ApplicationState.Instance["LogManager"] == null)
+				ApplicationState.Instance["LogManager"] = VaultLogManager.CreateVaultLogManager(Path.Combine(Path.GetTempPath(), "vsql-histtests-" + Guid.NewGuid().ToString("N"), "server.log"), 0, 0, true, false, null);
+		}
+
+		private static VaultSqlConn Open()
+		{
+			ResourceManager rm = new ResourceManager("VaultServiceSQL.StringResources.VaultServiceDB", Assembly.Load("VaultServiceSQL"));
+			VaultSqlConn conn = VaultSqlBase.CreateSqlConnection(ConnString, 30, rm);
+			conn.OpenConn();
+			return conn;
+		}
+
+		/// <summary>A new repository holding file strName (added in its own transaction); returns the repository id.</summary>
+		private static int RepWithFile(VaultSqlConn conn, string strName, out long nObjID, out long nObjVerID, out long nTxID)
+		{
+			string strRep = "h" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strRep, AdminID, false));
+			VaultRepositoryInfoColl reps = null;
+			Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, AdminID, 0, true, ref reps));
+			int nRepID = -1;
+			foreach (VaultRepositoryInfo ri in reps)
+				if (ri.RepName == strRep)
+					nRepID = ri.RepID;
+			Assert.True(conn.BeginTransaction());
+			nTxID = 0;
+			VaultDateTime dtBegin = VaultDateTime.Now;
+			Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+			nObjID = 0; nObjVerID = 0;
+			long nVersion = 0;
+			int nMergeable = 0, nEOL = 0;
+			byte[] fileptr = null;
+			Assert.Equal(0, VaultSqlSCC.AddFileInfo(conn, nRepID, strName, 0, 0, 0u, VaultDateTime.Now,
+				nTxID, 1, "$/" + strName, null, ref nObjID, ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
+			Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+			Assert.True(conn.CommitTransaction());
+			return nRepID;
+		}
+
+		/// <summary>The history item types (column 10) of object nObjID's history as 008 queries it.</summary>
+		private static List<int> History(VaultSqlConn conn, int nRepID, long nObjID, string strPath, long[] actions, long[] sorts)
+		{
+			VaultHistoryQueryRequest hqr = new VaultHistoryQueryRequest();
+			hqr.RepID = nRepID;
+			hqr.TopID = nObjID;
+			hqr.TopName = strPath;
+			hqr.Type = 2;
+			hqr.Actions = actions;
+			hqr.Sorts = sorts;
+			SqlDataReader dr = null;
+			List<int> types = new List<int>();
+			Assert.Equal(0, VaultSqlSCC.QueryHistory(conn, AdminID, 0, 0, hqr, ref dr));
+			while (dr.Read())
+				types.Add(dr.GetByte(10));
+			dr.Close();
+			return types;
+		}
+
+		[Fact]
+		public void BranchOfAFile_IsFoundByTheBranchActionFilter()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				long nObjID, nObjVerID, nTxID;
+				int nRepID = RepWithFile(conn, "s.txt", out nObjID, out nObjVerID, out nTxID);
+				Assert.True(conn.BeginTransaction());
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				VaultFile vfOut;
+				// as 023 branches a shared file: the request's type (Branch) goes to the procedure
+				Assert.Equal(0, VaultSqlSCC.BranchFile(conn, "histsess", nRepID, new Hashtable(), new HybridDictionary(), nTxID, 1,
+					(byte)VaultRequestType.Branch, dtBegin, "$/s.txt", "s.txt", string.Format("<root><i ov=\"{0}\"/></root>", nObjVerID),
+					BranchingModTime.Same, null, "branched", out vfOut));
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+
+				List<int> types = History(conn, nRepID, vfOut.ID, "$/s.txt", new long[] { (long)VaultHistoryQueryRequest.ENUM_TRANSACTIONTYPE.BRANCH }, null);
+				Assert.Equal(new List<int> { 50 }, types);	// branched from a share
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void LabelRowsAndSortOrder_FollowShowLabelsAndSortList()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				long nObjID, nObjVerID, nTxID;
+				int nRepID = RepWithFile(conn, "l.txt", out nObjID, out nObjVerID, out nTxID);
+				VaultLabelItem vli = new VaultLabelItem();
+				vli.Label = "Release";
+				vli.ItemPath = "$/l.txt";
+				vli.ObjVerID = nObjVerID;
+				long nLabelID, nLabelObjID;
+				string strRoot;
+				Assert.Equal(0, VaultSqlSCC.AddLabel(conn, nRepID, AdminID, vli, out nLabelID, out nLabelObjID, out strRoot));
+
+				// sorted by action (the column in bits 16-30), ascending and then descending (bit 31): created 70, labeled 90
+				Assert.Equal(new List<int> { 70, 90 }, History(conn, nRepID, nObjID, "$/l.txt", null, new long[] { 0x00050000L }));
+				Assert.Equal(new List<int> { 90, 70 }, History(conn, nRepID, nObjID, "$/l.txt", null, new long[] { 0x80050000L }));
+				// an action filter turns label rows off (008 sends ShowLabels false)
+				Assert.Equal(new List<int> { 70 }, History(conn, nRepID, nObjID, "$/l.txt",
+					new long[] { (long)VaultHistoryQueryRequest.ENUM_TRANSACTIONTYPE.ADD }, null));
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void NotifyService_ReadsAnAddedFileAsItsFileAddedCode()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				long nObjID, nObjVerID, nTxID;
+				RepWithFile(conn, "n.txt", out nObjID, out nObjVerID, out nTxID);
+				VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+					ConnString.Replace("sgvault", "sgnotify"), ConnString, ConnString.Replace("sgvault", "sgdragnet"), ConnString.Replace("sgvault", "sgmaster"), 30);
+				int nUserID;
+				string strLogin, strComment, strRepName;
+				List<VaultTxDetailHistoryItem> items;
+				Assert.Equal(0, store.GetTxItemDetail(nTxID, out nUserID, out strLogin, out strComment, out strRepName, out items));
+				// 020's BuildTxChangeDescriptions reads 3 and 5 as "Added" (1 is its "Checked in")
+				Assert.Equal(3, Assert.Single(items).RequestType);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+	}
+}
