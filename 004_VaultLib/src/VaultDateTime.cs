@@ -130,6 +130,34 @@ namespace VaultLib
       }
 
       /// <summary>
+      /// Whether two values stand for the same moment (as the operators compare them); two nulls
+      /// are equal, a null and a value are not.
+      /// </summary>
+      public static bool operator ==(VaultDateTime vdt1, VaultDateTime vdt2)
+      {
+         if (ReferenceEquals(vdt1, vdt2))
+            return true;
+         if (ReferenceEquals(vdt1, null) || ReferenceEquals(vdt2, null))
+            return false;
+         return Compare(vdt1, vdt2) == 0;
+      }
+
+      public static bool operator !=(VaultDateTime vdt1, VaultDateTime vdt2)
+      {
+         return !(vdt1 == vdt2);
+      }
+
+      public override bool Equals(object obj)
+      {
+         return this == (obj as VaultDateTime);
+      }
+
+      public override int GetHashCode()
+      {
+         return ToUniversalDateTime().Ticks.GetHashCode();
+      }
+
+      /// <summary>
       /// Orders two values in time (as the operators compare them): below 0 when vdt1 is earlier.
       /// </summary>
       public static int Compare(VaultDateTime vdt1, VaultDateTime vdt2)
