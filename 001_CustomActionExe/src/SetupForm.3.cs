@@ -304,7 +304,7 @@ private void TouchWebConfig()
 	//this must be done after a web.config change
 	//this function does not check for file existance
 
-	string webconfigPath = Path.Combine(_strVaultServiceDir, "web.config");
+	string webconfigPath = Path.Combine(_strVaultServiceDir, "Web.config");
 	// This only updates the timestamp so ASP.NET sees a changed file. It throws if web.config is
 	// missing, because no existence check is made.
 	File.SetLastWriteTime(webconfigPath, DateTime.Now);

@@ -47,9 +47,15 @@ namespace VaultServiceAPILib
 		private const byte HIST_DELETED = (byte)VaultChangeType.DELETE;
 		private const byte HIST_MOVED_TO = 120;
 		private const byte HIST_MOVED_FROM = 130;
+		private const byte HIST_OBLITERATED = 140;
 		private const byte HIST_PINNED = 150;
+		private const byte HIST_RENAMED_ITEM = 170;
+		private const byte HIST_SHARED = 190;
+		private const byte HIST_UNDELETED = 210;
 		private const byte HIST_UNPINNED = 220;
 		private const byte HIST_BRANCHED = (byte)VaultChangeType.BRANCH;
+		private const byte HIST_BRANCHED_FROM_SHARE = 40;
+		private const byte HIST_SNAPSHOT_TO = 201;
 
 		// TxAction flags a reference copy carries until the object is changed
 		private const int REF_COPY_FLAGS = VaultObjMoveFlags.MakeCopy | VaultObjMoveFlags.ReplaceFolderEntries | VaultObjMoveFlags.CompressRevParents;
@@ -333,6 +339,7 @@ namespace VaultServiceAPILib
 				return nStatus;
 			VaultFSObject fso = fsoPath[fsoPath.Count - 1];
 			vfOwner = (VaultFolder)fsoPath[fsoPath.Count - 2];
+			string strOldName = fso.Name;
 
 			if (bCommit)
 			{
@@ -358,6 +365,8 @@ namespace VaultServiceAPILib
 				fso.SetTxDirectModified(true, container.TxModifiedItems);
 				container.NamespaceChangeList.AddChange(req.ItemPath, strNewPath);
 				container.InvalidateFoundFolderPath(req.SearchItemPath);
+				// the folder's history item: the new name, then the old one (the rename's readers take them from it)
+				vfOwner.AddBubbleHistoryItem(HIST_RENAMED_ITEM, container.TxID, container.TxItem, req.NewName, strOldName);
 				BubbleOwners(container, fso, vfOwner);
 			}
 			return nStatus;
@@ -365,7 +374,8 @@ namespace VaultServiceAPILib
 
 		/// <summary>
 		/// Moves a file or folder into req.DestFolderPath. The move is a change of the two
-		/// folders' entries, which SaveRepository writes; both folders get a history item.
+		/// folders' entries, which SaveRepository writes; both folders get a history item. With
+		/// bCommit the transaction item (MOVE: the old folder, the destination folder) is recorded.
 		/// </summary>
 		public static int PreCheckProcessMove(int s, VaultRequestMove req, bool bCommit, VaultTransactionContainer container)
 		{
@@ -398,6 +408,12 @@ namespace VaultServiceAPILib
 				return nStatus;
 
 			string strNewPath = RepositoryPath.Combine(req.DestFolderPath, fso.Name);
+			if (bCommit)
+			{
+				nStatus = RecordTxItem(container, req.ItemPath, TX_ACTIONS.MOVE, vfOwner.ObjVerID, vfDest.ObjVerID);
+				if (nStatus != 0)
+					return nStatus;
+			}
 			vfOwner.DeleteFolderEntry(container.NewParentPaths, fso);
 			vfDest.AddFolderEntry(container.NewParentPaths, fso);
 
@@ -463,7 +479,8 @@ namespace VaultServiceAPILib
 					vsfe.AddOwner(vfDest);
 				if (fso.IsFolder())
 					container.RefreshSecurityAssignments = true;
-				vfDest.AddBubbleHistoryItem(HIST_ADDED, container.TxID, container.TxItem, fso.Name, req.ItemPath);
+				// the source path, then the share's path (the folder export reads them so)
+				vfDest.AddBubbleHistoryItem(HIST_SHARED, container.TxID, container.TxItem, req.ItemPath, RepositoryPath.Combine(req.DestFolderPath, fso.Name));
 				Bubble(container, vfDest);
 			}
 			return nStatus;
@@ -529,14 +546,15 @@ namespace VaultServiceAPILib
 			}
 
 			if (nStatus == 0)
-				AddToFolder(container, vfParent, fsoBack, VaultRequestType.Undelete);
+				AddToFolder(container, vfParent, fsoBack, VaultRequestType.Undelete, HIST_UNDELETED, null, null);
 			return nStatus;
 		}
 
 		/// <summary>
 		/// Removes a deleted item (req.DeletionID, req.ObjID) from the database for good. Without
 		/// bCommit VaultSqlSCC.ObliterateFSObject only lists what would go and which branches
-		/// stand in the way; a conflict fails the request.
+		/// stand in the way; a conflict fails the request. With bCommit the transaction item
+		/// (OBLITERATE: no version of the item is left, the folder that held it) is recorded.
 		/// </summary>
 		public static int PreCheckProcessObliterate(int s, VaultRequestObliterate req, ref VaultStringColl obliteratedObjects, ref VaultStringColl branchConflicts, bool bCommit, VaultTransactionContainer container)
 		{
@@ -568,8 +586,10 @@ namespace VaultServiceAPILib
 				VaultFolder vfFolder = null;
 				nStatus = GetFolderCopy(strFolder, container, out vfFolder);
 				if (nStatus == 0)
+					nStatus = RecordTxItem(container, req.ItemPath, TX_ACTIONS.OBLITERATE, 0, vfFolder.ObjVerID);
+				if (nStatus == 0)
 				{
-					vfFolder.AddBubbleHistoryItem(HIST_DELETED, container.TxID, container.TxItem, RepositoryPath.GetLeafName(req.ItemPath), req.ItemPath);
+					vfFolder.AddBubbleHistoryItem(HIST_OBLITERATED, container.TxID, container.TxItem, RepositoryPath.GetLeafName(req.ItemPath), req.ItemPath);
 					Bubble(container, vfFolder);
 				}
 			}
@@ -581,7 +601,8 @@ namespace VaultServiceAPILib
 		/// <summary>
 		/// Pins an item at req.PinToObjVerID (its current version when 0): the item in the tree
 		/// copy is replaced by that version, loaded through VaultRepUtil.GetObject, with
-		/// PinFromObjVerID recording the version it was pinned from.
+		/// PinFromObjVerID recording the version it was pinned from. With bCommit the transaction
+		/// item (PIN: the pinned version, the version it was pinned from) is recorded.
 		/// </summary>
 		public static int PreCheckProcessPin(int s, VaultRequestPin req, bool bCommit, VaultTransactionContainer container)
 		{
@@ -602,18 +623,25 @@ namespace VaultServiceAPILib
 			if (fsoPinned == null || fsoPinned.ID != fso.ID)
 				return ERR_INVALID_ARGUMENT;	// not a version of this item
 
+			if (bCommit)
+			{
+				nStatus = RecordTxItem(container, req.ItemPath, TX_ACTIONS.PIN, nPinTo, fso.ObjVerID);
+				if (nStatus != 0)
+					return nStatus;
+			}
 			fsoPinned.Name = fso.Name;
 			fsoPinned.PinFromObjVerID = fso.ObjVerID;
 			fsoPinned.PropagatePinnedParentObjVerID(0, fsoPinned.PinFromObjVerID);
 			ReplaceInFolder(container, vfOwner, fso, fsoPinned, VaultRequestType.Pin);
-			vfOwner.AddBubbleHistoryItem(HIST_PINNED, container.TxID, container.TxItem, fso.Name, nPinTo.ToString());
+			vfOwner.AddBubbleHistoryItem(HIST_PINNED, container.TxID, container.TxItem, fso.Name, fsoPinned.Version.ToString());
 			return nStatus;
 		}
 
 		/// <summary>
 		/// Unpins an item: its latest version (the shared object when the item is shared, else
 		/// loaded through VaultRepUtil.GetObject) takes the pinned one's place in the tree copy.
-		/// The pinned object belongs to the current tree and is not changed.
+		/// The pinned object belongs to the current tree and is not changed. With bCommit the
+		/// transaction item (UNPIN: the pinned version, the latest one) is recorded.
 		/// </summary>
 		public static int PreCheckProcessUnpin(int s, VaultRequestUnpin req, bool bCommit, VaultTransactionContainer container)
 		{
@@ -642,10 +670,16 @@ namespace VaultServiceAPILib
 					return ERR_OBJECT_NOT_FOUND;
 				fsoLatest.PinFromObjVerID = 0;
 			}
+			if (bCommit)
+			{
+				nStatus = RecordTxItem(container, req.ItemPath, TX_ACTIONS.UNPIN, fso.ObjVerID, fsoLatest.ObjVerID);
+				if (nStatus != 0)
+					return nStatus;
+			}
 			ReplaceInFolder(container, vfOwner, fso, fsoLatest, FSOTransactionType.UnPin);
 			if (vsfe != null)
 				vsfe.AddOwner(vfOwner);
-			vfOwner.AddBubbleHistoryItem(HIST_UNPINNED, container.TxID, container.TxItem, fso.Name, fso.ObjVerID.ToString());
+			vfOwner.AddBubbleHistoryItem(HIST_UNPINNED, container.TxID, container.TxItem, fso.Name, fso.Version.ToString());
 			return nStatus;
 		}
 
@@ -704,6 +738,8 @@ namespace VaultServiceAPILib
 			{
 				vsfe.RemoveOwner(vfOwner);
 				ReplaceInFolder(container, vfOwner, fso, fsoBranch, req.Type);
+				// the branch's path, which the folder export finds the new object by
+				vfOwner.AddBubbleHistoryItem(HIST_BRANCHED_FROM_SHARE, container.TxID, container.TxItem, req.ItemPath, null);
 			}
 			return nStatus;
 		}
@@ -793,7 +829,8 @@ namespace VaultServiceAPILib
 			if (nStatus == 0)
 			{
 				fsoCopy.Name = strName;
-				AddToFolder(container, vfParent, fsoCopy, req.Type, HIST_BRANCHED, req.ItemPath);
+				// the source's path, then the copy's (the folder export and the history pages read them so)
+				AddToFolder(container, vfParent, fsoCopy, req.Type, bSnapshot ? HIST_SNAPSHOT_TO : HIST_BRANCHED, req.ItemPath, strNewPath);
 			}
 			return nStatus;
 		}
@@ -1133,19 +1170,20 @@ namespace VaultServiceAPILib
 		/// </summary>
 		private static void AddToFolder(VaultTransactionContainer container, VaultFolder vfParent, VaultFSObject fsoNew, int nTxAction)
 		{
-			AddToFolder(container, vfParent, fsoNew, nTxAction, HIST_ADDED, null);
+			AddToFolder(container, vfParent, fsoNew, nTxAction, HIST_ADDED, null, null);
 		}
 
 		/// <summary>
-		/// As above, with the folder's history item of the given type (strMisc2: its second text).
+		/// As above, with the folder's history item of the given type (its texts: strMisc1, the
+		/// new item's name when null, and strMisc2).
 		/// </summary>
-		private static void AddToFolder(VaultTransactionContainer container, VaultFolder vfParent, VaultFSObject fsoNew, int nTxAction, byte nHistItemType, string strMisc2)
+		private static void AddToFolder(VaultTransactionContainer container, VaultFolder vfParent, VaultFSObject fsoNew, int nTxAction, byte nHistItemType, string strMisc1, string strMisc2)
 		{
 			fsoNew.TxDate = container.dtBeginTx;
 			fsoNew.TxAction = nTxAction;
 			fsoNew.SetTxDirectModified(true, container.TxModifiedItems);
 			vfParent.AddFolderEntry(container.NewParentPaths, fsoNew);
-			vfParent.AddBubbleHistoryItem(nHistItemType, container.TxID, container.TxItem, fsoNew.Name, strMisc2);
+			vfParent.AddBubbleHistoryItem(nHistItemType, container.TxID, container.TxItem, strMisc1 ?? fsoNew.Name, strMisc2);
 			Bubble(container, vfParent);
 		}
 
@@ -1287,6 +1325,17 @@ namespace VaultServiceAPILib
 					fsSource.Close();
 			}
 			return strDelta;
+		}
+
+		/// <summary>
+		/// Records the transaction item of a change that no other procedure records (move, pin,
+		/// unpin, obliterate) through VaultSqlSCC.CreateTransactionDetail; its details come from the
+		/// folder history item SaveRepository writes for it.
+		/// </summary>
+		private static int RecordTxItem(VaultTransactionContainer container, string strItemPath, TX_ACTIONS txAction, long nItemObjVerID, long nOtherObjVerID)
+		{
+			return VaultSqlSCC.CreateTransactionDetail(container.SQLConn, container.TxID, container.TxItem, strItemPath, (byte)txAction,
+				nItemObjVerID, nOtherObjVerID, Comment(null, container));
 		}
 
 		private static string Comment(string strItemComment, VaultTransactionContainer container)

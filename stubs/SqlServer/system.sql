@@ -1,8 +1,8 @@
 -- Stands in for SQL Server's own system objects (not the product's): the server's logins (master.dbo.syslogins), its
 -- databases (master..sysdatabases), each database's users (<db>..sysusers, served by fn_sysusers: the stand-in rewrites
 -- the name), the login and user procedures (sp_addlogin, sp_grantlogin, sp_password, sp_droplogin, sp_grantdbaccess,
--- sp_revokedbaccess, sp_dropuser, sp_addrolemember, sp_droprolemember), fn_helpcollations(), SERVERPROPERTY(), DB_ID()
--- and DB_NAME(). A SQL Server database is a schema of the stand-in's PostgreSQL database; the procedures act on the
+-- sp_revokedbaccess, sp_dropuser, sp_addrolemember, sp_droprolemember), fn_helpcollations(), SERVERPROPERTY(), DB_ID(),
+-- DB_NAME(), sys.databases, DATABASEPROPERTYEX(), sp_dboption (ALTER DATABASE .. SET) and CONVERT(). A SQL Server database is a schema of the stand-in's PostgreSQL database; the procedures act on the
 -- database the call runs in (the first schema of search_path, which the stand-in sets from the catalog, USE or the
 -- three-part name). start.sh loads this file on every start; it only creates what is missing.
 CREATE SCHEMA IF NOT EXISTS master;
@@ -41,10 +41,36 @@ CREATE OR REPLACE FUNCTION public.fn_currentdb() RETURNS text LANGUAGE sql STABL
 	SELECT lower(trim(both ' "' FROM split_part(current_setting('search_path'), ',', 1)))
 $$;
 
+-- The stand-in's server properties (its LOGINACK reports version 11.0.3128).
+CREATE OR REPLACE FUNCTION public.serverproperty(p_name text) RETURNS text LANGUAGE sql STABLE AS $$
+	SELECT CASE lower(p_name)
+		WHEN 'productversion' THEN '11.0.3128.0'
+		WHEN 'productlevel' THEN 'RTM'
+		WHEN 'edition' THEN 'Developer Edition (64-bit)'
+		WHEN 'engineedition' THEN '3'
+		WHEN 'collation' THEN 'SQL_Latin1_General_CP1_CI_AS'
+		WHEN 'machinename' THEN 'localhost'
+		WHEN 'servername' THEN 'localhost'
+		WHEN 'instancename' THEN NULL
+		WHEN 'isintegratedsecurityonly' THEN '0'
+		WHEN 'isclustered' THEN '0'
+		WHEN 'isfulltextinstalled' THEN '0'
+		WHEN 'issingleuser' THEN '0'
+	END
+$$;
+
+-- A database's collation: the collation its tables' text columns are declared with (COLLATE in the scripts), else the
+-- server's (SERVERPROPERTY('Collation'), the collation the stand-in declares for every text column it sends).
+CREATE OR REPLACE FUNCTION public.fn_dbcollation(p_schema oid) RETURNS text LANGUAGE sql STABLE AS $$
+	SELECT coalesce((SELECT c.collname::text FROM pg_attribute a JOIN pg_class t ON t.oid = a.attrelid JOIN pg_collation c ON c.oid = a.attcollation
+		WHERE t.relnamespace = p_schema AND t.relkind IN ('r', 'p') AND a.attnum > 0 AND NOT a.attisdropped AND c.collname <> 'default'
+		GROUP BY c.collname ORDER BY count(*) DESC, c.collname LIMIT 1), public.serverproperty('Collation'))
+$$;
+
 -- A database exists when its schema holds tables (start.sh makes the product's schemas empty before the installer runs);
 -- master always exists.
 CREATE OR REPLACE VIEW master.sysdatabases AS
-	SELECT n.nspname::text AS name, n.oid::integer AS dbid, 'SQL_Latin1_General_CP1_CI_AS'::text AS collation,
+	SELECT n.nspname::text AS name, n.oid::integer AS dbid, public.fn_dbcollation(n.oid) AS collation,
 		timezone('utc', now())::timestamp AS crdate, 0 AS status, 90 AS cmptlevel
 	FROM pg_namespace n
 	WHERE n.nspname = 'master'
@@ -82,24 +108,6 @@ CREATE OR REPLACE FUNCTION public.fn_helpcollations() RETURNS TABLE (name text, 
 		('SQL_Latin1_General_CP1_CI_AS', 'Latin1-General, case-insensitive, accent-sensitive, kanatype-insensitive, width-insensitive for Unicode Data, SQL Server Sort Order 52 on Code Page 1252 for non-Unicode Data'),
 		('SQL_Latin1_General_CP1_CS_AS', 'Latin1-General, case-sensitive, accent-sensitive, kanatype-insensitive, width-insensitive for Unicode Data, SQL Server Sort Order 51 on Code Page 1252 for non-Unicode Data')
 	) AS c(name, description)
-$$;
-
--- The stand-in's server properties (its LOGINACK reports version 11.0.3128).
-CREATE OR REPLACE FUNCTION public.serverproperty(p_name text) RETURNS text LANGUAGE sql STABLE AS $$
-	SELECT CASE lower(p_name)
-		WHEN 'productversion' THEN '11.0.3128.0'
-		WHEN 'productlevel' THEN 'RTM'
-		WHEN 'edition' THEN 'Developer Edition (64-bit)'
-		WHEN 'engineedition' THEN '3'
-		WHEN 'collation' THEN 'SQL_Latin1_General_CP1_CI_AS'
-		WHEN 'machinename' THEN 'localhost'
-		WHEN 'servername' THEN 'localhost'
-		WHEN 'instancename' THEN NULL
-		WHEN 'isintegratedsecurityonly' THEN '0'
-		WHEN 'isclustered' THEN '0'
-		WHEN 'isfulltextinstalled' THEN '0'
-		WHEN 'issingleuser' THEN '0'
-	END
 $$;
 
 -- A SQL Server login with a password.
@@ -226,3 +234,78 @@ CREATE OR REPLACE FUNCTION public.fn_count_step(n integer) RETURNS integer LANGU
 CREATE OR REPLACE FUNCTION public.fn_count_step(n integer, v anyelement) RETURNS integer LANGUAGE sql IMMUTABLE STRICT AS 'SELECT n + 1';
 CREATE OR REPLACE AGGREGATE public.count_int(*) (SFUNC = public.fn_count_step, STYPE = integer, INITCOND = '0');
 CREATE OR REPLACE AGGREGATE public.count_int(anyelement) (SFUNC = public.fn_count_step, STYPE = integer, INITCOND = '0');
+
+-- sys.databases: each database's options as PostgreSQL has them. Statistics are kept up to date by autovacuum's analyze
+-- (on when autovacuum and track_counts are on and no table of the database has autovacuum_enabled = false, which
+-- ALTER DATABASE .. SET AUTO_UPDATE_STATISTICS OFF sets, see sp_dboption); it runs in the background, never while a
+-- query waits, so there is no asynchronous mode to switch; PostgreSQL never closes a database when its last user
+-- leaves (no auto close) and has no per-database user access modes.
+CREATE SCHEMA IF NOT EXISTS sys;
+CREATE OR REPLACE FUNCTION public.fn_autoupdatestats(p_dbname text) RETURNS boolean LANGUAGE sql STABLE AS $$
+	SELECT current_setting('autovacuum') = 'on' AND current_setting('track_counts') = 'on'
+		AND NOT EXISTS (SELECT 1 FROM pg_class t JOIN pg_namespace n ON n.oid = t.relnamespace
+			WHERE lower(n.nspname) = lower(p_dbname) AND t.relkind IN ('r', 'p') AND 'autovacuum_enabled=false' = ANY(t.reloptions))
+$$;
+CREATE OR REPLACE VIEW sys.databases AS
+	SELECT d.name, d.dbid AS database_id, d.collation AS collation_name, d.cmptlevel AS compatibility_level,
+		'ONLINE'::text AS state_desc, 'MULTI_USER'::text AS user_access_desc,
+		current_setting('default_transaction_read_only') = 'on' AS is_read_only,
+		false AS is_auto_close_on, public.fn_autoupdatestats(d.name) AS is_auto_update_stats_on,
+		false AS is_auto_update_stats_async_on
+	FROM master.sysdatabases d;
+
+-- DATABASEPROPERTYEX(database, property): sql_variant, which the stand-in sends from jsonb (int for the Is* properties,
+-- nvarchar for the names); NULL for an unknown database or property.
+CREATE OR REPLACE FUNCTION public.databasepropertyex(p_dbname text, p_property text) RETURNS jsonb LANGUAGE sql STABLE AS $$
+	SELECT CASE lower(p_property)
+		WHEN 'collation' THEN to_jsonb(d.collation_name)
+		WHEN 'isautoclose' THEN to_jsonb(d.is_auto_close_on::int)
+		WHEN 'isautoupdatestatistics' THEN to_jsonb(d.is_auto_update_stats_on::int)
+		WHEN 'isautocreatestatistics' THEN to_jsonb(d.is_auto_update_stats_on::int)
+		WHEN 'status' THEN to_jsonb(d.state_desc)
+		WHEN 'useraccess' THEN to_jsonb(d.user_access_desc)
+		WHEN 'updateability' THEN to_jsonb(CASE WHEN d.is_read_only THEN 'READ_ONLY' ELSE 'READ_WRITE' END)
+	END
+	FROM sys.databases d WHERE lower(d.name) = lower(p_dbname)
+$$;
+
+-- A database option (ALTER DATABASE db SET option [value] comes here): AUTO_UPDATE_STATISTICS (or 'auto update
+-- statistics') OFF turns autovacuum, and with it its analyze, off for the database's tables, ON turns it back on; the
+-- options PostgreSQL has no counterpart for (AUTO_CLOSE, AUTO_UPDATE_STATISTICS_ASYNC, SINGLE_USER, MULTI_USER ...)
+-- change nothing.
+CREATE OR REPLACE PROCEDURE public.sp_dboption(dbname text, optname text DEFAULT NULL, optvalue text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql AS $$
+#variable_conflict use_variable
+DECLARE
+	v_table text;
+BEGIN
+	IF public.db_id(dbname) IS NULL THEN
+		RAISE EXCEPTION 'Database ''%'' does not exist. Make sure that the name is entered correctly.', dbname;
+	END IF;
+	IF replace(lower(optname), ' ', '_') = 'auto_update_statistics' THEN
+		IF lower(coalesce(optvalue, '')) NOT IN ('on', 'off', 'true', 'false') THEN
+			RAISE EXCEPTION 'Incorrect syntax near ''%''.', coalesce(optvalue, optname);
+		END IF;
+		FOR v_table IN SELECT format('%I.%I', n.nspname, t.relname) FROM pg_class t JOIN pg_namespace n ON n.oid = t.relnamespace
+			WHERE lower(n.nspname) = lower(dbname) AND t.relkind = 'r'
+		LOOP
+			IF lower(optvalue) IN ('on', 'true') THEN
+				EXECUTE 'ALTER TABLE ' || v_table || ' RESET (autovacuum_enabled)';
+			ELSE
+				EXECUTE 'ALTER TABLE ' || v_table || ' SET (autovacuum_enabled = false)';
+			END IF;
+		END LOOP;
+	END IF;
+END
+$$;
+
+-- CONVERT(type, value): the stand-in rewrites it to fn_convert(NULL::type, value), the value cast to the type.
+CREATE OR REPLACE FUNCTION public.fn_convert(p_type anyelement, p_value anycompatible) RETURNS anyelement LANGUAGE plpgsql STABLE AS $$
+DECLARE
+	v_result ALIAS FOR $0;
+BEGIN
+	EXECUTE format('SELECT $1::%s', pg_typeof(p_type)) INTO v_result USING p_value;
+	RETURN v_result;
+END
+$$;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
 using System.Xml;
@@ -212,6 +213,33 @@ namespace CustomActionExe.Tests
                         Assert.StartsWith("--", strLine.TrimStart());
                     }
                 }
+            }
+        }
+        [Fact]
+        public void SetSQLDatabaseOptionsForInstall_TurnsAutoStatisticsOffUntilReset()
+        {
+            // against the SQL Server stand-in holding the databases (tests/run.sh starts it; SQLSERVER_PORT, default 1433)
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Call(f, "ResetSQLOptionsAfterInstall", "sgvault", false, false, true);
+                object[] args = { "sgvault", false, false, false };
+                try
+                {
+                    typeof(SetupForm).GetMethod("SetSQLDatabaseOptionsForInstall", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, args);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    throw ex.InnerException;
+                }
+                // only 'Auto Update Statistics' was on (PostgreSQL has no auto close or asynchronous statistics), now off
+                Assert.Equal(new object[] { "sgvault", false, false, true }, args);
+                Assert.Equal(0, new SqlCommand("SELECT DATABASEPROPERTYEX('sgvault', 'IsAutoUpdateStatistics')", conn).ExecuteScalar());
+                Call(f, "ResetSQLOptionsAfterInstall", "sgvault", false, false, true);
+                Assert.Equal(1, new SqlCommand("SELECT DATABASEPROPERTYEX('sgvault', 'IsAutoUpdateStatistics')", conn).ExecuteScalar());
+                Assert.Equal("SQL_Latin1_General_CP1_CI_AS", Call(f, "ExecuteSQLStatementWhichReturnsAString", "SELECT DATABASEPROPERTYEX('sgvault', 'Collation')"));
             }
         }
     }

@@ -141,6 +141,11 @@ namespace EndToEnd.Tests
 				Assert.Single( other.Files );
 				Assert.NotEqual( shared.ID, ( (VaultClientFile)other.Files[0] ).ID );
 				Assert.False( ci.TreeCache.IsShared( shared.ID ) );
+				// its item as 017's export reads it: branched from the shared object, the folder's history item (40) naming the branch
+				var itBranch = ci.GetTxDetail( ci.TreeCache.Repository.RevID ).Items[0];
+				Assert.Equal( VaultRequestType.Branch, itBranch.RequestType );
+				Assert.Equal( shared.ID, itBranch.OtherID );
+				Assert.Contains( itBranch.HistoryItems, h => h.HistItemType == 40 && h.Misc1 == "$/other/a.txt" );
 
 				// Branch of an unshared file to a new path, snapshot of a folder to a new path
 				_answers.Enqueue( "$/other/b2.txt" );
@@ -148,8 +153,19 @@ namespace EndToEnd.Tests
 				_answers.Enqueue( "$/docs-branch" );
 				Assert.True( gci.Branch( Select( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ) ) );
 				Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs-branch/b.txt" ) );
+				// a copy branch as 017's export reads it: the folder's item (20: source, branch) and the new folder's "branched from" (30)
+				var itCopy = ci.GetTxDetail( ci.TreeCache.Repository.RevID ).Items[0];
+				Assert.Equal( VaultRequestType.CopyBranch, itCopy.RequestType );
+				Assert.Contains( itCopy.HistoryItems, h => h.HistItemType == 20 && h.Misc1 == "$/docs" && h.Misc2 == "$/docs-branch" );
+				Assert.Contains( itCopy.HistoryItems, h => h.HistItemType == 30 && h.ID == ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs-branch" ).ID );
 				_answers.Enqueue( "$/snap" );
 				Assert.True( gci.Snapshot( Select( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ) ) );
+				// the snapshot's folder history item (201): the source's path, then the snapshot's
+				var itSnap = ci.GetTxDetail( ci.TreeCache.Repository.RevID ).Items[0];
+				Assert.Equal( VaultRequestType.Snapshot, itSnap.RequestType );
+				Assert.Contains( itSnap.HistoryItems, h => h.HistItemType == 201 && h.Misc1 == "$/docs" && h.Misc2 == "$/snap" );
+				// and each object in it "snapshot from" (202), which maps its id
+				Assert.Contains( itSnap.HistoryItems, h => h.HistItemType == 202 && h.ID == ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/a.txt" ).ID );
 
 				// Pin, then unpin
 				Assert.True( gci.Pin( Select( docs, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" ) ) ) );

@@ -12,7 +12,7 @@ using Xunit;
 // (stubs/SqlServer); without it these tests fail, as VaultServiceSQL.Tests' database tests do.
 public class CommitTests : IDisposable
 {
-    const string ConnString = "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x";
+    static readonly string ConnString = "Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=sgvault;User ID=sa;Password=x";
     readonly string _dir = Path.Combine(Path.GetTempPath(), "commit-" + Guid.NewGuid().ToString("N"));
 
     public CommitTests()
@@ -168,6 +168,21 @@ public class CommitTests : IDisposable
             Assert.Equal(2, list[2].Version);
             Assert.Equal(0, rep.GetObjectsByPath("$/lib", out list, out pins));
             Assert.Null(((VaultFolder)list[1]).FolderEntries);
+            // the items as 017's export, 020 and VaultWeb read them: the rename with its new path and its folder's history
+            // item (new name, old name), the move from the old folder with the new path
+            int nUserID;
+            string strLogin, strComment;
+            VaultDateTime dtBegin, dtEnd;
+            VaultTxDetailHistoryItemColl items;
+            Assert.Equal(0, VaultSqlSCC.GetTxItemDetail(conn, nRepID, rep.RevID, out nUserID, out strLogin, out dtBegin, out dtEnd, out strComment, out items));
+            VaultTxDetailHistoryItem itRename = (VaultTxDetailHistoryItem)items[0], itMove = (VaultTxDetailHistoryItem)items[2];
+            Assert.Equal(VaultRequestType.Rename, itRename.RequestType);
+            Assert.Equal("$/lib", itRename.ItemPath2);
+            Assert.Equal("lib", itRename.HistoryItems[0].Misc1);
+            Assert.Equal("src", itRename.HistoryItems[0].Misc2);
+            Assert.Equal(VaultRequestType.Move, itMove.RequestType);
+            Assert.Equal(list[1].ID, itMove.ID);
+            Assert.Equal("$/dst/a.txt", itMove.ItemPath2);
 
             VaultResponseDelete del = new VaultResponseDelete();
             Commit(conn, nRepID, c =>
@@ -178,6 +193,26 @@ public class CommitTests : IDisposable
             rep = Tree(conn, nRepID);
             Assert.NotEqual(0, rep.GetObjectsByPath("$/dst/a.txt", out list, out pins));
             Assert.True(del.DeletionID > 0);
+            // the delete names the folder it was deleted from (017's export, case 9)
+            Assert.Equal(0, VaultSqlSCC.GetTxItemDetail(conn, nRepID, rep.RevID, out nUserID, out strLogin, out dtBegin, out dtEnd, out strComment, out items));
+            Assert.Equal(0, rep.GetObjectsByPath("$/dst", out list, out pins));
+            Assert.Equal(list[1].ID, ((VaultTxDetailHistoryItem)Assert.Single(items)).OtherID);
+
+            // obliterated: no version of the item is left, its transaction item keeps its name
+            VaultRequestObliterate ob = Req<VaultRequestObliterate>("$/dst/a.txt");
+            ob.DeletionID = del.DeletionID;
+            ob.ObjID = ci.ID;
+            Commit(conn, nRepID, c =>
+            {
+                VaultStringColl gone = new VaultStringColl(), conflicts = new VaultStringColl();
+                c.TxItem = 1;
+                return VaultTransaction.PreCheckProcessObliterate(0, ob, ref gone, ref conflicts, true, c);
+            });
+            rep = Tree(conn, nRepID);
+            Assert.Equal(0, VaultSqlSCC.GetTxItemDetail(conn, nRepID, rep.RevID, out nUserID, out strLogin, out dtBegin, out dtEnd, out strComment, out items));
+            VaultTxDetailHistoryItem itObliterate = (VaultTxDetailHistoryItem)Assert.Single(items);
+            Assert.Equal(VaultRequestType.Obliterate, itObliterate.RequestType);
+            Assert.Equal("a.txt", itObliterate.Name);
         }
         finally
         {

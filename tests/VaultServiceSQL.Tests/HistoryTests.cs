@@ -160,5 +160,57 @@ namespace VaultServiceSQL.Tests
 				conn.CloseConn();
 			}
 		}
+
+		[Fact]
+		public void AMoveAs023CommitsIt_ReadsAsAMoveFromItsOldFolderToTheNewOne()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				long nObjID, nObjVerID, nTxID;
+				int nRepID = RepWithFile(conn, "m.txt", out nObjID, out nObjVerID, out nTxID);
+				long[] ids = new long[2], verids = new long[2];
+				Assert.True(conn.BeginTransaction());
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				for (int i = 0; i < 2; i++)
+				{
+					long nVersion = 0;
+					Assert.Equal(0, VaultSqlSCC.AddFolder(conn, nRepID, "f" + i, dtBegin, nTxID, i + 1, "$/f" + i, null, ref ids[i], ref verids[i], ref nVersion));
+				}
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+
+				// 023's move: the item (old folder, destination folder), then SaveRepository's new folder versions and history items
+				Assert.True(conn.BeginTransaction());
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				Assert.Equal(0, VaultSqlSCC.CreateTransactionDetail(conn, nTxID, 1, "$/f0/m.txt", (byte)TX_ACTIONS.MOVE, verids[0], verids[1], null));
+				HybridDictionary htBubbles;
+				Assert.Equal(0, VaultSqlSCC.CreateBubbleFolders(conn, nRepID, nTxID, string.Format("<root><f id=\"{0}\" ov=\"{1}\"/><f id=\"{2}\" ov=\"{3}\"/></root>",
+					ids[0], verids[0], ids[1], verids[1]), out htBubbles));
+				Assert.Equal(0, VaultSqlSCC.CreateHistoryItems(conn, nTxID, string.Format("<root><h id=\"{0}\" v=\"2\" t=\"130\" i=\"1\" m1=\"m.txt\" m2=\"$/f1/m.txt\"/>" +
+					"<h id=\"{1}\" v=\"2\" t=\"120\" i=\"1\" m1=\"m.txt\" m2=\"$/f0/m.txt\"/></root>", ids[0], ids[1])));
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+
+				int nUserID;
+				string strLogin, strComment;
+				VaultDateTime dtTxBegin, dtTxEnd;
+				VaultTxDetailHistoryItemColl items;
+				Assert.Equal(0, VaultSqlSCC.GetTxItemDetail(conn, nRepID, nTxID, out nUserID, out strLogin, out dtTxBegin, out dtTxEnd, out strComment, out items));
+				VaultTxDetailHistoryItem item = (VaultTxDetailHistoryItem)Assert.Single(items);
+				// what 017's export (case 12) and 020 read: the old folder at its new version, the destination, the new path
+				Assert.Equal(12, item.RequestType);
+				Assert.Equal(ids[0], item.ID);
+				Assert.Equal(2, item.Version);
+				Assert.Equal(ids[1], item.OtherID);
+				Assert.Equal("$/f1/m.txt", item.ItemPath2);
+				Assert.Equal(2, item.HistoryItems.Length);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
 	}
 }

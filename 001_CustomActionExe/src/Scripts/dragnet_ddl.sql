@@ -3687,7 +3687,7 @@ END
 $$
 GO
 -- ==== data of a new sgdragnet: the default values (ID 1 of each list is the default for new items) and a default project ====
-INSERT INTO sgdragnet.dragnetsettings (schemaversion) SELECT '6.0.0' WHERE NOT EXISTS (SELECT 1 FROM sgdragnet.dragnetsettings)
+INSERT INTO sgdragnet.dragnetsettings (schemaversion) SELECT '6.0.0.0' WHERE NOT EXISTS (SELECT 1 FROM sgdragnet.dragnetsettings)
 GO
 INSERT INTO sgdragnet.tblitemstatuses (statusid, label, statustype) VALUES (1, 'New', 0), (2, 'Open', 0), (3, 'In Progress', 0), (4, 'Resolved', 1),
 	(5, 'Closed', 2), (6, 'Won''t Fix', 2), (7, 'Duplicate', 2) ON CONFLICT DO NOTHING

@@ -1,3 +1,3 @@
 -- sgvaultindex data for a new installation: the schema version. The installer splits this file on GO lines.
-INSERT INTO sgvaultindex.schemaversion (schemaversion) VALUES ('6.0.0')
+INSERT INTO sgvaultindex.schemaversion (schemaversion) VALUES ('6.0.0.0')
 GO

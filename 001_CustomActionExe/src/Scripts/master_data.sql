@@ -1,7 +1,7 @@
 -- sgmaster data for a new installation: the schema version, the server settings row and the admin user (userid 1).
 -- The installer then stores the admin password digest (UPDATE users SET password = ... WHERE userid = 1); until then
 -- the digest is empty and no password matches it.
-INSERT INTO sgmaster.sgmastersettings (schemaversion, serverurl) VALUES ('6.0.0', '')
+INSERT INTO sgmaster.sgmastersettings (schemaversion, serverurl) VALUES ('6.0.0.0', '')
 GO
 INSERT INTO sgmaster.users (userid, login, password, name, email, description, defaultrights, active, authtype, authdomain, usertype)
 	VALUES (1, 'admin', '', 'Administrator', '', 'Server administrator', 7, true, 0, '', 0)

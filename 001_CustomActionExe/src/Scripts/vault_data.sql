@@ -1,4 +1,6 @@
 -- sgvault data for a new installation. The installer adds the server's RSA key (tblvaultsettings) and the first
 -- repository itself (spaddrepository 'Initial Repository').
-INSERT INTO sgvault.tblschemaversions (schemaversion) VALUES ('6.0.0')
+-- The schema version has four parts: the installer drops the dots and compares the number with its upgrade thresholds
+-- (3.5.0.0 is 3500, 4.0.0.0 is 4000).
+INSERT INTO sgvault.tblschemaversions (schemaversion) VALUES ('6.0.0.0')
 GO

@@ -195,7 +195,8 @@ DROP PROCEDURE IF EXISTS sgvault.pgettxitemcursors(bigint, integer)
 GO
 -- Opens the three result sets of a transaction's details as cursors rs<p_first>, rs<p_first+1>, rs<p_first+2>: the
 -- header (begin, end, user, login, name, comment), the items, and the folder history items. p_notify: each item's type
--- is its request type (fnnotifyrequesttype, as every caller reads it) instead of the stored one.
+-- is its request type (fnnotifyrequesttype, as every caller reads it) instead of the stored one. An item whose version is
+-- gone (obliterated) is named by the leaf of its path.
 CREATE OR REPLACE PROCEDURE sgvault.pgettxitemcursors(p_txid bigint, p_first integer, p_notify boolean DEFAULT false)
 LANGUAGE plpgsql AS $$
 DECLARE
@@ -217,7 +218,7 @@ BEGIN
 		WHERE d.txid = p_txid;
 	OPEN c2 FOR SELECT d.txitem::integer, coalesce(v.objid, 0)::bigint, coalesce(v.objversion, 0)::bigint, d.itemobjverid::bigint,
 			coalesce(o.objtype, 0)::smallint, n.txtype, d.itempath::text, coalesce(d.miscinfo2, d.itempath)::text, d.comment::text,
-			coalesce(v.name, '')::text, nullif(d.otherobjverid, 0)::bigint, coalesce(v.moddate, t.txdate)::timestamp,
+			coalesce(v.name, regexp_replace(d.itempath, '^.*/', ''))::text, nullif(d.otherobjverid, 0)::bigint, coalesce(v.moddate, t.txdate)::timestamp,
 			coalesce(v.mergeable, 0)::smallint, coalesce(v.eol, 0)::smallint, ov.objid::bigint, ov.objversion::bigint
 		FROM sgvault.tbltransactiondetails d JOIN sgvault.tbltransactions t ON t.txid = d.txid
 		JOIN tmptxitemtypes n ON n.txitem = d.txitem
@@ -2454,6 +2455,9 @@ BEGIN
 		IF v_new IS NULL THEN
 			returnvalue := 1;
 		END IF;
+		-- the folders of the transaction's moves (4), obliterates (9) and deletes (3) are named by their new versions
+		UPDATE sgvault.tbltransactiondetails AS d SET itemobjverid = v_new WHERE d.txid = spbubblefolders.txid AND d.txtype IN (4, 9) AND d.itemobjverid = r.ov;
+		UPDATE sgvault.tbltransactiondetails AS d SET otherobjverid = v_new WHERE d.txid = spbubblefolders.txid AND d.txtype IN (3, 4, 9) AND d.otherobjverid = r.ov;
 		INSERT INTO tmpbubbles VALUES (r.id, r.ov, v_new);
 	END LOOP;
 	OPEN rs1 FOR SELECT b.objid::bigint, b.oldobjverid::bigint, v.objverid::bigint, v.objversion::bigint, v.moddate::timestamp
@@ -2557,6 +2561,12 @@ BEGIN
 		SELECT txid, x.id, x.v, x.t, coalesce(x.i, 0), x.m1, x.m2 FROM XMLTABLE('/*/*' PASSING xmlparse(document xml)
 			COLUMNS id bigint PATH 'attribute::id', v bigint PATH 'attribute::v', t integer PATH 'attribute::t', i integer PATH 'attribute::i',
 				m1 text PATH 'attribute::m1', m2 text PATH 'attribute::m2') x;
+	-- A move's (4) and an obliterate's (9) transaction item, recorded without details (spcreatetransactiondetail), takes
+	-- them from its folder history item (130 moved to: the name and the new path; 140 obliterated: the name and the path).
+	UPDATE sgvault.tbltransactiondetails AS d SET miscinfo1 = h.miscinfo1, miscinfo2 = h.miscinfo2
+		FROM sgvault.tblhistoryitems h
+		WHERE d.txid = spcreatehistoryitems.txid AND h.txid = d.txid AND h.txitem = d.txitem AND d.miscinfo1 IS NULL AND d.miscinfo2 IS NULL
+			AND ((d.txtype = 4 AND h.histitemtype = 130) OR (d.txtype = 9 AND h.histitemtype = 140));
 END
 $$
 GO
@@ -2672,7 +2682,9 @@ BEGIN
 		RETURN;
 	END IF;
 	UPDATE sgvault.tblfsobjectversions AS v SET name = newname WHERE v.objverid = sprenamefsobject.objverid RETURNING v.objversion INTO objversion;
-	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 5::smallint, objverid, 0, txcomment, oldname, newname);
+	-- the old name and the new path (the item's second path, which VaultWeb links to)
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 5::smallint, objverid, 0, txcomment, oldname,
+		regexp_replace(coalesce(itempath, ''), '[^/]*$', '') || newname);
 END
 $$
 GO
@@ -2737,7 +2749,8 @@ AS $$
 DECLARE
 	v_name text;
 BEGIN
-	-- Records the deletion of an object from a folder (transaction item type 3: delete); the folder's new entry list comes
+	-- Records the deletion of an object from a folder (transaction item type 3: delete; its other version is the folder's,
+	-- renamed to the folder's new version by spbubblefolders); the folder's new entry list comes
 	-- from the commit's folder entry changes. The deletion id is what undelete and obliterate refer to.
 	SELECT v.name INTO v_name FROM sgvault.tblfsobjectversions v WHERE v.objverid = spdeletefsobject.objverid;
 	INSERT INTO sgvault.tbldeletions AS d (repid, objid, objverid, ownerfolderid, txid, userid, name, systemdelete)
@@ -2746,7 +2759,8 @@ BEGIN
 	UPDATE sgvault.tblfsobjects AS o SET deleted = true WHERE o.objid = spdeletefsobject.objid;
 	DELETE FROM sgvault.tblcheckoutitems c WHERE c.repid = spdeletefsobject.repid AND c.objid = spdeletefsobject.objid;
 	IF coalesce(systemdelete, 0) = 0 THEN
-		PERFORM sgvault.fntxdetail(txid, txitem, itempath, 3::smallint, objverid, 0, txcomment);
+		PERFORM sgvault.fntxdetail(txid, txitem, itempath, 3::smallint, objverid, coalesce((SELECT v.objverid FROM sgvault.tblfsobjectversions v
+			WHERE v.objid = ownerfolderid ORDER BY v.objversion DESC LIMIT 1), 0), txcomment);
 	END IF;
 END
 $$
@@ -3379,11 +3393,14 @@ BEGIN
 		WITH items AS (SELECT * FROM tmphistoryobjects),
 		h AS (
 			SELECT v.objid, v.objversion, v.objverid, i.objtype, i.name, v.name AS histname, d.txid, d.txtype,
-				sgvault.fnhistitemtype(d.txtype, v.objid, ov.objid) AS histtype, d.itempath, d.miscinfo1, d.miscinfo2, d.comment,
-				ov.objid AS otherobjid
-			FROM items i JOIN sgvault.tblfsobjectversions v ON v.objid = i.objid
+				-- a snapshot's own copy (COPIED, 12, with the snapshot bit 8) reads as 202: snapshot from its source (misc 1)
+				(CASE WHEN d.txtype = 12 AND o.properties & 8 = 8 THEN 202 ELSE sgvault.fnhistitemtype(d.txtype, v.objid, ov.objid) END) AS histtype,
+				d.itempath, d.miscinfo1, d.miscinfo2, d.comment, ov.objid AS otherobjid
+			FROM items i JOIN sgvault.tblfsobjectversions v ON v.objid = i.objid JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 			JOIN sgvault.tbltransactiondetails d ON d.itemobjverid = v.objverid
 			LEFT JOIN sgvault.tblfsobjectversions ov ON ov.objverid = nullif(d.otherobjverid, 0)
+			-- a change recorded on a folder that has its own history item for it (a move's old folder) is listed once
+			WHERE NOT EXISTS (SELECT 1 FROM sgvault.tblhistoryitems x WHERE x.txid = d.txid AND x.txitem = d.txitem AND x.objid = v.objid)
 			UNION ALL
 			SELECT hi.objid, hi.objversion, coalesce(v.objverid, 0), i.objtype, i.name, coalesce(v.name, i.name), hi.txid, d.txtype,
 				hi.histitemtype::smallint, NULL, hi.miscinfo1, hi.miscinfo2, d.comment, NULL
@@ -3394,12 +3411,14 @@ BEGIN
 				coalesce(u.login, '')::text, coalesce(u.name, '')::text, t.txid::bigint, t.txdate::timestamp, h.histtype,
 				(CASE WHEN h.itempath IS NULL THEN h.miscinfo1
 					WHEN h.histtype = 20 THEN coalesce(sgvault.fnobjpath(h.otherobjid), h.miscinfo1)
-					WHEN h.histtype = 180 THEN h.miscinfo2
+					WHEN h.histtype = 180 THEN regexp_replace(h.miscinfo2, '^.*/', '')
 					WHEN h.histtype IN (80, 190, 210) THEN coalesce(h.miscinfo1, h.itempath)
+					WHEN h.histtype IN (150, 220) THEN coalesce(h.miscinfo1, h.histname)
 					ELSE h.miscinfo1 END)::text,
 				(CASE WHEN h.itempath IS NULL THEN h.miscinfo2
 					WHEN h.histtype = 20 THEN h.itempath
 					WHEN h.histtype = 180 THEN h.miscinfo1
+					WHEN h.histtype IN (150, 220) THEN coalesce(h.miscinfo2, h.objversion::text)
 					ELSE h.miscinfo2 END)::text,
 				coalesce(h.comment, t.comment)::text, t.txbegin::timestamp
 			FROM h
@@ -5518,6 +5537,19 @@ BEGIN
 END
 $$
 GO
+-- The history items (tblhistoryitems) of a copy in transaction item p_txitem: type p_type (30 branched from, 202 snapshot
+-- from) on the copy's root p_newroot, with p_all on every object in it (017's folder export maps the copy's objects by
+-- their ids); each names its source's path (below p_srcpath), then its own (below p_newpath).
+CREATE OR REPLACE FUNCTION sgvault.fncopyhistoryitems(p_txid bigint, p_txitem integer, p_type integer, p_newroot bigint, p_srcpath text,
+	p_newpath text, p_all boolean) RETURNS void LANGUAGE sql AS $$
+	INSERT INTO sgvault.tblhistoryitems (txid, objid, objversion, histitemtype, txitem, miscinfo1, miscinfo2)
+		SELECT DISTINCT ON (v.objid) p_txid, v.objid, v.objversion, p_type, coalesce(p_txitem, 0),
+			p_srcpath || regexp_replace(t.fullpath, '^[^/]*', ''), p_newpath || regexp_replace(t.fullpath, '^[^/]*', '')
+		FROM sgvault.fntree(p_newroot) t JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+		WHERE p_all OR t.treelevel = 0
+		ORDER BY v.objid, t.treelevel, t.fullpath
+$$
+GO
 DROP PROCEDURE IF EXISTS sgvault.spbranchfolder
 GO
 CREATE PROCEDURE sgvault.spbranchfolder(
@@ -5566,8 +5598,14 @@ BEGIN
 	PERFORM sgvault.fnendshareatpath(repid, v_src, itempath);
 	copiedsecurityrights := v_copy.p_rights;
 	-- The item is stored as TX_ACTIONS.DELINK (14: the shared item became a branch of its own), which 008's history filter
-	-- asks for under Branch (UNSHARE, DELINK); txtype is the request's type (VaultRequestType), which the tx item does not keep.
-	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 14::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	-- asks for under Branch (UNSHARE, DELINK); txtype is the request's type (VaultRequestType), which the tx item does not keep,
+	-- except 12 (COPIED, 008's VAULT_TX_ADDED_BRANCH_FOLDER: a copy branch to a new path), stored as it is (read as 20, copy branch).
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, (CASE WHEN txtype = 12 THEN 12 ELSE 14 END)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	-- a copy branch: the new folder is "branched from" (30) its source
+	IF txtype = 12 THEN
+		PERFORM sgvault.fncopyhistoryitems(txid, txitem, 30, v_copy.p_newroot, sgvault.fnobjpath((SELECT v.objid FROM sgvault.tblfsobjectversions v
+			WHERE v.objverid = v_src)), itempath, false);
+	END IF;
 	OPEN rs1 FOR SELECT floor(extract(epoch FROM coalesce(moddate, txbegin, sgvault.fnutcnow())))::bigint, 0::bigint;
 	OPEN rs2 FOR SELECT * FROM sgvault.fntreesharehints(v_copy.p_newroot);
 	OPEN rs3 FOR SELECT * FROM sgvault.fntreerows(v_copy.p_newroot);
@@ -5598,7 +5636,7 @@ DECLARE
 	v_src bigint;
 	v_copy record;
 BEGIN
-	-- Branches a file, as spbranchfolder does a folder (stored as DELINK, 14). One row: version id, object id, version, name, flags, modified
+	-- Branches a file, as spbranchfolder does a folder (stored as DELINK, 14; a copy branch, txtype 12, as COPIED). One row: version id, object id, version, name, flags, modified
 	-- date, transaction date, mergeable, EOL, length, CRC, delta length. Return codes: 4 no such source file, 6 no name.
 	v_src := sgvault.fnbranchsource(sessionid, repid, txitem, xml, itempath);
 	IF v_src IS NULL OR NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
@@ -5612,7 +5650,12 @@ BEGIN
 	END IF;
 	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, rootname, moddate, 4, NULL);
 	PERFORM sgvault.fnendshareatpath(repid, v_src, itempath);
-	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 14::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, (CASE WHEN txtype = 12 THEN 12 ELSE 14 END)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
+	-- a copy branch: the new file is "branched from" (30) its source
+	IF txtype = 12 THEN
+		PERFORM sgvault.fncopyhistoryitems(txid, txitem, 30, v_copy.p_newroot, sgvault.fnobjpath((SELECT v.objid FROM sgvault.tblfsobjectversions v
+			WHERE v.objverid = v_src)), itempath, false);
+	END IF;
 	OPEN rs1 FOR SELECT v.objverid::bigint, v.objid::bigint, v.objversion::bigint, v.name::text, (o.objtype | (o.properties & 28))::smallint,
 			v.moddate::timestamp, v.txdate::timestamp, v.mergeable::smallint, v.eol::smallint, v.filelength::bigint, v.filecrc::integer,
 			v.deltalength::bigint
@@ -5646,7 +5689,8 @@ BEGIN
 	-- Branches (txtype 1) or snapshots (other types) the tree below version rootobjverid (items: ex = objects left out),
 	-- the root named miscinfo1 when given, into the folder at parentpath. Rows, the root first: kind (1 root, 0 other),
 	-- error (0), flags, object id, version id, version, name, mergeable, EOL, length, CRC, delta length, pinned parent
-	-- version (0). Return code 4: no such version.
+	-- version (0). Return code 4: no such version. The transaction item is stored as COPIED (12) either way: the copy's
+	-- branch (4) or snapshot (8) bit makes its readers see a copy branch (20) or a snapshot (11).
 	IF NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 			WHERE v.objverid = rootobjverid AND o.repid = spbranchfsobjects.repid) THEN
 		returnvalue := 4;
@@ -5655,7 +5699,7 @@ BEGIN
 	END IF;
 	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, rootobjverid, txid, miscinfo1, moddate,
 		CASE WHEN coalesce(txtype, 1) = 1 THEN 4 ELSE 8 END, sgvault.fnbranchexclusions(xml));
-	PERFORM sgvault.fntxdetail(txid, txitem, itempath, coalesce(txtype, 1)::smallint, v_copy.p_newroot, rootobjverid, txcomment, miscinfo1, parentpath);
+	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 12::smallint, v_copy.p_newroot, rootobjverid, txcomment, miscinfo1, parentpath);
 	OPEN rs1 FOR SELECT (CASE WHEN t.treelevel = 0 THEN 1 ELSE 0 END)::integer, 0::integer, t.flags, t.objid, t.objverid, t.objversion, t.name,
 			t.mergeable, t.eol, t.filelength, t.filecrc, t.deltalength, 0::bigint
 		FROM sgvault.fntreerows(v_copy.p_newroot) t;
@@ -5702,6 +5746,8 @@ BEGIN
 	END IF;
 	SELECT * INTO v_copy FROM sgvault.fnbranchtree(repid, v_src, txid, labelname, moddate, 8, NULL);
 	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 12::smallint, v_copy.p_newroot, v_src, txcomment, miscinfo1);
+	-- every object of the snapshot is "snapshot from" (202) its source (miscinfo1: the source's path)
+	PERFORM sgvault.fncopyhistoryitems(txid, txitem, 202, v_copy.p_newroot, miscinfo1, itempath, true);
 	OPEN rs1 FOR SELECT * FROM sgvault.fntreesharehints(v_copy.p_newroot);
 	OPEN rs2 FOR SELECT * FROM sgvault.fntreerows(v_copy.p_newroot);
 END

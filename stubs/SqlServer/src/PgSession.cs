@@ -229,6 +229,14 @@ namespace SqlServer
 
 		void RunStatement(string stmt, bool bFirst, Dictionary<string, SqlVariable> vars, TokenWriter w, byte doneToken)
 		{
+			string strOptionProc;
+			List<ProcArg> optionArgs;
+			if (SqlDialect.ParseAlterDatabase(stmt, out strOptionProc, out optionArgs))
+			{
+				Dictionary<string, object> optionOutputs;
+				CallProcedure(strOptionProc, optionArgs, w, doneToken, out optionOutputs);
+				return;
+			}
 			if (SqlDialect.IsIgnoredSet(stmt))
 				return;
 			string strUse = SqlDialect.UseDatabase(stmt);
@@ -660,6 +668,7 @@ namespace SqlServer
 				case 1114: case 1184: case 1082: return new TdsType(TdsType.DATETIMN, 8);
 				case 17: return new TdsType(TdsType.BIGVARBINARY, 0xFFFF);
 				case 2950: return new TdsType(TdsType.GUID, 16);
+				case 114: case 3802: return new TdsType(TdsType.SSVARIANT, 8009);
 				case 1700:
 				{
 					TdsType t = new TdsType(TdsType.DECIMALN, 17) { Precision = 38 };

@@ -1,7 +1,7 @@
 // Stands in for SQL Server: generic T-SQL to PostgreSQL rewriting of batch text (no product logic): statement splitting,
 // [name] -> name, db.dbo.x -> db.x, db..x -> db.x, dbo.x -> x, FROM ::f() -> FROM f(), N'..' -> '..', @p -> Npgsql parameters,
-// nvarchar/nchar/ntext -> varchar/char/text, count( -> count_int( (int, as in SQL Server), db..sysusers -> fn_sysusers('db') (system.sql), and parsing of EXEC / DECLARE /
-// USE / SET options / ALTER DATABASE .. SET options (ignored) / DROP DATABASE / BEGIN TRAN, COMMIT, ROLLBACK / IF .. ELSE /
+// nvarchar/nchar/ntext -> varchar/char/text, count( -> count_int( (int, as in SQL Server), CONVERT(type, x) -> fn_convert(NULL::type, x), db..sysusers -> fn_sysusers('db') (system.sql), and parsing of EXEC / DECLARE /
+// USE / SET options (ignored) / ALTER DATABASE .. SET options (sp_dboption) / DROP DATABASE / BEGIN TRAN, COMMIT, ROLLBACK / IF .. ELSE /
 // BEGIN .. END blocks / CREATE, ALTER, DROP LOGIN.
 using System;
 using System.Collections.Generic;
@@ -36,6 +36,7 @@ namespace SqlServer
 		static readonly Regex s_rxCount = new Regex(@"(?<![\w.$""])count\s*\(", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxSysUsers = new Regex(@"(?<![\w.$])(?:([A-Za-z_][\w$]*)\s*\.\s*)?sysusers\b", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxParam = new Regex(@"@@?[A-Za-z_#][\w#$@]*");
+		static readonly Regex s_rxConvert = new Regex(@"(?<![\w.$""])CONVERT\s*\(\s*([A-Za-z_]\w*(?:\s+[A-Za-z_]\w*)?)\s*(?:\(\s*(max|\d+(?:\s*,\s*\d+)?)\s*\))?\s*,", RegexOptions.IgnoreCase);
 
 		static bool IsIdentChar(char c)
 		{
@@ -325,6 +326,29 @@ namespace SqlServer
 			return true;
 		}
 
+		static readonly Regex s_rxAlterDatabase = new Regex(@"^\s*ALTER\s+DATABASE\s+\[?(?<db>[A-Za-z_][\w$#]*)\]?\s+SET\s+(?<opt>[A-Za-z_]\w*)(?:\s*=?\s*(?<val>(?!WITH\b)\w+))?(?:\s+WITH\s+\w+(?:\s+\w+)?)?\s*$", RegexOptions.IgnoreCase);
+
+		/// <summary>
+		/// ALTER DATABASE db SET option [value] [WITH termination]: as the system procedure that sets a database option
+		/// (sp_dboption) and its arguments. Returns false for other statements.
+		/// </summary>
+		public static bool ParseAlterDatabase(string stmt, out string strProc, out List<ProcArg> args)
+		{
+			strProc = null;
+			args = null;
+			Match m = s_rxAlterDatabase.Match(stmt);
+			if (!m.Success)
+				return false;
+			strProc = "sp_dboption";
+			args = new List<ProcArg>
+			{
+				new ProcArg { Name = "dbname", Value = m.Groups["db"].Value },
+				new ProcArg { Name = "optname", Value = m.Groups["opt"].Value },
+				new ProcArg { Name = "optvalue", Value = m.Groups["val"].Success ? m.Groups["val"].Value : null }
+			};
+			return true;
+		}
+
 		/// <summary>Splits a batch at top-level semicolons and GO lines; returns the non-empty statements.</summary>
 		public static List<string> Split(string sql)
 		{
@@ -379,6 +403,8 @@ namespace SqlServer
 				s = s_rxFromColons.Replace(s, "");
 				s = s_rxNationalType.Replace(s, "$1");
 				s = s_rxCount.Replace(s, "count_int(");
+				s = s_rxConvert.Replace(s, m => "fn_convert(NULL::" + m.Groups[1].Value
+					+ (m.Groups[2].Success && !string.Equals(m.Groups[2].Value, "max", StringComparison.OrdinalIgnoreCase) ? "(" + m.Groups[2].Value + ")" : "") + ", ");
 				s = s_rxSysUsers.Replace(s, m => "fn_sysusers(" + (m.Groups[1].Success ? "'" + m.Groups[1].Value.ToLowerInvariant() + "'" : "fn_currentdb()") + ")");
 				s = s_rxParam.Replace(s, m =>
 				{

@@ -16,7 +16,7 @@ namespace SqlServer
 			DATETIME = 0x3D, FLT8 = 0x3E, MONEY4 = 0x7A, INT8 = 0x7F, GUID = 0x24, INTN = 0x26, BITN = 0x68, FLTN = 0x6D, MONEYN = 0x6E,
 			DATETIMN = 0x6F, DECIMALN = 0x6A, NUMERICN = 0x6C, DATEN = 0x28, TIMEN = 0x29, DATETIME2N = 0x2A, DATETIMEOFFSETN = 0x2B,
 			BIGVARBINARY = 0xA5, BIGVARCHAR = 0xA7, BIGBINARY = 0xAD, BIGCHAR = 0xAF, NVARCHAR = 0xE7, NCHAR = 0xEF,
-			TEXT = 0x23, NTEXT = 0x63, IMAGE = 0x22, XML = 0xF1;
+			TEXT = 0x23, NTEXT = 0x63, IMAGE = 0x22, XML = 0xF1, SSVARIANT = 0x62;
 
 		/// <summary>SQL_Latin1_General_CP1_CI_AS.</summary>
 		public static readonly byte[] DefaultCollation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
@@ -245,6 +245,7 @@ namespace SqlServer
 				case DECIMALN: case NUMERICN: w.Byte((byte)MaxLength); w.Byte(Precision); w.Byte(Scale); break;
 				case TIMEN: case DATETIME2N: case DATETIMEOFFSETN: w.Byte(Scale); break;
 				case XML: w.Byte(0); break;
+				case SSVARIANT: w.Int(MaxLength); break;
 				default:
 					if (IsUShortLen)
 						w.UShort((ushort)MaxLength);
@@ -261,6 +262,11 @@ namespace SqlServer
 		{
 			if (v is DBNull)
 				v = null;
+			if (Type == SSVARIANT)
+			{
+				WriteVariant(w, v == null ? null : SqlVariant.FromJson(ToText(v)));
+				return;
+			}
 			if (IsPlp || IsUShortLen || IsLong)
 			{
 				byte[] data = null;
@@ -417,6 +423,56 @@ namespace SqlServer
 				}
 				default:
 					throw new NotSupportedException(string.Format("TDS type 0x{0:X2} cannot be written", Type));
+			}
+		}
+
+		/// <summary>A sql_variant value (MS-TDS 2.2.5.5.4): its length, then base type, property bytes and the value
+		/// (int, bigint, bit, float or nvarchar).</summary>
+		static void WriteVariant(TokenWriter w, object v)
+		{
+			if (v == null)
+			{
+				w.Int(0);
+				return;
+			}
+			CultureInfo ci = CultureInfo.InvariantCulture;
+			if (v is string)
+			{
+				byte[] data = Encoding.Unicode.GetBytes((string)v);
+				w.Int(2 + 7 + data.Length);
+				w.Byte(NVARCHAR);
+				w.Byte(7);
+				w.Bytes(DefaultCollation);
+				w.UShort(8000);
+				w.Bytes(data);
+			}
+			else if (v is bool)
+			{
+				w.Int(2 + 1);
+				w.Byte(BIT);
+				w.Byte(0);
+				w.Byte((byte)((bool)v ? 1 : 0));
+			}
+			else if (v is int)
+			{
+				w.Int(2 + 4);
+				w.Byte(INT4);
+				w.Byte(0);
+				w.Int((int)v);
+			}
+			else if (v is long)
+			{
+				w.Int(2 + 8);
+				w.Byte(INT8);
+				w.Byte(0);
+				w.Long((long)v);
+			}
+			else
+			{
+				w.Int(2 + 8);
+				w.Byte(FLT8);
+				w.Byte(0);
+				w.Bytes(BitConverter.GetBytes(Convert.ToDouble(v, ci)));
 			}
 		}
 
