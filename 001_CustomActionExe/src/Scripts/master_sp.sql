@@ -160,3 +160,33 @@ BEGIN
 END
 $$
 GO
+DROP PROCEDURE IF EXISTS sgmaster.spsetsingleuser
+GO
+CREATE PROCEDURE sgmaster.spsetsingleuser(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+BEGIN
+	-- Single-user mode for a backup or restore (SQL Server: SET SINGLE_USER WITH ROLLBACK IMMEDIATE): ends the other
+	-- sessions holding locks on this database's objects, so their transactions roll back and nothing waits on them.
+	PERFORM pg_terminate_backend(s.pid) FROM (SELECT DISTINCT l.pid FROM pg_locks l JOIN pg_class c ON c.oid = l.relation
+		WHERE l.database = (SELECT d.oid FROM pg_database d WHERE d.datname = current_database())
+			AND c.relnamespace = 'sgmaster'::regnamespace AND l.pid <> pg_backend_pid()) s;
+	CALL public.sp_dboption('sgmaster', 'SINGLE_USER', NULL, returnvalue);
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgmaster.spsetmultiuser
+GO
+CREATE PROCEDURE sgmaster.spsetmultiuser(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgmaster, sgvault, public
+AS $$
+BEGIN
+	-- Back to multi-user mode (SQL Server: SET MULTI_USER); PostgreSQL keeps no access mode, the ended sessions reconnect.
+	CALL public.sp_dboption('sgmaster', 'MULTI_USER', NULL, returnvalue);
+END
+$$
+GO

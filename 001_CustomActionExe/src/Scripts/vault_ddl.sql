@@ -531,3 +531,11 @@ CREATE TABLE sgvault.tblimportruns (
 	vaultrootpath text NOT NULL
 )
 GO
+-- The backup history (SQL Server keeps it in msdb): one row per backup of spcreatebackup, listed by splistbackups. It
+-- lives outside the schemas a restore replaces, as the backup files do.
+CREATE TABLE IF NOT EXISTS public.sgbackuphistory (
+	filename text NOT NULL CONSTRAINT sgbackuphistory_pkey PRIMARY KEY,
+	description text NOT NULL,
+	backupdate timestamp NOT NULL
+)
+GO

@@ -3964,11 +3964,38 @@ LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
+DECLARE
+	v_dir text := regexp_replace(current_setting('data_directory'), '/[^/]+/?$', '') || '/backup/' || current_database();
+	v_conn text := format('-p %s -d %L', current_setting('port')::integer, current_database());
+	v_files text[] := ARRAY[sgmasterbackupfilename, sgvaultbackupfilename, sgdragnetbackupfilename];
+	v_schemas text[] := ARRAY['sgmaster', 'sgvault', 'sgdragnet'];
+	v_drop text := '';
+	v_restore text := '';
+	i integer;
 BEGIN
-	-- The databases are schemas of one PostgreSQL database here; a backup is restored with the database server's own
-	-- tools (pg_restore), not through the service.
-	RAISE EXCEPTION 'Restoring % and % through the service is not supported; restore the database with pg_restore.',
-		coalesce(sgmasterbackupfilename, ''), coalesce(sgvaultbackupfilename, '');
+	-- Restores the databases sgmaster, sgvault and sgdragnet (schemas here) whose backup file is given, from the files of
+	-- spcreatebackup (<backup directory>/<file name>): a program on the database machine drops each such schema with its
+	-- objects (psql), then loads it from its file (pg_restore). The program works in its own sessions: this call comes on
+	-- the master connection, between spsetsingleuser and spsetmultiuser, and holds no lock on these schemas.
+	IF v_dir !~ '^/[A-Za-z0-9/._-]+$' THEN
+		RAISE EXCEPTION 'Invalid backup directory ''%''.', v_dir;
+	END IF;
+	FOR i IN 1..3 LOOP
+		CONTINUE WHEN v_files[i] IS NULL;
+		IF v_files[i] !~ '^[A-Za-z0-9_][A-Za-z0-9 ._-]{0,254}$' THEN
+			RAISE EXCEPTION 'Invalid backup file name ''%''.', v_files[i];
+		END IF;
+		IF (pg_stat_file(v_dir || '/' || v_files[i], true)).size IS NULL THEN
+			RAISE EXCEPTION 'The backup file ''%'' does not exist.', v_files[i];
+		END IF;
+		v_drop := v_drop || CASE WHEN v_drop = '' THEN '' ELSE ', ' END || v_schemas[i];
+		v_restore := v_restore || format(' && pg_restore %s --exit-on-error %L', v_conn, v_dir || '/' || v_files[i]);
+	END LOOP;
+	IF v_drop = '' THEN
+		RAISE EXCEPTION 'No backup file to restore.';
+	END IF;
+	EXECUTE format('COPY (SELECT 1) TO PROGRAM %L', format('psql -X -q -v ON_ERROR_STOP=1 %s -c %L', v_conn,
+		'DROP SCHEMA IF EXISTS ' || v_drop || ' CASCADE') || v_restore);
 END
 $$
 GO
@@ -5804,10 +5831,12 @@ LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
 BEGIN
-	-- The databases are schemas of one PostgreSQL database here: backups are made and listed with the database server's
-	-- own tools (pg_dump), which SQL cannot run, not through the service (as sprestoredatabases).
-	RAISE EXCEPTION 'Listing backups through the service is not supported; back up and restore the database with pg_dump and pg_restore.';
+	-- The backup history that spcreatebackup keeps: file name, description and date (UTC), newest first.
+	OPEN rs1 FOR SELECT h.filename::text, h.description::text, h.backupdate::timestamp
+		FROM public.sgbackuphistory h ORDER BY h.backupdate DESC;
 END
 $$
 GO
@@ -5821,9 +5850,32 @@ LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
+DECLARE
+	v_dir text := regexp_replace(current_setting('data_directory'), '/[^/]+/?$', '') || '/backup/' || current_database();
+	v_conn text := format('-p %s -d %L', current_setting('port')::integer, current_database());
+	v_snapshot text := pg_export_snapshot();
+	v_program text;
+	v_schema text;
 BEGIN
-	-- A backup file is written by the database server's own tools (pg_dump), which SQL cannot run.
-	RAISE EXCEPTION 'Backing up to % through the service is not supported; back up the database with pg_dump.', coalesce(filename, '');
+	-- Backs up the databases sgmaster, sgvault and sgdragnet (schemas here), as SQL Server writes backup files on its own
+	-- machine: pg_dump, run on the database machine, writes each schema as of this call's snapshot to
+	-- <backup directory>/<schema>_<filename> (custom format; the backup directory is backup/<database> beside the server's
+	-- data directory); the backup is then recorded in the backup history. Values reach the shell only checked and quoted.
+	IF filename IS NULL OR filename !~ '^[A-Za-z0-9_][A-Za-z0-9 ._-]{0,199}$' THEN
+		RAISE EXCEPTION 'Invalid backup file name ''%''.', coalesce(filename, '');
+	END IF;
+	IF v_dir !~ '^/[A-Za-z0-9/._-]+$' OR v_snapshot !~ '^[0-9A-F-]+$' THEN
+		RAISE EXCEPTION 'Invalid backup directory ''%''.', v_dir;
+	END IF;
+	v_program := format('mkdir -p %L', v_dir);
+	FOREACH v_schema IN ARRAY ARRAY['sgmaster', 'sgvault', 'sgdragnet'] LOOP
+		v_program := v_program || format(' && pg_dump %s --snapshot=%L -n %L -Fc -f %L', v_conn, v_snapshot, v_schema,
+			v_dir || '/' || v_schema || '_' || filename);
+	END LOOP;
+	EXECUTE format('COPY (SELECT 1) TO PROGRAM %L', v_program);
+	INSERT INTO public.sgbackuphistory (filename, description, backupdate)
+		VALUES (filename, coalesce(description, ''), now() AT TIME ZONE 'UTC')
+		ON CONFLICT ON CONSTRAINT sgbackuphistory_pkey DO UPDATE SET description = EXCLUDED.description, backupdate = EXCLUDED.backupdate;
 END
 $$
 GO
@@ -5836,8 +5888,49 @@ LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
+DECLARE
+	v_dir text := regexp_replace(current_setting('data_directory'), '/[^/]+/?$', '') || '/backup/' || current_database();
 BEGIN
-	RAISE EXCEPTION 'Deleting the backup % through the service is not supported; backups are files of pg_dump.', coalesce(filename, '');
+	-- Deletes a backup of spcreatebackup: its files <backup directory>/<schema>_<filename> and its history entry.
+	IF NOT EXISTS (SELECT 1 FROM public.sgbackuphistory h WHERE h.filename = filename) THEN
+		RAISE EXCEPTION 'There is no backup ''%''.', coalesce(filename, '');
+	END IF;
+	IF filename !~ '^[A-Za-z0-9_][A-Za-z0-9 ._-]{0,199}$' OR v_dir !~ '^/[A-Za-z0-9/._-]+$' THEN
+		RAISE EXCEPTION 'Invalid backup file name ''%''.', filename;
+	END IF;
+	EXECUTE format('COPY (SELECT 1) TO PROGRAM %L', format('rm -f %L %L %L', v_dir || '/sgmaster_' || filename,
+		v_dir || '/sgvault_' || filename, v_dir || '/sgdragnet_' || filename));
+	DELETE FROM public.sgbackuphistory h WHERE h.filename = filename;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spsetsingleuser
+GO
+CREATE PROCEDURE sgvault.spsetsingleuser(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+BEGIN
+	-- Single-user mode for a backup or restore (SQL Server: SET SINGLE_USER WITH ROLLBACK IMMEDIATE): ends the other
+	-- sessions holding locks on this database's objects, so their transactions roll back and nothing waits on them.
+	PERFORM pg_terminate_backend(s.pid) FROM (SELECT DISTINCT l.pid FROM pg_locks l JOIN pg_class c ON c.oid = l.relation
+		WHERE l.database = (SELECT d.oid FROM pg_database d WHERE d.datname = current_database())
+			AND c.relnamespace = 'sgvault'::regnamespace AND l.pid <> pg_backend_pid()) s;
+	CALL public.sp_dboption('sgvault', 'SINGLE_USER', NULL, returnvalue);
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgvault.spsetmultiuser
+GO
+CREATE PROCEDURE sgvault.spsetmultiuser(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgvault, sgmaster, public
+AS $$
+BEGIN
+	-- Back to multi-user mode (SQL Server: SET MULTI_USER); PostgreSQL keeps no access mode, the ended sessions reconnect.
+	CALL public.sp_dboption('sgvault', 'MULTI_USER', NULL, returnvalue);
 END
 $$
 GO
