@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
@@ -394,19 +395,7 @@ namespace VaultClientPresentationLib
 		/// <summary>Runs the diff program on a checked out file's baseline against its working copy.</summary>
 		private void Diff(ChangeSetItem item)
 		{
-			VaultClientFile file = CheckedOutFileOf(item);
-			ClientInstance ci = _gci.ClientInstance;
-			WorkingFolder wf = (file != null) ? ci.GetWorkingFolder(file) : null;
-			string appName, appArgs;
-			if (wf == null || !_gci.GetDiffApp(file.Name, out appName, out appArgs, FindForm()))
-			{
-				return;
-			}
-			long nObjVerID = (item is ChangeSetItem_Modified) ? ((ChangeSetItem_Modified)item).FileObjVerID : file.ObjVerID;
-			string strBaseline = wf.GetBaselineFilename(file.ID, nObjVerID);
-			string strWorking = wf.GetWorkingFilename(file);
-			appArgs = ci.ReplaceDiffArgs(appArgs, strBaseline, "Baseline: " + file.FullPath, strWorking, "Working: " + strWorking);
-			System.Diagnostics.Process.Start(appName, appArgs);
+			ChangeSetViewWithWorkItems.DiffWithBaseline(_gci, item, CheckedOutFileOf(item), FindForm());
 		}
 
 		/// <summary>Commits items (a missing checked out file is never committed) with the change set comment.</summary>
@@ -482,61 +471,16 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Undoes items: the check outs of files checked out by this user (the local copy as
-		/// GetUndoCheckoutOptions says), and every other change, once the user confirms them
-		/// (FormConfirmChangesetUndoCheckout).
+		/// Undoes items as GUIClientInstance.UndoChangeSetItems does (check outs undone, other
+		/// changes after the user confirms them), then reads the change set again.
 		/// </summary>
 		private void Undo(List<ChangeSetItem> items)
 		{
-			ClientInstance ci = _gci.ClientInstance;
-			if (items.Count == 0 || !ci.HasActiveRepository)
+			if (items.Count == 0)
 			{
 				return;
 			}
-			List<VaultClientFile> files = new List<VaultClientFile>();
-			List<ChangeSetItem> others = new List<ChangeSetItem>();
-			foreach (ChangeSetItem item in items)
-			{
-				VaultClientFile file = CheckedOutFileOf(item);
-				WorkingFolder wf = (file != null) ? ci.GetWorkingFolder(file) : null;
-				if (wf != null && wf.IsCheckedOutByMeOnAnyMachine(file))
-					files.Add(file);
-				else
-					others.Add(item);
-			}
-
-			LocalCopyType mode = LocalCopyType.Replace;
-			if (files.Count > 0 && _gci.GetUndoCheckoutOptions(false, files.ToArray(), false, out mode) != DialogResult.OK)
-			{
-				return;
-			}
-			if (others.Count > 0)
-			{
-				using (FormConfirmChangesetUndoCheckout f = new FormConfirmChangesetUndoCheckout(others))
-				{
-					if (_gci.ShowModalDialog(f, FindForm()) != DialogResult.OK)
-					{
-						return;
-					}
-				}
-			}
-
-			_gci.SetBusy();
-			try
-			{
-				if (files.Count > 0)
-				{
-					ci.UndoCheckOut(files.ToArray(), mode);
-				}
-				foreach (ChangeSetItem item in others)
-				{
-					ci.InternalChangeSet_Undo(item);
-				}
-			}
-			finally
-			{
-				_gci.SetUnBusy();
-			}
+			_gci.UndoChangeSetItems(new ArrayList(items), false, true);
 			RescanAndRefresh();
 		}
 

@@ -565,19 +565,30 @@ namespace VaultClientPresentationLib
 		public void DiffSelectedItem()
 		{
 			List<ChangeSetItem> selected = SelectedItems();
-			VaultClientFile file = (selected.Count == 1) ? FileOf(selected[0]) : null;
+			if (selected.Count == 1)
+			{
+				DiffWithBaseline(_gci, selected[0], FileOf(selected[0]), FindForm());
+			}
+		}
+
+		/// <summary>
+		/// Runs the diff program on the baseline of file (the checked out file that item stands
+		/// for; nothing happens when it is null or has no working folder) against its working copy.
+		/// </summary>
+		internal static void DiffWithBaseline(GUIClientInstance gci, ChangeSetItem item, VaultClientFile file, Form owner)
+		{
 			if (file == null)
 			{
 				return;
 			}
-			ClientInstance ci = _gci.ClientInstance;
+			ClientInstance ci = gci.ClientInstance;
 			WorkingFolder wf = ci.GetWorkingFolder(file);
 			string appName, appArgs;
-			if (wf == null || !_gci.GetDiffApp(file.Name, out appName, out appArgs, FindForm()))
+			if (wf == null || !gci.GetDiffApp(file.Name, out appName, out appArgs, owner))
 			{
 				return;
 			}
-			long nObjVerID = (selected[0] is ChangeSetItem_Modified) ? ((ChangeSetItem_Modified)selected[0]).FileObjVerID : file.ObjVerID;
+			long nObjVerID = (item is ChangeSetItem_Modified) ? ((ChangeSetItem_Modified)item).FileObjVerID : file.ObjVerID;
 			string strBaseline = wf.GetBaselineFilename(file.ID, nObjVerID);
 			string strWorking = wf.GetWorkingFilename(file);
 			appArgs = ci.ReplaceDiffArgs(appArgs, strBaseline, "Baseline: " + file.FullPath, strWorking, "Working: " + strWorking);
@@ -587,11 +598,10 @@ namespace VaultClientPresentationLib
 			}
 			catch (Exception ex)
 			{
-				_gci.ShowCommandException(ex, FindForm());
+				gci.ShowCommandException(ex, owner);
 			}
 		}
 
-		/// <summary>Undoes the selected items: a checked out file's check-out, any other change taken out of the change set.</summary>
 		private void UndoSelectedItems()
 		{
 			List<ChangeSetItem> selected = SelectedItems();

@@ -46,7 +46,7 @@ namespace VaultClientPresentationLib
 			}
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add(new ChangeSetItem_Rename(VaultDateTime.Now, string.Empty, string.Empty, item.ID, item.FullPath, strNewName));
-			return PendNamespaceChange(items);
+			return AppendPendingItems(items);
 		}
 
 		/// <summary>
@@ -90,7 +90,7 @@ namespace VaultClientPresentationLib
 					items.Add(new ChangeSetItem_Move(VaultDateTime.Now, string.Empty, string.Empty, obj.ID, obj.FullPath, target.FullPath));
 				}
 			}
-			return (items.Count > 0) && PendNamespaceChange(items);
+			return (items.Count > 0) && AppendPendingItems(items);
 		}
 
 		/// <summary>
@@ -114,27 +114,6 @@ namespace VaultClientPresentationLib
 				return null;
 			}
 			return folder;
-		}
-
-		private bool PendNamespaceChange(ChangeSetItemColl items)
-		{
-			SetBusy();
-			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
-			try
-			{
-				bool result = _clientInstance.InternalChangeSet_Append(items);
-				if (result && CommitMode == CommitModeType.Automatic)
-				{
-					result = _clientInstance.Commit(items);
-				}
-				PopulateRepositoryExplorer();
-				return result;
-			}
-			finally
-			{
-				SetUnBusy();
-				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
-			}
 		}
 
 		#endregion

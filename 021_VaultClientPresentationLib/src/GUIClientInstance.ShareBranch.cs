@@ -353,7 +353,8 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Adds coll to the pending change set, and commits it at once in automatic commit mode.
+		/// Adds coll to the pending change set, commits it at once in automatic commit mode, and
+		/// shows the repository tree again.
 		/// </summary>
 		private bool AppendPendingItems(ChangeSetItemColl coll)
 		{
@@ -368,6 +369,7 @@ namespace VaultClientPresentationLib
 				bool result = _clientInstance.InternalChangeSet_Append(coll);
 				if (result && (this.CommitMode == CommitModeType.Automatic))
 					result = _clientInstance.Commit(coll);
+				PopulateRepositoryExplorer();
 				return result;
 			}
 			catch (Exception e)
