@@ -79,7 +79,7 @@ namespace ValroNia.VaultVsipClient
 			if (ci != null)
 			{
 				textBoxComment.Text = ci.TreeCache.ChangeSetComment;
-				LoadBugInfo(ci.TreeCache.CacheMember_CommitDialogBugInfo_Filename);
+				LoadBugInfo(ci.TreeCache);
 			}
 		}
 
@@ -171,23 +171,20 @@ namespace ValroNia.VaultVsipClient
 		}
 
 		/// <summary>
-		/// Shows the bug entries kept by the last commit dialog (TreeCache.SetCommitDialogBugInfo
-		/// writes them as "markCompleted\naddComment\nbugList").
+		/// Shows the bug entries kept by the last commit dialog (TreeCache.SetCommitDialogBugInfo).
 		/// </summary>
-		private void LoadBugInfo(string strFile)
+		private void LoadBugInfo(TreeCache treeCache)
 		{
 			try
 			{
-				if (!File.Exists(strFile))
-					return;
-				string[] lines = File.ReadAllText(strFile).Split(new char[] { '\n' }, 3);
-				bool bValue;
-				if (lines.Length > 0 && Boolean.TryParse(lines[0].Trim(), out bValue))
-					checkBoxMarkCompleted.Checked = bValue;
-				if (lines.Length > 1 && Boolean.TryParse(lines[1].Trim(), out bValue))
-					checkBoxAddComment.Checked = bValue;
-				if (lines.Length > 2)
-					textBoxBugIDs.Text = lines[2].Trim();
+				string strBugList;
+				bool bMarkCompleted, bAddComment;
+				if (treeCache.GetCommitDialogBugInfo(out strBugList, out bMarkCompleted, out bAddComment))
+				{
+					checkBoxMarkCompleted.Checked = bMarkCompleted;
+					checkBoxAddComment.Checked = bAddComment;
+					textBoxBugIDs.Text = strBugList;
+				}
 			}
 			catch (IOException e)
 			{

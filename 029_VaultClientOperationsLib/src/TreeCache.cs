@@ -478,6 +478,34 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
+		/// The bug entries SetCommitDialogBugInfo kept last; false when none are kept.
+		/// </summary>
+		public bool GetCommitDialogBugInfo( out string strBugList, out bool bMarkCompleted, out bool bAddComment )
+		{
+			strBugList = string.Empty;
+			bMarkCompleted = false;
+			bAddComment = false;
+			if ( !File.Exists( CacheMember_CommitDialogBugInfo_Filename ) )
+			{
+				return false;
+			}
+			string[] lines = File.ReadAllText( CacheMember_CommitDialogBugInfo_Filename, Encoding.UTF8 ).Split( new char[] { '\n' }, 3 );
+			if ( lines.Length > 0 )
+			{
+				Boolean.TryParse( lines[0].Trim(), out bMarkCompleted );
+			}
+			if ( lines.Length > 1 )
+			{
+				Boolean.TryParse( lines[1].Trim(), out bAddComment );
+			}
+			if ( lines.Length > 2 )
+			{
+				strBugList = lines[2].Trim();
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Forgets the kept bug list, keeping bMarkCompleted as the commit dialog's choice to
 		/// mark the bugs completed.
 		/// </summary>
