@@ -5,11 +5,12 @@
 # (bin/Release/net48/SqlServer.exe, else bin/Debug/net48/SqlServer.exe; from `dotnet build stubs/SqlServer/SqlServer.csproj -c Release`) in the background
 # and waits until its TDS port answers.
 # Settings (environment): SQLSERVER_PORT (default 1433), SQLSERVER_LOG (default /tmp/sqlserver-standin.log),
-# SQLSERVER_VERBOSE=1 logs every request.
+# SQLSERVER_VERBOSE=1 logs every request, SQLSERVER_PGDB (default vault) names the PostgreSQL database.
 set -e
 HERE="$(cd "$(dirname "$0")" && pwd)"
 PORT="${SQLSERVER_PORT:-1433}"
 LOG="${SQLSERVER_LOG:-/tmp/sqlserver-standin.log}"
+DB="${SQLSERVER_PGDB:-vault}"
 EXE="$HERE/bin/Release/net48/SqlServer.exe"
 [ -f "$EXE" ] || EXE="$HERE/bin/Debug/net48/SqlServer.exe"
 [ -f "$EXE" ] || { echo "start.sh: $EXE is missing; build it first: dotnet build $HERE/SqlServer.csproj -c Release" >&2; exit 1; }
@@ -33,10 +34,10 @@ pg_isready -q -h 127.0.0.1 -p "$PGPORT" || { echo "start.sh: PostgreSQL $VER/$NA
 
 psql_pg() { su postgres -c "PGOPTIONS=\"-c client_min_messages=warning\" psql -X -q -v ON_ERROR_STOP=1 -p $PGPORT $*"; }
 psql_pg -c "\"DO \\\$\\\$ BEGIN IF NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'vault') THEN CREATE ROLE vault LOGIN SUPERUSER PASSWORD 'vault'; END IF; END \\\$\\\$\""
-if [ "$(psql_pg -tA -c "\"SELECT 1 FROM pg_database WHERE datname = 'vault'\"")" != "1" ]; then
-	su postgres -c "createdb -p $PGPORT -O vault vault"
+if [ "$(psql_pg -tA -c "\"SELECT 1 FROM pg_database WHERE datname = '$DB'\"")" != "1" ]; then
+	su postgres -c "createdb -p $PGPORT -O vault $DB"
 fi
-psql_pg -d vault <<'SQL'
+psql_pg -d $DB <<'SQL'
 CREATE SCHEMA IF NOT EXISTS sgmaster AUTHORIZATION vault;
 CREATE SCHEMA IF NOT EXISTS sgvault AUTHORIZATION vault;
 CREATE SCHEMA IF NOT EXISTS sgdragnet AUTHORIZATION vault;
@@ -50,9 +51,9 @@ DO $$ BEGIN
 END $$;
 SQL
 # SQL Server's own system objects (logins, users, sysdatabases, fn_helpcollations, SERVERPROPERTY ...)
-{ echo "SET ROLE vault;"; cat "$HERE/system.sql"; } | psql_pg -d vault
+{ echo "SET ROLE vault;"; cat "$HERE/system.sql"; } | psql_pg -d $DB
 
-ARGS=(--port "$PORT" --pg "Host=127.0.0.1;Port=$PGPORT;Database=vault;Username=vault;Password=vault")
+ARGS=(--port "$PORT" --pg "Host=127.0.0.1;Port=$PGPORT;Database=$DB;Username=vault;Password=vault")
 [ "${SQLSERVER_VERBOSE:-0}" = "1" ] && ARGS+=(--verbose)
 nohup mono "$EXE" "${ARGS[@]}" >"$LOG" 2>&1 </dev/null &
 echo $! >/tmp/sqlserver-standin.pid
