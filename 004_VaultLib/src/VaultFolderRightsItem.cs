@@ -3,7 +3,7 @@ namespace VaultLib
    /// <summary>
    /// Rights of one user or group on one folder (travels over SOAP).
    /// </summary>
-   public class VaultFolderRightsItem
+   public class VaultFolderRightsItem : System.IComparable
    {
       protected long _nFolderID;
       protected int _nUserID;
@@ -67,5 +67,13 @@ namespace VaultLib
       public string UserName { get; set; }
       /// <summary>The group's name.</summary>
       public string GroupName { get; set; }
+
+      /// <summary>Orders by user name, then group name (the order the rights lists sort to).</summary>
+      public int CompareTo(object obj)
+      {
+         VaultFolderRightsItem other = (VaultFolderRightsItem)obj;
+         int n = string.Compare(UserName, other.UserName, System.StringComparison.OrdinalIgnoreCase);
+         return (n != 0) ? n : string.Compare(GroupName, other.GroupName, System.StringComparison.OrdinalIgnoreCase);
+      }
    }
 }

@@ -9,5 +9,8 @@ namespace VaultLib
       {
          _mtType = VaultRequestType.Rollback;
       }
+
+      /// <summary>Object version the item is rolled back to (0: the version before its current one).</summary>
+      public long RollbackToObjVerID;
    }
 }

@@ -44,7 +44,7 @@ namespace VaultLib
       public const int EuNonAdminUser = 1865;
       /// <summary>No e-mail options are stored.</summary>
       public const int EuNoEmailOptions = 1866;
-      /// <summary>No serial number is stored.</summary>
+      /// <summary>The server has no RSA key stored.</summary>
       public const int NoKey = 1867;
       /// <summary>The call succeeded and the server must restart for it to take effect.</summary>
       public const int RestartServer = 1868;

@@ -947,7 +947,7 @@ namespace VaultServiceSQL
             vfri.Path = reader.GetString(3);
             vfri.FolderRights = (uint)reader.GetInt32(4);
             if (vfri.GroupID != 0)
-              vfri.UserName = reader.GetString(5);
+              vfri.GroupName = reader.GetString(5);
 
             vRights.Add(vfri);
           }

@@ -87,7 +87,7 @@ namespace VaultServiceSQL
 		public const int NOT_INDEXED = 1233;
 		/// <summary>The repository is being indexed.</summary>
 		public const int INDEXING_IN_PROGRESS = 1234;
-		/// <summary>The index holds no records.</summary>
+		/// <summary>The query found no records.</summary>
 		public const int ERROR_NO_RECORDS_INDEXED = 1235;
 
 		private VaultError() {}

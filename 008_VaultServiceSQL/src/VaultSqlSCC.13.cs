@@ -504,6 +504,7 @@ namespace VaultServiceSQL
                 try
                 {
                     cmd.ExecuteNonQuery();
+                    nStatus = 0;
                 }
                 catch (Exception e)
                 {
@@ -548,6 +549,7 @@ namespace VaultServiceSQL
                 try
                 {
                     cmd.ExecuteNonQuery();
+                    nStatus = 0;
                 }
                 catch (Exception e)
                 {

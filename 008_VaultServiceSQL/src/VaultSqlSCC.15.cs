@@ -760,6 +760,8 @@ MemoryStream                     msContent = null;
 									}
 
 									ssitemtemp.SerializedContents = msContent.ToArray();
+									ssitemtemp.FileLength = dbReader.GetInt64(13);
+									ssitemtemp.FileCRC = (uint)dbReader.GetInt32(14);
 
 									altemp.Add(ssitemtemp);
 								}

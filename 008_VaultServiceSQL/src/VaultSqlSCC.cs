@@ -238,6 +238,7 @@ namespace VaultServiceSQL
                                     Misc.ParseRepositoryAccess(reader.GetString(13))
                                     );
 
+                                repinfo.UniqueRepID = reader.GetString(7);
                                 vrArray.Add(repinfo);
 
                             } while (reader.Read());

@@ -784,6 +784,9 @@ namespace VaultServiceSQL
                     SqlParameter pUserEmail = new SqlParameter(conn.GetDbResource("EmailParam"), SqlDbType.NVarChar, DatabaseConstants.cMaxEmail);
                     pUserEmail.Value = emailAddress;
                     cmt.Parameters.Add(pUserEmail);
+                    SqlParameter pIncludeDiffs = new SqlParameter(conn.GetDbResource("IncludeDiffsParam"), SqlDbType.Bit);
+                    pIncludeDiffs.Value = includeDiffs;
+                    cmt.Parameters.Add(pIncludeDiffs);
                     try
                     {
                         cmt.ExecuteNonQuery();
@@ -829,6 +832,7 @@ namespace VaultServiceSQL
                         throw new Exception("Null reader while looking up user email options");
                     reader.Read();
                     emailAddress = reader.GetString(0);
+                    includeDiffs = reader.GetBoolean(1);
                 }
                 catch (Exception oEx)
                 {

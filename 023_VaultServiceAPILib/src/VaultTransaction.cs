@@ -836,7 +836,7 @@ namespace VaultServiceAPILib
 		}
 
 		/// <summary>
-		/// Rolls a file back to the version before its current one: its content is rebuilt from
+		/// Rolls a file back to the version the request names (else the one before its current one): its content is rebuilt from
 		/// the stored deltas, written as a new version through VaultSqlSCC.RollbackFile.
 		/// </summary>
 		public static int PreCheckProcessRollback(int s, VaultRequestRollback req, bool bCommit, VaultTransactionContainer container)
@@ -854,8 +854,16 @@ namespace VaultServiceAPILib
 			if (fso.Version <= 1)
 				return ERR_INVALID_ARGUMENT;	// nothing to go back to
 
-			long nOldObjVerID = 0;
-			nStatus = VaultSqlSCC.GetObjVerID(container.SQLConn, fso.ID, fso.Version - 1, ref nOldObjVerID);
+			long nOldObjVerID = 0, nOldVersion = fso.Version - 1;
+			if (req.RollbackToObjVerID > 0)
+			{
+				VaultFSObject fsoOld = VaultRepUtil.GetObject(req.RollbackToObjVerID, fso.Type, container.Rep.RepID, container.Rep.RevID, container.SQLConn,
+					container.UserID, true, container.TxModifiedItems);
+				if (fsoOld == null || fsoOld.ID != fso.ID)
+					return ERR_INVALID_ARGUMENT;	// not a version of this item
+				nOldVersion = fsoOld.Version;
+			}
+			nStatus = VaultSqlSCC.GetObjVerID(container.SQLConn, fso.ID, nOldVersion, ref nOldObjVerID);
 			if (nStatus != 0 || !bCommit)
 				return nStatus;
 
@@ -879,7 +887,7 @@ namespace VaultServiceAPILib
 				int nMergeable = vf.Mergeable, nEOL = vf.EOL;
 				byte[] bufForward = null, bufFull = null;
 
-				nStatus = VaultSqlSCC.RollbackFile(container.SQLConn, container.Rep.RepID, vf.ID, nOldObjVerID, vf.Version - 1, nForwardLen, nFullLen,
+				nStatus = VaultSqlSCC.RollbackFile(container.SQLConn, container.Rep.RepID, vf.ID, nOldObjVerID, nOldVersion, nForwardLen, nFullLen,
 					container.dtBeginTx, container.TxID, container.TxItem, req.ItemPath, Comment(null, container),
 					ref nObjVerID, ref nObjVersion, ref nMergeable, ref nEOL, ref bufForward, ref bufFull);
 				if (nStatus == 0 && bufForward != null)

@@ -373,8 +373,12 @@ namespace VaultClientOperationsLib
 					txRequests.Add( Plain( NewRequest<VaultRequestUndelete>( ( (ChangeSetItem_Undelete)item ).RepositoryPath ), item ) );
 					break;
 				case ChangeSetItemType.Rollback:
-					txRequests.Add( Plain( NewRequest<VaultRequestRollback>( ( (ChangeSetItem_Rollback)item ).RepositoryPath ), item ) );
+				{
+					VaultRequestRollback r = NewRequest<VaultRequestRollback>( ( (ChangeSetItem_Rollback)item ).RepositoryPath );
+					r.RollbackToObjVerID = ( (ChangeSetItem_Rollback)item ).ObjVerID;
+					txRequests.Add( Plain( r, item ) );
 					break;
+				}
 				case ChangeSetItemType.Obliterate:
 				{
 					ChangeSetItem_Obliterate obl = (ChangeSetItem_Obliterate)item;

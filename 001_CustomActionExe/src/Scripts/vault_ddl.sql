@@ -268,7 +268,8 @@ CREATE TABLE sgvault.tbloptions (
 GO
 CREATE TABLE sgvault.tbluseremailoptions (
 	userid integer PRIMARY KEY,
-	email text NOT NULL DEFAULT ''
+	email text NOT NULL DEFAULT '',
+	includediffs boolean NOT NULL DEFAULT false
 )
 GO
 CREATE TABLE sgvault.tblplugins (

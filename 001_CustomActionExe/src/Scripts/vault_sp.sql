@@ -939,7 +939,7 @@ BEGIN
 				JOIN sgmaster.groups g ON g.groupid = a.xid
 				WHERE a.repid = spgetrepositoryusers.repid AND a.jointype = 'G'
 				ORDER BY a.accesslevel, g.name LIMIT 1) ag ON true
-		WHERE (active IS NULL OR u.active = active)
+		WHERE (NOT coalesce(active, false) OR u.active)
 		ORDER BY u.login;
 END
 $$
@@ -1045,11 +1045,13 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- Folder assignments of a user (folder, repository, group 0, path, rights, user login).
+	-- Folder assignments of a user and of the groups the user is in (folder, repository, group or 0, path, rights,
+	-- user login or group name).
 	OPEN rs1 FOR SELECT sr.objid::bigint, sr.repid::integer, coalesce(sr.groupid, 0)::integer, coalesce(sgvault.fnobjpath(sr.objid), '')::text,
-			sr.rights::integer, coalesce(u.login, '')::text
-		FROM sgvault.tblsecurityrights sr LEFT JOIN sgmaster.users u ON u.userid = sr.userid
-		WHERE sr.userid = splistrights.userid ORDER BY sr.repid, 4;
+			sr.rights::integer, coalesce(u.login, g.name, '')::text
+		FROM sgvault.tblsecurityrights sr LEFT JOIN sgmaster.users u ON u.userid = sr.userid LEFT JOIN sgmaster.groups g ON g.groupid = sr.groupid
+		WHERE sr.userid = splistrights.userid
+			OR sr.groupid IN (SELECT gm.groupid FROM sgmaster.groupmembers gm WHERE gm.userid = splistrights.userid) ORDER BY sr.repid, 4;
 END
 $$
 GO
@@ -1206,7 +1208,7 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	OPEN rs1 FOR SELECT coalesce(e.email, u.email)::text FROM sgmaster.users u
+	OPEN rs1 FOR SELECT coalesce(e.email, u.email)::text, coalesce(e.includediffs, false)::boolean FROM sgmaster.users u
 		LEFT JOIN sgvault.tbluseremailoptions e ON e.userid = u.userid WHERE u.userid = spgetuseremailoptions.userid;
 END
 $$
@@ -1216,6 +1218,7 @@ GO
 CREATE PROCEDURE sgvault.spsetuseremailoptions(
 	userid integer DEFAULT NULL,
 	email text DEFAULT NULL,
+	includediffs boolean DEFAULT NULL,
 	INOUT returnvalue integer DEFAULT 0)
 LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
@@ -1223,7 +1226,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	DELETE FROM sgvault.tbluseremailoptions e WHERE e.userid = spsetuseremailoptions.userid;
-	INSERT INTO sgvault.tbluseremailoptions (userid, email) VALUES (userid, coalesce(email, ''));
+	INSERT INTO sgvault.tbluseremailoptions (userid, email, includediffs) VALUES (userid, coalesce(email, ''), coalesce(includediffs, false));
 END
 $$
 GO
@@ -4439,7 +4442,7 @@ DECLARE
 	rs3 refcursor := 'rs3';
 	v_ssid bigint;
 BEGIN
-	-- The shelveset, its items (with their serialized changes) and the work items it refers to.
+	-- The shelveset, its items (with their serialized changes, then the stored file's length and CRC) and the work items it refers to.
 	SELECT s.ssid INTO v_ssid FROM sgvault.tblshelvesets s
 		WHERE s.repid = spgetshelvesetdetails.repid AND s.userid = spgetshelvesetdetails.userid AND lower(s.name) = lower(ssname);
 	IF v_ssid IS NULL THEN
@@ -4448,7 +4451,7 @@ BEGIN
 	OPEN rs1 FOR SELECT * FROM sgvault.fnshelvesets(repid, userid, ssname);
 	OPEN rs2 FOR SELECT i.name::text, i.repositorypath::text, i.details::text, i.itemtype::integer, i.comment::text, i.objverid::bigint,
 			i.objfullpath::text, i.objid::bigint, i.completeobjpath::boolean, i.ssitemid::integer, i.modtime::bigint, i.ideclientrownum::integer,
-			i.serialization::bytea
+			i.serialization::bytea, coalesce(i.filelength, 0)::bigint, coalesce(i.filecrc, 0)::integer
 		FROM sgvault.tblshelvesetitems i WHERE i.ssid = v_ssid ORDER BY i.ssitemid;
 	OPEN rs3 FOR SELECT btrim(w)::integer FROM sgvault.tblshelvesets s, regexp_split_to_table(coalesce(s.workitemids, ''), ',') w
 		WHERE s.ssid = v_ssid AND btrim(w) ~ '^\d+$';

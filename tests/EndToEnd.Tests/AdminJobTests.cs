@@ -1,0 +1,279 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web.Services.Protocols;
+
+using VaultClientNetLib;
+using VaultClientNetLib.ClientService;
+using VaultClientOperationsLib;
+using VaultLib;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// Rollback, watchers, e-mail options, shelved file checks (the client core) and folder rights, repository access,
+	/// repository IDs and error texts (the admin service) against the server under the web host (VAULT_E2E_URL).
+	/// </summary>
+	public class AdminJobTests : IDisposable
+	{
+		readonly string _strDir = Path.Combine( Path.GetTempPath(), "e2ead-" + Guid.NewGuid().ToString( "N" ) );
+		ClientInstance _ci;
+		AdminProxy _adm;
+		VaultRepositoryInfo _rep;
+
+		public void Dispose()
+		{
+			try { Directory.Delete( _strDir, true ); } catch ( Exception ) { }
+		}
+
+		/// <summary>The admin service's calls as the admin tool sends them.</summary>
+		class AdminProxy : VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapDocumentMethod( NS + "/Login", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int Login( string strHostname, bool bUseFullFiles, string username, string strEncryptedPassword, string strRMKey, ref string strAuthToken )
+			{
+				object[] results = Invoke( "Login", new object[] { strHostname, bUseFullFiles, username, strEncryptedPassword, strRMKey, strAuthToken } );
+				strAuthToken = (string)results[1];
+				return (int)results[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int AddRepository( string strRepName, bool bSecEnabled ) { return (int)Invoke( "AddRepository", new object[] { strRepName, bSecEnabled } )[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/AddUser", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int AddUser( ref VaultUser vUser ) { object[] r = Invoke( "AddUser", new object[] { vUser } ); vUser = (VaultUser)r[1]; return (int)r[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/AddGroup", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int AddGroup( int repid, string strName, string strDescription, VaultUser[] vGroupMembers, VaultGroupShare[] groupShares )
+			{
+				return (int)Invoke( "AddGroup", new object[] { repid, strName, strDescription, vGroupMembers, groupShares } )[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/ListGroups", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int ListGroups( out VaultGroup[] vGroups ) { object[] r = Invoke( "ListGroups", new object[0] ); vGroups = (VaultGroup[])r[1]; return (int)r[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/AddRights", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int AddRights( VaultFolderRightsItem[] vRights ) { return (int)Invoke( "AddRights", new object[] { vRights } )[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/ListRightsByFolder", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int ListRightsByFolder( int nRepID, string strPath, out VaultFolderRightsItem[] vRights ) { object[] r = Invoke( "ListRightsByFolder", new object[] { nRepID, strPath } ); vRights = (VaultFolderRightsItem[])r[1]; return (int)r[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/ListRightsByUser", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int ListRightsByUser( int nUserIDToList, out VaultFolderRightsItem[] vRights ) { object[] r = Invoke( "ListRightsByUser", new object[] { nUserIDToList } ); vRights = (VaultFolderRightsItem[])r[1]; return (int)r[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/ListRightsByGroup", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int ListRightsByGroup( int nGroupID, out VaultFolderRightsItem[] vRights ) { object[] r = Invoke( "ListRightsByGroup", new object[] { nGroupID } ); vRights = (VaultFolderRightsItem[])r[1]; return (int)r[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/AddRepositoryAccess", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int AddRepositoryAccess( int nRepID, int nUserIDorGroupID, bool isGroup, VaultRepositoryAccess accessLevel )
+			{
+				return (int)Invoke( "AddRepositoryAccess", new object[] { nRepID, nUserIDorGroupID, isGroup, accessLevel } )[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/GetRepositoryUserAccessList", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int GetRepositoryUserAccessList( int nRepID, bool bActiveUsersOnly, out VaultUser[] vUsers )
+			{
+				object[] r = Invoke( "GetRepositoryUserAccessList", new object[] { nRepID, bActiveUsersOnly } );
+				vUsers = (VaultUser[])r[1];
+				return (int)r[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/RegisterPluginNotification", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int RegisterPluginNotification( string strPluginServerCallbackURL, string strName, ulong[] arTriggerEvents )
+			{
+				return (int)Invoke( "RegisterPluginNotification", new object[] { strPluginServerCallbackURL, strName, arTriggerEvents } )[0];
+			}
+		}
+
+		/// <summary>Logs the client core and the admin service in, adds a repository holding $/docs/a.txt ("v1\n") and gets it into a working folder.</summary>
+		string Start()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			_ci = new ClientInstance();
+			_ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, _ci.Login( strURL, "admin", strPassword ) );
+			_adm = new AdminProxy();
+			_adm.Url = _ci.Connection.AdminService.Url;
+			_adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, _adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			_adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			_adm.VaultAuthValue.Token = strAdminToken;
+			string strRepName = "e2ead" + DateTime.Now.Ticks;
+			Assert.Equal( 0, _adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			_ci.ListRepositories( ref reps );
+			_rep = Array.Find( reps, r => r.RepName == strRepName );
+			_ci.SetActiveRepositoryID( _rep.RepID, "admin", _rep.UniqueRepID, true, true );
+
+			string strWork = Path.Combine( _strDir, "work" );
+			Directory.CreateDirectory( strWork );
+			File.WriteAllText( Path.Combine( strWork, "a.txt" ), "v1\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strWork, "a.txt" ), "$/docs/a.txt" ) );
+			Assert.True( _ci.Commit( items, "added" ) );
+			_ci.TreeCache.SetWorkingFolder( "$/docs", strWork );
+			_ci.Get( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null );
+			return Path.Combine( strWork, "a.txt" );
+		}
+
+		/// <summary>Checks $/docs/a.txt out, writes strText into its working copy strLocal and checks it in.</summary>
+		void CheckIn( string strLocal, string strText )
+		{
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, strText );
+			Assert.True( _ci.Commit( _ci.InternalChangeSet_GetItems( true ), strText ) );
+		}
+
+		/// <summary>A new user and a new group of the repository holding that user (inactive: the server allows one active user without serials).</summary>
+		void AddUserAndGroup( out VaultUser user, out VaultGroup group )
+		{
+			string strName = "e2eu" + DateTime.Now.Ticks;
+			user = new VaultUser( 0, strName, strName, "secret", strName + "@example.invalid", string.Empty, false, 1, 0, new VaultFolderRightsItem[0], new VaultGroup[0],
+				UserAuthType.AuthVault, string.Empty, VaultUserType.FullClientUser );
+			_adm.AddUser( ref user );
+			Assert.True( user.UserID > 0 );
+			Assert.Equal( 0, _adm.AddGroup( _rep.RepID, strName + "g", string.Empty, new VaultUser[] { user }, null ) );
+			VaultGroup[] groups;
+			Assert.Equal( 0, _adm.ListGroups( out groups ) );
+			group = Assert.Single( groups, g => g.Name == strName + "g" );
+		}
+
+		[Fact]
+		public void RollbackRestoresTheChosenVersion()
+		{
+			string strLocal = Start();
+			long nVersion1 = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ObjVerID;
+			CheckIn( strLocal, "v2\n" );
+			CheckIn( strLocal, "v3\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rollback( VaultDateTime.Now, null, null, nVersion1, "$/docs/a.txt" ) );
+			Assert.True( _ci.Commit( items, "rolled back" ) );
+
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 4, f.Version );
+			string strOther = Path.Combine( _strDir, "other" );
+			Directory.CreateDirectory( strOther );
+			_ci.GetToNonWorkingFolder( f, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/docs", strOther, null );
+			Assert.Equal( "v1\n", File.ReadAllText( Path.Combine( strOther, "a.txt" ) ) );
+		}
+
+		[Fact]
+		public void WatchersSubscribeListAndUnsubscribe()
+		{
+			Start();
+			long nID = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID;
+			Assert.Equal( 0, _ci.Connection.SubscribeWatcher( _rep.RepID, "$/docs/a.txt", VaultWatcherType.Checkout ) );
+			_ci.RefreshWatchers();
+			Assert.Equal( "$/docs/a.txt", Assert.Single( _ci.SubscribedWatchers, w => w.ID == nID ).FullPath );
+			Assert.Equal( 0, _ci.Connection.UnsubscribeWatcher( nID, VaultWatcherType.Checkout ) );
+			_ci.RefreshWatchers();
+			Assert.Empty( _ci.SubscribedWatchers );
+		}
+
+		[Fact]
+		public void FolderRightsListByFolderUserAndGroup()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			long nRootID = _ci.TreeCache.Repository.Root.ID, nFolderID = _ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ID;
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( nRootID, user.UserID, 0, 1, "$" ),
+				new VaultFolderRightsItem( nFolderID, 0, group.GroupID, 3, "$/docs" ) } ) );
+
+			VaultFolderRightsItem[] byFolder, byUser, byGroup;
+			Assert.Equal( 0, _adm.ListRightsByFolder( _rep.RepID, "$/docs", out byFolder ) );
+			Assert.Contains( byFolder, r => r.UserID == user.UserID && r.FolderRights == 1 );
+			Assert.Contains( byFolder, r => r.GroupID == group.GroupID && r.UserID == 0 && r.FolderRights == 3 );
+			// the user's own rights on $ and, through the group, those on $/docs
+			Assert.Equal( 0, _adm.ListRightsByUser( user.UserID, out byUser ) );
+			Assert.Equal( 1u, Assert.Single( byUser, r => r.RepID == _rep.RepID && r.GroupID == 0 ).FolderRights );
+			Assert.Equal( group.Name, Assert.Single( byUser, r => r.RepID == _rep.RepID && r.Path == "$/docs" ).GroupName );
+			Assert.Equal( 0, _adm.ListRightsByGroup( group.GroupID, out byGroup ) );
+			Assert.Equal( "$/docs", Assert.Single( byGroup ).Path );
+		}
+
+		[Fact]
+		public void AccessListNamesThoseGivenAccess()
+		{
+			Start();
+			VaultUser user, member;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			AddUserAndGroup( out member, out group );
+			Assert.Equal( 0, _adm.AddRepositoryAccess( _rep.RepID, user.UserID, false, VaultRepositoryAccess.Access ) );
+			Assert.Equal( 0, _adm.AddRepositoryAccess( _rep.RepID, group.GroupID, true, VaultRepositoryAccess.Access ) );
+
+			VaultUser[] users;
+			Assert.Equal( 0, _adm.GetRepositoryUserAccessList( _rep.RepID, false, out users ) );
+			Assert.Contains( users, u => u.Login == "admin" );
+			Assert.Equal( VaultAccessType.AllowedByUser, Assert.Single( users, u => u.UserID == user.UserID ).AccessInfo.AccessType );
+			Assert.Equal( group.GroupID, Assert.Single( users, u => u.UserID == member.UserID ).AccessInfo.GroupID );
+		}
+
+		[Fact]
+		public void EmailOptionsKeepEveryOption()
+		{
+			Start();
+			Assert.Equal( 0, _ci.Connection.SetUserEmailOptions( "watcher@example.invalid", true ) );
+			string strAddress = null;
+			bool bIncludeDiffs = false;
+			Assert.Equal( 0, _ci.Connection.GetUserEmailOptions( ref strAddress, ref bIncludeDiffs ) );
+			Assert.Equal( "watcher@example.invalid", strAddress );
+			Assert.True( bIncludeDiffs );
+		}
+
+		[Fact]
+		public void EveryRepositoryCarriesItsUniqueID()
+		{
+			Start();
+			Assert.Equal( 0, _adm.AddRepository( "e2ead2" + DateTime.Now.Ticks, false ) );
+			VaultRepositoryInfo[] reps = null;
+			_ci.ListRepositories( ref reps );
+			Assert.True( reps.Length >= 2 );
+			Assert.All( reps, r => new Guid( r.UniqueRepID ) );
+			Assert.Equal( reps.Length, reps.Select( r => r.UniqueRepID ).Distinct().Count() );
+		}
+
+		[Fact]
+		public void ErrorTextSaysWhatItsCodeMeans()
+		{
+			Start();
+			SoapException e = Assert.Throws<SoapException>( () => _adm.RegisterPluginNotification( string.Empty, "e2e", new ulong[] { 8 } ) );
+			Assert.Contains( "1208 : The request could not be made: a label query could not be created, or a plugin's URL", e.Message );
+		}
+
+		[Fact]
+		public void UnshelveChecksLengthAndCRC()
+		{
+			string strLocal = Start();
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "shelved\n" );
+			_ci.Shelve( "e2ead", null, _ci.InternalChangeSet_GetItems( true ), false );
+			ShelvesetSummary[] summaries = null;
+			Assert.Equal( 0, _ci.Connection.GetShelvesetList( -1, _rep.RepID, ref summaries ) );
+			ShelvesetDetails ss = null;
+			Assert.Equal( 0, _ci.Connection.GetShelvesetDetails( summaries[0].CreatorId, _rep.RepID, "e2ead", ref ss ) );
+			ShelvesetItem si = Assert.Single( ss.Items );
+			Assert.True( si.FileLength > 0 && si.FileCRC != 0 );
+
+			File.WriteAllText( strLocal, "changed since\n" );
+			UnshelveItem ui = Assert.Single( _ci.AnalyzeItemsForUnshelve( null, ss.Items, false ) );
+			_ci.Unshelve( ui, true, MakeWritableType.FileGetReadWrite, SetFileTimeType.Current, MergeType.OverWrite );
+			Assert.Equal( "shelved\n", File.ReadAllText( strLocal ) );
+			si.FileCRC++;
+			Assert.Throws<GetLatestVersionFailedException>( () => _ci.Unshelve( ui, true, MakeWritableType.FileGetReadWrite, SetFileTimeType.Current, MergeType.OverWrite ) );
+		}
+	}
+}
