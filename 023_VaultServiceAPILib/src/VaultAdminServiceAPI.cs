@@ -1929,7 +1929,7 @@ namespace VaultServiceAPILib
 						strPluginServerCallbackURL, 
 						strName,
 						arTriggerEvents);
-					if(iStatusCode == (int)ServerResponseStatus.RES_ERROR_INVALIDLENGTH)
+					if(iStatusCode == 1208)	// VaultAdminSQL's code for an empty or too long URL or name
 					{
 						// this logging is done at the database and not a constant that can be translated..log it regardless
 						conn1.LogMessage(VaultLogEntryType.VLET_LOG_WARNING, string.Format(VaultServiceAPISystem.GetLogEvent("RegistrationNameLengthFailure"), strName, strPluginServerCallbackURL));
@@ -1982,7 +1982,7 @@ namespace VaultServiceAPILib
 						(conn1, 
 						strPluginServerCallbackURL, 
 						strName);
-					if(iStatusCode == (int)ServerResponseStatus.RES_ERROR_INVALIDLENGTH)
+					if(iStatusCode == 1208)	// VaultAdminSQL's code for an empty or too long URL or name
 					{
 						// this logging is done at the database and not a constant that can be translated..log it regardless
 						conn1.LogMessage(VaultLogEntryType.VLET_LOG_WARNING, string.Format(VaultServiceAPISystem.GetLogEvent("UnregistrationNameLengthFailure"), strName, strPluginServerCallbackURL));
