@@ -11,7 +11,9 @@ using VaultWebLib;
 namespace VaultWebLib {
     [Serializable]
     public class Node : TreeNode, IComparable {
-        public Node(RepositoryTree tv, bool isroot) : base(tv, isroot) {
+        public Node() : this(null, false) { } // Mono rebuilds the nodes from view state through this one
+
+        public Node(RepositoryTree tv, bool isroot) : base() { // the tree takes the node when it is added (Mono lacks TreeNode(TreeView, bool))
             ImageUrl = "../Style/Images/bluefolder.png";
             Expanded = false;
         }

@@ -122,6 +122,7 @@ namespace VaultWebLib
             }
         }
         string _selectedPath = string.Empty;
+        bool _bSelectingInCode = false;
 
 
         public string SelectedPath
@@ -189,7 +190,7 @@ namespace VaultWebLib
             Page.RegisterRequiresViewStateEncryption();
 
             EnableViewState = true;
-            PopulateNodesFromClient = true;
+            PopulateNodesFromClient = Type.GetType("Mono.Runtime") == null; // Mono's client-side populate sends a node's value without its path
             EnableClientScript = true;
 
             TreeNodePopulate += new TreeNodeEventHandler(RepositoryTree_TreeNodePopulate);
@@ -432,7 +433,9 @@ namespace VaultWebLib
 
 
                 }
+                _bSelectingInCode = true; // Mono raises SelectedNodeChanged for a selection made in code; .NET does not
                 selNode.Select();
+                _bSelectingInCode = false;
             }
 
 
@@ -457,7 +460,8 @@ namespace VaultWebLib
         protected override void OnSelectedNodeChanged(EventArgs e)
         {
             SelectedPath = SelectedNode.ValuePath;
-            base.OnSelectedNodeChanged(e);
+            if (!_bSelectingInCode)
+                base.OnSelectedNodeChanged(e);
         }
 
         // Start of Helper Methods

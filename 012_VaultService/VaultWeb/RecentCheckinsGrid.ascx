@@ -2,12 +2,7 @@
 <asp:Label ID="LabelError" runat="server" Visible="false" />
 <asp:DataList ID="DataList1" runat="server">
 	<ItemTemplate>
-		<div>
-			<b><%# HttpUtility.HtmlEncode(((VaultService.VaultWeb.RecentCheckinItem)Container.DataItem).TxInfo) %></b>
-			<%# ((VaultService.VaultWeb.RecentCheckinItem)Container.DataItem).TxDate %>
-			<%# HttpUtility.HtmlEncode(((VaultService.VaultWeb.RecentCheckinItem)Container.DataItem).User) %>
-		</div>
-		<div><%# HttpUtility.HtmlEncode(((VaultService.VaultWeb.RecentCheckinItem)Container.DataItem).Comment) %></div>
+		<div><%# ((VaultService.VaultWeb.RecentCheckinItem)Container.DataItem).TxInfo %></div>
 		<asp:Repeater runat="server" DataSource='<%# ((VaultService.VaultWeb.RecentCheckinItem)Container.DataItem).Details %>'>
 			<ItemTemplate>
 				<div>

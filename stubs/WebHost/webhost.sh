@@ -104,6 +104,9 @@ if (-f \${request_filename}default.aspx) { rewrite ^(.*/)\$ \$1default.aspx last
 if (-f \${request_filename}index.aspx) { rewrite ^(.*/)\$ \$1index.aspx last; }
 if (-f \${request_filename}index.html) { rewrite ^(.*/)\$ \$1index.html last; }
 fastcgi_pass unix:$RUN/fastcgi.sock;
+# fastcgi-mono-server4 sends an empty stdout record when a page flushes nothing (Response.BufferOutput = false);
+# without keep_conn nginx takes that record as the end of the page
+fastcgi_keep_conn on;
 fastcgi_read_timeout ${TIMEOUT}s;
 fastcgi_send_timeout ${TIMEOUT}s;
 fastcgi_param QUERY_STRING \$query_string;
