@@ -1,6 +1,6 @@
 <%@ Control Language="C#" Inherits="VaultService.VaultWeb.BlameControl" AutoEventWireup="false" %>
 <vwl:CustomCaption ID="cc1" runat="server">
-	<asp:Label ID="LabelError" runat="server" Visible="false" />
+	<asp:Label ID="LabelError" runat="server" />
 	<asp:DataGrid ID="DataGridSummary" runat="server" AutoGenerateColumns="false">
 		<Columns>
 			<asp:TemplateColumn HeaderText="Version">

@@ -1,6 +1,6 @@
 <%@ Control Language="C#" Inherits="VaultService.VaultWeb.HistoryGrid" AutoEventWireup="false" %>
 <vwl:CustomCaption ID="cc1" runat="server">
-	<asp:Label ID="LabelError" runat="server" Visible="false" />
+	<asp:Label ID="LabelError" runat="server" />
 	<asp:DataGrid ID="DataGridHistoryItems" runat="server" AutoGenerateColumns="false">
 		<Columns>
 			<asp:TemplateColumn HeaderText="Version">

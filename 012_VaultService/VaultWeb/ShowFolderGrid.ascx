@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="VaultService.VaultWeb.ShowFolderGrid" AutoEventWireup="false" %>
 <%@ Register TagPrefix="vs" TagName="HistoryGrid" Src="~/VaultWeb/HistoryGrid.ascx" %>
 <vwl:CustomCaption ID="cc1" runat="server">
-	<asp:Label ID="LabelError" runat="server" Visible="false" />
+	<asp:Label ID="LabelError" runat="server" />
 	<asp:DataGrid ID="DataGridFolders" runat="server" AutoGenerateColumns="false">
 		<Columns>
 			<asp:TemplateColumn HeaderText="Name">

@@ -690,7 +690,16 @@ namespace VaultServiceAPILib
 			if (nVersion == -1)
 				vRequests[0].TargetObjVerID = -1;
 			else
+			{
+				// an older version is looked up by the object's ID and version
 				vRequests[0].Version = nVersion;
+				VaultRepository rep;
+				VaultFSObjects fsos;
+				int nPinCount;
+				((VaultTreeManager)ApplicationState.Instance["TreeManager"]).GetCurrentTree(nRepID, out rep);
+				if (rep != null && rep.GetObjectsByPath(strPath, out fsos, out nPinCount) == 0 && fsos != null && fsos.Count > 0)
+					vRequests[0].ObjID = fsos[fsos.Count - 1].ID;
+			}
 			VaultIntDnldItem viInfo = new VaultIntDnldItem();
 
 			if (lStatus == 0)
@@ -741,14 +750,7 @@ namespace VaultServiceAPILib
 				// produces the whole file.
 				viInfo.BaseObjVerID = 0;
 
-				if (nVersion == -1)
-				{
-					viInfo.TargetObjVerID = (((VaultResponseGetFile)(vRequests[0].Response)).ObjVerID);
-				}
-				else
-				{
-					viInfo.TargetObjVerID = 0;
-				}
+				viInfo.TargetObjVerID = (((VaultResponseGetFile)(vRequests[0].Response)).ObjVerID);
 
 				lStatus = GetVaultFile(nRepID, ref viInfo, strResult, deltaStream, true);
 			}

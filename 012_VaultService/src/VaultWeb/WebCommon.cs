@@ -49,16 +49,18 @@ namespace VaultService.VaultWeb
 
         public static void ShowHeader(Page page, string title, string heading)
         {
+            page.Response.Write("<html><head><title>" + HttpUtility.HtmlEncode(title) + "</title></head><body><h1>" + HttpUtility.HtmlEncode(heading) + "</h1>");
         }
 
         public static void ShowNavBar(Page page)
         {
-          
+            page.Response.Write("<p><a href=\"Default.aspx\">Browse Repository</a></p>");
         }
 
         public static void ShowError(Page page, string message, bool bNavBar)
         {
             ShowHeader(page, "Vault Error", "Vault Error");
+            page.Response.Write("<p>" + HttpUtility.HtmlEncode(message) + "</p>");
             if (bNavBar)
             {
                 ShowNavBar(page);
@@ -68,7 +70,7 @@ namespace VaultService.VaultWeb
 
         public static void ShowFooter(Page page)
         {
-
+            page.Response.Write("</body></html>");
         }
 
         public static void WebLogout(HttpSessionState session)
