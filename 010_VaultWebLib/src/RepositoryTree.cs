@@ -412,6 +412,8 @@ namespace VaultWebLib
                     RepositoryTree_TreeNodeRefresh(strCheckNode);
                 }
                 searchForNode = newSearchForNode;
+                if (searchForNode == null)
+                    break;
                 if (i + 1 < strSplitChildren.Length)
                 {
                     strCheckNode = RepositoryPath.Combine(newSearchForNode.ValuePath, strSplitChildren[i + 1]);
@@ -434,7 +436,8 @@ namespace VaultWebLib
 
                 }
                 _bSelectingInCode = true; // Mono raises SelectedNodeChanged for a selection made in code; .NET does not
-                selNode.Select();
+                if (selNode != null) // a path that is gone selects nothing
+                    selNode.Select();
                 _bSelectingInCode = false;
             }
 

@@ -202,6 +202,8 @@ namespace VaultService.VaultWeb {
 		}
 		protected void Page_Load(object sender, System.EventArgs e) {
 			string strPath = (string)ViewState["SelectedPath"] ?? ((VaultWebMaster)Master).SelectedRepPath;
+			ViewState["CurrentPath"] = strPath;
+			RepID = ((VaultWebMaster)Master).RepID;
 			
 			LabelError.Enabled = false;
 			LabelError.Visible = false;
@@ -265,7 +267,10 @@ namespace VaultService.VaultWeb {
 						ShowErrorMessage(Resources.Errors.ZipNotAllowedInRoot);
 					} else {
 						string strItemName = RepositoryPath.GetName(strPath);
-						Session_Zip(rep, strItemName, 0, false, false);					
+						VaultFSObjects fsos;
+						int nPinCount;
+						rep.GetObjectsByPath(strPath, out fsos, out nPinCount);
+						Session_Zip(rep, strItemName, (fsos == null) ? 0 : (int)fsos[fsos.Count - 1].ID, false, false);
 					}
 				}
 

@@ -21,7 +21,7 @@ namespace VaultService.VaultWeb {
 
 		/// <summary>
 		/// Copies the item at strPath into the folder strTargetFolder ("" = the root) under the same name:
-		/// the item is shared there and the share branched, so the copy goes its own way.
+		/// the copy is a branch of the item, so it goes its own way.
 		/// </summary>
 		public int CopyItem(VaultRepository rep, string strPath, string strTargetFolder, string strUser, string strEmail, string strClientIP) {
 			string strFolder = TargetFolder(strTargetFolder);
@@ -30,14 +30,12 @@ namespace VaultService.VaultWeb {
 				return nResult;
 			}
 
-			VaultRequestShare share = new VaultRequestShare();
-			share.ItemPath = strPath;
-			share.DestFolderPath = strFolder;
-			VaultRequestBranch branch = new VaultRequestBranch();
-			branch.ItemPath = RepositoryPath.Combine(strFolder, RepositoryPath.GetName(strPath));
+			VaultRequestCopyBranch copy = new VaultRequestCopyBranch();
+			copy.ItemPath = strPath;
+			copy.DestBranchPath = RepositoryPath.Combine(strFolder, RepositoryPath.GetName(strPath));
 
 			TransactionInfoLight txInfo;
-			nResult = RunTransaction(rep, new VaultRequestItem[] { share, branch }, out txInfo);
+			nResult = RunTransaction(rep, new VaultRequestItem[] { copy }, out txInfo);
 			Log(nResult, strUser, strEmail, strClientIP, "copied " + strPath + " to " + strFolder);
 			return nResult;
 		}

@@ -216,7 +216,8 @@ namespace VaultService.VaultWeb
 
                     if (sPathSupplied != null && sPathSupplied.Length > 0)
                     {
-                        WebRepository1.SelectedPath = VaultLib.RepositoryPath.GetFolder(VaultLib.RepositoryPath.NormalizeFolder(sPathSupplied));
+                        // the folder to show (NormalizeFolder drops a trailing "/", so GetFolder would give its parent)
+                        WebRepository1.SelectedPath = SelectedRepPath = VaultLib.RepositoryPath.NormalizeFolder(sPathSupplied);
                     }
                     else
                     {
