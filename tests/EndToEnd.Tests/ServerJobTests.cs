@@ -156,8 +156,52 @@ namespace EndToEnd.Tests
 			ci.Connection.EndHistoryQuery( strToken );
 			Assert.Equal( 0, nRows );
 
+			// the web client hands out the older version too
+			Assert.Equal( "first version\n", WebGet( strURL, strPassword, "VaultWeb/GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1" ) );
+
 			ci.Logout();
 			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );
+		}
+
+		/// <summary>Logs in as admin on the web client's login page, as a browser posts it, and reads one of its pages.</summary>
+		static string WebGet( string strURL, string strPassword, string strPage )
+		{
+			System.Net.CookieContainer cookies = new System.Net.CookieContainer();
+			string strLogin = strURL + "/VaultWeb/Login.aspx";
+			string strForm = Http( cookies, strLogin, null );
+			System.Collections.Generic.List<string> fields = new System.Collections.Generic.List<string>();
+			foreach ( System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches( strForm, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"" ) )
+			{
+				fields.Add( m.Groups[1].Value + "=" + Uri.EscapeDataString( System.Net.WebUtility.HtmlDecode( m.Groups[2].Value ) ) );
+			}
+			string strPrefix = Uri.EscapeDataString( System.Text.RegularExpressions.Regex.Match( strForm, "name=\"([^\"]*)TextBoxLogin\"" ).Groups[1].Value );
+			fields.Add( strPrefix + "TextBoxLogin=admin" );
+			fields.Add( strPrefix + "TextBoxPassword=" + Uri.EscapeDataString( strPassword ) );
+			fields.Add( strPrefix + "ButtonLogin=Log+In" );
+			Http( cookies, strLogin, string.Join( "&", fields ) );
+			return Http( cookies, strURL + "/" + strPage, null );
+		}
+
+		static string Http( System.Net.CookieContainer cookies, string strUrl, string strPost )
+		{
+			System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create( strUrl );
+			req.CookieContainer = cookies;
+			req.AllowAutoRedirect = false;
+			if ( strPost != null )
+			{
+				req.Method = "POST";
+				req.ContentType = "application/x-www-form-urlencoded";
+				byte[] data = System.Text.Encoding.UTF8.GetBytes( strPost );
+				using ( Stream st = req.GetRequestStream() )
+				{
+					st.Write( data, 0, data.Length );
+				}
+			}
+			using ( System.Net.WebResponse resp = req.GetResponse() )
+			using ( StreamReader sr = new StreamReader( resp.GetResponseStream() ) )
+			{
+				return sr.ReadToEnd();
+			}
 		}
 	}
 }
