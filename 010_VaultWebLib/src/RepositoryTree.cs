@@ -122,6 +122,7 @@ namespace VaultWebLib
             }
         }
         string _selectedPath = string.Empty;
+        bool _bSelectingInCode = false;
 
 
         public string SelectedPath
@@ -189,7 +190,7 @@ namespace VaultWebLib
             Page.RegisterRequiresViewStateEncryption();
 
             EnableViewState = true;
-            PopulateNodesFromClient = true;
+            PopulateNodesFromClient = Type.GetType("Mono.Runtime") == null; // Mono's client-side populate sends a node's value without its path
             EnableClientScript = true;
 
             TreeNodePopulate += new TreeNodeEventHandler(RepositoryTree_TreeNodePopulate);
@@ -411,6 +412,8 @@ namespace VaultWebLib
                     RepositoryTree_TreeNodeRefresh(strCheckNode);
                 }
                 searchForNode = newSearchForNode;
+                if (searchForNode == null)
+                    break;
                 if (i + 1 < strSplitChildren.Length)
                 {
                     strCheckNode = RepositoryPath.Combine(newSearchForNode.ValuePath, strSplitChildren[i + 1]);
@@ -432,7 +435,10 @@ namespace VaultWebLib
 
 
                 }
-                selNode.Select();
+                _bSelectingInCode = true; // Mono raises SelectedNodeChanged for a selection made in code; .NET does not
+                if (selNode != null) // a path that is gone selects nothing
+                    selNode.Select();
+                _bSelectingInCode = false;
             }
 
 
@@ -457,7 +463,8 @@ namespace VaultWebLib
         protected override void OnSelectedNodeChanged(EventArgs e)
         {
             SelectedPath = SelectedNode.ValuePath;
-            base.OnSelectedNodeChanged(e);
+            if (!_bSelectingInCode)
+                base.OnSelectedNodeChanged(e);
         }
 
         // Start of Helper Methods
