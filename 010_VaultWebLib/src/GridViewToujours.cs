@@ -58,6 +58,21 @@ namespace VaultWebLib
             return rows;
         }
 
+        /// <summary>
+        /// Mono's GridView renders only a table it made itself, so with no rows the table built
+        /// above (header and footer) is rendered here.
+        /// </summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (Rows.Count == 0 && Controls.Count > 0)
+            {
+                PrepareControlHierarchy();
+                Controls[0].RenderControl(writer);
+                return;
+            }
+            base.Render(writer);
+        }
+
         private static DataControlField[] ToArray(DataControlFieldCollection col)
         {
             DataControlField[] arr = new DataControlField[col.Count];

@@ -20,13 +20,15 @@ namespace VaultWebLib {
 		#endregion
 
 		/// <summary>
-		/// A missing "pid" gives -1, "new" in any case gives -2, and a value that is not a number
-		/// gives -1.
+		/// A missing "pid" gives -1, "default" gives 0 (the default project settings), "new" in any
+		/// case gives -2, and a value that is not a number gives -1.
 		/// </summary>
 		public static int RequestedPID(HttpRequest request) {
 			int pid;
 			if(request.Params["pid"] == null) {
 				pid = Defines.PID_None;
+			} else if(string.Compare(request.Params["pid"], "default", true) == 0) {
+				pid = 0;
 			} else if(string.Compare(request.Params["pid"], "new", true) == 0) {
 				pid = Defines.PID_New;
 			} else {

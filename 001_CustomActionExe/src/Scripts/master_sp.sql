@@ -152,10 +152,11 @@ BEGIN
 			WHERE a.repid = spgetgroupsforreporproj.id AND a.jointype = 'G'
 			ORDER BY g.name;
 	ELSE
-		-- Work-item project access lives in the work-item database, which this server does not create.
+		-- Every group may be given access to a work-item project (sgdragnet.tblprojectaccess).
 		OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
-				g.ownertype::text, ''::text
-			FROM sgmaster.groups g WHERE g.groupid IS NULL;
+				g.ownertype::text, coalesce(o.name, '')::text
+			FROM sgmaster.groups g LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
+			ORDER BY g.name;
 	END IF;
 END
 $$

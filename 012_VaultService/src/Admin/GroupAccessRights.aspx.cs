@@ -55,7 +55,7 @@ namespace VaultService.Admin
 
         protected void ButtonDone_Click(object sender, EventArgs e)
         {
-            Response.Redirect("Groups.aspx", true);
+            Response.Redirect("../Groups.aspx", true);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace VaultService.Admin
 
     protected void ButtonDone_Click(object sender, EventArgs e)
     {
-      Response.Redirect("Users.aspx");
+      Response.Redirect("../Users.aspx");
     }
   } // UserAccessRights page
 } // VaultService.Admin namespace
