@@ -2510,7 +2510,14 @@ namespace VaultServiceAPILib
 		{
 			// Full control is granted with container and object inheritance, so it reaches
 			// everything created below the path.
-			AddDirectorySecurity( path, _oldUserName, System.Security.AccessControl.FileSystemRights.FullControl, ( System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit ), System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow );
+			try
+			{
+				AddDirectorySecurity( path, _oldUserName, System.Security.AccessControl.FileSystemRights.FullControl, ( System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit ), System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow );
+			}
+			catch (PlatformNotSupportedException)
+			{
+				// Mono has no Windows ACLs; the files stay with the process's user, who made them
+			}
 		}
 	}
 }

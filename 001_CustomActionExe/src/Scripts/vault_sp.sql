@@ -4845,8 +4845,10 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	OPEN rs1 FOR SELECT e.externid::integer, (CASE WHEN upper(e.externtype) IN ('VSS', 'S') THEN 1 ELSE 0 END)::smallint, e.externtype::text, e.path::text,
-			e.username::text, e.impersonatedusername::text, e.impersonatedpassword::text
+	-- (ID, type, path, user, password, impersonated user, its encrypted password), as ListExternalSources reads them
+	OPEN rs1 FOR SELECT e.externid::integer, (CASE WHEN upper(e.externtype) IN ('VSS', 'S') THEN 1
+				WHEN e.externtype ~ '^[0-9]+$' THEN e.externtype::integer ELSE 0 END)::smallint, e.path::text,
+			e.username::text, e.password::text, e.impersonatedusername::text, e.impersonatedpassword::text
 		FROM sgvault.tblexternalsources e ORDER BY e.externid;
 END
 $$

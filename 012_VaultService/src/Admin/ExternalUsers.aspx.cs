@@ -299,7 +299,7 @@ namespace VaultService.Admin {
                 if (retVal == 2207)
                 {
                     success = false;
-                    this.ShowFeedbackMessage(VaultWebLib.FeedbackMessageType.Warning, "Adding the user \"" + HttpUtility.HtmlEncode(userName) + "\" caused the number of active users to exceed the available licenses.  Please go to the <a href=Users.aspx>Users</a> page to deactivate users, or go to the <a href=Licenses.aspx>Licenses</a> page to add more licenses.");
+                    this.ShowFeedbackMessage(VaultWebLib.FeedbackMessageType.Warning, "Adding the user \"" + HttpUtility.HtmlEncode(userName) + "\" caused the number of active users to exceed the available licenses.  Please go to the <a href=../Users.aspx>Users</a> page to deactivate users, or go to the <a href=../Licenses.aspx>Licenses</a> page to add more licenses.");
                 }
                 else if (retVal != 0)
                 {
@@ -318,7 +318,7 @@ namespace VaultService.Admin {
             // go to the repository check below. With no users selected, neither message appears.
             if (!readOnly && success && selectedUserNames.Count > 0)
             {
-                this.ShowFeedbackMessage(VaultWebLib.FeedbackMessageType.Information, "Imported " + selectedUserNames.Count + " user" + (selectedUserNames.Count > 1 ? "s" : "") + ".  Folder Security assignments have not been imported.  Visit the <a href=Users.aspx>Users</a> page to view an Access Rights Overview for each user.");
+                this.ShowFeedbackMessage(VaultWebLib.FeedbackMessageType.Information, "Imported " + selectedUserNames.Count + " user" + (selectedUserNames.Count > 1 ? "s" : "") + ".  Folder Security assignments have not been imported.  Visit the <a href=../Users.aspx>Users</a> page to view an Access Rights Overview for each user.");
             }
             //prompt to add security
             else if (readOnly)
@@ -343,7 +343,7 @@ namespace VaultService.Admin {
                             if ((!repo.FolderSecurityEnabled) && (repo.DefaultRepositoryAccess == VaultLib.VaultRepositoryAccess.ReadWrite))
                             {
                                 noFolderSecurityReadAccess = true;
-                                noFolderSecurityRepositories.Append("<li><a href=RepositoryAccess.aspx?repid=" + repo.RepID + " target=\"_blank\">" + HttpUtility.HtmlEncode(repo.RepName) + "</a>");
+                                noFolderSecurityRepositories.Append("<li><a href=../RepositoryAccess.aspx?repid=" + repo.RepID + " target=\"_blank\">" + HttpUtility.HtmlEncode(repo.RepName) + "</a>");
                             }
                         }
                         noFolderSecurityRepositories.Append("</ul>Please double-check the Repository Access for read only users.");
@@ -354,7 +354,7 @@ namespace VaultService.Admin {
                     }
                     else
                     {                        
-                        this.ShowFeedbackMessage(VaultWebLib.FeedbackMessageType.Information, "Imported " + selectedUserNames.Count + " user names.  Folder Security assignments have not been imported.  Visit the <a href=Users.aspx>Users</a> page to view an Access Rights Overview for each user.");
+                        this.ShowFeedbackMessage(VaultWebLib.FeedbackMessageType.Information, "Imported " + selectedUserNames.Count + " user names.  Folder Security assignments have not been imported.  Visit the <a href=../Users.aspx>Users</a> page to view an Access Rights Overview for each user.");
                     }
                 }
             }

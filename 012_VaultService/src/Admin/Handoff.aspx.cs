@@ -23,8 +23,11 @@ namespace VaultService.Admin
         private static WorkerThread worker = null;
         public static Exception workerException = null;
 
+        private bool bLoaded = false;
+
         protected void Page_Load(object sender, EventArgs e)
         {
+            bLoaded = true;
             Page.Title = "Handoff";
             ModalPopupExtender1.TargetControlID = LinkButton1.UniqueID;
             ModalPopupExtender1.PopupControlID = Panel2.ClientID;
@@ -287,6 +290,9 @@ namespace VaultService.Admin
 
         protected void VSSPathLoaded(Object sender, EventArgs e)
         {
+            // Mono activates the first step on every request, before the wizard's state is loaded
+            if (IsPostBack && !bLoaded)
+                return;
             //Reset selections if we came back to the VSS page
             SessionHash["WebRepository1_SelectedPath"] = null;
             WebRepository1.SelectedPath = "";
