@@ -72,6 +72,11 @@ namespace VaultService.Admin
       Load += new EventHandler(Page_Load);
 
       base.OnInit(e);
+
+      // list items are no controls, so the page never sets these fields: they are the list's items (on, suspend, off)
+      _liOn = _rbFindInFilesStatus.Items[0];
+      _liSuspend = _rbFindInFilesStatus.Items[1];
+      _liOff = _rbFindInFilesStatus.Items[2];
     }
 
     protected void Page_Load(object sender, EventArgs e)

@@ -144,6 +144,7 @@ namespace VaultService.Admin
                     TextBox4.Text = string.Empty;
                     TextBox5.Text = string.Empty;
                     PageState["LastAdded"] = newExternalSource.ExternalID;
+                    GridViewSources.DataBind();
                     // The import prompt follows a new source, or any save when the page was opened
                     // with addNew.
                     if (Request.QueryString["addNew"] != null || (!((bool)PageState["Editing"])))

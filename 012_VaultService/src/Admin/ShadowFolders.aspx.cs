@@ -150,11 +150,11 @@ namespace VaultService.Admin
 			}
 
 			// Readonly is true for the first entry in its list, synchronization for the second;
-			// the file dates option is passed as its raw index.
+			// the file dates option is passed as its value (SetFileTimeType: 1 current, 2 modification, 3 check-in).
 			int result = ShadowFolderData.Insert(repositoryPath, shadowDir,
                                                  DropDownListReadonlyOption.SelectedIndex == 0,
 												 DropDownListSynchronizationOption.SelectedIndex == 1,
-                                                 DropDownListFileDatesOption.SelectedIndex);
+                                                 int.Parse(DropDownListFileDatesOption.SelectedValue));
 
 			if (result != 0)
 			{
@@ -164,6 +164,7 @@ namespace VaultService.Admin
 
 			TextBoxRepositoryPath.Text = "";
 			TextBoxShadowDirectory.Text = "";
+			GridViewShadowFolders.DataBind();
 		}
 
 		protected void GridViewShadowFolders_RowDeleted(object sender, EventArgs e)
