@@ -3,7 +3,7 @@ namespace VaultLib
    /// <summary>
    /// Rights of one user or group on one folder (travels over SOAP).
    /// </summary>
-   public class VaultFolderRightsItem
+   public class VaultFolderRightsItem : System.IComparable
    {
       protected long _nFolderID;
       protected int _nUserID;
@@ -67,5 +67,15 @@ namespace VaultLib
       public string UserName { get; set; }
       /// <summary>The group's name.</summary>
       public string GroupName { get; set; }
+
+      /// <summary>
+      /// Orders rights items by user name, then group name, ignoring case (the admin API sorts its rights lists so).
+      /// </summary>
+      public int CompareTo(object obj)
+      {
+         VaultFolderRightsItem other = (VaultFolderRightsItem)obj;
+         int n = string.Compare(UserName, other.UserName, true);
+         return (n != 0) ? n : string.Compare(GroupName, other.GroupName, true);
+      }
    }
 }

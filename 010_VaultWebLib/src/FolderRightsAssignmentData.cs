@@ -130,15 +130,15 @@ namespace VaultWebLib
                     VaultFolderRightsItemColl directRights = new VaultFolderRightsItemColl();
                     VaultFolderRightsItemColl inheritedRights = new VaultFolderRightsItemColl();
 
-                    // Only the inherited collection is read below; it is relied on to also contain
-                    // the rows assigned at this folder, since those are detected by matching
-                    // paths.
+                    // The first collection holds the group assignments at this folder and at the
+                    // folders above it (the second, the users' effective rights); the rows assigned
+                    // at this folder are told apart by their path.
                     int status = VaultAdminServiceAPI.ListRightsByFolder(Helpers.RequestedRepID(), path, ref directRights, ref inheritedRights);
                     if (status != 0) throw new Exception("An error occurred getting rights by folder: " + Helpers.ErrorMessage(status));
 
                     VaultGroupSummary[] groupSummaries = Helpers.GroupSummaries();
 
-                    foreach (VaultFolderRightsItem item in inheritedRights)
+                    foreach (VaultFolderRightsItem item in directRights)
                     {
                         string groupName = item.GroupName;
                         // Replaces the short group name with the summary's FullName when the group

@@ -142,21 +142,18 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- Groups that were given access to a repository (jointype R) or to a work-item project (P).
-	IF upper(coalesce(jointype, 'R')) = 'R' THEN
-		OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
-				g.ownertype::text, coalesce(o.name, '')::text
-			FROM sgvault.tblrepositoryaccess a
-			JOIN sgmaster.groups g ON g.groupid = a.xid
-			LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
-			WHERE a.repid = spgetgroupsforreporproj.id AND a.jointype = 'G'
-			ORDER BY g.name;
-	ELSE
-		-- Work-item project access lives in the work-item database, which this server does not create.
-		OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
-				g.ownertype::text, ''::text
-			FROM sgmaster.groups g WHERE g.groupid IS NULL;
-	END IF;
+	-- The groups a repository (jointype R) or a work-item project (P) can use: the global groups, the groups it owns
+	-- and, in a repository, the groups shared with it (given access there); id 0 lists every group. The owner name is
+	-- the owning repository's.
+	OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
+			g.ownertype::text, coalesce(r.name, '')::text
+		FROM sgmaster.groups g
+		LEFT JOIN sgvault.tblrepositories r ON g.ownertype = 'R' AND r.repid = g.ownerid AND g.ownerid <> 0
+		WHERE coalesce(id, 0) = 0 OR coalesce(g.ownerid, 0) = 0 OR g.ownertype = 'U'
+			OR (g.ownertype = upper(coalesce(jointype, 'R')) AND g.ownerid = id)
+			OR (upper(coalesce(jointype, 'R')) = 'R' AND EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a
+				WHERE a.repid = id AND a.jointype = 'G' AND a.xid = g.groupid))
+		ORDER BY g.name;
 END
 $$
 GO

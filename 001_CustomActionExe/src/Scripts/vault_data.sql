@@ -4,3 +4,7 @@
 -- (3.5.0.0 is 3500, 4.0.0.0 is 4000).
 INSERT INTO sgvault.tblschemaversions (schemaversion) VALUES ('6.0.0.0')
 GO
+-- The default repository settings (the admin pages' repid "default", 0): options only, never a repository, so the row
+-- stays deleted and out of every list; spaddrepository starts each new repository from them.
+INSERT INTO sgvault.tblrepositories (repid, name, deleted) VALUES (0, 'Default Repository Settings', true)
+GO

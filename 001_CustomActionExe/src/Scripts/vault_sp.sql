@@ -864,11 +864,12 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
+	-- The groups given access to the repository, with that access; the owner name is the owning repository's.
 	OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer, g.ownertype::text,
-			coalesce(o.login, '')::text, coalesce(a.accesslevel, 'N')::text, (CASE WHEN a.xid IS NULL THEN '' ELSE 'G' END)::text
+			coalesce(o.name, '')::text, coalesce(a.accesslevel, 'N')::text, (CASE WHEN a.xid IS NULL THEN '' ELSE 'G' END)::text
 		FROM sgmaster.groups g
-		LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
-		LEFT JOIN sgvault.tblrepositoryaccess a ON a.repid = spgetgroupswithrepaccessassignments.repid AND a.jointype = 'G' AND a.xid = g.groupid
+		LEFT JOIN sgvault.tblrepositories o ON g.ownertype = 'R' AND o.repid = g.ownerid AND g.ownerid <> 0
+		JOIN sgvault.tblrepositoryaccess a ON a.repid = spgetgroupswithrepaccessassignments.repid AND a.jointype = 'G' AND a.xid = g.groupid
 		ORDER BY g.name;
 END
 $$
@@ -1476,6 +1477,14 @@ BEGIN
 	END IF;
 	INSERT INTO sgvault.tblrepositories AS r (name, creatorid, secenabled) VALUES (name, coalesce(userid, 1), coalesce(secenabled, false))
 		RETURNING r.repid INTO repid;
+	-- It starts with the default repository settings (repid 0) and their keyword expansion file types.
+	UPDATE sgvault.tblrepositories AS r SET (reqchkcmnt, reqbugid, enablekeyword, reqexclocks, defaulteol, bugurl, repdefaultaccess,
+			bugtrackingapp, bugappextradata, fileext, fileexclusion, folderexclusion) =
+		(SELECT d.reqchkcmnt, d.reqbugid, d.enablekeyword, d.reqexclocks, d.defaulteol, d.bugurl, d.repdefaultaccess,
+			d.bugtrackingapp, d.bugappextradata, d.fileext, d.fileexclusion, d.folderexclusion FROM sgvault.tblrepositories d WHERE d.repid = 0)
+		WHERE r.repid = spaddrepository.repid AND EXISTS (SELECT 1 FROM sgvault.tblrepositories d WHERE d.repid = 0);
+	INSERT INTO sgvault.tblkeywordextensions (repid, ext, keywordcs, keywordce)
+		SELECT repid, k.ext, k.keywordcs, k.keywordce FROM sgvault.tblkeywordextensions k WHERE k.repid = 0;
 	-- The repository starts with one committed transaction that creates its root folder.
 	INSERT INTO sgvault.tbltransactions AS t (repid, userid, comment, committed) VALUES (repid, coalesce(userid, 1), NULL, true)
 		RETURNING t.txid INTO v_txid;
