@@ -1,6 +1,6 @@
 <%@ Page Language="C#" MasterPageFile="~/AdminMaster.Master" Inherits="VaultService.Repositories" Title="Repositories" %>
 <asp:Content ID="ContentRepositories" ContentPlaceHolderID="ContentPlaceHolderOnAdminMaster" runat="server">
-	<asp:HyperLink ID="HyperLinkAdd" runat="server" NavigateUrl="~/Repository.aspx?add=1" Enabled="false" Text="Add Repository" />
+	<asp:HyperLink ID="HyperLinkAdd" runat="server" NavigateUrl="~/Repository.aspx?repid=new" Enabled="false" Text="Add Repository" />
 	<asp:ObjectDataSource ID="ObjectDataSourceRepositories" runat="server" TypeName="VaultWebLib.RepositoryData" SelectMethod="Select" />
 	<asp:GridView ID="GridViewRepositories" runat="server" DataSourceID="ObjectDataSourceRepositories" AutoGenerateColumns="false"
 		OnRowCreated="GridViewRepositories_RowCreated">

@@ -11,7 +11,7 @@
 		<asp:ListItem Text="All users" Value="-1" />
 	</asp:DropDownList>
 	<asp:HyperLink ID="HLAdd" runat="server" NavigateUrl="~/User.aspx?add=1" Text="Add User" />
-	<asp:HyperLink ID="HLCopy" runat="server" NavigateUrl="~/User.aspx?copy=1" Text="Copy User" />
+	<asp:HyperLink ID="HLCopy" runat="server" NavigateUrl="~/Admin/CopyRights.aspx" Text="Copy User Rights" />
 	<asp:ObjectDataSource ID="ObjectDataSourceUsers" runat="server" TypeName="VaultWebLib.UserData" SelectMethod="Select" SortParameterName="sortExpression">
 		<SelectParameters>
 			<asp:ControlParameter Name="hideInactiveUsers" ControlID="HideInactiveUsersCheckbox0" PropertyName="Checked" Type="Boolean" />
@@ -21,7 +21,7 @@
 	<asp:GridView ID="GridViewUsers" runat="server" DataSourceID="ObjectDataSourceUsers" AutoGenerateColumns="false" AllowSorting="true"
 		OnSorted="GridViewUsers_Sorted">
 		<Columns>
-			<asp:HyperLinkField DataTextField="Login" HeaderText="Login" SortExpression="Login" DataNavigateUrlFields="ID" DataNavigateUrlFormatString="User.aspx?userid={0}" />
+			<asp:HyperLinkField DataTextField="Login" HeaderText="Login" SortExpression="Login" DataNavigateUrlFields="ID" DataNavigateUrlFormatString="User.aspx?uid={0}" />
 			<asp:BoundField DataField="Name" HeaderText="Name" SortExpression="Name" />
 			<asp:BoundField DataField="Email" HeaderText="E-mail" SortExpression="Email" />
 			<asp:BoundField DataField="DefaultRights" HeaderText="Default Rights" SortExpression="DefaultRights" />

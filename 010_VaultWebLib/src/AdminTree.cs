@@ -41,10 +41,6 @@ namespace VaultWebLib
 			// settings under Repositories.
 			bool isGlobalAdmin = Helpers.IsGlobalAdmin(this.Page.Session);
 
-			// Selecting a node saves the tree state and redirects to the page stored in the node's
-			// Value.
-			SelectedNodeChanged += new EventHandler(AdminTree_SelectedNodeChanged);
-
 			// always add the default node for repository settings here
 			System.Web.UI.WebControls.TreeNode repNodes = new System.Web.UI.WebControls.TreeNode("Source Control Repositories", "Repositories.aspx");
 
@@ -58,7 +54,7 @@ namespace VaultWebLib
             settingsNode.ChildNodes.Add(new TreeNode("Groups", "Groups.aspx"));
             settingsNode.ChildNodes.Add(new TreeNode("Licenses", "Licenses.aspx"));
             settingsNode.ChildNodes.Add(new TreeNode("Logging", "Logging.aspx"));
-            settingsNode.ChildNodes.Add(new TreeNode("Handoff Sources", "HandoffSources.aspx"));
+            settingsNode.ChildNodes.Add(new TreeNode("Handoff Sources", "Admin/HandoffSources.aspx"));
             settingsNode.ChildNodes.Add(new TreeNode("Email Settings", "EmailSettings.aspx"));
             settingsNode.ChildNodes.Add(new TreeNode("Advanced Settings", "AdvancedSettings.aspx"));
             settingsNode.ChildNodes.Add(new TreeNode("Backup/Restore", "BackupRestore.aspx"));
@@ -100,12 +96,12 @@ namespace VaultWebLib
                repNode.ChildNodes.Add(new TreeNode("Repository Access", "RepositoryAccess.aspx?repid=" + repIDStr));
                repNode.ChildNodes.Add(new TreeNode("Folder Security", "FolderSecurity.aspx?repid=" + repIDStr));
                repNode.ChildNodes.Add(new TreeNode("Undo Check Out", "UndoCheckOut.aspx?repid=" + repIDStr));
-               repNode.ChildNodes.Add(new TreeNode("Rebind Projects", "Rebind.aspx?repid=" + repIDStr));
+               repNode.ChildNodes.Add(new TreeNode("Rebind Projects", "Admin/Rebind.aspx?repid=" + repIDStr));
                repNode.ChildNodes.Add(new TreeNode("Obliterate", "Obliterate.aspx?repid=" + repIDStr));
                repNode.ChildNodes.Add(new TreeNode("File Types", "FileTypes.aspx?repid=" + repIDStr));
                repNode.ChildNodes.Add(new TreeNode("Keyword Expansion", "KeywordExpansion.aspx?repid=" + repIDStr));
-               repNode.ChildNodes.Add(new TreeNode("Find in Files", "FindInFiles.aspx?repid=" + repIDStr));
-               repNode.ChildNodes.Add(new TreeNode("Shadow Folders", "ShadowFolders.aspx?repid=" + repIDStr));
+               repNode.ChildNodes.Add(new TreeNode("Find in Files", "Admin/FindInFiles.aspx?repid=" + repIDStr));
+               repNode.ChildNodes.Add(new TreeNode("Shadow Folders", "Admin/ShadowFolders.aspx?repid=" + repIDStr));
                repNode.ChildNodes.Add(new TreeNode("Statistics", "RepositoryStats.aspx?repid=" + repIDStr));
 					repNode.Expanded = false;
 					repNodes.ChildNodes.Add(repNode);
@@ -132,9 +128,9 @@ namespace VaultWebLib
 							System.Web.UI.WebControls.TreeNode projectNode =
 								new System.Web.UI.WebControls.TreeNode(project.Name, "Project.aspx?pid=" + projectIDStr);
                      projectNode.ChildNodes.Add(new TreeNode("Groups", "Groups.aspx?pid=" + projectIDStr));
-                     projectNode.ChildNodes.Add(new TreeNode("Project Access", "ProjectAccess.aspx?pid=" + projectIDStr));
-                     projectNode.ChildNodes.Add(new TreeNode("Categories", "Categories.aspx?pid=" + projectIDStr));
-                     projectNode.ChildNodes.Add(new TreeNode("Milestones", "Milestones.aspx?pid=" + projectIDStr));
+                     projectNode.ChildNodes.Add(new TreeNode("Project Access", "Admin/ProjectAccess.aspx?pid=" + projectIDStr));
+                     projectNode.ChildNodes.Add(new TreeNode("Categories", "Admin/Categories.aspx?pid=" + projectIDStr));
+                     projectNode.ChildNodes.Add(new TreeNode("Milestones", "Admin/Milestones.aspx?pid=" + projectIDStr));
 							projectNodes.ChildNodes.Add(projectNode);
 						}
 					}
@@ -166,8 +162,10 @@ namespace VaultWebLib
 			this.Page.Session["at_expanded"] = expandedNodes;
 			this.Page.Session["at_selected"] = t.SelectedNode.ValuePath;
 
+			// Values are relative to the site's root folder (this control's), wherever the current
+			// page is.
 			if (t.SelectedNode.Value != string.Empty)
-				this.Page.Response.Redirect(t.SelectedNode.Value);
+				this.Page.Response.Redirect(ResolveUrl(t.SelectedNode.Value));
 		}
 
 		protected override void CreateChildControls()
@@ -181,7 +179,9 @@ namespace VaultWebLib
 
 			// Selection is restored on every request, postbacks included; a saved path that no
 			// longer matches a node, such as a repository the user lost access to, is ignored.
-			if (this.Page.Session["at_selected"] != null)
+			// A click in this tree is the exception: its node must change the selection to
+			// navigate, even when it is the saved one.
+			if (this.Page.Session["at_selected"] != null && this.Page.Request.Form["__EVENTTARGET"] != this.UniqueID)
 			{
 				string selectedPath = (string)this.Page.Session["at_selected"];
 				TreeNode node = this.FindNode(selectedPath);
@@ -190,6 +190,11 @@ namespace VaultWebLib
 					node.Select();
 				}
 			}
+
+			// Selecting a node saves the tree state and redirects to the page stored in the node's
+			// Value. Subscribed after the saved selection is restored, because under Mono Select()
+			// in code raises SelectedNodeChanged too, which would redirect every request.
+			SelectedNodeChanged += new EventHandler(AdminTree_SelectedNodeChanged);
 
 			// only do this if this is the first time the page has loaded
 			if (!this.Page.IsPostBack)

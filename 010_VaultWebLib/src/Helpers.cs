@@ -300,13 +300,11 @@ namespace VaultWebLib {
 			}
 			int active = 0;
 			foreach(VaultLib.VaultUser user in userColl) {
-				// User 1 is never counted. In web-only mode, external users are left out;
-				// otherwise, full-client users are left out.
-				if(user.isActive && user.UserID != 1) {
-					if(webonly || user.UserType != VaultLib.VaultUserType.FullClientUser) {
-						if(!webonly || user.UserType != VaultLib.VaultUserType.ExternalUser) {
-							active++;
-						}
+				// User 1 and external users are never counted. In web-only mode only web-only
+				// users are counted; otherwise only full-client users.
+				if(user.isActive && user.UserID != 1 && user.UserType != VaultLib.VaultUserType.ExternalUser) {
+					if(webonly == (user.UserType == VaultLib.VaultUserType.WEBDAV)) {
+						active++;
 					}
 				}
 			}

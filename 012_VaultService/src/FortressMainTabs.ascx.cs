@@ -26,13 +26,13 @@ namespace VaultService
                 // Relative links are the default. On the item-tracking tab, the Admin and SCC
                 // links get absolute /VaultService paths because that tab lives under a different
                 // virtual directory.
-                HyperLinkAdmin.NavigateUrl = "../Admin/Default.aspx";
+                HyperLinkAdmin.NavigateUrl = "../Default.aspx";
                 HyperLinkSCC.NavigateUrl = "../VaultWeb/Default.aspx";
                 AppSettingsReader settings = new AppSettingsReader();
                 if (value == "itemtracking")
                 {
                     bugtracking.Attributes.Add("class", "menu_on");
-                    HyperLinkAdmin.NavigateUrl = "/VaultService/Admin/Default.aspx";
+                    HyperLinkAdmin.NavigateUrl = "/VaultService/Default.aspx";
                     HyperLinkSCC.NavigateUrl = "/VaultService/VaultWeb/Default.aspx";
                 }
                 else

@@ -292,8 +292,12 @@ namespace VaultService
             if (null != exc)
                 VaultServiceAPISystem.LogMessage(VaultLogEntryType.ErrorSystem, exc, 
                     "Uncaught Exception: ");
-            
-            ctx.Server.Transfer("Error.aspx");
+
+            // The error page needs the session (it signs out a request without one), which a
+            // request for a missing page never gets: that one keeps the plain 404 answer.
+            if (ctx.Session == null)
+                return;
+            ctx.Server.Transfer("~/Error.aspx");
             ctx.Server.ClearError();
         }
 

@@ -89,7 +89,7 @@ namespace VaultService.Admin
 
         protected void ButtonCancel_Click(Object sender, EventArgs e)
         {
-            Response.Redirect("Users.aspx", true);
+            Response.Redirect("../Users.aspx", true);
         }
 
         protected void ButtonOK2_Click(Object sender, EventArgs e)
@@ -109,7 +109,7 @@ namespace VaultService.Admin
                 return;
             }
 
-            Response.Redirect("Users.aspx", true);
+            Response.Redirect("../Users.aspx", true);
         }
 
         protected void ButtonCancel2_Click(Object sender, EventArgs e)
