@@ -26,6 +26,7 @@
 			<asp:BoundField DataField="Email" HeaderText="E-mail" SortExpression="Email" />
 			<asp:BoundField DataField="DefaultRights" HeaderText="Default Rights" SortExpression="DefaultRights" />
 			<asp:BoundField DataField="Status" HeaderText="Status" SortExpression="Status" />
+			<asp:HyperLinkField Text="Access Rights" DataNavigateUrlFields="ID" DataNavigateUrlFormatString="~/Admin/UserAccessRights.aspx?uid={0}" />
 		</Columns>
 	</asp:GridView>
 </asp:Content>

@@ -124,6 +124,10 @@ namespace VaultService
         protected void GridViewBackups_RowCommand(object sender, GridViewCommandEventArgs e)
         {
             RestoreName = e.CommandArgument as string;
+            // Under Mono a Select command's argument must be the row's index, so the restore link
+            // sends its own command, which selects its row here.
+            GridViewBackups.SelectedIndex = ((GridViewRow)((Control)e.CommandSource).NamingContainer).RowIndex;
+            GridViewBackups_SelectedIndexChanged(GridViewBackups, EventArgs.Empty);
         }
 
 

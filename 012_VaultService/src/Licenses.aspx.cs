@@ -99,7 +99,7 @@ namespace VaultService {
 		}
 
 		protected void Button3_Click(object sender, EventArgs e) {
-			Response.Redirect("HandoffSources.aspx");
+			Response.Redirect("Admin/HandoffSources.aspx");
 		}
 
 		public string GetLicensingURL() {
