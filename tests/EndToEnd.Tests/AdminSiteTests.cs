@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// The admin web site as a browser drives it: the forms login, then postbacks that carry the page's
+	/// hidden fields (view state, event validation) back with the changed controls.
+	/// </summary>
+	public class AdminSiteTests
+	{
+		readonly CookieContainer _cookies = new CookieContainer();
+		string _strBase;
+
+		string Send( string strPage, string strForm )
+		{
+			HttpWebRequest req = (HttpWebRequest)WebRequest.Create( _strBase + strPage );
+			req.CookieContainer = _cookies;
+			if ( strForm != null )
+			{
+				req.Method = "POST";
+				req.ContentType = "application/x-www-form-urlencoded";
+				byte[] buf = Encoding.UTF8.GetBytes( strForm );
+				using ( Stream s = req.GetRequestStream() )
+					s.Write( buf, 0, buf.Length );
+			}
+			using ( HttpWebResponse resp = (HttpWebResponse)req.GetResponse() )
+			using ( StreamReader sr = new StreamReader( resp.GetResponseStream() ) )
+				return sr.ReadToEnd();
+		}
+
+		/// <summary>Posts the page's hidden fields with the given controls (named by the end of their IDs) set.</summary>
+		string Post( string strPage, string strBody, params string[] arControlValues )
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach ( Match m in Regex.Matches( strBody, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"" ) )
+				sb.AppendFormat( "{0}={1}&", HttpUtility.UrlEncode( m.Groups[1].Value ), HttpUtility.UrlEncode( HttpUtility.HtmlDecode( m.Groups[2].Value ) ) );
+			for ( int i = 0; i < arControlValues.Length; i += 2 )
+			{
+				string strName = Regex.Match( strBody, "name=\"([^\"]*" + Regex.Escape( arControlValues[i] ) + ")\"" ).Groups[1].Value;
+				Assert.False( strName.Length == 0, arControlValues[i] + " is not on " + strPage );
+				sb.AppendFormat( "{0}={1}&", HttpUtility.UrlEncode( strName ), HttpUtility.UrlEncode( arControlValues[i + 1] ) );
+			}
+			return Send( strPage, sb.ToString() );
+		}
+
+		static int[] ActiveUsers( string strUsersPage )
+		{
+			Match m = Regex.Match( strUsersPage, "LabelNumActiveUsers\">(\\d+)<.*LabelNumActiveWebUsers\">(\\d+)<", RegexOptions.Singleline );
+			Assert.True( m.Success, strUsersPage );
+			return new int[] { int.Parse( m.Groups[1].Value ), int.Parse( m.Groups[2].Value ) };
+		}
+
+		void AddUser( string strLogin, string strUserType )
+		{
+			string strPage = Send( "User.aspx?uid=new", null );
+			Post( "User.aspx?uid=new", strPage, "TextBoxLogin", strLogin, "TextBoxFullName", strLogin, "TextBoxPassword1", "pw",
+				"TextBoxPassword2", "pw", "DropDownListUserType", strUserType, "ButtonSubmit", "Submit" );
+		}
+
+		[Fact]
+		public void UsersPageCountsActiveFullAndWebOnlyUsersApart()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+
+			string strLogin = Send( "VaultWeb/Login.aspx", null );
+			Post( "VaultWeb/Login.aspx", strLogin, "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			int[] arBefore = ActiveUsers( Send( "Users.aspx", null ) );
+
+			string strSuffix = DateTime.Now.Ticks.ToString();
+			AddUser( "full" + strSuffix, "0" );
+			AddUser( "web" + strSuffix, "1" );
+
+			string strUsers = Send( "Users.aspx", null );
+			int[] arAfter = ActiveUsers( strUsers );
+			Assert.Equal( arBefore[0] + 1, arAfter[0] );
+			Assert.Equal( arBefore[1] + 1, arAfter[1] );
+			// each login opens that user's form
+			Match link = Regex.Match( strUsers, "href=\"([^\"]*)\">web" + strSuffix + "<" );
+			Assert.Contains( "value=\"web" + strSuffix + "\"", Send( HttpUtility.HtmlDecode( link.Groups[1].Value ), null ) );
+		}
+	}
+}
