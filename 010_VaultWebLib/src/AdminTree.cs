@@ -61,7 +61,7 @@ namespace VaultWebLib
             settingsNode.ChildNodes.Add(new TreeNode(VaultLib.Brander.ProductName + " Plugins", "PluginConfiguration.aspx"));
             if (VaultLib.Brander.IsVaultPro())
             {
-                settingsNode.ChildNodes.Add(new TreeNode("Item Tracking Fields", "../../" + VaultLib.Brander.VirtualWorkItemDirName + "/ListDatabaseOpts.aspx"));
+                settingsNode.ChildNodes.Add(new TreeNode("Item Tracking Fields", "/" + VaultLib.Brander.VirtualWorkItemDirName + "/ListDatabaseOpts.aspx"));
             }
 				
 				Nodes.Add(settingsNode);
@@ -162,7 +162,7 @@ namespace VaultWebLib
 			this.Page.Session["at_expanded"] = expandedNodes;
 			this.Page.Session["at_selected"] = t.SelectedNode.ValuePath;
 
-			// Values are relative to the site's root folder (this control's), wherever the current
+			// Values are relative to the site's root folder (this control's) or rooted, wherever the current
 			// page is.
 			if (t.SelectedNode.Value != string.Empty)
 				this.Page.Response.Redirect(ResolveUrl(t.SelectedNode.Value));
