@@ -161,6 +161,8 @@ namespace VaultService
             }
 
             KeywordExpansionEnabled = vro.ExpandKeywords;
+            // The file types were not bound while they were hidden.
+            GridViewFileTypes.DataBind();
         }
 
         protected void ButtonInsert_Click(object sender, EventArgs e)
