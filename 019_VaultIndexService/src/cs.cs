@@ -13,9 +13,9 @@ namespace VaultIndexService
     /// </summary>
 
     #region Web Methods
-    [WebService(Namespace = "http://www.sourcegear.com/schemas/vaultplugin/")]
+    [WebService(Namespace = "http://www.dorlaren.com/schemas/vaultplugin/")]
     [WebServiceBinding(Name = "VaultPluginService",
-                       Namespace = "http://www.sourcegear.com/schemas/vaultplugin",
+                       Namespace = "http://www.dorlaren.com/schemas/vaultplugin",
                        ConformsTo = WsiProfiles.BasicProfile1_1)]
     [global::System.ComponentModel.ToolboxItem(false)]
     public sealed class VaultIndexService : VaultPluginServiceBase

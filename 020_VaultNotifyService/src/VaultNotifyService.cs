@@ -16,10 +16,10 @@ namespace VaultNotifyService
 	[WebServiceBinding(
 		ConformsTo = WsiProfiles.BasicProfile1_1,
 		Name = "VaultPluginService",
-		Namespace = "http://www.vendor.example/schemas/vaultplugin"
+		Namespace = "http://www.dorlaren.com/schemas/vaultplugin"
 		)
 	]
-	[WebService(Namespace = "http://www.vendor.example/schemas/vaultplugin/")]
+	[WebService(Namespace = "http://www.dorlaren.com/schemas/vaultplugin/")]
 	[System.ComponentModel.ToolboxItem(false)]
 	public sealed class VaultNotifyService : VaultPluginServiceBase
 	{

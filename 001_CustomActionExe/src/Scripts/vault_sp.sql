@@ -1342,7 +1342,7 @@ DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
 	OPEN rs1 FOR SELECT p.url::text, p.plugintype::text, p.triggerevents::bigint, p.active::boolean, p.name::text
-		FROM sgvault.tblplugins p WHERE lower(p.name) = lower(spgetpluginsbyname.name) ORDER BY p.url;
+		FROM sgvault.tblplugins p WHERE (spgetpluginsbyname.name IS NULL AND p.active) OR lower(p.name) = lower(spgetpluginsbyname.name) ORDER BY p.url;
 END
 $$
 GO
@@ -1544,6 +1544,7 @@ DROP PROCEDURE IF EXISTS sgvault.spgetrepositories
 GO
 CREATE PROCEDURE sgvault.spgetrepositories(
 	userid integer DEFAULT NULL,
+	repid integer DEFAULT NULL,
 	adminmode boolean DEFAULT NULL,
 	INOUT returnvalue integer DEFAULT 0)
 LANGUAGE plpgsql
@@ -1554,7 +1555,7 @@ DECLARE
 	rs1 refcursor := 'rs1';
 	v_global integer := 0;
 BEGIN
-	-- adminmode lists every repository; otherwise those the user may use. Columns: repid, name, description, current
+	-- adminmode lists every repository; otherwise those the user may use; a repid above 0 keeps that one. Columns: repid, name, description, current
 	-- revision, file count, folder count, size of the stored data, (unused), folder security, check-in comments required,
 	-- exclusive locks required, deleted-object count, root version, default access.
 	CALL sgvault.spisuserglobaladmin(userid => userid, returnvalue => v_global);
@@ -1569,7 +1570,8 @@ BEGIN
 			coalesce((SELECT v.objversion FROM sgvault.tblfsobjectversions v WHERE v.objverid = sgvault.fnrootobjverat(r.repid, r.currenttxid)), 0)::bigint,
 			r.repdefaultaccess::text
 		FROM sgvault.tblrepositories r
-		WHERE NOT r.deleted AND (coalesce(adminmode, false) OR v_global = 1 OR r.repdefaultaccess IN ('U', 'F') OR EXISTS (
+		WHERE NOT r.deleted AND (coalesce(spgetrepositories.repid, 0) <= 0 OR r.repid = spgetrepositories.repid)
+			AND (coalesce(adminmode, false) OR v_global = 1 OR r.repdefaultaccess IN ('U', 'F') OR EXISTS (
 			SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = r.repid AND a.accesslevel IN ('U', 'F')
 			AND ((a.jointype = 'U' AND a.xid = spgetrepositories.userid)
 				OR (a.jointype = 'G' AND a.xid IN (SELECT gm.groupid FROM sgmaster.groupmembers gm WHERE gm.userid = spgetrepositories.userid)))))

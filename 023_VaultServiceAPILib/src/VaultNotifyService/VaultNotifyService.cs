@@ -10,10 +10,10 @@ namespace VaultServiceAPILib.VaultNotifyService {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="VaultPluginService", Namespace="http://www.vendor.example/schemas/vaultplugin")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="VaultPluginService", Namespace="http://www.dorlaren.com/schemas/vaultplugin")]
     public class VaultNotifyService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
-        private const string strNamespace = "http://www.vendor.example/schemas/vaultplugin/";
+        private const string strNamespace = "http://www.dorlaren.com/schemas/vaultplugin/";
         
         private System.Threading.SendOrPostCallback AuthenticateOperationCompleted;
         
