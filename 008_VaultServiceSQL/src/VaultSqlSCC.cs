@@ -187,6 +187,10 @@ namespace VaultServiceSQL
                 paramUserID.Value = nUserID;
                 command.Parameters.Add(paramUserID);
 
+                SqlParameter paramRepID = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
+                paramRepID.Value = nRepID;
+                command.Parameters.Add(paramRepID);
+
                 SqlParameter paramAdminMode = new SqlParameter(conn.GetDbResource("AdminModeParam"), SqlDbType.Bit);
                 paramAdminMode.Value = bAdminMode;
                 command.Parameters.Add(paramAdminMode);

@@ -604,6 +604,8 @@ namespace VaultIndexService
                 ci.Logout();
                 return (nStatus != 0) ? nStatus : 1;
             }
+            // The files are fetched through the client's active repository (BeginDownloadFiles).
+            ci.SetActiveRepositoryID(nRepID, _strVaultLogin, repInfo.UniqueRepID, false, false);
 
             string strRepFolder = Path.Combine(_strCachePath, repInfo.UniqueRepID ?? nRepID.ToString());
             PluginRepositoryConnection repConnNew = new PluginRepositoryConnection(ci, nRepID, repInfo.RepName, new VaultIndexCacheRepository(strRepFolder, nRepID.ToString()));
