@@ -673,7 +673,7 @@ namespace CustomActionExe
             {
                 // The shadow folder password is encrypted with VaultCrypto, not with
                 // EncryptVaultString as in the main Web.config, so the two stored values differ.
-                VaultCrypto vc = new VaultCrypto("<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>");
+                VaultCrypto vc = new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>");
                 string strEnAdminPw = vc.Encrypt(_adminPw);
                 
                 xdoc = Helpers.GetWebConfigXDoc(strWebConfigPath);

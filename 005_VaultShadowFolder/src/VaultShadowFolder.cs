@@ -448,7 +448,7 @@ namespace VaultShadowFolder {
 
 			client.InitFromShadowFolders((VaultConnection.AccessLevelType)2, cachePath);
 
-			string password = new VaultCrypto(VaultCrypto.GetStr("<crypto-key-part-1>"), VaultCrypto.GetStr("<crypto-key-part-2>")).Decrypt(encryptedPassword);
+			string password = new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>").Decrypt(encryptedPassword);
 			client.Connection.Login(vaultServer, login, password);
 			if (client.Connection.Connected)
 			{

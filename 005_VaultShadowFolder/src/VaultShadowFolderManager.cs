@@ -12,12 +12,12 @@ namespace VaultShadowFolder
 		private VaultLib.VaultCrypto _crypto;
 		private Hashtable _ht = new Hashtable();
 		private static VaultShadowFolderManager _instance;
-		private string _str1 = @"CRYPTO_KEY_PART1_PLACEHOLDER";
-		private string _str2 = @"CRYPTO_KEY_PART2_PLACEHOLDER";
+		private string _str1 = @"<ENCRYPTION_KEY>";
+		private string _str2 = @"<ENCRYPTION_SALT>";
 
 		private VaultShadowFolderManager()
 		{
-			_crypto = new VaultLib.VaultCrypto( VaultLib.VaultCrypto.GetStr(_str1), VaultLib.VaultCrypto.GetStr(_str2) );
+			_crypto = new VaultLib.VaultCrypto( VaultLib.Brander.RegistryLocalMachineSoftwareCompanyServerKey, _str1, _str2 );
 			VaultLib.SimpleLogger.Log.WriteLine( null, "DorlaRen Shadow Folder Service started." );
 		}
 

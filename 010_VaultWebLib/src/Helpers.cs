@@ -322,10 +322,17 @@ namespace VaultWebLib {
 			}
 		}
 
-		static VaultCrypto _shadowFolderCrypto = new VaultCrypto(VaultCrypto.GetStr("o/aBB=I3CZ+4"), VaultCrypto.GetStr("YNKVC/YuDFCfkFptjbYUDfSugRCjQ3y2"));
+		static VaultCrypto _shadowFolderCrypto;
 
+		/// <summary>
+		/// The shadow folder login's crypto: the installer's pair with the machine's secrets, as
+		/// the shadow folder service decrypts it. Made on first use (it throws without the secrets).
+		/// </summary>
 		public static VaultCrypto ShadowFolderCrypto {
 			get {
+				if (_shadowFolderCrypto == null) {
+					_shadowFolderCrypto = new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>");
+				}
 				return _shadowFolderCrypto;
 			}
 		}

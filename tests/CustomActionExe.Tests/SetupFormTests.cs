@@ -156,11 +156,12 @@ namespace CustomActionExe.Tests
             File.WriteAllText(strCfg, "<configuration>\r\n  <appSettings>\r\n    <add key=\"shadowfolder_login\" value=\"\" />\r\n  </appSettings>\r\n  <system.web />\r\n</configuration>");
             using (SetupForm f = NewForm("/targetdir=" + strService, "/adminpw=pw"))
             {
+                Call(f, "CreateCryptoRegistryValues");
                 Call(f, "ModifyShadowFolderConfig", true, "http://host/VaultService");
                 XmlDocument xdoc = new XmlDocument();
                 xdoc.Load(strCfg);
                 Assert.Equal("admin", AppSetting(xdoc, "shadowfolder_login"));
-                Assert.Equal("pw", new VaultCrypto("<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>").Decrypt(AppSetting(xdoc, "shadowfolder_password")));
+                Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>").Decrypt(AppSetting(xdoc, "shadowfolder_password")));
                 Assert.Equal("http://host/VaultService", AppSetting(xdoc, "shadowfolder_vaultserver"));
                 Assert.Equal(Get(f, "_guidSecurityToken").ToString(), AppSetting(xdoc, "SecurityToken"));
                 Assert.NotNull(AppSetting(xdoc, "shadowfolder_cachepath"));
