@@ -451,6 +451,8 @@ END
 $$
 GO
 -- E-mail settings of the active users who want e-mail: userid, name, address, digest, html, suppress own events.
+-- Besides the notification criteria, a user without criteria who gave an address for e-mail watches in the client
+-- (SetUserEmailOptions) wants e-mail, immediate and in text.
 DROP PROCEDURE IF EXISTS sgnotify.spgetuseremailsettings
 GO
 CREATE PROCEDURE sgnotify.spgetuseremailsettings(
@@ -460,10 +462,12 @@ LANGUAGE plpgsql AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	OPEN rs1 FOR SELECT c.userid, u.name, coalesce(nullif(c.email, ''), nullif(u.email, '')), c.emaildigest, c.emailhtml, c.suppressmine
-		FROM sgnotify.notificationcriteria c JOIN sgmaster.users u ON u.userid = c.userid
-		WHERE c.emailnotification AND u.active
-		ORDER BY c.userid;
+	OPEN rs1 FOR SELECT u.userid, u.name, coalesce(nullif(c.email, ''), nullif(e.email, ''), nullif(u.email, '')),
+			coalesce(c.emaildigest, false), coalesce(c.emailhtml, false), coalesce(c.suppressmine, false)
+		FROM sgmaster.users u LEFT JOIN sgnotify.notificationcriteria c ON c.userid = u.userid
+		LEFT JOIN sgvault.tbluseremailoptions e ON e.userid = u.userid
+		WHERE u.active AND (c.emailnotification OR (c.userid IS NULL AND nullif(e.email, '') IS NOT NULL))
+		ORDER BY u.userid;
 	returnvalue := 0;
 END
 $$
