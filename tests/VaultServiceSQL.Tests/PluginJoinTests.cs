@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Resources;
+using VaultLib;
+using VaultPluginLib;
+using VaultServiceBase;
+using VaultServiceSQL;
+using Xunit;
+
+namespace VaultServiceSQL.Tests
+{
+	/// <summary>
+	/// What the plugin services read through 008 and 020 against the SQL Server stand-in (as DatabaseTests): the plugin
+	/// list the event dispatcher loads, one repository's info, and the e-mail recipients.
+	/// </summary>
+	public class PluginJoinTests
+	{
+		private static readonly string ConnString = "Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=sgvault;User ID=sa;Password=x";
+		private const int AdminID = 1;
+
+		private static VaultSqlConn Open()
+		{
+			ResourceManager rm = new ResourceManager("VaultServiceSQL.StringResources.VaultServiceDB", Assembly.Load("VaultServiceSQL"));
+			VaultSqlConn conn = VaultSqlBase.CreateSqlConnection(ConnString, 30, rm);
+			conn.OpenConn();
+			return conn;
+		}
+
+		[Fact]
+		public void NoPluginName_ListsTheRegisteredPlugins_AsTheEventDispatcherLoadsThem()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				string strURL = "http://127.0.0.1/p" + Guid.NewGuid().ToString("N") + "/VaultIndexService.asmx";
+				Assert.Equal(0, VaultAdminSQL.RegisterPluginNotification(conn, strURL, "VaultIndexService.VaultIndexService", new ulong[] { 8 }));
+				List<VaultPluginInfo> list;
+				// SCCEventController.LoadActivePlugins passes no name
+				Assert.Equal(0, VaultSqlSCC.GetPluginsByName(conn, null, true, out list));
+				VaultPluginInfo vpi = list.Find(p => p.URL == strURL);
+				Assert.NotNull(vpi);
+				Assert.Equal(8UL, vpi.Events);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void ARepID_ListsOnlyThatRepository()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				string strName = "pj" + Guid.NewGuid().ToString("N").Substring(0, 8);
+				Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strName, AdminID, false));
+				Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strName + "b", AdminID, false));
+				VaultRepositoryInfoColl reps = null;
+				Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, AdminID, 0, true, ref reps));
+				int nRepID = -1;
+				foreach (VaultRepositoryInfo ri in reps)
+					if (ri.RepName == strName)
+						nRepID = ri.RepID;
+				VaultRepositoryInfoColl one = null;
+				// as GetRepositoryInfo asks for it (the index service's login)
+				Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, AdminID, nRepID, false, ref one));
+				Assert.Equal(nRepID, ((VaultRepositoryInfo)Assert.Single(one)).RepID);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void AnAddressSetInTheClientsEmailView_MakesTheUserAnImmediateEmailRecipient()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				Assert.Equal(0, VaultSqlSystem.SetUserEmailOptions(conn, AdminID, "admin@example.test", false));
+				VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+					ConnString.Replace("sgvault", "sgnotify"), ConnString, ConnString.Replace("sgvault", "sgdragnet"), ConnString.Replace("sgvault", "sgmaster"), 30);
+				Dictionary<int, VaultNotifyService.EmailSettings> settings = new Dictionary<int, VaultNotifyService.EmailSettings>();
+				Assert.Equal(0, store.GetUserEmailSettings(ref settings));
+				Assert.Equal("admin@example.test", settings[AdminID].EmailAddress);
+				Assert.False(settings[AdminID].Digest);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+	}
+}
