@@ -229,6 +229,11 @@ namespace VaultClientOperationsLib
 				throw new InvalidOperationException( "No repository is active." );
 			}
 			VaultClientFolder f = ( Repository.Root != null ) ? Repository.Root.FindFolderRecursive( nFolderID ) : null;
+			if ( f == null && Refresh() )
+			{
+				// a folder the tree doesn't hold yet (a service's client keeps no tree of its own): the server names it by path
+				f = Repository.Root.FindFolderRecursive( nFolderID );
+			}
 			return _connection.GetBranchStructure( _nActiveRepositoryID, ( f != null ) ? f.FullPath : null, nFolderID, nVersion, ref folder, true );
 		}
 
