@@ -188,6 +188,17 @@ namespace EndToEnd.Tests
 				// no index service here: find in files says it isn't available
 				Assert.False( gci.FindInFiles( sel ) );
 				Assert.Contains( "Find in files is not available", msgs.Text.ToString() );
+
+				// the index service's client: logged in, its repository set without a tree; a folder's entries still come back
+				ClientInstance ciIndex = new ClientInstance();
+				ciIndex.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache2" ) );
+				Assert.Equal( 0, ciIndex.Login( strURL, "admin", strPassword ) );
+				ciIndex.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, false, false );
+				VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+				VaultFolderDelta fd;
+				Assert.Equal( 0, ciIndex.GetFolderEntries( docs.ID, docs.Version, out fd ) );
+				Assert.Equal( "a.txt", Assert.Single( fd.Files ).Name );
+				ciIndex.Logout();
 			}
 			finally
 			{
