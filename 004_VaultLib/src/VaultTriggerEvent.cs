@@ -99,16 +99,13 @@ namespace VaultLib
       }
 
       /// <summary>
-      /// Drops what the event holds; derived events release their item lists here.
+      /// Marks the event disposed. What it holds stays: the server's dispatcher disposes an event once it has handed it
+      /// to its workers, which may still be sending it to the plugins.
       /// </summary>
       protected virtual void Dispose(bool bDisposing)
       {
          if (!_bDisposed)
          {
-            if (bDisposing)
-            {
-               _strUserLogin = null;
-            }
             _bDisposed = true;
          }
       }

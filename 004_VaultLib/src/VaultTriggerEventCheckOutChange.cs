@@ -31,14 +31,5 @@ namespace VaultLib
          get { return _arCOListIDs; }
          set { _arCOListIDs = value; }
       }
-
-      protected override void Dispose(bool bDisposing)
-      {
-         if (bDisposing)
-         {
-            _arCOListIDs = null;
-         }
-         base.Dispose(bDisposing);
-      }
    }
 }
