@@ -17,7 +17,15 @@ namespace VaultShadowFolder
 
 		private VaultShadowFolderManager()
 		{
-			_crypto = new VaultLib.VaultCrypto( VaultLib.Brander.RegistryLocalMachineSoftwareCompanyServerKey, _str1, _str2 );
+			try
+			{
+				_crypto = new VaultLib.VaultCrypto( VaultLib.Brander.RegistryLocalMachineSoftwareCompanyServerKey, _str1, _str2 );
+			}
+			catch ( System.Exception ex )
+			{
+				// Without the machine's secrets the login's password can't be decrypted (the workers log it).
+				VaultLib.SimpleLogger.Log.WriteLine( null, "The Shadow Folder Service could not read its encryption keys.", ex );
+			}
 			VaultLib.SimpleLogger.Log.WriteLine( null, "DorlaRen Shadow Folder Service started." );
 		}
 
