@@ -12,12 +12,20 @@ namespace VaultShadowFolder
 		private VaultLib.VaultCrypto _crypto;
 		private Hashtable _ht = new Hashtable();
 		private static VaultShadowFolderManager _instance;
-		private string _str1 = @"CRYPTO_KEY_PART1_PLACEHOLDER";
-		private string _str2 = @"CRYPTO_KEY_PART2_PLACEHOLDER";
+		private string _str1 = @"<ENCRYPTION_KEY>";
+		private string _str2 = @"<ENCRYPTION_SALT>";
 
 		private VaultShadowFolderManager()
 		{
-			_crypto = new VaultLib.VaultCrypto( VaultLib.VaultCrypto.GetStr(_str1), VaultLib.VaultCrypto.GetStr(_str2) );
+			try
+			{
+				_crypto = new VaultLib.VaultCrypto( VaultLib.Brander.RegistryLocalMachineSoftwareCompanyServerKey, _str1, _str2 );
+			}
+			catch ( System.Exception ex )
+			{
+				// Without the machine's secrets the login's password can't be decrypted (the workers log it).
+				VaultLib.SimpleLogger.Log.WriteLine( null, "The Shadow Folder Service could not read its encryption keys.", ex );
+			}
 			VaultLib.SimpleLogger.Log.WriteLine( null, "DorlaRen Shadow Folder Service started." );
 		}
 
