@@ -5,7 +5,9 @@
 # psql, each split on its GO lines as the installer splits it. Run as root after start.sh (PostgreSQL must be up).
 # Then stores the admin password as the installer does (SetupForm: VaultUserCrypt.HashPassword("admin", pw) and
 # UPDATE sgmaster.users SET password=... WHERE userid=1), with VaultLib's own HashPassword run by Mono's csharp shell
-# (VaultLib must be built; else the password stays empty and the admin can't log in).
+# (VaultLib must be built; else the password stays empty and the admin can't log in). Stores the server's RSA key pair
+# as the installer does (SetupForm.AddSqlData: new RSAKeyValue(), Key.ToXmlString(true) inserted as tblvaultsettings'
+# keyinfo), made by the same framework call in the csharp shell; the admin service's GetRSAKey answers it. No licence key.
 # Settings (environment): SQLSERVER_PGDB (default vault), VAULT_ADMIN_PASSWORD (default admin).
 set -e
 HERE="$(cd "$(dirname "$0")" && pwd)"
@@ -26,6 +28,8 @@ for db in master dragnet vault index notify; do
 	done
 done
 echo "CREATE SCHEMA IF NOT EXISTS sgdragnet AUTHORIZATION vault;" | psql_vault
+KEYINFO="$(csharp -r:System.Security -e 'print(new System.Security.Cryptography.Xml.RSAKeyValue().Key.ToXmlString(true));')"
+{ echo "\\set keyinfo '$KEYINFO'"; echo "INSERT INTO sgvault.tblvaultsettings (keyinfo) VALUES (:'keyinfo');"; } | psql_vault
 VAULTLIB="$HERE/../../004_VaultLib/bin/Release/net48/VaultLib.dll"
 if [ -f "$VAULTLIB" ]; then
 	HASH="$(VAULT_ADMIN_PASSWORD="${VAULT_ADMIN_PASSWORD:-admin}" csharp -r:"$VAULTLIB" -e 'print(VaultLib.VaultUserCrypt.HashPassword("admin", System.Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD")));')"
