@@ -16,26 +16,33 @@ namespace VaultClientNetLib
 		public const string ADMIN_SERVICE_PAGE = "VaultAdminService.asmx";
 
 		private VaultAdminService _adminSvc = null;
+		private VaultService _adminSvcFor = null;
 
 		/// <summary>
-		/// The proxy of the server's administration service, in this connection's session (its
-		/// calls need an administrator's login).
+		/// The proxy of the server's administration service, in this connection's session (same
+		/// cookies). The first time it is asked for after a login it logs in to the admin
+		/// service with this connection's user and password, which marks the session an
+		/// administrator's (the admin service's calls and the import's BeginTxImport need
+		/// that); a user who is no administrator gets the server's refusal as a SoapException.
 		/// </summary>
 		public VaultAdminService AdminService
 		{
 			get
 			{
 				VaultService svc = Svc;
-				if ( _adminSvc == null || _adminSvc.CookieContainer != svc.CookieContainer )
+				if ( _adminSvc == null || _adminSvcFor != svc )
 				{
 					VaultAdminService adm = new VaultAdminService();
 					adm.Url = _strURLBase + "/" + ADMIN_SERVICE_PAGE;
 					adm.CookieContainer = svc.CookieContainer;
 					adm.Proxy = _proxy;
 					adm.Timeout = svc.Timeout;
+					string strToken = string.Empty;
+					adm.Login( MachineID, false, _strUserLogin, _strPassword, null, ref strToken );
 					adm.VaultAuthValue = new VaultAuth();
-					adm.VaultAuthValue.Token = svc.VaultAuthValue.Token;
+					adm.VaultAuthValue.Token = strToken;
 					_adminSvc = adm;
+					_adminSvcFor = svc;
 				}
 				return _adminSvc;
 			}
@@ -72,10 +79,11 @@ namespace VaultClientNetLib
 
 		/// <summary>
 		/// Starts a transaction as an import: it is dated dtBeginTx and made in the name of the
-		/// user nTxUserID.
+		/// user nTxUserID. Only an administrator's session may (AdminService logs it in as one).
 		/// </summary>
 		public int BeginTxImport( int nRepID, VaultDateTime dtBeginTx, int nTxUserID, string strComment, ref VaultRequestItem[] requests, out string strTxID )
 		{
+			VaultAdminService adm = AdminService;
 			return Svc.BeginTxImport( nRepID, dtBeginTx, nTxUserID, strComment, ref requests, out strTxID );
 		}
 	}

@@ -4,8 +4,8 @@ namespace VaultClientNetLib.ClientService
 
 	/// <remarks>
 	/// The proxy of the server's VaultAdminService.asmx: the administrator's calls a client makes
-	/// (the server's RSA key, folder export). It runs in the VaultService session (same cookies and
-	/// login token), so it is made by the logged in VaultConnection.
+	/// (the server's RSA key, folder export). It runs in the VaultService session (same cookies), where
+	/// its own Login marks the session an administrator's, so it is made by the logged in VaultConnection.
 	/// </remarks>
 	[System.Diagnostics.DebuggerStepThroughAttribute()]
 	[System.ComponentModel.DesignerCategoryAttribute("code")]
@@ -19,6 +19,15 @@ namespace VaultClientNetLib.ClientService
 		public VaultAdminService()
 		{
 			this.Url = "http://localhost/VaultService/VaultAdminService.asmx";
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/Login", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int Login(string strHostname, bool bUseFullFiles, string username, string strEncryptedPassword, string strRMKey, ref string strAuthToken)
+		{
+			object[] results = this.Invoke("Login", new object[] {strHostname, bUseFullFiles, username, strEncryptedPassword, strRMKey, strAuthToken});
+			strAuthToken = ((string)(results[1]));
+			return ((int)(results[0]));
 		}
 
 		/// <remarks/>
