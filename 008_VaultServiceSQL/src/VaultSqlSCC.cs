@@ -237,6 +237,7 @@ namespace VaultServiceSQL
                                     reader.GetInt64(12),
                                     Misc.ParseRepositoryAccess(reader.GetString(13))
                                     );
+                                repinfo.UniqueRepID = reader.GetString(7);
 
                                 vrArray.Add(repinfo);
 
