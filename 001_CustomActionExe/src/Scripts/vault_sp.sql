@@ -236,8 +236,11 @@ GO
 -- The changes between two tree revisions of a repository, as rows: level, path hash, parent path hash, parent object id,
 -- version id, object id, version, name, change (the client's codes: 1 added, 2 deleted, 4 changed and renamed, 5 changed
 -- under the same name, also for a folder on the way to a change), modified date, transaction date, pinned-from version,
--- flags, mergeable, EOL, length, CRC.
-CREATE OR REPLACE FUNCTION sgvault.fndeltarows(p_baseroot bigint, p_targetroot bigint)
+-- flags, mergeable, EOL, length, CRC. p_allremoved: a removed folder brings its removed items with it (a folder export's
+-- reverse delta names every object of the transaction).
+DROP FUNCTION IF EXISTS sgvault.fndeltarows(bigint, bigint)
+GO
+CREATE OR REPLACE FUNCTION sgvault.fndeltarows(p_baseroot bigint, p_targetroot bigint, p_allremoved boolean DEFAULT false)
 RETURNS TABLE (treelevel integer, pathhash bytea, parentpathhash bytea, parentobjid bigint, objverid bigint, objid bigint, objversion bigint,
 	name text, change integer, moddate timestamp, txdate timestamp, pinfromobjverid bigint, flags smallint, mergeable smallint, eol smallint,
 	filelength bigint, filecrc integer)
@@ -252,7 +255,7 @@ LANGUAGE sql STABLE AS $$
 		UNION ALL
 		SELECT b.idpath, b.parentidpath, b.treelevel, b.objverid, b.pinfromobjverid, 2, b.objverid
 		FROM b WHERE NOT EXISTS (SELECT 1 FROM t WHERE t.idpath = b.idpath)
-			AND EXISTS (SELECT 1 FROM t WHERE t.idpath = b.parentidpath)),
+			AND (p_allremoved OR EXISTS (SELECT 1 FROM t WHERE t.idpath = b.parentidpath))),
 	keep AS (
 		SELECT c.* FROM ch c
 		WHERE c.treelevel = 0 OR c.change <> 0
@@ -1555,7 +1558,7 @@ DECLARE
 	v_global integer := 0;
 BEGIN
 	-- adminmode lists every repository; otherwise those the user may use. Columns: repid, name, description, current
-	-- revision, file count, folder count, size of the stored data, (unused), folder security, check-in comments required,
+	-- revision, file count, folder count, size of the stored data, unique ID, folder security, check-in comments required,
 	-- exclusive locks required, deleted-object count, root version, default access.
 	CALL sgvault.spisuserglobaladmin(userid => userid, returnvalue => v_global);
 	OPEN rs1 FOR SELECT r.repid::integer, r.name::text, r.description::text, r.currenttxid::bigint,
@@ -4083,9 +4086,10 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- As spgetrepositorydelta, for a folder export between two revisions.
+	-- As spgetrepositorydelta, for a folder export between two revisions (the export asks for the reverse delta of a
+	-- transaction, down to revision 0: the empty tree).
 	OPEN rs1 FOR SELECT * FROM sgvault.fndeltarows(CASE WHEN coalesce(baserevid, 0) > 0 THEN sgvault.fnrootobjverat(repid, baserevid) END,
-		sgvault.fnrootobjverat(repid, targetrevid));
+		CASE WHEN coalesce(targetrevid, 0) > 0 THEN sgvault.fnrootobjverat(repid, targetrevid) END, true);
 END
 $$
 GO
