@@ -23,8 +23,8 @@ namespace VaultClientNetLib
 
 		/// <summary>
 		/// Reads one piece of a download stream: its header (strToken gets the file's token)
-		/// and its data, copied to sOut. nBytesExpected limits the data when above 0 (else the
-		/// header's length counts); nBytesTransferred counts the bytes copied; with bCalcCRC
+		/// and its data (the header's length), copied to sOut. nBytesExpected is what the caller
+		/// expects (a delta may be longer or shorter); nBytesTransferred counts the bytes copied; with bCalcCRC
 		/// nCalcCRC is the data's CRC-32. False (strToken null) at the end of the stream, false
 		/// too when it ends inside the data.
 		/// </summary>
@@ -38,7 +38,7 @@ namespace VaultClientNetLib
 			{
 				return false;
 			}
-			long nLength = ( nBytesExpected > 0 ) ? nBytesExpected : header.Length;
+			long nLength = header.Length;
 			uint crc = 0xFFFFFFFFu;
 			byte[] buf = new byte[64 * 1024];
 			long nLeft = nLength;
