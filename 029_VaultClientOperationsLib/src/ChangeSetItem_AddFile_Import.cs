@@ -13,7 +13,7 @@ namespace VaultClientOperationsLib
 	/// DeltaLengthStreamPos is where, so a writer can patch it once the real length is known.
 	/// </summary>
 	[Serializable]
-	public class ChangeSetItem_AddFile_Import : ChangeSetItem_AddFile
+	public class ChangeSetItem_AddFile_Import : ChangeSetItem_AddFile, IChangeSetItemImportDelta
 	{
 		protected long _fileID;
 		protected long _fileVersion;

@@ -177,6 +177,21 @@ namespace VaultClientOperationsLib
 						af.TimeStamp = add.Time;
 						txRequests.Add( Plain( af, item ) );
 					}
+					else if ( item is ChangeSetItem_Modified && item is IChangeSetItemImportDelta )
+					{
+						// an imported check in: against the file's current version, with the exported delta
+						ChangeSetItem_Modified mod = (ChangeSetItem_Modified)item;
+						IChangeSetItemImportDelta imp = (IChangeSetItemImportDelta)item;
+						VaultRequestCheckIn ci = NewRequest<VaultRequestCheckIn>( mod.RepositoryPath );
+						ci.ID = mod.FileID;
+						ci.ObjVerID = mod.FileObjVerID;
+						ci.Comment = mod.Comment;
+						ci.FileCRC = imp.FileCRC;
+						ci.FileLength = imp.FileLength;
+						ci.FileDeltaLength = imp.DeltaLength;
+						ci.TimeStamp = mod.Time;
+						txRequests.Add( Plain( ci, item ) );
+					}
 					else
 					{
 						AddRequests( item, strComment, strTempFolder, txRequests );
@@ -212,7 +227,7 @@ namespace VaultClientOperationsLib
 			{
 				string strToken = ( requests[i].Response is VaultResponseAddFile ) ? ( (VaultResponseAddFile)requests[i].Response ).FileToken
 					: ( requests[i].Response is VaultResponseCheckIn ) ? ( (VaultResponseCheckIn)requests[i].Response ).FileToken : null;
-				ChangeSetItem_AddFile_Import add = txRequests[i].Item as ChangeSetItem_AddFile_Import;
+				IChangeSetItemImportDelta add = txRequests[i].Item as IChangeSetItemImportDelta;
 				if ( strToken == null )
 				{
 					continue;
