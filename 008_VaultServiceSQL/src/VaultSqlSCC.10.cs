@@ -607,7 +607,7 @@ namespace VaultServiceSQL
 
 			System.Collections.Generic.List<long> alObjIDs = null;
 			// The shared helper runs whichever stored procedure name it receives; this wrapper
-			// only chooses the procedure that includes deleted objects.
+			// only chooses the procedure of the current tree.
 			int nErrVal = GetUnpinnedUndeletedBranchObjIDs(conn, conn.GetDbResource("GetLatestUnpinnedBranchStructure"), nRepID, nFolderObjID, out alObjIDs);
 			arObjIDs = alObjIDs.ToArray();
 
@@ -616,7 +616,8 @@ namespace VaultServiceSQL
 		}
 
 		/// <summary>
-		/// Returns all unpinned undeleted object IDs of a repository's folder branch (start folder included)
+		/// Returns all unpinned object IDs of a repository's folder branch (start folder included), with
+		/// the objects deleted from it that an undelete could bring back
 		/// </summary>
 		public static int GetUnpinnedUndeletedBranchObjIDs(VaultSqlConn conn, int nRepID, long nFolderObjID, out long[] arObjIDs)
 		{
@@ -629,7 +630,7 @@ namespace VaultServiceSQL
 			}
 
 			System.Collections.Generic.List<long> alObjIDs = null;
-			// Same helper as above, with the procedure that leaves deleted objects out of the
+			// Same helper as above, with the procedure that adds the deleted objects to the
 			// branch.
 			int nErrVal = GetUnpinnedUndeletedBranchObjIDs(conn, conn.GetDbResource("GetLatestUnpinnedUndeletedBranchStructure"), nRepID, nFolderObjID, out alObjIDs);
 			arObjIDs = alObjIDs.ToArray();

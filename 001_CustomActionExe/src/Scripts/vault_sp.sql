@@ -5177,10 +5177,15 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- As spgetlatestunpinnedbranchstructure, leaving out deleted objects too.
-	OPEN rs1 FOR SELECT t.* FROM sgvault.tblrepositories r CROSS JOIN LATERAL sgvault.fntreerows(sgvault.fnobjverat(objid, r.currenttxid)) t
-		JOIN sgvault.tblfsobjects o ON o.objid = t.objid
-		WHERE r.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND t.pinfromobjverid = 0 AND NOT o.deleted;
+	-- As spgetlatestunpinnedbranchstructure, with the objects deleted from its folders (and not brought back) as they
+	-- were deleted: a folder export with its deleted items (the ones an undelete could bring back).
+	OPEN rs1 FOR WITH cur AS (SELECT t.* FROM sgvault.tblrepositories r CROSS JOIN LATERAL sgvault.fntreerows(sgvault.fnobjverat(objid, r.currenttxid)) t
+			WHERE r.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND t.pinfromobjverid = 0)
+		SELECT * FROM cur
+		UNION ALL
+		SELECT t.* FROM sgvault.tbldeletions d CROSS JOIN LATERAL sgvault.fntreerows(d.objverid) t
+		WHERE d.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND NOT d.undeleted AND t.pinfromobjverid = 0
+			AND d.ownerfolderid IN (SELECT cur.objid FROM cur);
 END
 $$
 GO
