@@ -447,6 +447,7 @@ namespace VaultFolderExportImport
 				_fsExportFile.Seek(_nNextReadPosition, SeekOrigin.Begin);
 				VaultLabelItemX_ImpExp label = VaultLabelItemX_ImpExp.Deserialize(_br);
 				_nNextReadPosition = _fsExportFile.Position;
+				MapLabelToImportedObject(label);
 				_nLabelsDone++;
 				textBoxProcessing.Text = string.Format("Importing label {0} of {1}.", _nLabelsDone, _nLabelCount);
 				Queue(new ImportCommand(ImportFolderCommandType.ProcessLabel, label));
@@ -474,6 +475,32 @@ namespace VaultFolderExportImport
 				progressBar1.Value = progressBar1.Maximum;
 				textBoxProcessing.Text = "The import is complete.";
 				SimpleLogger.Log.WriteLine(null, VaultFolderExportImportDefines.FOLDER_IMPORT_PREFIX + "## FOLDER IMPORT END ##");
+			}
+		}
+
+		/// <summary>
+		/// Points an exported label at the imported object that stands for the labelled one, at
+		/// the version the labelled version's transaction made (as RecordImportedObjects kept it).
+		/// </summary>
+		private void MapLabelToImportedObject(VaultLabelItemX_ImpExp label)
+		{
+			Hashtable htByTx = (Hashtable)_htDependentObjIDs[label.ID];
+			Hashtable htVersions = (htByTx != null) ? (Hashtable)htByTx[label.TxID] : null;
+			if (htVersions == null)
+			{
+				return;
+			}
+			foreach (DictionaryEntry de in htVersions)
+			{
+				long nID = (long)de.Key;
+				VaultClientTreeObject vcto = (VaultClientTreeObject)_gci.ClientInstance.TreeCache.Repository.Root.FindFileRecursive(nID)
+					?? _gci.ClientInstance.TreeCache.Repository.Root.FindFolderRecursive(nID);
+				if (vcto != null)
+				{
+					label.ObjVerID = (long)de.Value;
+					label.CurrentPath = vcto.FullPath;
+					return;
+				}
 			}
 		}
 
