@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web.Services.Protocols;
+using System.Windows.Forms;
+
+using VaultClientNetLib;
+using VaultClientNetLib.ClientService;
+using VaultClientOperationsLib;
+using VaultClientPresentationLib;
+using VaultFolderExportImport;
+using VaultLib;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// The folder export/import tool (017) against the server: its export window writes a folder's
+	/// history (two files, two versions of one, a label, a deleted file) to a file and its import
+	/// window replays that file into another folder. Both run only as windows (their work is driven
+	/// by the window's messages), so this runs them under the X display tests/run.sh gives, and a
+	/// timer answers their message boxes as a user would.
+	/// </summary>
+	public class FolderExportImportTests : IDisposable
+	{
+		readonly string _strDir = Path.Combine( Path.GetTempPath(), "e2efx-" + Guid.NewGuid().ToString( "N" ) );
+
+		public void Dispose()
+		{
+			try { Directory.Delete( _strDir, true ); } catch ( Exception ) { }
+		}
+
+		class AdminProxy : VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int AddRepository( string strRepName, bool bSecEnabled )
+			{
+				return (int)Invoke( "AddRepository", new object[] { strRepName, bSecEnabled } )[0];
+			}
+		}
+
+		/// <summary>
+		/// Runs f until it shows a message box (closed as a user would), bDone says so or two
+		/// minutes pass; the message box's caption.
+		/// </summary>
+		static string RunWindow( Form f, Func<Form, bool> bDone )
+		{
+			string strCaptions = string.Empty;
+			DateTime dtEnd = DateTime.Now.AddMinutes( 2 );
+			Timer tm = new Timer();
+			tm.Interval = 200;
+			tm.Tick += delegate
+			{
+				Form[] boxes = Application.OpenForms.Cast<Form>().Where( o => o != f && o.Modal ).ToArray();
+				foreach ( Form o in boxes )
+				{
+					strCaptions += o.Text + "\n";
+					o.Close();
+				}
+				if ( boxes.Length == 0 && ( strCaptions.Length > 0 || bDone( f ) || DateTime.Now > dtEnd ) )
+				{
+					tm.Stop();
+					f.Close();
+				}
+			};
+			tm.Start();
+			Application.Run( f );
+			return strCaptions;
+		}
+
+		[Fact]
+		public void ExportedFolderHistoryImportsIntoAnotherFolder()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.All );
+			ClientInstance ci = gci.ClientInstance;
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.All, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = ci.Connection.Cookies;
+			adm.VaultAuthValue = ci.Connection.AdminService.VaultAuthValue;
+			string strRepName = "e2efx" + DateTime.Now.Ticks;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+
+			// a folder with a, b and c; a changed and labelled, c deleted
+			string strSrc = Directory.CreateDirectory( Path.Combine( _strDir, "src" ) ).FullName;
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src" ) );
+			foreach ( string strName in new string[] { "a.txt", "b.txt", "c.txt" } )
+			{
+				File.WriteAllText( Path.Combine( strSrc, strName ), strName + " version 1\n" );
+				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, strName ), "$/src/" + strName ) );
+			}
+			Assert.True( ci.Commit( items, "added a, b, c" ) );
+			ci.TreeCache.SetWorkingFolder( "$/src", Directory.CreateDirectory( Path.Combine( _strDir, "work" ) ).FullName );
+			VaultClientFile fa = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/a.txt" );
+			ci.Get( fa, true, MakeWritableType.MakeWritable, SetFileTimeType.Current, MergeType.OverWrite, null );
+			ci.CheckOut( fa, VaultCheckOutTypes.CheckOut, "editing" );
+			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "a.txt version 2\n" );
+			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "changed a" ) );
+			fa = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/a.txt" );
+			ci.AddLabel( fa.FullPath, fa.ObjVerID, "rel1", "first release" );
+			ChangeSetItemColl del = new ChangeSetItemColl();
+			del.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/c.txt" ).ID, "$/src/c.txt" ) );
+			Assert.True( ci.Commit( del, "deleted c" ) );
+
+			// export $/src as the tool's start does, then import it into $/imported
+			string strFile = Path.Combine( _strDir, "src.vfe" );
+			string strMessages = RunWindow( new frmExport( gci, "$/src", strFile, true, string.Empty ), f => false );
+			Assert.Equal( "Folder Export Complete\n", strMessages );
+			bool bClicked = false;
+			strMessages = RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/imported";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} );
+			Assert.Equal( string.Empty, strMessages );
+
+			// the target folder holds the history: versions, the label, the deleted file
+			ci.Refresh();
+			VaultClientFolder imp = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/imported" );
+			Assert.Equal( new string[] { "a.txt", "b.txt" }, imp.Files.Cast<VaultClientFile>().Select( x => x.Name ).OrderBy( x => x ).ToArray() );
+			VaultClientFile ia = ci.TreeCache.Repository.Root.FindFileRecursive( "$/imported/a.txt" );
+			Assert.Equal( 2, ia.Version );
+			Assert.Equal( "c.txt", Assert.Single( ci.ListDeletedObjects( "$/imported", true ) ).Name );
+			VaultHistoryQueryRequest req = new VaultHistoryQueryRequest();
+			req.RepID = rep.RepID;
+			req.TopID = imp.ID;
+			req.TopName = "$/imported";
+			req.IsFolder = true;
+			req.Recursive = true;
+			req.BeginDate = new VaultDateTime( 2000, 1, 1 );
+			req.EndDate = new VaultDateTime( 2100, 1, 1 );
+			req.Sorts = new long[] { 0 };
+			int nRows = 0;
+			string strToken = null;
+			Assert.Equal( 0, ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
+			VaultHistoryItem[] hist = null;
+			Assert.Equal( 0, ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref hist ) );
+			ci.Connection.EndHistoryQuery( strToken );
+			Assert.Equal( new string[] { "added a, b, c", "changed a", "deleted c", "first release" }, hist.Select( h => h.Comment ).Distinct().OrderBy( x => x ).ToArray() );
+			long nLabels, nBelow;
+			ci.BeginLabelQuery( ia.FullPath, ia.ID, false, false, 100, out nLabels, out nBelow, out strToken );
+			VaultLabelItemX[] labels;
+			ci.GetLabelQueryItems_Main( strToken, 0, nLabels - 1, out labels );
+			ci.Connection.EndLabelQuery( strToken );
+			Assert.Equal( "rel1", Assert.Single( labels ).Label );
+			string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get" ) ).FullName;
+			ci.GetToNonWorkingFolder( ia, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/imported", strGet, null );
+			Assert.Equal( "a.txt version 2\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );
+		}
+	}
+}
