@@ -28,14 +28,6 @@ namespace EndToEnd.Tests
 		{
 			const string NS = "http://www.dorlaren.com/schemas/vault";
 
-			[SoapDocumentMethod( NS + "/Login", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
-			public int Login( string strHostname, bool bUseFullFiles, string username, string strEncryptedPassword, string strRMKey, ref string strAuthToken )
-			{
-				object[] results = Invoke( "Login", new object[] { strHostname, bUseFullFiles, username, strEncryptedPassword, strRMKey, strAuthToken } );
-				strAuthToken = (string)results[1];
-				return (int)results[0];
-			}
-
 			[SoapHeader( "VaultAuthValue" )]
 			[SoapDocumentMethod( NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
 			public int AddRepository( string strRepName, bool bSecEnabled )
