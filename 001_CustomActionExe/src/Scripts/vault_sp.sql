@@ -236,8 +236,11 @@ GO
 -- The changes between two tree revisions of a repository, as rows: level, path hash, parent path hash, parent object id,
 -- version id, object id, version, name, change (the client's codes: 1 added, 2 deleted, 4 changed and renamed, 5 changed
 -- under the same name, also for a folder on the way to a change), modified date, transaction date, pinned-from version,
--- flags, mergeable, EOL, length, CRC.
-CREATE OR REPLACE FUNCTION sgvault.fndeltarows(p_baseroot bigint, p_targetroot bigint)
+-- flags, mergeable, EOL, length, CRC. p_allremoved: a removed folder brings its removed items with it (a folder export's
+-- reverse delta names every object of the transaction).
+DROP FUNCTION IF EXISTS sgvault.fndeltarows(bigint, bigint)
+GO
+CREATE OR REPLACE FUNCTION sgvault.fndeltarows(p_baseroot bigint, p_targetroot bigint, p_allremoved boolean DEFAULT false)
 RETURNS TABLE (treelevel integer, pathhash bytea, parentpathhash bytea, parentobjid bigint, objverid bigint, objid bigint, objversion bigint,
 	name text, change integer, moddate timestamp, txdate timestamp, pinfromobjverid bigint, flags smallint, mergeable smallint, eol smallint,
 	filelength bigint, filecrc integer)
@@ -252,7 +255,7 @@ LANGUAGE sql STABLE AS $$
 		UNION ALL
 		SELECT b.idpath, b.parentidpath, b.treelevel, b.objverid, b.pinfromobjverid, 2, b.objverid
 		FROM b WHERE NOT EXISTS (SELECT 1 FROM t WHERE t.idpath = b.idpath)
-			AND EXISTS (SELECT 1 FROM t WHERE t.idpath = b.parentidpath)),
+			AND (p_allremoved OR EXISTS (SELECT 1 FROM t WHERE t.idpath = b.parentidpath))),
 	keep AS (
 		SELECT c.* FROM ch c
 		WHERE c.treelevel = 0 OR c.change <> 0
@@ -1568,7 +1571,7 @@ DECLARE
 	v_global integer := 0;
 BEGIN
 	-- adminmode lists every repository; otherwise those the user may use; a repid above 0 keeps that one. Columns: repid, name, description, current
-	-- revision, file count, folder count, size of the stored data, (unused), folder security, check-in comments required,
+	-- revision, file count, folder count, size of the stored data, unique ID, folder security, check-in comments required,
 	-- exclusive locks required, deleted-object count, root version, default access.
 	CALL sgvault.spisuserglobaladmin(userid => userid, returnvalue => v_global);
 	OPEN rs1 FOR SELECT r.repid::integer, r.name::text, r.description::text, r.currenttxid::bigint,
@@ -4097,9 +4100,10 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- As spgetrepositorydelta, for a folder export between two revisions.
+	-- As spgetrepositorydelta, for a folder export between two revisions (the export asks for the reverse delta of a
+	-- transaction, down to revision 0: the empty tree).
 	OPEN rs1 FOR SELECT * FROM sgvault.fndeltarows(CASE WHEN coalesce(baserevid, 0) > 0 THEN sgvault.fnrootobjverat(repid, baserevid) END,
-		sgvault.fnrootobjverat(repid, targetrevid));
+		CASE WHEN coalesce(targetrevid, 0) > 0 THEN sgvault.fnrootobjverat(repid, targetrevid) END, true);
 END
 $$
 GO
@@ -5189,10 +5193,15 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- As spgetlatestunpinnedbranchstructure, leaving out deleted objects too.
-	OPEN rs1 FOR SELECT t.* FROM sgvault.tblrepositories r CROSS JOIN LATERAL sgvault.fntreerows(sgvault.fnobjverat(objid, r.currenttxid)) t
-		JOIN sgvault.tblfsobjects o ON o.objid = t.objid
-		WHERE r.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND t.pinfromobjverid = 0 AND NOT o.deleted;
+	-- As spgetlatestunpinnedbranchstructure, with the objects deleted from its folders (and not brought back) as they
+	-- were deleted: a folder export with its deleted items (the ones an undelete could bring back).
+	OPEN rs1 FOR WITH cur AS (SELECT t.* FROM sgvault.tblrepositories r CROSS JOIN LATERAL sgvault.fntreerows(sgvault.fnobjverat(objid, r.currenttxid)) t
+			WHERE r.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND t.pinfromobjverid = 0)
+		SELECT * FROM cur
+		UNION ALL
+		SELECT t.* FROM sgvault.tbldeletions d CROSS JOIN LATERAL sgvault.fntreerows(d.objverid) t
+		WHERE d.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND NOT d.undeleted AND t.pinfromobjverid = 0
+			AND d.ownerfolderid IN (SELECT cur.objid FROM cur);
 END
 $$
 GO
