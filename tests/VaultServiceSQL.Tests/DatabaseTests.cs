@@ -244,6 +244,31 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void AddGroup_IsListedWithItsShare_AndItsNameOnceOnly()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("rep"));
+				string strName = NewName("grp");
+				VaultGroupShare share = new VaultGroupShare();
+				share.ShareID = nRepID;
+				share.ShareType = 'R';
+				share.SharePermission = VaultGroupSharePermission.User;
+				Assert.Equal(0, VaultAdminSQL.AddGroup(conn, nRepID, true, strName, "", new VaultUser[0], new VaultGroupShare[] { share }));
+				VaultGroupSummary[] groups;
+				Assert.Equal(0, VaultAdminSQL.GetGroupsWithAssignmentsForRep(conn, nRepID, out groups));
+				Assert.Single(groups, g => g.Name == strName);
+				// a taken name is the procedure's trigger error
+				Assert.Equal(2200, VaultAdminSQL.AddGroup(conn, nRepID, true, strName.ToUpper(), "", new VaultUser[0], null));
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void ProcedureErrorReturn_ReachesTheCaller()
 		{
 			VaultSqlConn conn = Open();

@@ -683,7 +683,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	IF EXISTS (SELECT 1 FROM sgmaster.groups g WHERE lower(g.name) = lower(name)) THEN
-		returnvalue := 1;
+		returnvalue := -1;	-- the name is taken: the callers read -1 as their trigger error (2200)
 		RETURN;
 	END IF;
 	INSERT INTO sgmaster.groups AS g (name, description, ownerid, ownertype)
@@ -709,7 +709,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	IF EXISTS (SELECT 1 FROM sgmaster.groups g WHERE lower(g.name) = lower(name) AND g.groupid <> speditgroup.groupid) THEN
-		returnvalue := 1;
+		returnvalue := -1;
 		RETURN;
 	END IF;
 	UPDATE sgmaster.groups AS g SET name = coalesce(speditgroup.name, g.name), description = coalesce(speditgroup.description, g.description),
