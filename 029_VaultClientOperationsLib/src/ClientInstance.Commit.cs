@@ -211,7 +211,7 @@ namespace VaultClientOperationsLib
 				requests[i] = txRequests[i].Request;
 			}
 			string strTxID;
-			_connection.BeginTx( _nActiveRepositoryID, strComment, ref requests, out strTxID );
+			int nBeginStatus = _connection.BeginTx( _nActiveRepositoryID, strComment, ref requests, out strTxID );
 			bool bOK = true;
 			for ( int i = 0; i < requests.Length; i++ )
 			{
@@ -222,6 +222,13 @@ namespace VaultClientOperationsLib
 					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Error, txRequests[i].Request.ItemPath + ": " + VaultConnection.GetSoapExceptionMessage( nStatus ) ) );
 					bOK = false;
 				}
+			}
+			if ( nBeginStatus != 0 )
+			{
+				// the server keeps no transaction that it refused, so there is nothing to abort
+				if ( bOK )
+					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Error, "The commit failed: " + VaultConnection.GetSoapExceptionMessage( nBeginStatus ) ) );
+				return false;
 			}
 			VaultDateTime dtBegin;
 			long nNewRevision;

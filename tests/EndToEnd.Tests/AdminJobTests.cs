@@ -88,8 +88,8 @@ namespace EndToEnd.Tests
 			}
 		}
 
-		/// <summary>Logs the client core and the admin service in, adds a repository holding $/docs/a.txt ("v1\n") and gets it into a working folder.</summary>
-		string Start()
+		/// <summary>Logs the client core and the admin service in, adds a repository (with folder security when bSecured) holding $/docs/a.txt ("v1\n") and gets it into a working folder.</summary>
+		string Start( bool bSecured = false )
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
 			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
@@ -105,7 +105,7 @@ namespace EndToEnd.Tests
 			_adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
 			_adm.VaultAuthValue.Token = strAdminToken;
 			string strRepName = "e2ead" + DateTime.Now.Ticks;
-			Assert.Equal( 0, _adm.AddRepository( strRepName, false ) );
+			Assert.Equal( 0, _adm.AddRepository( strRepName, bSecured ) );
 			VaultRepositoryInfo[] reps = null;
 			_ci.ListRepositories( ref reps );
 			_rep = Array.Find( reps, r => r.RepName == strRepName );
@@ -182,7 +182,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void FolderRightsListByFolderUserAndGroup()
 		{
-			Start();
+			Start( true );
 			VaultUser user;
 			VaultGroup group;
 			AddUserAndGroup( out user, out group );
@@ -200,6 +200,12 @@ namespace EndToEnd.Tests
 			Assert.Equal( group.Name, Assert.Single( byUser, r => r.RepID == _rep.RepID && r.Path == "$/docs" ).GroupName );
 			Assert.Equal( 0, _adm.ListRightsByGroup( group.GroupID, out byGroup ) );
 			Assert.Equal( "$/docs", Assert.Single( byGroup ).Path );
+
+			// the rights hold at commit: the admin (user 1), given read only on $/docs, is refused an add there
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( nFolderID, 1, 0, 1, "$/docs" ) } ) );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs/sub" ) );
+			Assert.False( _ci.Commit( items, "refused" ) );
 		}
 
 		[Fact]

@@ -1127,13 +1127,16 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- The folder assignments that apply to the user in a repository: (path, folder id, rights, kind U/G, id).
-	OPEN rs1 FOR SELECT coalesce(sgvault.fnobjpath(sr.objid), '')::text, sr.objid::bigint, sr.rights::integer,
-			(CASE WHEN sr.userid IS NOT NULL THEN 'U' ELSE 'G' END)::text, coalesce(sr.userid, sr.groupid)::integer
-		FROM sgvault.tblsecurityrights sr
-		WHERE sr.repid = spgetusersecurityrights.repid
-			AND (sr.userid = spgetusersecurityrights.userid OR sr.groupid IN (SELECT gm.groupid FROM sgmaster.groupmembers gm WHERE gm.userid = spgetusersecurityrights.userid))
-		ORDER BY 1, 4 DESC;
+	-- The rights that apply to the user in a repository: (kind D/G/U, folder id, user or group id, path, rights); D is
+	-- the user's default rights, a folder's groups combine (as fnuserrights), and its user row, read last, wins.
+	OPEN rs1 FOR SELECT 'D'::text, 0::bigint, u.userid::integer, ''::text, u.defaultrights::integer
+		FROM sgmaster.users u WHERE u.userid = spgetusersecurityrights.userid
+	UNION ALL SELECT 'G'::text, sr.objid::bigint, min(sr.groupid)::integer, coalesce(sgvault.fnobjpath(sr.objid), '')::text, bit_or(sr.rights)::integer
+		FROM sgvault.tblsecurityrights sr JOIN sgmaster.groupmembers gm ON gm.groupid = sr.groupid AND gm.userid = spgetusersecurityrights.userid
+		WHERE sr.repid = spgetusersecurityrights.repid GROUP BY sr.objid
+	UNION ALL SELECT 'U'::text, sr.objid::bigint, sr.userid::integer, coalesce(sgvault.fnobjpath(sr.objid), '')::text, sr.rights::integer
+		FROM sgvault.tblsecurityrights sr WHERE sr.repid = spgetusersecurityrights.repid AND sr.userid = spgetusersecurityrights.userid
+		ORDER BY 1;
 END
 $$
 GO
