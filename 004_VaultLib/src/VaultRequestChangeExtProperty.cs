@@ -10,6 +10,7 @@ namespace VaultLib
    {
       public VaultRequestChangeExtProperty()
       {
+         _mtType = VaultRequestType.ChangeExtProperty;
       }
 
       /// <summary>The transaction comment.</summary>

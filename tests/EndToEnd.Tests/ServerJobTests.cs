@@ -159,6 +159,11 @@ namespace EndToEnd.Tests
 			// the web client hands out the older version too
 			Assert.Equal( "first version\n", WebGet( strURL, strPassword, "VaultWeb/GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1" ) );
 
+			// an extended property change (the request the VSS hand-off sends with each item) is a request the server knows
+			ChangeSetItemColl ext = new ChangeSetItemColl();
+			ext.Add( new ChangeSetItem_ChangeExtProperties( VaultDateTime.Now, null, null, "$/docs/a.txt", new string[][] { new string[] { "path", "$/a.txt" } } ) );
+			Assert.True( ci.Commit( ext, "properties" ), msgs.Text.ToString() );
+
 			ci.Logout();
 			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );
 		}
