@@ -103,7 +103,7 @@ if (-f \${request_filename}Default.aspx) { rewrite ^(.*/)\$ \$1Default.aspx last
 if (-f \${request_filename}default.aspx) { rewrite ^(.*/)\$ \$1default.aspx last; }
 if (-f \${request_filename}index.aspx) { rewrite ^(.*/)\$ \$1index.aspx last; }
 if (-f \${request_filename}index.html) { rewrite ^(.*/)\$ \$1index.html last; }
-fastcgi_pass unix:$RUN/fastcgi.sock;
+fastcgi_pass webhost_fastcgi;
 # fastcgi-mono-server4 sends an empty stdout record when a page flushes nothing (Response.BufferOutput = false);
 # without keep_conn nginx takes that record as the end of the page
 fastcgi_keep_conn on;
@@ -147,6 +147,8 @@ http {
 	uwsgi_temp_path $RUN/tmp/uwsgi;
 	scgi_temp_path $RUN/tmp/scgi;
 	client_max_body_size 0;
+	# kept connections are reused: fastcgi-mono-server4 keeps each kept one counted towards /maxconns once nginx drops it
+	upstream webhost_fastcgi { server unix:$RUN/fastcgi.sock; keepalive 32; }
 	server {
 		listen $ADDRESS:$PORT;
 		server_name localhost;
