@@ -269,6 +269,30 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void AddUser_AndEditUser_RefuseATakenLogin()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				ApplicationState.Instance["SimpleSerials"] = new VaultStringColl();	// no serials, as the server starts (Global.asax)
+				string strLogin = NewName("usr");
+				VaultUser user = new VaultUser(-1, strLogin, "", "pw", null, null, false, 0, 0, null, new VaultGroup[0], UserAuthType.AuthVault, "", VaultUserType.FullClientUser);
+				Assert.NotEqual(2201, VaultAdminSQL.AddUser(conn, user));
+				// a taken login is the procedures' trigger error, for a new user and for an edited one
+				VaultUser other = new VaultUser(-1, strLogin.ToUpper(), "", "pw", null, null, false, 0, 0, null, new VaultGroup[0], UserAuthType.AuthVault, "", VaultUserType.FullClientUser);
+				Assert.Equal(2201, VaultAdminSQL.AddUser(conn, other));
+				other.Login = NewName("usr");
+				Assert.NotEqual(2201, VaultAdminSQL.AddUser(conn, other));
+				other.Login = strLogin;
+				Assert.Equal(2201, VaultAdminSQL.EditUser(conn, other));
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void ProcedureErrorReturn_ReachesTheCaller()
 		{
 			VaultSqlConn conn = Open();

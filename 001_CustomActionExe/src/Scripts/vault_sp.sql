@@ -594,7 +594,7 @@ DECLARE
 	v_groupid integer;
 BEGIN
 	IF EXISTS (SELECT 1 FROM sgmaster.users u WHERE lower(u.login) = lower(login)) THEN
-		returnvalue := 1;
+		returnvalue := -1;	-- the login is taken: the callers read -1 as their trigger error (2201)
 		RETURN;
 	END IF;
 	INSERT INTO sgmaster.users AS u (login, password, name, email, description, defaultrights, active, authtype, authdomain, usertype)
@@ -625,7 +625,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	IF EXISTS (SELECT 1 FROM sgmaster.users u WHERE lower(u.login) = lower(login) AND u.userid <> spedituser.userid) THEN
-		returnvalue := 1;
+		returnvalue := -1;
 		RETURN;
 	END IF;
 	UPDATE sgmaster.users AS u SET
