@@ -19,7 +19,7 @@ namespace VaultLib
       public string MiscInfo1;
       /// <summary>Second extra information.</summary>
       public string MiscInfo2;
-      /// <summary>The properties to set, as {name, value} pairs.</summary>
+      /// <summary>The properties to set: {names, values}, a value for each name.</summary>
       public string[][] NameValuePairs;
    }
 }

@@ -958,24 +958,27 @@ namespace VaultServiceAPILib
 		}
 
 		/// <summary>
-		/// Sets extended properties (req.NameValuePairs; a pair without a value removes the
-		/// property) on a new version of the item through VaultSqlSCC.SetExtObjectProperties.
+		/// Sets extended properties (req.NameValuePairs: the names, then their values; a name
+		/// without a value removes the property) on a new version of the item through
+		/// VaultSqlSCC.SetExtObjectProperties.
 		/// </summary>
 		public static int PreCheckProcessSetExtProperties(int s, VaultRequestChangeExtProperty req, bool bCommit, VaultTransactionContainer container)
 		{
 			if (s != 0)
 				return s;
-			if (req.NameValuePairs == null || req.NameValuePairs.Length == 0)
+			if (req.NameValuePairs == null || req.NameValuePairs.Length == 0 || req.NameValuePairs[0] == null || req.NameValuePairs[0].Length == 0)
 				return ERR_INVALID_ARGUMENT;
 
+			string[] names = req.NameValuePairs[0];
+			string[] values = (req.NameValuePairs.Length > 1 && req.NameValuePairs[1] != null) ? req.NameValuePairs[1] : new string[0];
 			StringBuilder sbXml = new StringBuilder("<props>");
-			foreach (string[] pair in req.NameValuePairs)
+			for (int i = 0; i < names.Length; i++)
 			{
-				if (pair == null || pair.Length == 0 || String.IsNullOrEmpty(pair[0]))
+				if (String.IsNullOrEmpty(names[i]))
 					return ERR_INVALID_ARGUMENT;
-				sbXml.AppendFormat("<p n=\"{0}\"", SecurityElement.Escape(pair[0]));
-				if (pair.Length > 1 && pair[1] != null)
-					sbXml.AppendFormat(" v=\"{0}\"", SecurityElement.Escape(pair[1]));
+				sbXml.AppendFormat("<p n=\"{0}\"", SecurityElement.Escape(names[i]));
+				if (i < values.Length && values[i] != null)
+					sbXml.AppendFormat(" v=\"{0}\"", SecurityElement.Escape(values[i]));
 				sbXml.Append("/>");
 			}
 			sbXml.Append("</props>");

@@ -37,7 +37,7 @@ namespace VaultClientOperationsLib
 			set { _repositoryItemPath = value; }
 		}
 
-		/// <summary>The properties to set, each { name, value }.</summary>
+		/// <summary>The properties to set: { names, values }, a value for each name.</summary>
 		public string[][] NameValuePairs
 		{
 			get { return _nameValues; }
@@ -48,10 +48,11 @@ namespace VaultClientOperationsLib
 			base.WriteMemberData( bw, version );
 			bw.Write( _repositoryItemPath );
 			bw.Write( _nameValues.Length );
-			foreach ( string[] pair in _nameValues )
+			foreach ( string[] list in _nameValues )
 			{
-				bw.Write( pair[0] );
-				bw.Write( ( pair.Length > 1 && pair[1] != null ) ? pair[1] : string.Empty );
+				bw.Write( list.Length );
+				foreach ( string str in list )
+					bw.Write( ( str != null ) ? str : string.Empty );
 			}
 		}
 
@@ -62,7 +63,9 @@ namespace VaultClientOperationsLib
 			_nameValues = new string[br.ReadInt32()][];
 			for ( int i = 0; i < _nameValues.Length; i++ )
 			{
-				_nameValues[i] = new string[] { br.ReadString(), br.ReadString() };
+				_nameValues[i] = new string[br.ReadInt32()];
+				for ( int j = 0; j < _nameValues[i].Length; j++ )
+					_nameValues[i][j] = br.ReadString();
 			}
 		}
 

@@ -38,6 +38,21 @@ namespace EndToEnd.Tests
 			}
 		}
 
+		/// <summary>The service's GetExternalProperties call (where an imported item came from).</summary>
+		class ExternProxy : VaultService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/GetExternalProperties", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int GetExternalProperties( int nRepID, string path, out VaultItemExternInfo externInfo )
+			{
+				object[] results = Invoke( "GetExternalProperties", new object[] { nRepID, path } );
+				externInfo = (VaultItemExternInfo)results[1];
+				return (int)results[0];
+			}
+		}
+
 		/// <summary>Collects the client's progress messages (the GUI's message pane).</summary>
 		class Messages
 		{
@@ -151,10 +166,21 @@ namespace EndToEnd.Tests
 			// the web client hands out the older version too
 			Assert.Equal( "first version\n", WebGet( strURL, strPassword, "VaultWeb/GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1" ) );
 
-			// an extended property change (the request the VSS hand-off sends with each item) is a request the server knows
+			// an extended property change as the VSS hand-off sends it with each item (the names, then the values) records where the item came from
 			ChangeSetItemColl ext = new ChangeSetItemColl();
-			ext.Add( new ChangeSetItem_ChangeExtProperties( VaultDateTime.Now, null, null, "$/docs/a.txt", new string[][] { new string[] { "path", "$/a.txt" } } ) );
+			ext.Add( new ChangeSetItem_ChangeExtProperties( VaultDateTime.Now, null, null, "$/docs/a.txt", new string[][] { new string[] { "externid", "path", "importrun" }, new string[] { "7", "$/a.txt", "0" } } ) );
 			Assert.True( ci.Commit( ext, "properties" ), msgs.Text.ToString() );
+			ExternProxy vs = new ExternProxy();
+			vs.Url = strURL + "/VaultService.asmx";
+			vs.CookieContainer = new System.Net.CookieContainer();
+			string strServiceToken = string.Empty;
+			Assert.Equal( 0, vs.Login( Environment.MachineName, false, "admin", strPassword, null, ref strServiceToken ) );
+			vs.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			vs.VaultAuthValue.Token = strServiceToken;
+			VaultItemExternInfo externInfo = null;
+			Assert.Equal( 0, vs.GetExternalProperties( rep.RepID, "$/docs/a.txt", out externInfo ) );
+			Assert.Equal( 7, externInfo.ExternID );
+			Assert.Equal( "$/a.txt", externInfo.ExternPath );
 
 			ci.Logout();
 			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );

@@ -3895,6 +3895,17 @@ BEGIN
 	INSERT INTO sgvault.tblfsobjectextproperties (objverid, propname, propvalue)
 		SELECT newobjverid, x.n, x.v FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS n text PATH 'attribute::n', v text PATH 'attribute::v') x
 		WHERE x.n IS NOT NULL AND x.v IS NOT NULL;
+	-- An item of a VSS hand-off (externid, path, importrun) also records where it came from, as GetExternalProperties reads it.
+	INSERT INTO sgvault.tblobjectexternalproperties AS e (objid, externkind, externid, externpath, importtime, externuser)
+		SELECT objid, coalesce(s.externtype::smallint, 0), x.externid::integer, x.path, coalesce(r.importtime, sgvault.fnutcnow()), coalesce(u.login, '')
+		FROM XMLTABLE('/*' PASSING xmlparse(document xml) COLUMNS externid text PATH '*[@n="externid"]/@v',
+			path text PATH '*[@n="path"]/@v', importrun text PATH '*[@n="importrun"]/@v') x
+		LEFT JOIN sgvault.tblexternalsources s ON s.externid = x.externid::integer
+		LEFT JOIN sgvault.tblimportruns r ON r.importrun = x.importrun::integer
+		LEFT JOIN sgmaster.users u ON u.userid = r.userid
+		WHERE x.externid IS NOT NULL AND x.path IS NOT NULL
+		ON CONFLICT ON CONSTRAINT tblobjectexternalproperties_pkey DO UPDATE SET externkind = excluded.externkind, externid = excluded.externid,
+			externpath = excluded.externpath, importtime = excluded.importtime, externuser = excluded.externuser;
 	PERFORM sgvault.fntxdetail(txid, txitem, itempath, 11::smallint, newobjverid, objverid, txcomment, miscinfo1, miscinfo2);
 END
 $$
