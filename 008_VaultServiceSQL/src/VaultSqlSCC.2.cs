@@ -917,6 +917,8 @@ namespace VaultServiceSQL
                                 }
                                 vcoUColl.Add(new VaultCheckOutUser(r.GetString(10), r.GetByte(3), new VaultDateTime(r.GetDateTime(5).ToLocalTime(), VaultDateTime.LocalKind), r.GetInt64(4),
                                     r.GetInt64(11), strComment, strModUser, r.GetString(2), strModComment, strCreateUser));
+                                // The repository path the file is checked out at, by which EndTx finds it in the new tree.
+                                vcoUColl[vcoUColl.Count - 1].RepPath = (r.IsDBNull(12) == false ? r.GetString(12) : null);
                             }
                             else
                             {

@@ -94,6 +94,8 @@ namespace EndToEnd.Tests
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, "a.txt" ), "$/docs/a.txt" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/old" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, "a.txt" ), "$/old/b.txt" ) );
 			Assert.True( ci.Commit( items, "added a.txt" ), msgs.Text.ToString() );
 
 			// get it into a working folder
@@ -109,6 +111,15 @@ namespace EndToEnd.Tests
 
 			// check out, change, check in
 			Assert.Equal( 0, Assert.Single( ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing" ) ).Status );
+			// with a.txt checked out, another folder moves and a file is renamed; a.txt stays checked out
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Move( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/old" ).ID, "$/old", "$/docs" ) );
+			Assert.True( ci.Commit( items, "moved old" ), msgs.Text.ToString() );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/old/b.txt" ).ID, "$/docs/old/b.txt", "c.txt" ) );
+			Assert.True( ci.Commit( items, "renamed b.txt" ), msgs.Text.ToString() );
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/old/c.txt" ) );
+			Assert.Single( ci.TreeCache.CheckOuts.FindByID( f.ID ).CheckOutUsers );
 			File.SetAttributes( strLocal, FileAttributes.Normal );
 			File.WriteAllText( strLocal, "second version\n" );
 			ChangeSetItemColl changes = ci.InternalChangeSet_GetItems( true );

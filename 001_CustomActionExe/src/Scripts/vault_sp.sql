@@ -3013,15 +3013,17 @@ BEGIN
 	-- Checkout changes between two checkout list ids: status 1 rows are the checkouts in place (one row per user, rows of
 	-- one object together), status 0 rows the releases since the base id. When the base id is 0 or older than the kept
 	-- history, the whole list is sent and refreshlist is set. Columns: status, object id, host, lock type, version checked
-	-- out, date, comment, local path, misc info, (creating user), login, version id checked out. The rows are gathered in
+	-- out, date, comment, local path, misc info, (creating user), login, version id checked out, repository path of the
+	-- checked-out file (in the current tree; NULL for releases). The rows are gathered in
 	-- a temporary table so that the lock type stays a column of the tinyint domain.
 	SELECT min(ch.colistid) INTO v_oldest FROM sgvault.tblcheckoutchanges ch WHERE ch.repid = spgetlockedfilechanges.repid;
 	refreshlist := coalesce(basecheckoutlistid, 0) <= 0 OR (v_oldest IS NOT NULL AND basecheckoutlistid < v_oldest - 1);
 	CREATE TEMP TABLE IF NOT EXISTS tmpcheckoutchanges (status integer, objid bigint, hostname text, locktype public.tinyint, objversion bigint,
-		changedate timestamp, comment text, localpath text, miscinfo text, createuser text, login text, objverid bigint) ON COMMIT DROP;
+		changedate timestamp, comment text, localpath text, miscinfo text, createuser text, login text, objverid bigint, reppath text) ON COMMIT DROP;
 	DELETE FROM tmpcheckoutchanges;
 	INSERT INTO tmpcheckoutchanges
-		SELECT 1, c.objid, c.hostname, c.locktype, coalesce(v.objversion, 0), c.checkoutdate, c.comment, c.localpath, c.miscinfo, NULL, u.login, c.objverid
+		SELECT 1, c.objid, c.hostname, c.locktype, coalesce(v.objversion, 0), c.checkoutdate, c.comment, c.localpath, c.miscinfo, NULL, u.login, c.objverid,
+			sgvault.fnobjpath(c.objid)
 		FROM sgvault.tblcheckoutitems c JOIN sgmaster.users u ON u.userid = c.userid
 		LEFT JOIN sgvault.tblfsobjectversions v ON v.objverid = c.objverid
 		WHERE c.repid = spgetlockedfilechanges.repid AND (refreshlist OR c.objid IN (SELECT x.objid FROM sgvault.tblcheckoutitems x
@@ -3029,13 +3031,13 @@ BEGIN
 					AND (coalesce(targetcheckoutlistid, 0) <= 0 OR x.colistid <= targetcheckoutlistid)));
 	IF NOT refreshlist THEN
 		INSERT INTO tmpcheckoutchanges
-			SELECT 0, ch.objid, ch.hostname, ch.locktype, 0, ch.changedate, NULL, NULL, NULL, NULL, coalesce(u.login, ''), 0
+			SELECT 0, ch.objid, ch.hostname, ch.locktype, 0, ch.changedate, NULL, NULL, NULL, NULL, coalesce(u.login, ''), 0, NULL
 			FROM sgvault.tblcheckoutchanges ch LEFT JOIN sgmaster.users u ON u.userid = ch.userid
 			WHERE ch.repid = spgetlockedfilechanges.repid AND ch.colistid > basecheckoutlistid
 				AND (coalesce(targetcheckoutlistid, 0) <= 0 OR ch.colistid <= targetcheckoutlistid);
 	END IF;
 	OPEN rs1 FOR SELECT t.status, t.objid, t.hostname, t.locktype, t.objversion, t.changedate, t.comment, t.localpath, t.miscinfo,
-			t.createuser, t.login, t.objverid
+			t.createuser, t.login, t.objverid, t.reppath
 		FROM tmpcheckoutchanges t ORDER BY t.status DESC, t.objid;
 END
 $$
