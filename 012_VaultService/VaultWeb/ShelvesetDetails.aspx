@@ -13,7 +13,7 @@
 					<ItemTemplate><%# ((VaultLib.ShelvesetItem)Container.DataItem).ModifiedDate %></ItemTemplate>
 				</asp:TemplateField>
 				<asp:TemplateField HeaderText="Details">
-					<ItemTemplate><%# WriteDiffLink(((VaultLib.ShelvesetItem)Container.DataItem).SSItemID, ((VaultLib.ShelvesetItem)Container.DataItem).Type == VaultLib.VaultRequestType.CheckIn, HttpUtility.HtmlEncode(((VaultLib.ShelvesetItem)Container.DataItem).Details)) %></ItemTemplate>
+					<ItemTemplate><%# WriteDiffLink(((VaultLib.ShelvesetItem)Container.DataItem).SSItemID, ((VaultLib.ShelvesetItem)Container.DataItem).Type != VaultLib.ShelvesetItemType.Modified, HttpUtility.HtmlEncode(((VaultLib.ShelvesetItem)Container.DataItem).Details)) %></ItemTemplate>
 				</asp:TemplateField>
 				<asp:TemplateField HeaderText="Comment">
 					<ItemTemplate><%# HttpUtility.HtmlEncode(((VaultLib.ShelvesetItem)Container.DataItem).Comment) %></ItemTemplate>

@@ -93,6 +93,7 @@ namespace VaultClientOperationsLib
 				si.ModifiedDate = item.Time;
 				si.SerializedContents = SerializeShelvesetItem( item );
 				si.Type = ShelvesetItemType.Modified;
+				si.FileToken = Guid.NewGuid().ToString( "N" );
 				arDiskFiles[i] = ( item is ChangeSetItem_AddFile ) ? ( (ChangeSetItem_AddFile)item ).DiskFile
 					: ( item is ChangeSetItem_Modified ) ? ( (ChangeSetItem_Modified)item ).DiskFile : null;
 				if ( item is ChangeSetItem_Modified )
@@ -105,7 +106,6 @@ namespace VaultClientOperationsLib
 				if ( arDiskFiles[i] != null && File.Exists( arDiskFiles[i] ) )
 				{
 					si.Type = ( item is ChangeSetItem_AddFile ) ? ShelvesetItemType.NonVaultedNew : ShelvesetItemType.OutofDateReplace;
-					si.FileToken = Guid.NewGuid().ToString( "N" );
 					si.FileLength = new FileInfo( arDiskFiles[i] ).Length;
 					si.FileCRC = new FileCRC32().GetCRC( arDiskFiles[i] );
 					si.IDEClientRowNum = CaretLine( caretLines, arDiskFiles[i] );
