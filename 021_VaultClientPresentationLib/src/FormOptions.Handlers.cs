@@ -91,10 +91,14 @@ namespace VaultClientPresentationLib
 			get { return StartOptions; }
 		}
 
-		/// <summary>The notification choices of the notification pages (set on OK).</summary>
+		/// <summary>
+		/// The notification choices of the notification pages: the user's stored criteria set before
+		/// the dialog opens fill the pages; on OK, the changes to send (an UpdateNotificationCriteriaOptions).
+		/// </summary>
 		public NotificationCriteriaOptions NotificationOptions
 		{
 			get { return _ncoNotificationOptions; }
+			set { _ncoNotificationOptions = value; }
 		}
 
 		#region Layout
@@ -285,7 +289,7 @@ namespace VaultClientPresentationLib
 			LoadLocalSettings();
 			LoadSccProvider();
 
-			_ncoNotificationOptions = new NotificationCriteriaOptions();
+			LoadNotificationOptions();
 			chkNotifyEnableEmail_CheckedChanged(this, EventArgs.Empty);
 			UpdateEnabledStates();
 			if (treeViewOptions.Nodes.Count > 0)
@@ -603,12 +607,51 @@ namespace VaultClientPresentationLib
 			}
 		}
 
-		private void SaveNotificationOptions()
+		/// <summary>Fills the notification pages from the criteria handed in (none: the pages keep their defaults).</summary>
+		private void LoadNotificationOptions()
 		{
 			if (_ncoNotificationOptions == null)
 			{
 				_ncoNotificationOptions = new NotificationCriteriaOptions();
+				return;
 			}
+			chkNotifyEnableEmail.Checked = _ncoNotificationOptions.EmailNotificationEnabled;
+			chkNotifyEmailDigest.Checked = _ncoNotificationOptions.SendEmailAsDigest;
+			chkNotifyEmailHtml.Checked = _ncoNotificationOptions.SendEmailInHtml;
+			chkNotifyEnableApp.Checked = _ncoNotificationOptions.ApplicationNotificationEnabled;
+			chkNotifySuppressSelfGeneratedItems.Checked = _ncoNotificationOptions.SuppressSelfGeneratedItems;
+			txtNotifyEmailAddress.Text = (_ncoNotificationOptions.EmailAddress != null) ? _ncoNotificationOptions.EmailAddress : string.Empty;
+			foreach (VaultWatcher watcher in (_ncoNotificationOptions.SCCWatchedPathsAdded != null) ? _ncoNotificationOptions.SCCWatchedPathsAdded : new VaultWatcher[0])
+			{
+				lvNotifySCCPaths.Items.Add(watcher.FullPath);
+			}
+		}
+
+		/// <summary>
+		/// The pages' choices as changes to the criteria they started from: the general, e-mail and
+		/// application settings, and the watched paths added to or removed from the path list.
+		/// </summary>
+		private void SaveNotificationOptions()
+		{
+			NotificationCriteriaOptions ncoStart = (_ncoNotificationOptions != null) ? _ncoNotificationOptions : new NotificationCriteriaOptions();
+			UpdateNotificationCriteriaOptions unco = new UpdateNotificationCriteriaOptions();
+			unco.GeneralCriteriaUpdated = unco.EmailCriteriaUpdated = unco.ApplicationCriteriaUpdated = true;
+			List<string> paths = new List<string>();
+			foreach (ListViewItem item in lvNotifySCCPaths.Items)
+			{
+				paths.Add(item.Text);
+			}
+			List<VaultWatcher> deleted = new List<VaultWatcher>();
+			foreach (VaultWatcher watcher in (ncoStart.SCCWatchedPathsAdded != null) ? ncoStart.SCCWatchedPathsAdded : new VaultWatcher[0])
+			{
+				if (!paths.Remove(watcher.FullPath))
+				{
+					deleted.Add(watcher);
+				}
+			}
+			unco.SCCWatchedPathsDeleted = deleted.ToArray();
+			unco.SCCWatchedPathsAdded = paths.ConvertAll(strPath => new VaultWatcher { FullPath = strPath, WatcherType = VaultWatcherType.EmailWatcher }).ToArray();
+			_ncoNotificationOptions = unco;
 			_ncoNotificationOptions.EmailNotificationEnabled = chkNotifyEnableEmail.Checked;
 			_ncoNotificationOptions.SendEmailAsDigest = chkNotifyEmailDigest.Checked;
 			_ncoNotificationOptions.SendEmailInHtml = chkNotifyEmailHtml.Checked;

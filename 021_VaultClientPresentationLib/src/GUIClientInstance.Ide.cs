@@ -32,7 +32,9 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The options dialog for this instance's options, opened from origin; OK writes them (to
-		/// the server unless origin is fromParent) and applies them. False when cancelled.
+		/// the server unless origin is fromParent) and applies them. False when cancelled. Unless
+		/// origin is fromParent the notification pages start from the user's stored criteria and OK
+		/// sends their changes.
 		/// </summary>
 		public bool Options(FormOptions.OptionsOrigin origin)
 		{
@@ -42,9 +44,20 @@ namespace VaultClientPresentationLib
 			}
 			using (FormOptions form = new FormOptions(this, _clientInstance.UserOptions, origin))
 			{
+				NotificationCriteriaOptions nco = null;
+				bool bServer = origin != FormOptions.OptionsOrigin.fromParent && _clientInstance.Connection != null;
+				if (bServer && _clientInstance.Connection.GetNotificationCriteriaOptions(_clientInstance.ActiveRepositoryID, out nco) == (int)VaultStatusCode.Success)
+				{
+					form.NotificationOptions = nco;
+				}
 				if (ShowModalDialog(form) != DialogResult.OK)
 				{
 					return false;
+				}
+				if (bServer)
+				{
+					_clientInstance.Connection.SetUserOptionsAndNotificationCriteria(_clientInstance.ActiveRepositoryID, UserOptions.CATEGORY_CLIENT,
+						new string[0], new string[0], (UpdateNotificationCriteriaOptions)form.NotificationOptions);
 				}
 			}
 			ApplyServerSettings();

@@ -318,6 +318,18 @@ namespace VaultClientNetLib
 			return Svc.SetUserOptions( nCategoryID, names, values );
 		}
 
+		/// <summary>The user's notification criteria, with the paths watched in repository nRepID.</summary>
+		public int GetNotificationCriteriaOptions( int nRepID, out NotificationCriteriaOptions nco )
+		{
+			return Svc.GetNotificationCriteriaOptions( nRepID, out nco );
+		}
+
+		/// <summary>Stores the user's options of a category and the notification criteria (paths of repository nRepID).</summary>
+		public int SetUserOptionsAndNotificationCriteria( int nRepID, int nCategoryID, string[] names, string[] values, UpdateNotificationCriteriaOptions unco )
+		{
+			return Svc.SetUserOptionsAndNotificationCriteria( nRepID, nCategoryID, names, values, unco );
+		}
+
 		/// <summary>
 		/// Opens the stream of the files the server prepared for download strDownloadID (each a
 		/// stream header and its data; with bWithCRC each file's CRC-32 follows its data). The

@@ -197,5 +197,75 @@ namespace EndToEnd.Tests
 				timer.Stop();
 			}
 		}
+
+		/// <summary>Tools - Options: the notification pages send digest, address and a watched folder, and start from them again.</summary>
+		[Fact]
+		public void OptionsNotificationCriteriaRoundTrip()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty, strRepName = "e2eopt" + DateTime.Now.Ticks, strSeen = null;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+
+			Func<Form, string, object> field = ( f, strName ) => typeof( FormOptions ).GetField( strName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance ).GetValue( f );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( Form f in Application.OpenForms )
+				{
+					if ( f is FormOptions && f.Visible && strSeen == null )
+					{
+						// the first opening sets the pages and presses OK; the second records what they start from
+						strSeen = ( (CheckBox)field( f, "chkNotifyEmailDigest" ) ).Checked + " " + ( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text
+							+ " " + ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count;
+						( (CheckBox)field( f, "chkNotifyEnableEmail" ) ).Checked = ( (CheckBox)field( f, "chkNotifyEmailDigest" ) ).Checked = true;
+						( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text = "opt@example.com";
+						if ( ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count == 0 )
+						{
+							( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Add( "$" );
+						}
+						( (Button)field( f, "buttonOK" ) ).PerformClick();
+						return;
+					}
+				}
+			};
+			timer.Start();
+			try
+			{
+				Assert.True( gci.Options( FormOptions.OptionsOrigin.fromVaultInstance ) );
+				Assert.Equal( "False  0", strSeen );
+				NotificationCriteriaOptions nco;
+				Assert.Equal( 0, ci.Connection.GetNotificationCriteriaOptions( rep.RepID, out nco ) );
+				Assert.True( nco.EmailNotificationEnabled && nco.SendEmailAsDigest );
+				Assert.Equal( "opt@example.com", nco.EmailAddress );
+				Assert.Equal( "$", Assert.Single( nco.SCCWatchedPathsAdded ).FullPath );
+				strSeen = null;
+				Assert.True( gci.Options( FormOptions.OptionsOrigin.fromVaultInstance ) );
+				Assert.Equal( "True opt@example.com 1", strSeen );
+				Assert.Equal( 0, ci.Connection.GetNotificationCriteriaOptions( rep.RepID, out nco ) );
+				Assert.Single( nco.SCCWatchedPathsAdded );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+		}
 	}
 }

@@ -91,6 +91,25 @@ namespace VaultClientNetLib.ClientService
 
 		/// <remarks/>
 		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/GetNotificationCriteriaOptions", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int GetNotificationCriteriaOptions(int nRepID, out VaultLib.NotificationCriteriaOptions nco)
+		{
+			object[] results = this.Invoke("GetNotificationCriteriaOptions", new object[] {nRepID});
+			nco = ((VaultLib.NotificationCriteriaOptions)(results[1]));
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
+		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/SetUserOptionsAndNotificationCriteria", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+		public int SetUserOptionsAndNotificationCriteria(int nRepID, int nCategoryID, string[] names, string[] values, VaultLib.UpdateNotificationCriteriaOptions unco)
+		{
+			object[] results = this.Invoke("SetUserOptionsAndNotificationCriteria", new object[] {nRepID, nCategoryID, names, values, unco});
+			return ((int)(results[0]));
+		}
+
+		/// <remarks/>
+		[System.Web.Services.Protocols.SoapHeaderAttribute("VaultAuthValue")]
 		[System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.dorlaren.com/schemas/vault/EndDownloadFiles", RequestNamespace="http://www.dorlaren.com/schemas/vault", ResponseNamespace="http://www.dorlaren.com/schemas/vault", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
 		public int EndDownloadFiles(string strDownloadID)
 		{
