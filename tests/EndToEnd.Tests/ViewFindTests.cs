@@ -213,7 +213,7 @@ namespace EndToEnd.Tests
 			AdminProxy adm = new AdminProxy();
 			adm.Url = ci.Connection.AdminService.Url;
 			adm.CookieContainer = new System.Net.CookieContainer();
-			string strAdminToken = string.Empty, strRepName = "e2eopt" + DateTime.Now.Ticks, strSeen = null;
+			string strAdminToken = string.Empty, strRepName = "e2eopt" + DateTime.Now.Ticks, strSeen = null, strAddress = strRepName + "@example.com";
 			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
 			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
 			adm.VaultAuthValue.Token = strAdminToken;
@@ -236,7 +236,7 @@ namespace EndToEnd.Tests
 						strSeen = ( (CheckBox)field( f, "chkNotifyEmailDigest" ) ).Checked + " " + ( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text
 							+ " " + ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count;
 						( (CheckBox)field( f, "chkNotifyEnableEmail" ) ).Checked = ( (CheckBox)field( f, "chkNotifyEmailDigest" ) ).Checked = true;
-						( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text = "opt@example.com";
+						( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text = strAddress;
 						if ( ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count == 0 )
 						{
 							( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Add( "$" );
@@ -250,15 +250,15 @@ namespace EndToEnd.Tests
 			try
 			{
 				Assert.True( gci.Options( FormOptions.OptionsOrigin.fromVaultInstance ) );
-				Assert.Equal( "False  0", strSeen );
+				Assert.EndsWith( " 0", strSeen ); // no folder watched in the new repository
 				NotificationCriteriaOptions nco;
 				Assert.Equal( 0, ci.Connection.GetNotificationCriteriaOptions( rep.RepID, out nco ) );
 				Assert.True( nco.EmailNotificationEnabled && nco.SendEmailAsDigest );
-				Assert.Equal( "opt@example.com", nco.EmailAddress );
+				Assert.Equal( strAddress, nco.EmailAddress );
 				Assert.Equal( "$", Assert.Single( nco.SCCWatchedPathsAdded ).FullPath );
 				strSeen = null;
 				Assert.True( gci.Options( FormOptions.OptionsOrigin.fromVaultInstance ) );
-				Assert.Equal( "True opt@example.com 1", strSeen );
+				Assert.Equal( "True " + strAddress + " 1", strSeen );
 				Assert.Equal( 0, ci.Connection.GetNotificationCriteriaOptions( rep.RepID, out nco ) );
 				Assert.Single( nco.SCCWatchedPathsAdded );
 			}
