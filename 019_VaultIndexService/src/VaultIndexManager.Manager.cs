@@ -300,9 +300,10 @@ namespace VaultIndexService
                 return;
             }
 
-            if (op != IndexServiceProcessWorkRequestBase.ChangeStateOperation.UPDATE_INDEX)
+            if (op != IndexServiceProcessWorkRequestBase.ChangeStateOperation.UPDATE_INDEX && op != IndexServiceProcessWorkRequestBase.ChangeStateOperation.CREATE_INDEX)
             {
                 // Only the state is recorded here; purging is left to the worker that carries the request out.
+                // A build keeps the stored state: the worker starts it only from Off, not set or suspended.
                 UpdateRepositoryIndexStatus(risc.RepID, risc.IndexStatus, false, "Waiting to be processed...", -1L);
             }
 

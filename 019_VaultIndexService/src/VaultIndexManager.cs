@@ -63,9 +63,9 @@ namespace VaultIndexService
         public Int32 ClientConnectionLoginAttempts { get; set; }
 
         /// <summary>
-        /// Maps a stored index status to the work to perform. Both pending creation and creation in
-        /// progress map to CREATE_INDEX, so an interrupted creation starts again. Any other status
-        /// yields NO_OP.
+        /// Maps a stored or requested index status to the work to perform. Pending creation, creation
+        /// in progress and On (the admin page's choice) map to CREATE_INDEX, pending deletion and Off
+        /// to DELETE_INDEX. Any other status yields NO_OP.
         /// </summary>
         public static ChangeStateOperation ConvertStatusToOp(RepositoryIndexInfo.RepositoryIndexStatus ris)
         {
@@ -77,12 +77,14 @@ namespace VaultIndexService
                     retOp = ChangeStateOperation.SUSPEND_INDEX;
                     break;
                 case RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingDeletion:
+                case RepositoryIndexInfo.RepositoryIndexStatus.Off:
                     retOp = ChangeStateOperation.DELETE_INDEX;
                     break;
                 case RepositoryIndexInfo.RepositoryIndexStatus.IndexStale:
                     retOp = ChangeStateOperation.UPDATE_INDEX;
                     break;
                 case RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation:
+                case RepositoryIndexInfo.RepositoryIndexStatus.On:
                 case RepositoryIndexInfo.RepositoryIndexStatus.IndexCreationInProgress:
                     retOp = ChangeStateOperation.CREATE_INDEX;
                     break;

@@ -68,13 +68,14 @@ public class WorkQueueTests
 	}
 
 	[Fact]
-	public void BuildRequestIsRecordedAsPendingAndOnlyOneRequestPerRepositoryRunsAtATime()
+	public void BuildRequestKeepsTheStoredStateAndOnlyOneRequestPerRepositoryRunsAtATime()
 	{
-		_vim.EnqueueChgRepoStateItem(Change(5, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, true));
+		// the admin page's On; the worker builds only from the stored Off, so the request leaves it
+		_vim.EnqueueChgRepoStateItem(Change(5, RepositoryIndexInfo.RepositoryIndexStatus.On, true));
 		_vim.EnqueueEndTxEvent(5, 9);
 		_vim.EnqueueEndTxEvent(6, 1);
 
-		Assert.Contains(string.Format("status 5 {0}", RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation), _store.Calls);
+		Assert.Empty(_store.Calls);
 		IndexServiceChangeState create = Assert.IsType<IndexServiceChangeState>(_vim.GetNextRunnableWorkRequest());
 		Assert.True(create.PurgeData);
 
@@ -111,11 +112,12 @@ public class WorkQueueTests
 	[Fact]
 	public void RemovalOfAnIdleRepositoryIsQueuedAndStatesWithoutWorkAreIgnored()
 	{
-		_vim.EnqueueChgRepoStateItem(Change(8, RepositoryIndexInfo.RepositoryIndexStatus.On, false));
+		_vim.EnqueueChgRepoStateItem(Change(8, RepositoryIndexInfo.RepositoryIndexStatus.Failure, false));
 		Assert.Empty(_vim.GetWorkRequests());
 		Assert.Empty(_store.Calls);
 
-		_vim.EnqueueChgRepoStateItem(Change(8, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingDeletion, true));
+		// the admin page's Off
+		_vim.EnqueueChgRepoStateItem(Change(8, RepositoryIndexInfo.RepositoryIndexStatus.Off, true));
 		IndexServiceChangeState del = Assert.IsType<IndexServiceChangeState>(Assert.Single(_vim.GetWorkRequests()));
 		Assert.Equal(IndexServiceProcessWorkRequestBase.ChangeStateOperation.DELETE_INDEX, del.Operation);
 		Assert.True(del.PurgeData);
