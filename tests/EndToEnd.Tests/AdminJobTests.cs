@@ -221,6 +221,32 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ACheckOutInAWatchedFolderReachesTheWatcher()
+		{
+			Start();
+			Assert.Equal( 0, _ci.Connection.SetUserEmailOptions( "watcher@example.invalid", false ) );
+			_ci.SubscribeWatcher( "$/docs", VaultWatcherType.EmailWatcher );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
+			_ci.Refresh();
+
+			// what the notify service (020) reads for the check-out change event, in the server's databases
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+				strConn.Replace( "sgvault", "sgnotify" ), strConn, strConn.Replace( "sgvault", "sgdragnet" ), strConn.Replace( "sgvault", "sgmaster" ), 30 );
+			int nCOListID = (int)_ci.TreeCache.CheckOutListRevision, nEventID;
+			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { nCOListID }, VaultDateTime.Now, out nEventID ) );
+			System.Collections.Generic.List<int> listSubscribers;
+			Assert.Equal( 0, store.GetEventSubscribers( nEventID, -1, -1, out listSubscribers ) );
+			Assert.Contains( 1, listSubscribers );
+			VaultNotifyService.NotifySCCLockChange lc = new VaultNotifyService.NotifySCCLockChange( new VaultDateTime() );
+			Assert.Equal( 0, store.GetNotificationItemDetails( (long)nCOListID, 0, false, int.MaxValue, ref lc ) );
+			Assert.Equal( _rep.RepID, lc.RepID );
+			VaultNotifyService.NotifySCCLockChangeDetailItem item = Assert.Single( lc.SCCLockDetails );
+			Assert.Equal( "$/docs/a.txt", item.RepositoryPath );
+			Assert.Equal( (byte)VaultNotifyService.NotifySCCLockChangeDetailItem.ChangeType.ct_Locked, item.LockChangeType );
+		}
+
+		[Fact]
 		public void EmailOptionsKeepEveryOption()
 		{
 			Start();

@@ -337,8 +337,9 @@ BEGIN
 END
 $$
 GO
--- The lock changes of a checkout list (run on the source-control connection): object id, path, change type, user id,
--- login, repository id and name, change date; with a notification id, only the objects that notification lists.
+-- The lock changes of a checkout list (run on the source-control connection): object id, path, change type (1 checked
+-- out, 0 released), user id, login, repository id and name, change date; with a notification id, only the objects that
+-- notification lists. The rows are gathered in a temporary table so that the change type stays a column of the tinyint domain.
 DROP PROCEDURE IF EXISTS sgnotify.spgetscclockchangedetails
 GO
 CREATE PROCEDURE sgnotify.spgetscclockchangedetails(
@@ -352,13 +353,19 @@ LANGUAGE plpgsql AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	OPEN rs1 FOR SELECT c.objid, coalesce(sgvault.fnobjpath(c.objid), ''), c.changetype::public.tinyint, c.userid,
+	CREATE TEMP TABLE IF NOT EXISTS tmplockchanges (objid bigint, changetype public.tinyint, userid integer, repid integer,
+		changedate timestamp) ON COMMIT DROP;
+	DELETE FROM tmplockchanges;
+	INSERT INTO tmplockchanges SELECT ch.objid, ch.changetype, ch.userid, ch.repid, ch.changedate FROM sgvault.tblcheckoutchanges ch
+		WHERE ch.colistid = spgetscclockchangedetails.colistid
+		UNION ALL SELECT i.objid, 1, i.userid, i.repid, i.checkoutdate FROM sgvault.tblcheckoutitems i
+		WHERE i.colistid = spgetscclockchangedetails.colistid;
+	OPEN rs1 FOR SELECT c.objid, coalesce(sgvault.fnobjpath(c.objid), ''), c.changetype, c.userid,
 			coalesce(u.login, ''), c.repid, r.name, c.changedate
-		FROM sgvault.tblcheckoutchanges c
+		FROM tmplockchanges c
 		JOIN sgvault.tblrepositories r ON r.repid = c.repid
 		LEFT JOIN sgmaster.users u ON u.userid = c.userid
-		WHERE c.colistid = spgetscclockchangedetails.colistid
-		AND (coalesce(spgetscclockchangedetails.notificationid, 0) <= 0 OR c.objid IN (SELECT d.detailid FROM sgnotify.appnotificationdetails d
+		WHERE (coalesce(spgetscclockchangedetails.notificationid, 0) <= 0 OR c.objid IN (SELECT d.detailid FROM sgnotify.appnotificationdetails d
 			WHERE d.notificationid = spgetscclockchangedetails.notificationid))
 		ORDER BY c.changedate, c.objid;
 	returnvalue := 0;
@@ -383,7 +390,7 @@ BEGIN
 END
 $$
 GO
--- Users subscribed to a work item or to its whole project.
+-- Users subscribed to a work item or to its whole project, or watching an item of a checkout-list change event.
 DROP PROCEDURE IF EXISTS sgnotify.spgetnotificationeventsubscribers
 GO
 CREATE PROCEDURE sgnotify.spgetnotificationeventsubscribers(
@@ -398,7 +405,17 @@ DECLARE
 BEGIN
 	OPEN rs1 FOR SELECT s.userid FROM sgnotify.itemsubscriptions s WHERE s.itemid = spgetnotificationeventsubscribers.itemid
 		UNION
-		SELECT p.userid FROM sgnotify.projectsubscriptions p WHERE p.projectid = spgetnotificationeventsubscribers.projectid;
+		SELECT p.userid FROM sgnotify.projectsubscriptions p WHERE p.projectid = spgetnotificationeventsubscribers.projectid
+		UNION
+		-- for a checkout-list change: the users whose e-mail watch (type 2) is on a changed item or a folder above it
+		SELECT w.userid FROM sgnotify.notificationeventcolists l
+		JOIN (SELECT i.objid, i.colistid FROM sgvault.tblcheckoutitems i UNION SELECT ch.objid, ch.colistid FROM sgvault.tblcheckoutchanges ch) x
+			ON x.colistid = l.colistid
+		JOIN sgvault.tblfsobjects xo ON xo.objid = x.objid
+		JOIN sgvault.tblwatchers w ON w.watchertype = 2
+		JOIN sgvault.tblfsobjects wo ON wo.objid = w.objid AND wo.repid = xo.repid
+		WHERE l.notificationeventid = spgetnotificationeventsubscribers.eventid
+		AND left(sgvault.fnobjpath(x.objid) || '/', length(sgvault.fnobjpath(w.objid)) + 1) = sgvault.fnobjpath(w.objid) || '/';
 	returnvalue := 0;
 END
 $$

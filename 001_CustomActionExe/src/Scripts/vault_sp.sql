@@ -130,16 +130,16 @@ CREATE OR REPLACE FUNCTION sgvault.fntxdetail(p_txid bigint, p_txitem integer, p
 			p_comment, p_misc1, p_misc2)
 $$
 GO
--- The next checkout list id of a repository (every change of its checkouts gets one).
+-- The next checkout list id of a repository (every change of its checkouts gets one). The ids are unique across the
+-- repositories: the check-out change event names the list by its id alone.
 CREATE OR REPLACE FUNCTION sgvault.fnnextcolistid(p_repid integer) RETURNS integer LANGUAGE plpgsql AS $$
 DECLARE
 	v_id integer;
 BEGIN
-	UPDATE sgvault.tblcheckoutlists AS c SET colistid = c.colistid + 1, changedate = sgvault.fnutcnow() WHERE c.repid = p_repid
-		RETURNING c.colistid INTO v_id;
-	IF v_id IS NULL THEN
-		INSERT INTO sgvault.tblcheckoutlists (repid, colistid) VALUES (p_repid, 1);
-		v_id := 1;
+	v_id := (SELECT coalesce(max(l.colistid), 0) + 1 FROM sgvault.tblcheckoutlists l);
+	UPDATE sgvault.tblcheckoutlists AS c SET colistid = v_id, changedate = sgvault.fnutcnow() WHERE c.repid = p_repid;
+	IF NOT FOUND THEN
+		INSERT INTO sgvault.tblcheckoutlists (repid, colistid) VALUES (p_repid, v_id);
 	END IF;
 	RETURN v_id;
 END
