@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Resources;
 using VaultLib;
@@ -18,6 +19,12 @@ namespace VaultServiceSQL.Tests
 	{
 		private static readonly string ConnString = "Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=sgvault;User ID=sa;Password=x";
 		private const int AdminID = 1;
+
+		static PluginJoinTests()
+		{
+			// the server's log manager, as 012 registers it at start (errors only); the data methods read its level
+			ApplicationState.Instance["LogManager"] = VaultLogManager.CreateVaultLogManager(Path.Combine(Path.GetTempPath(), "vsql-plugintests-" + Guid.NewGuid().ToString("N"), "server.log"), 0, 0, true, false, null);
+		}
 
 		private static VaultSqlConn Open()
 		{
@@ -80,6 +87,14 @@ namespace VaultServiceSQL.Tests
 			VaultSqlConn conn = Open();
 			try
 			{
+				// a user with no notification criteria (criteria, where a client stored them, win)
+				using (System.Data.SqlClient.SqlConnection notify = new System.Data.SqlClient.SqlConnection(ConnString.Replace("sgvault", "sgnotify")))
+				{
+					notify.Open();
+					System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand("DELETE FROM notificationcriteria WHERE userid = @userid", notify);
+					cmd.Parameters.AddWithValue("@userid", AdminID);
+					cmd.ExecuteNonQuery();
+				}
 				Assert.Equal(0, VaultSqlSystem.SetUserEmailOptions(conn, AdminID, "admin@example.test", false));
 				VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
 					ConnString.Replace("sgvault", "sgnotify"), ConnString, ConnString.Replace("sgvault", "sgdragnet"), ConnString.Replace("sgvault", "sgmaster"), 30);
