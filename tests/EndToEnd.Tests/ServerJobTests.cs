@@ -36,6 +36,13 @@ namespace EndToEnd.Tests
 			{
 				return (int)Invoke( "AddRepository", new object[] { strRepName, bSecEnabled } )[0];
 			}
+
+			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/SetRepositoryOptions", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int SetRepositoryOptions( VaultRepositoryOptions vOptions )
+			{
+				return (int)Invoke( "SetRepositoryOptions", new object[] { vOptions } )[0];
+			}
 		}
 
 		/// <summary>Collects the client's progress messages (the GUI's message pane).</summary>
@@ -87,6 +94,17 @@ namespace EndToEnd.Tests
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, "a.txt" ), "$/docs/a.txt" ) );
 			Assert.True( ci.Commit( items, "added a.txt" ), msgs.Text.ToString() );
+
+			// a client with an empty cache reads the tree the server builds afresh, as after its start
+			// (the admin service's SetRepositoryOptions drops the repository's cached tree)
+			Assert.Equal( 0, adm.SetRepositoryOptions( ci.RefreshRepositoryOptions() ) );
+			ClientInstance ciNew = new ClientInstance();
+			ciNew.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache2" ) );
+			Assert.Equal( 0, ciNew.Login( strURL, "admin", strPassword ) );
+			ciNew.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			Assert.NotNull( ciNew.TreeCache.Repository.Root );
+			Assert.NotNull( ciNew.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) );
+			ciNew.Logout();
 
 			// get it into a working folder
 			string strWork = Path.Combine( _strDir, "work" );

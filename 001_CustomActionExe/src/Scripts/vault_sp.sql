@@ -1803,13 +1803,14 @@ DECLARE
 	rs3 refcursor := 'rs3';
 	v_root bigint;
 BEGIN
-	-- The tree at a revision (txid; 0 or less: the current one): the repository header, the share hints, the folder rows.
+	-- The tree at a revision (txid; 0 or less: the current one): the repository header (in the order 008 hands it to
+	-- VaultRepository: name, security, check-in comments and exclusive locks flags, unique id), the share hints, the folder rows.
 	v_root := sgvault.fnrootobjverat(repid, txid);
 	IF v_root IS NULL THEN
 		returnvalue := 1;
 	END IF;
-	OPEN rs1 FOR SELECT r.repid::integer, r.description::text, r.currenttxid::bigint, r.md5enabled::boolean, r.pegenabled::boolean,
-			r.shareenabled::boolean, r.name::text, r.repdefaultaccess::text
+	OPEN rs1 FOR SELECT r.repid::integer, r.name::text, r.currenttxid::bigint, r.secenabled::boolean, r.reqchkcmnt::boolean,
+			r.reqexclocks::boolean, r.uniquerepid::text, r.repdefaultaccess::text
 		FROM sgvault.tblrepositories r WHERE r.repid = spgetrepositorytree.repid AND NOT r.deleted;
 	OPEN rs2 FOR SELECT s.shareid::bigint, s.objid::bigint, s.sourceobjid::bigint, s.sourceversion::bigint, s.pathhash::bytea
 		FROM sgvault.tblfsobjectshares s JOIN sgvault.tblfsobjects o ON o.objid = s.objid WHERE o.repid = spgetrepositorytree.repid;
