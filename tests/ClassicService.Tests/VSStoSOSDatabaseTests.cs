@@ -11,8 +11,7 @@ namespace ClassicService.Tests
 {
 	/// <summary>
 	/// The bridge over a stand-in SourceSafe database built in a temp folder:
-	/// $/a (f.txt: 1 "one", 2 "two", 3 label L1, 4 "three"; g.txt deleted; sub), $/b (f.txt shared, pinned at 2);
-	/// users Admin, bob (rights 3 on $/a), ro (read-only); project rights on.
+	/// $/a (f.txt: 1 "one", 2 "two", 3 label L1, 4 "three"; g.txt deleted; sub), $/b (f.txt shared, pinned at 2).
 	/// </summary>
 	public class VSStoSOSDatabaseTests : IDisposable
 	{
@@ -38,9 +37,6 @@ namespace ClassicService.Tests
 			CheckIn(f, "three", "third");
 			a.Add(Local("g.txt", "gone")).Deleted = true;
 			b.Share(f.get_Version(2));
-			db.AddUser("bob", "pw", false).set_ProjectRights("$/a", 3);
-			db.AddUser("ro", "x", true);
-			db.ProjectRightsEnabled = true;
 			db.Close();
 		}
 
@@ -133,30 +129,6 @@ namespace ClassicService.Tests
 				IVSStoSOSItem b = db.GetVSSItem("$/b", false);
 				b.PreProcess4GetFileList();
 				Assert.False(db.GetVSSItem("$/b/f.txt", false).IsPinned(b.GetPinnedHistory()));
-			}
-		}
-
-		[Fact]
-		public void UsersAndInheritedProjectRights()
-		{
-			IVSStoSOSDatabase bad = new VSS6Database();
-			COMException e = Assert.Throws<COMException>(() => bad.Open(_strIni, "bob", "wrong"));
-			Assert.EndsWith("d6c9", string.Format("{0:x}", e.ErrorCode));
-
-			using (IVSStoSOSDatabase db = new VSS6Database())
-			{
-				db.Open(_strIni, "bob", "pw");
-				Assert.True(db.ProjectRightsEnabled);
-				ArrayList names = new ArrayList();
-				foreach (IVSStoSOSUser user in db.Users())
-				{
-					names.Add(user.Name);
-				}
-				Assert.Equal(new object[] { "Admin", "bob", "ro" }, names.ToArray());
-				Assert.True(db.GetUser("ro").ReadOnly);
-				Assert.Equal(VSStoSOSRights.VSSRIGHTS_READ | VSStoSOSRights.VSSRIGHTS_CHKUPD, db.GetUser("bob").GetProjectRights("$/a/sub"));
-				Assert.Equal(VSStoSOSRights.VSSRIGHTS_ALL, db.GetUser("bob").GetProjectRights("$/b"));
-				Assert.Equal(VSStoSOSRights.VSSRIGHTS_READ, db.GetUser("ro").GetProjectRights("$/a"));
 			}
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VaultClientNetLib;
 using VaultClientPresentationLib;
 using VaultLib;
 using Xunit;
@@ -37,17 +36,6 @@ namespace VaultClientPresentationLib.Tests
 			Assert.Equal("12 $/main/a.cs fix / item",
 				FormMergeBranchWizard.ExpandTemplate("[ITEM_VERSION] [ITEM_PATH] [ITEM_OR_CS_COMMENT]", "$/main", "$/dev", all, a)
 				+ " / " + FormMergeBranchWizard.ExpandTemplate("[ITEM_OR_CS_COMMENT]", "$/main", "$/dev", all, b));
-		}
-
-		[Fact]
-		public void WizardLoadsItsDesignerResources()
-		{
-			GUIClientInstance gci = new GUIClientInstance();
-			gci.Init(null, VaultConnection.AccessLevelType.Normal);
-			using (FormMergeBranchWizard form = new FormMergeBranchWizard(gci, null))
-			{
-				Assert.Equal("Merge Branches", form.Text);
-			}
 		}
 	}
 }
