@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using VaultLib;
 using sln2vault = VaultServiceAPILib;
@@ -17,10 +18,16 @@ namespace VaultServiceAPILib
         static public Brander.Mode s_modeBrander = Brander.Mode.Vault;
         static sln s_sln;
 
-        static void Main(string[] args)
+        /// <summary>
+        /// Bad arguments print the usage text; valid ones rebind the solution through
+        /// RebindSolution. The server and repository id come from the MSSCCI binding being
+        /// converted: the solution's section of the mssccprj.scc beside it. The repository's
+        /// unique id is not looked up, so it is left empty. Errors set the exit code to 1.
+        /// </summary>
+        public static void Main(string[] args)
         {
-            // Bad arguments print the usage text. Valid arguments do nothing further here; the
-            // rebind work is done through RebindSolution.
+            ArrayList alErrors = new ArrayList();
+            util.Errors = alErrors;
             if (args.Length == 0 || !parseArgs(args))
             {
                 string usage = "To change the binding of your solution and referenced projects from the MSSCCI to the VSIP plugin,\n";
@@ -45,6 +52,21 @@ namespace VaultServiceAPILib
                 Console.WriteLine(usage);
                 return;
             }
+
+            string strServerURL = string.Empty;
+            int nRepID = -1;
+            if (!s_bRemoveBindings && File.Exists(s_strSolution))
+            {
+                string strSection = Path.GetFileName(s_strSolution);
+                mssccprj scc = new mssccprj(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(s_strSolution)), "mssccprj.scc"));
+                if (!scc.Valid || !scc.getServicePath(strSection, out strServerURL) || !scc.getRepositoryId(strSection, out nRepID))
+                {
+                    Environment.ExitCode = 1;
+                    return;
+                }
+            }
+            RebindSolution(s_strSolution, strServerURL, nRepID, string.Empty, util.OutputFileSuffix != string.Empty, alErrors);
+            Environment.ExitCode = alErrors.Count == 0 ? 0 : 1;
         }
 
         /// <summary>

@@ -190,4 +190,33 @@ public class RebindTests : IDisposable
         string strPrj = File.ReadAllText(Path.Combine(dir, "A", "A.csproj"));
         Assert.Contains("<SccAuxPath>http://srv/VaultService</SccAuxPath>", strPrj);
     }
+
+    [Fact]
+    public void Main_WithTest_WritesTestCopiesBoundToTheServerOfTheMsscciFile()
+    {
+        string sln = Write("S.sln", "Microsoft Visual Studio Solution File, Format Version 9.00\r\n" +
+            "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"A\", \"A.csproj\", \"{153F8205-A4BD-4298-A4A7-C42DEC1292DD}\"\r\nEndProject\r\n" +
+            "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"B\", \"B.csproj\", \"{253F8205-A4BD-4298-A4A7-C42DEC1292DD}\"\r\nEndProject\r\nGlobal\r\nEndGlobal\r\n");
+        string bound = CsProj("<SccProjectName>SAK</SccProjectName><SccLocalPath>SAK</SccLocalPath><SccAuxPath>SAK</SccAuxPath><SccProvider>SAK</SccProvider>");
+        Write("A.csproj", bound);
+        Write("B.csproj", bound);
+        Write("mssccprj.scc", "SCC = This is a Source Code Control file\r\n[S.sln]\r\nSCC_Aux_Path = http://srv/VaultService|VaultService|Repo:4\r\n");
+
+        Program.Main(new string[] { "-t", "-u", "admin", "-p", "pw", sln });
+
+        Assert.Equal(0, Environment.ExitCode);
+        Assert.Equal(bound, File.ReadAllText(Path.Combine(_dir, "B.csproj")));
+        Assert.Contains("<SccLocalPath>4~</SccLocalPath>", File.ReadAllText(Path.Combine(_dir, "B.csproj.test")));
+        Assert.Contains("SccAuxPath = http://srv/VaultService", File.ReadAllText(sln + ".test"));
+    }
+
+    [Fact]
+    public void Main_ReportsAMissingSolution()
+    {
+        Program.Main(new string[] { "-t", Path.Combine(_dir, "Missing.sln") });
+
+        Assert.Equal(1, Environment.ExitCode);
+        Environment.ExitCode = 0;
+        Assert.Contains(util.Errors.ToArray(), e => ((string)e).Contains("Error reading solution file"));
+    }
 }
