@@ -187,13 +187,13 @@ namespace CustomActionExe
             string strTableName)
         {
             // The existence check keeps the SELECT from running against a missing database; in
-            // that case no row comes back and an empty string is returned. The name is compared
-            // with brackets included, as passed in.
+            // that case no row comes back and an empty string is returned. sysdatabases holds the
+            // name without the brackets passed in.
             string strSql = string.Format("IF (EXISTS (SELECT * " +
                 "FROM master..sysdatabases " +
-                "WHERE LOWER(name) = LOWER(N'{0}'))) " +
+                "WHERE LOWER(name) = LOWER(N'{2}'))) " +
                 "SELECT schemaversion FROM {0}.{1}",
-                strDbName, strTableName);
+                strDbName, strTableName, strDbName.Trim('[', ']'));
 
             SqlCommand command = GetSqlCommand(strSql);
             string sRet = string.Empty;

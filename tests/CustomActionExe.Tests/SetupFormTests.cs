@@ -243,5 +243,22 @@ namespace CustomActionExe.Tests
                 Assert.Equal("SQL_Latin1_General_CP1_CI_AS", Call(f, "ExecuteSQLStatementWhichReturnsAString", "SELECT DATABASEPROPERTYEX('sgvault', 'Collation')"));
             }
         }
+
+        [Fact]
+        public void UpdateUpgradeHistoryTable_RecordsEachDatabasesSchemaVersion()
+        {
+            // against the SQL Server stand-in holding the databases, as above
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Call(f, "UpdateUpgradeHistoryTable", DateTime.UtcNow, DateTime.UtcNow);
+                string strVault = (string)new SqlCommand("SELECT schemaversion FROM [sgvault].dbo.tblschemaversions", conn).ExecuteScalar();
+                Assert.False(string.IsNullOrEmpty(strVault));
+                Assert.Equal(strVault, new SqlCommand("SELECT sgvaultschemaversion FROM [sgmaster].dbo.upgradehistory " +
+                    "WHERE upgradeid = (SELECT MAX(upgradeid) FROM [sgmaster].dbo.upgradehistory)", conn).ExecuteScalar());
+            }
+        }
     }
 }
