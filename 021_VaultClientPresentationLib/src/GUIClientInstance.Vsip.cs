@@ -67,13 +67,15 @@ namespace VaultClientPresentationLib
 		/// last profile is used when it keeps its password. On return strURL and strUsername hold
 		/// what was used, strErrorMessage why it failed (empty on success) and bCancelled whether
 		/// the user cancelled. bChooseRepository also opens the repository (asking when needed).
-		/// A login that throws is passed on to the caller, which shows it.
+		/// A login that throws is passed on to the caller, which shows it. Callers may pass one
+		/// variable for several ref arguments, so they are read once and written at the end.
 		/// </summary>
 		public bool ConnectToServer(ref string strErrorMessage, bool bShowDialog, ref string strURL, ref string strUsername, ref bool bChooseRepository, ref bool bCancelled)
 		{
 			string strProfile = LocalSettings.GetString("LastProfileName");
 			string strPassword = null;
 			bool bWantRepository = bChooseRepository;
+			string strLoginURL = strURL, strLoginUser = strUsername;
 			strErrorMessage = string.Empty;
 			bCancelled = false;
 
@@ -83,8 +85,8 @@ namespace VaultClientPresentationLib
 				Hashtable outputs = null;
 				inputs[FormConnect.Properties.ServiceString] = ServiceString;
 				inputs[FormConnect.Properties.ClientInstance] = _clientInstance;
-				inputs[FormConnect.Properties.URL] = string.IsNullOrEmpty(strURL) ? null : strURL;
-				inputs[FormConnect.Properties.Username] = string.IsNullOrEmpty(strUsername) ? null : strUsername;
+				inputs[FormConnect.Properties.URL] = string.IsNullOrEmpty(strLoginURL) ? null : strLoginURL;
+				inputs[FormConnect.Properties.Username] = string.IsNullOrEmpty(strLoginUser) ? null : strLoginUser;
 				inputs[FormConnect.Properties.Profile] = strProfile;
 				inputs[FormConnect.Properties.AutomaticLogin] = LocalSettings.GetBool("AutomaticLogin");
 				inputs[FormConnect.Properties.IsIDE] = _isVsipIDE;
@@ -97,8 +99,8 @@ namespace VaultClientPresentationLib
 					bCancelled = true;
 					return false;
 				}
-				strURL = (string)outputs[FormConnect.Properties.URL];
-				strUsername = (string)outputs[FormConnect.Properties.Username];
+				strLoginURL = (string)outputs[FormConnect.Properties.URL];
+				strLoginUser = (string)outputs[FormConnect.Properties.Username];
 				strPassword = (string)outputs[FormConnect.Properties.Password];
 				strProfile = (string)outputs[FormConnect.Properties.Profile];
 				_exactServerString = (string)outputs[FormConnect.Properties.ExactServerString];
@@ -113,17 +115,19 @@ namespace VaultClientPresentationLib
 					strErrorMessage = "No saved login to connect with.";
 					return false;
 				}
-				strURL = profile.Server;
-				strUsername = profile.UserName;
+				strLoginURL = profile.Server;
+				strLoginUser = profile.UserName;
 				strPassword = profile.Password;
 			}
+			strURL = strLoginURL;
+			strUsername = strLoginUser;
 
 			int nStatus;
 			SetBusy();
 			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
 			try
 			{
-				nStatus = _clientInstance.Login(strURL, strUsername, strPassword);
+				nStatus = _clientInstance.Login(strLoginURL, strLoginUser, strPassword);
 			}
 			finally
 			{
@@ -133,13 +137,13 @@ namespace VaultClientPresentationLib
 			if (nStatus != 0)
 			{
 				_clientInstance.Logout();
-				strErrorMessage = String.Format("The login to {0} failed (status {1}).", strURL, nStatus);
+				strErrorMessage = String.Format("The login to {0} failed (status {1}).", strLoginURL, nStatus);
 				ShowMessageBox(strErrorMessage, Brander.CompanyWithProductName);
 				return false;
 			}
 			if (string.IsNullOrEmpty(_exactServerString))
 			{
-				_exactServerString = strURL;
+				_exactServerString = strLoginURL;
 			}
 
 			if (CheckDragnetConnection(_dialogOwner, false))
