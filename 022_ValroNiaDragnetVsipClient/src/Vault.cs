@@ -49,8 +49,9 @@ namespace ValroNia.DragnetVsipClient
 			if(canceled) // no chance of us getting to do anything
 				return;
 
-			// Only a full logout of both connection types prompts watchers to save their changes.
-			if (IsConnectedToServer && type == ConnectionType.Both)
+			// A forced logout through the connection service ends both connection types, whichever
+			// feature asked for it, so it always prompts watchers to save their changes.
+			if (IsConnectedToServer)
 			{
 				// we are logging out, save any changes and inform watchers
 				if (HandleDisconnect != null)

@@ -73,6 +73,11 @@ namespace ValroNia.VaultVsipClient
 			}
 
 			CreateToolWindoPaneControlsIfNeeded();
+
+			// A pane created before the login attaches to the client once there is one.
+			Vault.LoginEvent += Connect;
+			Vault.InitEvent += Connect;
+			Vault.LogoutEvent += Connect;
 		}
 
 		/// <summary>
@@ -99,8 +104,8 @@ namespace ValroNia.VaultVsipClient
 		{
 			this._gci = Vault.Instance.GCI;
 			// When there is no active session, the view stays uninitialized and is not refreshed.
-			// Calling Connect again later will initialize it.
-			if (_gci == null)
+			// The next login, connection or logout calls Connect again.
+			if (_gci == null || _changeSetView == null)
 			{
 				return;
 			}
@@ -172,6 +177,9 @@ namespace ValroNia.VaultVsipClient
 		{
 			if (disposing)
 			{
+				Vault.LoginEvent -= Connect;
+				Vault.InitEvent -= Connect;
+				Vault.LogoutEvent -= Connect;
 				if (_changeSetView != null)
 				{
 					try
