@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Design;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -33,6 +34,48 @@ namespace ValroNia.DragnetVsipClient
 		{
 			base.Initialize();
 			_package = this;
+
+			// Connect opens the work item explorer; once it is open, its hierarchy handles the
+			// commands of its nodes and context menus (DragnetHierarchy.ExecCommand).
+			OleMenuCommandService mcs = GetService(typeof(IMenuCommandService)) as OleMenuCommandService;
+			if (mcs != null)
+				mcs.AddCommand(new MenuCommand(delegate { ShowExplorer(); }, new CommandID(GuidList.guidDragnetVsipClientCmdSet, (int)VsipCustomConstants.cmdIConnect)));
+		}
+
+		/// <summary>
+		/// Shows the work item explorer: the shell's hierarchy window in the tool window of
+		/// GuidList.guidToolWindowPersistance, over a DragnetHierarchy that logs in and loads the
+		/// projects when it is created. An explorer left without a connection connects again.
+		/// </summary>
+		internal void ShowExplorer()
+		{
+			IVsUIShell shell = GetService(typeof(SVsUIShell)) as IVsUIShell;
+			if (shell == null)
+				return;
+			Guid slot = GuidList.guidToolWindowPersistance;
+			IVsWindowFrame frame;
+			if (ErrorHandler.Failed(shell.FindToolWindow((uint)__VSFINDTOOLWIN.FTW_fFindFirst, ref slot, out frame)) || frame == null)
+			{
+				// The hierarchy answers GetSite with the shell's service provider.
+				DragnetHierarchy.vsServiceProvider = GetService(typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider)) as Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
+				Guid clsid = VSConstants.CLSID_VsUIHierarchyWindow;
+				Guid autoActivate = Guid.Empty;
+				ErrorHandler.ThrowOnFailure(shell.CreateToolWindow((uint)__VSCREATETOOLWIN.CTW_fInitNew, 0, null, ref clsid, ref slot, ref autoActivate,
+					null, VaultLib.Brander.ProductName, null, out frame));
+				object docView;
+				ErrorHandler.ThrowOnFailure(frame.GetProperty((int)__VSFPROPID.VSFPROPID_DocView, out docView));
+				IVsUIHierarchyWindow hierWin = docView as IVsUIHierarchyWindow;
+				if (hierWin == null)
+					throw new COMException(Resources.CanNotCreateWindow);
+				object unkOut;
+				ErrorHandler.ThrowOnFailure(hierWin.Init(new DragnetHierarchy(hierWin),
+					(uint)(__UIHWINFLAGS.UIHWF_ForceSingleSelect | __UIHWINFLAGS.UIHWF_HandlesCmdsAsActiveHierarchy | __UIHWINFLAGS.UIHWF_NoStateIcon), out unkOut));
+			}
+			else if (!Vault.Instance.IsConnectedToServer && DragnetHierarchy.Hierarchy != null)
+			{
+				DragnetHierarchy.Hierarchy.ReconnectAndReload();
+			}
+			ErrorHandler.ThrowOnFailure(frame.Show());
 		}
 
 		protected override void Dispose(bool disposing)

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using FortressServiceInterfaces;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using ValroNia.DragnetVsipClient;
+using ValroNia.FortressConnectionService;
+using VaultClientPresentationLib;
+using Xunit;
+
+namespace DragnetVsipClient.Tests
+{
+	/// <summary>
+	/// The work item explorer as the package opens it, against the server and the work item
+	/// service under the web host (VAULT_E2E_URL, set by tests/run.sh as root). The shell isn't
+	/// here: its window services are answered by name, and a timer answers each dialog.
+	/// </summary>
+	public class ExplorerTests
+	{
+		/// <summary>An interface of the shell whose calls answer gives (it may set out arguments).</summary>
+		class Shell : RealProxy
+		{
+			readonly Func<string, object[], int> _answer;
+
+			Shell(Type t, Func<string, object[], int> answer) : base(t) { _answer = answer; }
+
+			public static T Of<T>(Func<string, object[], int> answer)
+			{
+				return (T)new Shell(typeof(T), answer).GetTransparentProxy();
+			}
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				IMethodCallMessage call = (IMethodCallMessage)msg;
+				object[] args = call.Args;
+				int hr = _answer(call.MethodName, args);
+				return new ReturnMessage(hr, args, args.Length, call.LogicalCallContext, call);
+			}
+		}
+
+		[Fact]
+		public void ConnectOpensTheExplorerOverTheProjectsAndAForcedLogoutAsksFirst()
+		{
+			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+
+			using (Form mainWindow = new Form())
+			{
+				object hierarchy = null;
+				bool bShown = false;
+				IVsUIHierarchyWindow hierWin = Shell.Of<IVsUIHierarchyWindow>((name, args) => { if (name == "Init") hierarchy = args[0]; return 0; });
+				IVsWindowFrame frame = Shell.Of<IVsWindowFrame>((name, args) => { if (name == "GetProperty") args[1] = hierWin; bShown |= (name == "Show"); return 0; });
+				IVsUIShell shell = Shell.Of<IVsUIShell>((name, args) =>
+				{
+					if (name == "GetDialogOwnerHwnd")
+						args[0] = mainWindow.Handle;
+					else if (name == "CreateToolWindow")
+						args[9] = frame;
+					return 0;
+				});
+
+				// The package as the shell loads it, with the connection service's package beside it.
+				ValroNia.DragnetVsipClient.DragnetVsipClient pkg = new ValroNia.DragnetVsipClient.DragnetVsipClient();
+				((IServiceContainer)pkg).AddService(typeof(SVsUIShell), shell);
+				((IServiceContainer)pkg).AddService(typeof(SFortressService), new ConnectionService(null));
+				typeof(ValroNia.DragnetVsipClient.DragnetVsipClient).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pkg, null);
+				MenuCommand connect = ((OleMenuCommandService)pkg.GetSvc(typeof(IMenuCommandService))).FindCommand(new CommandID(GuidList.guidDragnetVsipClientCmdSet, (int)VsipCustomConstants.cmdIConnect));
+
+				List<string> shown = new List<string>();
+				HashSet<Form> seen = new HashSet<Form>();
+				using (Timer timer = new Timer())
+				{
+					timer.Interval = 100;
+					timer.Tick += delegate
+					{
+						foreach (Form f in Application.OpenForms)
+						{
+							if (!f.Visible || !seen.Add(f))
+								continue;
+							FormConnect fc = f as FormConnect;
+							if (fc != null && shown.Count == 0)
+							{
+								fc.URL = strURL;
+								fc.Username = "admin";
+								fc.Password = strPassword;
+								fc.DialogResult = DialogResult.OK;
+							}
+							else
+							{
+								// Anything else is answered No (a second login: cancelled).
+								f.DialogResult = DialogResult.No;
+							}
+							shown.Add(f.Text);
+							return;
+						}
+					};
+					timer.Start();
+					connect.Invoke();
+
+					DragnetHierarchy hier = Assert.IsType<DragnetHierarchy>(hierarchy);
+					Assert.True(bShown);
+					Assert.True(Vault.Instance.IsConnectedToServer, string.Join("\n", shown));
+					Assert.NotNull(hier.root.FirstChild);
+					Assert.Equal("Default Project", hier.root.FirstChild.Caption);
+
+					// A forced logout asks first; No keeps the connection.
+					int nBefore = shown.Count;
+					Assert.False(Vault.Instance.LogOut(true));
+					Assert.Equal(nBefore + 1, shown.Count);
+					Assert.True(Vault.Instance.IsConnectedToServer);
+				}
+				Vault.Instance.CI.Logout();
+			}
+		}
+	}
+}
