@@ -23,9 +23,20 @@ namespace ValroNia.VaultVsipClient
 	[ProvideToolWindow(typeof(PendingChangesPane))]
 	[ProvideService(typeof(SccProviderService))]
 	[SourceControlRegistration("VaultVsipClient", "Vault")]
+	[ProvideSolutionProps(VaultVsipClient.SolutionPropsKey)]
 	[Guid(GuidList.guidPkgString)]
-	public sealed class VaultVsipClient : Package, IOleComponent
+	public sealed class VaultVsipClient : Package, IOleComponent, IVsPersistSolutionProps
 	{
+		/// <summary>
+		/// The solution file's section holding the solution's binding (see ProvideSolutionProps).
+		/// </summary>
+		internal const string SolutionPropsKey = "VaultSourceControl";
+
+		/// <summary>
+		/// The section's property: the repository as ControlledProject.FormatSccAuxPath writes it.
+		/// </summary>
+		private const string SolutionBindingProp = "Repository";
+
 		/// <summary>
 		/// Raised with true when the client becomes busy and with false when it is idle again.
 		/// </summary>
@@ -366,6 +377,103 @@ namespace ValroNia.VaultVsipClient
 			{
 				Logger.Log.WriteLine_Urgent(e, "Unable to write to the output pane: {0}", message);
 			}
+		}
+
+		#endregion
+
+		#region IVsPersistSolutionProps
+
+		/// <summary>
+		/// The solution has a binding to save while it is controlled; it is dirty after its binding
+		/// changed (SolutionSccDirty).
+		/// </summary>
+		public int QuerySaveSolutionProps(IVsHierarchy pHierarchy, VSQUERYSAVESLNPROPS[] pqsspSave)
+		{
+			if (pHierarchy != null || !ControlledSolution.Exists)
+				pqsspSave[0] = VSQUERYSAVESLNPROPS.QSP_HasNoProps;
+			else
+				pqsspSave[0] = SolutionSccDirty ? VSQUERYSAVESLNPROPS.QSP_HasDirtyProps : VSQUERYSAVESLNPROPS.QSP_HasNoDirtyProps;
+			return VSConstants.S_OK;
+		}
+
+		/// <summary>
+		/// Writes the binding into the solution file's pre-load section, so it is read back before
+		/// the projects are opened.
+		/// </summary>
+		public int SaveSolutionProps(IVsHierarchy pHierarchy, IVsSolutionPersistence pPersistence)
+		{
+			if (pHierarchy != null || !ControlledSolution.Exists)
+				return VSConstants.S_OK;
+			ErrorHandler.ThrowOnFailure(pPersistence.SavePackageSolutionProps(1, null, this, SolutionPropsKey));
+			SolutionSccDirty = false;
+			return VSConstants.S_OK;
+		}
+
+		public int WriteSolutionProps(IVsHierarchy pHierarchy, string pszKey, IPropertyBag pPropBag)
+		{
+			if (pHierarchy == null && pszKey == SolutionPropsKey && ControlledSolution.Exists)
+			{
+				object value = ControlledProject.FormatSccAuxPath(ControlledSolution.Instance.Repository);
+				pPropBag.Write(SolutionBindingProp, ref value);
+			}
+			return VSConstants.S_OK;
+		}
+
+		/// <summary>
+		/// A solution file with this client's section is being opened: the solution is bound to its
+		/// repository again, and goes live at once when that repository is the one logged into
+		/// (as after opening it from the repository); otherwise it stays bound but offline.
+		/// </summary>
+		public int ReadSolutionProps(IVsHierarchy pHierarchy, string pszProjectName, string pszProjectMk, string pszKey, int fPreLoad, IPropertyBag pPropBag)
+		{
+			if (pHierarchy != null || pszKey != SolutionPropsKey)
+				return VSConstants.S_OK;
+			object value;
+			pPropBag.Read(SolutionBindingProp, out value, null, 0, null);
+			Repository repository = ControlledProject.ParseSccAuxPath(value as string);
+			if (repository == null)
+				return VSConstants.S_OK;
+
+			ControlledSolution cs = ControlledSolution.Create(repository);
+			if (Vault.Instance.IsLoggedInto(repository.Guid))
+			{
+				try
+				{
+					cs.GoLive();
+				}
+				catch (VsipClientException e)
+				{
+					// The solution stays bound but offline; going online again reports it.
+					Logger.Log.WriteLine_Urgent(e, "Binding the solution to {0}", repository.Server);
+				}
+			}
+			return VSConstants.S_OK;
+		}
+
+		public int OnProjectLoadFailure(IVsHierarchy pStubHierarchy, string pszProjectName, string pszProjectMk, string pszKey)
+		{
+			return VSConstants.S_OK;
+		}
+
+		// The user options (.suo) stay with the package's own handling.
+		int IVsPersistSolutionProps.SaveUserOptions(IVsSolutionPersistence pPersistence)
+		{
+			return ((IVsPersistSolutionOpts)this).SaveUserOptions(pPersistence);
+		}
+
+		int IVsPersistSolutionProps.LoadUserOptions(IVsSolutionPersistence pPersistence, uint grfLoadOpts)
+		{
+			return ((IVsPersistSolutionOpts)this).LoadUserOptions(pPersistence, grfLoadOpts);
+		}
+
+		int IVsPersistSolutionProps.WriteUserOptions(IStream pOptionsStream, string pszKey)
+		{
+			return ((IVsPersistSolutionOpts)this).WriteUserOptions(pOptionsStream, pszKey);
+		}
+
+		int IVsPersistSolutionProps.ReadUserOptions(IStream pOptionsStream, string pszKey)
+		{
+			return ((IVsPersistSolutionOpts)this).ReadUserOptions(pOptionsStream, pszKey);
 		}
 
 		#endregion

@@ -73,5 +73,17 @@ namespace VaultVsipClient.Tests
 			Assert.Equal(GuidList.guidPkg.ToString("B"), ctx.Values[key + "\\Name@Package"]);
 			Assert.True(bServiceProvided);
 		}
+
+		[Fact]
+		public void ThePackageRegistersItselfAsTheKeeperOfTheSolutionsBinding()
+		{
+			Context ctx = new Context();
+			foreach (ProvideSolutionProps reg in typeof(ValroNia.VaultVsipClient.VaultVsipClient).GetCustomAttributes(typeof(ProvideSolutionProps), true))
+				reg.Register(ctx);
+
+			// The shell hands the solution file's section of this name to the package it names.
+			Assert.Equal(GuidList.guidPkg.ToString("B"), ctx.Values["SolutionPersistence\\" + ValroNia.VaultVsipClient.VaultVsipClient.SolutionPropsKey + "@"]);
+			Assert.True(typeof(Microsoft.VisualStudio.Shell.Interop.IVsPersistSolutionProps).IsAssignableFrom(typeof(ValroNia.VaultVsipClient.VaultVsipClient)));
+		}
 	}
 }
