@@ -71,6 +71,27 @@ namespace EndToEnd.Tests
 			return strCaptions;
 		}
 
+		/// <summary>The history rows of folder f and the items below it.</summary>
+		static VaultHistoryItem[] History( ClientInstance ci, int nRepID, VaultClientFolder f )
+		{
+			VaultHistoryQueryRequest req = new VaultHistoryQueryRequest();
+			req.RepID = nRepID;
+			req.TopID = f.ID;
+			req.TopName = f.FullPath;
+			req.IsFolder = true;
+			req.Recursive = true;
+			req.BeginDate = new VaultDateTime( 2000, 1, 1 );
+			req.EndDate = new VaultDateTime( 2100, 1, 1 );
+			req.Sorts = new long[] { 0 };
+			int nRows = 0;
+			string strToken = null;
+			Assert.Equal( 0, ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
+			VaultHistoryItem[] hist = null;
+			Assert.Equal( 0, ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref hist ) );
+			ci.Connection.EndHistoryQuery( strToken );
+			return hist;
+		}
+
 		[Fact]
 		public void ExportedFolderHistoryImportsIntoAnotherFolder()
 		{
@@ -121,6 +142,7 @@ namespace EndToEnd.Tests
 			string strMessages = RunWindow( new frmExport( gci, "$/src", strFile, true, string.Empty ), f => false );
 			Assert.Equal( "Folder Export Complete\n", strMessages );
 			bool bClicked = false;
+			VaultDateTime dtImport = VaultDateTime.Now;
 			strMessages = RunWindow( new frmImport( gci, strFile ), f =>
 			{
 				if ( !bClicked )
@@ -140,22 +162,17 @@ namespace EndToEnd.Tests
 			VaultClientFile ia = ci.TreeCache.Repository.Root.FindFileRecursive( "$/imported/a.txt" );
 			Assert.Equal( 2, ia.Version );
 			Assert.Equal( "c.txt", Assert.Single( ci.ListDeletedObjects( "$/imported", true ) ).Name );
-			VaultHistoryQueryRequest req = new VaultHistoryQueryRequest();
-			req.RepID = rep.RepID;
-			req.TopID = imp.ID;
-			req.TopName = "$/imported";
-			req.IsFolder = true;
-			req.Recursive = true;
-			req.BeginDate = new VaultDateTime( 2000, 1, 1 );
-			req.EndDate = new VaultDateTime( 2100, 1, 1 );
-			req.Sorts = new long[] { 0 };
-			int nRows = 0;
-			string strToken = null;
-			Assert.Equal( 0, ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
-			VaultHistoryItem[] hist = null;
-			Assert.Equal( 0, ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref hist ) );
-			ci.Connection.EndHistoryQuery( strToken );
+			VaultHistoryItem[] hist = History( ci, rep.RepID, imp );
 			Assert.Equal( new string[] { "added a, b, c", "changed a", "deleted c", "first release" }, hist.Select( h => h.Comment ).Distinct().OrderBy( x => x ).ToArray() );
+			// the imported transactions carry the exported ones' dates, not the import's
+			VaultHistoryItem[] src = History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/src" ) );
+			foreach ( string strComment in new string[] { "added a, b, c", "changed a", "deleted c" } )
+			{
+				VaultDateTime dtImported = hist.First( h => h.Comment == strComment ).TxDate;
+				Assert.True( dtImported < dtImport, strComment + " imported at " + dtImported );
+				Assert.InRange( dtImported.Subtract( src.First( h => h.Comment == strComment ).TxDate ).TotalSeconds, -0.01, 0.01 );
+			}
+			string strToken;
 			long nLabels, nBelow;
 			ci.BeginLabelQuery( ia.FullPath, ia.ID, false, false, 100, out nLabels, out nBelow, out strToken );
 			VaultLabelItemX[] labels;

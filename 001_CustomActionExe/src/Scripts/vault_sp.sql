@@ -2121,10 +2121,11 @@ SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
 DECLARE
-	v_now timestamp := sgvault.fnutcnow();
+	v_now timestamp;
 BEGIN
-	-- Commits the transaction: it becomes the repository's current revision.
-	UPDATE sgvault.tbltransactions AS t SET committed = true, txdate = v_now WHERE t.txid = spclosetransaction.txid AND t.repid = spclosetransaction.repid;
+	-- Commits the transaction: it becomes the repository's current revision, dated as it began (now, or an import's given date).
+	UPDATE sgvault.tbltransactions AS t SET committed = true, txdate = t.txbegin WHERE t.txid = spclosetransaction.txid AND t.repid = spclosetransaction.repid
+		RETURNING t.txdate INTO v_now;
 	IF NOT FOUND THEN
 		returnvalue := 1;
 		RETURN;
