@@ -1090,14 +1090,17 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- Assignments on a folder and on the folders above it: (folder, repository, user, group, path, rights, login, group name).
+	-- Assignments on a folder and on the folders above it, and a row for each member of an assigned group, the folders above
+	-- first (the nearest assignment is read last): (folder, repository, user, group, path, rights, login, group name).
 	OPEN rs1 FOR SELECT x.objid::bigint, x.repid::integer, x.userid::integer, x.groupid::integer, x.path::text, x.rights::integer,
 			coalesce(u.login, '')::text, coalesce(g.name, '')::text
-		FROM (SELECT sr.*, sgvault.fnobjpath(sr.objid) AS path FROM sgvault.tblsecurityrights sr WHERE sr.repid = splistrightsbyfullpath.repid) x
+		FROM (SELECT sr.*, sgvault.fnobjpath(sr.objid) AS path FROM (SELECT r.repid, r.objid, r.userid, r.groupid, r.rights FROM sgvault.tblsecurityrights r
+			UNION ALL SELECT r.repid, r.objid, gm.userid, r.groupid, r.rights FROM sgvault.tblsecurityrights r JOIN sgmaster.groupmembers gm ON gm.groupid = r.groupid) sr
+			WHERE sr.repid = splistrightsbyfullpath.repid) x
 		LEFT JOIN sgmaster.users u ON u.userid = x.userid
 		LEFT JOIN sgmaster.groups g ON g.groupid = x.groupid
 		WHERE x.path IS NOT NULL AND (lower(fullpath) = lower(x.path) OR lower(fullpath) LIKE lower(x.path) || '/%')
-		ORDER BY length(x.path) DESC, x.userid NULLS LAST;
+		ORDER BY length(x.path), x.userid NULLS LAST;
 END
 $$
 GO
