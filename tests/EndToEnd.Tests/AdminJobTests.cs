@@ -201,6 +201,24 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void FolderRightsShowAMembersRightsFromTheNearestGroupAssignment()
+		{
+			Start( true );
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			long nRootID = _ci.TreeCache.Repository.Root.ID, nFolderID = _ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ID;
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( nRootID, 0, group.GroupID, 1, "$" ),
+				new VaultFolderRightsItem( nFolderID, 0, group.GroupID, 3, "$/docs" ) } ) );
+
+			VaultFolderRightsItem[] byFolder;
+			Assert.Equal( 0, _adm.ListRightsByFolder( _rep.RepID, "$/docs", out byFolder ) );
+			VaultFolderRightsItem member = Assert.Single( byFolder, r => r.UserID == user.UserID );
+			Assert.Equal( group.GroupID, member.GroupID );
+			Assert.Equal( 3u, member.FolderRights );
+		}
+
+		[Fact]
 		public void AccessListNamesThoseGivenAccess()
 		{
 			Start();
@@ -274,6 +292,16 @@ namespace EndToEnd.Tests
 			Start();
 			SoapException e = Assert.Throws<SoapException>( () => _adm.RegisterPluginNotification( string.Empty, "e2e", new ulong[] { 8 } ) );
 			Assert.Contains( "1208 : The request could not be made: a label query could not be created, or a plugin's URL", e.Message );
+		}
+
+		[Fact]
+		public void AnAdminStatusCodeHasItsText()
+		{
+			Start();
+			VaultUser user = new VaultUser( 0, "bad/login", "bad", "secret", string.Empty, string.Empty, false, 1, 0, new VaultFolderRightsItem[0], new VaultGroup[0],
+				UserAuthType.AuthVault, string.Empty, VaultUserType.FullClientUser );
+			SoapException e = Assert.Throws<SoapException>( () => _adm.AddUser( ref user ) );
+			Assert.Contains( "1664 : The user account is not valid", e.Message );
 		}
 
 		[Fact]
