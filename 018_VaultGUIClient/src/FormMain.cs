@@ -1387,6 +1387,7 @@ namespace VaultGUIClient
 					break;
 
 					case ConnectionStateType.Connected:
+					case ConnectionStateType.LoggedIn:
 					{
 						// While busy, only Abort and Help can be used, whatever the selection.
 						if (_busy)
@@ -2316,7 +2317,7 @@ namespace VaultGUIClient
 			// name resets the title to the product name.
 			if ((activeRepositoryName != null) && (activeRepositoryName != String.Empty))
 			{
-				if (_connectionState != ConnectionStateType.Connected)
+				if (_connectionState != ConnectionStateType.Connected && _connectionState != ConnectionStateType.LoggedIn)
 				{
 					return;
 				}

@@ -287,7 +287,8 @@ namespace VaultClientPresentationLib
 					}
 
 				case GUIClientThreadCommandType.Disconnect:
-					if (_gci.ClientInstance.ConnectionStateType != ConnectionStateType.Connected)
+					if (_gci.ClientInstance.ConnectionStateType != ConnectionStateType.Connected
+						&& _gci.ClientInstance.ConnectionStateType != ConnectionStateType.LoggedIn)
 					{
 						return true;
 					}

@@ -29,7 +29,7 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// The state answering for the current selection, or null (nothing selected, no state).
+		/// The state answering for the current selection (files, a folder or nothing), or null.
 		/// </summary>
 		private static SelectionStateTypeState CurrentState
 		{
@@ -43,6 +43,8 @@ namespace VaultClientPresentationLib
 				{
 					_alStates = new ArrayList();
 					_alStates.Add(new SelectionStateTypeFile());
+					_alStates.Add(new SelectionStateTypeFolder());
+					_alStates.Add(new SelectionStateTypeNone());
 				}
 				foreach (SelectionStateTypeState state in _alStates)
 				{

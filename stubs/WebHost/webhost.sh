@@ -86,7 +86,11 @@ for a in "${APPS[@]}"; do
 		LOCATIONS+="		location / { root $d; include $RUN/fastcgi.conf; }"$'\n'
 	else
 		LOCATIONS+="		location = $v { return 301 \$scheme://\$http_host$v/\$is_args\$args; }"$'\n'
-		LOCATIONS+="		location $v/ { alias $d/; include $RUN/fastcgi.conf; }"$'\n'
+		LOCATIONS+="		location ^~ $v/ { alias $d/; include $RUN/fastcgi.conf; }"$'\n'
+		# IIS matches virtual folders whatever their case and gives the session cookie the path /: other
+		# spellings go to this one through the host itself, their cookie path made /
+		LOCATIONS+="		location ~* ^$v(/.*)?\$ { rewrite (?i)^$v(.*)\$ $v\$1 break; proxy_pass http://$ADDRESS:$PORT;"
+		LOCATIONS+=" proxy_cookie_path ~^$v/?\$ /; include $RUN/proxy.conf; }"$'\n'
 	fi
 done
 
@@ -130,6 +134,14 @@ fastcgi_param REMOTE_USER \$remote_user;
 fastcgi_param SERVER_ADDR \$server_addr;
 fastcgi_param SERVER_PORT \$server_port;
 fastcgi_param SERVER_NAME \$host;
+EOF
+cat >"$RUN/proxy.conf" <<EOF
+proxy_set_header Host \$http_host;
+proxy_http_version 1.1;
+proxy_request_buffering off;
+proxy_buffering off;
+proxy_read_timeout ${TIMEOUT}s;
+proxy_send_timeout ${TIMEOUT}s;
 EOF
 cat >"$RUN/nginx.conf" <<EOF
 # written by webhost.sh: nginx in front of fastcgi-mono-server4 (stands in for IIS/XSP)
