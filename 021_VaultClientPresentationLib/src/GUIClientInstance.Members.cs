@@ -223,6 +223,7 @@ namespace VaultClientPresentationLib
 				case ViewControlType.RepositoryExplorer:
 					_repositoryExplorer = new RepositoryExplorer(_clientInstance);
 					_repositoryExplorer.Populate();
+					_guiEventEngine.addListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
 					return _repositoryExplorer;
 				case ViewControlType.StatusSearchView:
 					return new StatusSearchView(this);
@@ -257,6 +258,7 @@ namespace VaultClientPresentationLib
 			}
 			if (view == _repositoryExplorer)
 			{
+				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
 				_repositoryExplorer = null;
 			}
 			if (view == _changeSetView)
@@ -370,15 +372,21 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Selects the folder strFolderPath in the repository explorer, if there is one.
+		/// Redraws the repository explorer, if there is one, and selects the folder strFolderPath
+		/// in it, on the explorer's own thread.
 		/// </summary>
 		public void SelectFolderInRepositoryExplorers(string strFolderPath)
 		{
-			if (_repositoryExplorer != null)
+			RepositoryExplorer explorer = _repositoryExplorer;
+			if (explorer == null || explorer.IsDisposed)
 			{
-				_repositoryExplorer.Populate();
-				_repositoryExplorer.SelectFolder(strFolderPath);
+				return;
 			}
+			PopulateRepositoryExplorer();
+			if (explorer.IsHandleCreated && explorer.InvokeRequired)
+				explorer.Invoke(new Func<string, bool>(explorer.SelectFolder), strFolderPath);
+			else
+				explorer.SelectFolder(strFolderPath);
 		}
 
 		/// <summary>

@@ -210,6 +210,8 @@ namespace VaultClientPresentationLib
 			_folderTree.BeginUpdate();
 			try
 			{
+				// the old selection goes with the old nodes (Mono's TreeView keeps a cleared node selected)
+				_folderTree.SelectedNode = null;
 				_folderTree.Nodes.Clear();
 				_fileList.Items.Clear();
 				VaultClientRepository repository = (_clientInstance != null && _clientInstance.TreeCache != null) ? _clientInstance.TreeCache.Repository : null;
@@ -449,6 +451,15 @@ namespace VaultClientPresentationLib
 			{
 				SelectionStateChanged(this, EventArgs.Empty);
 			}
+		}
+
+		/// <summary>
+		/// A commit or a change to the pending change set (GUIClientInstance's event engine calls
+		/// it on this control's thread): the tree and the list are redrawn from the tree cache.
+		/// </summary>
+		private void HandleEvent(ChangeSetItemsChangedEvent e)
+		{
+			Populate();
 		}
 
 		private void FolderTree_BeforeExpand(object sender, TreeViewCancelEventArgs e)

@@ -75,9 +75,9 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Connect, Exit, Abort and Help are always enabled, the rest only with an active
-		/// repository; the root can't be deleted, renamed, moved or cloaked, and the commands on
-		/// local files need the folder's working folder.
+		/// The commands that need no selection follow SelectionStateTypeNone, the rest need the
+		/// folder in the active repository; the root can't be deleted, renamed, moved or cloaked,
+		/// and the commands on local files need the folder's working folder.
 		/// </summary>
 		protected override bool PassesContextCheck(VaultGUIClientCommand cmd)
 		{
@@ -91,7 +91,11 @@ namespace VaultClientPresentationLib
 				case VaultGUIClientCommand.HelpVSS:
 				case VaultGUIClientCommand.HelpTechSupport:
 				case VaultGUIClientCommand.HelpAbout:
-					return true;
+				case VaultGUIClientCommand.DisconnectFromServer:
+				case VaultGUIClientCommand.ChooseRepository:
+				case VaultGUIClientCommand.ChangePassword:
+				case VaultGUIClientCommand.Options:
+					return SelectionStateTypeNone.PassesWithoutSelection(cmd);
 			}
 			VaultClientFolder folder = SelectedFolder;
 			if (folder == null)

@@ -40,6 +40,14 @@ namespace VaultClientPresentationLib
 		/// </summary>
 		protected override bool PassesContextCheck(VaultGUIClientCommand cmd)
 		{
+			return PassesWithoutSelection(cmd);
+		}
+
+		/// <summary>
+		/// The rule of PassesContextCheck, which the folder state follows for the same commands.
+		/// </summary>
+		internal static bool PassesWithoutSelection(VaultGUIClientCommand cmd)
+		{
 			ClientInstance instance = MenuState._gci.ClientInstance;
 			switch (cmd)
 			{

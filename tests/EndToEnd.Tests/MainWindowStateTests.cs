@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Web.Services.Protocols;
+using System.Windows.Forms;
+
+using VaultClientNetLib;
+using VaultClientOperationsLib;
+using VaultClientPresentationLib;
+using VaultGUIClient;
+using VaultLib;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// The GUI client's main window after a login to the server (VAULT_E2E_URL): its toolbar and
+	/// menus for a folder, File > Disconnect, and the repository explorer after a commit.
+	/// </summary>
+	public class MainWindowStateTests : IDisposable
+	{
+		readonly string _strDir = Path.Combine( Path.GetTempPath(), "mainwnd-" + Guid.NewGuid().ToString( "N" ) );
+
+		public void Dispose()
+		{
+			try { Directory.Delete( _strDir, true ); } catch ( Exception ) { }
+		}
+
+		class AdminProxy : VaultClientNetLib.ClientService.VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int AddRepository( string strRepName, bool bSecEnabled )
+			{
+				return (int)Invoke( "AddRepository", new object[] { strRepName, bSecEnabled } )[0];
+			}
+		}
+
+		/// <summary>Logs ci in as admin and makes a new repository, with $/docs/a.txt, its active one.</summary>
+		void LoginWithRepository( ClientInstance ci )
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, Guid.NewGuid().ToString( "N" ) ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			string strRepName = "mw" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+
+			Directory.CreateDirectory( _strDir );
+			string strFile = Path.Combine( _strDir, "a.txt" );
+			File.WriteAllText( strFile, "a\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strFile, "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items, "docs" ) );
+		}
+
+		static ToolBarButton Button( Control parent, VaultGUIClientCommand cmd )
+		{
+			foreach ( Control c in parent.Controls )
+			{
+				if ( c is ToolBar )
+				{
+					foreach ( ToolBarButton b in ( (ToolBar)c ).Buttons )
+						if ( cmd.Equals( b.Tag ) )
+							return b;
+				}
+				ToolBarButton found = Button( c, cmd );
+				if ( found != null )
+					return found;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void ToolbarOffersTheFolderCommandsOnceLoggedIn()
+		{
+			FormSplash splash = null;
+			using ( FormMain form = new FormMain( ref splash ) )
+			{
+				form.Show();
+				GUIClientThread thread = (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form );
+				LoginWithRepository( thread.GUIClientInstance.ClientInstance );
+				Assert.Equal( ConnectionStateType.LoggedIn, thread.GUIClientInstance.ClientInstance.ConnectionStateType );
+				// the repository's root is selected, as after choosing the repository
+				thread.GUIClientInstance.PopulateRepositoryExplorer();
+				Application.DoEvents();
+				Assert.True( Button( form, VaultGUIClientCommand.CreateFolder ).Enabled );
+				Assert.True( Button( form, VaultGUIClientCommand.GetLatestVersion ).Enabled );
+				Assert.False( Button( form, VaultGUIClientCommand.View ).Enabled );
+				thread.GUIClientInstance.ClientInstance.Logout();
+			}
+		}
+
+		[Fact]
+		public void MenusOfAFolderHoldItsCommandsAndDisconnect()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			LoginWithRepository( gci.ClientInstance );
+			ContextMenu menu = new ContextMenu();
+			foreach ( VaultGUIClientCommand cmd in new VaultGUIClientCommand[] { VaultGUIClientCommand.DisconnectFromServer,
+				VaultGUIClientCommand.CreateFolder, VaultGUIClientCommand.Delete, VaultGUIClientCommand.View } )
+			{
+				menu.MenuItems.Add( new MenuItem( cmd.ToString() ) { Tag = cmd } );
+			}
+			RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+			sel.SelectionState = RepositoryExplorer.SelectionStateType.Folder;
+			sel.SelectedFolder = gci.ClientInstance.TreeCache.Repository.Root;
+			gci.AreCommandsEnabled( menu.MenuItems, sel );
+			Assert.True( menu.MenuItems[0].Visible && menu.MenuItems[0].Enabled );
+			Assert.True( menu.MenuItems[1].Visible && menu.MenuItems[1].Enabled );
+			// the root can't be deleted; View is for files
+			Assert.True( menu.MenuItems[2].Visible && !menu.MenuItems[2].Enabled );
+			Assert.False( menu.MenuItems[3].Visible );
+			sel.SelectedFolder = gci.ClientInstance.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			gci.AreCommandsEnabled( menu.MenuItems, sel );
+			Assert.True( menu.MenuItems[2].Enabled );
+			gci.ClientInstance.Logout();
+		}
+
+		[Fact]
+		public void DisconnectCommandLogsOutOnTheWorkerThread()
+		{
+			Thread thread;
+			GUIClientThread threadClass;
+			Assert.True( GUIClientThread.CreateThreadInstance( null, VaultConnection.AccessLevelType.Normal, out thread, out threadClass ) );
+			thread.Start();
+			LoginWithRepository( threadClass.GUIClientInstance.ClientInstance );
+			long nCmd = threadClass.MakeNewCommandID();
+			threadClass.BeginCommand( new GUIClientThreadCommand( nCmd, GUIClientThreadCommandType.Disconnect, true ) );
+			Assert.True( threadClass.GetCommandResult( nCmd, true ) );
+			Assert.Equal( ConnectionStateType.Disconnected, threadClass.GUIClientInstance.ClientInstance.ConnectionStateType );
+			threadClass.BeginCommand( new GUIClientThreadCommand( threadClass.MakeNewCommandID(), GUIClientThreadCommandType.Shutdown, false ) );
+		}
+
+		[Fact]
+		public void ExplorerShowsADeleteAndANewFolderAtOnce()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			Assert.Single( explorer.FileList.Items );
+
+			VaultClientFile file = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, string.Empty, string.Empty, file.ID, file.FullPath ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs/sub" ) );
+			Assert.True( ci.Commit( items ) );
+
+			Assert.Empty( explorer.FileList.Items );
+			Assert.True( explorer.SelectFolder( "$/docs/sub" ) );
+			Assert.Single( explorer.FolderTree.SelectedNode.Parent.Nodes );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+	}
+}
