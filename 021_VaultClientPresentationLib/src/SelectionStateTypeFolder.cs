@@ -36,14 +36,14 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// The selected folder in the active repository's tree, or null.
+		/// The selected folder in the active repository's tree, or null (also when logged out).
 		/// </summary>
 		private static VaultClientFolder SelectedFolder
 		{
 			get
 			{
 				ClientInstance instance = MenuState._gci.ClientInstance;
-				if (!instance.HasActiveRepository || MenuState._selection.SelectedFolder == null || instance.TreeCache.Repository.Root == null)
+				if (!SelectionStateTypeNone.IsLoggedIn(instance) || !instance.HasActiveRepository || MenuState._selection.SelectedFolder == null || instance.TreeCache.Repository.Root == null)
 				{
 					return null;
 				}

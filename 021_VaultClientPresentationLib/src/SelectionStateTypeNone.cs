@@ -36,7 +36,7 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Connect, Exit, Abort and Help are always enabled; Disconnect, the repository choice,
-		/// the password and the options need a login, the rest an active repository.
+		/// the password and the options need a login, the rest a login and an active repository.
 		/// </summary>
 		protected override bool PassesContextCheck(VaultGUIClientCommand cmd)
 		{
@@ -64,10 +64,18 @@ namespace VaultClientPresentationLib
 				case VaultGUIClientCommand.ChooseRepository:
 				case VaultGUIClientCommand.ChangePassword:
 				case VaultGUIClientCommand.Options:
-					return instance.ConnectionStateType == ConnectionStateType.LoggedIn
-						|| instance.ConnectionStateType == ConnectionStateType.Connected;
+					return IsLoggedIn(instance);
 			}
-			return instance.HasActiveRepository;
+			return IsLoggedIn(instance) && instance.HasActiveRepository;
+		}
+
+		/// <summary>
+		/// True while the client is logged in to a server (the states after a login).
+		/// </summary>
+		internal static bool IsLoggedIn(ClientInstance instance)
+		{
+			return instance.ConnectionStateType == ConnectionStateType.LoggedIn
+				|| instance.ConnectionStateType == ConnectionStateType.Connected;
 		}
 	}
 }
