@@ -117,14 +117,14 @@ namespace VaultGUIClient {
 
         //Listen for event for failed login/connection and disable controls if needed
         private void HandleEvent(ConnectionStateChangedEvent e) {
-            // Every state other than Connected disables the toolbar.
-            if (e.NewState != ConnectionStateType.Connected) {
+            // Every state other than Connected and LoggedIn disables the toolbar.
+            if (e.NewState != ConnectionStateType.Connected && e.NewState != ConnectionStateType.LoggedIn) {
                 EnableVaultProControls(false);
                 return;
             }
 
             //Connection is valid, enable VaultProControls (will check if projects exist to disable or not)
-            if (e.NewState == ConnectionStateType.Connected) {
+            if (e.NewState == ConnectionStateType.Connected || e.NewState == ConnectionStateType.LoggedIn) {
                 bool bValidNetworkConnection = false;
                 if (browseForFortressItems != null) {
                     // The toolbar is not enabled directly here. ConnectionStateHasChanged gets 1

@@ -634,13 +634,14 @@ namespace VaultClientPresentationLib
 			switch(e.NewState)
 			{
 				case ConnectionStateType.Connected:
+				case ConnectionStateType.LoggedIn:
 				{
 					textBox_EmailAddress.Enabled = true;
 					this.Enabled = true;
 				}
 					break;
 
-				// Every state other than Connected disables the panel and clears it, including
+				// Every state other than Connected and LoggedIn disables the panel and clears it, including
 				// states added later.
 				case ConnectionStateType.Disconnected:	// Fallthrough
 				case ConnectionStateType.AttemptingConnect:	// Fallthrough

@@ -93,7 +93,7 @@ namespace VaultClientPresentationLib
 		{
 			_listWatchers.Items.Clear();
 			ClientInstance ci = _gci.ClientInstance;
-			if (ci == null || ci.ConnectionStateType != ConnectionStateType.Connected || !ci.HasActiveRepository)
+			if (ci == null || (ci.ConnectionStateType != ConnectionStateType.Connected && ci.ConnectionStateType != ConnectionStateType.LoggedIn) || !ci.HasActiveRepository)
 			{
 				return;
 			}
@@ -155,7 +155,7 @@ namespace VaultClientPresentationLib
 
 		private void HandleEvent(ConnectionStateChangedEvent e)
 		{
-			if (e.NewState != ConnectionStateType.Connected)
+			if (e.NewState != ConnectionStateType.Connected && e.NewState != ConnectionStateType.LoggedIn)
 			{
 				_listWatchers.Items.Clear();
 			}
