@@ -601,12 +601,12 @@ namespace VaultClientPresentationLib
                 ChangeSetItemColl csiControl = new ChangeSetItemColl();
                 ArrayList arrayListCSI = new ArrayList(ClientInstance.InternalChangeSet_GetItems(false));
 
-                // Third pass. Items that carry file content are fetched and written to disk; the
-                // else branch pends content-free operations.
+                // Third pass. Items that carry file content (adds and edits) are fetched and
+                // written to disk; the else branch pends content-free operations (renames, moves,
+                // deletes, undeletes, obliterates, branches ...).
                 foreach (UnshelveItem ui in uia)
                 {
-                    if ((ui.TransType != UnshelveItem.TransactionType.Obliterate)
-                         && (ui.TransType != UnshelveItem.TransactionType.Undelete)
+                    if ((ui.TransType == UnshelveItem.TransactionType.Add || ui.TransType == UnshelveItem.TransactionType.Modify)
                          && !(ui.CSItem is ChangeSetItem_CreateFolder)
                          && !(ui.CSItem is ChangeSetItem_Rollback))
                     {
@@ -971,8 +971,9 @@ namespace VaultClientPresentationLib
                         // no identical pending rename exists.
                         if (ui.CSItem is ChangeSetItem_Rename)
                         {
-                            // This is the destination path: the source folder plus the new name.
-                            string sRepos = VaultLib.RepositoryPath.Combine(VaultLib.RepositoryPath.GetFolder(ui.SItem.Name), ((ChangeSetItem_Rename)ui.CSItem).NewName);
+                            // This is the destination path: the source folder (the shelved item's
+                            // repository path, where the object is) plus the new name.
+                            string sRepos = VaultLib.RepositoryPath.Combine(VaultLib.RepositoryPath.GetFolder(ui.SItem.RepositoryPath), ((ChangeSetItem_Rename)ui.CSItem).NewName);
                             string sFilename = VaultLib.RepositoryPath.GetLeafName(ui.SItem.Name);
 
                             bool bContinue2 = true;
@@ -1033,7 +1034,7 @@ namespace VaultClientPresentationLib
                             if (bContinue2)
                             {
                                 ChangeSetItem_Rename csi = new ChangeSetItem_Rename(ui.CSItem.Time, ui.CSItem.Comment, ui.CSItem.Properties,
-                                    ((ChangeSetItem_Rename)((ChangeSetItem_Rename)ui.CSItem)).ObjectID, ui.SItem.Name, ((ChangeSetItem_Rename)((ChangeSetItem_Rename)ui.CSItem)).NewName);
+                                    ((ChangeSetItem_Rename)((ChangeSetItem_Rename)ui.CSItem)).ObjectID, ui.SItem.RepositoryPath, ((ChangeSetItem_Rename)((ChangeSetItem_Rename)ui.CSItem)).NewName);
                                 csiControl.Add(csi);
                                 arrayListResults.Add(new UnshelveResult(sFilename, "A rename operation was pended for " + ui.CSItem.DisplayName, sLocalFolderPath, false));
                             }
@@ -1111,7 +1112,7 @@ namespace VaultClientPresentationLib
                             if (bContinue2)
                             {
                                 ChangeSetItem_Move csi = new ChangeSetItem_Move(ui.CSItem.Time, ui.CSItem.Comment, ui.CSItem.Properties,
-                                    ((ChangeSetItem_Move)((ChangeSetItem_Move)ui.CSItem)).ObjectID, ui.SItem.Name, ((ChangeSetItem_Move)((ChangeSetItem_Move)ui.CSItem)).NewOwnerPath);
+                                    ((ChangeSetItem_Move)((ChangeSetItem_Move)ui.CSItem)).ObjectID, ui.SItem.RepositoryPath, ((ChangeSetItem_Move)((ChangeSetItem_Move)ui.CSItem)).NewOwnerPath);
                                 csiControl.Add(csi);
                                 arrayListResults.Add(new UnshelveResult(sFilename, "A move operation was pended for " + ui.CSItem.DisplayName, sLocalFolderPath, false));
                             }

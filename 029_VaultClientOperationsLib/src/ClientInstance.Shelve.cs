@@ -87,7 +87,8 @@ namespace VaultClientOperationsLib
 				ShelvesetItem si = new ShelvesetItem();
 				si.SSItemID = i;
 				si.Name = item.DisplayName;
-				si.RepositoryPath = item.DisplayRepositoryPath;
+				// where the object is now: a rename or move keeps it at its old path until committed
+				si.RepositoryPath = ( item is ChangeSetItemNamespaceChange ) ? ( (ChangeSetItemNamespaceChange)item ).SourceReposPath : item.DisplayRepositoryPath;
 				si.Details = item.TypeString;
 				si.Comment = item.Comment;
 				si.ModifiedDate = item.Time;
