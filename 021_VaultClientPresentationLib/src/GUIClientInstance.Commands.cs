@@ -319,6 +319,7 @@ namespace VaultClientPresentationLib
 					}
 					_clientInstance.CheckOut(selection.SelectedFiles, nLockType, strComment);
 				}
+				_clientInstance.LocalRefresh();
 				PopulateRepositoryExplorer();
 				return true;
 			}

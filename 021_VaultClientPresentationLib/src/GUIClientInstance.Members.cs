@@ -16,6 +16,7 @@ namespace VaultClientPresentationLib
 		private bool _bDisposed = false;
 		private int _nBusyCount = 0;
 		private RepositoryExplorer _repositoryExplorer = null;
+		private StatusSearchView _statusSearchView = null;
 		private GUIEventEngine _guiEventEngine = null;
 		private int _nErrorQueueDepth = 0;
 		private System.Text.StringBuilder _sbQueuedErrors = new System.Text.StringBuilder();
@@ -225,7 +226,8 @@ namespace VaultClientPresentationLib
 					_repositoryExplorer.Populate();
 					return _repositoryExplorer;
 				case ViewControlType.StatusSearchView:
-					return new StatusSearchView(this);
+					_statusSearchView = new StatusSearchView(this);
+					return _statusSearchView;
 				case ViewControlType.ChangeSetViewWithWorkItems:
 					_changeSetView = new ChangeSetViewWithWorkItems(this);
 					return _changeSetView;
@@ -263,11 +265,30 @@ namespace VaultClientPresentationLib
 			{
 				_changeSetView = null;
 			}
+			if (view == _statusSearchView)
+			{
+				_statusSearchView = null;
+			}
 			if (view.Parent != null)
 			{
 				view.Parent.Controls.Remove(view);
 			}
 			view.Dispose();
+		}
+
+		/// <summary>
+		/// Runs the search of settings (StatusSearchView.NOSEARCH clears it) in the status search
+		/// view made by CreateManagedViewControl; false when there is none.
+		/// </summary>
+		public bool StatusSearch(StatusSearchSettings settings)
+		{
+			StatusSearchView view = _statusSearchView;
+			if (view == null || view.IsDisposed)
+			{
+				return false;
+			}
+			view.Search(settings);
+			return true;
 		}
 
 		/// <summary>
@@ -283,7 +304,9 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Fetches the repository's changes from the server and redraws the repository explorer.
+		/// Fetches the repository's changes from the server, looks at the checked out files'
+		/// working copies again (their edits come into the pending change set) and redraws the
+		/// repository explorer.
 		/// </summary>
 		public void Refresh()
 		{
@@ -294,6 +317,7 @@ namespace VaultClientPresentationLib
 				if (_clientInstance != null && _clientInstance.HasActiveRepository)
 				{
 					_clientInstance.Refresh();
+					_clientInstance.LocalRefresh();
 				}
 				PopulateRepositoryExplorer();
 			}

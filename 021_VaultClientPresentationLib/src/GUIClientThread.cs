@@ -403,6 +403,9 @@ namespace VaultClientPresentationLib
 				case GUIClientThreadCommandType.FindInFiles:
 					return _gci.FindInFiles(selection);
 
+				case GUIClientThreadCommandType.StatusSearchQuery:
+					return _gci.StatusSearch(cmd.Argument as StatusSearchSettings);
+
 				case GUIClientThreadCommandType.TechSupport:
 				case GUIClientThreadCommandType.ViewTechSupport:
 					return _gci.TechSupport();

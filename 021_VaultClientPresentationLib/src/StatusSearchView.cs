@@ -43,6 +43,8 @@ namespace VaultClientPresentationLib
 
 		private GUIClientInstance _gci;
 		private ListView _listView;
+		private ComboBox _comboSearchType;
+		private TextBox _textSearchFor;
 		private StatusSearchSettings _settings = new StatusSearchSettings();
 		private StatusSearchColumnFlags _visibleColumns = StatusSearchColumnFlags.All;
 		private bool _bPerformBackgroundUpdates = false;
@@ -62,6 +64,45 @@ namespace VaultClientPresentationLib
 			Controls.Add(_listView);
 			LoadSettings();
 			SetColumns();
+
+			// The search offered: a StatusSearchType choice, the user (Checked Out By; empty for
+			// all users) or part of the file name (Filename Search), and the button that runs it.
+			FlowLayoutPanel panel = new FlowLayoutPanel();
+			panel.Dock = DockStyle.Top;
+			panel.AutoSize = true;
+			Label label = new Label();
+			label.Text = "Search by:";
+			label.AutoSize = true;
+			label.Anchor = AnchorStyles.Left;
+			_comboSearchType = new ComboBox();
+			_comboSearchType.DropDownStyle = ComboBoxStyle.DropDownList;
+			_comboSearchType.Width = 150;
+			_comboSearchType.Items.AddRange(new object[] { StatusSearchType.CHECKOUTBY, StatusSearchType.ANY, StatusSearchType.EDITED,
+				StatusSearchType.MERGED, StatusSearchType.MISSING, StatusSearchType.MORERECENT, StatusSearchType.NEEDSMERGE, StatusSearchType.OLD,
+				StatusSearchType.RENEGADE, StatusSearchType.UNKNOWN, StatusSearchType.FILENAME, StatusSearchType.PINNEDFILES, StatusSearchType.UNPINNEDFILES });
+			_comboSearchType.SelectedIndex = Math.Max(0, _comboSearchType.Items.IndexOf(_settings.SearchType));
+			_textSearchFor = new TextBox();
+			_textSearchFor.Width = 150;
+			_textSearchFor.Text = (_settings.SearchType == StatusSearchType.FILENAME) ? _settings.Filename
+				: (_settings.CheckOutUser != StatusSearchType.ALLUSERS) ? _settings.CheckOutUser : string.Empty;
+			Button buttonSearch = new Button();
+			buttonSearch.Text = "Search";
+			buttonSearch.Click += new EventHandler(buttonSearch_Click);
+			panel.Controls.AddRange(new Control[] { label, _comboSearchType, _textSearchFor, buttonSearch });
+			Controls.Add(panel);
+		}
+
+		/// <summary>Takes the search chosen above the list as the view's Settings and runs it.</summary>
+		private void buttonSearch_Click(object sender, EventArgs e)
+		{
+			StatusSearchSettings settings = new StatusSearchSettings((string)_comboSearchType.SelectedItem);
+			settings.FolderPath = _settings.FolderPath;
+			settings.Recursive = _settings.Recursive;
+			string strText = _textSearchFor.Text.Trim();
+			settings.CheckOutUser = (strText.Length > 0) ? strText : StatusSearchType.ALLUSERS;
+			settings.Filename = strText;
+			Settings = settings;
+			Search(settings);
 		}
 
 		/// <summary>What the next search looks for.</summary>

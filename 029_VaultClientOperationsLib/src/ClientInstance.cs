@@ -449,23 +449,40 @@ namespace VaultClientOperationsLib
 			}
 		}
 
+		/// <summary>
+		/// Gives file its Modified, Unmodified or CheckedOutMissing item in pending as its working
+		/// copy is. An item of that kind already there stays (with its comment, and the callers
+		/// holding it, e.g. a view's selection being committed, still find it in pending).
+		/// </summary>
 		private static void UpdateKnownChanges_File( ChangeSetItemColl pending, WorkingFolder wf, VaultClientFile file )
 		{
+			string strDisk = wf.GetWorkingFilename( file );
+			ChangeSetItemType type = ( File.Exists( strDisk ) == false ) ? ChangeSetItemType.CheckedOutMissing
+				: wf.IsModified( file ) ? ChangeSetItemType.Modified : ChangeSetItemType.Unmodified;
+			bool bKept = false;
 			for ( int i = pending.Count - 1; i >= 0; i-- )
 			{
 				ChangeSetItem p = (ChangeSetItem)pending[i];
 				if ( ( p.Type == ChangeSetItemType.Modified || p.Type == ChangeSetItemType.Unmodified || p.Type == ChangeSetItemType.CheckedOutMissing )
 					&& SamePath( p.DisplayRepositoryPath, file.FullPath ) )
 				{
+					if ( p.Type == type && bKept == false )
+					{
+						bKept = true;
+						continue;
+					}
 					pending.RemoveAt( i );
 				}
 			}
-			string strDisk = wf.GetWorkingFilename( file );
-			if ( File.Exists( strDisk ) == false )
+			if ( bKept )
+			{
+				return;
+			}
+			if ( type == ChangeSetItemType.CheckedOutMissing )
 			{
 				pending.Add( new ChangeSetItem_CheckedOutMissing( VaultDateTime.Now, null, null, file.ID, file.FullPath ) );
 			}
-			else if ( wf.IsModified( file ) )
+			else if ( type == ChangeSetItemType.Modified )
 			{
 				pending.Add( new ChangeSetItem_Modified( VaultDateTime.Now, null, null, file.ID, wf.GetBaselineVersion( file ), strDisk, file.FullPath ) );
 			}
