@@ -267,5 +267,143 @@ namespace EndToEnd.Tests
 				timer.Stop();
 			}
 		}
+
+		/// <summary>
+		/// Logs gci's client in (its cache below the test folder), adds a repository holding $/docs/a.txt and
+		/// b.txt and gets them into the working folder "work".
+		/// </summary>
+		ClientInstance StartWithDocs( GUIClientInstance gci )
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = gci.ClientInstance;
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty, strRepName = "e2eps" + DateTime.Now.Ticks;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			Directory.CreateDirectory( Path.Combine( _strDir, "src" ) );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			foreach ( string strName in new string[] { "a.txt", "b.txt" } )
+			{
+				File.WriteAllText( Path.Combine( _strDir, "src", strName ), strName + "\n" );
+				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "src", strName ), "$/docs/" + strName ) );
+			}
+			Assert.True( ci.Commit( items, "docs" ) );
+			ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+			ci.Get( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null );
+			return ci;
+		}
+
+		/// <summary>
+		/// A file checked out through the GUI client is in the pending change set at once, its edit after
+		/// Refresh (F5); what the change set view had selected is committed and leaves it (the rescan before
+		/// the commit keeps the item).
+		/// </summary>
+		[Fact]
+		public void CheckedOutEditShowsInPendingChangeSetAndCommitsFromIt()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+			sel.SelectedFolder = (VaultClientFolder)f.Parent;
+			sel.SelectedFiles = new VaultClientFile[] { f };
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				Assert.True( gci.CheckOut( sel ) );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.Equal( ChangeSetItemType.Unmodified, ( (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( false ) ) ).Type );
+			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "edited\n" );
+			gci.Refresh();
+			ChangeSetItem seen = (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( false ) );
+			Assert.Equal( ChangeSetItemType.Modified, seen.Type );
+			Assert.True( ci.Commit( ChangeSetViewWithWorkItems.ItemsToCommit( ci.InternalChangeSet_GetItems( true ), new System.Collections.Generic.List<ChangeSetItem> { seen } ), "edited" ) );
+			Assert.Empty( ci.InternalChangeSet_GetItems( true ) );
+		}
+
+		/// <summary>Shelve All of an edit, an add and a rename, then Unshelve (dialogs answered), brings the three back.</summary>
+		[Fact]
+		public void ShelveAndUnshelveAnEditAnAddAndARename()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			VaultClientFile b = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" );
+			string strA = Path.Combine( _strDir, "work", "a.txt" ), strD = Path.Combine( _strDir, "work", "d.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( strA, "shelved edit\n" );
+			File.WriteAllText( strD, "added\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strD, "$/docs/d.txt" ) );
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, string.Empty, string.Empty, b.ID, b.FullPath, "b2.txt" ) );
+			ci.InternalChangeSet_Append( items );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				Assert.True( gci.ShelveAll() );
+				ci.UndoCheckOut( new VaultClientFile[] { a }, LocalCopyType.Replace );
+				foreach ( ChangeSetItem item in ci.InternalChangeSet_GetItems( false ) )
+				{
+					ci.InternalChangeSet_Undo( item );
+				}
+				File.Delete( strD );
+
+				Assert.True( gci.Unshelve() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			System.Collections.Generic.List<ChangeSetItem> back = new System.Collections.Generic.List<ChangeSetItem>( System.Linq.Enumerable.Cast<ChangeSetItem>( ci.InternalChangeSet_GetItems( true ) ) );
+			Assert.Equal( 3, back.Count );
+			Assert.Contains( back, i => i.Type == ChangeSetItemType.Modified && i.DisplayRepositoryPath == "$/docs/a.txt" );
+			Assert.Contains( back, i => i.Type == ChangeSetItemType.AddFile && i.DisplayRepositoryPath == "$/docs/d.txt" );
+			Assert.Contains( back, i => i.Type == ChangeSetItemType.Rename && ( (ChangeSetItem_Rename)i ).OldRepositoryPath == "$/docs/b.txt" && i.DisplayRepositoryPath == "$/docs/b2.txt" );
+			Assert.Equal( "shelved edit\n", File.ReadAllText( strA ) );
+			Assert.Equal( "added\n", File.ReadAllText( strD ) );
+		}
+
+		/// <summary>The GUI client's worker runs StatusSearchQuery in the status search view: Checked Out By finds the file checked out.</summary>
+		[Fact]
+		public void WorkerStatusSearchFindsCheckedOutFiles()
+		{
+			System.Threading.Thread thread;
+			GUIClientThread worker;
+			Assert.True( GUIClientThread.CreateThreadInstance( null, VaultConnection.AccessLevelType.Normal, out thread, out worker ) );
+			thread.Start();
+			ClientInstance ci = StartWithDocs( worker.GUIClientInstance );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
+			StatusSearchView view = (StatusSearchView)worker.GUIClientInstance.CreateManagedViewControl( ViewControlType.StatusSearchView );
+			long nID = worker.MakeNewCommandID();
+			worker.BeginCommand( new GUIClientThreadCommand( nID, GUIClientThreadCommandType.StatusSearchQuery, true, new StatusSearchSettings( StatusSearchType.CHECKOUTBY ) ) );
+			Assert.True( worker.GetCommandResult( nID, true ) );
+			Assert.Equal( "$/docs/b.txt", Assert.Single( view.Items ).DisplayRepositoryPath );
+			worker.BeginCommand( new GUIClientThreadCommand( worker.MakeNewCommandID(), GUIClientThreadCommandType.JoinThread, false ) );
+		}
 	}
 }
