@@ -426,8 +426,8 @@ namespace VaultServiceAPILib
                                                         bool bMoveRenameChange = false;
                                                         string newRepPath = String.Empty;
 
-                                                        //if the repository check out does not appear in the updated repository
-                                                        if ( containerTrans.Rep.GetObjectsByPath(vCOUser.RepPath, out vFSObjects, out nObjIndex) != 0 )
+                                                        //if the repository check out does not appear in the updated repository (under its path after this transaction's renames and moves)
+                                                        if ( containerTrans.Rep.GetObjectsByPath(containerTrans.NamespaceChangeList.GetNewPath(vCOUser.RepPath), out vFSObjects, out nObjIndex) != 0 )
                                                         {
                                                             bAdd = true;
                                                         }
@@ -458,11 +458,11 @@ namespace VaultServiceAPILib
                                                         {
                                                             VaultNamespaceChangeCheckOut vChgErr = new VaultNamespaceChangeCheckOut();
                                                             vChgErr.ObjID = vCOItem.FileID;
-                                                            vChgErr.FolderObjID = vCOUser.FolderID;
-                                                            // This takes the last object found on the
-                                                            // checked-out path. Because bAdd was false for this
+                                                            // This takes the folder and the last object found on the
+                                                            // item's new path. Because bAdd was false for this
                                                             // entry, the path lookup above succeeded, so
                                                             // vFSObjects is filled.
+                                                            vChgErr.FolderObjID = vFSObjects[vFSObjects.Count-2].ID;
                                                             vChgErr.TargetObjVerID = vFSObjects[vFSObjects.Count-1].ObjVerID;
                                                             vChgErr.CheckOutType = vCOUser.LockType;
                                                             vChgErr.Comment = vCOUser.Comment;

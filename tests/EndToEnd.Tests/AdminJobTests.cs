@@ -245,6 +245,21 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void RenamingACheckedOutFileKeepsItCheckedOut()
+		{
+			Start();
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, f.ID, "$/docs/a.txt", "b.txt" ) );
+			Assert.True( _ci.Commit( items, "renamed" ) );
+			_ci.Refresh();
+			VaultClientCheckOutItem co = _ci.TreeCache.CheckOuts.FindByID( f.ID );
+			Assert.NotNull( co );
+			Assert.Equal( "$/docs/b.txt", Assert.Single( co.CheckOutUsers ).RepPath );
+		}
+
+		[Fact]
 		public void EmailOptionsKeepEveryOption()
 		{
 			Start();

@@ -2886,7 +2886,8 @@ BEGIN
 	-- Checks out items (items: i = entry, o = object id, ov = version checked out, f = folder id, ct = checkout type
 	-- (2 exclusive), p = item path, lp = local path). Rows: entry, status (0 done, 1 no such object, 6 object of another
 	-- repository, 8 checked out exclusively by another user, 10 exclusive checkout refused because others have it
-	-- checked out, 11 about to be removed by a running commit). The checkout list id of the change comes back in retcolistid.
+	-- checked out, 11 about to be removed by another running commit: the
+	-- committing connection alone sees its own open transaction, whose renamed or moved items it checks out again). The checkout list id of the change comes back in retcolistid.
 	CREATE TEMP TABLE IF NOT EXISTS tmplockresults (entid integer, status integer) ON COMMIT DROP;
 	DELETE FROM tmplockresults;
 	SELECT rp.reqexclocks INTO v_reqexcl FROM sgvault.tblrepositories rp WHERE rp.repid = splockitems.repid;
@@ -2898,7 +2899,8 @@ BEGIN
 			v_status := 1;
 		ELSIF NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjects o WHERE o.objid = r.o AND o.repid = splockitems.repid) THEN
 			v_status := 6;
-		ELSIF EXISTS (SELECT 1 FROM sgvault.tblpendingtransactionobjects p WHERE p.repid = splockitems.repid AND p.objid IN (r.o, r.f)) THEN
+		ELSIF EXISTS (SELECT 1 FROM sgvault.tblpendingtransactionobjects p WHERE p.repid = splockitems.repid AND p.objid IN (r.o, r.f)
+				AND NOT EXISTS (SELECT 1 FROM sgvault.tbltransactions t WHERE t.txid = p.txid)) THEN
 			v_status := 11;
 		ELSIF EXISTS (SELECT 1 FROM sgvault.tblcheckoutitems c WHERE c.repid = splockitems.repid AND c.objid = r.o AND c.locktype = 2
 				AND NOT (c.userid = splockitems.userid AND lower(c.hostname) = lower(coalesce(hostname, '')))) THEN
