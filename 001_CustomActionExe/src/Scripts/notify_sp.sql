@@ -415,7 +415,11 @@ BEGIN
 		JOIN sgvault.tblwatchers w ON w.watchertype = 2
 		JOIN sgvault.tblfsobjects wo ON wo.objid = w.objid AND wo.repid = xo.repid
 		WHERE l.notificationeventid = spgetnotificationeventsubscribers.eventid
-		AND left(sgvault.fnobjpath(x.objid) || '/', length(sgvault.fnobjpath(w.objid)) + 1) = sgvault.fnobjpath(w.objid) || '/';
+		AND left(sgvault.fnobjpath(x.objid) || '/', length(sgvault.fnobjpath(w.objid)) + 1) = sgvault.fnobjpath(w.objid) || '/'
+		UNION
+		-- for a checkout-list change (event type 16): the users whose source-control criteria select check-out events (bit 16)
+		SELECT c.userid FROM sgnotify.notificationcriteria c JOIN sgnotify.notificationevents e ON e.notificationeventid = spgetnotificationeventsubscribers.eventid
+		WHERE e.eventtype = 16 AND (c.sccevents & 16) <> 0;
 	returnvalue := 0;
 END
 $$
