@@ -625,17 +625,35 @@ namespace VaultClientPresentationLib
 			{
 				lvNotifySCCPaths.Items.Add(watcher.FullPath);
 			}
+			chkNotifySCCLoginLogout.Checked = (_ncoNotificationOptions.SCCEvents & VaultTriggerEventType.login) != 0;
+			chkNotifySCCCheckoutUndo.Checked = (_ncoNotificationOptions.SCCEvents & VaultTriggerEventType.CheckOutChange) != 0;
+			foreach (KeyValuePair<CheckBox, int[]> kv in SCCRequestTypeBoxes)
+			{
+				kv.Key.Checked = _ncoNotificationOptions.SCCEndTxRequestTypes != null && Array.IndexOf(_ncoNotificationOptions.SCCEndTxRequestTypes, kv.Value[0]) >= 0;
+			}
 		}
 
 		/// <summary>
-		/// The pages' choices as changes to the criteria they started from: the general, e-mail and
-		/// application settings, and the watched paths added to or removed from the path list.
+		/// The pages' choices as changes to the criteria they started from: the general, e-mail,
+		/// application and source-control event settings, and the watched paths added to or removed
+		/// from the path list.
 		/// </summary>
 		private void SaveNotificationOptions()
 		{
 			NotificationCriteriaOptions ncoStart = (_ncoNotificationOptions != null) ? _ncoNotificationOptions : new NotificationCriteriaOptions();
 			UpdateNotificationCriteriaOptions unco = new UpdateNotificationCriteriaOptions();
-			unco.GeneralCriteriaUpdated = unco.EmailCriteriaUpdated = unco.ApplicationCriteriaUpdated = true;
+			unco.GeneralCriteriaUpdated = unco.EmailCriteriaUpdated = unco.ApplicationCriteriaUpdated = unco.SCCCriteriaUpdated = true;
+			List<int> requestTypes = new List<int>();
+			foreach (KeyValuePair<CheckBox, int[]> kv in SCCRequestTypeBoxes)
+			{
+				if (kv.Key.Checked)
+				{
+					requestTypes.AddRange(kv.Value);
+				}
+			}
+			unco.SCCEndTxRequestTypes = requestTypes.ToArray();
+			unco.SCCEvents = (chkNotifySCCLoginLogout.Checked ? VaultTriggerEventType.login | VaultTriggerEventType.logout : 0)
+				| (chkNotifySCCCheckoutUndo.Checked ? VaultTriggerEventType.CheckOutChange : 0) | (requestTypes.Count > 0 ? VaultTriggerEventType.ENDTX : 0);
 			List<string> paths = new List<string>();
 			foreach (ListViewItem item in lvNotifySCCPaths.Items)
 			{
@@ -1252,6 +1270,28 @@ namespace VaultClientPresentationLib
 					chkNotifySCCDelete, chkNotifySCCUndelete, chkNotifySCCRename, chkNotifySCCMove, chkNotifySCCShare,
 					chkNotifySCCBranch, chkNotifySCCPinUnpin, chkNotifySCCPropertyChange, chkNotifySCCSnapshot,
 					chkNotifySCCRollback, chkNotifySCCObliterate };
+			}
+		}
+
+		/// <summary>The commit boxes of the source-control events page, each with the change-set request types (VaultRequestType) it stands for.</summary>
+		private Dictionary<CheckBox, int[]> SCCRequestTypeBoxes
+		{
+			get
+			{
+				return new Dictionary<CheckBox, int[]> {
+					{ chkNotifySCCModifyCheckin, new int[] { VaultRequestType.CheckIn } },
+					{ chkNotifySCCAdd, new int[] { VaultRequestType.AddFile, VaultRequestType.AddFolder } },
+					{ chkNotifySCCDelete, new int[] { VaultRequestType.Delete, VaultRequestType.PurgeDelete } },
+					{ chkNotifySCCUndelete, new int[] { VaultRequestType.Undelete } },
+					{ chkNotifySCCRename, new int[] { VaultRequestType.Rename } },
+					{ chkNotifySCCMove, new int[] { VaultRequestType.Move } },
+					{ chkNotifySCCShare, new int[] { VaultRequestType.Share } },
+					{ chkNotifySCCBranch, new int[] { VaultRequestType.Branch, VaultRequestType.CopyBranch, VaultRequestType.CreateFolderBranch } },
+					{ chkNotifySCCPinUnpin, new int[] { VaultRequestType.Pin, VaultRequestType.Unpin } },
+					{ chkNotifySCCPropertyChange, new int[] { VaultRequestType.ChangeProperty, VaultRequestType.ChangeExtProperty } },
+					{ chkNotifySCCSnapshot, new int[] { VaultRequestType.Snapshot } },
+					{ chkNotifySCCRollback, new int[] { VaultRequestType.Rollback } },
+					{ chkNotifySCCObliterate, new int[] { VaultRequestType.Obliterate } } };
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace VaultClientPresentationLib
 		/// The options dialog for this instance's options, opened from origin; OK writes them (to
 		/// the server unless origin is fromParent) and applies them. False when cancelled. Unless
 		/// origin is fromParent the notification pages start from the user's stored criteria and OK
-		/// sends their changes.
+		/// sends their changes (nothing is sent when the criteria could not be loaded).
 		/// </summary>
 		public bool Options(FormOptions.OptionsOrigin origin)
 		{
@@ -46,7 +46,9 @@ namespace VaultClientPresentationLib
 			{
 				NotificationCriteriaOptions nco = null;
 				bool bServer = origin != FormOptions.OptionsOrigin.fromParent && _clientInstance.Connection != null;
-				if (bServer && _clientInstance.Connection.GetNotificationCriteriaOptions(_clientInstance.ActiveRepositoryID, out nco) == (int)VaultStatusCode.Success)
+				// criteria that could not be loaded are not sent: the pages' defaults would overwrite the stored ones
+				bServer = bServer && _clientInstance.Connection.GetNotificationCriteriaOptions(_clientInstance.ActiveRepositoryID, out nco) == (int)VaultStatusCode.Success;
+				if (bServer)
 				{
 					form.NotificationOptions = nco;
 				}

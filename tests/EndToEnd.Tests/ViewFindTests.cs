@@ -198,7 +198,7 @@ namespace EndToEnd.Tests
 			}
 		}
 
-		/// <summary>Tools - Options: the notification pages send digest, address and a watched folder, and start from them again.</summary>
+		/// <summary>Tools - Options: the notification pages send digest, address, a watched folder and source-control events, and start from them again.</summary>
 		[Fact]
 		public void OptionsNotificationCriteriaRoundTrip()
 		{
@@ -234,8 +234,9 @@ namespace EndToEnd.Tests
 					{
 						// the first opening sets the pages and presses OK; the second records what they start from
 						strSeen = ( (CheckBox)field( f, "chkNotifyEmailDigest" ) ).Checked + " " + ( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text
-							+ " " + ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count;
+							+ " " + ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count + " " + ( (CheckBox)field( f, "chkNotifySCCCheckoutUndo" ) ).Checked;
 						( (CheckBox)field( f, "chkNotifyEnableEmail" ) ).Checked = ( (CheckBox)field( f, "chkNotifyEmailDigest" ) ).Checked = true;
+						( (CheckBox)field( f, "chkNotifySCCCheckoutUndo" ) ).Checked = ( (CheckBox)field( f, "chkNotifySCCRename" ) ).Checked = true;
 						( (TextBox)field( f, "txtNotifyEmailAddress" ) ).Text = strAddress;
 						if ( ( (ListView)field( f, "lvNotifySCCPaths" ) ).Items.Count == 0 )
 						{
@@ -250,15 +251,17 @@ namespace EndToEnd.Tests
 			try
 			{
 				Assert.True( gci.Options( FormOptions.OptionsOrigin.fromVaultInstance ) );
-				Assert.EndsWith( " 0", strSeen ); // no folder watched in the new repository
+				Assert.Contains( " 0 ", strSeen ); // no folder watched in the new repository
 				NotificationCriteriaOptions nco;
 				Assert.Equal( 0, ci.Connection.GetNotificationCriteriaOptions( rep.RepID, out nco ) );
 				Assert.True( nco.EmailNotificationEnabled && nco.SendEmailAsDigest );
 				Assert.Equal( strAddress, nco.EmailAddress );
 				Assert.Equal( "$", Assert.Single( nco.SCCWatchedPathsAdded ).FullPath );
+				Assert.Equal( VaultTriggerEventType.CheckOutChange | VaultTriggerEventType.ENDTX, nco.SCCEvents );
+				Assert.Equal( new int[] { VaultRequestType.Rename }, nco.SCCEndTxRequestTypes );
 				strSeen = null;
 				Assert.True( gci.Options( FormOptions.OptionsOrigin.fromVaultInstance ) );
-				Assert.Equal( "True " + strAddress + " 1", strSeen );
+				Assert.Equal( "True " + strAddress + " 1 True", strSeen );
 				Assert.Equal( 0, ci.Connection.GetNotificationCriteriaOptions( rep.RepID, out nco ) );
 				Assert.Single( nco.SCCWatchedPathsAdded );
 			}
