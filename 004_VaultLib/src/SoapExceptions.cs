@@ -48,12 +48,16 @@ namespace VaultLib
             return GetSoapExceptionMessage(nCode);
          return (ex != null) ? ex.Message : string.Empty;
       }
+      /// <summary>The texts of the status codes: the server's VaultErrors resource, keyed by the code.</summary>
+      private static readonly System.Resources.ResourceManager _rmErrors = new System.Resources.ResourceManager("VaultLib.VaultErrors", typeof(SoapExceptions).Assembly);
+
       /// <summary>
       /// The text of a server status code, for a message to the user or the log.
       /// </summary>
       public static string GetSoapExceptionMessage(int nStatusCode)
       {
-         return string.Format("The server refused the request (status {0}).", nStatusCode);
+         string strText = _rmErrors.GetString(nStatusCode.ToString(System.Globalization.CultureInfo.InvariantCulture));
+         return (strText != null) ? strText : string.Format("The server refused the request (status {0}).", nStatusCode);
       }
 
       /// <summary>How often AsyncRetry tries a call before it lets the call's exception through.</summary>

@@ -482,7 +482,7 @@ namespace VaultClientNetLib
 		/// </summary>
 		public static string GetSoapExceptionMessage( int nStatusCode )
 		{
-			return string.Format( "The server refused the request (status {0}).", nStatusCode );
+			return VaultLib.SoapExceptions.GetSoapExceptionMessage( nStatusCode );
 		}
 
 		/// <summary>
