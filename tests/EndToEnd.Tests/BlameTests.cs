@@ -102,6 +102,9 @@ namespace EndToEnd.Tests
 			Assert.Equal( 1, region[0].FirstLine );
 			// a folder has no blame: the server's refusal comes back as its SoapException
 			Assert.Throws<SoapException>( () => ci.Blame( "$/docs", 0, -1 ) );
+			// a file that isn't there: the refusal's status comes back as the status code's text
+			VaultClientException eNone = Assert.Throws<VaultClientException>( () => ci.BlameRegion( "$/docs/none.txt", 3, 1, 2 ) );
+			Assert.Equal( "BlameRegion: The object does not exist.", eNone.Message );
 		}
 	}
 }
