@@ -104,9 +104,10 @@ namespace VaultClientPresentationLib
 		#region Layout
 
 		/// <summary>
-		/// Places the controls (the designer leaves their positions to the form's resources, which
-		/// hold only texts and entries): the page tree on the left, the pages filling the frame on
-		/// the right, each page's controls stacked from the top, the buttons below.
+		/// Places the controls (the designer leaves their positions to the form's resources): the
+		/// page tree on the left, the pages filling the frame on the right, the buttons below. A
+		/// page whose controls the resources place keeps that layout; on the others each page's
+		/// controls are stacked from the top.
 		/// </summary>
 		private void ArrangeControls()
 		{
@@ -139,6 +140,10 @@ namespace VaultClientPresentationLib
 				page.SetBounds(6, 16, 484, 450);
 				page.Anchor = groupBox1.Anchor;
 				((Panel)page).AutoScroll = true;
+				if (IsPlacedByResources(page))
+				{
+					continue;
+				}
 				int nBottom = StackControls(page, 460);
 				if (page == panelGeneral)
 				{
@@ -148,6 +153,22 @@ namespace VaultClientPresentationLib
 				}
 			}
 			ResumeLayout(false);
+		}
+
+		/// <summary>
+		/// Whether the form's resources gave page's controls their places (one of them is away from
+		/// the top left corner).
+		/// </summary>
+		private static bool IsPlacedByResources(Control page)
+		{
+			foreach (Control c in page.Controls)
+			{
+				if (c.Location != System.Drawing.Point.Empty)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
