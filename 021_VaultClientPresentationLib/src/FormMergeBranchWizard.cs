@@ -125,9 +125,6 @@ namespace VaultClientPresentationLib
 		private System.Windows.Forms.TextBox textBox_MakeChanges_Messages;
 		private ActiproSoftware.Wizard.WizardPage wizardPage_Summary;
 		private System.Windows.Forms.TextBox textBox_Summary;
-		private System.Drawing.SizeF AutoScaleDimensions;
-		private System.Drawing.Size ClientSize;
-		private System.Drawing.Size MinimumSize;
 
 		#endregion
 
@@ -299,6 +296,13 @@ namespace VaultClientPresentationLib
 			tree.Dock = DockStyle.Fill;
 			tree.HideSelection = false;
 			tree.BeforeExpand += new TreeViewCancelEventHandler(tree_BeforeExpand);
+			// The wizard runs on the client's worker thread, where under Mono a tree that scrolls
+			// its window to open or close a node waits for an X event the main thread may take
+			// first; with updates held the tree redraws instead.
+			tree.BeforeExpand += new TreeViewCancelEventHandler(tree_BeforeChange);
+			tree.BeforeCollapse += new TreeViewCancelEventHandler(tree_BeforeChange);
+			tree.AfterExpand += new TreeViewEventHandler(tree_AfterChange);
+			tree.AfterCollapse += new TreeViewEventHandler(tree_AfterChange);
 			host.Controls.Add(tree);
 			return tree;
 		}
@@ -309,6 +313,7 @@ namespace VaultClientPresentationLib
 			{
 				return;
 			}
+			tree.BeginUpdate();
 			TreeNode root = MakeFolderNode(_ci.Repository.Root);
 			tree.Nodes.Add(root);
 			root.Expand();
@@ -316,6 +321,7 @@ namespace VaultClientPresentationLib
 			{
 				SelectFolderNode(tree, select.FullPath);
 			}
+			tree.EndUpdate();
 		}
 
 		private static TreeNode MakeFolderNode(VaultClientFolder folder)
@@ -327,6 +333,16 @@ namespace VaultClientPresentationLib
 				node.Nodes.Add(new TreeNode());
 			}
 			return node;
+		}
+
+		private void tree_BeforeChange(object sender, TreeViewCancelEventArgs e)
+		{
+			((TreeView)sender).BeginUpdate();
+		}
+
+		private void tree_AfterChange(object sender, TreeViewEventArgs e)
+		{
+			((TreeView)sender).EndUpdate();
 		}
 
 		private void tree_BeforeExpand(object sender, TreeViewCancelEventArgs e)

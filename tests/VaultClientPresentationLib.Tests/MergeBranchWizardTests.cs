@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using VaultClientNetLib;
 using VaultClientPresentationLib;
 using VaultLib;
@@ -40,14 +41,31 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
-		public void WizardLoadsItsDesignerResources()
+		public void NextLeavesTheWelcomePageAndCancelClosesTheWizard()
 		{
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
 			using (FormMergeBranchWizard form = new FormMergeBranchWizard(gci, null))
 			{
-				Assert.Equal("Merge Branches", form.Text);
+				form.Show();
+				ActiproSoftware.Wizard.Wizard wizard = (ActiproSoftware.Wizard.Wizard)form.Controls[0];
+				Assert.Equal(0, wizard.SelectedIndex);
+				WizardButton(wizard, "&Next >").PerformClick();
+				Assert.Equal("Specify Origin Folder", wizard.SelectedPage.PageCaption);
+				WizardButton(wizard, "Cancel").PerformClick();
+				Assert.Equal(DialogResult.Cancel, form.DialogResult);
+				Assert.False(form.Visible);
 			}
+		}
+
+		static Button WizardButton(Control wizard, string strText)
+		{
+			foreach (Control c in wizard.Controls)
+			{
+				if (c is Button && c.Text == strText)
+					return (Button)c;
+			}
+			throw new InvalidOperationException(strText);
 		}
 	}
 }

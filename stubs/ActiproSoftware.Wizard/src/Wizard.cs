@@ -387,16 +387,17 @@ namespace ActiproSoftware.Wizard
             base.OnLayout(e);
             Size size = ClientSize;
             int nBarTop = size.Height - BUTTON_BAR_HEIGHT;
-            int y = nBarTop + (BUTTON_BAR_HEIGHT - BUTTON_HEIGHT) / 2;
+            int y = nBarTop + (BUTTON_BAR_HEIGHT - _btnCancel.Height) / 2;
 
             // Cancel at the right, Finish and Next before it, Back touching Next; Help at the left.
-            int x = size.Width - BUTTON_GAP - BUTTON_WIDTH;
+            // The buttons' own widths count, as the form's scaling may have widened them.
+            int x = size.Width - BUTTON_GAP - _btnCancel.Width;
             _btnCancel.Location = new Point(x, y);
-            x -= BUTTON_GAP + BUTTON_WIDTH;
+            x -= BUTTON_GAP + _btnFinish.Width;
             _btnFinish.Location = new Point(x, y);
-            x -= BUTTON_GAP + BUTTON_WIDTH;
+            x -= BUTTON_GAP + _btnNext.Width;
             _btnNext.Location = new Point(x, y);
-            x -= BUTTON_WIDTH;
+            x -= _btnBack.Width;
             _btnBack.Location = new Point(x, y);
             _btnHelp.Location = new Point(BUTTON_GAP, y);
 
