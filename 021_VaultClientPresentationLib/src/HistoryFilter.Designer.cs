@@ -103,6 +103,5 @@ namespace VaultClientPresentationLib
 		private System.Windows.Forms.MenuItem menuItemFavorites;
 		private System.Windows.Forms.MenuItem menuItemAddFavorite;
 		private System.Windows.Forms.MenuItem menuItemViewFavorite;
-		private System.Drawing.SizeF AutoScaleDimensions;
 	}
 }
