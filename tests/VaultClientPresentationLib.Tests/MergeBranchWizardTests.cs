@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using VaultClientNetLib;
 using VaultClientPresentationLib;
 using VaultLib;
 using Xunit;
@@ -36,6 +38,34 @@ namespace VaultClientPresentationLib.Tests
 			Assert.Equal("12 $/main/a.cs fix / item",
 				FormMergeBranchWizard.ExpandTemplate("[ITEM_VERSION] [ITEM_PATH] [ITEM_OR_CS_COMMENT]", "$/main", "$/dev", all, a)
 				+ " / " + FormMergeBranchWizard.ExpandTemplate("[ITEM_OR_CS_COMMENT]", "$/main", "$/dev", all, b));
+		}
+
+		[Fact]
+		public void NextLeavesTheWelcomePageAndCancelClosesTheWizard()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init(null, VaultConnection.AccessLevelType.Normal);
+			using (FormMergeBranchWizard form = new FormMergeBranchWizard(gci, null))
+			{
+				form.Show();
+				ActiproSoftware.Wizard.Wizard wizard = (ActiproSoftware.Wizard.Wizard)form.Controls[0];
+				Assert.Equal(0, wizard.SelectedIndex);
+				WizardButton(wizard, "&Next >").PerformClick();
+				Assert.Equal("Specify Origin Folder", wizard.SelectedPage.PageCaption);
+				WizardButton(wizard, "Cancel").PerformClick();
+				Assert.Equal(DialogResult.Cancel, form.DialogResult);
+				Assert.False(form.Visible);
+			}
+		}
+
+		static Button WizardButton(Control wizard, string strText)
+		{
+			foreach (Control c in wizard.Controls)
+			{
+				if (c is Button && c.Text == strText)
+					return (Button)c;
+			}
+			throw new InvalidOperationException(strText);
 		}
 	}
 }
