@@ -291,9 +291,9 @@ namespace VaultClientPresentationLib
 			{
 				case WorkingFolderFileStatus.Current:
 				case WorkingFolderFileStatus.NotControlled:
+				case WorkingFolderFileStatus.FileCheckedOut:
 					return string.Empty;
 				case WorkingFolderFileStatus.FileModified:
-				case WorkingFolderFileStatus.FileCheckedOut:
 					return "Edited";
 				case WorkingFolderFileStatus.NotLatestRenegade:
 					return "Renegade";

@@ -37,9 +37,10 @@ namespace VaultClientOperationsLib
 		/// <summary>
 		/// Commits items in one transaction with strComment (the change set's comment when
 		/// null). Unmodified check outs are released instead; a checked out file missing from
-		/// disk is left pending. After a commit the tree is refreshed, committed working files
-		/// become the new baselines, and the items leave the pending change set. Returns false
-		/// (nothing committed) when the server refuses a request.
+		/// disk is left pending. After a commit the tree is refreshed, renamed and moved working
+		/// files go to their new places, committed working files become the new baselines, and
+		/// the items leave the pending change set. Returns false (nothing committed) when the
+		/// server refuses a request.
 		/// </summary>
 		public bool Commit( ChangeSetItemColl items, string strComment )
 		{
@@ -127,6 +128,22 @@ namespace VaultClientOperationsLib
 			if ( txRequests.Count > 0 )
 			{
 				Refresh();
+				foreach ( ChangeSetItem item in done )
+				{
+					if ( item is ChangeSetItemNamespaceChange )
+					{
+						string strDest = ( (ChangeSetItemNamespaceChange)item ).DestReposPath;
+						PerformPendingServerNamespaceChanges( strDest );
+						// the server gives a renamed or moved file a new version of the same content
+						VaultClientFile f = Repository.Root.FindFileRecursive( strDest );
+						WorkingFolder wf = GetWorkingFolder( f );
+						if ( wf != null && wf.HasManagedFile( f ) && File.Exists( wf.GetWorkingFilename( f ) ) && wf.IsModified( f ) == false
+							&& new FileCRC32().GetCRC( wf.GetWorkingFilename( f ) ) == f.FileCRC )
+						{
+							wf.SetBaseline( f );
+						}
+					}
+				}
 				foreach ( TxRequest r in txRequests )
 				{
 					if ( r.DiskFile == null )

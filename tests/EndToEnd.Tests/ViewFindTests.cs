@@ -334,12 +334,31 @@ namespace EndToEnd.Tests
 				timer.Stop();
 			}
 			Assert.Equal( ChangeSetItemType.Unmodified, ( (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( false ) ) ).Type );
+			Assert.Equal( string.Empty, RepositoryExplorer.GetWorkingFolderFileStatusAsString( ci.GetWorkingFolder( f ).GetStatus( f ) ) );
 			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "edited\n" );
 			gci.Refresh();
 			ChangeSetItem seen = (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( false ) );
 			Assert.Equal( ChangeSetItemType.Modified, seen.Type );
 			Assert.True( ci.Commit( ChangeSetViewWithWorkItems.ItemsToCommit( ci.InternalChangeSet_GetItems( true ), new System.Collections.Generic.List<ChangeSetItem> { seen } ), "edited" ) );
 			Assert.Empty( ci.InternalChangeSet_GetItems( true ) );
+		}
+
+		/// <summary>A pending rename, committed, renames the working file, which stays current (not Missing).</summary>
+		[Fact]
+		public void CommittedRenameRenamesTheWorkingFile()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFile b = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, string.Empty, string.Empty, b.ID, b.FullPath, "b2.txt" ) );
+			ci.InternalChangeSet_Append( items );
+			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "renamed" ) );
+			VaultClientFile b2 = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b2.txt" );
+			Assert.False( File.Exists( Path.Combine( _strDir, "work", "b.txt" ) ) );
+			Assert.Equal( "b.txt\n", File.ReadAllText( Path.Combine( _strDir, "work", "b2.txt" ) ) );
+			Assert.Equal( WorkingFolderFileStatus.Current, ci.GetWorkingFolder( b2 ).GetStatus( b2 ) );
 		}
 
 		/// <summary>Shelve All of an edit, an add and a rename, then Unshelve (dialogs answered), brings the three back.</summary>
