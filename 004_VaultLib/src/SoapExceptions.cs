@@ -17,8 +17,8 @@ namespace VaultLib
       public const int SOAP_error_bad_license = VaultServiceCodes.WARNING_EXPIRED;
 
       /// <summary>
-      /// The status code a server SOAP fault carries: its message starts with the code and
-      /// " : " (as the server's VaultSoapException writes it); -1 when ex carries none.
+      /// The status code a server SOAP fault carries: its message holds the code and " : " (as the
+      /// server's VaultSoapException writes it); -1 when ex carries none.
       /// </summary>
       public static int GetSoapExceptionStatusCodeInt(System.Exception ex)
       {
@@ -31,7 +31,10 @@ namespace VaultLib
             int nStart = strCode.LastIndexOf("--> ");
             if (nStart >= 0)
                strCode = strCode.Substring(nStart + 4);
-            if (int.TryParse(strCode.Trim(), out nCode))
+            // the fault's message may start with the exception's type name and ": " (as under Mono)
+            strCode = strCode.Trim();
+            strCode = strCode.Substring(strCode.LastIndexOf(' ') + 1);
+            if (int.TryParse(strCode, out nCode))
                return nCode;
          }
          return -1;
