@@ -776,6 +776,8 @@ namespace VaultClientPresentationLib
 						WorkingFolder wf = _ci.GetWorkingFolder(file);
 						if (wf == null)
 							return "the target has no working folder";
+						if (!wf.HasManagedFile(file))
+							_ci.Get(file, true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.None, null);
 						if (!wf.IsCheckedOutByMeOnThisMachine(file))
 							_ci.CheckOut(file, VaultCheckOutTypes.CheckOut, c.ItemComment);
 						string strWorking = wf.GetWorkingFilename(file);

@@ -28,7 +28,7 @@ namespace EndToEnd.Tests
 			try { Directory.Delete( _strDir, true ); } catch ( Exception ) { }
 		}
 
-		class AdminProxy : VaultAdminService
+		internal class AdminProxy : VaultAdminService
 		{
 			const string NS = "http://www.dorlaren.com/schemas/vault";
 
