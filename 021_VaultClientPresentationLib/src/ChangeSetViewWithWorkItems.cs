@@ -221,7 +221,6 @@ namespace VaultClientPresentationLib
 		private System.Windows.Forms.ToolStripButton tsBtnVaultProWorkItemSaveAll;
 		private System.Windows.Forms.ToolStripLabel tsLblVaultProWorkItemSearch;
 		private System.Windows.Forms.ToolStripTextBox tsTxtVaultProWorkItemSearch;
-		private System.Drawing.Size Size;
 
 		#endregion
 
