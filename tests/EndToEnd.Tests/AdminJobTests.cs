@@ -263,17 +263,18 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
-		public void ACheckOutReachesTheUserWhoseCriteriaChooseCheckOuts()
+		public void ACheckOutOrALoginReachesTheUserWhoseCriteriaChooseIt()
 		{
 			Start();
 			Assert.Equal( 0, Assert.Single( _ci.CheckOut( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
 			_ci.Refresh();
 			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgnotify;User ID=sa;Password=x";
 			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
-			int nEventID;
+			int nEventID, nLoginEventID;
 			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { (int)_ci.TreeCache.CheckOutListRevision }, VaultDateTime.Now, out nEventID ) );
+			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.login, 1L, VaultDateTime.Now, out nLoginEventID ) );
 			System.Collections.Generic.List<int> listSubscribers;
-			foreach ( ulong nEvents in new ulong[] { VaultTriggerEventType.login, VaultTriggerEventType.CheckOutChange } )
+			foreach ( ulong nEvents in new ulong[] { VaultTriggerEventType.login | VaultTriggerEventType.logout, VaultTriggerEventType.CheckOutChange } )
 			{
 				UpdateNotificationCriteriaOptions unco = new UpdateNotificationCriteriaOptions();
 				unco.SCCCriteriaUpdated = true;
@@ -281,6 +282,8 @@ namespace EndToEnd.Tests
 				Assert.Equal( 0, _ci.Connection.SetUserOptionsAndNotificationCriteria( _rep.RepID, UserOptions.CATEGORY_CLIENT, new string[0], new string[0], unco ) );
 				Assert.Equal( 0, store.GetEventSubscribers( nEventID, -1, -1, out listSubscribers ) );
 				Assert.Equal( nEvents == VaultTriggerEventType.CheckOutChange, listSubscribers.Contains( 1 ) ); // no folder watched in the new repository
+				Assert.Equal( 0, store.GetEventSubscribers( nLoginEventID, -1, -1, out listSubscribers ) );
+				Assert.Equal( nEvents != VaultTriggerEventType.CheckOutChange, listSubscribers.Contains( 1 ) );
 			}
 		}
 

@@ -417,9 +417,9 @@ BEGIN
 		WHERE l.notificationeventid = spgetnotificationeventsubscribers.eventid
 		AND left(sgvault.fnobjpath(x.objid) || '/', length(sgvault.fnobjpath(w.objid)) + 1) = sgvault.fnobjpath(w.objid) || '/'
 		UNION
-		-- for a checkout-list change (event type 16): the users whose source-control criteria select check-out events (bit 16)
+		-- for a login (1), logout (2) or checkout-list change (16): the users whose source-control criteria select that event's bit
 		SELECT c.userid FROM sgnotify.notificationcriteria c JOIN sgnotify.notificationevents e ON e.notificationeventid = spgetnotificationeventsubscribers.eventid
-		WHERE e.eventtype = 16 AND (c.sccevents & 16) <> 0;
+		WHERE e.eventtype IN (1, 2, 16) AND (c.sccevents & e.eventtype) <> 0;
 	returnvalue := 0;
 END
 $$
