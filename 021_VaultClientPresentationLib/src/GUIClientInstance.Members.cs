@@ -225,6 +225,7 @@ namespace VaultClientPresentationLib
 					_repositoryExplorer = new RepositoryExplorer(_clientInstance);
 					_repositoryExplorer.Populate();
 					_guiEventEngine.addListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
+					_guiEventEngine.addListener(_repositoryExplorer, typeof(ActiveRepositoryChangedEvent));
 					return _repositoryExplorer;
 				case ViewControlType.StatusSearchView:
 					_statusSearchView = new StatusSearchView(this);
@@ -261,6 +262,7 @@ namespace VaultClientPresentationLib
 			if (view == _repositoryExplorer)
 			{
 				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
+				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ActiveRepositoryChangedEvent));
 				_repositoryExplorer = null;
 			}
 			if (view == _changeSetView)

@@ -462,6 +462,14 @@ namespace VaultClientPresentationLib
 			Populate();
 		}
 
+		/// <summary>
+		/// Another repository was chosen: the tree and the list show its tree.
+		/// </summary>
+		private void HandleEvent(ActiveRepositoryChangedEvent e)
+		{
+			Populate();
+		}
+
 		private void FolderTree_BeforeExpand(object sender, TreeViewCancelEventArgs e)
 		{
 			FillChildren(e.Node);

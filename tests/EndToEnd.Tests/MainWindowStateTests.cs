@@ -39,23 +39,15 @@ namespace EndToEnd.Tests
 			}
 		}
 
-		/// <summary>Logs ci in as admin and makes a new repository, with $/docs/a.txt, its active one.</summary>
-		void LoginWithRepository( ClientInstance ci )
+		/// <summary>Logs ci in as admin and makes a new repository, with $/docs/a.txt, its active one; returns its name.</summary>
+		string LoginWithRepository( ClientInstance ci )
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
 			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
 			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, Guid.NewGuid().ToString( "N" ) ) );
-			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
 			string strRepName = "mw" + DateTime.Now.Ticks;
-			AdminProxy adm = new AdminProxy();
-			adm.Url = ci.Connection.AdminService.Url;
-			adm.CookieContainer = new System.Net.CookieContainer();
-			string strToken = string.Empty;
-			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strToken ) );
-			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
-			adm.VaultAuthValue.Token = strToken;
-			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			AddRepository( ci, strRepName );
 			VaultRepositoryInfo[] reps = null;
 			ci.ListRepositories( ref reps );
 			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
@@ -68,6 +60,21 @@ namespace EndToEnd.Tests
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strFile, "$/docs/a.txt" ) );
 			Assert.True( ci.Commit( items, "docs" ) );
+			return strRepName;
+		}
+
+		/// <summary>Makes the empty repository strRepName through the admin service of ci's server.</summary>
+		static void AddRepository( ClientInstance ci, string strRepName )
+		{
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
 		}
 
 		static ToolBarButton Button( Control parent, VaultGUIClientCommand cmd )
@@ -169,6 +176,29 @@ namespace EndToEnd.Tests
 			Assert.Empty( explorer.FileList.Items );
 			Assert.True( explorer.SelectFolder( "$/docs/sub" ) );
 			Assert.Single( explorer.FolderTree.SelectedNode.Parent.Nodes );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
+		[Fact]
+		public void ExplorerShowsTheChosenRepositoryAtOnce()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			string strFirst = LoginWithRepository( ci );
+			AddRepository( ci, strFirst + "b" );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			// as File > Choose Repository sets the chosen one (GUIClientInstance.ChooseRepository)
+			foreach ( string strRepName in new string[] { strFirst + "b", strFirst } )
+			{
+				VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+				ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, rep.RepName, true, false );
+				Assert.Equal( strRepName == strFirst, explorer.SelectFolder( "$/docs" ) );
+			}
+			Assert.Single( explorer.FileList.Items );
 			gci.DestroyManagedViewControl( explorer );
 			ci.Logout();
 		}
