@@ -285,6 +285,14 @@ namespace EndToEnd.Tests
 				Assert.Equal( 0, store.GetEventSubscribers( nLoginEventID, -1, -1, out listSubscribers ) );
 				Assert.Equal( nEvents != VaultTriggerEventType.CheckOutChange, listSubscribers.Contains( 1 ) );
 			}
+			// the user who caused each event (the login e-mail names it): the admin (user 1)
+			foreach ( int nID in new int[] { nEventID, nLoginEventID } )
+			{
+				string strUserName;
+				VaultDateTime dtEvent;
+				Assert.Equal( 0, store.GetNotificationEventDetails( nID, out strUserName, out dtEvent ) );
+				Assert.Equal( "Administrator", strUserName );
+			}
 		}
 
 		[Fact]

@@ -108,6 +108,8 @@ END
 $$
 GO
 -- Records an event and returns its id; listids (comma-separated checkout-list ids) go with checkout-list changes.
+-- The event user (read by spgetnotificationeventdetails) is the native id of a login or logout, the user of a
+-- transaction, or the user of the event's first checkout list.
 DROP PROCEDURE IF EXISTS sgnotify.spaddnotificationevent
 GO
 CREATE PROCEDURE sgnotify.spaddnotificationevent(
@@ -122,14 +124,20 @@ CREATE PROCEDURE sgnotify.spaddnotificationevent(
 )
 LANGUAGE plpgsql AS $$
 BEGIN
-	INSERT INTO sgnotify.notificationevents (eventtype, nativeid, eventdate, chgcommentexists, msgid)
+	INSERT INTO sgnotify.notificationevents (eventtype, nativeid, eventdate, chgcommentexists, msgid, eventuserid)
 		VALUES (spaddnotificationevent.eventtype, coalesce(spaddnotificationevent.nativeid, 0), coalesce(spaddnotificationevent.eventdate, timezone('utc', now())),
-			coalesce(spaddnotificationevent.chgcommentexists, false), coalesce(spaddnotificationevent.msgid, 0))
+			coalesce(spaddnotificationevent.chgcommentexists, false), coalesce(spaddnotificationevent.msgid, 0),
+			CASE WHEN spaddnotificationevent.eventtype IN (1, 2) THEN spaddnotificationevent.nativeid::integer
+				WHEN spaddnotificationevent.eventtype = 8 THEN (SELECT t.userid FROM sgvault.tbltransactions t WHERE t.txid = spaddnotificationevent.nativeid) END)
 		RETURNING notificationevents.notificationeventid INTO notificationeventid;
 	INSERT INTO sgnotify.notificationeventcolists (notificationeventid, seq, colistid)
 		SELECT spaddnotificationevent.notificationeventid, l.seq::integer, trim(l.id)::bigint
 		FROM unnest(string_to_array(coalesce(listids, ''), ',')) WITH ORDINALITY AS l(id, seq)
 		WHERE trim(l.id) <> '';
+	UPDATE sgnotify.notificationevents AS e SET eventuserid = (SELECT c.userid FROM sgnotify.notificationeventcolists l
+			JOIN (SELECT ch.colistid, ch.userid FROM sgvault.tblcheckoutchanges ch UNION ALL SELECT i.colistid, i.userid FROM sgvault.tblcheckoutitems i) c
+			ON c.colistid = l.colistid WHERE l.notificationeventid = e.notificationeventid ORDER BY l.seq LIMIT 1)
+		WHERE e.notificationeventid = spaddnotificationevent.notificationeventid AND e.eventuserid IS NULL;
 	returnvalue := 0;
 END
 $$
