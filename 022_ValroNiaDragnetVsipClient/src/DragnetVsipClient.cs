@@ -16,6 +16,7 @@ namespace ValroNia.DragnetVsipClient
 	/// </summary>
 	[PackageRegistration(UseManagedResourcesOnly = true)]
 	[DefaultRegistryRoot(@"Software\Microsoft\VisualStudio\9.0")]
+	[ProvideMenuResource("Menus.ctmenu", 1)]
 	[ProvideToolWindow(typeof(GotoToolWindow))]
 	[Guid(GuidList.guidDragnetVsipClientPkgString)]
 	public sealed class DragnetVsipClient : Microsoft.VisualStudio.Shell.Package

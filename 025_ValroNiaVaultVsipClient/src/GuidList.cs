@@ -13,8 +13,8 @@ namespace ValroNia.VaultVsipClient
 		public static readonly Guid guidPkg = new Guid(guidPkgString);
 
 		/// <summary>
-		/// The package's command set: its command table places these ids on the File > Source
-		/// Control menu and the Solution Explorer context menus.
+		/// The package's command set: its command table (VaultVsipClient.vsct) places these ids on
+		/// the File > Vault menu and the Solution Explorer context menus.
 		/// </summary>
 		public const string guidCmdSetString = "5A1E0A10-3C2B-4E0B-9B7A-2F6E1C0D4B21";
 

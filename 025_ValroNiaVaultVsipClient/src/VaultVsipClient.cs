@@ -20,6 +20,7 @@ namespace ValroNia.VaultVsipClient
 	[PackageRegistration(UseManagedResourcesOnly = true)]
 	[DefaultRegistryRoot(@"Software\Microsoft\VisualStudio\9.0")]
 	[ProvideOptionPage(typeof(OptionsDialogue), "Source Control", "Vault", 0, 0, true)]
+	[ProvideMenuResource("Menus.ctmenu", 1)]
 	[ProvideToolWindow(typeof(PendingChangesPane))]
 	[ProvideService(typeof(SccProviderService))]
 	[SourceControlRegistration("VaultVsipClient", "Vault")]
