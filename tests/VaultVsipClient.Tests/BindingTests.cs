@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
 using ValroNia.VaultVsipClient;
 using Xunit;
 
@@ -8,19 +10,54 @@ namespace VaultVsipClient.Tests
 {
 	public class BindingTests
 	{
-		[Fact]
-		public void TheAuxPathWrittenIntoAProjectGivesItsRepositoryBack()
+		/// <summary>The solution file as the shell keeps it: the package's section, written into and read from a property bag.</summary>
+		private class SolutionFile : IVsSolutionPersistence, IPropertyBag
 		{
-			Guid guid = Guid.NewGuid();
-			string aux = ControlledProject.FormatSccAuxPath(new Repository(guid, "http://127.0.0.1:8080/VaultService", 3));
+			public readonly Dictionary<string, object> Props = new Dictionary<string, object>();
 
-			Repository rep = ControlledProject.ParseSccAuxPath(aux);
+			public int SavePackageSolutionProps(int fPreLoad, IVsHierarchy pHierarchy, IVsPersistSolutionProps pPSP, string pszKey) { return pPSP.WriteSolutionProps(pHierarchy, pszKey, this); }
+			public int SavePackageUserOpts(IVsPersistSolutionOpts pPSO, string pszKey) { return 0; }
+			public int LoadPackageUserOpts(IVsPersistSolutionOpts pPSO, string pszKey) { return 0; }
+			public void Read(string pszPropName, out object pVar, IErrorLog pErrorLog, uint VARTYPE, object pUnkObj) { Props.TryGetValue(pszPropName, out pVar); }
+			public void Write(string pszPropName, ref object pVar) { Props[pszPropName] = pVar; }
+		}
 
-			Assert.Equal(guid, rep.Guid);
-			Assert.Equal("http://127.0.0.1:8080/VaultService", rep.Server);
-			Assert.Equal(3, rep.Id);
-			Assert.Null(ControlledProject.ParseSccAuxPath("SAK"));
-			Assert.Null(ControlledProject.ParseSccAuxPath("server|" + Guid.Empty + "|3"));
+		[Fact]
+		public void TheSolutionsBindingIsSavedInTheSolutionFileAndReadBackWhenItOpens()
+		{
+			ValroNia.VaultVsipClient.VaultVsipClient pkg = new ValroNia.VaultVsipClient.VaultVsipClient();
+			// The solution's working folder tree is built from the shell's projects, which aren't here (the SDK's
+			// ThreadHelper needs WPF, which Mono lacks): the package is given an empty one.
+			typeof(ValroNia.VaultVsipClient.VaultVsipClient).GetField("_slnWorkingFolderTree", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(pkg, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(WorkingFolderTree)));
+			Repository rep = new Repository(Guid.NewGuid(), "http://127.0.0.1:8080/VaultService", 3);
+			VSQUERYSAVESLNPROPS[] save = new VSQUERYSAVESLNPROPS[1];
+			SolutionFile sln = new SolutionFile();
+			try
+			{
+				pkg.QuerySaveSolutionProps(null, save);
+				Assert.Equal(VSQUERYSAVESLNPROPS.QSP_HasNoProps, save[0]);
+
+				// A solution just bound: its binding is dirty until saved.
+				ControlledSolution.Create(rep);
+				pkg.SolutionSccDirty = true;
+				pkg.QuerySaveSolutionProps(null, save);
+				Assert.Equal(VSQUERYSAVESLNPROPS.QSP_HasDirtyProps, save[0]);
+				Assert.Equal(0, pkg.SaveSolutionProps(null, sln));
+				pkg.QuerySaveSolutionProps(null, save);
+				Assert.Equal(VSQUERYSAVESLNPROPS.QSP_HasNoDirtyProps, save[0]);
+
+				// The solution is opened again: its section binds it to the same repository.
+				ControlledSolution.Destroy();
+				Assert.Equal(0, pkg.ReadSolutionProps(null, null, null, ValroNia.VaultVsipClient.VaultVsipClient.SolutionPropsKey, 1, sln));
+				Assert.Equal(rep.Guid, ControlledSolution.Instance.Repository.Guid);
+				Assert.Equal(rep.Server, ControlledSolution.Instance.Repository.Server);
+				Assert.Equal(rep.Id, ControlledSolution.Instance.Repository.Id);
+			}
+			finally
+			{
+				ControlledSolution.Destroy();
+			}
 		}
 
 		private class Context : RegistrationAttribute.RegistrationContext
