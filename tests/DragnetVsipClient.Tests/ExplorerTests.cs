@@ -6,10 +6,12 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using FortressServiceInterfaces;
+using MantisLib;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using ValroNia.DragnetVsipClient;
 using ValroNia.FortressConnectionService;
+using VaultClientNetLib;
 using VaultClientPresentationLib;
 using Xunit;
 
@@ -49,6 +51,16 @@ namespace DragnetVsipClient.Tests
 			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
 			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
 			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+
+			// A project of the test's own, added as the admin site adds one (its proxy of the work item service) under a Vault login.
+			string strProject = "Explorer " + Guid.NewGuid().ToString("N");
+			VaultConnection conn = new VaultConnection();
+			Assert.Equal(0, conn.Login(strURL, "admin", strPassword));
+			VaultWebLib.DragnetService.DragnetWebService admin = new VaultWebLib.DragnetService.DragnetWebService();
+			admin.Url = conn.DragnetServiceInstance.Url;
+			admin.VaultAuthValue = conn.DragnetServiceInstance.VaultAuthValue;
+			Assert.Equal(EnumFuncRetVal.SUCCESS, admin.AddProject(new MantisProject(0, strProject, string.Empty, true, false, false)));
+			conn.Logout();
 
 			using (Form mainWindow = new Form())
 			{
@@ -106,8 +118,10 @@ namespace DragnetVsipClient.Tests
 					DragnetHierarchy hier = Assert.IsType<DragnetHierarchy>(hierarchy);
 					Assert.True(bShown);
 					Assert.True(Vault.Instance.IsConnectedToServer, string.Join("\n", shown));
-					Assert.NotNull(hier.root.FirstChild);
-					Assert.Equal("Default Project", hier.root.FirstChild.Caption);
+					DragnetNode node = hier.root.FirstChild;
+					while (node != null && node.Caption != strProject)
+						node = node.NextSibling;
+					Assert.NotNull(node);
 
 					// A forced logout asks first; No keeps the connection.
 					int nBefore = shown.Count;
