@@ -393,8 +393,6 @@ namespace VaultWebLib
             string[] strSplitChildren = path.Split('/');
             string strCheckNode = strSplitChildren[0];
             TreeNode searchForNode = FindNode(strCheckNode);
-            // populate the root nodes first
-            private_TreeNodePopulate(searchForNode);
             for (int i = 0; i < strSplitChildren.Length; i++)
             {
                 searchForNode.PopulateOnDemand = false;

@@ -20,5 +20,5 @@
 	</tr>
 </table>
 <asp:Label ID="lbl_DiffCaption" runat="server" />
-<asp:Label ID="lbl_DiffEmpty" runat="server" />
+<asp:Label ID="lbl_DiffEmpty" runat="server" Text="The two versions are identical." />
 <asp:Label ID="lbl_DiffBody" runat="server" />

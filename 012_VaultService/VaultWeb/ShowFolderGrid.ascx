@@ -6,7 +6,7 @@
 		<Columns>
 			<asp:TemplateColumn HeaderText="Name">
 				<ItemTemplate>
-					<a href='GetFile.aspx?repid=<%# _repID %>&amp;path=<%# HttpUtility.UrlEncode(GetFile(((VaultServiceBase.VaultFSObject)Container.DataItem).Name)) %>&amp;version=-1'><%# HttpUtility.HtmlEncode(((VaultServiceBase.VaultFSObject)Container.DataItem).Name) %></a>
+					<asp:LinkButton ID="LinkButtonFile" runat="server" OnClick="LinkButtonFile_Click" CommandArgument='<%# GetFile(((VaultServiceBase.VaultFSObject)Container.DataItem).Name) %>' Text='<%# HttpUtility.HtmlEncode(((VaultServiceBase.VaultFSObject)Container.DataItem).Name) %>' />
 				</ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Size">

@@ -25,7 +25,7 @@ namespace VaultService.UserControls {
 
 		protected override void OnPreRender(EventArgs e) {
 			base.OnPreRender(e);
-			HyperLinkUp.NavigateUrl = String.Format("ShowFolder.aspx?repid={0}&path={1}", RepositoryID, HttpUtility.UrlEncode(PathToView ?? "$"));
+			HyperLinkUp.NavigateUrl = String.Format("~/VaultWeb/ShowFolder.aspx?repid={0}&path={1}", RepositoryID, HttpUtility.UrlEncode(PathToView ?? "$"));
 		}
 	}
 }

@@ -99,6 +99,15 @@ namespace VaultService.VaultWeb
         }
 
         /// <summary>
+        /// The path of a row's item: the shown item itself, or the child of the shown folder that the
+        /// row names (a folder's history holds its children's rows too).
+        /// </summary>
+        private string GetItemPath(VaultHistoryItem vHiItem)
+        {
+            return (string.Compare(vHiItem.Name, RepositoryPath.GetLeafName(_strPath), true) == 0) ? _strPath : RepositoryPath.Combine(_strPath, vHiItem.Name);
+        }
+
+        /// <summary>
         /// Bound from the grid; a null row yields an empty link, and any non-null value must be a
         /// VaultHistoryItem or the cast throws.
         /// </summary>
@@ -109,7 +118,7 @@ namespace VaultService.VaultWeb
                 VaultHistoryItem vHiItem = (VaultHistoryItem)o;
                 return string.Format("GetFile.aspx?repid={0}&path={1}&version={2}",
                                                 _nRepID, 
-                                                HttpUtility.UrlEncode(_strPath), 
+                                                HttpUtility.UrlEncode(GetItemPath(vHiItem)), 
                                                 vHiItem.Version.ToString());
             }
             return string.Empty;
@@ -158,7 +167,7 @@ namespace VaultService.VaultWeb
                 // e.g. Version 5 against Baseline 4.
                 return string.Format("VaultDiff.aspx?File={0}{1}&Object={2}&Version={3}&Baseline={4}",
                                                 _nRepID,
-                                                HttpUtility.UrlEncode(_strPath),
+                                                HttpUtility.UrlEncode(GetItemPath(vHiItem)),
                                                 vHiItem.ID,
                                                 vHiItem.Version,
                                                 vHiItem.Version - 1);
@@ -174,7 +183,7 @@ namespace VaultService.VaultWeb
                 VaultHistoryItem vHiItem = (VaultHistoryItem)o;
                 return string.Format("Blame.aspx?repid={0}&path={1}&version={2}&includedversions={3}",
                                                 _nRepID,
-                                                HttpUtility.UrlEncode(_strPath),
+                                                HttpUtility.UrlEncode(GetItemPath(vHiItem)),
                                                 vHiItem.Version,
                                                 20);
                     }   // 20 is the maximum version back to display at initial load time

@@ -40,6 +40,7 @@ namespace VaultService.VaultWeb {
             this.ButtonDo.Click += new System.EventHandler(this.ButtonDo_Click);
 			this.Load += new System.EventHandler(this.Page_Load);
 			this.Load += new System.EventHandler(this.ShowGrid_Load);
+			this.PreRender += new System.EventHandler(this.ShowFolder_PreRender);
 		}
 		#endregion
 
@@ -129,7 +130,7 @@ namespace VaultService.VaultWeb {
 			ShowErrorIfNotSuccess(result);
 			if (result == VaultServerResult.Success) {
 				ShowFeedbackMessage(String.Format(Resources.Strings.Deleted_item_to_trash, path), FeedbackMessageType.Success);
-				RepExplorer2.SelectedPath = RepositoryPath.GetFolder( path );
+				WebRepository1.SelectedPath = ((VaultWebMaster)Master).SelectedRepPath = RepositoryPath.GetFolder( path );
 			} else {
 				if(result == VaultServerResult.HasLocks ||
 					result == VaultServerResult.Conflict) {
@@ -191,7 +192,7 @@ namespace VaultService.VaultWeb {
 				ApplicationState.LockWrite();
 				try {
 					if (isFile) {
-						NetUtils.ZipAndWriteItemToClient(rep, strItemName, user, email, WebCommon.GetClientIP(), isCached, strZipName);
+						NetUtils.ZipAndWriteItemToClient(rep, (string)ViewState["CurrentPath"], user, email, WebCommon.GetClientIP(), isCached, strZipName);
 					} else {
 						NetUtils.ZipAndWriteFolderToClient(rep, itemID, strItemName, user, email, WebCommon.GetClientIP(), isCached, strZipName);
 					}
@@ -270,18 +271,25 @@ namespace VaultService.VaultWeb {
 						VaultFSObjects fsos;
 						int nPinCount;
 						rep.GetObjectsByPath(strPath, out fsos, out nPinCount);
-						Session_Zip(rep, strItemName, (fsos == null) ? 0 : (int)fsos[fsos.Count - 1].ID, false, false);
+						Session_Zip(rep, strItemName, (fsos == null) ? 0 : (int)fsos[fsos.Count - 1].ID, fsos != null && fsos[fsos.Count - 1].IsFile(), false);
 					}
 				}
-
-				if(strPath.Equals(Global.RepositoryPathRoot)) {
-					UpGoButton1.PathToView = Global.RepositoryPathRoot;
-				}
-				else {
-					UpGoButton1.PathToView = RepositoryPath.GetFolder(strPath);
-				}
-				UpGoButton1.RepositoryID = RepID;
 			}
+		}
+
+		/// <summary>
+		/// Points "up one folder" at the parent of the folder the grid shows, once the tree's postback
+		/// events have chosen it.
+		/// </summary>
+		private void ShowFolder_PreRender(object sender, System.EventArgs e) {
+			string strPath = ShowFolderGrid1.FolderPath;
+			if(strPath.Equals(Global.RepositoryPathRoot)) {
+				UpGoButton1.PathToView = Global.RepositoryPathRoot;
+			}
+			else {
+				UpGoButton1.PathToView = RepositoryPath.GetFolder(strPath);
+			}
+			UpGoButton1.RepositoryID = RepID;
 		}
 
 

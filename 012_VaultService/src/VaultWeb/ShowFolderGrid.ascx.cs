@@ -126,6 +126,12 @@ namespace VaultService.VaultWeb
             VaultFSObjects objs = null;
             int theResultCode = 0;
             VaultFolder.GetObjectsByPath(strFolder, rep.Root, out objs, out theResultCode);
+            if (objs != null && objs.Count > 1 && objs[objs.Count-1].IsFile())
+            {
+                // a file chosen in the grid: its folder is shown
+                objs.RemoveAt(objs.Count-1);
+                strFolder = cc1.Text = FolderPath = RepositoryPath.GetFolder(strFolder);
+            }
 
 			if (objs != null && objs.Count > 0)
 			{
@@ -216,6 +222,7 @@ namespace VaultService.VaultWeb
         protected void LinkButtonFile_Click(object sender, System.EventArgs e)
         {
             string file = ((LinkButton)sender).CommandArgument;
+            ((VaultWebMaster)Page.Master).SelectedRepPath = file; // the menu's actions work on it
         }
     }
 
