@@ -215,8 +215,63 @@ namespace EndToEnd.Tests
 			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );
 		}
 
+		/// <summary>
+		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
+		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
+		/// deleted folder leaves its parent shown, and a feed reader gets the RSS with the login in its URL.
+		/// </summary>
+		[Fact]
+		public void WebClientMenuActsOnTheChosenFileAndLinksTheRightItems()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			string strRepName = "web" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			Directory.CreateDirectory( _strDir );
+			File.WriteAllText( Path.Combine( _strDir, "a.txt" ), "web file\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs/sub" ) );
+			Assert.True( ci.Commit( items, "web" ) );
+			ci.Logout();
+
+			System.Net.CookieContainer cookies = WebLogin( strURL, strPassword );
+			string strWeb = strURL + "/VaultWeb/";
+			WebPost( cookies, strWeb + "Default.aspx", Http( cookies, strWeb + "Default.aspx", null ), "Reps", rep.RepID.ToString() );
+			Assert.Single( System.Text.RegularExpressions.Regex.Matches( Http( cookies, strWeb + "Default.aspx?path=%24%2fnosuch", null ), ">&nbsp;docs<" ) );
+			Assert.Contains( "href=\"ShowFolder.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs\">Up one folder", Http( cookies, strWeb + "Default.aspx?path=%24%2fdocs%2fsub", null ) );
+			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1", Http( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null ) );
+			string strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs", null ), "LinkButtonFile", null );
+			Assert.Equal( "web file\n", WebPost( cookies, strWeb + "ShowFolder.aspx", strPage, "WebMenuEntryDownload", null ) );
+			strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs%2fsub", null ), "WebMenuEntryDelete", null );
+			Assert.Contains( "LinkButtonFile", strPage );
+			Assert.Contains( "<title>Vault Transaction Log: " + strRepName + "</title>", Http( new System.Net.CookieContainer(), strWeb + "rss2.aspx?login=admin&password=" + Uri.EscapeDataString( strPassword ) + "&repository=" + strRepName, null ) );
+		}
+
 		/// <summary>Logs in as admin on the web client's login page, as a browser posts it, and reads one of its pages.</summary>
 		static string WebGet( string strURL, string strPassword, string strPage )
+		{
+			return Http( WebLogin( strURL, strPassword ), strURL + "/" + strPage, null );
+		}
+
+		/// <summary>Logs in as admin on the web client's login page, as a browser posts it; the cookies hold the login.</summary>
+		static System.Net.CookieContainer WebLogin( string strURL, string strPassword )
 		{
 			System.Net.CookieContainer cookies = new System.Net.CookieContainer();
 			string strLogin = strURL + "/VaultWeb/Login.aspx";
@@ -231,14 +286,33 @@ namespace EndToEnd.Tests
 			fields.Add( strPrefix + "TextBoxPassword=" + Uri.EscapeDataString( strPassword ) );
 			fields.Add( strPrefix + "ButtonLogin=Log+In" );
 			Http( cookies, strLogin, string.Join( "&", fields ) );
-			return Http( cookies, strURL + "/" + strPage, null );
+			return cookies;
 		}
 
-		static string Http( System.Net.CookieContainer cookies, string strUrl, string strPost )
+		/// <summary>
+		/// Posts the page strBody (at strUrl) back as its control whose name ends in strTarget does (a link, strValue null,
+		/// or a list with strValue chosen), with the page's hidden fields; redirects are followed.
+		/// </summary>
+		static string WebPost( System.Net.CookieContainer cookies, string strUrl, string strBody, string strTarget, string strValue )
+		{
+			string strName = System.Text.RegularExpressions.Regex.Match( strBody, "(\\w+\\$[\\w$]*" + strTarget + ")(&#39;|\")" ).Groups[1].Value;
+			Assert.False( strName.Length == 0, strTarget + " is not on " + strUrl );
+			System.Collections.Generic.List<string> fields = new System.Collections.Generic.List<string>();
+			foreach ( System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches( strBody, "<input type=\"hidden\" name=\"(?!__EVENTT)([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"" ) )
+			{
+				fields.Add( m.Groups[1].Value + "=" + Uri.EscapeDataString( System.Net.WebUtility.HtmlDecode( m.Groups[2].Value ) ) );
+			}
+			fields.Add( "__EVENTTARGET=" + Uri.EscapeDataString( strName ) );
+			if ( strValue != null )
+				fields.Add( Uri.EscapeDataString( strName ) + "=" + strValue );
+			return Http( cookies, strUrl, string.Join( "&", fields ), true );
+		}
+
+		static string Http( System.Net.CookieContainer cookies, string strUrl, string strPost, bool bFollow = false )
 		{
 			System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create( strUrl );
 			req.CookieContainer = cookies;
-			req.AllowAutoRedirect = false;
+			req.AllowAutoRedirect = bFollow;
 			if ( strPost != null )
 			{
 				req.Method = "POST";
