@@ -75,13 +75,17 @@ namespace EndToEnd.Tests
 			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
 			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
 
-			// $/main/a.txt, branched to $/dev, then changed on $/main; $/dev's working folder stays empty
+			// $/main/a.txt (added as z.txt and renamed), branched to $/dev, then changed on $/main; $/dev's working folder stays empty
 			string strMain = Directory.CreateDirectory( Path.Combine( _strDir, "main" ) ).FullName;
 			File.WriteAllText( Path.Combine( strMain, "a.txt" ), "one\n" );
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/main" ) );
-			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strMain, "a.txt" ), "$/main/a.txt" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strMain, "a.txt" ), "$/main/z.txt" ) );
 			Assert.True( ci.Commit( items, "added" ) );
+			// renamed before the branch: the branched file's first version is a rename's, which holds no content of its own
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/main/z.txt" ).ID, "$/main/z.txt", "a.txt" ) );
+			Assert.True( ci.Commit( items, "renamed" ) );
 			VaultClientFolder main = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/main" );
 			items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, string.Empty, string.Empty, main.FullPath, "$/dev", main.ObjVerID, false ) );

@@ -5361,7 +5361,8 @@ GO
 -- Copies the tree below one folder (or file) version as new objects, for a branch (p_flag 4) or a snapshot (p_flag 8):
 -- every object once (an object that sits in several places is shared in the copy the same way), each with a first
 -- version made by the transaction (the root named p_rootname), the file data, extended properties and folder rights of
--- its source; objects in p_exclude are left out with everything below them. The folder entries of the copies are
+-- its source (a file's data from the newest version up to the source holding a full delta: a rename's holds none);
+-- objects in p_exclude are left out with everything below them. The folder entries of the copies are
 -- written; the copy's root is linked into its new parent folder by the transaction's folder entry deltas. Returns the
 -- root's new version id and, in p_rights, how many folder rights were copied.
 CREATE OR REPLACE FUNCTION sgvault.fnbranchtree(p_repid integer, p_srcroot bigint, p_txid bigint, p_rootname text, p_moddate timestamp,
@@ -5391,7 +5392,9 @@ BEGIN
 				r.eol, r.properties, r.miscinfo)
 			RETURNING v.objverid INTO v_objverid;
 		INSERT INTO sgvault.tblfiledata (fileptr, objverid, datatype, datalength, filedata)
-			SELECT sgvault.fnnewdataptr(), v_objverid, d.datatype, d.datalength, d.filedata FROM sgvault.tblfiledata d WHERE d.objverid = r.objverid;
+			SELECT sgvault.fnnewdataptr(), v_objverid, d.datatype, d.datalength, d.filedata FROM sgvault.tblfiledata d
+			WHERE d.objverid = (SELECT w.objverid FROM sgvault.tblfsobjectversions w JOIN sgvault.tblfiledata f ON f.objverid = w.objverid AND f.datatype = 1
+				WHERE w.objid = r.objid AND w.objversion <= r.objversion ORDER BY w.objversion DESC LIMIT 1);
 		INSERT INTO sgvault.tblfsobjectextproperties (objverid, propname, propvalue)
 			SELECT v_objverid, p.propname, p.propvalue FROM sgvault.tblfsobjectextproperties p WHERE p.objverid = r.objverid;
 		INSERT INTO sgvault.tbltransactionfsobjectversions (txid, objid, lastobjversion) VALUES (p_txid, v_objid, 1);
