@@ -648,11 +648,15 @@ namespace VaultServiceSQL
                                 watcher.FullPath = fullPath;
                                 watcher.UserID = nUser;
 
-                                // A stored type of 0 maps to Checkout. Every other value maps to
-                                // Shared.
+                                // A stored type of 0 maps to Checkout, 2 to EmailWatcher. Every other value
+                                // maps to Shared.
                                 if (nWatcherType == 0)
                                 {
                                     watcher.WatcherType = VaultWatcherType.Checkout;
+                                }
+                                else if (nWatcherType == (int)VaultWatcherType.EmailWatcher)
+                                {
+                                    watcher.WatcherType = VaultWatcherType.EmailWatcher;
                                 }
                                 else
                                 {

@@ -169,6 +169,14 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, _ci.Connection.UnsubscribeWatcher( nID, VaultWatcherType.Checkout ) );
 			_ci.RefreshWatchers();
 			Assert.Empty( _ci.SubscribedWatchers );
+			// an e-mail watch lists as one, and the Notifications view's Stop Watching (its own type sent back) removes it
+			_ci.SubscribeWatcher( "$/docs", VaultWatcherType.EmailWatcher );
+			_ci.RefreshWatchers();
+			VaultWatcher watcher = Assert.Single( _ci.SubscribedWatchers );
+			Assert.Equal( VaultWatcherType.EmailWatcher, watcher.WatcherType );
+			_ci.UnsubscribeWatcher( watcher.ID, watcher.WatcherType );
+			_ci.RefreshWatchers();
+			Assert.Empty( _ci.SubscribedWatchers );
 		}
 
 		[Fact]
