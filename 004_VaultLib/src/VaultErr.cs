@@ -32,7 +32,7 @@ namespace VaultLib
       /// <summary>The object asked for does not exist.</summary>
       kObjectDoesNotExist = 1109,
       /// <summary>The login or password is wrong.</summary>
-      kInvalidLogin = 1110,
+      kInvalidLogin = VaultServiceCodes.ERROR_LOGINFAILED,
       /// <summary>The user is not authenticated.</summary>
       kUserNotAuthenticated = 1112,
       /// <summary>The transaction is not valid.</summary>

@@ -30,7 +30,7 @@ namespace VaultLib
       /// <summary>Reading a configuration setting failed.</summary>
       public const int ERROR_ADMINSERVICE_GET_CONFIG_SETTING_FAILED = 1143;
       /// <summary>The login or password is wrong.</summary>
-      public const int VE_LOGIN_FAILED = 1110;
+      public const int VE_LOGIN_FAILED = VaultServiceCodes.ERROR_LOGINFAILED;
 
       private VaultErrorCodes() {}
    }

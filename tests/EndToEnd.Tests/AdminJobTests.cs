@@ -348,6 +348,9 @@ namespace EndToEnd.Tests
 			Start();
 			SoapException e = Assert.Throws<SoapException>( () => _adm.RegisterPluginNotification( string.Empty, "e2e", new ulong[] { 8 } ) );
 			Assert.Contains( "1208 : The request could not be made: a label query could not be created, or a plugin's URL", e.Message );
+			VaultUser[] users;
+			e = Assert.Throws<SoapException>( () => _adm.GetRepositoryUserAccessList( int.MaxValue, false, out users ) );
+			Assert.Contains( "1110 : The repository does not exist.", e.Message );
 		}
 
 		[Fact]

@@ -67,6 +67,10 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
 				Assert.Equal(nRepID, info.RepID);
 				Assert.Equal(1110, VaultSqlSCC.GetLatestRepositoryInfo(conn, int.MaxValue, ref info));
+				// an unknown login is a wrong login (1852), not 1110's missing repository
+				string strHash;
+				int nAttempts;
+				Assert.Equal(VaultServiceCodes.ERROR_LOGINFAILED, VaultSqlSystem.GetLoginInfo(conn, NewName("nouser"), "host", NewName("s"), new VaultUser(), out strHash, out nAttempts));
 			}
 			finally
 			{
