@@ -332,6 +332,9 @@ namespace VaultServiceAPILib
 							{
 								nResult = ex.StatusCode;
 							}
+							// a label that is not there comes back as success with no label ID
+							if (nResult == VaultResult.Success && nLabelID == 0)
+								nResult = VaultService.LabelNotFound;
 
 							if (nResult == VaultResult.Success && (rootFolder != null || rootFile != null))
 							{

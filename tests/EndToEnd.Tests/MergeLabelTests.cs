@@ -125,6 +125,9 @@ namespace EndToEnd.Tests
 			VaultLabelItemX label = Assert.Single( labels );
 			Assert.Equal( "rel1", label.Label );
 			Assert.Equal( "first release", label.Comment );
+			// getting by a label that does not exist answers the label-not-found status with its text
+			string strOut = Path.Combine( _strDir, "bylabel" );
+			Assert.Contains( "1751 : The label does not exist.", Assert.ThrowsAny<Exception>( () => ci.GetLabeledFolderToNonWorkingFolder( docs, "nosuch", null, ref strOut, true ) ).Message );
 			ci.Logout();
 		}
 	}

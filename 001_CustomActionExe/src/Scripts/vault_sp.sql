@@ -4709,7 +4709,7 @@ BEGIN
 			AND lower(l.label) = lower(spgetlabelstructure.label);
 	END IF;
 	IF v_l.labelid IS NULL THEN
-		returnvalue := 1;
+		returnvalue := 2;
 		RETURN;
 	END IF;
 	labelid := v_l.labelid;
