@@ -169,6 +169,14 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, _ci.Connection.UnsubscribeWatcher( nID, VaultWatcherType.Checkout ) );
 			_ci.RefreshWatchers();
 			Assert.Empty( _ci.SubscribedWatchers );
+			// an e-mail watch lists as one, and the Notifications view's Stop Watching (its own type sent back) removes it
+			_ci.SubscribeWatcher( "$/docs", VaultWatcherType.EmailWatcher );
+			_ci.RefreshWatchers();
+			VaultWatcher watcher = Assert.Single( _ci.SubscribedWatchers );
+			Assert.Equal( VaultWatcherType.EmailWatcher, watcher.WatcherType );
+			_ci.UnsubscribeWatcher( watcher.ID, watcher.WatcherType );
+			_ci.RefreshWatchers();
+			Assert.Empty( _ci.SubscribedWatchers );
 		}
 
 		[Fact]
@@ -340,6 +348,9 @@ namespace EndToEnd.Tests
 			Start();
 			SoapException e = Assert.Throws<SoapException>( () => _adm.RegisterPluginNotification( string.Empty, "e2e", new ulong[] { 8 } ) );
 			Assert.Contains( "1208 : The request could not be made: a label query could not be created, or a plugin's URL", e.Message );
+			VaultUser[] users;
+			e = Assert.Throws<SoapException>( () => _adm.GetRepositoryUserAccessList( int.MaxValue, false, out users ) );
+			Assert.Contains( "1110 : The repository does not exist.", e.Message );
 		}
 
 		[Fact]
