@@ -6,7 +6,7 @@
 	<asp:DropDownList ID="DropDownListDatabaseOrigin" runat="server"></asp:DropDownList>
 	<asp:TextBox ID="TextBoxName" runat="server" />
 	<asp:TextBox ID="TextBoxURL" runat="server" />
-	<asp:DropDownList ID="DropDownListEvents" runat="server"></asp:DropDownList>
+	<asp:DropDownList ID="DropDownListEvents" runat="server"><asp:ListItem Text="ChangeSet Events" Value="8" /><asp:ListItem Text="Notification Events" Value="27" /><asp:ListItem Text="Notification Events" Value="16355" /></asp:DropDownList>
 	<asp:CheckBox ID="CheckBoxActive" runat="server" />
 	<asp:HiddenField ID="HiddenFieldURLHash" runat="server" />
 	<asp:HiddenField ID="HiddenFieldName" runat="server" />

@@ -3669,10 +3669,10 @@ namespace VaultServiceSQL
           reader = command.ExecuteReader();
           if (reader != null)
           {
-            // One buffer is reused for every row, so each plugin entry is given the same array.
-            byte[] bufUrlHash = new byte[16];
+            // Each plugin entry gets its own URL hash buffer.
             while (reader.Read())
             {
+              byte[] bufUrlHash = new byte[16];
               reader.GetBytes(0, 0, bufUrlHash, 0, 16);
               VaultPluginDatabaseInfo vpdi = new VaultPluginDatabaseInfo(VaultPluginDatabaseInfo.DatabaseOrigins.DatabaseMasterTable,
                                                                          bufUrlHash, reader.GetString(1), reader.GetString(2), (ulong)(reader.GetInt64(3)), reader.GetBoolean(4));
@@ -3705,9 +3705,9 @@ namespace VaultServiceSQL
             reader = command.ExecuteReader();
             if (reader != null)
             {
-              byte[] bufUrlHash = new byte[16];
               while (reader.Read())
               {
+                byte[] bufUrlHash = new byte[16];
                 reader.GetBytes(0, 0, bufUrlHash, 0, 16);
                 VaultPluginDatabaseInfo vpdi = new VaultPluginDatabaseInfo(VaultPluginDatabaseInfo.DatabaseOrigins.DatabaseProjectTable,
                                                                             bufUrlHash, reader.GetString(1), reader.GetString(2), (ulong)(reader.GetInt64(3)), reader.GetBoolean(4));

@@ -1028,12 +1028,21 @@ SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
 BEGIN
-	-- The new user gets the folder assignments and the default rights of an existing user.
+	-- The new user's repository access, folder assignments, default rights and item tracking project access are
+	-- replaced by those of an existing user.
+	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'U' AND a.xid = newuserid;
+	INSERT INTO sgvault.tblrepositoryaccess (repid, xid, jointype, accesslevel)
+		SELECT a.repid, newuserid, a.jointype, a.accesslevel FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'U' AND a.xid = memberid;
+	DELETE FROM sgvault.tblsecurityrights sr WHERE sr.userid = newuserid;
 	INSERT INTO sgvault.tblsecurityrights (repid, objid, userid, groupid, rights)
-		SELECT sr.repid, sr.objid, newuserid, NULL, sr.rights FROM sgvault.tblsecurityrights sr
-		WHERE sr.userid = memberid AND NOT EXISTS (SELECT 1 FROM sgvault.tblsecurityrights x WHERE x.objid = sr.objid AND x.userid = spcopyrights.newuserid);
+		SELECT sr.repid, sr.objid, newuserid, NULL, sr.rights FROM sgvault.tblsecurityrights sr WHERE sr.userid = memberid;
 	UPDATE sgmaster.users AS u SET defaultrights = (SELECT m.defaultrights FROM sgmaster.users m WHERE m.userid = spcopyrights.memberid)
 		WHERE u.userid = newuserid AND EXISTS (SELECT 1 FROM sgmaster.users m WHERE m.userid = spcopyrights.memberid);
+	IF to_regclass('sgdragnet.tblprojectaccess') IS NOT NULL THEN
+		DELETE FROM sgdragnet.tblprojectaccess a WHERE a.jointype = 'U' AND a.xid = newuserid;
+		INSERT INTO sgdragnet.tblprojectaccess (projectid, xid, jointype, accesslevel)
+			SELECT a.projectid, newuserid, a.jointype, a.accesslevel FROM sgdragnet.tblprojectaccess a WHERE a.jointype = 'U' AND a.xid = memberid;
+	END IF;
 END
 $$
 GO
@@ -1612,8 +1621,8 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- repid, description, current revision, folder security, MD5 enabled, shares enabled, name.
-	OPEN rs1 FOR SELECT r.repid::integer, r.description::text, r.currenttxid::bigint, r.secenabled::boolean, r.md5enabled::boolean,
+	-- repid, name, current revision, folder security, MD5 enabled, shares enabled, name.
+	OPEN rs1 FOR SELECT r.repid::integer, r.name::text, r.currenttxid::bigint, r.secenabled::boolean, r.md5enabled::boolean,
 			r.shareenabled::boolean, r.name::text
 		FROM sgvault.tblrepositories r WHERE r.repid = spgetlatestrepositoryinfo.repid AND NOT r.deleted;
 	IF NOT EXISTS (SELECT 1 FROM sgvault.tblrepositories r WHERE r.repid = spgetlatestrepositoryinfo.repid AND NOT r.deleted) THEN
@@ -1718,9 +1727,9 @@ BEGIN
 		repdefaultaccess = coalesce(spsetrepositoryoptions.repdefaultaccess, r.repdefaultaccess),
 		bugtrackingapp = coalesce(spsetrepositoryoptions.bugtrackingapp, r.bugtrackingapp),
 		bugappextradata = coalesce(spsetrepositoryoptions.bugappextradata, r.bugappextradata),
-		fileext = coalesce(spsetrepositoryoptions.fileext, r.fileext),
-		fileexclusion = coalesce(spsetrepositoryoptions.fileexclusion, r.fileexclusion),
-		folderexclusion = coalesce(spsetrepositoryoptions.folderexclusion, r.folderexclusion)
+		fileext = spsetrepositoryoptions.fileext,
+		fileexclusion = spsetrepositoryoptions.fileexclusion,
+		folderexclusion = spsetrepositoryoptions.folderexclusion
 		WHERE r.repid = spsetrepositoryoptions.repid;
 END
 $$
