@@ -179,8 +179,7 @@ namespace VaultServiceBase
 				mailMessage.Fields.Add("http://schemas.microsoft.com/cdo/configuration/sendusing", 2);//sendusing.cdoSendUsingPort
 				mailMessage.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpserverport", vseo.SMTPPort);
 				mailMessage.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpconnectiontimeout", vseo.SMTPConnectionTimeout);
-				// CDO expects a VARIANT boolean here, so true is written as -1 and false as 0.
-				mailMessage.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpusessl", vseo.SMTPUseSSL ? (short)-1 : (short)0);
+				mailMessage.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpusessl", vseo.SMTPUseSSL);
 				// Authentication fields are added only when a user name is set. Otherwise the send
 				// is anonymous and SMTPAuthType is ignored.
 				if(vseo.SMTPAuthUserName != null && vseo.SMTPAuthUserName != "")

@@ -75,7 +75,7 @@ namespace VaultService.Admin
 
                     if( status == 0 && options != null && options.ServerURL != string.Empty)
                     {
-                        this.TextBoxServerURL.Text = Emailer.CleanURL(options.ServerURL) + "/VaultService";
+                        this.TextBoxServerURL.Text = Emailer.CleanURL(options.ServerURL) + "VaultService";
                     }
                     else
                     {
