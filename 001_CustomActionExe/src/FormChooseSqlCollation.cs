@@ -234,7 +234,8 @@ namespace CustomActionExe
             // Cleared first, so closing by Cancel leaves Collation null.
             _strCollation = null;
 
-            if (_bOK)
+            // Under Mono the OK button's DialogResult raises Closing before its Click sets _bOK.
+            if (_bOK || DialogResult == DialogResult.OK)
             {
                 if (lvCollations.SelectedItems.Count > 0)
                 {

@@ -313,7 +313,7 @@ namespace CustomActionExe
                         // redirect and message break. hostPathComplete already includes the scheme
                         // and port.
                         Process.Start(hostPathComplete
-                            + "/VaultService/VaultWeb/Login.aspx?ReturnUrl=%2fvaultservice%2fAdmin%2fLicenses.aspx&message=Please%20log%20in%20using%20the%20%22admin%22%20username%20and%20the%20password%20that%20you%20supplied%20during%20the%20install.");
+                            + "/VaultService/VaultWeb/Login.aspx?ReturnUrl=%2fVaultService%2fLicenses.aspx&message=Please%20log%20in%20using%20the%20%22admin%22%20username%20and%20the%20password%20that%20you%20supplied%20during%20the%20install.");
                     }
                     catch (Exception e1)
                     {

@@ -1,6 +1,6 @@
 // Stands in for SQL Server: generic T-SQL to PostgreSQL rewriting of batch text (no product logic): statement splitting,
 // [name] -> name, db.dbo.x -> db.x, db..x -> db.x, dbo.x -> x, FROM ::f() -> FROM f(), N'..' -> '..', @p -> Npgsql parameters,
-// nvarchar/nchar/ntext -> varchar/char/text, count( -> count_int( (int, as in SQL Server), CONVERT(type, x) -> fn_convert(NULL::type, x), db..sysusers -> fn_sysusers('db') (system.sql), and parsing of EXEC / DECLARE /
+// nvarchar/nchar/ntext -> varchar/char/text, count( -> count_int( (int, as in SQL Server), CONVERT(type, x) -> fn_convert(NULL::type, x), LIKE '[_]' -> LIKE '\_', db..sysusers -> fn_sysusers('db') (system.sql), and parsing of EXEC / DECLARE /
 // USE / SET options (ignored) / ALTER DATABASE .. SET options (sp_dboption) / DROP DATABASE / BEGIN TRAN, COMMIT, ROLLBACK / IF .. ELSE /
 // BEGIN .. END blocks / CREATE, ALTER, DROP LOGIN.
 using System;
@@ -36,6 +36,8 @@ namespace SqlServer
 		static readonly Regex s_rxCount = new Regex(@"(?<![\w.$""])count\s*\(", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxSysUsers = new Regex(@"(?<![\w.$])(?:([A-Za-z_][\w$]*)\s*\.\s*)?sysusers\b", RegexOptions.IgnoreCase);
 		static readonly Regex s_rxParam = new Regex(@"@@?[A-Za-z_#][\w#$@]*");
+		static readonly Regex s_rxLikeEnd = new Regex(@"\bLIKE\s*$", RegexOptions.IgnoreCase);
+		static readonly Regex s_rxLikeClass = new Regex(@"\[([^\]])\]");
 		static readonly Regex s_rxConvert = new Regex(@"(?<![\w.$""])CONVERT\s*\(\s*([A-Za-z_]\w*(?:\s+[A-Za-z_]\w*)?)\s*(?:\(\s*(max|\d+(?:\s*,\s*\d+)?)\s*\))?\s*,", RegexOptions.IgnoreCase);
 
 		static bool IsIdentChar(char c)
@@ -431,8 +433,10 @@ namespace SqlServer
 						if (code.Length > 0 && (code[code.Length - 1] == 'N' || code[code.Length - 1] == 'n')
 							&& (code.Length == 1 || !IsIdentChar(code[code.Length - 2])))
 							code.Length--;
+						// a one-character class [c] of a LIKE pattern is PostgreSQL's escaped \c
+						bool bLike = s_rxLikeEnd.IsMatch(code.ToString());
 						flush();
-						sb.Append(p.Text);
+						sb.Append(bLike ? s_rxLikeClass.Replace(p.Text, @"\$1") : p.Text);
 						break;
 					case Kind.Comment:
 						flush();
