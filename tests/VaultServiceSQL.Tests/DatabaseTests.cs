@@ -66,6 +66,7 @@ namespace VaultServiceSQL.Tests
 				VaultRepositoryInfo info = new VaultRepositoryInfo();
 				Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
 				Assert.Equal(nRepID, info.RepID);
+				Assert.Equal(strName, info.RepName);
 				Assert.Equal(1110, VaultSqlSCC.GetLatestRepositoryInfo(conn, int.MaxValue, ref info));
 			}
 			finally
@@ -285,6 +286,58 @@ namespace VaultServiceSQL.Tests
 				Assert.NotEqual(2201, VaultAdminSQL.AddUser(conn, other));
 				other.Login = strLogin;
 				Assert.Equal(2201, VaultAdminSQL.EditUser(conn, other));
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void RepositoryOptions_AnEmptyExclusionListClearsTheStoredOne()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				VaultRepositoryOptions vro = new VaultRepositoryOptions();
+				vro.RepID = AddRepository(conn, NewName("opt"));
+				Assert.Equal(0, VaultAdminSQL.ListRepositoryOptions(conn, vro));
+				vro.FileExclusionList = new string[] { "*.tmp", "*.bak" };
+				Assert.Equal(0, VaultAdminSQL.SetRepositoryOptions(conn, vro));
+				vro.FileExclusionList = new string[0];
+				Assert.Equal(0, VaultAdminSQL.SetRepositoryOptions(conn, vro));
+				Assert.Equal(0, VaultAdminSQL.ListRepositoryOptions(conn, vro));
+				Assert.Empty(vro.FileExclusionList);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
+		public void CopyRights_OverwritesTheTargetsRepositoryAccess()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				ApplicationState.Instance["SimpleSerials"] = new VaultStringColl();	// no serials, as the server starts (Global.asax)
+				int nRepID = AddRepository(conn, NewName("cr"));
+				VaultUser from = new VaultUser(-1, NewName("usr"), "", "pw", null, null, false, 0, 0, null, new VaultGroup[0], UserAuthType.AuthVault, "", VaultUserType.FullClientUser);
+				VaultUser to = new VaultUser(-1, NewName("usr"), "", "pw", null, null, false, 0, 0, null, new VaultGroup[0], UserAuthType.AuthVault, "", VaultUserType.FullClientUser);
+				Assert.Equal(0, VaultAdminSQL.AddUser(conn, from));
+				Assert.Equal(0, VaultAdminSQL.AddUser(conn, to));
+				Assert.Equal(0, VaultAdminSQL.AddRepositoryAccess(conn, nRepID, from.UserID, false, VaultRepositoryAccess.FullAdmin));
+				Assert.Equal(0, VaultAdminSQL.AddRepositoryAccess(conn, nRepID, to.UserID, false, VaultRepositoryAccess.NoAccess));
+
+				Assert.Equal(0, VaultAdminSQL.CopyRights(conn, from.UserID, to.UserID));
+				VaultUserColl users;
+				Assert.Equal(0, VaultAdminSQL.GetRepositoryUsers(conn, nRepID, false, false, out users));
+				VaultUser target = null;
+				foreach (VaultUser u in users)
+					if (u.UserID == to.UserID)
+						target = u;
+				Assert.Equal(VaultRepositoryAccess.FullAdmin, target.AccessInfo.AccessLevel);
 			}
 			finally
 			{
