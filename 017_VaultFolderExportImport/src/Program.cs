@@ -86,7 +86,7 @@ namespace VaultFolderExportImport
 				{
 					if (string.Compare(rep.RepName, strRepository, true) == 0)
 					{
-						ci.SetActiveRepositoryID(rep.RepID, strUser, rep.UniqueRepID, true, true);
+						ci.SetActiveRepositoryID(rep.RepID, strUser, rep.UniqueRepID, rep.RepName, true, false);
 						return null;
 					}
 				}

@@ -264,6 +264,7 @@ namespace VaultFolderExportImport
 			btnClose.Size = new Size(96, 24);
 			btnClose.TabIndex = 0;
 			btnClose.Text = "Cancel";
+			btnClose.Click += new EventHandler(btnClose_Click);
 			lblLight_1.BackColor = SystemColors.ControlLightLight;
 			lblLight_1.Location = new Point(9, 80);
 			lblLight_1.Name = "lblLight_1";
@@ -462,6 +463,11 @@ namespace VaultFolderExportImport
 			textBoxFolder.Text = _vcfMainFolder.FullPath;
 			Text = Text + " " + textBoxFolder.Text;
 			QueueExportCommand();
+		}
+
+		private void btnClose_Click(object sender, EventArgs e)
+		{
+			Close();
 		}
 
 		private void frmExport_Closing(object sender, CancelEventArgs e)

@@ -539,6 +539,7 @@ namespace VaultFolderExportImport
 						}
 						qDeleted.Enqueue(new long[] { ((IChangeSet_ImpExp)committed).ObjID, resp.DeletionID });
 					}
+					RecordImportedVersions(vcfParent, csTx.TxID);
 					continue;
 				}
 				VaultClientTreeObject vcto = ci.TreeCache.Repository.Root.FindTreeObjectRecursive(committed.DisplayRepositoryPath);
@@ -547,15 +548,28 @@ namespace VaultFolderExportImport
 					continue;
 				}
 				_htImportedObjIDs[vcto.ID] = nExportedObjID;
+				RecordImportedVersions(vcto, csTx.TxID);
+			}
+		}
+
+		/// <summary>
+		/// Records, for the transaction nTxID, the version of the imported object vcto and of each
+		/// imported folder above it (the change gave them new versions too, which labels may name).
+		/// </summary>
+		private void RecordImportedVersions(VaultClientTreeObject vcto, long nTxID)
+		{
+			for (; vcto != null && _htImportedObjIDs.ContainsKey(vcto.ID); vcto = vcto.Parent)
+			{
+				long nExportedObjID = (long)_htImportedObjIDs[vcto.ID];
 				Hashtable htByTx = (Hashtable)_htDependentObjIDs[nExportedObjID];
 				if (htByTx == null)
 				{
 					_htDependentObjIDs[nExportedObjID] = htByTx = new Hashtable();
 				}
-				Hashtable htVersions = (Hashtable)htByTx[csTx.TxID];
+				Hashtable htVersions = (Hashtable)htByTx[nTxID];
 				if (htVersions == null)
 				{
-					htByTx[csTx.TxID] = htVersions = new Hashtable();
+					htByTx[nTxID] = htVersions = new Hashtable();
 				}
 				htVersions[vcto.ID] = vcto.ObjVerID;
 			}

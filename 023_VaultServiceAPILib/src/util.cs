@@ -28,19 +28,19 @@ namespace VaultServiceAPILib
 
 		public static string GuidPackageString()
 		{
-			if(!Brander.IsVaultPro())
+			if(Program.s_modeBrander != Brander.Mode.Fortress)
 				return vaultStd_guidPackageString;
 			return vaultPro_guidPackageString;
 		}
 		public static string ProviderName()
 		{
-			if(!Brander.IsVaultPro())
+			if(Program.s_modeBrander != Brander.Mode.Fortress)
 				return vaultStd_ProviderName;
 			return vaultPro_ProviderName;
 		}
 		public static string PersistenceKey()
 		{
-			if(!Brander.IsVaultPro())
+			if(Program.s_modeBrander != Brander.Mode.Fortress)
 				return vaultStd_PERSISTENCE_KEY;
 			return vaultPro_PERSISTENCE_KEY;
 		}

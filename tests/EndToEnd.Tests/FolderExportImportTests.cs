@@ -63,7 +63,13 @@ namespace EndToEnd.Tests
 				if ( boxes.Length == 0 && ( strCaptions.Length > 0 || bDone( f ) || DateTime.Now > dtEnd ) )
 				{
 					tm.Stop();
-					f.Close();
+					// as a user would: the window's Cancel/Close button (Esc)
+					( (IButtonControl)f.CancelButton ).PerformClick();
+					strCaptions += f.Visible ? "still open\n" : "closed\n";
+					if ( f.Visible )
+					{
+						f.Close();
+					}
 				}
 			};
 			tm.Start();
@@ -115,24 +121,30 @@ namespace EndToEnd.Tests
 			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
 			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
 
-			// a folder with a, b and c; a changed and labelled, c deleted
-			string strSrc = Directory.CreateDirectory( Path.Combine( _strDir, "src" ) ).FullName;
+			// a folder with a, b, c and sub/s; a and s changed, a labelled and sub at the version that change made, c deleted
+			string strSrc = Directory.CreateDirectory( Path.Combine( _strDir, "src", "sub" ) ).Parent.FullName;
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src" ) );
-			foreach ( string strName in new string[] { "a.txt", "b.txt", "c.txt" } )
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src/sub" ) );
+			foreach ( string strName in new string[] { "a.txt", "b.txt", "c.txt", "sub/s.txt" } )
 			{
 				File.WriteAllText( Path.Combine( strSrc, strName ), strName + " version 1\n" );
 				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, strName ), "$/src/" + strName ) );
 			}
 			Assert.True( ci.Commit( items, "added a, b, c" ) );
 			ci.TreeCache.SetWorkingFolder( "$/src", Directory.CreateDirectory( Path.Combine( _strDir, "work" ) ).FullName );
-			VaultClientFile fa = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/a.txt" );
-			ci.Get( fa, true, MakeWritableType.MakeWritable, SetFileTimeType.Current, MergeType.OverWrite, null );
-			ci.CheckOut( fa, VaultCheckOutTypes.CheckOut, "editing" );
-			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "a.txt version 2\n" );
+			foreach ( string strName in new string[] { "a.txt", "sub/s.txt" } )
+			{
+				VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/" + strName );
+				ci.Get( f, true, MakeWritableType.MakeWritable, SetFileTimeType.Current, MergeType.OverWrite, null );
+				ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing" );
+				File.WriteAllText( Path.Combine( _strDir, "work", strName ), strName + " version 2\n" );
+			}
 			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "changed a" ) );
-			fa = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/a.txt" );
+			VaultClientFile fa = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/a.txt" );
 			ci.AddLabel( fa.FullPath, fa.ObjVerID, "rel1", "first release" );
+			VaultClientFolder fsub = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/src/sub" );
+			ci.AddLabel( fsub.FullPath, fsub.ObjVerID, "sub1", "sub as a changed" );
 			ChangeSetItemColl del = new ChangeSetItemColl();
 			del.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/c.txt" ).ID, "$/src/c.txt" ) );
 			Assert.True( ci.Commit( del, "deleted c" ) );
@@ -140,7 +152,7 @@ namespace EndToEnd.Tests
 			// export $/src as the tool's start does, then import it into $/imported
 			string strFile = Path.Combine( _strDir, "src.vfe" );
 			string strMessages = RunWindow( new frmExport( gci, "$/src", strFile, true, string.Empty ), f => false );
-			Assert.Equal( "Folder Export Complete\n", strMessages );
+			Assert.Equal( "Folder Export Complete\nclosed\n", strMessages );
 			bool bClicked = false;
 			VaultDateTime dtImport = VaultDateTime.Now;
 			strMessages = RunWindow( new frmImport( gci, strFile ), f =>
@@ -153,7 +165,7 @@ namespace EndToEnd.Tests
 				}
 				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
 			} );
-			Assert.Equal( string.Empty, strMessages );
+			Assert.Equal( "closed\n", strMessages );
 
 			// the target folder holds the history: versions, the label, the deleted file
 			ci.Refresh();
@@ -161,9 +173,10 @@ namespace EndToEnd.Tests
 			Assert.Equal( new string[] { "a.txt", "b.txt" }, imp.Files.Cast<VaultClientFile>().Select( x => x.Name ).OrderBy( x => x ).ToArray() );
 			VaultClientFile ia = ci.TreeCache.Repository.Root.FindFileRecursive( "$/imported/a.txt" );
 			Assert.Equal( 2, ia.Version );
-			Assert.Equal( "c.txt", Assert.Single( ci.ListDeletedObjects( "$/imported", true ) ).Name );
+			VaultDeletedObject vdo = Assert.Single( ci.ListDeletedObjects( "$/imported", true ) );
+			Assert.Equal( "c.txt", vdo.Name );
 			VaultHistoryItem[] hist = History( ci, rep.RepID, imp );
-			Assert.Equal( new string[] { "added a, b, c", "changed a", "deleted c", "first release" }, hist.Select( h => h.Comment ).Distinct().OrderBy( x => x ).ToArray() );
+			Assert.Equal( new string[] { "added a, b, c", "changed a", "deleted c", "first release", "sub as a changed" }, hist.Select( h => h.Comment ).Distinct().OrderBy( x => x ).ToArray() );
 			// the imported transactions carry the exported ones' dates, not the import's
 			VaultHistoryItem[] src = History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/src" ) );
 			foreach ( string strComment in new string[] { "added a, b, c", "changed a", "deleted c" } )
@@ -172,6 +185,7 @@ namespace EndToEnd.Tests
 				Assert.True( dtImported < dtImport, strComment + " imported at " + dtImported );
 				Assert.InRange( dtImported.Subtract( src.First( h => h.Comment == strComment ).TxDate ).TotalSeconds, -0.01, 0.01 );
 			}
+			Assert.InRange( vdo.DeletionDate.Subtract( src.First( h => h.Comment == "deleted c" ).TxDate ).TotalSeconds, -0.01, 0.01 );
 			string strToken;
 			long nLabels, nBelow;
 			ci.BeginLabelQuery( ia.FullPath, ia.ID, false, false, 100, out nLabels, out nBelow, out strToken );
@@ -179,6 +193,12 @@ namespace EndToEnd.Tests
 			ci.GetLabelQueryItems_Main( strToken, 0, nLabels - 1, out labels );
 			ci.Connection.EndLabelQuery( strToken );
 			Assert.Equal( "rel1", Assert.Single( labels ).Label );
+			VaultClientFolder isub = imp.FindFolderRecursive( "$/imported/sub" );
+			ci.BeginLabelQuery( isub.FullPath, isub.ID, false, false, 100, out nLabels, out nBelow, out strToken );
+			ci.GetLabelQueryItems_Main( strToken, 0, nLabels - 1, out labels );
+			ci.Connection.EndLabelQuery( strToken );
+			Assert.Equal( "sub1", Assert.Single( labels ).Label );
+			Assert.Equal( fsub.Version, labels[0].Version );
 			string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get" ) ).FullName;
 			ci.GetToNonWorkingFolder( ia, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/imported", strGet, null );
 			Assert.Equal( "a.txt version 2\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Xml;
+using VaultLib;
 using VaultServiceAPILib;
 using Xunit;
 
@@ -22,6 +23,7 @@ public class RebindTests : IDisposable
     public void Dispose()
     {
         util.OutputFileSuffix = "";
+        Program.s_modeBrander = Brander.Mode.Vault;
         Directory.Delete(_dir, true);
     }
 
@@ -208,6 +210,24 @@ public class RebindTests : IDisposable
         Assert.Equal(bound, File.ReadAllText(Path.Combine(_dir, "B.csproj")));
         Assert.Contains("<SccLocalPath>4~</SccLocalPath>", File.ReadAllText(Path.Combine(_dir, "B.csproj.test")));
         Assert.Contains("SccAuxPath = http://srv/VaultService", File.ReadAllText(sln + ".test"));
+    }
+
+    [Fact]
+    public void Main_BindsToThePluginTheOptionNames()
+    {
+        string sln = Write("S.sln", "Microsoft Visual Studio Solution File, Format Version 9.00\r\nGlobal\r\nEndGlobal\r\n");
+        Write("mssccprj.scc", "[S.sln]\r\nSCC_Aux_Path = http://srv/VaultService|VaultService|Repo:4\r\n");
+
+        Program.Main(new string[] { "-t", "-f", sln });
+        string strFortress = File.ReadAllText(sln + ".test");
+        File.Delete(sln + ".test");
+        Program.Main(new string[] { "-t", "-v", sln });
+
+        string strVault = File.ReadAllText(sln + ".test");
+        Assert.Contains("GlobalSection(VaultVsipSolution-v1)", strFortress);
+        Assert.Contains("SccPackage = {7BE9CE03-56BF-4682-9C06-78C68B134B30}", strFortress);
+        Assert.Contains("GlobalSection(VaultVsipSolution-v2)", strVault);
+        Assert.Contains("SccPackage = {1EA47954-8515-402d-82D9-B5C332120A8D}", strVault);
     }
 
     [Fact]

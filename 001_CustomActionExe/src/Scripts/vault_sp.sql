@@ -2778,8 +2778,9 @@ BEGIN
 	-- renamed to the folder's new version by spbubblefolders); the folder's new entry list comes
 	-- from the commit's folder entry changes. The deletion id is what undelete and obliterate refer to.
 	SELECT v.name INTO v_name FROM sgvault.tblfsobjectversions v WHERE v.objverid = spdeletefsobject.objverid;
-	INSERT INTO sgvault.tbldeletions AS d (repid, objid, objverid, ownerfolderid, txid, userid, name, systemdelete)
-		VALUES (repid, objid, objverid, ownerfolderid, txid, userid, coalesce(v_name, ''), coalesce(systemdelete, 0))
+	INSERT INTO sgvault.tbldeletions AS d (repid, objid, objverid, ownerfolderid, txid, userid, name, systemdelete, deletedate)
+		VALUES (repid, objid, objverid, ownerfolderid, txid, userid, coalesce(v_name, ''), coalesce(systemdelete, 0),
+			(SELECT t.txbegin FROM sgvault.tbltransactions t WHERE t.txid = spdeletefsobject.txid))
 		RETURNING d.deletionid INTO deletionid;
 	UPDATE sgvault.tblfsobjects AS o SET deleted = true WHERE o.objid = spdeletefsobject.objid;
 	DELETE FROM sgvault.tblcheckoutitems c WHERE c.repid = spdeletefsobject.repid AND c.objid = spdeletefsobject.objid;
