@@ -448,8 +448,17 @@ namespace VaultShadowFolder {
 
 			client.InitFromShadowFolders((VaultConnection.AccessLevelType)2, cachePath);
 
-			string password = new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>").Decrypt(encryptedPassword);
-			client.Connection.Login(vaultServer, login, password);
+			try
+			{
+				// An empty or wrong stored login answers false, so the admin page asks for it.
+				string password = new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>").Decrypt(encryptedPassword);
+				client.Connection.Login(vaultServer, login, password);
+			}
+			catch (Exception e)
+			{
+				SimpleLogger.Log.WriteLine(null, e);
+				return connected;
+			}
 			if (client.Connection.Connected)
 			{
 				client.Connection.Logout();

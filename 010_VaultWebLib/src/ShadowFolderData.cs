@@ -14,7 +14,7 @@ namespace VaultWebLib
 	/// </summary>
 	public class ShadowFolderData
 	{
-		public const string DEFAULT_SHADOW_FOLDER_SERVICE_URL = @"http://localhost/VaultShadowFolder/VaultShadowFolderService.asmx";
+		public const string DEFAULT_SHADOW_FOLDER_SERVICE_URL = @"http://localhost/VaultShadowFolder/VaultShadowFolder.asmx";
 
 		#region data
 

@@ -340,7 +340,7 @@ namespace VaultService
                             {
                                 VaultShadowFolderService sfs = new VaultShadowFolderService();
                                 sfs.Url = Helpers.ServerUrl() + "VaultShadowFolder/"
-                                        + "VaultShadowFolderService.asmx";
+                                        + "VaultShadowFolder.asmx";
                                 int sfsResult = sfs.UpdateConfigSettings(
                                                 VaultServiceAPISystem.GetSecurityToken(),
                                                 loggedInUser.Login,

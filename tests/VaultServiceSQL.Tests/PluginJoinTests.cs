@@ -48,6 +48,9 @@ namespace VaultServiceSQL.Tests
 				VaultPluginInfo vpi = list.Find(p => p.URL == strURL);
 				Assert.NotNull(vpi);
 				Assert.Equal(8UL, vpi.Events);
+				// the plugins of an event as the Shadow Folders page reads them to find its stale registrations: one entry each, named
+				Assert.Equal(0, VaultSqlSCC.GetPluginInfo(conn, 8, out list));
+				Assert.Equal("VaultIndexService.VaultIndexService", Assert.Single(list, p => p.URL == strURL).Type);
 			}
 			finally
 			{

@@ -241,8 +241,8 @@ namespace VaultService.Admin
 		{
 			ConnectionState cs = TestShadowFolderServiceConnection(ShadowFolderServiceUrl);
 
-			// If we end up with not found, we should also check what happens with an overridden default location (of http://localhost/VaultShadowFolder/VaultShadowFolderService.asmx)
-			const string DEFAULT_SHADOW_FOLDER_SERVICE_URL = @"http://localhost/VaultShadowFolder/VaultShadowFolderService.asmx";
+			// If we end up with not found, we should also check what happens with an overridden default location (of http://localhost/VaultShadowFolder/VaultShadowFolder.asmx)
+			const string DEFAULT_SHADOW_FOLDER_SERVICE_URL = @"http://localhost/VaultShadowFolder/VaultShadowFolder.asmx";
 
 			// A missing service at the saved URL is retried at the local default, unless that
 			// default is what already failed.
