@@ -221,6 +221,10 @@ namespace VaultServiceSQL
 				SqlParameter eol = new SqlParameter(conn.GetDbResource("EOLIDParam"), System.Data.SqlDbType.SmallInt);
 				eol.Direction = System.Data.ParameterDirection.Output;
 				cmd.Parameters.Add(eol);
+
+				SqlParameter mergeable = new SqlParameter(conn.GetDbResource("MergeableParam"), System.Data.SqlDbType.SmallInt);
+				mergeable.Direction = System.Data.ParameterDirection.Output;
+				cmd.Parameters.Add(mergeable);
 			
 				SqlParameter errval = new SqlParameter(conn.GetDbResource("ErrValReturn"), System.Data.SqlDbType.Int);
 				errval.Direction = System.Data.ParameterDirection.ReturnValue;
@@ -239,9 +243,8 @@ namespace VaultServiceSQL
 						nObjID = (long) objid.Value;
 						nObjVerID = (long) objverid.Value;
 						nObjVersion = (long) objversion.Value;
-						// Mergeability is not an output of AddFile, so it is always reported as -1
-						// here.
-						nMergeable = -1;
+						// whether the procedure stored the file as mergeable (by the repository's mergeable file types)
+						nMergeable = (short) mergeable.Value;
 						nEOL = (int)VaultFileEOLStatus.VAULT_EOLSTATUS_NONE;
 						// A NULL or non-positive EOL value is treated as no EOL conversion.
 						if ((eol.Value != System.DBNull.Value) &&

@@ -214,6 +214,7 @@ namespace VaultServiceAPILib
 					vfNew.FileLength = req.FileLength;
 					vfNew.FileDeltaLength = nDeltaLen;
 					vfNew.FileCRC = req.FileCRC;
+					vfNew.Mergeable = nMergeable;
 					vfNew.EOL = nEOL;
 					vfNew.ModifiedDate = dtMod;
 					AddToFolder(container, vfParent, vfNew, VaultRequestType.AddFile);

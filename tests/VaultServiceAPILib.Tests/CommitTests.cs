@@ -73,37 +73,83 @@ public class CommitTests : IDisposable
         return r;
     }
 
+    static int AddRepository(VaultSqlConn conn)
+    {
+        string strRepName = "commit" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strRepName, 1, false));
+        VaultRepositoryInfoColl reps = null;
+        Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, 1, 0, true, ref reps));
+        int nRepID = 0;
+        foreach (VaultRepositoryInfo ri in reps)
+            if (ri.RepName == strRepName)
+                nRepID = ri.RepID;
+        return nRepID;
+    }
+
+    // the upload of a new file (below _dir, named as strPath's file): the whole file as a delta against nothing, as clients send it
+    VaultRequestAddFile Upload(string strPath, string strText)
+    {
+        string strFile = Path.Combine(_dir, RepositoryPath.GetName(strPath)), strDelta = strFile + ".vcd", strEmpty = Path.Combine(_dir, "empty");
+        File.WriteAllText(strFile, strText);
+        File.WriteAllBytes(strEmpty, new byte[0]);
+        using (FileStream fsBase = File.OpenRead(strEmpty))
+        using (FileStream fsTarget = File.OpenRead(strFile))
+        using (FileStream fsDelta = File.Create(strDelta))
+            Assert.Equal(0, VaultDelta.DeltaCreate(fsBase, fsTarget, fsDelta));
+        uint nCRC = new FileCRC32().GetCRC(strFile);
+        Assert.Equal(0, VaultDelta.CheckCRCForAddFile(strDelta, nCRC));
+
+        VaultRequestAddFile af = Req<VaultRequestAddFile>(strPath);
+        af.FileLength = new FileInfo(strFile).Length;
+        af.FileCRC = nCRC;
+        af.FileUploaded = true;
+        af.UploadedFilename = strDelta;
+        return af;
+    }
+
+    [Fact]
+    public void ANewFileIsMergeableByTheRepositoryFileTypesInTheCommittedTreeAsInTheDatabase()
+    {
+        VaultSqlConn conn = Open();
+        try
+        {
+            // a new repository takes the default settings' mergeable types, written as the admin page shows them ("*.txt")
+            int nRepID = AddRepository(conn);
+            VaultRepository repCommitted = null;
+            Commit(conn, nRepID, c =>
+            {
+                c.TxItem = 1;
+                int s = VaultTransaction.ProcessAddFile(0, Upload("$/a.txt", "text\n"), new VaultResponseAddFile(), c);
+                c.TxItem = 2;
+                repCommitted = c.Rep;
+                return VaultTransaction.ProcessAddFile(s, Upload("$/b.dat", "data\n"), new VaultResponseAddFile(), c);
+            });
+            VaultRepository repSaved = Tree(conn, nRepID);
+            VaultFSObjects list;
+            int pins;
+            foreach (VaultRepository rep in new VaultRepository[] { repCommitted, repSaved })
+            {
+                Assert.Equal(0, rep.GetObjectsByPath("$/a.txt", out list, out pins));
+                Assert.Equal(1, ((VaultFile)list[1]).Mergeable);
+                Assert.Equal(0, rep.GetObjectsByPath("$/b.dat", out list, out pins));
+                Assert.Equal(0, ((VaultFile)list[1]).Mergeable);
+            }
+        }
+        finally
+        {
+            conn.CloseConn();
+        }
+    }
+
     [Fact]
     public void AddCheckInRenameMoveDelete_EachCommitIsInTheSavedTree()
     {
         VaultSqlConn conn = Open();
         try
         {
-            string strRepName = "commit" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Assert.Equal(0, VaultSqlSCC.AddRepository(conn, strRepName, 1, false));
-            VaultRepositoryInfoColl reps = null;
-            Assert.Equal(0, VaultSqlSCC.GetRepositories(conn, 1, 0, true, ref reps));
-            int nRepID = 0;
-            foreach (VaultRepositoryInfo ri in reps)
-                if (ri.RepName == strRepName)
-                    nRepID = ri.RepID;
-
-            // the upload: the whole file as a delta against nothing, as clients send it
-            string strFile = Path.Combine(_dir, "a.txt"), strDelta = Path.Combine(_dir, "a.vcd"), strEmpty = Path.Combine(_dir, "empty");
-            File.WriteAllText(strFile, "hello transaction\n");
-            File.WriteAllBytes(strEmpty, new byte[0]);
-            using (FileStream fsBase = File.OpenRead(strEmpty))
-            using (FileStream fsTarget = File.OpenRead(strFile))
-            using (FileStream fsDelta = File.Create(strDelta))
-                Assert.Equal(0, VaultDelta.DeltaCreate(fsBase, fsTarget, fsDelta));
-            uint nCRC = new FileCRC32().GetCRC(strFile);
-            Assert.Equal(0, VaultDelta.CheckCRCForAddFile(strDelta, nCRC));
-
-            VaultRequestAddFile af = Req<VaultRequestAddFile>("$/src/a.txt");
-            af.FileLength = new FileInfo(strFile).Length;
-            af.FileCRC = nCRC;
-            af.FileUploaded = true;
-            af.UploadedFilename = strDelta;
+            int nRepID = AddRepository(conn);
+            VaultRequestAddFile af = Upload("$/src/a.txt", "hello transaction\n");
+            string strFile = Path.Combine(_dir, "a.txt"), strEmpty = Path.Combine(_dir, "empty");
             Commit(conn, nRepID, c =>
             {
                 c.TxItem = 1;

@@ -5,6 +5,8 @@
 INSERT INTO sgvault.tblschemaversions (schemaversion) VALUES ('6.0.0.0')
 GO
 -- The default repository settings (the admin pages' repid "default", 0): options only, never a repository, so the row
--- stays deleted and out of every list; spaddrepository starts each new repository from them.
-INSERT INTO sgvault.tblrepositories (repid, name, deleted) VALUES (0, 'Default Repository Settings', true)
+-- stays deleted and out of every list; spaddrepository starts each new repository from them. Files of the mergeable
+-- types (written as the admin page shows them) are kept as text, which find in files indexes.
+INSERT INTO sgvault.tblrepositories (repid, name, deleted, fileext) VALUES (0, 'Default Repository Settings', true,
+	'*.asp,*.aspx,*.bas,*.bat,*.c,*.cmd,*.config,*.cpp,*.cs,*.csproj,*.css,*.h,*.htm,*.html,*.ini,*.java,*.js,*.pl,*.py,*.rc,*.resx,*.sh,*.sln,*.sql,*.txt,*.vb,*.vbproj,*.xml,*.xsd,*.xsl')
 GO

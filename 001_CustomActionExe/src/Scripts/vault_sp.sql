@@ -2205,6 +2205,7 @@ CREATE PROCEDURE sgvault.spaddfile(
 	INOUT objversion bigint DEFAULT NULL,
 	INOUT fileptr bytea DEFAULT NULL,
 	INOUT eolid smallint DEFAULT NULL,
+	INOUT mergeable smallint DEFAULT NULL,
 	INOUT returnvalue integer DEFAULT 0)
 LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
@@ -2216,9 +2217,10 @@ DECLARE
 BEGIN
 	-- A new file object (or, for an objid of an existing file, a new version of it) with the whole file as its first
 	-- stored stream; filedeltalength bytes are then written through fileptr (transaction item type 1: add).
-	SELECT (CASE WHEN v_ext IS NOT NULL AND v_ext = ANY (string_to_array(lower(coalesce(r.fileext, '')), ',')) THEN 1 ELSE 0 END)::smallint,
+	SELECT (CASE WHEN v_ext IS NOT NULL AND v_ext IN (SELECT ltrim(trim(x), '*.') FROM unnest(string_to_array(lower(coalesce(r.fileext, '')), ',')) x) THEN 1 ELSE 0 END)::smallint,
 			r.defaulteol
 		INTO v_mergeable, eolid FROM sgvault.tblrepositories r WHERE r.repid = spaddfile.repid;
+	mergeable := v_mergeable;
 	IF v_mergeable = 0 THEN
 		eolid := 0;
 	END IF;
