@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace VaultNotifyService
 {
     /// <summary>
@@ -11,6 +14,7 @@ namespace VaultNotifyService
         private bool _bDigest;
         private bool _bHtml;
         private bool _bSuppressMyEvents;
+        private int[] _arSCCEndTxRequestTypes;
 
         public EmailSettings()
         {
@@ -59,6 +63,33 @@ namespace VaultNotifyService
         {
             get { return _bSuppressMyEvents; }
             set { _bSuppressMyEvents = value; }
+        }
+
+        /// <summary>
+        /// The commit request types (VaultRequestType) the user chose in the notification criteria; null: the user has
+        /// no criteria, so every kind of commit is mailed.
+        /// </summary>
+        public int[] SCCEndTxRequestTypes
+        {
+            get { return _arSCCEndTxRequestTypes; }
+            set { _arSCCEndTxRequestTypes = value; }
+        }
+
+        /// <summary>
+        /// The changes of hashUser (path to changes) whose request types the user chose.
+        /// </summary>
+        public Dictionary<string, List<UserChange>> ChosenChanges(Dictionary<string, List<UserChange>> hashUser)
+        {
+            if (_arSCCEndTxRequestTypes == null)
+                return hashUser;
+            Dictionary<string, List<UserChange>> hashChosen = new Dictionary<string, List<UserChange>>(StringComparer.OrdinalIgnoreCase);
+            foreach (KeyValuePair<string, List<UserChange>> pair in hashUser)
+            {
+                List<UserChange> listChosen = pair.Value.FindAll(uc => Array.IndexOf(_arSCCEndTxRequestTypes, uc.TxChgDesc.TxType) >= 0);
+                if (listChosen.Count > 0)
+                    hashChosen.Add(pair.Key, listChosen);
+            }
+            return hashChosen;
         }
     }
 }

@@ -1687,7 +1687,8 @@ namespace VaultNotifyService
                                     {
                                         if (emailSettings.SuppressMyEvents == false || vte.UserID != nUserID)
                                         {
-                                            if (hashChangeUsers.TryGetValue(nUserID, out hashUser))
+                                            // only the kinds of change the user chose in the notification criteria
+                                            if (hashChangeUsers.TryGetValue(nUserID, out hashUser) && (hashUser = emailSettings.ChosenChanges(hashUser)).Count > 0)
                                             {
                                                 strBody = string.Format(strContents, Environment.NewLine,
                                                     Brander.ProductName,

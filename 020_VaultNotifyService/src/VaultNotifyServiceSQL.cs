@@ -3248,6 +3248,10 @@ namespace VaultNotifyService
 							eml.Digest = SqlReader.GetBoolean( 3 );
 							eml.Html = SqlReader.GetBoolean( 4 );
 							eml.SuppressMyEvents = SqlReader.GetBoolean( 5 );
+							if( !SqlReader.IsDBNull( 6 ) )
+							{
+								eml.SCCEndTxRequestTypes = Array.ConvertAll( SqlReader.GetString( 6 ).Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ), int.Parse );
+							}
 
 							hashEmailSettings.Add( nUserID, eml );
 						}

@@ -111,6 +111,45 @@ public class RecipientTests
 	}
 
 	[Fact]
+	public void ACommitMailHoldsOnlyTheKindsOfChangeTheUserChose()
+	{
+		// user 5 chose renames (15), user 6 check-ins (1), user 7 has no criteria; the commit added one file and renamed another
+		foreach (int[] arChosen in new int[][] { new int[] { 15 }, new int[] { 1 }, null })
+		{
+			EmailSettings es = new EmailSettings();
+			es.UserID = 5 + _store.EmailSettings.Count;
+			es.UserName = "u" + es.UserID;
+			es.EmailAddress = es.UserName + "@example.test";
+			es.SCCEndTxRequestTypes = arChosen;
+			_store.EmailSettings.Add(es);
+		}
+		TxChangeDescription tcdAdd = new TxChangeDescription(), tcdRename = new TxChangeDescription();
+		tcdAdd.TxType = 3;
+		tcdAdd.ChangeDescription = "Added";
+		tcdRename.TxType = 15;
+		tcdRename.ChangeDescription = "Renamed from a.txt";
+		Dictionary<int, Dictionary<string, List<UserChange>>> hashChangeUsers = new Dictionary<int, Dictionary<string, List<UserChange>>>();
+		for (int nUserID = 5; nUserID <= 7; nUserID++)
+		{
+			hashChangeUsers[nUserID] = new Dictionary<string, List<UserChange>>();
+			hashChangeUsers[nUserID]["$/src/new.txt"] = new List<UserChange> { new UserChange { TxChgDesc = tcdAdd } };
+			hashChangeUsers[nUserID]["$/src/b.txt"] = new List<UserChange> { new UserChange { TxChgDesc = tcdRename } };
+		}
+		VaultTxDetail txDetails = new VaultTxDetail();
+		VaultTxDetailHistoryItem item = new VaultTxDetailHistoryItem();
+		item.TxDate = VaultDateTime.Now;
+		txDetails.Items = new VaultTxDetailHistoryItem[] { item };
+
+		Assert.Equal(0, new VaultNotifyManager(_store).ProcessEmailNotifications(1, new VaultTriggerEventEndTx(7, 55, 54), txDetails, 7, 0, "rep", hashChangeUsers));
+
+		Assert.Equal(new[] { "SendEmail \"u5\" <u5@example.test>", "SendEmail \"u7\" <u7@example.test>" }, _store.Calls);
+		Assert.Contains("Renamed", _store.SentBodies[0]);
+		Assert.DoesNotContain("Added", _store.SentBodies[0]);
+		Assert.Contains("Added", _store.SentBodies[1]);
+		Assert.Contains("Renamed", _store.SentBodies[1]);
+	}
+
+	[Fact]
 	public void CheckPermissionsNeedsReadOnlyWhenSecurityIsOn()
 	{
 		VaultUserSecurityRightsBase vusrb = new VaultUserSecurityRightsBase(5, false);

@@ -105,6 +105,7 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(0, store.GetUserEmailSettings(ref settings));
 				Assert.Equal("admin@example.test", settings[AdminID].EmailAddress);
 				Assert.False(settings[AdminID].Digest);
+				Assert.Null(settings[AdminID].SCCEndTxRequestTypes); // no criteria: every kind of commit is mailed
 			}
 			finally
 			{

@@ -479,7 +479,8 @@ BEGIN
 END
 $$
 GO
--- E-mail settings of the active users who want e-mail: userid, name, address, digest, html, suppress own events.
+-- E-mail settings of the active users who want e-mail: userid, name, address, digest, html, suppress own events, and the
+-- commit request types chosen in the criteria (comma-separated; NULL for a user without criteria: every commit).
 -- Besides the notification criteria, a user without criteria who gave an address for e-mail watches in the client
 -- (SetUserEmailOptions) wants e-mail, immediate and in text.
 DROP PROCEDURE IF EXISTS sgnotify.spgetuseremailsettings
@@ -492,7 +493,7 @@ DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
 	OPEN rs1 FOR SELECT u.userid, u.name, coalesce(nullif(c.email, ''), nullif(e.email, ''), nullif(u.email, '')),
-			coalesce(c.emaildigest, false), coalesce(c.emailhtml, false), coalesce(c.suppressmine, false)
+			coalesce(c.emaildigest, false), coalesce(c.emailhtml, false), coalesce(c.suppressmine, false), c.sccendtxevents
 		FROM sgmaster.users u LEFT JOIN sgnotify.notificationcriteria c ON c.userid = u.userid
 		LEFT JOIN sgvault.tbluseremailoptions e ON e.userid = u.userid
 		WHERE u.active AND (c.emailnotification OR (c.userid IS NULL AND nullif(e.email, '') IS NOT NULL))
