@@ -48,6 +48,9 @@ namespace VaultServiceSQL.Tests
 				VaultPluginInfo vpi = list.Find(p => p.URL == strURL);
 				Assert.NotNull(vpi);
 				Assert.Equal(8UL, vpi.Events);
+				// the plugins of an event as the Shadow Folders page reads them to find its stale registrations: one entry each, named
+				Assert.Equal(0, VaultSqlSCC.GetPluginInfo(conn, 8, out list));
+				Assert.Equal("VaultIndexService.VaultIndexService", Assert.Single(list, p => p.URL == strURL).Type);
 			}
 			finally
 			{
@@ -121,6 +124,7 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(0, store.GetUserEmailSettings(ref settings));
 				Assert.Equal("admin@example.test", settings[AdminID].EmailAddress);
 				Assert.False(settings[AdminID].Digest);
+				Assert.Null(settings[AdminID].SCCEndTxRequestTypes); // no criteria: every kind of commit is mailed
 			}
 			finally
 			{
