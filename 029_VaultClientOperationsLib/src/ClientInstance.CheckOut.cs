@@ -97,7 +97,8 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// Undoes this user's check outs of files on this machine, then treats each working
+		/// Undoes this user's check outs of files on this machine (their Modified, Unmodified and
+		/// CheckedOutMissing items leave the pending change set), then treats each working
 		/// copy as localCopy says: Leave or Edit keep it (Leave makes it read-only again unless
 		/// files are fetched writable), Replace puts the baseline back (ReplaceAndTouch with the
 		/// current time), Delete removes it, Latest gets the current version over it. A check
@@ -126,6 +127,14 @@ namespace VaultClientOperationsLib
 					continue;
 				}
 				SetMyCheckOut( files[i], 0, null, false );
+				for ( int j = PendingItems.Count - 1; j >= 0; j-- )
+				{
+					ChangeSetItem p = PendingItems[j];
+					if ( ( p is ChangeSetItem_Modified || p is ChangeSetItem_Unmodified || p is ChangeSetItem_CheckedOutMissing ) && SamePath( p.DisplayRepositoryPath, files[i].FullPath ) )
+					{
+						PendingItems.RemoveAt( j );
+					}
+				}
 				WorkingFolder wf = GetWorkingFolder( files[i] );
 				if ( wf == null )
 				{
@@ -176,6 +185,7 @@ namespace VaultClientOperationsLib
 				}
 			}
 			_treeCache.Save();
+			NotifyChangeSetItemsChanged();
 			if ( latest.Count > 0 )
 			{
 				Get( latest.ToArray(), true, _wfOptions.MakeWritable, (SetFileTimeType)_wfOptions.FileTime, MergeType.OverWrite, null );

@@ -92,5 +92,27 @@ namespace VaultClientPresentationLib.Tests
 			Assert.True(gci.UndoCheckOut(selection));
 			Assert.False(File.Exists(Path.Combine(strLocal, "a.txt")));
 		}
+
+		[Fact]
+		public void UndoCheckOutLeavesNothingPending()
+		{
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strTemp, "cache"));
+			Assert.Equal(0, ci.Login(_strBase, "joe", "pw"));
+			ci.SetActiveRepositoryID(1, "joe", "guid-1", false, false);
+			VaultClientFolder root = new VaultClientFolder();
+			root.Name = "$";
+			VaultClientFile f = new VaultClientFile();
+			f.Name = "a.txt";
+			f.ID = 5;
+			f.Parent = root;
+			root.Files.Add(f);
+			ci.TreeCache.Repository.Root = root;
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_Modified(VaultLib.VaultDateTime.Now, null, null, 5, 1, Path.Combine(_strTemp, "a.txt"), "$/a.txt"));
+			ci.InternalChangeSet_Append(items);
+			Assert.True(ci.UndoCheckOut(new VaultClientFile[] { f }, LocalCopyType.Leave));
+			Assert.Empty(ci.InternalChangeSet_GetItems(true));
+		}
 	}
 }
