@@ -2238,9 +2238,12 @@ namespace VaultGUIClient
 				// Disconnect and wait for it to finish
 				long cmd = _clientThreadClass.MakeNewCommandID();
 				// The true flag and GetCommandResult(cmd, true) make closing wait until the
-				// disconnect finishes.
+				// disconnect finishes; the worker hands its events to this thread meanwhile, so the
+				// wait runs on another thread while this one goes on handling them.
 				_clientThreadClass.BeginCommand(new GUIClientThreadCommand(cmd, GUIClientThreadCommandType.Disconnect, true));
-				_clientThreadClass.GetCommandResult(cmd, true);
+				IAsyncResult ar = new Func<long, bool, bool>(_clientThreadClass.GetCommandResult).BeginInvoke(cmd, true, null, null);
+				while (!ar.AsyncWaitHandle.WaitOne(50))
+					Application.DoEvents();
 			}
 
 			// Shutdown the thread

@@ -142,6 +142,22 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ClosingWhileConnectedLogsOutWithoutWaitingOnTheWindow()
+		{
+			FormSplash splash = null;
+			FormMain form = new FormMain( ref splash );
+			form.Show();
+			GUIClientThread thread = (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form );
+			ClientInstance ci = thread.GUIClientInstance.ClientInstance;
+			LoginWithRepository( ci );
+			DateTime dtStart = DateTime.Now;
+			// File > Exit: the worker's disconnect hands its events to this (the window's) thread
+			form.Close();
+			Assert.True( ( DateTime.Now - dtStart ).TotalMilliseconds < BaseEvent.WAIT_TIMEOUT_MS, "closing waited out an event" );
+			Assert.Equal( ConnectionStateType.Disconnected, ci.ConnectionStateType );
+		}
+
+		[Fact]
 		public void DisconnectCommandLogsOutOnTheWorkerThread()
 		{
 			Thread thread;
