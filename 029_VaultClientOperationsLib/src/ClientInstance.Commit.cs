@@ -37,7 +37,8 @@ namespace VaultClientOperationsLib
 		/// <summary>
 		/// Commits items in one transaction with strComment (the change set's comment when
 		/// null). Unmodified check outs are released instead; a checked out file missing from
-		/// disk is left pending. After a commit the tree is refreshed, renamed and moved working
+		/// disk is left pending. After a commit the working copies of deleted files go when the
+		/// delete says so (ShouldPerformInWorkingFolder), the tree is refreshed, renamed and moved working
 		/// files go to their new places, committed working files become the new baselines, and
 		/// the items leave the pending change set. Returns false (nothing committed) when the
 		/// server refuses a request.
@@ -127,6 +128,17 @@ namespace VaultClientOperationsLib
 
 			if ( txRequests.Count > 0 )
 			{
+				foreach ( ChangeSetItem item in done )
+				{
+					ChangeSetItem_DeleteFile del = item as ChangeSetItem_DeleteFile;
+					VaultClientFile f = ( del != null && del.ShouldPerformInWorkingFolder ) ? Repository.Root.FindFileRecursive( del.FileID ) : null;
+					WorkingFolder wf = GetWorkingFolder( f );
+					if ( wf != null && File.Exists( wf.GetWorkingFilename( f ) ) )
+					{
+						File.SetAttributes( wf.GetWorkingFilename( f ), FileAttributes.Normal );
+						File.Delete( wf.GetWorkingFilename( f ) );
+					}
+				}
 				Refresh();
 				foreach ( ChangeSetItem item in done )
 				{
