@@ -124,6 +124,7 @@ namespace VaultClientPresentationLib
 			{
 				_exactServerString = strURL;
 			}
+			ApplyCommitMode();
 			if (!ChooseRepository(false, strProfile))
 			{
 				_clientInstance.Logout();

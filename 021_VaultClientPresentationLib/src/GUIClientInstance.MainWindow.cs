@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using VaultClientOperationsLib;
 using VaultLib;
 
 namespace VaultClientPresentationLib
@@ -14,6 +15,20 @@ namespace VaultClientPresentationLib
 		/// (CommitModeChangedEvent): that of a new client instance (ClientInstance.CommitMode 0).
 		/// </summary>
 		public static readonly CommitModeType DefaultCommitMode = CommitModeType.Automatic;
+
+		/// <summary>
+		/// Puts the client in the commit mode the UseChangeSets option asks for (Manual: changes
+		/// wait in the pending change set), telling the listeners when it changes.
+		/// </summary>
+		private void ApplyCommitMode()
+		{
+			CommitModeType oldMode = CommitMode;
+			_clientInstance.CommitMode = (int)(_clientInstance.UserOptions.GetBool(OptionKeys.UseChangeSets) ? CommitModeType.Manual : CommitModeType.Automatic);
+			if (CommitMode != oldMode)
+			{
+				FireEvent(new CommitModeChangedEvent(oldMode, CommitMode));
+			}
+		}
 
 		/// <summary>
 		/// The server address as the user typed it when connecting (shown in the main window's

@@ -182,6 +182,7 @@ namespace VaultClientPresentationLib
 			{
 				SimpleLogger.Log.WriteLine_Urgent(e);
 			}
+			ApplyCommitMode();
 			if (_clientInstance.UserOptions.GetBool("AutoRefresh"))
 			{
 				int nMinutes = Math.Max(1, _clientInstance.UserOptions.GetInt("AutoRefreshInterval"));

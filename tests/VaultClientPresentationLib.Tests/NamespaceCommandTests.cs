@@ -13,9 +13,9 @@ using Xunit;
 namespace VaultClientPresentationLib.Tests
 {
 	/// <summary>
-	/// Rename, move, detect new files and folder properties (undelete) as the main window runs them,
-	/// against the server under the web host (VAULT_E2E_URL, set by tests/run.sh as root); a timer
-	/// answers each dialog as the user would.
+	/// Rename, move, detect new files, folder properties (undelete) and, with Use Change Sets on, the pending
+	/// change set as the main window runs them, against the server under the web host (VAULT_E2E_URL, set by
+	/// tests/run.sh as root); a timer answers each dialog as the user would.
 	/// </summary>
 	public class NamespaceCommandTests : IDisposable
 	{
@@ -186,6 +186,21 @@ namespace VaultClientPresentationLib.Tests
 				f.Close();
 			}), "folder properties");
 			Assert.True(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/b.txt") != null, "b.txt was not undeleted");
+
+			// with Tools - Options' Use Change Sets a rename and a delete wait in the pending change set; their commit
+			// removes the working copy the delete was asked to
+			Assert.True(WithDialogs(() => gci.Options(FormOptions.OptionsOrigin.fromVaultInstance), f =>
+			{
+				Find<CheckBox>(f, c => c.Name == "checkBoxUseChangeSets").Checked = true;
+				Find<Button>(f, b => b.Name == "buttonOK").PerformClick();
+			}), "options");
+			Assert.True(WithDialogs(() => gci.Rename(Select(ci, "$/ns/sub/b.txt", null)), f => { ((FormTextInput)f).Input = "c.txt"; f.DialogResult = DialogResult.OK; }), "pending rename");
+			Assert.True(WithDialogs(() => gci.Delete(Select(ci, "$/ns/new.txt", null)), f => { Find<CheckBox>(f, c => true).Checked = true; f.DialogResult = DialogResult.OK; }), "pending delete");
+			Assert.Equal(2, ci.InternalChangeSet_GetItems(false).Count);
+			Assert.True(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/new.txt") != null, "the delete did not wait");
+			Assert.True(ci.Commit(ci.InternalChangeSet_GetItems(false)));
+			Assert.NotNull(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/c.txt"));
+			Assert.False(File.Exists(Path.Combine(strWork, "new.txt")));
 			ci.Logout();
 		}
 	}
