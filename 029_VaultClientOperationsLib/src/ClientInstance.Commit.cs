@@ -38,10 +38,10 @@ namespace VaultClientOperationsLib
 		/// Commits items in one transaction with strComment (the change set's comment when
 		/// null). Unmodified check outs are released instead; a checked out file missing from
 		/// disk is left pending. After a commit the working copies of deleted files go when the
-		/// delete says so (ShouldPerformInWorkingFolder), the tree is refreshed, renamed and moved working
-		/// files go to their new places, committed working files become the new baselines, and
-		/// the items leave the pending change set. Returns false (nothing committed) when the
-		/// server refuses a request.
+		/// delete says so (ShouldPerformInWorkingFolder), the tree is refreshed, renamed and moved
+		/// working files go to their new places, committed working files become the new
+		/// baselines, and the items leave the pending change set. Returns false (nothing
+		/// committed) when the server refuses a request.
 		/// </summary>
 		public bool Commit( ChangeSetItemColl items, string strComment )
 		{
