@@ -308,6 +308,17 @@ CREATE TABLE IF NOT EXISTS sgdragnet.tblsavedqueryfilters (
 	label text NOT NULL DEFAULT ''
 )
 GO
+-- the Fortress plugins (as sgvault.tblplugins): called at work-item events
+CREATE TABLE IF NOT EXISTS sgdragnet.tblplugins (
+	urlhash bytea NOT NULL,
+	name text NOT NULL,
+	url text NOT NULL,
+	triggerevents bigint NOT NULL DEFAULT 0,
+	active boolean NOT NULL DEFAULT true,
+	plugintype text NOT NULL DEFAULT 'SOAP',
+	PRIMARY KEY (name, urlhash)
+)
+GO
 -- helpers: user names, admin check, effective project access (0 none, 1 read, 2 modify, 3 full), ID lists
 CREATE OR REPLACE FUNCTION sgdragnet.fnsplitints(s text) RETURNS SETOF integer
 LANGUAGE sql IMMUTABLE AS $$
@@ -3683,6 +3694,143 @@ BEGIN
 			AND u.email <> '' AND sgdragnet.fnprojectaccess(u.userid, splistprojectemailnotifications.projectid) > 0
 		GROUP BY e.projectid, u.userid, u.name, u.email, s.htmlemail, e.itemtypeid, u.active
 		ORDER BY CASE WHEN e.projectid = splistprojectemailnotifications.projectid THEN 0 ELSE 1 END, u.userid;
+END
+$$
+GO
+-- ==== plugins (the admin site's Fortress plugins; spgetplugininfo gives the ones called at an event) ====
+DROP PROCEDURE IF EXISTS sgdragnet.spaddplugininfo
+GO
+CREATE PROCEDURE sgdragnet.spaddplugininfo(
+	checkandupdateonkey boolean DEFAULT NULL,
+	url text DEFAULT NULL,
+	name text DEFAULT NULL,
+	urlhash bytea DEFAULT NULL,
+	triggerevents bigint DEFAULT NULL,
+	active boolean DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	-- checkandupdateonkey: an existing registration with the same name and url hash is updated instead of refused.
+	IF EXISTS (SELECT 1 FROM sgdragnet.tblplugins p WHERE p.name = spaddplugininfo.name AND p.urlhash = spaddplugininfo.urlhash) THEN
+		IF coalesce(checkandupdateonkey, false) THEN
+			UPDATE sgdragnet.tblplugins AS p SET url = spaddplugininfo.url, triggerevents = coalesce(spaddplugininfo.triggerevents, 0), active = coalesce(spaddplugininfo.active, true)
+				WHERE p.name = spaddplugininfo.name AND p.urlhash = spaddplugininfo.urlhash;
+		ELSE
+			returnvalue := 1;
+		END IF;
+		RETURN;
+	END IF;
+	INSERT INTO sgdragnet.tblplugins (urlhash, name, url, triggerevents, active) VALUES (urlhash, name, url, coalesce(triggerevents, 0), coalesce(active, true));
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgdragnet.speditplugininfo
+GO
+CREATE PROCEDURE sgdragnet.speditplugininfo(
+	url text DEFAULT NULL,
+	name text DEFAULT NULL,
+	urlhash bytea DEFAULT NULL,
+	triggerevents bigint DEFAULT NULL,
+	active boolean DEFAULT NULL,
+	urlhashold bytea DEFAULT NULL,
+	nameold text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	UPDATE sgdragnet.tblplugins AS p SET urlhash = speditplugininfo.urlhash, name = speditplugininfo.name, url = speditplugininfo.url,
+		triggerevents = coalesce(speditplugininfo.triggerevents, p.triggerevents), active = coalesce(speditplugininfo.active, p.active)
+		WHERE p.name = nameold AND p.urlhash = urlhashold;
+	IF NOT FOUND THEN returnvalue := 1; END IF;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgdragnet.spremoveplugininfo
+GO
+CREATE PROCEDURE sgdragnet.spremoveplugininfo(
+	name text DEFAULT NULL,
+	urlhash bytea DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+BEGIN
+	DELETE FROM sgdragnet.tblplugins p WHERE p.name = spremoveplugininfo.name AND p.urlhash = spremoveplugininfo.urlhash;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgdragnet.spgetplugininfo
+GO
+CREATE PROCEDURE sgdragnet.spgetplugininfo(
+	triggerevent bigint DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	-- Active plugins listening to an event: (url, type, events, active).
+	OPEN rs1 FOR SELECT p.url::text, p.plugintype::text, p.triggerevents::bigint, p.active::boolean, p.name::text
+		FROM sgdragnet.tblplugins p WHERE p.active AND (p.triggerevents & coalesce(spgetplugininfo.triggerevent, 0)) <> 0 ORDER BY p.name;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgdragnet.spgetpluginsbyname
+GO
+CREATE PROCEDURE sgdragnet.spgetpluginsbyname(
+	name text DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT p.url::text, p.plugintype::text, p.triggerevents::bigint, p.active::boolean, p.name::text
+		FROM sgdragnet.tblplugins p WHERE (spgetpluginsbyname.name IS NULL AND p.active) OR lower(p.name) = lower(spgetpluginsbyname.name) ORDER BY p.url;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgdragnet.spgetpluginbynameandhash
+GO
+CREATE PROCEDURE sgdragnet.spgetpluginbynameandhash(
+	name text DEFAULT NULL,
+	urlhash bytea DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT p.urlhash::bytea, p.name::text, p.url::text, p.triggerevents::bigint, p.active::boolean
+		FROM sgdragnet.tblplugins p WHERE p.name = spgetpluginbynameandhash.name AND p.urlhash = spgetpluginbynameandhash.urlhash;
+END
+$$
+GO
+DROP PROCEDURE IF EXISTS sgdragnet.splistplugins
+GO
+CREATE PROCEDURE sgdragnet.splistplugins(
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT p.urlhash::bytea, p.name::text, p.url::text, p.triggerevents::bigint, p.active::boolean
+		FROM sgdragnet.tblplugins p ORDER BY p.name, p.url;
 END
 $$
 GO
