@@ -56,17 +56,20 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
-		public void ListSystemPlugins_GivesEachPluginItsOwnUrlHash()
+		public void ListSystemPlugins_GivesEachPluginOnceWithItsOwnUrlHashAndDatabase()
 		{
 			VaultSqlConn conn = Open();
 			try
 			{
 				string strURL1 = "http://127.0.0.1/p" + Guid.NewGuid().ToString("N") + "/One.asmx", strURL2 = strURL1.Replace("One", "Two");
 				Assert.Equal(0, VaultAdminSQL.AddSystemPlugin(conn, VaultPluginDatabaseInfo.DatabaseOrigins.Vault, strURL1, "Acme.One", 8, true));
-				Assert.Equal(0, VaultAdminSQL.AddSystemPlugin(conn, VaultPluginDatabaseInfo.DatabaseOrigins.Vault, strURL2, "Acme.Two", 8, true));
+				Assert.Equal(0, VaultAdminSQL.AddSystemPlugin(conn, VaultPluginDatabaseInfo.DatabaseOrigins.Dragnet, strURL2, "Acme.Two", 16355, true));
 				List<VaultPluginDatabaseInfo> list;
 				Assert.Equal(0, VaultAdminSQL.ListSystemPlugins(conn, out list));
-				Assert.NotEqual(list.Find(p => p.URL == strURL1).URLHashBase64, list.Find(p => p.URL == strURL2).URLHashBase64);
+				VaultPluginDatabaseInfo vpdi1 = Assert.Single(list, p => p.URL == strURL1), vpdi2 = Assert.Single(list, p => p.URL == strURL2);
+				Assert.Equal(VaultPluginDatabaseInfo.DatabaseOrigins.Vault, vpdi1.DatabaseOrigin);
+				Assert.Equal(VaultPluginDatabaseInfo.DatabaseOrigins.Dragnet, vpdi2.DatabaseOrigin);
+				Assert.NotEqual(vpdi1.URLHashBase64, vpdi2.URLHashBase64);
 			}
 			finally
 			{
