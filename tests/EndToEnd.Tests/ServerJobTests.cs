@@ -256,7 +256,9 @@ namespace EndToEnd.Tests
 			WebPost( cookies, strWeb + "Default.aspx", Http( cookies, strWeb + "Default.aspx", null ), "Reps", rep.RepID.ToString() );
 			Assert.Single( System.Text.RegularExpressions.Regex.Matches( Http( cookies, strWeb + "Default.aspx?path=%24%2fnosuch", null ), ">&nbsp;docs<" ) );
 			Assert.Contains( "href=\"ShowFolder.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs\">Up one folder", Http( cookies, strWeb + "Default.aspx?path=%24%2fdocs%2fsub", null ) );
-			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1", Http( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null ) );
+			string strHistory = Http( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null );
+			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1", strHistory );
+			Assert.DoesNotContain( "&path=%24%2fdocs&version", strHistory );
 			string strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs", null ), "LinkButtonFile", null );
 			Assert.Equal( "web file\n", WebPost( cookies, strWeb + "ShowFolder.aspx", strPage, "WebMenuEntryDownload", null ) );
 			strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs%2fsub", null ), "WebMenuEntryDelete", null );

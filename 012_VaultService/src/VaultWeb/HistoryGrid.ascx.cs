@@ -108,12 +108,12 @@ namespace VaultService.VaultWeb
         }
 
         /// <summary>
-        /// Bound from the grid; a null row yields an empty link, and any non-null value must be a
-        /// VaultHistoryItem or the cast throws.
+        /// Bound from the grid; a null row or a folder's row yields an empty link (GetFile serves files
+        /// only), and any non-null value must be a VaultHistoryItem or the cast throws.
         /// </summary>
         public string GetFileURL(Object o)
         {
-            if (o != null)
+            if (o != null && ((VaultHistoryItem)o).Type == 2)
             {
                 VaultHistoryItem vHiItem = (VaultHistoryItem)o;
                 return string.Format("GetFile.aspx?repid={0}&path={1}&version={2}",
