@@ -95,13 +95,13 @@ namespace VaultService
                     currentNode = currentNode.ParentNode;
                 }
                 helpKey = "Admin/Help.aspx?hid=" + sHelpID;
+                this.Page.Title = Brander.ProductName + " - " + pageTitle.TrimStart(new char[] { ' ', '-' });
             }
             else
             {
                 //Not a sitemap page, so just redirect to the very top of the help.
 				helpKey = String.Format("Admin/Help.aspx?hid={0}.html", Brander.ShortProductName);
             }
-			this.Page.Title = Brander.ProductName + " - " + pageTitle.TrimStart(new char[] { ' ', '-' });
             return helpKey;
         }
 

@@ -88,5 +88,23 @@ namespace EndToEnd.Tests
 			Match link = Regex.Match( strUsers, "href=\"([^\"]*)\">web" + strSuffix + "<" );
 			Assert.Contains( "value=\"web" + strSuffix + "\"", Send( HttpUtility.HtmlDecode( link.Groups[1].Value ), null ) );
 		}
+
+		[Fact]
+		public void ARepositoryOpensWithItsNameAndSavesAnOptionAsShown()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strName = "page" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strPage = "Repository.aspx?repid=" + Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+
+			string strForm = Send( strPage, null );
+			Assert.Matches( "<title>\\s*" + strName + "\\s*</title>", strForm );
+			Assert.Contains( "value=\"" + strName + "\"", strForm );
+			Assert.Contains( "The settings have been saved.", Post( strPage, strForm, "TextBoxRepositoryName", strName, "CheckBoxRequireCheckInComments", "on", "ButtonSave", "Save" ) );
+		}
 	}
 }
