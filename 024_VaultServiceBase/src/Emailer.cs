@@ -74,7 +74,7 @@ namespace VaultServiceBase
 			try
 			{
 				Send(new Emailer.Item(serverEmailOptions, VaultLib.Brander.ProductName + " test email", to, EmailFormat.PlainText,
-					"This test email was sent from the " + VaultLib.Brander.ProductName + " server. To adjust email settings, go to %SERVERURL%/VaultService/Admin/EmailSettings.aspx\r\n"), true);
+					"This test email was sent from the " + VaultLib.Brander.ProductName + " server. To adjust email settings, go to %SERVERURL%/VaultService/EmailSettings.aspx\r\n"), true);
 			}
 			catch(System.Exception ex)
 			{
