@@ -159,6 +159,18 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void FolderPropertiesGiveTheFoldersVersionCommentAndSize()
+		{
+			string strLocal = Start();
+			CheckIn( strLocal, "v22\n" );
+			VaultClientFolder folder = _ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			VaultFolderProperties props = _ci.GetFolderProperties( folder.FullPath, folder.ObjVerID );
+			Assert.Equal( folder.Version, props.LatestVersion );
+			Assert.Equal( "v22\n", props.Comment );
+			Assert.Equal( 4, props.Size );
+		}
+
+		[Fact]
 		public void WatchersSubscribeListAndUnsubscribe()
 		{
 			Start();

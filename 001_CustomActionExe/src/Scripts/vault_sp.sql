@@ -1959,21 +1959,22 @@ BEGIN
 	SELECT o.objtype INTO v_type FROM sgvault.tblfsobjectversions v JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 		WHERE v.objverid = spgetobjectversionproperties.objverid;
 	IF v_type = 1 THEN
-		-- Folder: file count, folder count and total file size below it, modified date, transaction date, name, version, committer.
+		-- Folder: file count, folder count, version, modified date, transaction date, name, total file size below it, comment.
 		OPEN rs1 FOR SELECT (SELECT count(*) FROM sgvault.fntree(v.objverid) t JOIN sgvault.tblfsobjectversions c ON c.objverid = t.objverid
 					JOIN sgvault.tblfsobjects co ON co.objid = c.objid WHERE co.objtype = 2)::integer,
 				(SELECT count(*) FROM sgvault.fntree(v.objverid) t WHERE t.treelevel > 0 AND EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions c
 					JOIN sgvault.tblfsobjects co ON co.objid = c.objid WHERE c.objverid = t.objverid AND co.objtype = 1))::integer,
+				v.objversion::bigint, v.moddate::timestamp, v.txdate::timestamp, v.name::text,
 				coalesce((SELECT sum(c.filelength) FROM sgvault.fntree(v.objverid) t JOIN sgvault.tblfsobjectversions c ON c.objverid = t.objverid), 0)::bigint,
-				v.moddate::timestamp, v.txdate::timestamp, v.name::text, v.objversion::bigint, coalesce(u.login, '')::text
+				coalesce(d.comment, tx.comment, '')::text
 			FROM sgvault.tblfsobjectversions v LEFT JOIN sgvault.tbltransactions tx ON tx.txid = v.origintxid
-			LEFT JOIN sgmaster.users u ON u.userid = tx.userid WHERE v.objverid = spgetobjectversionproperties.objverid;
+			LEFT JOIN sgvault.tbltransactiondetails d ON d.txid = tx.txid AND d.itemobjverid = v.objverid WHERE v.objverid = spgetobjectversionproperties.objverid;
 	ELSE
-		-- File: mergeable, EOL, name, modified date, transaction date, length, version, committer.
+		-- File: mergeable, EOL, name, modified date, transaction date, version, length, comment.
 		OPEN rs1 FOR SELECT v.mergeable::smallint, v.eol::smallint, v.name::text, v.moddate::timestamp, v.txdate::timestamp,
-				v.filelength::bigint, v.objversion::bigint, coalesce(u.login, '')::text
+				v.objversion::bigint, v.filelength::bigint, coalesce(d.comment, tx.comment, '')::text
 			FROM sgvault.tblfsobjectversions v LEFT JOIN sgvault.tbltransactions tx ON tx.txid = v.origintxid
-			LEFT JOIN sgmaster.users u ON u.userid = tx.userid WHERE v.objverid = spgetobjectversionproperties.objverid;
+			LEFT JOIN sgvault.tbltransactiondetails d ON d.txid = tx.txid AND d.itemobjverid = v.objverid WHERE v.objverid = spgetobjectversionproperties.objverid;
 	END IF;
 END
 $$
