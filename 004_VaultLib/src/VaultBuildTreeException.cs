@@ -13,7 +13,7 @@ namespace VaultLib
       /// <summary>
       /// A tree build failure with the given result code.
       /// </summary>
-      public VaultBuildTreeException(int nStatusCode) : base(string.Format("Building the repository tree failed (status {0}).", nStatusCode))
+      public VaultBuildTreeException(int nStatusCode) : base(string.Format("Building the repository tree failed (status {0} : {1})", nStatusCode, SoapExceptions.GetSoapExceptionMessage(nStatusCode)))
       {
          _nStatusCode = nStatusCode;
       }

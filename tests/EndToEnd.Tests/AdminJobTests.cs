@@ -351,6 +351,8 @@ namespace EndToEnd.Tests
 			VaultUser[] users;
 			e = Assert.Throws<SoapException>( () => _adm.GetRepositoryUserAccessList( int.MaxValue, false, out users ) );
 			Assert.Contains( "1110 : The repository does not exist.", e.Message );
+			// the client core's choice of a repository that is not there
+			Assert.Contains( "1110 : The repository does not exist.", Assert.ThrowsAny<Exception>( () => _ci.SetActiveRepositoryID( int.MaxValue, "admin", Guid.NewGuid().ToString(), true, true ) ).Message );
 		}
 
 		[Fact]
