@@ -122,6 +122,13 @@ namespace VaultClientPresentationLib
 			treeViewOptions.SetBounds(8, 8, 200, 466);
 			treeViewOptions.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
 			treeViewOptions.HideSelection = false;
+			// Mono's TreeNode drops the child nodes the resources give (Child-0, ...), so the pages below a node get them here
+			if (treeViewOptions.Nodes[NODE_NOTIFICATION_OPTIONS].Nodes.Count == 0)
+			{
+				treeViewOptions.Nodes[NODE_LOCAL_FILES].Nodes.AddRange(new TreeNode[] { new TreeNode("Cache Location"), new TreeNode("Backup Location") });
+				treeViewOptions.Nodes[NODE_NOTIFICATION_OPTIONS].Nodes.AddRange(new TreeNode[] { new TreeNode("Source Control Events"), new TreeNode("Work Item Events") });
+				treeViewOptions.Nodes[NODE_INTEGRATION_COMPONENTS].Nodes.AddRange(new TreeNode[] { new TreeNode("Axosoft OnTime"), new TreeNode("Work Items") });
+			}
 			groupBox1.SetBounds(216, 2, 496, 472);
 			groupBox1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			Button[] buttons = new Button[] { buttonOK, buttonCancel, buttonHelp };
@@ -190,7 +197,7 @@ namespace VaultClientPresentationLib
 				else if (c is TextBox || c is ComboBox || c is ListView || c is TreeView || c is TabControl || c is Control && c.GetType().Name.IndexOf("TreeList") >= 0)
 				{
 					bool bTall = !(c is TextBox || c is ComboBox);
-					c.SetBounds(12, y, nWidth - 24, bTall ? 150 : c.Height);
+					c.SetBounds(12, y, nWidth - 24, (c is TabControl) ? 430 : bTall ? 150 : c.Height);
 					if (c is TabControl)
 					{
 						foreach (TabPage tab in ((TabControl)c).TabPages)

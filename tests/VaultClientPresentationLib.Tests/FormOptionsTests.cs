@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
 using Xunit;
@@ -45,6 +46,18 @@ namespace VaultClientPresentationLib.Tests
 				Assert.Equal("300", saved.GetOption("NotifyAppRefresh"));
 				// No custom editor is named, so the default editor is saved whatever was stored.
 				Assert.Equal("True", saved.GetOption("UseDefaultEditor"));
+			}
+		}
+
+		[Fact]
+		public void NotificationOptionsLeadsToTheSourceControlEventsPage()
+		{
+			using (OptionsForm form = new OptionsForm(new UserOptions(null)))
+			{
+				form.Show();
+				TreeView tree = (TreeView)form.Controls.Find("treeViewOptions", true)[0];
+				tree.SelectedNode = tree.Nodes[6].Nodes[0];
+				Assert.True(form.Controls.Find("panelNotificationSourceControlEvents", true)[0].Visible);
 			}
 		}
 	}
