@@ -19,6 +19,8 @@ namespace VaultClientOperationsLib
 		{
 			{ "Recursive", "True" },
 			{ OptionKeys.RequireCheckOut, "True" },
+			{ OptionKeys.UseChangeSets, "True" },
+			{ OptionKeys.UndoLocalCopy, ( (int)LocalCopyType.Replace ).ToString() },
 			{ "PromptForOverwrite", "True" },
 			{ "WarnResolveMergeStatus", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }

@@ -47,5 +47,18 @@ namespace VaultClientPresentationLib.Tests
 				Assert.Equal("True", saved.GetOption("UseDefaultEditor"));
 			}
 		}
+
+		[Fact]
+		public void ANewUsersDialogShowsTheChangeSetAndUndoChoicesTheClientUses()
+		{
+			UserOptions uo = new UserOptions(null);
+			using (OptionsForm form = new OptionsForm(uo))
+			{
+				form.Load(uo);
+				UserOptionsCollection saved = form.FormData;
+				Assert.Equal(uo.GetBool(OptionKeys.UseChangeSets).ToString(), saved.GetOption(OptionKeys.UseChangeSets));
+				Assert.Equal(uo.GetInt(OptionKeys.UndoLocalCopy).ToString(), saved.GetOption(OptionKeys.UndoLocalCopy));
+			}
+		}
 	}
 }
