@@ -60,5 +60,18 @@ namespace VaultClientPresentationLib.Tests
 				Assert.True(form.Controls.Find("panelNotificationSourceControlEvents", true)[0].Visible);
 			}
 		}
+
+		[Fact]
+		public void ANewUsersDialogShowsTheChangeSetAndUndoChoicesTheClientUses()
+		{
+			UserOptions uo = new UserOptions(null);
+			using (OptionsForm form = new OptionsForm(uo))
+			{
+				form.Load(uo);
+				UserOptionsCollection saved = form.FormData;
+				Assert.Equal(uo.GetBool(OptionKeys.UseChangeSets).ToString(), saved.GetOption(OptionKeys.UseChangeSets));
+				Assert.Equal(uo.GetInt(OptionKeys.UndoLocalCopy).ToString(), saved.GetOption(OptionKeys.UndoLocalCopy));
+			}
+		}
 	}
 }
