@@ -203,7 +203,7 @@ namespace VaultClientPresentationLib
 						foreach (TabPage tab in ((TabControl)c).TabPages)
 						{
 							tab.AutoScroll = true;
-							StackControls(tab, nWidth - 40);
+							c.Height = Math.Max(c.Height, StackControls(tab, nWidth - 40) + 30);
 						}
 					}
 				}

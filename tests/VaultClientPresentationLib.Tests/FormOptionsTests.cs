@@ -73,5 +73,21 @@ namespace VaultClientPresentationLib.Tests
 				Assert.Equal(uo.GetInt(OptionKeys.UndoLocalCopy).ToString(), saved.GetOption(OptionKeys.UndoLocalCopy));
 			}
 		}
+
+		[Fact]
+		public void TheSourceControlEventsTabsShowAllTheirControls()
+		{
+			using (OptionsForm form = new OptionsForm(new UserOptions(null)))
+			{
+				form.Show();
+				foreach (TabPage tab in ((TabControl)form.Controls.Find("tabNotifySCCEvents", true)[0]).TabPages)
+				{
+					foreach (Control c in tab.Controls)
+					{
+						Assert.True(c.Bottom <= tab.ClientSize.Height, c.Name);
+					}
+				}
+			}
+		}
 	}
 }
