@@ -11,10 +11,10 @@ namespace VaultServiceBase
 		/// <summary>The line ends of the client's platform.</summary>
 		vltNative = 2,
 		/// <summary>LF line ends.</summary>
-		vltLF = 3,
+		vltLF = 4,
 		/// <summary>CR LF line ends.</summary>
-		vltCRLF = 4,
+		vltCRLF = 5,
 		/// <summary>CR line ends.</summary>
-		vltCR = 5
+		vltCR = 3
 	}
 }

@@ -48,7 +48,7 @@ CREATE TABLE sgvault.tblrepositories (
 	reqbugid boolean NOT NULL DEFAULT false,
 	enablekeyword boolean NOT NULL DEFAULT false,
 	reqexclocks boolean NOT NULL DEFAULT false,
-	defaulteol smallint NOT NULL DEFAULT 0,
+	defaulteol smallint NOT NULL DEFAULT 1,
 	bugurl text NULL,
 	repdefaultaccess text NOT NULL DEFAULT 'U',
 	bugtrackingapp integer NOT NULL DEFAULT 0,
