@@ -23,9 +23,9 @@ namespace VaultWebLib {
         /// left to load; a folder with children starts collapsed.
         /// </summary>
         public Node(RepositoryTree tv, bool isroot, RepositoryHierarchicalData rd) : this(tv, isroot) {
-            // Text carries a leading non-breaking space for display, while Value keeps the bare
-            // name, so path lookups should use Value.
-            Text = String.Format("&nbsp;{0}", rd.Text);
+            // Text carries a leading non-breaking space and the HTML-encoded name for display, while
+            // Value keeps the bare name, so path lookups should use Value.
+            Text = String.Format("&nbsp;{0}", HttpUtility.HtmlEncode(rd.Text));
             Value = rd.Text;
             if (rd.HasChildren) {
                 Expanded = false;
@@ -35,7 +35,7 @@ namespace VaultWebLib {
         }
 
         public Node(RepositoryTree tv, bool isroot, ExternalHierarchicalData rd) : this(tv, isroot) {
-            Text = String.Format("&nbsp;{0}", rd.Text);
+            Text = String.Format("&nbsp;{0}", HttpUtility.HtmlEncode(rd.Text));
             Value = rd.Text;
             if (rd.HasChildren) {
                 Expanded = false;
