@@ -462,24 +462,24 @@ namespace VaultClientPresentationLib
             // 
             // panelGeneral
             // 
-            this.panelGeneral.Controls.Add(this.chkBoxIDEDisconnect);
-            this.panelGeneral.Controls.Add(this.chkIDEDisplayGetLatest);
-            this.panelGeneral.Controls.Add(this.checkBoxSccProvider);
-            this.panelGeneral.Controls.Add(this.checkBoxShowTips);
-            this.panelGeneral.Controls.Add(this.chkMinimizeToTray);
-            this.panelGeneral.Controls.Add(this.chkCheckBoxSelection);
-            this.panelGeneral.Controls.Add(this.checkBoxVersionCheck);
-            this.panelGeneral.Controls.Add(this.checkBoxShowGhostFolders);
-            this.panelGeneral.Controls.Add(this.checkBoxShowGhostFiles);
-            this.panelGeneral.Controls.Add(this.checkBoxDisplayCloaks);
-            this.panelGeneral.Controls.Add(this.checkBoxDisplaySnapshots);
-            this.panelGeneral.Controls.Add(this.label2);
-            this.panelGeneral.Controls.Add(this.numericUpDownRefreshInterval);
-            this.panelGeneral.Controls.Add(this.checkBoxAutoRefresh);
-            this.panelGeneral.Controls.Add(this.comboBoxDoubleClick);
-            this.panelGeneral.Controls.Add(this.label1);
-            this.panelGeneral.Controls.Add(this.checkBoxExclusiveLocks);
             this.panelGeneral.Controls.Add(this.checkBoxActRecursively);
+            this.panelGeneral.Controls.Add(this.checkBoxExclusiveLocks);
+            this.panelGeneral.Controls.Add(this.label1);
+            this.panelGeneral.Controls.Add(this.comboBoxDoubleClick);
+            this.panelGeneral.Controls.Add(this.checkBoxAutoRefresh);
+            this.panelGeneral.Controls.Add(this.numericUpDownRefreshInterval);
+            this.panelGeneral.Controls.Add(this.label2);
+            this.panelGeneral.Controls.Add(this.checkBoxDisplaySnapshots);
+            this.panelGeneral.Controls.Add(this.checkBoxDisplayCloaks);
+            this.panelGeneral.Controls.Add(this.checkBoxShowGhostFiles);
+            this.panelGeneral.Controls.Add(this.checkBoxShowGhostFolders);
+            this.panelGeneral.Controls.Add(this.checkBoxVersionCheck);
+            this.panelGeneral.Controls.Add(this.chkCheckBoxSelection);
+            this.panelGeneral.Controls.Add(this.chkMinimizeToTray);
+            this.panelGeneral.Controls.Add(this.checkBoxShowTips);
+            this.panelGeneral.Controls.Add(this.checkBoxSccProvider);
+            this.panelGeneral.Controls.Add(this.chkIDEDisplayGetLatest);
+            this.panelGeneral.Controls.Add(this.chkBoxIDEDisconnect);
             resources.ApplyResources(this.panelGeneral, "panelGeneral");
             this.panelGeneral.Name = "panelGeneral";
             // 
@@ -614,16 +614,16 @@ namespace VaultClientPresentationLib
             // 
             // panelCheckIn
             // 
-            this.panelCheckIn.Controls.Add(this.groupBoxBranchOptions);
             this.panelCheckIn.Controls.Add(this.groupBoxCheckInOptions);
+            this.panelCheckIn.Controls.Add(this.groupBoxBranchOptions);
             resources.ApplyResources(this.panelCheckIn, "panelCheckIn");
             this.panelCheckIn.Name = "panelCheckIn";
             // 
             // groupBoxBranchOptions
             // 
-            this.groupBoxBranchOptions.Controls.Add(this.radioButtonUseSourceModTime);
-            this.groupBoxBranchOptions.Controls.Add(this.radioButtonUseCurrentTime);
             this.groupBoxBranchOptions.Controls.Add(this.labelModTime);
+            this.groupBoxBranchOptions.Controls.Add(this.radioButtonUseCurrentTime);
+            this.groupBoxBranchOptions.Controls.Add(this.radioButtonUseSourceModTime);
             resources.ApplyResources(this.groupBoxBranchOptions, "groupBoxBranchOptions");
             this.groupBoxBranchOptions.Name = "groupBoxBranchOptions";
             this.groupBoxBranchOptions.TabStop = false;
@@ -714,25 +714,25 @@ namespace VaultClientPresentationLib
             // 
             // panelLocalFiles
             // 
-            this.panelLocalFiles.Controls.Add(this.checkBoxPerformDeletes);
-            this.panelLocalFiles.Controls.Add(this.comboBoxMaxCRCSizeUnits);
-            this.panelLocalFiles.Controls.Add(this.numericUpDownMaxCRCSize);
-            this.panelLocalFiles.Controls.Add(this.checkBoxMaxCRCSize);
-            this.panelLocalFiles.Controls.Add(this.checkBoxUseCRCs);
-            this.panelLocalFiles.Controls.Add(this.comboBoxOverrideNativeEOL);
-            this.panelLocalFiles.Controls.Add(this.labelOverrideNative);
-            this.panelLocalFiles.Controls.Add(this.comboBoxUndoCheckOut);
-            this.panelLocalFiles.Controls.Add(this.labelUndoCheckOut);
-            this.panelLocalFiles.Controls.Add(this.checkBoxSaveBackups);
-            this.panelLocalFiles.Controls.Add(this.checkBoxPromptForOverwrite);
-            this.panelLocalFiles.Controls.Add(this.comboBoxMerge);
-            this.panelLocalFiles.Controls.Add(this.label8);
-            this.panelLocalFiles.Controls.Add(this.comboBoxFileTime);
-            this.panelLocalFiles.Controls.Add(this.label7);
-            this.panelLocalFiles.Controls.Add(this.comboBoxMakeWritable);
-            this.panelLocalFiles.Controls.Add(this.label6);
-            this.panelLocalFiles.Controls.Add(this.comboBoxDeleteLocally);
             this.panelLocalFiles.Controls.Add(this.label5);
+            this.panelLocalFiles.Controls.Add(this.comboBoxDeleteLocally);
+            this.panelLocalFiles.Controls.Add(this.label6);
+            this.panelLocalFiles.Controls.Add(this.comboBoxMakeWritable);
+            this.panelLocalFiles.Controls.Add(this.label7);
+            this.panelLocalFiles.Controls.Add(this.comboBoxFileTime);
+            this.panelLocalFiles.Controls.Add(this.label8);
+            this.panelLocalFiles.Controls.Add(this.comboBoxMerge);
+            this.panelLocalFiles.Controls.Add(this.checkBoxPromptForOverwrite);
+            this.panelLocalFiles.Controls.Add(this.checkBoxSaveBackups);
+            this.panelLocalFiles.Controls.Add(this.labelUndoCheckOut);
+            this.panelLocalFiles.Controls.Add(this.comboBoxUndoCheckOut);
+            this.panelLocalFiles.Controls.Add(this.labelOverrideNative);
+            this.panelLocalFiles.Controls.Add(this.comboBoxOverrideNativeEOL);
+            this.panelLocalFiles.Controls.Add(this.checkBoxUseCRCs);
+            this.panelLocalFiles.Controls.Add(this.checkBoxMaxCRCSize);
+            this.panelLocalFiles.Controls.Add(this.numericUpDownMaxCRCSize);
+            this.panelLocalFiles.Controls.Add(this.comboBoxMaxCRCSizeUnits);
+            this.panelLocalFiles.Controls.Add(this.checkBoxPerformDeletes);
             resources.ApplyResources(this.panelLocalFiles, "panelLocalFiles");
             this.panelLocalFiles.Name = "panelLocalFiles";
             // 
@@ -903,14 +903,14 @@ namespace VaultClientPresentationLib
             // 
             // groupCacheLocation
             // 
-            this.groupCacheLocation.Controls.Add(this.buttonResetRepositoryCache);
-            this.groupCacheLocation.Controls.Add(this.buttonOpenCacheFolder);
-            this.groupCacheLocation.Controls.Add(this.groupBox8);
-            this.groupCacheLocation.Controls.Add(this.label27);
             this.groupCacheLocation.Controls.Add(this.radioButtonLocalSettings);
-            this.groupCacheLocation.Controls.Add(this.buttonBrowseCacheLoc);
-            this.groupCacheLocation.Controls.Add(this.textBoxCacheLocation);
             this.groupCacheLocation.Controls.Add(this.radioButtonCustomCacheLoc);
+            this.groupCacheLocation.Controls.Add(this.textBoxCacheLocation);
+            this.groupCacheLocation.Controls.Add(this.buttonBrowseCacheLoc);
+            this.groupCacheLocation.Controls.Add(this.label27);
+            this.groupCacheLocation.Controls.Add(this.groupBox8);
+            this.groupCacheLocation.Controls.Add(this.buttonOpenCacheFolder);
+            this.groupCacheLocation.Controls.Add(this.buttonResetRepositoryCache);
             resources.ApplyResources(this.groupCacheLocation, "groupCacheLocation");
             this.groupCacheLocation.Name = "groupCacheLocation";
             this.groupCacheLocation.TabStop = false;
@@ -929,11 +929,11 @@ namespace VaultClientPresentationLib
             // 
             // groupBox8
             // 
+            this.groupBox8.Controls.Add(this.radioButtonInWF);
+            this.groupBox8.Controls.Add(this.radioButtonInCacheFolder);
+            this.groupBox8.Controls.Add(this.checkBoxLimitBaselines);
             this.groupBox8.Controls.Add(this.numericUpDownBaselines);
             this.groupBox8.Controls.Add(this.lblPerFile);
-            this.groupBox8.Controls.Add(this.checkBoxLimitBaselines);
-            this.groupBox8.Controls.Add(this.radioButtonInCacheFolder);
-            this.groupBox8.Controls.Add(this.radioButtonInWF);
             resources.ApplyResources(this.groupBox8, "groupBox8");
             this.groupBox8.Name = "groupBox8";
             this.groupBox8.TabStop = false;
@@ -1012,14 +1012,14 @@ namespace VaultClientPresentationLib
             // 
             // groupBoxBackupLocation
             // 
+            this.groupBoxBackupLocation.Controls.Add(this.checkBoxSaveBackupFromLocPanel);
+            this.groupBoxBackupLocation.Controls.Add(this.radioButtonBackupInWF);
+            this.groupBoxBackupLocation.Controls.Add(this.radioButtonCustomBackupLoc);
+            this.groupBoxBackupLocation.Controls.Add(this.textBoxBackupLocation);
+            this.groupBoxBackupLocation.Controls.Add(this.buttonBrowseBackupLoc);
+            this.groupBoxBackupLocation.Controls.Add(this.checkBoxLimitBackups);
             this.groupBoxBackupLocation.Controls.Add(this.numericUpDownBackups);
             this.groupBoxBackupLocation.Controls.Add(this.label30);
-            this.groupBoxBackupLocation.Controls.Add(this.checkBoxLimitBackups);
-            this.groupBoxBackupLocation.Controls.Add(this.buttonBrowseBackupLoc);
-            this.groupBoxBackupLocation.Controls.Add(this.textBoxBackupLocation);
-            this.groupBoxBackupLocation.Controls.Add(this.radioButtonCustomBackupLoc);
-            this.groupBoxBackupLocation.Controls.Add(this.radioButtonBackupInWF);
-            this.groupBoxBackupLocation.Controls.Add(this.checkBoxSaveBackupFromLocPanel);
             resources.ApplyResources(this.groupBoxBackupLocation, "groupBoxBackupLocation");
             this.groupBoxBackupLocation.Name = "groupBoxBackupLocation";
             this.groupBoxBackupLocation.TabStop = false;
@@ -1191,16 +1191,16 @@ namespace VaultClientPresentationLib
             // 
             // panelHistoryLabels
             // 
-            this.panelHistoryLabels.Controls.Add(this.comboBoxLabelDiff);
-            this.panelHistoryLabels.Controls.Add(this.label21);
-            this.panelHistoryLabels.Controls.Add(this.checkBoxQueryRecursively);
-            this.panelHistoryLabels.Controls.Add(this.numericUpDownQueryFetchRows);
-            this.panelHistoryLabels.Controls.Add(this.numericUpDownQueryMaxRows);
-            this.panelHistoryLabels.Controls.Add(this.label12);
-            this.panelHistoryLabels.Controls.Add(this.label11);
-            this.panelHistoryLabels.Controls.Add(this.label10);
-            this.panelHistoryLabels.Controls.Add(this.comboBoxHistoryDiff);
             this.panelHistoryLabels.Controls.Add(this.label9);
+            this.panelHistoryLabels.Controls.Add(this.comboBoxHistoryDiff);
+            this.panelHistoryLabels.Controls.Add(this.label21);
+            this.panelHistoryLabels.Controls.Add(this.comboBoxLabelDiff);
+            this.panelHistoryLabels.Controls.Add(this.label10);
+            this.panelHistoryLabels.Controls.Add(this.checkBoxQueryRecursively);
+            this.panelHistoryLabels.Controls.Add(this.label11);
+            this.panelHistoryLabels.Controls.Add(this.numericUpDownQueryFetchRows);
+            this.panelHistoryLabels.Controls.Add(this.label12);
+            this.panelHistoryLabels.Controls.Add(this.numericUpDownQueryMaxRows);
             resources.ApplyResources(this.panelHistoryLabels, "panelHistoryLabels");
             this.panelHistoryLabels.Name = "panelHistoryLabels";
             // 
@@ -1462,8 +1462,8 @@ namespace VaultClientPresentationLib
             // 
             this.tpNotifySCCPaths.BackColor = System.Drawing.SystemColors.Control;
             this.tpNotifySCCPaths.Controls.Add(this.lvNotifySCCPaths);
-            this.tpNotifySCCPaths.Controls.Add(this.btnNotifySCCDeletePaths);
             this.tpNotifySCCPaths.Controls.Add(this.btnNotifySCCAddPath);
+            this.tpNotifySCCPaths.Controls.Add(this.btnNotifySCCDeletePaths);
             resources.ApplyResources(this.tpNotifySCCPaths, "tpNotifySCCPaths");
             this.tpNotifySCCPaths.Name = "tpNotifySCCPaths";
             // 
@@ -1699,20 +1699,20 @@ namespace VaultClientPresentationLib
             // 
             this.tpNotifyWITEvents.BackColor = System.Drawing.SystemColors.Control;
             this.tpNotifyWITEvents.Controls.Add(this.lblNotifyWITWarning);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddItem);
             this.tpNotifyWITEvents.Controls.Add(this.lblNotifyWITEvents);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyItem);
             this.tpNotifyWITEvents.Controls.Add(this.btnNotifyWITCheckAll);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyComment);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteAttachment);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyAttachment);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddTimeLogEntry);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteTimeLogEntry);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyTimeLogEntry);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteComment);
-            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddComment);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddItem);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyItem);
             this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteItem);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddComment);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyComment);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteComment);
             this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddAttachment);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyAttachment);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteAttachment);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITAddTimeLogEntry);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITModifyTimeLogEntry);
+            this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITDeleteTimeLogEntry);
             this.tpNotifyWITEvents.Controls.Add(this.chkNotifyWITLoginLogout);
             resources.ApplyResources(this.tpNotifyWITEvents, "tpNotifyWITEvents");
             this.tpNotifyWITEvents.Name = "tpNotifyWITEvents";
@@ -1841,7 +1841,6 @@ namespace VaultClientPresentationLib
             // 
             // groupBox12
             // 
-            this.groupBox12.Controls.Add(this.groupBox13);
             this.groupBox12.Controls.Add(this.label38);
             this.groupBox12.Controls.Add(this.txtOnTimeServerURL);
             this.groupBox12.Controls.Add(this.label43);
@@ -1852,6 +1851,7 @@ namespace VaultClientPresentationLib
             this.groupBox12.Controls.Add(this.txtOnTimeSecurityToken);
             this.groupBox12.Controls.Add(this.btnOnTimeTestConnection);
             this.groupBox12.Controls.Add(this.btnOnTimeAdvancedSettings);
+            this.groupBox12.Controls.Add(this.groupBox13);
             resources.ApplyResources(this.groupBox12, "groupBox12");
             this.groupBox12.Name = "groupBox12";
             this.groupBox12.TabStop = false;
@@ -1859,11 +1859,11 @@ namespace VaultClientPresentationLib
             // groupBox13
             // 
             resources.ApplyResources(this.groupBox13, "groupBox13");
-            this.groupBox13.Controls.Add(this.lblOnTimeVaultURLExample);
-            this.groupBox13.Controls.Add(this.txtOnTimeVaultURL);
-            this.groupBox13.Controls.Add(this.rbOnTimeVaultURLVaultConnection);
             this.groupBox13.Controls.Add(this.lblOnTimeVaultURLInfo);
+            this.groupBox13.Controls.Add(this.rbOnTimeVaultURLVaultConnection);
             this.groupBox13.Controls.Add(this.rbOnTimeVaultURLSpecificURL);
+            this.groupBox13.Controls.Add(this.txtOnTimeVaultURL);
+            this.groupBox13.Controls.Add(this.lblOnTimeVaultURLExample);
             this.groupBox13.Name = "groupBox13";
             this.groupBox13.TabStop = false;
             // 
@@ -2015,10 +2015,10 @@ namespace VaultClientPresentationLib
             // 
             // groupBoxViewer
             // 
-            this.groupBoxViewer.Controls.Add(this.buttonViewBrowser);
-            this.groupBoxViewer.Controls.Add(this.textBoxViewer);
-            this.groupBoxViewer.Controls.Add(this.radioButtonViewerUseCustom);
             this.groupBoxViewer.Controls.Add(this.radioButtonViewerDefault);
+            this.groupBoxViewer.Controls.Add(this.radioButtonViewerUseCustom);
+            this.groupBoxViewer.Controls.Add(this.textBoxViewer);
+            this.groupBoxViewer.Controls.Add(this.buttonViewBrowser);
             resources.ApplyResources(this.groupBoxViewer, "groupBoxViewer");
             this.groupBoxViewer.Name = "groupBoxViewer";
             this.groupBoxViewer.TabStop = false;
@@ -2049,10 +2049,10 @@ namespace VaultClientPresentationLib
             // 
             // groupBox2
             // 
-            this.groupBox2.Controls.Add(this.buttonEditorBrowse);
-            this.groupBox2.Controls.Add(this.textBoxEditorCustom);
-            this.groupBox2.Controls.Add(this.radioButtonEditorUseCustom);
             this.groupBox2.Controls.Add(this.radioButtonEditorUseDefault);
+            this.groupBox2.Controls.Add(this.radioButtonEditorUseCustom);
+            this.groupBox2.Controls.Add(this.textBoxEditorCustom);
+            this.groupBox2.Controls.Add(this.buttonEditorBrowse);
             resources.ApplyResources(this.groupBox2, "groupBox2");
             this.groupBox2.Name = "groupBox2";
             this.groupBox2.TabStop = false;
@@ -2119,9 +2119,9 @@ namespace VaultClientPresentationLib
             // 
             // panelCommandDialogs
             // 
+            this.panelCommandDialogs.Controls.Add(this.label13);
             this.panelCommandDialogs.Controls.Add(this.groupBox4);
             this.panelCommandDialogs.Controls.Add(this.groupBox5);
-            this.panelCommandDialogs.Controls.Add(this.label13);
             resources.ApplyResources(this.panelCommandDialogs, "panelCommandDialogs");
             this.panelCommandDialogs.Name = "panelCommandDialogs";
             // 
@@ -2272,9 +2272,9 @@ namespace VaultClientPresentationLib
             // 
             // panelColumns
             // 
+            this.panelColumns.Controls.Add(this.label3);
             this.panelColumns.Controls.Add(this.checkBox_columnFileType);
             this.panelColumns.Controls.Add(this.checkBox_columnModifiedDate);
-            this.panelColumns.Controls.Add(this.label3);
             this.panelColumns.Controls.Add(this.checkBox_columnCheckouts);
             this.panelColumns.Controls.Add(this.checkBox_columnStatus);
             this.panelColumns.Controls.Add(this.checkBox_columnCheckoutLocation);
@@ -2424,14 +2424,14 @@ namespace VaultClientPresentationLib
             // 
             // panelConcurrentStyle
             // 
+            this.panelConcurrentStyle.Controls.Add(this.label15);
+            this.panelConcurrentStyle.Controls.Add(this.buttonVSS);
+            this.panelConcurrentStyle.Controls.Add(this.buttonCVS);
+            this.panelConcurrentStyle.Controls.Add(this.checkBoxConcurrentUseChangeSets);
+            this.panelConcurrentStyle.Controls.Add(this.checkBoxConcurrentRequireCheckOut);
+            this.panelConcurrentStyle.Controls.Add(this.checkBoxConcurrentExclusiveLocks);
             this.panelConcurrentStyle.Controls.Add(this.label16);
             this.panelConcurrentStyle.Controls.Add(this.comboBoxConcurrentMakeWritable);
-            this.panelConcurrentStyle.Controls.Add(this.checkBoxConcurrentExclusiveLocks);
-            this.panelConcurrentStyle.Controls.Add(this.checkBoxConcurrentRequireCheckOut);
-            this.panelConcurrentStyle.Controls.Add(this.checkBoxConcurrentUseChangeSets);
-            this.panelConcurrentStyle.Controls.Add(this.buttonCVS);
-            this.panelConcurrentStyle.Controls.Add(this.buttonVSS);
-            this.panelConcurrentStyle.Controls.Add(this.label15);
             resources.ApplyResources(this.panelConcurrentStyle, "panelConcurrentStyle");
             this.panelConcurrentStyle.Name = "panelConcurrentStyle";
             // 
@@ -2513,15 +2513,15 @@ namespace VaultClientPresentationLib
             // 
             // groupBox7
             // 
-            this.groupBox7.Controls.Add(this.resetProxyUser);
-            this.groupBox7.Controls.Add(this.label25);
-            this.groupBox7.Controls.Add(this.rbUseSystemProxy);
-            this.groupBox7.Controls.Add(this.label24);
-            this.groupBox7.Controls.Add(this.label23);
-            this.groupBox7.Controls.Add(this.proxyPort);
-            this.groupBox7.Controls.Add(this.proxyServer);
             this.groupBox7.Controls.Add(this.rbUseNoProxy);
+            this.groupBox7.Controls.Add(this.rbUseSystemProxy);
             this.groupBox7.Controls.Add(this.rbUseManualProxy);
+            this.groupBox7.Controls.Add(this.label23);
+            this.groupBox7.Controls.Add(this.proxyServer);
+            this.groupBox7.Controls.Add(this.label24);
+            this.groupBox7.Controls.Add(this.proxyPort);
+            this.groupBox7.Controls.Add(this.label25);
+            this.groupBox7.Controls.Add(this.resetProxyUser);
             resources.ApplyResources(this.groupBox7, "groupBox7");
             this.groupBox7.Name = "groupBox7";
             this.groupBox7.TabStop = false;
@@ -2583,9 +2583,9 @@ namespace VaultClientPresentationLib
             // panelLocale
             // 
             this.panelLocale.Controls.Add(this.label14);
-            this.panelLocale.Controls.Add(this.comboBoxLocale);
-            this.panelLocale.Controls.Add(this.radioButtonLocaleUseCustom);
             this.panelLocale.Controls.Add(this.radioButtonLocaleUseDefault);
+            this.panelLocale.Controls.Add(this.radioButtonLocaleUseCustom);
+            this.panelLocale.Controls.Add(this.comboBoxLocale);
             resources.ApplyResources(this.panelLocale, "panelLocale");
             this.panelLocale.Name = "panelLocale";
             // 
