@@ -3777,8 +3777,8 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- Active plugins listening to an event: (url, type, events, active).
-	OPEN rs1 FOR SELECT p.url::text, p.plugintype::text, p.triggerevents::bigint, p.active::boolean, p.name::text
+	-- Active plugins listening to an event: (url, name), the two columns the readers take per plugin.
+	OPEN rs1 FOR SELECT p.url::text, p.name::text
 		FROM sgdragnet.tblplugins p WHERE p.active AND (p.triggerevents & coalesce(spgetplugininfo.triggerevent, 0)) <> 0 ORDER BY p.name;
 END
 $$
