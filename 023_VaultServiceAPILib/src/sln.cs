@@ -183,7 +183,7 @@ namespace VaultServiceAPILib
                         bSkipSection = false;
                     continue;
                 }
-                if (strLine.StartsWith("GlobalSection(" + MSSCCI_SECTION + ")") || strLine.StartsWith("GlobalSection(" + util.PersistenceKey() + ")"))
+                if (strLine.StartsWith("GlobalSection(" + MSSCCI_SECTION + ")") || util.IsPersistenceSection(strLine))
                 {
                     bSkipSection = true;
                     continue;

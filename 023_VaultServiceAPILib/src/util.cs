@@ -45,6 +45,14 @@ namespace VaultServiceAPILib
 			return vaultPro_PERSISTENCE_KEY;
 		}
 
+		/// <summary>
+		/// True when the solution line opens the section of either plugin, whichever -v or -f chose.
+		/// </summary>
+		public static bool IsPersistenceSection(string strLine)
+		{
+			return strLine.StartsWith("GlobalSection(" + vaultPro_PERSISTENCE_KEY + ")") || strLine.StartsWith("GlobalSection(" + vaultStd_PERSISTENCE_KEY + ")");
+		}
+
 		public static void Log(string msg)
 		{
 			string msg2 = string.Format("LOG: {0}", msg);

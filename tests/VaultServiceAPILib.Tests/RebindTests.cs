@@ -24,6 +24,7 @@ public class RebindTests : IDisposable
     {
         util.OutputFileSuffix = "";
         Program.s_modeBrander = Brander.Mode.Vault;
+        Program.s_bRemoveBindings = false;
         Directory.Delete(_dir, true);
     }
 
@@ -215,7 +216,9 @@ public class RebindTests : IDisposable
     [Fact]
     public void Main_BindsToThePluginTheOptionNames()
     {
-        string sln = Write("S.sln", "Microsoft Visual Studio Solution File, Format Version 9.00\r\nGlobal\r\nEndGlobal\r\n");
+        string sln = Write("S.sln", "Microsoft Visual Studio Solution File, Format Version 9.00\r\n" +
+            "Project(\"{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}\") = \"C\", \"C.vcproj\", \"{253F8205-A4BD-4298-A4A7-C42DEC1292DD}\"\r\nEndProject\r\nGlobal\r\nEndGlobal\r\n");
+        string vcproj = Write("C.vcproj", "<VisualStudioProject Name=\"C\" SccProjectName=\"SAK\" SccAuxPath=\"SAK\" SccLocalPath=\"SAK\" SccProvider=\"SAK\"/>");
         Write("mssccprj.scc", "[S.sln]\r\nSCC_Aux_Path = http://srv/VaultService|VaultService|Repo:4\r\n");
 
         Program.Main(new string[] { "-t", "-f", sln });
@@ -228,6 +231,20 @@ public class RebindTests : IDisposable
         Assert.Contains("SccPackage = {7BE9CE03-56BF-4682-9C06-78C68B134B30}", strFortress);
         Assert.Contains("GlobalSection(VaultVsipSolution-v2)", strVault);
         Assert.Contains("SccPackage = {1EA47954-8515-402d-82D9-B5C332120A8D}", strVault);
+
+        // In place, rebinding to the other plugin leaves one section, and -r alone (a new run
+        // starts with -v's key) removes a -f binding from the solution and the project.
+        util.OutputFileSuffix = "";
+        Program.Main(new string[] { "-v", sln });
+        Program.Main(new string[] { "-f", sln });
+        string strRebound = File.ReadAllText(sln);
+        Program.s_modeBrander = Brander.Mode.Vault;
+        Program.Main(new string[] { "-r", sln });
+        Assert.Contains("GlobalSection(VaultVsipSolution-v1)", strRebound);
+        Assert.DoesNotContain("VaultVsipSolution-v2", strRebound);
+        Assert.DoesNotContain("VaultVsipSolution", File.ReadAllText(sln));
+        Assert.False(LoadRoot(vcproj).HasAttribute("SccProvider"));
+        Assert.Equal(0, Environment.ExitCode);
     }
 
     [Fact]
