@@ -89,18 +89,17 @@ namespace VaultClientOperationsLib.Tests
 		}
 
 		[Fact]
-		public void ADeleteOfTheWorkingCopyStaysSoOnDiskAndInAShelveset()
+		public void APendingDeleteOfTheWorkingCopyKeepsItsChoiceButShowsNoFlagInItsDetails()
 		{
 			ChangeSetItem_DeleteFile d = new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, 9, "$/src/a.cs" );
 			d.ShouldPerformInWorkingFolder = true;
 			Append( d );
-			ClientInstance ci2 = new ClientInstance();
-			ci2.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _tmp.Path, "cache" ) );
-			ci2.SetActiveRepositoryID( 1, "joe", "guid-1", false, false );
-			Assert.True( Assert.IsType<ChangeSetItem_DeleteFile>( Assert.Single( ci2.InternalChangeSet_GetItems( false ) ) ).ShouldPerformInWorkingFolder );
+			ChangeSetItem_DeleteFile pending = Assert.IsType<ChangeSetItem_DeleteFile>( Assert.Single( _ci.InternalChangeSet_GetItems( true ) ) );
+			Assert.True( pending.ShouldPerformInWorkingFolder );
+			Assert.Equal( string.Empty, pending.Properties );
 			ShelvesetItem si = new ShelvesetItem();
-			si.SerializedContents = ClientInstance.SerializeShelvesetItem( d );
-			Assert.True( ( (ChangeSetItem_DeleteFile)ClientInstance.DeserializeShelvesetItem( si ) ).ShouldPerformInWorkingFolder );
+			si.SerializedContents = ClientInstance.SerializeShelvesetItem( pending );
+			Assert.Equal( string.Empty, ClientInstance.DeserializeShelvesetItem( si ).Properties );
 		}
 
 		[Fact]

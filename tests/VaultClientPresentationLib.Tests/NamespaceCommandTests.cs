@@ -188,7 +188,7 @@ namespace VaultClientPresentationLib.Tests
 			Assert.True(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/b.txt") != null, "b.txt was not undeleted");
 
 			// with Tools - Options' Use Change Sets a rename and a delete wait in the pending change set; their commit
-			// removes the working copy the delete was asked to
+			// after a refresh (F5) removes the working copy the delete was asked to
 			Assert.True(WithDialogs(() => gci.Options(FormOptions.OptionsOrigin.fromVaultInstance), f =>
 			{
 				Find<CheckBox>(f, c => c.Name == "checkBoxUseChangeSets").Checked = true;
@@ -198,6 +198,7 @@ namespace VaultClientPresentationLib.Tests
 			Assert.True(WithDialogs(() => gci.Delete(Select(ci, "$/ns/new.txt", null)), f => { Find<CheckBox>(f, c => true).Checked = true; f.DialogResult = DialogResult.OK; }), "pending delete");
 			Assert.Equal(2, ci.InternalChangeSet_GetItems(false).Count);
 			Assert.True(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/new.txt") != null, "the delete did not wait");
+			gci.Refresh();
 			Assert.True(ci.Commit(ci.InternalChangeSet_GetItems(false)));
 			Assert.NotNull(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/c.txt"));
 			Assert.False(File.Exists(Path.Combine(strWork, "new.txt")));
