@@ -583,7 +583,7 @@ namespace VaultClientPresentationLib
                                 if (vgra[0].Status != 0)
                                 {
                                     bContinue = false;
-                                    DialogResult Result = MessageBox.Show("Check out failed for " + ui.VaultObject.FullPath + ".  Continue unshelve operation?", "Checkout failed", MessageBoxButtons.YesNo);
+                                    DialogResult Result = ShowOnOwnerThread(_dialogOwner, delegate { return MessageBox.Show("Check out failed for " + ui.VaultObject.FullPath + ".  Continue unshelve operation?", "Checkout failed", MessageBoxButtons.YesNo); });
                                     if (Result == DialogResult.No)
                                     {
                                         return false;

@@ -406,7 +406,7 @@ namespace VaultClientPresentationLib
 				{
 					dlg.InitialDirectory = strWorkingFolder;
 				}
-				if (((_dialogOwner != null) ? dlg.ShowDialog(_dialogOwner) : dlg.ShowDialog()) != DialogResult.OK)
+				if (ShowOnOwnerThread(_dialogOwner, delegate { return (_dialogOwner != null) ? dlg.ShowDialog(_dialogOwner) : dlg.ShowDialog(); }) != DialogResult.OK)
 				{
 					return false;
 				}

@@ -575,7 +575,7 @@ namespace VaultClientPresentationLib
 				cancel.DialogResult = DialogResult.Cancel;
 				prompt.Controls.AddRange(new Control[] { text, all, overwrite, keep, later, cancel });
 				prompt.CancelButton = cancel;
-				DialogResult dr = (dialogOwner != null) ? prompt.ShowDialog(dialogOwner) : prompt.ShowDialog();
+				DialogResult dr = ShowOnOwnerThread(dialogOwner, delegate { return (dialogOwner != null) ? prompt.ShowDialog(dialogOwner) : prompt.ShowDialog(); });
 				switch (dr)
 				{
 					case DialogResult.Yes:
@@ -607,7 +607,7 @@ namespace VaultClientPresentationLib
 			SetChildVisible(ChildVisibleType.Modal);
 			try
 			{
-				return form.ShowDialog(owner);
+				return ShowOnOwnerThread(owner, delegate { return form.ShowDialog(owner); });
 			}
 			finally
 			{
@@ -623,7 +623,7 @@ namespace VaultClientPresentationLib
 			SetChildVisible(ChildVisibleType.Modal);
 			try
 			{
-				return (_dialogOwner != null) ? form.ShowDialog(_dialogOwner) : form.ShowDialog();
+				return ShowOnOwnerThread(_dialogOwner, delegate { return (_dialogOwner != null) ? form.ShowDialog(_dialogOwner) : form.ShowDialog(); });
 			}
 			finally
 			{
@@ -641,11 +641,20 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Shows the dialog dialogType, made by its constructor taking the inputs table, modally
-		/// over owner; outputs is its GetDialogOutput() after OK, else null.
+		/// over owner; outputs is its GetDialogOutput() after OK, else null. The dialog is made
+		/// and shown on the owner's thread.
 		/// </summary>
 		public DialogResult InvokeDialog(IWin32Window owner, Type dialogType, Hashtable inputs, out Hashtable outputs)
 		{
 			outputs = null;
+			Control invokeControl;
+			if (OwnerRequiresInvoke(owner, out invokeControl))
+			{
+				Hashtable htOutputs = null;
+				DialogResult drOwner = (DialogResult)invokeControl.Invoke(new Func<DialogResult>(delegate { return InvokeDialog(owner, dialogType, inputs, out htOutputs); }));
+				outputs = htOutputs;
+				return drOwner;
+			}
 			using (FormDialogBase dialog = (FormDialogBase)Activator.CreateInstance(dialogType, new object[] { inputs }))
 			{
 				DialogResult dr = (owner != null) ? dialog.ShowDialog(owner) : dialog.ShowDialog();
@@ -655,6 +664,17 @@ namespace VaultClientPresentationLib
 				}
 				return dr;
 			}
+		}
+
+		/// <summary>
+		/// Runs show, which shows a window over owner, on owner's thread (through Invoke when owner
+		/// is a control of another thread: a second thread's message loop on the one X connection
+		/// of Mono can wait for good on events the other loop takes) and returns its result.
+		/// </summary>
+		private DialogResult ShowOnOwnerThread(IWin32Window owner, Func<DialogResult> show)
+		{
+			Control invokeControl;
+			return OwnerRequiresInvoke(owner, out invokeControl) ? (DialogResult)invokeControl.Invoke(show) : show();
 		}
 
 		/// <summary>

@@ -349,7 +349,7 @@ namespace VaultClientPresentationLib
             if ( !wf.CanResolveMergeStatus( file.ID, file.ObjVerID ) )
             {
               string promptText = String.Format(Resources.DialogStrings.GetString("Message_ResolveMergePrompt"), file.FullPath );
-              DialogResult retval = MessageBox.Show(_dialogOwner, promptText, Brander.CompanyWithProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
+              DialogResult retval = ShowOnOwnerThread(_dialogOwner, delegate { return MessageBox.Show(_dialogOwner, promptText, Brander.CompanyWithProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2); });
               if ( retval != DialogResult.OK )
                 continue;
               

@@ -173,6 +173,47 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void OptionsCommandShowsItsDialogOnTheOwnersThread()
+		{
+			// Tools > Options from the worker: the dialog must run in the loop of the owner's thread (this one)
+			Form owner = new Form();
+			owner.Show();
+			Thread thread;
+			GUIClientThread threadClass;
+			Assert.True( GUIClientThread.CreateThreadInstance( owner, VaultConnection.AccessLevelType.Normal, out thread, out threadClass ) );
+			thread.Start();
+			LoginWithRepository( threadClass.GUIClientInstance.ClientInstance );
+			Thread threadDialog = null;
+			bool bAnswered = false;
+			using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
+			{
+				// ticks in this thread's loops, the dialog's own included; the dialog's messages go to the thread running it
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach ( Form f in Application.OpenForms )
+					{
+						if ( f is FormOptions && f.Visible && f.IsHandleCreated && !bAnswered )
+						{
+							Form dialog = f;
+							bAnswered = true;
+							dialog.BeginInvoke( new MethodInvoker( delegate { threadDialog = Thread.CurrentThread; dialog.DialogResult = DialogResult.Cancel; } ) );
+						}
+					}
+				};
+				timer.Start();
+				long nCmd = threadClass.MakeNewCommandID();
+				threadClass.BeginCommand( new GUIClientThreadCommand( nCmd, GUIClientThreadCommandType.Options, true ) );
+				IAsyncResult ar = new Func<long, bool, bool>( threadClass.GetCommandResult ).BeginInvoke( nCmd, true, null, null );
+				for ( DateTime dtEnd = DateTime.Now.AddSeconds( 30 ); !ar.IsCompleted && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
+					Application.DoEvents();
+			}
+			threadClass.BeginCommand( new GUIClientThreadCommand( threadClass.MakeNewCommandID(), GUIClientThreadCommandType.Shutdown, false ) );
+			owner.Dispose();
+			Assert.True( threadDialog == Thread.CurrentThread, "the Options dialog did not run on the owner's thread" );
+		}
+
+		[Fact]
 		public void ExplorerShowsADeleteAndANewFolderAtOnce()
 		{
 			GUIClientInstance gci = new GUIClientInstance();
