@@ -366,6 +366,8 @@ namespace VaultClientPresentationLib
 				Panel panelButtons = new Panel();
 				panelButtons.Dock = DockStyle.Bottom;
 				panelButtons.Height = 40;
+				// the buttons' right anchor keeps the distance they have in the panel when added
+				panelButtons.Width = form.ClientSize.Width;
 				Button buttonCancel = new Button();
 				buttonCancel.Text = bChoose ? Resources.DialogStrings.GetString("buttonCancel") : "Close";
 				buttonCancel.DialogResult = DialogResult.Cancel;
