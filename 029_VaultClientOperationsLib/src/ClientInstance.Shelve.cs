@@ -9,8 +9,8 @@ namespace VaultClientOperationsLib
 {
 	/// <summary>
 	/// Shelvesets: pending changes saved on the server under a name without committing them
-	/// (each item holds its change, serialized, and the content of added and edited files), and
-	/// bringing them back (unshelving) into the working folders and the pending change set.
+	/// (each item holds its change, serialized, and the content of added, edited and checked out
+	/// files), and bringing them back (unshelving) into the working folders and the pending change set.
 	/// </summary>
 	public partial class ClientInstance
 	{
@@ -57,8 +57,8 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// Saves items as the shelveset strName of the user in the active repository
-		/// (bReplace: over one of that name) with strComment. Added and edited files send their
-		/// working copies. Returns the shelveset's ID.
+		/// (bReplace: over one of that name) with strComment. Added, edited and checked out
+		/// (unmodified) files send their working copies. Returns the shelveset's ID.
 		/// </summary>
 		public long Shelve( string strName, string strComment, ChangeSetItemColl items, bool bReplace )
 		{
@@ -95,18 +95,21 @@ namespace VaultClientOperationsLib
 				si.SerializedContents = SerializeShelvesetItem( item );
 				si.Type = ShelvesetItemType.Modified;
 				si.FileToken = Guid.NewGuid().ToString( "N" );
+				ChangeSetItem_Modified m = item as ChangeSetItem_Modified;
+				ChangeSetItem_Unmodified u = item as ChangeSetItem_Unmodified;
 				arDiskFiles[i] = ( item is ChangeSetItem_AddFile ) ? ( (ChangeSetItem_AddFile)item ).DiskFile
-					: ( item is ChangeSetItem_Modified ) ? ( (ChangeSetItem_Modified)item ).DiskFile : null;
-				if ( item is ChangeSetItem_Modified )
+					: ( m != null ) ? m.DiskFile : ( u != null ) ? u.DiskFile : null;
+				if ( m != null || u != null )
 				{
-					VaultClientFile f = Repository.Root.FindFileRecursive( ( (ChangeSetItem_Modified)item ).FileID );
+					si.ObjId = ( m != null ) ? m.FileID : u.FileID;
+					VaultClientFile f = Repository.Root.FindFileRecursive( si.ObjId );
 					WorkingFolder wf = ( f != null ) ? GetWorkingFolder( f ) : null;
-					si.ObjId = ( (ChangeSetItem_Modified)item ).FileID;
-					si.ObjVerId = ( wf != null ) ? wf.GetBaselineVersion( f ) : ( (ChangeSetItem_Modified)item ).FileObjVerID;
+					si.ObjVerId = ( wf != null ) ? wf.GetBaselineVersion( f ) : ( m != null ) ? m.FileObjVerID : u.FileObjVerID;
 				}
 				if ( arDiskFiles[i] != null && File.Exists( arDiskFiles[i] ) )
 				{
-					si.Type = ( item is ChangeSetItem_AddFile ) ? ShelvesetItemType.NonVaultedNew : ShelvesetItemType.OutofDateReplace;
+					si.Type = ( item is ChangeSetItem_AddFile ) ? ShelvesetItemType.NonVaultedNew
+						: ( u != null ) ? ShelvesetItemType.Unchanged : ShelvesetItemType.OutofDateReplace;
 					si.FileLength = new FileInfo( arDiskFiles[i] ).Length;
 					si.FileCRC = new FileCRC32().GetCRC( arDiskFiles[i] );
 					si.IDEClientRowNum = CaretLine( caretLines, arDiskFiles[i] );
@@ -238,10 +241,11 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// Fetches the shelved content of ui (an added or edited file) into
+		/// Fetches the shelved content of ui (an added, edited or checked out file) into
 		/// ui.NonWorkingFolderPath, replacing the file there (a read-only one only with
 		/// bOverwriteReadOnly); mwt, sftt say how it is left. A working copy in its working folder
-		/// then shows as edited. mt is accepted for callers: shelved content always replaces.
+		/// then shows as edited (unmodified when the content is its baseline's). mt is accepted for
+		/// callers: shelved content always replaces.
 		/// </summary>
 		public VaultGetResponse[] Unshelve( UnshelveItem ui, bool bOverwriteReadOnly, MakeWritableType mwt, SetFileTimeType sftt, MergeType mt )
 		{

@@ -410,6 +410,34 @@ namespace EndToEnd.Tests
 			Assert.Equal( "added\n", File.ReadAllText( strD ) );
 		}
 
+		/// <summary>Shelve All of a file checked out but not edited (Unmodified), then Unshelve, checks it out again unchanged.</summary>
+		[Fact]
+		public void ShelveAndUnshelveAnUnmodifiedCheckOut()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				Assert.True( gci.ShelveAll() );
+				ci.UndoCheckOut( new VaultClientFile[] { a }, LocalCopyType.Replace );
+				Assert.True( gci.Unshelve() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			ChangeSetItem back = (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( true ) );
+			Assert.Equal( ChangeSetItemType.Unmodified, back.Type );
+			Assert.Equal( "a.txt\n", File.ReadAllText( Path.Combine( _strDir, "work", "a.txt" ) ) );
+		}
+
 		/// <summary>The GUI client's worker runs StatusSearchQuery in the status search view: Checked Out By finds the file checked out.</summary>
 		[Fact]
 		public void WorkerStatusSearchFindsCheckedOutFiles()
