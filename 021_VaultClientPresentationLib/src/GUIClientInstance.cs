@@ -180,13 +180,7 @@ namespace VaultClientPresentationLib
 
           // Cancel returns false without retry, so the caller treats the repository as
           // undetermined.
-          // The dialog is made on the owner's thread (as ShowMessageBox does): on the worker thread
-          // Mono's list box hangs when it scrolls.
-          Control invokeControl;
-          DialogResult dr = OwnerRequiresInvoke( out invokeControl )
-            ? (DialogResult)invokeControl.Invoke( new Func<DialogResult>( delegate { return InvokeDialog( typeof( FormChooseRepository ), properties, out outputs ); } ) )
-            : InvokeDialog( typeof( FormChooseRepository ), properties, out outputs );
-          if ( DialogResult.OK != dr )
+          if ( DialogResult.OK != InvokeDialog( typeof( FormChooseRepository ), properties, out outputs ) )
               return false; // no retry, they just clicked cancel.
 
           // we expect the output hashtable will always have the selected repository in it.
