@@ -352,10 +352,10 @@ namespace VaultClientNetLib
 			return Svc.EndDownloadFiles( strDownloadID );
 		}
 
-		/// <summary>Changes the user's password.</summary>
+		/// <summary>Changes the user's password; the server compares and stores both as hashed with the login.</summary>
 		public int ChangePassword( string strOldPassword, string strNewPassword )
 		{
-			int nStatus = Svc.ChangePassword( strOldPassword, strNewPassword );
+			int nStatus = Svc.ChangePassword( VaultUserCrypt.HashPassword( _strUserLogin, strOldPassword ), VaultUserCrypt.HashPassword( _strUserLogin, strNewPassword ) );
 			if ( nStatus == 0 )
 			{
 				_strPassword = strNewPassword;

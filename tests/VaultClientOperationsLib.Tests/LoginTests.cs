@@ -74,6 +74,11 @@ namespace VaultClientOperationsLib.Tests
 				{
 					strBody = "<GetRepositoriesResponse xmlns=\"" + NS + "\"><GetRepositoriesResult>0</GetRepositoriesResult><reps><VaultRepositoryInfo><RepID>3</RepID><RepName>Main</RepName><RevID>42</RevID></VaultRepositoryInfo></reps></GetRepositoriesResponse>";
 				}
+				else if ( strAction.EndsWith( "/ChangePassword" ) && strRequest.Contains( "<strOldPass>" + VaultUserCrypt.HashPassword( "joe", "right" ) + "</strOldPass><strNewPass>" + VaultUserCrypt.HashPassword( "joe", "new" ) + "</strNewPass>" ) )
+				{
+					// the server compares the stored hash with the old password and stores the new one as sent
+					strBody = "<ChangePasswordResponse xmlns=\"" + NS + "\"><ChangePasswordResult>0</ChangePasswordResult></ChangePasswordResponse>";
+				}
 				else if ( strAction.EndsWith( "/GetUserOptions" ) )
 				{
 					strBody = "<GetUserOptionsResponse xmlns=\"" + NS + "\"><GetUserOptionsResult>0</GetUserOptionsResult><names><string>Recursive</string></names><values><string>False</string></values></GetUserOptionsResponse>";
@@ -110,6 +115,14 @@ namespace VaultClientOperationsLib.Tests
 			VaultRepositoryInfo r = Assert.Single( reps );
 			Assert.Equal( 3, r.RepID );
 			Assert.Equal( "Main", r.RepName );
+		}
+
+		[Fact]
+		public void ChangePasswordSendsBothPasswordsHashedWithTheLogin()
+		{
+			ClientInstance ci = NewClient();
+			Assert.Equal( 0, ci.Login( _strBase, "joe", "right" ) );
+			Assert.True( ci.ChangePassword( "right", "new" ) );
 		}
 
 		[Fact]
