@@ -29,11 +29,14 @@ namespace VaultClientOperationsLib
 		{
 			return Download( files, false, delegate( VaultClientFile file )
 			{
-				// A missing working file comes whole: from a baseline at the latest version the
-				// server would send nothing.
+				// A missing working file comes whole: from a baseline at the requested version the
+				// server would send nothing; so does a modified one at that version, to be placed
+				// again. The server's deltas only lead forward: a baseline newer than the requested
+				// version is no base either.
 				WorkingFolder wf = GetWorkingFolder( file );
 				return ( wf != null && wf.HasManagedFile( file ) && File.Exists( wf.GetBaselineFilename( file.ID, wf.GetBaselineVersion( file ) ) )
-					&& File.Exists( wf.GetWorkingFilename( file ) ) )
+					&& File.Exists( wf.GetWorkingFilename( file ) )
+					&& ( wf.GetDisplayVersion( file ) < file.Version || ( wf.GetDisplayVersion( file ) == file.Version && wf.IsModified( file ) == false ) ) )
 					? wf.GetBaselineFilename( file.ID, wf.GetBaselineVersion( file ) ) : null;
 			}, delegate( VaultClientFile file, string strFetched )
 			{
