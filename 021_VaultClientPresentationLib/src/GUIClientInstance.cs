@@ -326,12 +326,13 @@ namespace VaultClientPresentationLib
         // kick the magic into action if we have rights in a merged status scenario
         foreach ( VaultClientFile file in files )
         {
-          // Files without a working folder, or not in Merged status, are skipped quietly rather
-          // than reported.
+          // Files without a working folder, or neither Merged nor needing a merge (Conflict,
+          // NotLatestChanged), are skipped quietly rather than reported.
           WorkingFolder wf = _clientInstance.GetWorkingFolder( file.Parent );
           if ( wf == null )
             continue;
-          if ( wf.GetStatus(file) != WorkingFolderFileStatus.Merged )
+          WorkingFolderFileStatus status = wf.GetStatus(file);
+          if ( status != WorkingFolderFileStatus.Merged && status != WorkingFolderFileStatus.Conflict && status != WorkingFolderFileStatus.NotLatestChanged )
             continue;
 
           // Each file has its own try so one failure is reported and the rest of the batch still

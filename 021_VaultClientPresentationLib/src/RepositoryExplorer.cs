@@ -297,13 +297,13 @@ namespace VaultClientPresentationLib
 					return "Edited";
 				case WorkingFolderFileStatus.NotLatestRenegade:
 					return "Renegade";
-				case WorkingFolderFileStatus.NotLatestChanged:
+				case WorkingFolderFileStatus.LatestNotInWorkingFolder:
 					return "Old";
+				case WorkingFolderFileStatus.NotLatestChanged:
 				case WorkingFolderFileStatus.Conflict:
 					return "Needs Merge";
 				case WorkingFolderFileStatus.Merged:
 					return "Merged";
-				case WorkingFolderFileStatus.LatestNotInWorkingFolder:
 				case WorkingFolderFileStatus.NotInWorkingFolder:
 					return "Missing";
 				case WorkingFolderFileStatus.Missing:

@@ -508,19 +508,21 @@ namespace VaultClientPresentationLib
                     WorkingFolder folder = MenuState._gci.CreateWorkingFolder(MenuState._selection.SelectedFolder);
                     if (folder != null)
                     {
-                        // With one file, that file must be in Conflict. With several, one
-                        // conflicting file is enough.
+                        // With one file, that file must need a merge (Conflict or
+                        // NotLatestChanged) or wait for its merge to be resolved (Merged).
+                        // With several, one such file is enough.
                         if (MenuState._selection.SelectedFiles.Length == 1)
                         {
                             VaultClientFile item = MenuState._selection.SelectedFiles[0];
                             WorkingFolderFileStatus status = folder.GetStatus(item);
-                            ret = (status == WorkingFolderFileStatus.Conflict);
+                            ret = (status == WorkingFolderFileStatus.Conflict || status == WorkingFolderFileStatus.NotLatestChanged || status == WorkingFolderFileStatus.Merged);
                         }
                         else
                         {
                             foreach (VaultClientFile item in MenuState._selection.SelectedFiles)
                             {
-                                if (folder.GetStatus(item) == WorkingFolderFileStatus.Conflict)
+                                WorkingFolderFileStatus status = folder.GetStatus(item);
+                                if (status == WorkingFolderFileStatus.Conflict || status == WorkingFolderFileStatus.NotLatestChanged || status == WorkingFolderFileStatus.Merged)
                                 {
                                     ret = true;
                                     break;
@@ -554,7 +556,7 @@ namespace VaultClientPresentationLib
 						VaultClientFile item = MenuState._selection.SelectedFiles[0];
 						status = folder.GetStatus(item);
 					}
-					return status == WorkingFolderFileStatus.Conflict;
+					return status == WorkingFolderFileStatus.Conflict || status == WorkingFolderFileStatus.NotLatestChanged || status == WorkingFolderFileStatus.Merged;
 				}
 				catch(Exception e)
 				{

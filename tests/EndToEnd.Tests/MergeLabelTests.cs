@@ -51,8 +51,12 @@ namespace EndToEnd.Tests
 			return ci;
 		}
 
-		[Fact]
-		public void MergeTakesBothChangesAndLabelIsListedOnce()
+		/// <summary>
+		/// A new repository with $/docs/a.txt ("one".."four") fetched by gci's client; another client commits
+		/// "FOUR" as its last line and this one edits its first line to "ONE" without a check out. Returns
+		/// gci's refreshed client.
+		/// </summary>
+		ClientInstance EditedHereAndOnServer( GUIClientInstance gci )
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
 			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
@@ -68,8 +72,6 @@ namespace EndToEnd.Tests
 			adm.VaultAuthValue.Token = strAdminToken;
 			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
 
-			GUIClientInstance gci = new GUIClientInstance();
-			gci.Init( null, VaultConnection.AccessLevelType.Normal );
 			ClientInstance ci = Open( gci.ClientInstance, strURL, strPassword, strRepName, Path.Combine( _strDir, "cache" ) );
 			Directory.CreateDirectory( Path.Combine( _strDir, "src" ) );
 			File.WriteAllText( Path.Combine( _strDir, "src", "a.txt" ), "one\ntwo\nthree\nfour\n" );
@@ -89,26 +91,51 @@ namespace EndToEnd.Tests
 			File.WriteAllText( Path.Combine( _strDir, "work2", "a.txt" ), "one\ntwo\nthree\nFOUR\n" );
 			Assert.True( ci2.Commit( ci2.InternalChangeSet_GetItems( true ), "server edit" ) );
 			ci2.Logout();
-			string strLocal = Path.Combine( _strDir, "work", "a.txt" );
-			File.WriteAllText( strLocal, "ONE\ntwo\nthree\nfour\n" );
+			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "ONE\ntwo\nthree\nfour\n" );
 			ci.Refresh();
-			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
-			Assert.Equal( WorkingFolderFileStatus.NotLatestChanged, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			return ci;
+		}
 
-			// Merge, with diff3 as the merge program of .txt files that resolves the merge status on success
+		/// <summary>Runs Merge on f with diff3 as the merge program of .txt files, resolving the merge status on its success or not (strAutoResolve).</summary>
+		static bool MergeWithDiff3( GUIClientInstance gci, VaultClientFile f, string strAutoResolve )
+		{
 			string[] arSaved = Array.ConvertAll( s_arAppKeys, LocalSettings.GetString );
 			try
 			{
-				string[] arApp = { "1", "diff3", "*.txt", "True", "/bin/sh", "-c 'diff3 -m \"$0\" \"$1\" \"$2\" > \"$3.m\" && mv \"$3.m\" \"$3\"' \"%1\" \"%3\" \"%2\" \"%4\"", "True", "0" };
+				string[] arApp = { "1", "diff3", "*.txt", "True", "/bin/sh", "-c 'diff3 -m \"$0\" \"$1\" \"$2\" > \"$3.m\" && mv \"$3.m\" \"$3\"' \"%1\" \"%3\" \"%2\" \"%4\"", strAutoResolve, "0" };
 				for ( int i = 0; i < s_arAppKeys.Length; i++ )
 					LocalSettings.SetString( s_arAppKeys[i], arApp[i] );
-				Assert.True( gci.Merge( f ) );
+				return gci.Merge( f );
 			}
 			finally
 			{
 				for ( int i = 0; i < s_arAppKeys.Length; i++ )
 					LocalSettings.SetString( s_arAppKeys[i], arSaved[i] );
 			}
+		}
+
+		/// <summary>Whether Merge and Resolve Merge Status are both offered for the file f alone.</summary>
+		static bool MergeAndResolveOffered( GUIClientInstance gci, VaultClientFile f )
+		{
+			System.Windows.Forms.ContextMenu menu = new System.Windows.Forms.ContextMenu();
+			menu.MenuItems.Add( new System.Windows.Forms.MenuItem( "Merge" ) { Tag = VaultGUIClientCommand.Merge } );
+			menu.MenuItems.Add( new System.Windows.Forms.MenuItem( "Resolve" ) { Tag = VaultGUIClientCommand.ResolveMergeStatus } );
+			gci.AreCommandsEnabled( menu.MenuItems, new RepositoryExplorer.RepositoryExplorerSelection { SelectionState = RepositoryExplorer.SelectionStateType.File, SelectedFolder = f.Parent, SelectedFiles = new VaultClientFile[] { f } } );
+			return menu.MenuItems[0].Enabled && menu.MenuItems[1].Enabled;
+		}
+
+		[Fact]
+		public void MergeTakesBothChangesAndLabelIsListedOnce()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = EditedHereAndOnServer( gci );
+			string strLocal = Path.Combine( _strDir, "work", "a.txt" );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( WorkingFolderFileStatus.NotLatestChanged, ci.GetWorkingFolder( f ).GetStatus( f ) );
+
+			// Merge, with diff3 as the merge program of .txt files that resolves the merge status on success
+			Assert.True( MergeWithDiff3( gci, f, "True" ) );
 			Assert.Equal( "ONE\ntwo\nthree\nFOUR\n", File.ReadAllText( strLocal ) );
 			Assert.Equal( WorkingFolderFileStatus.NotLatestRenegade, ci.GetWorkingFolder( f ).GetStatus( f ) );
 
@@ -128,6 +155,39 @@ namespace EndToEnd.Tests
 			// getting by a label that does not exist answers the label-not-found status with its text
 			string strOut = Path.Combine( _strDir, "bylabel" );
 			Assert.Contains( "1751 : The label does not exist.", Assert.ThrowsAny<Exception>( () => ci.GetLabeledFolderToNonWorkingFolder( docs, "nosuch", null, ref strOut, true ) ).Message );
+			ci.Logout();
+		}
+
+		[Fact]
+		public void FileEditedOnAnOlderVersionIsMergedResolvedAndCommittedWithBothEdits()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = EditedHereAndOnServer( gci );
+			string strLocal = Path.Combine( _strDir, "work", "a.txt" );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+
+			// it needs a merge without a check out, and Merge and Resolve Merge Status are offered; with one it is in Conflict
+			Assert.Equal( "Needs Merge", RepositoryExplorer.GetWorkingFolderFileStatusAsString( ci.GetWorkingFolder( f ).GetStatus( f ) ) );
+			Assert.True( MergeAndResolveOffered( gci, f ) );
+			ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null );
+			Assert.Equal( WorkingFolderFileStatus.Conflict, ci.GetWorkingFolder( f ).GetStatus( f ) );
+
+			// a merge program that leaves the merge status to the user: Merged, and both commands still offered
+			Assert.True( MergeWithDiff3( gci, f, "False" ) );
+			for ( int i = 0; i < 100 && File.ReadAllText( strLocal ) != "ONE\ntwo\nthree\nFOUR\n"; i++ )
+				System.Threading.Thread.Sleep( 100 );
+			Assert.Equal( WorkingFolderFileStatus.Merged, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			Assert.True( MergeAndResolveOffered( gci, f ) );
+
+			// resolving makes the latest version the baseline, so the commit's new version holds both edits
+			ci.UserOptions.SetBool( "WarnResolveMergeStatus", false );
+			gci.ResolveMergeStatus( f );
+			Assert.Equal( WorkingFolderFileStatus.FileModified, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "merged" ) );
+			string strOther = Path.Combine( _strDir, "other" );
+			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/docs", strOther, null );
+			Assert.Equal( "ONE\ntwo\nthree\nFOUR\n", File.ReadAllText( Path.Combine( strOther, "a.txt" ) ) );
 			ci.Logout();
 		}
 	}
