@@ -51,7 +51,7 @@ namespace VaultServiceSQL
 		public const int ERROR_OBJECT_DOES_NOT_EXIST = 1210;
 		/// <summary>Copying an object's rights failed.</summary>
 		public const int ERROR_COPY_OBJECT_RIGHTS = 1211;
-		/// <summary>The file does not exist.</summary>
+		/// <summary>The item is pinned or lies in a pinned folder, so it is not changed; or it is not in the label.</summary>
 		public const int VAULTERR_FILE_NOT_EXIST = 1212;
 		/// <summary>The file's data was not found.</summary>
 		public const int VAULTERR_FILE_NOT_LOCATED = 1213;

@@ -158,6 +158,13 @@ namespace EndToEnd.Tests
 				Assert.Contains( itSnap.HistoryItems, h => h.HistItemType == 201 && h.Misc1 == "$/docs" && h.Misc2 == "$/snap" );
 				// and each object in it "snapshot from" (202), which maps its id
 				Assert.Contains( itSnap.HistoryItems, h => h.HistItemType == 202 && h.ID == ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/a.txt" ).ID );
+				// the snapshot is pinned, its items with it: their changes in the same server run are refused as pinned, not as missing
+				items = new ChangeSetItemColl();
+				items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/a.txt" ).ID, "$/snap/a.txt" ) );
+				items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/b.txt" ).ID, "$/snap/b.txt", "c.txt" ) );
+				Assert.False( ci.Commit( items, "change the snapshot" ) );
+				foreach ( ChangeSetItem item in items )
+					Assert.Contains( "pinned", VaultConnection.GetSoapExceptionMessage( item.Request.Response.Status ) );
 
 				// Pin, then unpin
 				Assert.True( gci.Pin( Select( docs, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" ) ) ) );
