@@ -31,6 +31,8 @@ namespace VaultClientPresentationLib
 			listBoxFavorites.SetBounds(12, 12, 330, 220);
 			listBoxFavorites.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			listBoxFavorites.DisplayMember = "Name";
+			listBoxFavorites.FormattingEnabled = true;
+			listBoxFavorites.Format += new ListControlConvertEventHandler(listBoxFavorites_Format);
 			listBoxFavorites.SelectedIndexChanged += new EventHandler(listBoxFavorites_SelectedIndexChanged);
 			listBoxFavorites.DoubleClick += new EventHandler(buttonEdit_Click);
 
@@ -95,6 +97,14 @@ namespace VaultClientPresentationLib
 		private VaultHistoryFavorite SelectedFavorite
 		{
 			get { return listBoxFavorites.SelectedItem as VaultHistoryFavorite; }
+		}
+
+		/// <summary>
+		/// Lists each favorite by its name (a field, which DisplayMember does not reach).
+		/// </summary>
+		private void listBoxFavorites_Format(object sender, ListControlConvertEventArgs e)
+		{
+			e.Value = ((VaultHistoryFavorite)e.ListItem).Name;
 		}
 
 		private void listBoxFavorites_SelectedIndexChanged(object sender, EventArgs e)

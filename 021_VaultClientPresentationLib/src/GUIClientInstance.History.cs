@@ -272,7 +272,8 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The query as a favorite stores it: a copy whose missing dates are the earliest date the
-		/// server's database holds (it stores every date of a favorite).
+		/// server's database holds (it stores every date of a favorite) and whose missing users,
+		/// names and actions are empty lists (it walks each list).
 		/// </summary>
 		internal static VaultHistoryQueryRequest MakeFavoriteQuery(VaultHistoryQueryRequest hqr)
 		{
@@ -281,6 +282,9 @@ namespace VaultClientPresentationLib
 			req.EndDate = (req.EndDate != null) ? req.EndDate : VaultDateTime.MinSQLValue;
 			req.LabelBeginDate = (req.LabelBeginDate != null) ? req.LabelBeginDate : VaultDateTime.MinSQLValue;
 			req.LabelEndDate = (req.LabelEndDate != null) ? req.LabelEndDate : VaultDateTime.MinSQLValue;
+			req.Users = (req.Users != null) ? req.Users : new VaultUser[0];
+			req.Substrings = (req.Substrings != null) ? req.Substrings : new string[0];
+			req.Actions = (req.Actions != null) ? req.Actions : new long[0];
 			return req;
 		}
 

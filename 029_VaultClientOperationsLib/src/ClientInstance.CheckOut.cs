@@ -16,8 +16,8 @@ namespace VaultClientOperationsLib
 		/// <summary>
 		/// Checks out files with the lock nLockType (a VaultCheckOutTypes value). Each
 		/// response, in the order of files, tells how it went; a file checked out is recorded
-		/// in the check out list and its working copy (if any) made writable. A refusal of the
-		/// whole request throws CheckOutFailedException.
+		/// in the check out list and its working copy (if any) made writable, a file refused is
+		/// told in the messages. A refusal of the whole request throws CheckOutFailedException.
 		/// </summary>
 		public VaultResponseItem[] CheckOut( VaultClientFile[] files, byte nLockType, string strComment )
 		{
@@ -54,6 +54,10 @@ namespace VaultClientOperationsLib
 					{
 						wf.MakeWritable( files[i], MakeWritableType.Off );
 					}
+				}
+				else
+				{
+					EmitMessage( new ProgressMessage( ProgressMessage.MessageLevel.Error, files[i].FullPath + " could not be checked out: " + VaultConnection.GetSoapExceptionMessage( ret[i].Status ) ) );
 				}
 			}
 			_treeCache.Save();
