@@ -17,13 +17,13 @@ namespace VaultLib
          ADD = 1, BRANCH, CHECKIN, CREATE_LABEL, DELETE, DESTROY, LATEST, OBLITERATE, PIN, PROMOTE, RENAME,
          REPLACE_LABEL, SHARE, UNDELETE, UNPIN, UNSHARE, UPDATE
       }
-      /// <summary>How the Substrings filter the item names.</summary>
+      /// <summary>How the Substrings filter the item names (1, as the history filter stores it: names containing them).</summary>
       public enum ENUM_SUBSTRINGTYPE
       {
          /// <summary>No name filter.</summary>
          NONE = 0,
          /// <summary>The substrings are file extensions.</summary>
-         FILE_EXT = 1
+         FILE_EXT = 2
       }
       /// <summary>How the dates filter the results.</summary>
       public enum ENUM_DATEFILTERMODE

@@ -163,6 +163,37 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void NameFiltersAndTheirFavoritesListTheRowsOfTheirFiles()
+		{
+			GUIClientInstance gci = Start();
+			ClientInstance ci = gci.ClientInstance;
+			VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				// names containing "b.tx": b.txt's add; extension "txt": the adds of a.txt, b.txt and d.txt
+				foreach ( int[] kind in new int[][] { new int[] { VaultEnums.FilterRestrictions.SUBSTRING, 1 }, new int[] { VaultEnums.FilterRestrictions.INCONTAIN, 3 } } )
+				{
+					_strFavorite = "e2efn" + DateTime.Now.Ticks;
+					_filter = q => { q.SubstringType = kind[0]; q.Substrings = new string[] { ( kind[1] == 1 ) ? "b.tx" : "txt" }; return q; };
+					string strFiltered = HistoryWindow( () => gci.History( Select( docs ) ) );
+					Assert.EndsWith( "(" + kind[1] + " items)", strFiltered );
+					VaultHistoryFavorite fav = ci.HistoryFavorites.Single( f => f.Name == _strFavorite );
+					Assert.Equal( strFiltered, HistoryWindow( () => gci.HistoryFavoriteQuery( Select( docs ), fav ) ) );
+				}
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			ci.DeleteHistoryFavorites( ci.HistoryFavorites.Where( f => f.Name.StartsWith( "e2efn" ) ).Select( f => f.ID ).ToArray() );
+			ci.Logout();
+		}
+
+		[Fact]
 		public void RefusedCheckOutsAreToldInTheMessages()
 		{
 			GUIClientInstance gci = Start();

@@ -3399,7 +3399,8 @@ BEGIN
 	-- transaction items) and per change inside a folder (its folder history items).
 	-- Columns: object id, version, version id, flags, name, name at the time, login, user name, transaction,
 	-- transaction date, history item type (fnhistitemtype), misc 1, misc 2, comment, date. Filters: user ids, transaction
-	-- item types and name substrings (lists split on splitchar), dates, comments; at most rowlimit rows.
+	-- item types and name substrings (lists split on splitchar; namefiltertype 1 = names containing one, 2 = names ending with
+	-- one, an extension that 008 sends with its '.'; none = the whole name), dates, comments; at most rowlimit rows.
 	-- Label rows (showlabels, which 008 sends false when an action filter leaves labels out; or an item type list asking for
 	-- CREATE_LABEL, 15): one per label of an item: type 90 (labeled), misc 1 the label, misc 2 its path, the label's date,
 	-- user and comment, transaction 0. Order: sortlist (008's Sorts entries, comma-separated: the column in bits 16-30,
@@ -3472,7 +3473,7 @@ BEGIN
 				AND (NOT coalesce(musthavecomment, false) OR coalesce(h.comment, t.comment, '') <> '')
 				AND (txcomment IS NULL OR coalesce(h.comment, t.comment, '') ILIKE '%' || txcomment || '%')
 				AND (namefilterlist IS NULL OR EXISTS (SELECT 1 FROM regexp_split_to_table(namefilterlist, coalesce(splitchar, ',')) nf
-					WHERE nf <> '' AND lower(h.histname) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')));
+					WHERE nf <> '' AND lower(h.histname) LIKE CASE WHEN namefiltertype IN (1, 2) THEN '%' ELSE '' END || replace(replace(lower(nf), '*', '%'), '?', '_') || CASE WHEN namefiltertype = 1 THEN '%' ELSE '' END));
 	IF coalesce(showlabels, true) OR '15' = ANY (string_to_array(replace(coalesce(itemtypelist, ''), ' ', ''), coalesce(splitchar, ','))) THEN
 		INSERT INTO tmphistoryrows
 			SELECT l.objid::bigint, coalesce(v.objversion, 0)::bigint, l.objverid::bigint, i.objtype, i.name, coalesce(v.name, i.name)::text,
@@ -3486,7 +3487,7 @@ BEGIN
 				AND (NOT coalesce(musthavecomment, false) OR coalesce(l.comment, '') <> '')
 				AND (txcomment IS NULL OR coalesce(l.comment, '') ILIKE '%' || txcomment || '%')
 				AND (namefilterlist IS NULL OR EXISTS (SELECT 1 FROM regexp_split_to_table(namefilterlist, coalesce(splitchar, ',')) nf
-					WHERE nf <> '' AND lower(coalesce(v.name, i.name)) LIKE replace(replace(lower(nf), '*', '%'), '?', '_')));
+					WHERE nf <> '' AND lower(coalesce(v.name, i.name)) LIKE CASE WHEN namefiltertype IN (1, 2) THEN '%' ELSE '' END || replace(replace(lower(nf), '*', '%'), '?', '_') || CASE WHEN namefiltertype = 1 THEN '%' ELSE '' END));
 	END IF;
 	FOREACH v_sort IN ARRAY string_to_array(replace(coalesce(sortlist, ''), ' ', ''), coalesce(splitchar, ',')) LOOP
 		CONTINUE WHEN v_sort !~ '^[0-9]{1,18}$';
