@@ -98,6 +98,7 @@ namespace VaultClientPresentationLib
 						if (mergeProcess.ExitCode == nSuccessCode)
 						{
 							wf.ResolveMergeStatus(file);
+							PopulateRepositoryExplorer();
 						}
 					}
 				}

@@ -360,6 +360,7 @@ namespace VaultClientPresentationLib
             ShowMessageBox(string.Format("Resolve Merge Status failed.  File: {0}  Exception: {1}", file.FullPath, ex.Message), Brander.CompanyWithProductName);
           }
         }
+        PopulateRepositoryExplorer();
       }
       finally
       {

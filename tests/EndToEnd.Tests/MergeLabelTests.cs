@@ -133,11 +133,14 @@ namespace EndToEnd.Tests
 			string strLocal = Path.Combine( _strDir, "work", "a.txt" );
 			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
 			Assert.Equal( WorkingFolderFileStatus.NotLatestChanged, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
 
 			// Merge, with diff3 as the merge program of .txt files that resolves the merge status on success
 			Assert.True( MergeWithDiff3( gci, f, "True" ) );
 			Assert.Equal( "ONE\ntwo\nthree\nFOUR\n", File.ReadAllText( strLocal ) );
 			Assert.Equal( WorkingFolderFileStatus.NotLatestRenegade, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			Assert.Equal( "Renegade", explorer.FileList.Items[0].SubItems[2].Text );
 
 			// Label the folder; the same name again is refused
 			VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
@@ -172,6 +175,8 @@ namespace EndToEnd.Tests
 			Assert.True( MergeAndResolveOffered( gci, f ) );
 			ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null );
 			Assert.Equal( WorkingFolderFileStatus.Conflict, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
 
 			// a merge program that leaves the merge status to the user: Merged, and both commands still offered
 			Assert.True( MergeWithDiff3( gci, f, "False" ) );
@@ -184,6 +189,7 @@ namespace EndToEnd.Tests
 			ci.UserOptions.SetBool( "WarnResolveMergeStatus", false );
 			gci.ResolveMergeStatus( f );
 			Assert.Equal( WorkingFolderFileStatus.FileModified, ci.GetWorkingFolder( f ).GetStatus( f ) );
+			Assert.Equal( "Edited", explorer.FileList.Items[0].SubItems[2].Text );
 			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "merged" ) );
 			string strOther = Path.Combine( _strDir, "other" );
 			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/docs", strOther, null );
