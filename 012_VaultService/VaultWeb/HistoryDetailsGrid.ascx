@@ -4,7 +4,7 @@
 	<asp:DataGrid ID="DataGridHistoryItems" runat="server" AutoGenerateColumns="false" ShowFooter="true" OnItemDataBound="DataGridHistoryItems_ItemDataBound">
 		<Columns>
 			<asp:TemplateColumn HeaderText="Version">
-				<ItemTemplate><a href='<%# GetFileURL(Container.DataItem) %>'><%# ((VaultLib.VaultTxDetailHistoryItem)Container.DataItem).Version %></a></ItemTemplate>
+				<ItemTemplate><asp:HyperLink runat="server" NavigateUrl='<%# GetFileURL(Container.DataItem) %>' Text='<%# ((VaultLib.VaultTxDetailHistoryItem)Container.DataItem).Version %>' /></ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Action">
 				<ItemTemplate><%# HttpUtility.HtmlEncode(PrintAction(Container.DataItem)) %></ItemTemplate>

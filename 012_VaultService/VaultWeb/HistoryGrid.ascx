@@ -4,7 +4,7 @@
 	<asp:DataGrid ID="DataGridHistoryItems" runat="server" AutoGenerateColumns="false">
 		<Columns>
 			<asp:TemplateColumn HeaderText="Version">
-				<ItemTemplate><a href='<%# GetFileURL(Container.DataItem) %>'><%# ((VaultLib.VaultHistoryItem)Container.DataItem).Version %></a></ItemTemplate>
+				<ItemTemplate><asp:HyperLink runat="server" NavigateUrl='<%# GetFileURL(Container.DataItem) %>' Text='<%# ((VaultLib.VaultHistoryItem)Container.DataItem).Version %>' /></ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Date">
 				<ItemTemplate><%# ((VaultLib.VaultHistoryItem)Container.DataItem).TxDate %></ItemTemplate>

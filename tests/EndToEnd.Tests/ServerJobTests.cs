@@ -257,13 +257,54 @@ namespace EndToEnd.Tests
 			Assert.Single( System.Text.RegularExpressions.Regex.Matches( Http( cookies, strWeb + "Default.aspx?path=%24%2fnosuch", null ), ">&nbsp;docs<" ) );
 			Assert.Contains( "href=\"ShowFolder.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs\">Up one folder", Http( cookies, strWeb + "Default.aspx?path=%24%2fdocs%2fsub", null ) );
 			string strHistory = Http( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null );
-			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1", strHistory );
-			Assert.DoesNotContain( "&path=%24%2fdocs&version", strHistory );
+			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs%2fa.txt&amp;version=1", strHistory );
+			Assert.DoesNotContain( "&amp;path=%24%2fdocs&amp;version", strHistory );
 			string strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs", null ), "LinkButtonFile", null );
 			Assert.Equal( "web file\n", WebPost( cookies, strWeb + "ShowFolder.aspx", strPage, "WebMenuEntryDownload", null ) );
 			strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs%2fsub", null ), "WebMenuEntryDelete", null );
 			Assert.Contains( "LinkButtonFile", strPage );
 			Assert.Contains( "<title>Vault Transaction Log: " + strRepName + "</title>", Http( new System.Net.CookieContainer(), strWeb + "rss2.aspx?login=admin&password=" + Uri.EscapeDataString( strPassword ) + "&repository=" + strRepName, null ) );
+		}
+
+		/// <summary>
+		/// A link of the web client that names its repository (repid) opens that repository's folder in a session that chose
+		/// none yet, as a link from a feed or a mail does; and the version of a folder's history row is no link to the page itself.
+		/// </summary>
+		[Fact]
+		public void WebLinkOpensItsRepositoryAndFolderRowsLinkNowhere()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			string strRepName = "webl" + DateTime.Now.Ticks;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			Directory.CreateDirectory( _strDir );
+			File.WriteAllText( Path.Combine( _strDir, "a.txt" ), "web file\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items, "web" ) );
+			ci.Logout();
+
+			System.Net.CookieContainer cookies = WebLogin( strURL, strPassword );
+			string strPage = Http( cookies, strURL + "/VaultWeb/ShowFolder.aspx?repid=" + rep.RepID + "&path=%24%2fdocs", null );
+			Assert.Contains( "href=\"RecentCheckins.aspx?repid=" + rep.RepID + "&amp;days=7\"", strPage );
+			Assert.Contains( ">a.txt</a>", strPage );
+			Assert.DoesNotContain( "href=''", Http( cookies, strURL + "/VaultWeb/VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null ) );
 		}
 
 		/// <summary>Logs in as admin on the web client's login page, as a browser posts it, and reads one of its pages.</summary>

@@ -126,6 +126,9 @@ namespace VaultService.VaultWeb
 			string sItemID = string.Empty;
 			int iRepID = 0;
 
+			if(Request.QueryString["repid"] != null) {
+				RepID = Int32.Parse(Request.QueryString["repid"]);
+			}
 			if(strFile != null) {
 				if(!strFile.StartsWith("$")) {
 					int ipos = strFile.IndexOf("$");
