@@ -1,6 +1,6 @@
 <%@ Page Language="C#" MasterPageFile="~/SiteMaster.master" Inherits="VaultService.VaultWeb.Login" Title="Log In" %>
 <asp:Content ID="ContentLogin" ContentPlaceHolderID="SectionMaster" runat="server">
-	<vwl:CustomCaption ID="cc1" runat="server">
+	<vwl:CustomCaption ID="cc1" runat="server" />
 		<p>Server: <asp:Label ID="LabelServer" runat="server" /></p>
 		<p><asp:Label ID="LabelMessage" runat="server" /></p>
 		<p>User name: <asp:TextBox ID="TextBoxLogin" runat="server" /></p>
@@ -11,5 +11,4 @@
 			<asp:Button ID="ButtonLoginUsingAD" runat="server" Text="Log In with Windows account" OnClick="ButtonLoginUsingAD_Click" />
 		</p>
 		<asp:HyperLink ID="HyperLink1" runat="server" />
-	</vwl:CustomCaption>
 </asp:Content>

@@ -307,6 +307,16 @@ namespace EndToEnd.Tests
 			Assert.DoesNotContain( "href=''", Http( cookies, strURL + "/VaultWeb/VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null ) );
 		}
 
+		/// <summary>The web client's login form shows each field with its name, in the order a user fills them in.</summary>
+		[Fact]
+		public void WebLoginFormNamesItsFieldsInOrder()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strForm = Http( new System.Net.CookieContainer(), strURL + "/VaultWeb/Login.aspx", null );
+			Assert.Matches( new System.Text.RegularExpressions.Regex( "User name: <input[^>]*TextBoxLogin.*Password: <input[^>]*TextBoxPassword.*ButtonLogin", System.Text.RegularExpressions.RegexOptions.Singleline ), strForm );
+		}
+
 		/// <summary>Logs in as admin on the web client's login page, as a browser posts it, and reads one of its pages.</summary>
 		static string WebGet( string strURL, string strPassword, string strPage )
 		{
