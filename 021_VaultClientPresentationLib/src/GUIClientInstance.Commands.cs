@@ -333,7 +333,7 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Releases the check outs of the selected files (or the selected folder's files, recursively),
-		/// putting back the local copy as the UndoLocalCopy option says.
+		/// putting back the local copy as the UndoLocalCopy option or the undo check out dialog says.
 		/// </summary>
 		public bool UndoCheckOut(RepositoryExplorer.RepositoryExplorerSelection selection)
 		{
@@ -352,11 +352,16 @@ namespace VaultClientPresentationLib
 			{
 				return false;
 			}
+			LocalCopyType mode;
+			if (GetUndoCheckoutOptions(false, files, selection.SelectedFiles.Length == 0, out mode) != DialogResult.OK)
+			{
+				return false;
+			}
 			SetBusy();
 			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
 			try
 			{
-				_clientInstance.UndoCheckOut(files, (LocalCopyType)_clientInstance.UserOptions.GetInt(OptionKeys.UndoLocalCopy));
+				_clientInstance.UndoCheckOut(files, mode);
 				PopulateRepositoryExplorer();
 				return true;
 			}

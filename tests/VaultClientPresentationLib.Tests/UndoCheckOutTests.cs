@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
@@ -62,8 +63,8 @@ namespace VaultClientPresentationLib.Tests
 			}
 		}
 
-		[Fact]
-		public void UndoCheckOutTreatsTheLocalCopyAsTheOptionsDialogSavedIt()
+		/// <summary>Logs in to the stand-in server with $/a.txt edited in its working folder strLocal.</summary>
+		GUIClientInstance LoginWithEditedFile(out VaultClientFile f, out string strLocal)
 		{
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
@@ -73,24 +74,64 @@ namespace VaultClientPresentationLib.Tests
 			ci.SetActiveRepositoryID(1, "joe", "guid-1", false, false);
 			VaultClientFolder root = new VaultClientFolder();
 			root.Name = "$";
-			VaultClientFile f = new VaultClientFile();
+			f = new VaultClientFile();
 			f.Name = "a.txt";
 			f.ID = 5;
 			f.ObjVerID = 1;
 			f.Parent = root;
 			root.Files.Add(f);
 			ci.TreeCache.Repository.Root = root;
-			string strLocal = Path.Combine(_strTemp, "wf");
+			strLocal = Path.Combine(_strTemp, "wf");
 			Directory.CreateDirectory(strLocal);
 			ci.TreeCache.SetWorkingFolder("$", strLocal);
 			File.WriteAllText(Path.Combine(strLocal, "a.txt"), "my edit");
+			return gci;
+		}
+
+		[Fact]
+		public void UndoCheckOutTreatsTheLocalCopyAsTheOptionsDialogSavedIt()
+		{
+			VaultClientFile f;
+			string strLocal;
+			GUIClientInstance gci = LoginWithEditedFile(out f, out strLocal);
 			// The name and value the options dialog saves (FormOptions.2.cs).
-			ci.UserOptions.SetString("UndoLocalCopy", ((int)LocalCopyType.Delete).ToString());
+			gci.ClientInstance.UserOptions.SetString("UndoLocalCopy", ((int)LocalCopyType.Delete).ToString());
 
 			RepositoryExplorer.RepositoryExplorerSelection selection = new RepositoryExplorer.RepositoryExplorerSelection();
 			selection.SelectedFiles = new VaultClientFile[] { f };
 			Assert.True(gci.UndoCheckOut(selection));
 			Assert.False(File.Exists(Path.Combine(strLocal, "a.txt")));
+		}
+
+		[Fact]
+		public void UndoCheckOutAsksWhatToDoWithTheLocalCopyWhenTheOptionsShowItsDialog()
+		{
+			VaultClientFile f;
+			string strLocal;
+			GUIClientInstance gci = LoginWithEditedFile(out f, out strLocal);
+			gci.ClientInstance.UserOptions.SetString("ShowUndoCheckOutFile", "True");
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 200;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					foreach (Control c in form.Controls)
+					{
+						if (c is ComboBox && ComboBoxItem.SelectByValue((ComboBox)c, LocalCopyType.Leave))
+						{
+							form.DialogResult = DialogResult.OK;
+							return;
+						}
+					}
+				}
+			};
+			timer.Start();
+			RepositoryExplorer.RepositoryExplorerSelection selection = new RepositoryExplorer.RepositoryExplorerSelection();
+			selection.SelectedFiles = new VaultClientFile[] { f };
+			Assert.True(gci.UndoCheckOut(selection));
+			timer.Stop();
+			Assert.Equal("my edit", File.ReadAllText(Path.Combine(strLocal, "a.txt")));
 		}
 
 		[Fact]
