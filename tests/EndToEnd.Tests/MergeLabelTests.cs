@@ -162,6 +162,31 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void LabelOfTheFolderIsListedForItsFileAndGetsTheFile()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = EditedHereAndOnServer( gci );
+			Assert.True( gci.Label( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ), "rel1", null ) );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+
+			// the file's labels with the inherited ones hold its folder's label, and the file is got as that label has it
+			long nRows, nRowsBelow;
+			string strToken;
+			ci.BeginLabelQuery( f.FullPath, f.ID, false, true, 100, out nRows, out nRowsBelow, out strToken );
+			VaultLabelItemX[] labels;
+			ci.GetLabelQueryItems_Main( strToken, 0, nRows - 1, out labels );
+			ci.Connection.EndLabelQuery( strToken );
+			VaultLabelItemX label = Assert.Single( labels );
+			Assert.Equal( "rel1", label.Label );
+			Assert.Equal( f.ID, label.ID );
+			string strOut = Path.Combine( _strDir, "bylabel" );
+			ci.GetLabeledFileToNonWorkingFolder( f, "rel1", null, ref strOut );
+			Assert.Equal( "one\ntwo\nthree\nFOUR\n", File.ReadAllText( strOut ) );
+			ci.Logout();
+		}
+
+		[Fact]
 		public void FileEditedOnAnOlderVersionIsMergedResolvedAndCommittedWithBothEdits()
 		{
 			GUIClientInstance gci = new GUIClientInstance();

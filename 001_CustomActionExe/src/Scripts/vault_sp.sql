@@ -4713,16 +4713,24 @@ DECLARE
 	rs1 refcursor := 'rs1';
 	rs2 refcursor := 'rs2';
 	v_l sgvault.tbllabels;
+	v_t record;
 BEGIN
-	-- The tree a label fixed (by id, or by name on the object): the label's paths (repository path, object path), then the
-	-- folder rows of the labelled version.
+	-- The tree a label fixed (by id, or by name on the object or on the nearest folder above it) for the object: the label's
+	-- path and the object's sub path in the labelled tree (labelsubpath, when given, picks it), then the rows of the object's
+	-- labelled version (a folder's with what is below it, from level 0).
 	IF coalesce(labelid, 0) > 0 THEN
 		SELECT l.* INTO v_l FROM sgvault.tbllabels l WHERE l.labelid = spgetlabelstructure.labelid AND l.repid = spgetlabelstructure.repid;
 	ELSE
-		SELECT l.* INTO v_l FROM sgvault.tbllabels l WHERE l.repid = spgetlabelstructure.repid AND l.objid = spgetlabelstructure.objid
-			AND lower(l.label) = lower(spgetlabelstructure.label);
+		SELECT l.* INTO v_l FROM sgvault.tbllabels l WHERE l.repid = spgetlabelstructure.repid AND (l.objid = spgetlabelstructure.objid
+			OR lower(coalesce(fullpath, sgvault.fnobjpath(spgetlabelstructure.objid))) LIKE lower(sgvault.fnobjpath(l.objid)) || '/%')
+			AND lower(l.label) = lower(spgetlabelstructure.label) ORDER BY length(sgvault.fnobjpath(l.objid)) DESC LIMIT 1;
 	END IF;
-	IF v_l.labelid IS NULL THEN
+	SELECT t.idpath, t.treelevel, substr(t.fullpath, length(split_part(t.fullpath, '/', 1)) + 2) AS subpath INTO v_t
+		FROM sgvault.fnlabeltree(v_l.labelid) t JOIN sgvault.tblfsobjectversions v ON v.objverid = t.objverid
+		WHERE v.objid = spgetlabelstructure.objid
+			AND (coalesce(labelsubpath, '') = '' OR lower(substr(t.fullpath, length(split_part(t.fullpath, '/', 1)) + 2)) = lower(labelsubpath))
+		ORDER BY t.treelevel LIMIT 1;
+	IF v_l.labelid IS NULL OR v_t.idpath IS NULL THEN
 		returnvalue := 2;
 		RETURN;
 	END IF;
@@ -4730,8 +4738,12 @@ BEGIN
 	label := v_l.label;
 	rootobjid := v_l.objid;
 	lastchange := v_l.lastchange;
-	OPEN rs1 FOR SELECT v_l.fullpath::text, v_l.objid::text;
-	OPEN rs2 FOR SELECT * FROM sgvault.fnlabelrows(v_l.labelid);
+	OPEN rs1 FOR SELECT v_l.fullpath::text, v_t.subpath::text;
+	OPEN rs2 FOR SELECT r.treelevel - v_t.treelevel, r.parentpathhash, r.parentobjverid, r.objverid, r.objid, r.objversion, r.name, r.name2,
+			r.flags, r.pinfromobjverid, r.moddate, r.txdate, r.filelength, r.filecrc, r.deltalength, r.mergeable, r.eol, r.pathhash
+		FROM sgvault.fnlabelrows(v_l.labelid) r WHERE r.pathhash IN (SELECT decode(md5(t.idpath), 'hex') FROM sgvault.fnlabeltree(v_l.labelid) t
+			WHERE t.idpath = v_t.idpath OR t.idpath LIKE v_t.idpath || '/%')
+		ORDER BY r.treelevel;
 END
 $$
 GO
@@ -4767,12 +4779,15 @@ BEGIN
 	v_path := coalesce(fullpath, sgvault.fnobjpath(objid), '');
 	INSERT INTO sgvault.tbllabelqueryresults (queryid, sessionid, resultset, rownum, labelid, objid, objverid, labeldate, userid, label, labelpath,
 			currentpath, comment, lastchange, objtype, objversion, txid)
-		SELECT labelqueryid, coalesce(sessionid, ''), CASE WHEN l.objid = spbeginlabelquery.objid THEN 1 ELSE 2 END,
-			row_number() OVER (PARTITION BY (l.objid = spbeginlabelquery.objid) ORDER BY l.labeldate DESC) - 1,
-			l.labelid, l.objid, l.objverid, l.labeldate, l.userid, l.label, l.fullpath, coalesce(sgvault.fnobjpath(l.objid), l.fullpath), l.comment,
+		SELECT labelqueryid, coalesce(sessionid, ''), CASE WHEN v.objid = spbeginlabelquery.objid THEN 1 ELSE 2 END,
+			row_number() OVER (PARTITION BY (v.objid = spbeginlabelquery.objid) ORDER BY l.labeldate DESC) - 1,
+			l.labelid, v.objid, v.objverid, l.labeldate, l.userid, l.label, l.fullpath, coalesce(sgvault.fnobjpath(v.objid), l.fullpath), l.comment,
 			l.lastchange, o.objtype, v.objversion, v.origintxid
-		FROM sgvault.tbllabels l JOIN sgvault.tblfsobjects o ON o.objid = l.objid JOIN sgvault.tblfsobjectversions v ON v.objverid = l.objverid
-		WHERE l.repid = spbeginlabelquery.repid AND (l.objid = spbeginlabelquery.objid
+		FROM sgvault.tbllabels l LEFT JOIN LATERAL (SELECT t.objverid FROM sgvault.fnlabeltree(l.labelid) t
+				JOIN sgvault.tblfsobjectversions tv ON tv.objverid = t.objverid WHERE coalesce(inherited, false) AND tv.objid = spbeginlabelquery.objid
+				AND lower(v_path) LIKE lower(sgvault.fnobjpath(l.objid)) || '/%' LIMIT 1) i ON true
+			JOIN sgvault.tblfsobjectversions v ON v.objverid = coalesce(i.objverid, l.objverid) JOIN sgvault.tblfsobjects o ON o.objid = v.objid
+		WHERE l.repid = spbeginlabelquery.repid AND (l.objid = spbeginlabelquery.objid OR i.objverid IS NOT NULL
 			OR (coalesce(recursive, false) AND lower(coalesce(sgvault.fnobjpath(l.objid), '')) LIKE lower(v_path) || '/%'));
 	SELECT count(*) FILTER (WHERE q.resultset = 1), count(*) FILTER (WHERE q.resultset = 2) INTO rowsretrieved, rowsretrievedrecursive
 		FROM sgvault.tbllabelqueryresults q WHERE q.queryid = labelqueryid;
