@@ -71,6 +71,8 @@ namespace VaultService {
 		/// selected folder are not offered twice.
 		/// </summary>
 		protected void GridViewGroups_DataBound(object sender, EventArgs e) {
+			// the users' rights inherited from a group change with the groups' rows
+			GridViewUsers.DataBind();
 			DropDownListGroups.Items.Clear();
 			VaultGroupSummary[] groups = null;
 			VaultFolderRightsItemColl succeededRep = new VaultFolderRightsItemColl();

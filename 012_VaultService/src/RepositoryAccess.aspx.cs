@@ -186,6 +186,8 @@ namespace VaultService
 
         protected void GridViewGroups_DataBound(object sender, EventArgs e)
         {
+            // the users' rights inherited from a group change with the groups' rows
+            GridViewUsers.DataBind();
             DropDownList DropDownListGroups = null;
             if (GridViewGroups.FooterRow != null)
             {

@@ -106,5 +106,31 @@ namespace EndToEnd.Tests
 			Assert.Contains( "value=\"" + strName + "\"", strForm );
 			Assert.Contains( "The settings have been saved.", Post( strPage, strForm, "TextBoxRepositoryName", strName, "CheckBoxRequireCheckInComments", "on", "ButtonSave", "Save" ) );
 		}
+
+		[Fact]
+		public void AGroupGivenRightsShowsAtOnceInItsMembersRights()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strName = "grp" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			string strPage = Send( "Repository.aspx?repid=" + strRepID, null );
+			Post( "Repository.aspx?repid=" + strRepID, strPage, "TextBoxRepositoryName", strName, "CheckBoxEnableFolderSecurity", "on", "ButtonSave", "Save" );
+			// a group with the admin in it
+			strPage = Post( "Group.aspx?gid=new", Send( "Group.aspx?gid=new", null ), "TextBoxName", strName, "ListBoxUsersNotInGroup", "1", "ButtonArrowRight", ">" );
+			string strGroupID = Regex.Match( Post( "Group.aspx?gid=new", strPage, "TextBoxName", strName, "ButtonSubmit", "Submit" ), "gid=(\\d+)&amp;[^>]*>" + strName + "<" ).Groups[1].Value;
+
+			// the page that adds the group's rights shows them in the member's row at once (the boxes posted as a browser posts them)
+			strPage = "RepositoryAccess.aspx?repid=" + strRepID;
+			Assert.Contains( strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListNewGroupAssignmentRights", "Access",
+				"HideInactiveUsersCheckbox0", "on", "ButtonInsert", "Add" ) );
+			strPage = "FolderSecurity.aspx?repid=" + strRepID;
+			Assert.Contains( "RC</td><td>" + strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListRights", "RC",
+				"HideInactiveUsersCheckbox0", "on", "CheckBoxHideUsersWithoutRepAccess", "on", "ButtonInsert", "Add" ) );
+		}
 	}
 }
