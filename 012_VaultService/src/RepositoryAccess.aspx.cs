@@ -139,6 +139,7 @@ namespace VaultService
                 return;
             }
             this.LabelDefaultAccess.Text = this.DropDownListDefaultAccess.SelectedValue;
+            GridViewUsers.DataBind();
         }
 
         protected void ButtonCancelEditDefaultAccess_Click(object sender, EventArgs e)

@@ -124,8 +124,13 @@ namespace EndToEnd.Tests
 			strPage = Post( "Group.aspx?gid=new", Send( "Group.aspx?gid=new", null ), "TextBoxName", strName, "ListBoxUsersNotInGroup", "1", "ButtonArrowRight", ">" );
 			string strGroupID = Regex.Match( Post( "Group.aspx?gid=new", strPage, "TextBoxName", strName, "ButtonSubmit", "Submit" ), "gid=(\\d+)&amp;[^>]*>" + strName + "<" ).Groups[1].Value;
 
-			// the page that adds the group's rights shows them in the member's row at once (the boxes posted as a browser posts them)
+			// the page that sets the rights shows them in the rows that get them at once (the boxes posted as a browser posts them)
 			strPage = "RepositoryAccess.aspx?repid=" + strRepID;
+			Func<string, string, string> click = ( strBody, strButton ) => strBody.Replace( "id=\"__EVENTTARGET\" value=\"\"",
+				"id=\"__EVENTTARGET\" value=\"" + Regex.Match( strBody, "ctl00\\$[\\w$]*" + strButton ).Value + "\"" );
+			string strForm = Post( strPage, click( Send( strPage, null ), "ButtonEditDefaultAccess" ), "HideInactiveUsersCheckbox0", "on" );
+			Assert.Contains( "admin</td><td>No Access</td><td>Repository default", Post( strPage, click( strForm, "ButtonSaveDefaultAccess" ),
+				"DropDownListDefaultAccess", "No Access", "HideInactiveUsersCheckbox0", "on" ) );
 			Assert.Contains( strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListNewGroupAssignmentRights", "Access",
 				"HideInactiveUsersCheckbox0", "on", "ButtonInsert", "Add" ) );
 			strPage = "FolderSecurity.aspx?repid=" + strRepID;
