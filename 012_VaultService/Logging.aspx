@@ -8,5 +8,5 @@
 	<asp:Button ID="ButtonSave" runat="server" Text="Save" OnClick="ButtonSave_Click" />
 	<asp:Button ID="ButtonOK" runat="server" Text="OK" OnClick="ButtonOK_Click" />
 	<asp:Button ID="ButtonCancel" runat="server" Text="Cancel" OnClick="ButtonCancel_Click" />
-	<asp:MultiView ID="MultiViewLogging" runat="server" ActiveViewIndex="0"><asp:View ID="MultiViewLoggingView0" runat="server" /><asp:View ID="MultiViewLoggingView1" runat="server" /></asp:MultiView>
+	<asp:MultiView ID="MultiViewLogging" runat="server" ActiveViewIndex="0"><asp:View ID="MultiViewLoggingView0" runat="server" /><asp:View ID="MultiViewLoggingView1" runat="server">Saving these settings may end the users' sessions. Press OK to save them, or Cancel.</asp:View></asp:MultiView>
 </asp:Content>

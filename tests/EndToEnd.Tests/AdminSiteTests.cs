@@ -137,5 +137,23 @@ namespace EndToEnd.Tests
 			Assert.Contains( "RC</td><td>" + strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListRights", "RC",
 				"HideInactiveUsersCheckbox0", "on", "CheckBoxHideUsersWithoutRepAccess", "on", "ButtonInsert", "Add" ) );
 		}
+
+		[Fact]
+		public void SavingSettingsThatEndSessionsAsksFirst()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			Assert.Contains( "Press OK to save them", Post( "Logging.aspx", Send( "Logging.aspx", null ), "ButtonSave", "Save" ) );
+			// the advanced settings as shown, with a new session timeout
+			string strPage = Send( "AdvancedSettings.aspx", null );
+			List<string> listValues = new List<string>();
+			foreach ( Match m in Regex.Matches( strPage, "value=\"([^\"]*)\" name=\"[^\"]*\\$(TextBox\\w+)\"" ) )
+				listValues.AddRange( new string[] { m.Groups[2].Value, m.Groups[2].Value == "TextBoxSessionTimeout" ? ( int.Parse( m.Groups[1].Value ) % 100 + 1 ).ToString() : m.Groups[1].Value } );
+			listValues.AddRange( new string[] { "ButtonSave", "Save" } );
+			Assert.Contains( "Press OK to save them", Post( "AdvancedSettings.aspx", strPage, listValues.ToArray() ) );
+		}
 	}
 }
