@@ -139,6 +139,7 @@ namespace VaultService
                 return;
             }
             this.LabelDefaultAccess.Text = this.DropDownListDefaultAccess.SelectedValue;
+            GridViewUsers.DataBind();
         }
 
         protected void ButtonCancelEditDefaultAccess_Click(object sender, EventArgs e)
@@ -186,6 +187,8 @@ namespace VaultService
 
         protected void GridViewGroups_DataBound(object sender, EventArgs e)
         {
+            // the users' rights inherited from a group change with the groups' rows
+            GridViewUsers.DataBind();
             DropDownList DropDownListGroups = null;
             if (GridViewGroups.FooterRow != null)
             {

@@ -106,5 +106,54 @@ namespace EndToEnd.Tests
 			Assert.Contains( "value=\"" + strName + "\"", strForm );
 			Assert.Contains( "The settings have been saved.", Post( strPage, strForm, "TextBoxRepositoryName", strName, "CheckBoxRequireCheckInComments", "on", "ButtonSave", "Save" ) );
 		}
+
+		[Fact]
+		public void AGroupGivenRightsShowsAtOnceInItsMembersRights()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strName = "grp" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			string strPage = Send( "Repository.aspx?repid=" + strRepID, null );
+			Post( "Repository.aspx?repid=" + strRepID, strPage, "TextBoxRepositoryName", strName, "CheckBoxEnableFolderSecurity", "on", "ButtonSave", "Save" );
+			// a group with the admin in it
+			strPage = Post( "Group.aspx?gid=new", Send( "Group.aspx?gid=new", null ), "TextBoxName", strName, "ListBoxUsersNotInGroup", "1", "ButtonArrowRight", ">" );
+			string strGroupID = Regex.Match( Post( "Group.aspx?gid=new", strPage, "TextBoxName", strName, "ButtonSubmit", "Submit" ), "gid=(\\d+)&amp;[^>]*>" + strName + "<" ).Groups[1].Value;
+
+			// the page that sets the rights shows them in the rows that get them at once (the boxes posted as a browser posts them)
+			strPage = "RepositoryAccess.aspx?repid=" + strRepID;
+			Func<string, string, string> click = ( strBody, strButton ) => strBody.Replace( "id=\"__EVENTTARGET\" value=\"\"",
+				"id=\"__EVENTTARGET\" value=\"" + Regex.Match( strBody, "ctl00\\$[\\w$]*" + strButton ).Value + "\"" );
+			string strForm = Post( strPage, click( Send( strPage, null ), "ButtonEditDefaultAccess" ), "HideInactiveUsersCheckbox0", "on" );
+			Assert.Contains( "admin</td><td>No Access</td><td>Repository default", Post( strPage, click( strForm, "ButtonSaveDefaultAccess" ),
+				"DropDownListDefaultAccess", "No Access", "HideInactiveUsersCheckbox0", "on" ) );
+			Assert.Contains( strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListNewGroupAssignmentRights", "Access",
+				"HideInactiveUsersCheckbox0", "on", "ButtonInsert", "Add" ) );
+			strPage = "FolderSecurity.aspx?repid=" + strRepID;
+			Assert.Contains( "RC</td><td>" + strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListRights", "RC",
+				"HideInactiveUsersCheckbox0", "on", "CheckBoxHideUsersWithoutRepAccess", "on", "ButtonInsert", "Add" ) );
+		}
+
+		[Fact]
+		public void SavingSettingsThatEndSessionsAsksFirst()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			Assert.Contains( "Press OK to save them", Post( "Logging.aspx", Send( "Logging.aspx", null ), "ButtonSave", "Save" ) );
+			// the advanced settings as shown, with a new session timeout
+			string strPage = Send( "AdvancedSettings.aspx", null );
+			List<string> listValues = new List<string>();
+			foreach ( Match m in Regex.Matches( strPage, "value=\"([^\"]*)\" name=\"[^\"]*\\$(TextBox\\w+)\"" ) )
+				listValues.AddRange( new string[] { m.Groups[2].Value, m.Groups[2].Value == "TextBoxSessionTimeout" ? ( int.Parse( m.Groups[1].Value ) % 100 + 1 ).ToString() : m.Groups[1].Value } );
+			listValues.AddRange( new string[] { "ButtonSave", "Save" } );
+			Assert.Contains( "Press OK to save them", Post( "AdvancedSettings.aspx", strPage, listValues.ToArray() ) );
+		}
 	}
 }
