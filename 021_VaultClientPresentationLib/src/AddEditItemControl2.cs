@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using MantisLib;
+using VaultClientUILib;
 using VaultLib;
 
 namespace VaultClientPresentationLib
@@ -252,6 +253,13 @@ namespace VaultClientPresentationLib
 				if (_gci.Connection.DragnetServiceInstance.ListItemFullDetails(nItemID, out saved) == EnumFuncRetVal.SUCCESS && saved != null)
 				{
 					_item = saved;
+					VsTabStripItem page = Parent as VsTabStripItem;
+					if (page != null && _mode == FormMode.Add)
+					{
+						// the page now edits the stored item: Add Item opens a new page
+						page.Text = string.Format("Item {1} - {0}", _item.Type, _item.ID);
+						page.Tag = _item.ID.ToString();
+					}
 					_mode = FormMode.Edit;
 					_bLoading = true;
 					try

@@ -162,10 +162,6 @@ namespace VaultClientPresentationLib
 				{
 					return false;
 				}
-				if (ic.Item != null)
-				{
-					item.Text = string.Format("Item {1} - {0}", ic.Item.Type, ic.Item.ID);
-				}
 				return true;
 			}
 			GuiClientQueryControl qc = PageControl(item) as GuiClientQueryControl;

@@ -2387,8 +2387,10 @@ BEGIN
 		itemid := -1;
 	END IF;
 	OPEN rs1 FOR SELECT * FROM sgdragnet.fnitemfull(itemid);
-	OPEN rs2 FOR SELECT m.msgid, m.uid, coalesce(u.name, ''), m.posted, m.subject, m.html, m.content
-		FROM sgdragnet.tblmessages m LEFT JOIN sgmaster.users u ON u.userid = m.uid WHERE m.itemid = splistitem.itemid ORDER BY m.posted, m.msgid;
+	-- the item's own message gives subject and content in columns 5 and 7, a comment its subject, content and user name in 3, 5 and 7
+	OPEN rs2 FOR SELECT m.msgid, m.uid, coalesce(m.subject, ''), m.posted, CASE WHEN m.msgid = i.msgid THEN m.subject ELSE m.content END, m.html,
+		CASE WHEN m.msgid = i.msgid THEN m.content ELSE coalesce(u.name, '') END
+		FROM sgdragnet.tblmessages m JOIN sgdragnet.tblitems i ON i.itemid = m.itemid LEFT JOIN sgmaster.users u ON u.userid = m.uid WHERE m.itemid = splistitem.itemid ORDER BY m.posted, m.msgid;
 	OPEN rs3 FOR SELECT a.msgid, a.attid, a.filename, a.description, i.creatoruid, i.assigneeuid
 		FROM sgdragnet.tblattachments a JOIN sgdragnet.tblmessages m ON m.msgid = a.msgid JOIN sgdragnet.tblitems i ON i.itemid = m.itemid
 		WHERE m.itemid = splistitem.itemid ORDER BY a.msgid, a.attid;

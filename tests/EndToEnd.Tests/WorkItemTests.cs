@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+using MantisLib;
+using VaultClientNetLib;
+using VaultClientNetLib.DragnetService;
+using VaultClientPresentationLib;
+using VaultClientUILib;
+using Xunit;
+
+namespace EndToEnd.Tests
+{
+	/// <summary>
+	/// Work items of the Default Project through the GUI client's work item pages and the work item service.
+	/// </summary>
+	public class WorkItemTests
+	{
+		static GUIClientInstance LoggedIn()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			Assert.Equal( 0, gci.ClientInstance.Login( strURL, "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+			return gci;
+		}
+
+		/// <summary>A comment reads back with its text and its user (not the user as text, the subject as user).</summary>
+		[Fact]
+		public void CommentReadsBackWithItsTextAndUser()
+		{
+			DragnetWebService svc = LoggedIn().Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e commented item";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			MantisItemFullDetail full;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
+			MantisItemComment comment = new MantisItemComment();
+			comment.ID = mi.ID;
+			comment.Content = "e2e comment text";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ModifyItemFromSCC( full, comment ) );
+
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
+			MantisItemComment read = Assert.Single( full.Comments );
+			Assert.Equal( "e2e comment text", read.Content );
+			Assert.NotEqual( "e2e comment text", read.UserLogin );
+			Assert.Equal( "e2e commented item", full.Description );
+		}
+
+		/// <summary>A new item page, once saved, edits the item: Add Item then opens a new page, not the saved one.</summary>
+		[Fact]
+		public void SavedNewItemPageLeavesAddItemToANewPage()
+		{
+			GUIClientInstance gci = LoggedIn();
+			TabManager tm = new TabManager( new VsTabStrip(), gci, false, null );
+			AddEditItemControl2 page = new AddEditItemControl2( FormMode.Add, 1, gci );
+			tm.ShowTab( "New Item", "Default Project", page, "1/default project/add/additem" );
+			page.Controls.OfType<TextBox>().First().Text = "e2e new item page";
+
+			Assert.True( page.Save() );
+			Assert.Null( tm.FindTab( "1/default project/add/additem" ) );
+		}
+	}
+}
