@@ -166,7 +166,9 @@ namespace MantisServiceAPI
 			return Run("AddItemComment", delegate(MantisSqlConn conn)
 			{
 				AddItemCommentNotifyParam aicn;
-				return MSS.AddMessage(conn, nAuthUID, mic, MantisKeywordParser.ParseIntoXmlKeywords(conn, mic), nAttDBBufSize, out aicn);
+				int n = MSS.AddMessage(conn, nAuthUID, mic, MantisKeywordParser.ParseIntoXmlKeywords(conn, mic), nAttDBBufSize, out aicn);
+				// a check-in comment keeps the change set it tells of (none: nothing is added)
+				return (n != 0) ? n : MSS.AddVaultChangeSetItems(conn, nAuthUID, mic.MsgID, mic.VaultChangeSet);
 			});
 		}
 

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
+using MantisLib;
 
 using VaultClientOperationsLib;
 using VaultClientOperationsLib.IntegrationComponents.Axosoft_OnTime;
@@ -519,8 +520,15 @@ namespace VaultClientPresentationLib
 			_gci.SetBusy();
 			try
 			{
-				if (ci.Commit(items, strComment))
+				long nRevision = 0;
+				if (ci.Commit(items, strComment, ref nRevision))
 				{
+					if (arWorkItems != null && arWorkItems.Length > 0)
+					{
+						// the checked work items get the commit comment with its change set
+						ci.UpdateBugTracking(new UpdateBugURLCommand(items, new List<MantisItem>(Array.ConvertAll<int, MantisItem>(arWorkItems,
+							delegate(int n) { MantisItem mi = new MantisItem(); mi.ID = n; return mi; })), strComment, nRevision));
+					}
 					ci.InternalChangeSet_ResetComment();
 					browseForFortressItems.ClearItemsToUpdateList();
 				}

@@ -346,6 +346,35 @@ namespace EndToEnd.Tests
 			Assert.Empty( ci.InternalChangeSet_GetItems( true ) );
 		}
 
+		/// <summary>A commit from the change set view with a work item checked gives the item the commit comment with its change set.</summary>
+		[Fact]
+		public void CommitWithACheckedWorkItemCommentsOnIt()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			MantisLib.MantisItem mi = new MantisLib.MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e committed item";
+			Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, ci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "fixed\n" );
+			ChangeSetViewWithWorkItems view = new ChangeSetViewWithWorkItems( gci );
+			BrowseForFotressItems browse = (BrowseForFotressItems)view.Controls.Find( "browseForFortressItems", true )[0];
+			MantisLib.MantisItemExpanded checkedItem = new MantisLib.MantisItemExpanded();
+			checkedItem.ID = mi.ID;
+			browse.AddItemsToUpdateList( new System.Collections.Generic.List<MantisLib.MantisItemExpanded> { checkedItem }, true, true );
+
+			view.CommitSelectedItems();
+			Assert.Empty( ci.InternalChangeSet_GetItems( true ) );
+			MantisLib.MantisItemFullDetail full;
+			Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+			MantisLib.MantisItemComment comment = Assert.Single( full.Comments );
+			Assert.Contains( "Work items: " + mi.ID, comment.Content );
+			Assert.Equal( "$/docs/a.txt", Assert.Single( comment.VaultChangeSet.VaultChangeSetItems ).FullPath );
+		}
+
 		/// <summary>A pending rename, committed, renames the working file, which stays current (not Missing).</summary>
 		[Fact]
 		public void CommittedRenameRenamesTheWorkingFile()
