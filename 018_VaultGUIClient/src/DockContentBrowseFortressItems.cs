@@ -316,6 +316,8 @@ namespace VaultGUIClient {
             this.tsTxtGoto.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.tsTxtGoto.Name = "tsTxtGoto";
             this.tsTxtGoto.Size = new System.Drawing.Size(250, 25);
+            // Mono lays a hosted text box out 0 wide unless the box itself has a minimum width
+            this.tsTxtGoto.Control.MinimumSize = new System.Drawing.Size(250, 0);
             this.tsTxtGoto.ToolTipText = "Enter a work item id or keyword";
             this.tsTxtGoto.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tsTxtGoto_KeyDown);
             // 

@@ -1925,6 +1925,8 @@ namespace VaultClientPresentationLib
 			this.tsTxtVaultProWorkItemSearch.Margin = new System.Windows.Forms.Padding(1, 0, 2, 0);
 			this.tsTxtVaultProWorkItemSearch.Name = "tsTxtVaultProWorkItemSearch";
 			this.tsTxtVaultProWorkItemSearch.Size = new System.Drawing.Size(220, 25);
+			// Mono lays a hosted text box out 0 wide unless the box itself has a minimum width
+			this.tsTxtVaultProWorkItemSearch.Control.MinimumSize = new System.Drawing.Size(220, 0);
 			this.tsTxtVaultProWorkItemSearch.ToolTipText = "Enter a work item id or keyword";
 			this.tsTxtVaultProWorkItemSearch.KeyUp += new System.Windows.Forms.KeyEventHandler(this.tsTxtVaultProWorkItemSearch_KeyUp);
 			// 
