@@ -252,7 +252,7 @@ namespace VaultClientPresentationLib
 		/// <summary>
 		/// Checks out the selected files (or the selected folder's files) with the lock type and
 		/// comment from FormCheckOut (shown when the options ask for it or Shift is held), then gets
-		/// them when the working copy is missing.
+		/// those checked out with its file time and its choice for modified local files.
 		/// </summary>
 		public bool CheckOut(RepositoryExplorer.RepositoryExplorerSelection selection)
 		{
@@ -269,6 +269,8 @@ namespace VaultClientPresentationLib
 			bool bDialogNeeded = opts.GetBool(bFolder ? "ShowCheckOutFolder" : "ShowCheckOutFile");
 			bool bExclusive = opts.GetBool("ExclusiveLocks");
 			bool bRecursive = opts.GetBool("Recursive");
+			SetFileTimeType sftt = (SetFileTimeType)opts.GetInt("FileTime");
+			MergeType mt = (MergeType)opts.GetInt("Merge");
 			string strComment = null;
 
 			if (bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
@@ -290,6 +292,8 @@ namespace VaultClientPresentationLib
 				bExclusive = (bool)outprop[FormCheckOut.Properties.RequestExclusiveLock];
 				bRecursive = (bool)outprop[FormCheckOut.Properties.Recursive];
 				strComment = (string)outprop[FormCheckOut.Properties.Comment];
+				sftt = (SetFileTimeType)outprop[FormCheckOut.Properties.SetFileTime];
+				mt = (MergeType)outprop[FormCheckOut.Properties.Merge];
 				bool bShow = !(bool)outprop[FormCheckOut.Properties.OnlyShowWithShift];
 				if (bShow != bDialogNeeded)
 				{
@@ -303,14 +307,15 @@ namespace VaultClientPresentationLib
 			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
 			try
 			{
-				VaultClientFileColl files;
+				VaultClientFileColl files = new VaultClientFileColl();
+				VaultResponseItem[] ris;
 				if (bFolder)
 				{
 					if (_clientInstance.TreeCache.GetBestWorkingFolder(selection.SelectedFolder) == null)
 					{
 						SetWorkingFolder(selection.SelectedFolder, _dialogOwner);
 					}
-					_clientInstance.CheckOut(selection.SelectedFolder, bRecursive, nLockType, strComment, out files);
+					ris = _clientInstance.CheckOut(selection.SelectedFolder, bRecursive, nLockType, strComment, out files);
 				}
 				else
 				{
@@ -318,7 +323,19 @@ namespace VaultClientPresentationLib
 					{
 						SetWorkingFolder((VaultClientFolder)selection.SelectedFiles[0].Parent, _dialogOwner);
 					}
-					_clientInstance.CheckOut(selection.SelectedFiles, nLockType, strComment);
+					ris = _clientInstance.CheckOut(selection.SelectedFiles, nLockType, strComment);
+					files.AddRange(selection.SelectedFiles);
+				}
+				ArrayList got = new ArrayList();
+				for (int i = 0; i < ris.Length; i++)
+				{
+					if (ris[i].Status == 0 || ris[i].Status == ClientInstance.STATUS_READY_FOR_DOWNLOAD)
+						got.Add(files[i]);
+				}
+				if (got.Count > 0)
+				{
+					_clientInstance.Get((VaultClientFile[])got.ToArray(typeof(VaultClientFile)), false, MakeWritableType.If_Not_Exclusive, sftt, mt,
+						opts.GetBool("PromptForOverwrite") ? new GuiOverwritePrompt(mt, new GuiPromptForOverwriteCallback(PromptForOverwrite), _dialogOwner) : null);
 				}
 				_clientInstance.LocalRefresh();
 				PopulateRepositoryExplorer();

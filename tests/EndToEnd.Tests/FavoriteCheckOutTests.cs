@@ -14,7 +14,7 @@ using Xunit;
 namespace EndToEnd.Tests
 {
 	/// <summary>
-	/// The GUI client's History Filter - Add Favorite and its Check Out of refused files (GUIClientInstance)
+	/// The GUI client's History Filter - Add Favorite and its Check Out of refused and of not yet got files (GUIClientInstance)
 	/// against the server under the web host (VAULT_E2E_URL). Dialogs are answered by a timer.
 	/// </summary>
 	public class FavoriteCheckOutTests : IDisposable
@@ -190,6 +190,28 @@ namespace EndToEnd.Tests
 				timer.Stop();
 			}
 			ci.DeleteHistoryFavorites( ci.HistoryFavorites.Where( f => f.Name.StartsWith( "e2efn" ) ).Select( f => f.ID ).ToArray() );
+			ci.Logout();
+		}
+
+		[Fact]
+		public void CheckOutGetsAFileNotYetInTheWorkingFolder()
+		{
+			GUIClientInstance gci = Start();
+			ClientInstance ci = gci.ClientInstance;
+			VaultClientFolder root = ci.TreeCache.Repository.Root;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				gci.CheckOut( Select( root.FindFolderRecursive( "$/docs" ), root.FindFileRecursive( "$/docs/a.txt" ) ) );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.Equal( "text\n", File.ReadAllText( Path.Combine( _strDir, "work", "docs", "a.txt" ) ) );
 			ci.Logout();
 		}
 
