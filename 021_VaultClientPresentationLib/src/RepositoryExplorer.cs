@@ -202,11 +202,12 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Rebuilds the tree from the active repository's root, keeping the expanded folders and the
-		/// selection where those folders still exist.
+		/// selection where those folders still exist (a selected folder renamed or moved is found by its ID).
 		/// </summary>
 		public void Populate()
 		{
 			string strSettings = GetSettingString();
+			VaultClientFolder selected = GetSelectedFolder();
 			_folderTree.BeginUpdate();
 			try
 			{
@@ -225,6 +226,11 @@ namespace VaultClientPresentationLib
 				_folderTree.EndUpdate();
 			}
 			SetSettingString(strSettings);
+			selected = (_folderTree.SelectedNode == null && _folderTree.Nodes.Count > 0 && selected != null) ? ((VaultClientFolder)_folderTree.Nodes[0].Tag).FindFolderRecursive(selected.ID) : null;
+			if (selected != null)
+			{
+				SelectFolder(selected.FullPath);
+			}
 			if (_folderTree.SelectedNode == null && _folderTree.Nodes.Count > 0)
 			{
 				_folderTree.SelectedNode = _folderTree.Nodes[0];

@@ -238,6 +238,26 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ExplorerKeepsShowingTheFolderItRenamed()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			VaultClientFolder docs = explorer.GetSelectedFolder();
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, string.Empty, string.Empty, docs.ID, docs.FullPath, "papers" ) );
+			Assert.True( ci.Commit( items ) );
+
+			Assert.Equal( "$/papers", explorer.GetSelectedFolder().FullPath );
+			Assert.Single( explorer.FileList.Items );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
+		[Fact]
 		public void ExplorerShowsTheChosenRepositoryAtOnce()
 		{
 			GUIClientInstance gci = new GUIClientInstance();
