@@ -425,6 +425,7 @@ namespace VaultFolderExportImport
 			{
 				_isCurrentState = ImportState.ErrorOccurred;
 				SimpleLogger.Log.WriteLine(null, VaultFolderExportImportDefines.FOLDER_IMPORT_PREFIX + "Reading the export file failed " + frmMain.GetExceptionMessage(ex), ex);
+				textBoxProcessing.Text = "The import stopped.";
 				MessageBox.Show(this, "The export file could not be read.  " + ex.Message, "Folder Import Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}

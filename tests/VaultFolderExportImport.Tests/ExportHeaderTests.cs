@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using VaultFolderExportImport;
 using VaultLib;
 using Xunit;
@@ -55,6 +58,34 @@ namespace VaultFolderExportImport.Tests
 			ms.Position = 0;
 			frmImport f = new frmImport(null, null);
 			Assert.ThrowsAny<Exception>(() => f.ReadExportFileInfo(new BinaryReader(ms)));
+		}
+
+		[Fact]
+		public void TransactionThatCannotBeReadStopsTheImport()
+		{
+			// the file's front counts 3 transactions, none follows: the first one read after Initialize fails
+			string strFile = Path.GetTempFileName();
+			File.WriteAllBytes(strFile, ExportFileFront(VaultFolderExportImportDefines.EXPORTFILEHEADER_1, VaultFolderExportImportDefines.EXPORTFILEHEADER_3).ToArray());
+			using (frmImport f = new frmImport(null, strFile))
+			{
+				typeof(frmImport).GetMethod("OpenExportFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, null);
+				Timer tm = new Timer();
+				tm.Interval = 100;
+				tm.Tick += delegate
+				{
+					foreach (Form o in Application.OpenForms.Cast<Form>().Where(o => o != f && o.Modal).ToArray())
+					{
+						o.Close();
+					}
+				};
+				tm.Start();
+				ImportCommand ic = new ImportCommand(ImportFolderCommandType.Initialize);
+				ic.Result = new ImportCommandResult(FolderCommandResult.ResultOk);
+				typeof(frmImport).GetMethod("ProcessResults", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { ic });
+				tm.Stop();
+				Assert.Contains(f.Controls.OfType<TextBox>(), t => t.Text == "The import stopped.");
+			}
+			File.Delete(strFile);
 		}
 	}
 }
