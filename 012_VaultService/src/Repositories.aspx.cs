@@ -86,6 +86,8 @@ namespace VaultService
             try
             {
                 VaultAdminServiceAPI.DeleteRepository(repid);
+                // the page comes back afresh, so the admin tree (built before this event) drops the repository too
+                Response.Redirect("Repositories.aspx", false);
             }
 
             catch (Exception ex)

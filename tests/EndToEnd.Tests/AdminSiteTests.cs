@@ -108,6 +108,22 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ADeletedRepositoryLeavesTheTreeOfThePageThatComesBack()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strName = "del" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			Assert.Contains( "alt=\"Expand " + strName + "\"", strList );
+			// the row's OK in the question "Delete the repository NAME from this server?"
+			string strButton = Regex.Match( strList, "repository " + strName + " from.*?name=\"([^\"]*ButtonOK)\"", RegexOptions.Singleline ).Groups[1].Value;
+			Assert.DoesNotContain( "alt=\"Expand " + strName + "\"", Post( "Repositories.aspx", strList, strButton, "OK" ) );
+		}
+
+		[Fact]
 		public void AGroupGivenRightsShowsAtOnceInItsMembersRights()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
