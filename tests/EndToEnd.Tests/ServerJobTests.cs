@@ -307,6 +307,17 @@ namespace EndToEnd.Tests
 			Assert.DoesNotContain( "href=''", Http( cookies, strURL + "/VaultWeb/VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null ) );
 		}
 
+		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>
+		[Fact]
+		public void WebClientWithNoRepositoryChosenLinksNoFolder()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPage = WebGet( strURL, Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "VaultWeb/Default.aspx" );
+			Assert.Contains( "Choose a repository.", strPage );
+			Assert.DoesNotContain( "Up one folder", strPage );
+		}
+
 		/// <summary>The web client's login form shows each field with its name, in the order a user fills them in.</summary>
 		[Fact]
 		public void WebLoginFormNamesItsFieldsInOrder()

@@ -215,6 +215,7 @@ namespace VaultService.VaultWeb {
 			
 			if(rep == null) {
 				WebMenu1.Visible = false;
+				UpGoButton1.Visible = false;
 				ShowErrorMessage(Resources.Errors.Error_ReposUnavailable);
 				return;
 			}
