@@ -134,8 +134,8 @@ stringStuffLoading);
             ButtonObliterate_ModalPopupExtender.PopupControlID = this.PanelConfirmDelete.UniqueID;
             this.DynamicPopulateExtenderCacnel.PopulateTriggerControlID = this.ButtonCancel.UniqueID;
             this.DynamicPopulateExtenderObliterate.PopulateTriggerControlID=this.ButtonOK.UniqueID;
-            ButtonOK.OnClientClick = "$get('" + ButtonCancel.UniqueID + "').style.display='none'; this.style.display = 'none';";
-            ButtonCancel.OnClientClick = "$get('" + ButtonOK.UniqueID + "').style.display='none'; this.style.display = 'none';";
+            ButtonOK.OnClientClick = "$get('" + ButtonCancel.ClientID + "').style.display='none'; this.style.display = 'none';";
+            ButtonCancel.OnClientClick = "$get('" + ButtonOK.ClientID + "').style.display='none'; this.style.display = 'none';";
             DynamicPopulateExtender1.TargetControlID = DynamicPopulateExtenderCacnel.TargetControlID = DynamicPopulateExtenderObliterate.TargetControlID = Panel1.UniqueID;
             DynamicPopulateExtender1.ContextKey = DynamicPopulateExtenderCacnel.ContextKey = DynamicPopulateExtenderObliterate.ContextKey = Request.Params["repid"];
        }

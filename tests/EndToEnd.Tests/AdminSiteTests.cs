@@ -124,6 +124,21 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ObliteratesOkAndCancelHideEachOtherByTheirElements()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strPage = Send( "Obliterate.aspx?repid=" + Regex.Match( Send( "Repositories.aspx", null ), "Repository.aspx\\?repid=(\\d+)" ).Groups[1].Value, null );
+			MatchCollection gets = Regex.Matches( strPage, "onclick=\"\\$get\\(&#39;([^&]*)&#39;\\)" );
+			Assert.Equal( 2, gets.Count );
+			foreach ( Match m in gets )
+				Assert.Contains( "id=\"" + m.Groups[1].Value + "\"", strPage );
+		}
+
+		[Fact]
 		public void AGroupGivenRightsShowsAtOnceInItsMembersRights()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
