@@ -249,10 +249,12 @@ stringStuffLoading);
             ObjectDataSourceDeletedFiles.Select();
             GridViewDeletedItems.DataBind();
             Session["oblitlist" + _repid] = null;
+            ButtonObliterate_ModalPopupExtender.Hide();
         }
 
         protected void ButtonCancel_Click(object sender, EventArgs e)
         {
+            ButtonObliterate_ModalPopupExtender.Hide();
         }
 
         private int NumSelectedItems()

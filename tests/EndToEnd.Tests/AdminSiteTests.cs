@@ -124,18 +124,21 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
-		public void ObliteratesOkAndCancelHideEachOtherByTheirElements()
+		public void ObliteratesOkAndCancelHideEachOtherAndCloseTheDialog()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
 			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
 			_strBase = strURL.TrimEnd( '/' ) + "/";
 			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
 				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
-			string strPage = Send( "Obliterate.aspx?repid=" + Regex.Match( Send( "Repositories.aspx", null ), "Repository.aspx\\?repid=(\\d+)" ).Groups[1].Value, null );
+			string strURLPage = "Obliterate.aspx?repid=" + Regex.Match( Send( "Repositories.aspx", null ), "Repository.aspx\\?repid=(\\d+)" ).Groups[1].Value;
+			string strPage = Send( strURLPage, null );
 			MatchCollection gets = Regex.Matches( strPage, "onclick=\"\\$get\\(&#39;([^&]*)&#39;\\)" );
 			Assert.Equal( 2, gets.Count );
 			foreach ( Match m in gets )
 				Assert.Contains( "id=\"" + m.Groups[1].Value + "\"", strPage );
+			// Cancel, pressed in the open dialog, brings the page back with the dialog closed
+			Assert.Contains( "PanelConfirmDelete\" style=\"display:none\"", Post( strURLPage, strPage, "ModalPopupExtender_ClientState", "true", "ButtonCancel", "Cancel" ) );
 		}
 
 		[Fact]
