@@ -71,6 +71,11 @@ namespace VaultShadowFolder
 					vsfr.ThreadProc.Start();
 					VaultLib.SimpleLogger.Log.WriteLine( null, "Shadow Folder Thread for repository " + nRepID.ToString() + " started." );
 				}
+				else if ( nTxID == 0 )
+				{
+					// The admin pages send 0 after adding or changing a shadow folder: the worker reads them again.
+					vsfr.ReadAssociations();
+				}
 			}
 
 			if ( vsfr != null )

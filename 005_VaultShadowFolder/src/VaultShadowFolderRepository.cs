@@ -57,6 +57,14 @@ namespace VaultShadowFolder
 			}
 		}
 
+		/// <summary>
+		/// Reads the repository's shadow folder associations again from the web.config.
+		/// </summary>
+		public void ReadAssociations()
+		{
+			VaultShadowFolderService.GetWorkingFolderAssociations( _strServerWebPath, _nRepID, out _associations );
+		}
+
 		public int RepID
 		{
 			get
