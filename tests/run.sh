@@ -11,9 +11,10 @@ if [ "$(id -u)" = 0 ]; then E2E_PORT=$((20000 + RANDOM % 20000)); bash stubs/Web
 PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 passed=0; failed=0
-# -appdomains denied: unloading a test domain aborts Mono's timer thread, which can leave the runner spinning at exit
 for dll in tests/*/bin/Release/net48/*.Tests.dll; do
-	out=$(MONO_IOMAP=all MONO_XMLSERIALIZER_THS=no timeout 600 xvfb-run -a mono "$RUNNER" "$dll" -nologo -noshadow -parallel none -appdomains denied 2>&1)
+	# EndToEnd runs in the runner's domain: unloading its own domain aborted Mono's timer thread, leaving the runner spinning at exit
+	domains=""; case "$dll" in *EndToEnd*) domains="-appdomains denied";; esac
+	out=$(MONO_IOMAP=all MONO_XMLSERIALIZER_THS=no timeout 600 xvfb-run -a mono "$RUNNER" "$dll" -nologo -noshadow -parallel none $domains 2>&1)
 	echo "$out" | grep -v '^\s*$'
 	line=$(echo "$out" | grep -E "Total: [0-9]+" | tail -1)
 	if [ -z "$line" ]; then failed=$((failed+1)); continue; fi
