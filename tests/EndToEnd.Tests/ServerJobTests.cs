@@ -328,6 +328,18 @@ namespace EndToEnd.Tests
 			Assert.Matches( new System.Text.RegularExpressions.Regex( "User name: <input[^>]*TextBoxLogin.*Password: <input[^>]*TextBoxPassword.*ButtonLogin", System.Text.RegularExpressions.RegexOptions.Singleline ), strForm );
 		}
 
+		/// <summary>A wrong password's fault, as the clients show it, is the status code and its text, without the server's stack trace.</summary>
+		[Fact]
+		public void WrongPasswordFaultIsTheStatusTextAlone()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			SoapException e = Assert.Throws<SoapException>( () => ci.Login( strURL, "admin", "pw_wrong" ) );
+			Assert.Equal( "1852 : " + VaultConnection.GetSoapExceptionMessage( 1852 ), e.Message );
+		}
+
 		/// <summary>Logs in as admin on the web client's login page, as a browser posts it, and reads one of its pages.</summary>
 		static string WebGet( string strURL, string strPassword, string strPage )
 		{
