@@ -218,7 +218,8 @@ namespace EndToEnd.Tests
 		/// <summary>
 		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
-		/// deleted folder leaves its parent shown, and a feed reader gets the RSS with the login in its URL.
+		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL, and a link naming the
+		/// repository opens it in a new session.
 		/// </summary>
 		[Fact]
 		public void WebClientMenuActsOnTheChosenFileAndLinksTheRightItems()
@@ -264,47 +265,11 @@ namespace EndToEnd.Tests
 			strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs%2fsub", null ), "WebMenuEntryDelete", null );
 			Assert.Contains( "LinkButtonFile", strPage );
 			Assert.Contains( "<title>Vault Transaction Log: " + strRepName + "</title>", Http( new System.Net.CookieContainer(), strWeb + "rss2.aspx?login=admin&password=" + Uri.EscapeDataString( strPassword ) + "&repository=" + strRepName, null ) );
-		}
-
-		/// <summary>
-		/// A link of the web client that names its repository (repid) opens that repository's folder in a session that chose
-		/// none yet, as a link from a feed or a mail does; and the version of a folder's history row is no link to the page itself.
-		/// </summary>
-		[Fact]
-		public void WebLinkOpensItsRepositoryAndFolderRowsLinkNowhere()
-		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
-			ClientInstance ci = new ClientInstance();
-			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
-			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
-			AdminProxy adm = new AdminProxy();
-			adm.Url = ci.Connection.AdminService.Url;
-			adm.CookieContainer = new System.Net.CookieContainer();
-			string strAdminToken = string.Empty;
-			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
-			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
-			adm.VaultAuthValue.Token = strAdminToken;
-			string strRepName = "webl" + DateTime.Now.Ticks;
-			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
-			VaultRepositoryInfo[] reps = null;
-			ci.ListRepositories( ref reps );
-			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
-			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
-			Directory.CreateDirectory( _strDir );
-			File.WriteAllText( Path.Combine( _strDir, "a.txt" ), "web file\n" );
-			ChangeSetItemColl items = new ChangeSetItemColl();
-			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
-			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
-			Assert.True( ci.Commit( items, "web" ) );
-			ci.Logout();
-
-			System.Net.CookieContainer cookies = WebLogin( strURL, strPassword );
-			string strPage = Http( cookies, strURL + "/VaultWeb/ShowFolder.aspx?repid=" + rep.RepID + "&path=%24%2fdocs", null );
+			// a folder's history row is no link to the page itself; a link naming its repository opens it in a session that chose none
+			Assert.DoesNotContain( "href=''", strHistory );
+			strPage = Http( WebLogin( strURL, strPassword ), strWeb + "ShowFolder.aspx?repid=" + rep.RepID + "&path=%24%2fdocs", null );
 			Assert.Contains( "href=\"RecentCheckins.aspx?repid=" + rep.RepID + "&amp;days=7\"", strPage );
 			Assert.Contains( ">a.txt</a>", strPage );
-			Assert.DoesNotContain( "href=''", Http( cookies, strURL + "/VaultWeb/VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null ) );
 		}
 
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>
