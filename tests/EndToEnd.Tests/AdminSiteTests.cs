@@ -173,6 +173,25 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ARepositorysGroupNamesItsRepositoryAsOwner()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strName = "owner" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			// a group made on the repository's groups page
+			string strPage = "Group.aspx?gid=new&repid=" + strRepID;
+			string strGroupID = Regex.Match( Post( strPage, Send( strPage, null ), "TextBoxName", strName + "g", "ButtonSubmit", "Save" ),
+				"gid=(\\d+)&amp;[^>]*>" + strName + "g<" ).Groups[1].Value;
+			Assert.Contains( "LabelOwner\">" + strName + "<", Send( "Group.aspx?gid=" + strGroupID + "&repid=" + strRepID, null ) );
+			Assert.Contains( "LabelOwner\">admin<", Send( "Group.aspx?gid=1", null ) );
+		}
+
+		[Fact]
 		public void SavingSettingsThatEndSessionsAsksFirst()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
