@@ -1643,6 +1643,13 @@ namespace VaultIndexService
                     SimpleLogger.Log.WriteLine(null, string.Format("During a work request UPDATE, the call to GetRepositoryStructure({0}, {1}) threw an exception.  The Find in Files index is out of date.",
                         repConn.Repository.RepID, repConn.Repository.RevID), ex);
                     bOkToProcess = false;
+                    // 1011: the server holds no session for this login (it restarted). Logged out, the
+                    // connection leaves the depot, and the update is queued again to log in anew.
+                    if (nStatus == 1011)
+                    {
+                        repConn.ClientInstance.Logout();
+                        vim.EnqueueEndTxEvent(updtIndexData.RepID, updtIndexData.TxID);
+                    }
                 }
 
                 if (bOkToProcess && delta != null)

@@ -13,7 +13,8 @@ public class WorkQueueTests
 	private class RecordingStore : IVaultIndexDataStore
 	{
 		public List<string> Calls = new List<string>();
-		public int GetRepositoryIndexSettings(int nRepID, out RepositoryIndexInfo rii) { rii = new RepositoryIndexInfo(); rii.RepID = nRepID; return 1; }
+		public RepositoryIndexInfo Settings;
+		public int GetRepositoryIndexSettings(int nRepID, out RepositoryIndexInfo rii) { rii = Settings ?? new RepositoryIndexInfo(); rii.RepID = nRepID; return (Settings != null) ? 0 : 1; }
 		public int UpdateRepositoryIndexStatusMessage(int nRepID, string strStatusMsg, out string strOldStatusMsg) { strOldStatusMsg = null; return 0; }
 		public int CreateRepositoryIndexDataStorage(int nRepID, bool bPurgeExistingData) { return 0; }
 		public int RepositoryIndexPostBuildAction(int nRepID) { return 0; }
@@ -121,6 +122,36 @@ public class WorkQueueTests
 		IndexServiceChangeState del = Assert.IsType<IndexServiceChangeState>(Assert.Single(_vim.GetWorkRequests()));
 		Assert.Equal(IndexServiceProcessWorkRequestBase.ChangeStateOperation.DELETE_INDEX, del.Operation);
 		Assert.True(del.PurgeData);
+	}
+
+	[Fact]
+	public void AnUpdateWhoseServerSessionIsGoneLogsOutAndIsQueuedAgain()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N"));
+		ClientInstance ci = new ClientInstance();
+		ci.InitFromShadowFolders(VaultClientNetLib.VaultConnection.AccessLevelType.Normal, strDir);
+		Assert.Equal(0, ci.Login(strURL, "admin", Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin"));
+		// the server restarted: the session its cookie named is gone
+		ci.Connection.Service.CookieContainer = new System.Net.CookieContainer();
+		PluginRepositoryConnection repConn = new PluginRepositoryConnection(ci, 3, "r", new VaultIndexCacheRepository(strDir, "3"));
+		repConn.Repository.RevID = 5;
+		_store.Settings = new RepositoryIndexInfo();
+		_store.Settings.IndexStatus = RepositoryIndexInfo.RepositoryIndexStatus.On;
+		_store.Settings.LastTxID = 5;
+		_vim.EnqueueEndTxEvent(3, 6);
+		IndexServiceProcessWorkRequestBase upd = _vim.GetNextRunnableWorkRequest();
+		IndexServiceProcessWorkerThread worker = new IndexServiceProcessWorkerThread();
+		_vim.ChangeWorkRequestCurrentThread(upd, worker, true);
+
+		worker.ProcessWorkRequest(new object[] { _vim, upd, repConn });
+
+		// the dead connection leaves the depot and the update waits for a new login
+		Assert.NotEqual(ConnectionStateType.LoggedIn, ci.ConnectionStateType);
+		IndexServiceUpdateIndexData again = Assert.IsType<IndexServiceUpdateIndexData>(Assert.Single(_vim.GetWorkRequests()));
+		Assert.Equal(6L, again.TxID);
+		Assert.Equal(IndexServiceProcessWorkRequestBase.RequestState.QUEUED, again.State);
 	}
 
 	[Fact]
