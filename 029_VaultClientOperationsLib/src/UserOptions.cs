@@ -8,7 +8,8 @@ namespace VaultClientOperationsLib
 	/// <summary>
 	/// The user's options that the server keeps (read at login, written by SaveToServer), and
 	/// the few kept on this machine only (GetLocalInt / SetLocalInt, in LocalSettings). An
-	/// option that was never set reads as its default: the table below, else false, 0 or "".
+	/// option that was never set reads as its default: the table below (what Tools - Options
+	/// shows for it), else false, 0 or "".
 	/// </summary>
 	public class UserOptions
 	{
@@ -20,9 +21,27 @@ namespace VaultClientOperationsLib
 			{ "Recursive", "True" },
 			{ OptionKeys.RequireCheckOut, "True" },
 			{ OptionKeys.UseChangeSets, "True" },
+			{ OptionKeys.ExclusiveLocks, "True" },
 			{ OptionKeys.UndoLocalCopy, ( (int)LocalCopyType.Replace ).ToString() },
-			{ "PromptForOverwrite", "True" },
 			{ "WarnResolveMergeStatus", "True" },
+			{ "WarnCheckOutFolder", "True" },
+			{ "ShowGetLatestFile", "True" },
+			{ "ShowGetLatestFolder", "True" },
+			{ "ShowCheckOutFile", "True" },
+			{ "ShowCheckOutFolder", "True" },
+			{ "ShowUndoCheckOutFile", "True" },
+			{ "ShowUndoCheckOutFolder", "True" },
+			{ "ShowHistoryFilterFile", "True" },
+			{ "ShowHistoryFilterFolder", "True" },
+			{ "ShowEdit", "True" },
+			{ "ShowView", "True" },
+			{ "ShowHistoryDiffFile", "True" },
+			{ "ShowHistoryDiffFolder", "True" },
+			{ "ShowDiffFile", "True" },
+			{ "HistoryDiff", ( (int)DiffAgainstType.ds_Net_Prev_Version ).ToString() },
+			{ "FolderDiff", "True" },
+			{ "AutoRefresh", "True" },
+			{ "AutoRefreshInterval", "10" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

@@ -62,7 +62,7 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
-		public void ANewUsersDialogShowsTheChangeSetAndUndoChoicesTheClientUses()
+		public void ANewUsersDialogShowsTheOptionsTheClientUses()
 		{
 			UserOptions uo = new UserOptions(null);
 			using (OptionsForm form = new OptionsForm(uo))
@@ -71,6 +71,14 @@ namespace VaultClientPresentationLib.Tests
 				UserOptionsCollection saved = form.FormData;
 				Assert.Equal(uo.GetBool(OptionKeys.UseChangeSets).ToString(), saved.GetOption(OptionKeys.UseChangeSets));
 				Assert.Equal(uo.GetInt(OptionKeys.UndoLocalCopy).ToString(), saved.GetOption(OptionKeys.UndoLocalCopy));
+				// the options the client reads that the dialog shows ticked, unticked or as a number
+				foreach (string strName in new string[] { "ShowUndoCheckOutFile", "ShowCheckOutFile", "ShowGetLatestFile", "ShowHistoryDiffFile",
+					"WarnCheckOutFolder", "ExclusiveLocks", "PromptForOverwrite", "FolderDiff", "AutoRefresh" })
+				{
+					Assert.True(uo.GetBool(strName).ToString() == saved.GetOption(strName), strName);
+				}
+				Assert.Equal(uo.GetInt("AutoRefreshInterval").ToString(), saved.GetOption("AutoRefreshInterval"));
+				Assert.Equal(uo.GetInt("HistoryDiff").ToString(), saved.GetOption("HistoryDiff"));
 			}
 		}
 

@@ -94,8 +94,9 @@ namespace VaultClientPresentationLib.Tests
 			VaultClientFile f;
 			string strLocal;
 			GUIClientInstance gci = LoginWithEditedFile(out f, out strLocal);
-			// The name and value the options dialog saves (FormOptions.2.cs).
+			// The names and values the options dialog saves (FormOptions.2.cs).
 			gci.ClientInstance.UserOptions.SetString("UndoLocalCopy", ((int)LocalCopyType.Delete).ToString());
+			gci.ClientInstance.UserOptions.SetString("ShowUndoCheckOutFile", "False");
 
 			RepositoryExplorer.RepositoryExplorerSelection selection = new RepositoryExplorer.RepositoryExplorerSelection();
 			selection.SelectedFiles = new VaultClientFile[] { f };
