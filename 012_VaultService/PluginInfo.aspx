@@ -3,11 +3,13 @@
 	<div id="divMessage" runat="server"></div>
 	<asp:Label ID="LabelMessage" runat="server" />
 	<asp:Label ID="LabelError" runat="server" />
-	<asp:DropDownList ID="DropDownListDatabaseOrigin" runat="server"></asp:DropDownList>
-	<asp:TextBox ID="TextBoxName" runat="server" />
-	<asp:TextBox ID="TextBoxURL" runat="server" />
-	<asp:DropDownList ID="DropDownListEvents" runat="server"><asp:ListItem Text="ChangeSet Events" Value="8" /><asp:ListItem Text="Notification Events" Value="27" /><asp:ListItem Text="Notification Events" Value="16355" /></asp:DropDownList>
-	<asp:CheckBox ID="CheckBoxActive" runat="server" />
+	<table>
+		<tr><td>Database:</td><td><asp:DropDownList ID="DropDownListDatabaseOrigin" runat="server"></asp:DropDownList></td></tr>
+		<tr><td>Name:</td><td><asp:TextBox ID="TextBoxName" runat="server" /></td></tr>
+		<tr><td>URL:</td><td><asp:TextBox ID="TextBoxURL" runat="server" /></td></tr>
+		<tr><td>Events:</td><td><asp:DropDownList ID="DropDownListEvents" runat="server"><asp:ListItem Text="ChangeSet Events" Value="8" /><asp:ListItem Text="Notification Events" Value="27" /><asp:ListItem Text="Notification Events" Value="16355" /></asp:DropDownList></td></tr>
+		<tr><td colspan="2"><asp:CheckBox ID="CheckBoxActive" runat="server" Text="Active" /></td></tr>
+	</table>
 	<asp:HiddenField ID="HiddenFieldURLHash" runat="server" />
 	<asp:HiddenField ID="HiddenFieldName" runat="server" />
 	<asp:Button ID="ButtonSave" runat="server" Text="Save" OnClick="ButtonSave_Click" />

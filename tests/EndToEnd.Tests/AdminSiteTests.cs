@@ -183,6 +183,8 @@ namespace EndToEnd.Tests
 			Assert.Contains( "Press OK to save them", Post( "Logging.aspx", Send( "Logging.aspx", null ), "ButtonSave", "Save" ) );
 			// the advanced settings as shown, with a new session timeout
 			string strPage = Send( "AdvancedSettings.aspx", null );
+			// OK and Cancel answer only the question that Save asks
+			Assert.DoesNotContain( "ButtonOK", strPage );
 			List<string> listValues = new List<string>();
 			foreach ( Match m in Regex.Matches( strPage, "value=\"([^\"]*)\" name=\"[^\"]*\\$(TextBox\\w+)\"" ) )
 				listValues.AddRange( new string[] { m.Groups[2].Value, m.Groups[2].Value == "TextBoxSessionTimeout" ? ( int.Parse( m.Groups[1].Value ) % 100 + 1 ).ToString() : m.Groups[1].Value } );
