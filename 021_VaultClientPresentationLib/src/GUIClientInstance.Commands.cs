@@ -215,6 +215,9 @@ namespace VaultClientPresentationLib
 			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("DeterminingFilesToDownload"));
 			try
 			{
+				// as F5 does: the tree takes what other clients committed since the last refresh
+				// (its objects are updated in place, so the selected ones stay current)
+				_clientInstance.Refresh();
 				GuiOverwritePrompt prompt = bPrompt ? new GuiOverwritePrompt(mt, new GuiPromptForOverwriteCallback(PromptForOverwrite), _dialogOwner) : null;
 				if (bFolder)
 				{

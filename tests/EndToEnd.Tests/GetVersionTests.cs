@@ -5,6 +5,7 @@ using System.Web.Services.Protocols;
 using VaultClientNetLib;
 using VaultClientNetLib.ClientService;
 using VaultClientOperationsLib;
+using VaultClientPresentationLib;
 using VaultLib;
 using Xunit;
 
@@ -117,6 +118,36 @@ namespace EndToEnd.Tests
 			Assert.Equal( "one\n", File.ReadAllText( strLocal ) );
 			string strBackup = Assert.Single( Directory.GetFiles( Path.Combine( Path.GetDirectoryName( strLocal ), WorkingFolder.BackupFolderName ) ) );
 			Assert.Equal( "edited\n", File.ReadAllText( strBackup ) );
+		}
+
+		[Fact]
+		public void GuiGetLatestOfAFileAndOfItsFolderBringsWhatAnotherClientCommittedSinceTheLastRefresh()
+		{
+			string strLocal;
+			ClientInstance ci = Start( out strLocal );
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ciA = gci.ClientInstance;
+			ciA.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cacheA" ) );
+			Assert.Equal( 0, ciA.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+			ciA.SetActiveRepositoryID( ci.ActiveRepositoryID, "admin", null, true, true );
+			ciA.UserOptions.SetBool( "ShowGetLatestFile", false );
+			ciA.UserOptions.SetBool( "ShowGetLatestFolder", false );
+			string strWorkA = Directory.CreateDirectory( Path.Combine( _strDir, "workA" ) ).FullName;
+			ciA.TreeCache.SetWorkingFolder( "$/docs", strWorkA );
+			RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+			sel.SelectedFolder = ciA.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			sel.SelectedFiles = new VaultClientFile[] { ciA.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ) };
+			// the other client commits; A's Get Latest of the file, then of the folder, comes without F5
+			foreach ( string strText in new string[] { "two\n", "three\n" } )
+			{
+				Assert.Equal( 0, Assert.Single( ci.CheckOut( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, strText ) ).Status );
+				File.WriteAllText( strLocal, strText );
+				Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), strText ) );
+				Assert.True( gci.GetLatestVersion( sel, false ) );
+				Assert.Equal( strText, File.ReadAllText( Path.Combine( strWorkA, "a.txt" ) ) );
+				sel.SelectedFiles = new VaultClientFile[0];
+			}
 		}
 	}
 }
