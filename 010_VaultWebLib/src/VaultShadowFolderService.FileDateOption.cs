@@ -9,11 +9,11 @@ namespace VaultWebLib {
         /// </summary>
         public enum FileDateOption {
             /// <summary>The time the file is written.</summary>
-            CurrentTime = 1,
+            CurrentTime = 0,
             /// <summary>The file's last modification time.</summary>
-            ModificationTime = 2,
+            ModificationTime = 1,
             /// <summary>The time of the file's check-in.</summary>
-            CheckInTime = 3
+            CheckInTime = 2
         }
     }
 }

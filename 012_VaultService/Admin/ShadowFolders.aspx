@@ -29,7 +29,7 @@
 				<tr><td>Shadow directory:</td><td><asp:TextBox ID="TextBoxShadowDirectory" runat="server" /></td></tr>
 				<tr><td>Files:</td><td><asp:DropDownList ID="DropDownListReadonlyOption" runat="server"><asp:ListItem>Read-only</asp:ListItem><asp:ListItem>Writable</asp:ListItem></asp:DropDownList></td></tr>
 				<tr><td>Synchronization:</td><td><asp:DropDownList ID="DropDownListSynchronizationOption" runat="server"><asp:ListItem>Synchronize with the repository</asp:ListItem><asp:ListItem>Speed optimized</asp:ListItem></asp:DropDownList></td></tr>
-				<tr><td>File dates:</td><td><asp:DropDownList ID="DropDownListFileDatesOption" runat="server"><asp:ListItem Text="Current Time" Value="1" /><asp:ListItem Text="Modification Time" Value="2" /><asp:ListItem Text="Check-In Time" Value="3" /></asp:DropDownList></td></tr>
+				<tr><td>File dates:</td><td><asp:DropDownList ID="DropDownListFileDatesOption" runat="server"><asp:ListItem Text="Current Time" Value="0" /><asp:ListItem Text="Modification Time" Value="1" /><asp:ListItem Text="Check-In Time" Value="2" /></asp:DropDownList></td></tr>
 			</table>
 			<asp:Button ID="ButtonAdd" runat="server" Text="Add" OnClick="ButtonAdd_Click" />
 		</asp:View>

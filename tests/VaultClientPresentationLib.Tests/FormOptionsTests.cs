@@ -83,6 +83,27 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
+		public void TheLocalFilesChoicesAreSavedAsTheValuesTheirTextsName()
+		{
+			UserOptions uo = new UserOptions(null);
+			using (OptionsForm form = new OptionsForm(uo))
+			{
+				form.Load(uo);
+				Assert.Equal(uo.GetInt(OptionKeys.FileTime).ToString(), form.FormData.GetOption(OptionKeys.FileTime));
+				string[] choices = { "comboBoxMerge", "Overwrite my local file", "comboBoxFileTime", "Modification time",
+					"comboBoxDeleteLocally", "Remove working copy" };
+				for (int i = 0; i < choices.Length; i += 2)
+				{
+					((ComboBox)form.Controls.Find(choices[i], true)[0]).SelectedItem = choices[i + 1];
+				}
+				UserOptionsCollection saved = form.FormData;
+				Assert.Equal(MergeType.OverWrite, (MergeType)int.Parse(saved.GetOption(OptionKeys.Merge)));
+				Assert.Equal(SetFileTimeType.Modification, (SetFileTimeType)int.Parse(saved.GetOption(OptionKeys.FileTime)));
+				Assert.Equal(PerformDeletionsType.RemoveWorkingCopy, (PerformDeletionsType)int.Parse(saved.GetOption("DeleteLocally")));
+			}
+		}
+
+		[Fact]
 		public void TheSourceControlEventsTabsShowAllTheirControls()
 		{
 			using (OptionsForm form = new OptionsForm(new UserOptions(null)))

@@ -150,7 +150,7 @@ namespace VaultService.Admin
 			}
 
 			// Readonly is true for the first entry in its list, synchronization for the second;
-			// the file dates option is passed as its value (SetFileTimeType: 1 current, 2 modification, 3 check-in).
+			// the file dates option is passed as its value (SetFileTimeType: 0 current, 1 modification, 2 check-in).
 			int result = ShadowFolderData.Insert(repositoryPath, shadowDir,
                                                  DropDownListReadonlyOption.SelectedIndex == 0,
 												 DropDownListSynchronizationOption.SelectedIndex == 1,
