@@ -298,6 +298,36 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void UserList_ShowsAUserLoggedInOnlyWhileItHasASession()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				ApplicationState.Instance["SimpleSerials"] = new VaultStringColl();	// no serials, as the server starts (Global.asax)
+				VaultUser user = new VaultUser(-1, NewName("adm"), "", "pw", null, null, true, 0, 0, null, new VaultGroup[0], UserAuthType.AuthVault, "", VaultUserType.ExternalUser);	// not counted against the licences
+				Assert.NotEqual(2201, VaultAdminSQL.AddUser(conn, user));	// saved also past the licence count (2207)
+				Func<int> status = () => {
+					VaultUserColl users = new VaultUserColl();
+					Assert.Equal(0, VaultAdminSQL.GetUserList(conn, AdminID, ref users));
+					foreach (VaultUser u in users)
+						if (u.UserID == user.UserID)
+							return u.Status;
+					return -2;
+				};
+				// the Users page shows "Logged in" for a status above 0
+				Assert.Equal(0, status());
+				string strSession = NewName("adm");
+				Assert.Equal(0, VaultSqlSystem.AddSession(conn, user.UserID, strSession));
+				Assert.Equal(1, status());
+				VaultSqlSystem.DeleteSession(conn, strSession);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void RepositoryOptions_AnEmptyExclusionListClearsTheStoredOne()
 		{
 			VaultSqlConn conn = Open();

@@ -660,8 +660,9 @@ DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
 	-- One row per user and group membership (users without groups once, with NULL group columns), ordered by user.
+	-- The status is -1 for an inactive user, 1 for one with a session (the admin's Users page shows it as logged in), else 0.
 	OPEN rs1 FOR SELECT u.userid::integer, u.login::text, u.name::text, nullif(u.email, '')::text, u.defaultrights::integer,
-			(CASE WHEN u.active THEN 1 ELSE -1 END)::integer, g.groupid::integer, coalesce(g.name, '')::text,
+			(CASE WHEN NOT u.active THEN -1 WHEN EXISTS (SELECT 1 FROM sgvault.tblsessions s WHERE s.userid = u.userid) THEN 1 ELSE 0 END)::integer, g.groupid::integer, coalesce(g.name, '')::text,
 			u.authtype::smallint, u.authdomain::text, u.usertype::smallint
 		FROM sgmaster.users u
 		LEFT JOIN sgmaster.groupmembers gm ON gm.userid = u.userid
