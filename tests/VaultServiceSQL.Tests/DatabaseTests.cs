@@ -274,6 +274,37 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void EditGroup_KeepsTheAccessAGlobalGroupWasGivenToARepository()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("adm"));
+				string strName = NewName("adm");
+				Assert.Equal(0, VaultAdminSQL.AddGroup(conn, 0, true, strName, "", new VaultUser[0], null));
+				VaultGroupColl groups = new VaultGroupColl();
+				Assert.Equal(0, VaultAdminSQL.GetGroupList(conn, AdminID, ref groups));
+				int nGroupID = 0;
+				foreach (VaultGroup vg in groups)
+					if (vg.Name == strName)
+						nGroupID = vg.GroupID;
+				Assert.Equal(0, VaultAdminSQL.AddRepositoryAccess(conn, nRepID, nGroupID, true, VaultRepositoryAccess.FullAdmin));
+				// the Group page saves a global group with no shares of its own
+				VaultGroupDetails g;
+				Assert.Equal(0, VaultAdminSQL.GetGroupDetails(conn, AdminID, nGroupID, out g));
+				g.Description = "edited";
+				g.Shares = new VaultGroupShare[0];
+				Assert.Equal(0, VaultAdminSQL.EditGroup(conn, AdminID, g));
+				Assert.Equal(0, VaultAdminSQL.GetGroupDetails(conn, AdminID, nGroupID, out g));
+				Assert.Equal(VaultGroupSharePermission.Manager, Array.Find(g.Shares, gs => gs.ShareID == nRepID).SharePermission);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void AddUser_AndEditUser_RefuseATakenLogin()
 		{
 			VaultSqlConn conn = Open();

@@ -298,13 +298,17 @@ GO
 -- The repositories a group may use (items: sid = repository id, st = R (repository; P = work-item project, kept by the
 -- work-item server), sp = U user or M manager): replaces the group's repository access.
 CREATE OR REPLACE FUNCTION sgvault.fnsavegroupshares(p_groupid integer, p_xml text) RETURNS void LANGUAGE sql AS $$
-	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = p_groupid AND p_xml IS NOT NULL;
+	-- The shares name the other repositories only: a global group (owner 0) has none, and a group's own repository is
+	-- left out, so the access they were given on the Repository Access page stays.
+	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = p_groupid AND p_xml IS NOT NULL
+		AND EXISTS (SELECT 1 FROM sgmaster.groups g WHERE g.groupid = p_groupid AND g.ownerid <> 0 AND NOT (g.ownertype = 'R' AND g.ownerid = a.repid));
 	INSERT INTO sgvault.tblrepositoryaccess (repid, xid, jointype, accesslevel)
 		SELECT DISTINCT x.sid, p_groupid, 'G', CASE WHEN upper(x.sp) = 'M' THEN 'F' ELSE 'U' END
 		FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(p_xml, ''), '<root/>'))
 			COLUMNS sid integer PATH 'attribute::sid', st text PATH 'attribute::st', sp text PATH 'attribute::sp') x
 		JOIN sgvault.tblrepositories r ON r.repid = x.sid
 		WHERE upper(coalesce(x.st, 'R')) = 'R'
+			AND NOT EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = x.sid AND a.xid = p_groupid AND a.jointype = 'G')
 $$
 GO
 -- Transactions (up to a ceiling) that changed the given objects (all of the repository's when p_objids is NULL), one row
