@@ -218,8 +218,9 @@ namespace EndToEnd.Tests
 		/// <summary>
 		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
-		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL, and a link naming the
-		/// repository opens it in a new session.
+		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL (the repository is secured,
+		/// so its creation, a transaction with no item to see, is left out of the feed), and a link naming the repository opens it
+		/// in a new session.
 		/// </summary>
 		[Fact]
 		public void WebClientMenuActsOnTheChosenFileAndLinksTheRightItems()
@@ -238,7 +239,7 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
 			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
 			adm.VaultAuthValue.Token = strAdminToken;
-			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			Assert.Equal( 0, adm.AddRepository( strRepName, true ) );
 			VaultRepositoryInfo[] reps = null;
 			ci.ListRepositories( ref reps );
 			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );

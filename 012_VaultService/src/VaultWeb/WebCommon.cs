@@ -208,7 +208,12 @@ namespace VaultService.VaultWeb
                     VaultDateTime dtEndTxDate = VaultDate.EmptyDate();
               
                     status = VaultServiceAPI.GetTxItemDetail(repid, userid, items[itemIndex].TxID, out dtBeginTxDate, out dtEndTxDate, out iTxUserId, out strTxLogin, out strTxComment, out details[itemIndex]);
-                    if (status != 0)
+                    if (status == 1009) // no items the user may see: the slot is left null and the transaction left out
+                    {
+                        details[itemIndex] = null;
+                        status = 0;
+                    }
+                    else if (status != 0)
                     {
                         return status;
                     }

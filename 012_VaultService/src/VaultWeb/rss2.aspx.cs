@@ -137,6 +137,8 @@ namespace VaultService.VaultWeb
 								{
 									VaultTxHistoryItem txitem = (VaultTxHistoryItem)arTxHistItems[i];
 									VaultTxDetailHistoryItemColl txDetails = (VaultTxDetailHistoryItemColl)arTxDetHistItems[i];
+									if ( txDetails == null )
+										continue;
 									writer.WriteStartElement("item");
 									writer.WriteElementString("title", String.Format("Transaction {0}: {1}, {2}", txitem.TxID, txitem.UserLogin, txitem.Comment));
 									writer.WriteElementString("pubDate", txitem.TxDate.ToUniversalTime().ToString("r"));
