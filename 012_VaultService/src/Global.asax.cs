@@ -276,6 +276,9 @@ namespace VaultService
              {
                     throw new HttpException(404, "Not Found");
              }
+             // Mono names the charset in Content-Type only once it has been read or set (ASP.NET always does), so browsers read
+             // the UTF-8 pages as windows-1252 and posted their forms in it
+             Response.Charset = Response.ContentEncoding.WebName;
         }
 
         protected void Application_EndRequest(Object sender, EventArgs e)

@@ -294,6 +294,18 @@ namespace EndToEnd.Tests
 			Assert.Matches( new System.Text.RegularExpressions.Regex( "User name: <input[^>]*TextBoxLogin.*Password: <input[^>]*TextBoxPassword.*ButtonLogin", System.Text.RegularExpressions.RegexOptions.Singleline ), strForm );
 		}
 
+		/// <summary>The web pages name their charset, so a browser reads and posts non-ASCII names and comments as UTF-8, as they are sent.</summary>
+		[Fact]
+		public void WebPagesNameTheirCharset()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			using ( System.Net.WebResponse resp = System.Net.WebRequest.Create( strURL + "/VaultWeb/Login.aspx" ).GetResponse() )
+			{
+				Assert.Equal( "text/html; charset=utf-8", resp.ContentType );
+			}
+		}
+
 		/// <summary>A wrong password's fault, as the clients show it, is the status code and its text, without the server's stack trace.</summary>
 		[Fact]
 		public void WrongPasswordFaultIsTheStatusTextAlone()
