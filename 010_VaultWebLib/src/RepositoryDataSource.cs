@@ -90,7 +90,16 @@ namespace VaultWebLib
             VaultServiceAPILib.VaultTreeManager TreeManager =
             (VaultServiceAPILib.VaultTreeManager)ApplicationState.Instance["TreeManager"];
             if (RepID != 0 && RepID != -1)
-                TreeManager.GetCurrentTree(RepID, out _repository);
+            {
+                try
+                {
+                    TreeManager.GetCurrentTree(RepID, out _repository);
+                }
+                catch (VaultLib.VaultBuildTreeException)
+                {
+                    // the session's repository is gone: the master page chooses the page's repository after this
+                }
+            }
         }
 
         public VaultFolder GetVaultFolder(string path)

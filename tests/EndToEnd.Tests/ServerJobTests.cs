@@ -38,6 +38,13 @@ namespace EndToEnd.Tests
 			}
 
 			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/DeleteRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int DeleteRepository( int nRepID )
+			{
+				return (int)Invoke( "DeleteRepository", new object[] { nRepID } )[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" )]
 			[SoapDocumentMethod( NS + "/SetRepositoryOptions", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
 			public int SetRepositoryOptions( VaultRepositoryOptions vOptions )
 			{
@@ -219,8 +226,8 @@ namespace EndToEnd.Tests
 		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
 		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL (the repository is secured,
-		/// so its creation, a transaction with no item to see, is left out of the feed), and a link naming the repository opens it
-		/// in a new session.
+		/// so its creation, a transaction with no item to see, is left out of the feed), a link naming the repository opens it
+		/// in a new session, and once the repository is deleted the session is asked for another.
 		/// </summary>
 		[Fact]
 		public void WebClientMenuActsOnTheChosenFileAndLinksTheRightItems()
@@ -271,6 +278,9 @@ namespace EndToEnd.Tests
 			strPage = Http( WebLogin( strURL, strPassword ), strWeb + "ShowFolder.aspx?repid=" + rep.RepID + "&path=%24%2fdocs", null );
 			Assert.Contains( "href=\"RecentCheckins.aspx?repid=" + rep.RepID + "&amp;days=7\"", strPage );
 			Assert.Contains( ">a.txt</a>", strPage );
+			// the repository deleted while a session shows it: the web client asks for another instead of failing on its tree
+			Assert.Equal( 0, adm.DeleteRepository( rep.RepID ) );
+			Assert.Contains( "Choose a repository.", Http( cookies, strWeb + "Default.aspx", null ) );
 		}
 
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>

@@ -230,6 +230,7 @@ namespace VaultService.VaultWeb
             }
             else
             {
+                RepID = -1; // none, or one the user no longer has (deleted): no page reads its tree
                 WebRepository1.Visible = false;
                 HyperLinkCheckins.Enabled = false;
                 LabelNoRepository.Visible = true;
