@@ -38,6 +38,13 @@ namespace EndToEnd.Tests
 			}
 
 			[SoapHeader( "VaultAuthValue" )]
+			[SoapDocumentMethod( NS + "/DeleteRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
+			public int DeleteRepository( int nRepID )
+			{
+				return (int)Invoke( "DeleteRepository", new object[] { nRepID } )[0];
+			}
+
+			[SoapHeader( "VaultAuthValue" )]
 			[SoapDocumentMethod( NS + "/SetRepositoryOptions", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped )]
 			public int SetRepositoryOptions( VaultRepositoryOptions vOptions )
 			{
@@ -218,8 +225,9 @@ namespace EndToEnd.Tests
 		/// <summary>
 		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
-		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL, and a link naming the
-		/// repository opens it in a new session.
+		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL (the repository is secured,
+		/// so its creation, a transaction with no item to see, is left out of the feed), a link naming the repository opens it
+		/// in a new session, and once the repository is deleted the session is asked for another.
 		/// </summary>
 		[Fact]
 		public void WebClientMenuActsOnTheChosenFileAndLinksTheRightItems()
@@ -238,7 +246,7 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
 			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
 			adm.VaultAuthValue.Token = strAdminToken;
-			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			Assert.Equal( 0, adm.AddRepository( strRepName, true ) );
 			VaultRepositoryInfo[] reps = null;
 			ci.ListRepositories( ref reps );
 			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
@@ -270,6 +278,9 @@ namespace EndToEnd.Tests
 			strPage = Http( WebLogin( strURL, strPassword ), strWeb + "ShowFolder.aspx?repid=" + rep.RepID + "&path=%24%2fdocs", null );
 			Assert.Contains( "href=\"RecentCheckins.aspx?repid=" + rep.RepID + "&amp;days=7\"", strPage );
 			Assert.Contains( ">a.txt</a>", strPage );
+			// the repository deleted while a session shows it: the web client asks for another instead of failing on its tree
+			Assert.Equal( 0, adm.DeleteRepository( rep.RepID ) );
+			Assert.Contains( "Choose a repository.", Http( cookies, strWeb + "Default.aspx", null ) );
 		}
 
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>
@@ -291,6 +302,18 @@ namespace EndToEnd.Tests
 			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
 			string strForm = Http( new System.Net.CookieContainer(), strURL + "/VaultWeb/Login.aspx", null );
 			Assert.Matches( new System.Text.RegularExpressions.Regex( "User name: <input[^>]*TextBoxLogin.*Password: <input[^>]*TextBoxPassword.*ButtonLogin", System.Text.RegularExpressions.RegexOptions.Singleline ), strForm );
+		}
+
+		/// <summary>The web pages name their charset, so a browser reads and posts non-ASCII names and comments as UTF-8, as they are sent.</summary>
+		[Fact]
+		public void WebPagesNameTheirCharset()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			using ( System.Net.WebResponse resp = System.Net.WebRequest.Create( strURL + "/VaultWeb/Login.aspx" ).GetResponse() )
+			{
+				Assert.Equal( "text/html; charset=utf-8", resp.ContentType );
+			}
 		}
 
 		/// <summary>A wrong password's fault, as the clients show it, is the status code and its text, without the server's stack trace.</summary>
