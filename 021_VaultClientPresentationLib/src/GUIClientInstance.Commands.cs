@@ -113,6 +113,7 @@ namespace VaultClientPresentationLib
 			finally
 			{
 				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
 			}
 			if (nStatus != 0)
 			{

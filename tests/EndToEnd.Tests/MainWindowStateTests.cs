@@ -94,6 +94,31 @@ namespace EndToEnd.Tests
 			return null;
 		}
 
+		/// <summary>The status bar's text: the last status message.</summary>
+		class StatusText
+		{
+			public string Last;
+
+			public void HandleEvent( StatusMessageEvent e )
+			{
+				Last = e.Message;
+			}
+		}
+
+		[Fact]
+		public void RefusedLoginLeavesTheStatusBarReady()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			StatusText status = new StatusText();
+			gci.ClientInstance.EventEngine.addListener( status, typeof( StatusMessageEvent ) );
+			gci.BeginQueueingErrorMessages();
+			Assert.False( gci.LoginAndChooseRepository( strURL, "nouser" + DateTime.Now.Ticks, "x", null ) );
+			Assert.Equal( VaultClientOperationsLib.Resources.StatusBarMessages.GetString( "Ready" ), status.Last );
+		}
+
 		[Fact]
 		public void ToolbarOffersTheFolderCommandsOnceLoggedIn()
 		{
