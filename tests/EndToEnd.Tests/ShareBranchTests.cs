@@ -120,6 +120,19 @@ namespace EndToEnd.Tests
 				VaultClientFile shared = ci.TreeCache.Repository.Root.FindFileRecursive( "$/other/a.txt" );
 				Assert.NotNull( shared );
 				Assert.True( ci.TreeCache.IsShared( shared.ID ) );
+				// $'s recursive history lists the shared file's changes once, not once per folder holding it
+				VaultHistoryQueryRequest hqr = new VaultHistoryQueryRequest();
+				hqr.RepID = ci.ActiveRepositoryID;
+				hqr.TopID = root.ID;
+				hqr.TopName = "$";
+				hqr.IsFolder = hqr.Recursive = true;
+				int nRows = 0;
+				string strToken = null;
+				Assert.Equal( 0, ci.Connection.BeginHistoryQuery( GUIClientInstance.MakeServerQuery( hqr ), 0, ref nRows, ref strToken ) );
+				VaultHistoryItem[] rows = null;
+				Assert.Equal( 0, ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref rows ) );
+				ci.Connection.EndHistoryQuery( strToken );
+				Assert.Single( rows, h => h.ID == shared.ID && h.HistItemType == 70 );
 
 				// a branch to a path that is taken is refused before anything is pended
 				_answers.Enqueue( "$/other/a.txt" );

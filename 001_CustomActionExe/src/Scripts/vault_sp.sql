@@ -3431,7 +3431,7 @@ BEGIN
 	CREATE TEMP TABLE IF NOT EXISTS tmphistoryobjects (objid bigint, name text, objtype smallint) ON COMMIT DROP;
 	DELETE FROM tmphistoryobjects;
 	INSERT INTO tmphistoryobjects
-		SELECT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
+		SELECT DISTINCT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
 			JOIN sgvault.tblfsobjectversions cur ON cur.objverid = tr.objverid
 			JOIN sgvault.tblfsobjects o ON o.objid = cur.objid
 			WHERE tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1;
