@@ -530,7 +530,7 @@ namespace VaultServiceAPILib
 					ref nObjID, ref nObjVerID, ref nPinnedFrom, ref nObjProps, ref htUndeleted);
 				if (nStatus == 0)
 				{
-					ushort nType = ((nObjProps & VaultIntHistoryConst.BIT_FOLDER) != 0) ? VaultFSObjectType.Folder : VaultFSObjectType.File;
+					ushort nType = (vdoFound.Type == VaultFSObjectType.Folder) ? VaultFSObjectType.Folder : VaultFSObjectType.File;
 					fsoBack = VaultRepUtil.GetObject(nObjVerID, nType, container.Rep.RepID, container.Rep.RevID, container.SQLConn,
 						container.UserID, true, container.TxModifiedItems);
 					if (fsoBack == null)

@@ -142,6 +142,28 @@ public class CommitTests : IDisposable
     }
 
     [Fact]
+    public void ADeletedFolderIsUndeletedAsAFolder()
+    {
+        VaultSqlConn conn = Open();
+        try
+        {
+            // the undelete loads the folder back by the deleted object's type (its properties hold only branch/snapshot bits)
+            int nRepID = AddRepository(conn);
+            Commit(conn, nRepID, c => VaultTransaction.PreCheckProcessAddFolder(0, Req<VaultRequestAddFolder>("$/f"), true, new VaultResponseAddFolder(), c));
+            Commit(conn, nRepID, c => VaultTransaction.PreCheckProcessDelete(0, Req<VaultRequestDelete>("$/f"), new VaultResponseDelete(), true, c));
+            Commit(conn, nRepID, c => VaultTransaction.PreCheckProcessUndelete(0, Req<VaultRequestUndelete>("$/f"), true, c));
+            VaultFSObjects list;
+            int pins;
+            Assert.Equal(0, Tree(conn, nRepID).GetObjectsByPath("$/f", out list, out pins));
+            Assert.True(list[1].IsFolder());
+        }
+        finally
+        {
+            conn.CloseConn();
+        }
+    }
+
+    [Fact]
     public void AddCheckInRenameMoveDelete_EachCommitIsInTheSavedTree()
     {
         VaultSqlConn conn = Open();
