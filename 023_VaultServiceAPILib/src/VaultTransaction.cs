@@ -31,7 +31,7 @@ namespace VaultServiceAPILib
 		// status codes, as the neighbouring files return them
 		private const int ERR_OBJECT_NOT_FOUND = 1206;		// the path names nothing in the tree
 		private const int ERR_ACCESS_DENIED = 1009;			// the user's rights on the path are too low
-		private const int ERR_ALREADY_EXISTS = 1122;		// the folder already holds an item of that name
+		private const int ERR_ALREADY_EXISTS = 1261;		// the folder already holds an item of that name
 		private const int ERR_INVALID_ARGUMENT = 1209;		// bad name, path or request values
 		private const int ERR_PATH_NOT_FOLDER = 1222;		// a folder was needed
 		private const int ERR_PATH_NOT_FILE = 1223;			// a file was needed

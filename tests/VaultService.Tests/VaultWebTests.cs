@@ -27,7 +27,7 @@ namespace VaultService.Tests
 		public void EngineStatusBecomesPageResult()
 		{
 			Assert.Equal(VaultServerResult.Success, VaultServerResult.FromStatus(0));
-			Assert.Equal(VaultServerResult.Conflict, VaultServerResult.FromStatus(1122));
+			Assert.Equal(VaultServerResult.Conflict, VaultServerResult.FromStatus(1261));
 			Assert.Equal(VaultServerResult.Error, VaultServerResult.FromStatus(1206));
 		}
 

@@ -79,7 +79,7 @@ public class TransactionTests
         Assert.False(Exists(rep, "$/a/new"));
         // the folders above the change get new versions when the tree is saved
         Assert.Equal(VaultStatusTxActionType.Bubbled, c.Rep.Root.TxAction);
-        Assert.Equal(1122, VaultTransaction.PreCheckProcessAddFolder(0, Req<VaultRequestAddFolder>("$/A/NEW"), false, null, c));
+        Assert.Equal(1261, VaultTransaction.PreCheckProcessAddFolder(0, Req<VaultRequestAddFolder>("$/A/NEW"), false, null, c));
         Assert.Equal(1206, VaultTransaction.PreCheckAddFile(0, Req<VaultRequestAddFile>("$/nope/f.txt"), null, c));
         Assert.Equal(1222, VaultTransaction.PreCheckAddFile(0, Req<VaultRequestAddFile>("$/a/x.txt/f.txt"), null, c));
     }
@@ -92,7 +92,7 @@ public class TransactionTests
         VaultRequestRename rn = Req<VaultRequestRename>("$/a");
 
         rn.NewName = "b";
-        Assert.Equal(1122, VaultTransaction.PreCheckProcessRename(0, rn, false, c));
+        Assert.Equal(1261, VaultTransaction.PreCheckProcessRename(0, rn, false, c));
         rn.NewName = "c";
         Assert.Equal(0, VaultTransaction.PreCheckProcessRename(0, rn, false, c));
 

@@ -13,7 +13,7 @@ namespace VaultService.VaultWeb {
 		public const int Conflict = 3;
 
 		/// <summary>The server status "the folder already holds an item of that name".</summary>
-		private const int STATUS_ALREADY_EXISTS = 1122;
+		private const int STATUS_ALREADY_EXISTS = 1261;
 
 		private VaultServerResult() {
 		}
