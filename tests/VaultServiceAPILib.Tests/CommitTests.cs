@@ -39,7 +39,7 @@ public class CommitTests : IDisposable
         VaultRepositoryInfo info = new VaultRepositoryInfo();
         Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
         VaultRepository rep = null;
-        VaultSqlSCC.GetRepositoryTree(conn, nRepID, info.RevID, false, ref rep);
+        VaultSqlSCC.GetRepositoryTree(conn, nRepID, info.RevID, true, ref rep);
         return rep;
     }
 
@@ -156,6 +156,28 @@ public class CommitTests : IDisposable
             int pins;
             Assert.Equal(0, Tree(conn, nRepID).GetObjectsByPath("$/f", out list, out pins));
             Assert.True(list[1].IsFolder());
+        }
+        finally
+        {
+            conn.CloseConn();
+        }
+    }
+
+    [Fact]
+    public void ASharedFileIsSharedInTheTreeLoadedFromTheDatabase()
+    {
+        VaultSqlConn conn = Open();
+        try
+        {
+            // the tree the server loads (at its start, after a flush) knows the share, so it can be branched
+            int nRepID = AddRepository(conn);
+            VaultRequestAddFile af = Upload("$/docs/b.txt", "b\n");
+            Commit(conn, nRepID, c => VaultTransaction.ProcessAddFile(VaultTransaction.PreCheckProcessAddFolder(0, Req<VaultRequestAddFolder>("$/docs"), true, new VaultResponseAddFolder(), c), af, new VaultResponseAddFile(), c));
+            VaultRequestShare sh = Req<VaultRequestShare>("$/docs/b.txt");
+            sh.DestFolderPath = "$";
+            Commit(conn, nRepID, c => VaultTransaction.PreCheckProcessShare(0, sh, true, c));
+            Commit(conn, nRepID, c => VaultTransaction.PreCheckProcessBranchOrSnapshot(0, "s", Req<VaultRequestBranch>("$/b.txt"), true, c));
+            Assert.Empty(Tree(conn, nRepID).SharedItems);
         }
         finally
         {

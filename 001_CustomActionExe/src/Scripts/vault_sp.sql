@@ -1822,7 +1822,8 @@ DECLARE
 	v_root bigint;
 BEGIN
 	-- The tree at a revision (txid; 0 or less: the current one): the repository header (in the order 008 hands it to
-	-- VaultRepository: name, security, check-in comments and exclusive locks flags, unique id), the share hints, the folder rows.
+	-- VaultRepository: name, security, check-in comments and exclusive locks flags, unique id), the share hints (each place of a
+	-- shared object: its id and its parent's path hash, the key BuildTree looks its rows up by), the folder rows.
 	v_root := sgvault.fnrootobjverat(repid, txid);
 	IF v_root IS NULL THEN
 		returnvalue := 1;
@@ -1830,8 +1831,8 @@ BEGIN
 	OPEN rs1 FOR SELECT r.repid::integer, r.name::text, r.currenttxid::bigint, r.secenabled::boolean, r.reqchkcmnt::boolean,
 			r.reqexclocks::boolean, r.uniquerepid::text, r.repdefaultaccess::text
 		FROM sgvault.tblrepositories r WHERE r.repid = spgetrepositorytree.repid AND NOT r.deleted;
-	OPEN rs2 FOR SELECT s.shareid::bigint, s.objid::bigint, s.sourceobjid::bigint, s.sourceversion::bigint, s.pathhash::bytea
-		FROM sgvault.tblfsobjectshares s JOIN sgvault.tblfsobjects o ON o.objid = s.objid WHERE o.repid = spgetrepositorytree.repid;
+	OPEN rs2 FOR SELECT t.objid::bigint, t.objverid::bigint, t.parentobjverid::bigint, 0::bigint, t.parentpathhash::bytea
+		FROM sgvault.fntreerows(v_root) t WHERE t.objid IN (SELECT s.objid FROM sgvault.tblfsobjectshares s);
 	OPEN rs3 FOR SELECT * FROM sgvault.fntreerows(v_root);
 END
 $$
