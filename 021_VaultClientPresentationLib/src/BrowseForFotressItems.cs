@@ -318,6 +318,7 @@ namespace VaultClientPresentationLib
             this.treeViewProjects.AfterCollapse += new System.Windows.Forms.TreeViewEventHandler(this.treeViewProjects_AfterCollapse);
             this.treeViewProjects.AfterExpand += new System.Windows.Forms.TreeViewEventHandler(this.treeViewProjects_AfterExpand);
             this.treeViewProjects.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeViewProjects_AfterSelect);
+            this.treeViewProjects.MouseDown += new System.Windows.Forms.MouseEventHandler(this.treeViewProjects_MouseDown);
             // 
             // vsTabStrip1
             // 
@@ -1132,6 +1133,9 @@ namespace VaultClientPresentationLib
         private void treeViewProjects_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			FortressTreeNode n = (FortressTreeNode)treeViewProjects.GetNodeAt(e.X, e.Y);
+			// a right click selects the node whose menu opens: the menus act on the selected node
+			if (n != null && e.Button == MouseButtons.Right)
+				treeViewProjects.SelectedNode = n;
 		}
 
 
