@@ -103,7 +103,8 @@ namespace VaultClientPresentationLib
 
 				tag.QueryFilter = qf;
 				GUIClientQueryResults qr = new GUIClientQueryResults(_gci, qf, tm, this, _type);
-				tm.ShowTab(this.Text, _projectName, qr, TabDocumentString.GetDocumentString(this, tag.QID.ToString(), FormMode.Results));
+				// under Query: the Results key of the same node and number is the goto box's item ID
+				tm.ShowTab(this.Text, _projectName, qr, TabDocumentString.GetDocumentString(this, tag.QID.ToString(), FormMode.Query));
 			}
 			catch (Exception e)
 			{

@@ -62,5 +62,32 @@ namespace EndToEnd.Tests
 			Assert.True( page.Save() );
 			Assert.Null( tm.FindTab( "1/default project/add/additem" ) );
 		}
+
+		/// <summary>With a saved query selected, an item ID equal to the query's ID typed in the goto box opens its own results page, not the query's.</summary>
+		[Fact]
+		public void GotoItemIDEqualToTheSelectedQueryIDOpensItsResults()
+		{
+			GUIClientInstance gci = LoggedIn();
+			SavedQuery sq = null;
+			MantisItemQueryFilter qf = new MantisItemQueryFilter();
+			qf.ProjectLevelFilterID = 1;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.SaveQuery( "e2e goto query " + DateTime.Now.Ticks, qf, ref sq ) );
+			BrowseForFotressItems browse = new BrowseForFotressItems( null, gci, false );
+			QueryTreeNode node = new QueryTreeNode( QueryActionType.SavedQuery, gci, sq.Name, "Default Project" );
+			node.Tag = new FortressNodeTag( sq.QueryID, 1, "Default Project" );
+			TreeView tree = (TreeView)browse.Controls.Find( "treeViewProjects", true )[0];
+			tree.Nodes.Add( node );
+			Form form = new Form();
+			form.Controls.Add( browse );
+			form.Show();
+			tree.SelectedNode = node;
+			VsTabStrip tabs = (VsTabStrip)browse.Controls.Find( "vsTabStrip1", true )[0];
+			Assert.Single( tabs.Items );
+
+			browse.ShowGotoItemOrKeywordResults( sq.QueryID.ToString() );
+			Assert.Equal( 2, tabs.Items.Count );
+			Assert.Equal( "Query Results (Default Project)", tabs.SelectedItem.Text );
+			form.Close();
+		}
 	}
 }
