@@ -782,6 +782,8 @@ namespace VaultClientPresentationLib
 			}
 			textBoxReporter.Text = _mItem.Reporter;
 			textBoxVersion.Text = _mItem.Version;
+			textBoxCustom1.Text = _mItem.Custom1;
+			textBoxCustom2.Text = _mItem.Custom2;
 
 			if(!ComboBoxItem.SelectByValue(comboBoxType,_mItem.TypeID))
 			{
@@ -907,6 +909,8 @@ namespace VaultClientPresentationLib
 					_mItem.PlatformID = (int)((ComboBoxItem)comboBoxPlatform.SelectedItem).Tag;
 
 					_mItem.Version = textBoxVersion.Text;
+					_mItem.Custom1 = textBoxCustom1.Text;
+					_mItem.Custom2 = textBoxCustom2.Text;
 
 					_mItem.CategoryID = (int)((ComboBoxItem)comboBoxCategory.SelectedItem).Tag;
 					_mItem.TypeID = (int)((ComboBoxItem)comboBoxType.SelectedItem).Tag;

@@ -89,5 +89,30 @@ namespace EndToEnd.Tests
 			Assert.Equal( "Query Results (Default Project)", tabs.SelectedItem.Text );
 			form.Close();
 		}
+
+		/// <summary>The item details dialog shows an item's custom fields and saves what is typed in them.</summary>
+		[Fact]
+		public void DetailsDialogShowsAndSavesCustomFields()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e custom fields item";
+			mi.Custom1 = "first";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			using ( FormBugDetails f = new FormBugDetails( gci, 1, mi.ID ) )
+			{
+				f.Show();
+				TextBox custom1 = (TextBox)f.Controls.Find( "textBoxCustom1", true )[0];
+				Assert.Equal( "first", custom1.Text );
+				custom1.Text = "second";
+				((Button)f.Controls.Find( "buttonUpdate", true )[0]).PerformClick();
+			}
+
+			MantisItemFullDetail full;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
+			Assert.Equal( "second", full.Custom1 );
+		}
 	}
 }
