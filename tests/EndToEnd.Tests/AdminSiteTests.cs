@@ -189,6 +189,11 @@ namespace EndToEnd.Tests
 				"gid=(\\d+)&amp;[^>]*>" + strName + "g<" ).Groups[1].Value;
 			Assert.Contains( "LabelOwner\">" + strName + "<", Send( "Group.aspx?gid=" + strGroupID + "&repid=" + strRepID, null ) );
 			Assert.Contains( "LabelOwner\">admin<", Send( "Group.aspx?gid=1", null ) );
+			// and one made on a work item project's groups page its project (not the user whose id is the project's)
+			strPage = "Group.aspx?gid=new&pid=1";
+			strGroupID = Regex.Match( Post( strPage, Send( strPage, null ), "TextBoxName", strName + "p", "ButtonSubmit", "Save" ),
+				"gid=(\\d+)&amp;[^>]*>" + strName + "p<" ).Groups[1].Value;
+			Assert.Contains( "LabelOwner\">Default Project<", Send( "Group.aspx?gid=" + strGroupID + "&pid=1", null ) );
 		}
 
 		[Fact]

@@ -801,9 +801,10 @@ BEGIN
 		LEFT JOIN sgmaster.users u ON u.userid = gm.userid
 		ORDER BY g.groupid, u.login;
 	OPEN rs2 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer, g.ownertype::text,
-			coalesce(CASE g.ownertype WHEN 'R' THEN r.name ELSE o.login END, '')::text
+			coalesce(CASE g.ownertype WHEN 'R' THEN r.name WHEN 'P' THEN p.name ELSE o.login END, '')::text
 		FROM sgmaster.groups g LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
 		LEFT JOIN sgvault.tblrepositories r ON g.ownertype = 'R' AND r.repid = g.ownerid AND g.ownerid <> 0
+		LEFT JOIN sgdragnet.tblprojects p ON g.ownertype = 'P' AND p.projectid = g.ownerid
 		ORDER BY g.groupid;
 END
 $$
@@ -823,10 +824,11 @@ DECLARE
 	rs2 refcursor := 'rs2';
 BEGIN
 	OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, g.active::boolean, coalesce(g.ownerid, 0)::integer,
-			g.ownertype::text, coalesce(CASE g.ownertype WHEN 'R' THEN r.name ELSE o.login END, '')::text, u.userid::integer, coalesce(u.login, '')::text, coalesce(u.active, false)::boolean
+			g.ownertype::text, coalesce(CASE g.ownertype WHEN 'R' THEN r.name WHEN 'P' THEN p.name ELSE o.login END, '')::text, u.userid::integer, coalesce(u.login, '')::text, coalesce(u.active, false)::boolean
 		FROM sgmaster.groups g
 		LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
 		LEFT JOIN sgvault.tblrepositories r ON g.ownertype = 'R' AND r.repid = g.ownerid AND g.ownerid <> 0
+		LEFT JOIN sgdragnet.tblprojects p ON g.ownertype = 'P' AND p.projectid = g.ownerid
 		LEFT JOIN sgmaster.groupmembers gm ON gm.groupid = g.groupid
 		LEFT JOIN sgmaster.users u ON u.userid = gm.userid
 		WHERE g.groupid = spgetgroupdetails.groupid
