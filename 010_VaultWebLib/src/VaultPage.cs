@@ -26,6 +26,15 @@ namespace VaultWebLib {
 		}
 
 		/// <summary>
+		/// Writes the page without indenting: Mono's writer indents the text of a multi-line text
+		/// box by its nesting (tabs after the line break that the browser drops), so every save of
+		/// a form added those tabs to the value (a project's or milestone's description).
+		/// </summary>
+		protected override HtmlTextWriter CreateHtmlTextWriter(System.IO.TextWriter tw) {
+			return new HtmlTextWriter(tw, String.Empty);
+		}
+
+		/// <summary>
 		/// A session value of the wrong type is swallowed and reported as null, the same as no
 		/// login.
 		/// </summary>

@@ -194,6 +194,8 @@ namespace EndToEnd.Tests
 			strGroupID = Regex.Match( Post( strPage, Send( strPage, null ), "TextBoxName", strName + "p", "ButtonSubmit", "Save" ),
 				"gid=(\\d+)&amp;[^>]*>" + strName + "p<" ).Groups[1].Value;
 			Assert.Contains( "LabelOwner\">Default Project<", Send( "Group.aspx?gid=" + strGroupID + "&pid=1", null ) );
+			// the project's page shows its description as stored, without indentation tabs (which each save added)
+			Assert.DoesNotMatch( "TextBoxDescription\"[^>]*>\\s*\\t", Send( "Project.aspx?pid=1", null ) );
 		}
 
 		[Fact]
