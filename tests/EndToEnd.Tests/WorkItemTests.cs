@@ -62,5 +62,57 @@ namespace EndToEnd.Tests
 			Assert.True( page.Save() );
 			Assert.Null( tm.FindTab( "1/default project/add/additem" ) );
 		}
+
+		/// <summary>With a saved query selected, an item ID equal to the query's ID typed in the goto box opens its own results page, not the query's.</summary>
+		[Fact]
+		public void GotoItemIDEqualToTheSelectedQueryIDOpensItsResults()
+		{
+			GUIClientInstance gci = LoggedIn();
+			SavedQuery sq = null;
+			MantisItemQueryFilter qf = new MantisItemQueryFilter();
+			qf.ProjectLevelFilterID = 1;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.SaveQuery( "e2e goto query " + DateTime.Now.Ticks, qf, ref sq ) );
+			BrowseForFotressItems browse = new BrowseForFotressItems( null, gci, false );
+			QueryTreeNode node = new QueryTreeNode( QueryActionType.SavedQuery, gci, sq.Name, "Default Project" );
+			node.Tag = new FortressNodeTag( sq.QueryID, 1, "Default Project" );
+			TreeView tree = (TreeView)browse.Controls.Find( "treeViewProjects", true )[0];
+			tree.Nodes.Add( node );
+			Form form = new Form();
+			form.Controls.Add( browse );
+			form.Show();
+			tree.SelectedNode = node;
+			VsTabStrip tabs = (VsTabStrip)browse.Controls.Find( "vsTabStrip1", true )[0];
+			Assert.Single( tabs.Items );
+
+			browse.ShowGotoItemOrKeywordResults( sq.QueryID.ToString() );
+			Assert.Equal( 2, tabs.Items.Count );
+			Assert.Equal( "Query Results (Default Project)", tabs.SelectedItem.Text );
+			form.Close();
+		}
+
+		/// <summary>The item details dialog shows an item's custom fields and saves what is typed in them.</summary>
+		[Fact]
+		public void DetailsDialogShowsAndSavesCustomFields()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e custom fields item";
+			mi.Custom1 = "first";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			using ( FormBugDetails f = new FormBugDetails( gci, 1, mi.ID ) )
+			{
+				f.Show();
+				TextBox custom1 = (TextBox)f.Controls.Find( "textBoxCustom1", true )[0];
+				Assert.Equal( "first", custom1.Text );
+				custom1.Text = "second";
+				((Button)f.Controls.Find( "buttonUpdate", true )[0]).PerformClick();
+			}
+
+			MantisItemFullDetail full;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
+			Assert.Equal( "second", full.Custom1 );
+		}
 	}
 }
