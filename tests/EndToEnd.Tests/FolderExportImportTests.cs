@@ -132,8 +132,9 @@ namespace EndToEnd.Tests
 				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( strSrc, strName ), "$/src/" + strName ) );
 			}
 			Assert.True( ci.Commit( items, "added a, b, c" ) );
+			long nB1 = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/b.txt" ).ObjVerID;
 			ci.TreeCache.SetWorkingFolder( "$/src", Directory.CreateDirectory( Path.Combine( _strDir, "work" ) ).FullName );
-			foreach ( string strName in new string[] { "a.txt", "sub/s.txt" } )
+			foreach ( string strName in new string[] { "a.txt", "b.txt", "sub/s.txt" } )
 			{
 				VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/" + strName );
 				ci.Get( f, true, MakeWritableType.MakeWritable, SetFileTimeType.Current, MergeType.OverWrite, null );
@@ -147,6 +148,8 @@ namespace EndToEnd.Tests
 			ci.AddLabel( fsub.FullPath, fsub.ObjVerID, "sub1", "sub as a changed" );
 			ChangeSetItemColl del = new ChangeSetItemColl();
 			del.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/c.txt" ).ID, "$/src/c.txt" ) );
+			// b rolled back to its first version (the one its add made)
+			del.Add( new ChangeSetItem_Rollback( VaultDateTime.Now, null, null, nB1, "$/src/b.txt" ) );
 			Assert.True( ci.Commit( del, "deleted c" ) );
 
 			// export $/src as the tool's start does, then import it into $/imported
@@ -202,6 +205,8 @@ namespace EndToEnd.Tests
 			string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get" ) ).FullName;
 			ci.GetToNonWorkingFolder( ia, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/imported", strGet, null );
 			Assert.Equal( "a.txt version 2\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );
+			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/imported/b.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/imported", strGet, null );
+			Assert.Equal( "b.txt version 1\n", File.ReadAllText( Path.Combine( strGet, "b.txt" ) ) );
 		}
 	}
 }
