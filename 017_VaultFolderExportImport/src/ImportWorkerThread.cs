@@ -990,6 +990,11 @@ namespace VaultFolderExportImport
 					}
 
 					VaultClientFolder				vcfImportFolder	= m_ci.TreeCache.Repository.Root.FindFolderRecursive( m_strImportFolderPath );
+					// A new import folder is made in the same commit as the moves into it.
+					if (vcfImportFolder == null)
+					{
+						ocstCollection.Add( new ChangeSetItem_CreateFolder( serverNow, null, null, m_strImportFolderPath ) );
+					}
 					// Subfolder mode moves the exported folder as a whole. Otherwise its direct
 					// files and folders move so the exported folder's name is not kept.
 					if (m_bImportToSubfolder)

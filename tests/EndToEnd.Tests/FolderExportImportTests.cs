@@ -98,13 +98,9 @@ namespace EndToEnd.Tests
 			return hist;
 		}
 
-		[Fact]
-		public void ExportedFolderHistoryImportsIntoAnotherFolder()
+		/// <summary>A client logged in as admin with a new repository open.</summary>
+		GUIClientInstance NewRepository( string strURL, string strPassword, out VaultRepositoryInfo rep )
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
-
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init( null, VaultConnection.AccessLevelType.All );
 			ClientInstance ci = gci.ClientInstance;
@@ -118,8 +114,21 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
 			VaultRepositoryInfo[] reps = null;
 			ci.ListRepositories( ref reps );
-			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			rep = Array.Find( reps, r => r.RepName == strRepName );
 			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			return gci;
+		}
+
+		[Fact]
+		public void ExportedFolderHistoryImportsIntoAnotherFolder()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( strURL, strPassword, out rep );
+			ClientInstance ci = gci.ClientInstance;
 
 			// a folder with a, b, c and sub/s; a and s changed, a labelled and sub at the version that change made, c deleted
 			string strSrc = Directory.CreateDirectory( Path.Combine( _strDir, "src", "sub" ) ).Parent.FullName;
@@ -207,6 +216,40 @@ namespace EndToEnd.Tests
 			Assert.Equal( "a.txt version 2\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );
 			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/imported/b.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/imported", strGet, null );
 			Assert.Equal( "b.txt version 1\n", File.ReadAllText( Path.Combine( strGet, "b.txt" ) ) );
+		}
+
+		[Fact]
+		public void FolderWithAPinImportsIntoANewFolder()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+
+			// a pin below the exported folder: the import keeps the folder as a subfolder of a new "Import into" folder
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "p.txt" ), "pinned\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/pin" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "p.txt" ), "$/pin/p.txt" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "p.txt" ), "$/pin/q.txt" ) );
+			Assert.True( ci.Commit( items, "added p" ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Pin( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/pin/p.txt" ).ObjVerID, "$/pin/p.txt" ) );
+			Assert.True( ci.Commit( items, "pinned p" ) );
+			string strFile = Path.Combine( _strDir, "pin.vfe" );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/pin", strFile, true, string.Empty ), f => false ) );
+			bool bClicked = false;
+			Assert.Equal( "closed\n", RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/pinned";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} ) );
+			ci.Refresh();
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/q.txt" ) );
 		}
 	}
 }
