@@ -216,10 +216,11 @@ namespace VaultFolderExportImport
                     foreach (VaultRepositoryDeltaSummaryItem changeItem in (ArrayList)objIterator.Value)
                     {
                         // The delta runs backwards, so the transaction that added the object shows
-                        // it deleted: that transaction made its first version. Deleted items have
-                        // no tree object in the export repository to look up, so they are skipped.
+                        // it deleted: that transaction made its first version.
                         if (changeItem.DeltaNode.Change == VaultRepositoryDeltaChange.Delete && ((SortedList)_hdObjectOriginalTxIDs[nObjectID]).Contains(changeItem.DeltaNode.Version))
                             ((SortedList)_hdObjectOriginalTxIDs[nObjectID])[changeItem.DeltaNode.Version] = nTxID;
+                        // Deleted items have no tree object in the export repository to look up,
+                        // so they are skipped.
                         if (changeItem.DeltaNode.Change == VaultRepositoryDeltaChange.Delete)
                             continue;
 
