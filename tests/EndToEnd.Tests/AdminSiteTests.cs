@@ -199,6 +199,39 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void VaultWebsTreeLeavesOutTheFoldersTheUserMayNotRead()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin", "TextBoxPassword", strPassword, "ButtonLogin", "Log In" );
+			string strName = "hid" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			Post( "Repository.aspx?repid=" + strRepID, Send( "Repository.aspx?repid=" + strRepID, null ), "TextBoxRepositoryName", strName, "CheckBoxEnableFolderSecurity", "on", "ButtonSave", "Save" );
+			// the repository holds $/hiddenfolder, added through the client core
+			VaultClientOperationsLib.ClientInstance ci = new VaultClientOperationsLib.ClientInstance();
+			ci.InitFromShadowFolders( VaultClientNetLib.VaultConnection.AccessLevelType.Normal, Path.Combine( Path.GetTempPath(), strName ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			VaultLib.VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultLib.VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			VaultClientOperationsLib.ChangeSetItemColl items = new VaultClientOperationsLib.ChangeSetItemColl();
+			items.Add( new VaultClientOperationsLib.ChangeSetItem_CreateFolder( VaultLib.VaultDateTime.Now, null, null, "$/hiddenfolder" ) );
+			Assert.True( ci.Commit( items, "added" ) );
+			Assert.Contains( "&nbsp;hiddenfolder<", Send( "VaultWeb/ShowFolder.aspx?repid=" + strRepID + "&path=$", null ) );
+
+			// a group holding the admin gets no rights on $: VaultWeb's tree shows none of its folders to the admin
+			string strPage = Post( "Group.aspx?gid=new", Send( "Group.aspx?gid=new", null ), "TextBoxName", strName, "ListBoxUsersNotInGroup", "1", "ButtonArrowRight", ">" );
+			string strGroupID = Regex.Match( Post( "Group.aspx?gid=new", strPage, "TextBoxName", strName, "ButtonSubmit", "Submit" ), "gid=(\\d+)&amp;[^>]*>" + strName + "<" ).Groups[1].Value;
+			strPage = "FolderSecurity.aspx?repid=" + strRepID;
+			Assert.Contains( "(none)</td><td>Directly assigned", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListRights", "", "ButtonInsert", "Add" ) );
+			Assert.DoesNotContain( "&nbsp;hiddenfolder<", Send( "VaultWeb/ShowFolder.aspx?repid=" + strRepID + "&path=$", null ) );
+		}
+
+		[Fact]
 		public void SavingSettingsThatEndSessionsAsksFirst()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
