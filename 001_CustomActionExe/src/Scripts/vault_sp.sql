@@ -3442,7 +3442,10 @@ BEGIN
 		SELECT DISTINCT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
 			JOIN sgvault.tblfsobjectversions cur ON cur.objverid = tr.objverid
 			JOIN sgvault.tblfsobjects o ON o.objid = cur.objid
-			WHERE tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1;
+			WHERE (tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1)
+				-- only the items the user may read (tr.fullpath starts with the top item's own name)
+				AND (sgvault.fnuserrights(spqueryhistory.repid, spqueryhistory.userid,
+					spqueryhistory.fullpath || substr(tr.fullpath, length(split_part(tr.fullpath, '/', 1)) + 1)) & 1) = 1;
 	INSERT INTO tmphistoryrows
 		WITH items AS (SELECT * FROM tmphistoryobjects),
 		h AS (
