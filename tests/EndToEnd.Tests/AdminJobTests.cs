@@ -263,6 +263,22 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void LabelsBelowAFolderLeaveOutTheItemsTheUserMayNotRead()
+		{
+			Start( true );
+			VaultClientFolder root = _ci.TreeCache.Repository.Root;
+			VaultClientFile file = root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.True( _ci.AddLabel( file.FullPath, file.ObjVerID, "lbl" + DateTime.Now.Ticks, null ) > 0 );
+			long nLabels, nBelow;
+			string strToken;
+			_ci.BeginLabelQuery( "$", root.ID, true, false, 100, out nLabels, out nBelow, out strToken );
+			Assert.Equal( 1, nBelow );
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( root.FindFolderRecursive( "$/docs" ).ID, 1, 0, 0, "$/docs" ) } ) );
+			_ci.BeginLabelQuery( "$", root.ID, true, false, 100, out nLabels, out nBelow, out strToken );
+			Assert.Equal( 0, nBelow );
+		}
+
+		[Fact]
 		public void AccessListNamesThoseGivenAccess()
 		{
 			Start();

@@ -4802,7 +4802,9 @@ BEGIN
 				AND lower(v_path) LIKE lower(sgvault.fnobjpath(l.objid)) || '/%' LIMIT 1) i ON true
 			JOIN sgvault.tblfsobjectversions v ON v.objverid = coalesce(i.objverid, l.objverid) JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 		WHERE l.repid = spbeginlabelquery.repid AND (l.objid = spbeginlabelquery.objid OR i.objverid IS NOT NULL
-			OR (coalesce(recursive, false) AND lower(coalesce(sgvault.fnobjpath(l.objid), '')) LIKE lower(v_path) || '/%'));
+			OR (coalesce(recursive, false) AND lower(coalesce(sgvault.fnobjpath(l.objid), '')) LIKE lower(v_path) || '/%'))
+			-- only the labels of the items the user may read
+			AND (sgvault.fnuserrights(spbeginlabelquery.repid, spbeginlabelquery.userid, coalesce(sgvault.fnobjpath(v.objid), l.fullpath)) & 1) = 1;
 	SELECT count(*) FILTER (WHERE q.resultset = 1), count(*) FILTER (WHERE q.resultset = 2) INTO rowsretrieved, rowsretrievedrecursive
 		FROM sgvault.tbllabelqueryresults q WHERE q.queryid = labelqueryid;
 END
