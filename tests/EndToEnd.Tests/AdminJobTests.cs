@@ -244,19 +244,7 @@ namespace EndToEnd.Tests
 			Start( true );
 			VaultClientFolder root = _ci.TreeCache.Repository.Root;
 			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( root.FindFolderRecursive( "$/docs" ).ID, 1, 0, 0, "$/docs" ) } ) );
-			VaultHistoryQueryRequest req = new VaultHistoryQueryRequest();
-			req.RepID = _rep.RepID;
-			req.TopID = root.ID;
-			req.TopName = "$";
-			req.IsFolder = true;
-			req.Recursive = true;
-			req.Sorts = new long[] { 0 };
-			int nRows = 0;
-			string strToken = null;
-			Assert.Equal( 0, _ci.Connection.BeginHistoryQuery( req, 100, ref nRows, ref strToken ) );
-			VaultHistoryItem[] hist = null;
-			Assert.Equal( 0, _ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref hist ) );
-			_ci.Connection.EndHistoryQuery( strToken );
+			VaultHistoryItem[] hist = FolderExportImportTests.History( _ci, _rep.RepID, root );
 			// the root's own rows stay; none of $/docs or a.txt below it
 			Assert.Contains( hist, h => h.ID == root.ID );
 			Assert.DoesNotContain( hist, h => h.Name == "a.txt" || h.Name == "docs" );

@@ -78,7 +78,7 @@ namespace EndToEnd.Tests
 		}
 
 		/// <summary>The history rows of folder f and the items below it.</summary>
-		static VaultHistoryItem[] History( ClientInstance ci, int nRepID, VaultClientFolder f )
+		internal static VaultHistoryItem[] History( ClientInstance ci, int nRepID, VaultClientFolder f )
 		{
 			VaultHistoryQueryRequest req = new VaultHistoryQueryRequest();
 			req.RepID = nRepID;
