@@ -3442,7 +3442,10 @@ BEGIN
 		SELECT DISTINCT cur.objid, cur.name, o.objtype FROM sgvault.fntree(v_root) tr
 			JOIN sgvault.tblfsobjectversions cur ON cur.objverid = tr.objverid
 			JOIN sgvault.tblfsobjects o ON o.objid = cur.objid
-			WHERE tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1;
+			WHERE (tr.treelevel = 0 OR coalesce(recursive, false) OR tr.treelevel = 1)
+				-- only the items the user may read (tr.fullpath starts with the top item's own name)
+				AND (sgvault.fnuserrights(spqueryhistory.repid, spqueryhistory.userid,
+					spqueryhistory.fullpath || substr(tr.fullpath, length(split_part(tr.fullpath, '/', 1)) + 1)) & 1) = 1;
 	INSERT INTO tmphistoryrows
 		WITH items AS (SELECT * FROM tmphistoryobjects),
 		h AS (
@@ -4799,7 +4802,9 @@ BEGIN
 				AND lower(v_path) LIKE lower(sgvault.fnobjpath(l.objid)) || '/%' LIMIT 1) i ON true
 			JOIN sgvault.tblfsobjectversions v ON v.objverid = coalesce(i.objverid, l.objverid) JOIN sgvault.tblfsobjects o ON o.objid = v.objid
 		WHERE l.repid = spbeginlabelquery.repid AND (l.objid = spbeginlabelquery.objid OR i.objverid IS NOT NULL
-			OR (coalesce(recursive, false) AND lower(coalesce(sgvault.fnobjpath(l.objid), '')) LIKE lower(v_path) || '/%'));
+			OR (coalesce(recursive, false) AND lower(coalesce(sgvault.fnobjpath(l.objid), '')) LIKE lower(v_path) || '/%'))
+			-- only the labels of the items the user may read
+			AND (sgvault.fnuserrights(spbeginlabelquery.repid, spbeginlabelquery.userid, coalesce(sgvault.fnobjpath(v.objid), l.fullpath)) & 1) = 1;
 	SELECT count(*) FILTER (WHERE q.resultset = 1), count(*) FILTER (WHERE q.resultset = 2) INTO rowsretrieved, rowsretrievedrecursive
 		FROM sgvault.tbllabelqueryresults q WHERE q.queryid = labelqueryid;
 END
