@@ -535,7 +535,8 @@ namespace VaultClientPresentationLib
 			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
 			try
 			{
-				bool bRet = _clientInstance.Commit(items);
+				long nRevision = 0;
+				bool bRet = _clientInstance.Commit(items, _clientInstance.UserOptions.GetBool("KeepCheckedOut"), false, ref nRevision);
 				if (bRet)
 				{
 					_clientInstance.InternalChangeSet_ResetComment();

@@ -57,8 +57,17 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		public bool Commit( ChangeSetItemColl items, bool bKeepCheckedOut, bool bCheckInUnmodified, ref long nRevision )
 		{
+			return Commit( items, null, bKeepCheckedOut, bCheckInUnmodified, ref nRevision );
+		}
+
+		/// <summary>
+		/// Commits items with strComment (the change set's comment when null), as
+		/// Commit(items, bKeepCheckedOut, bCheckInUnmodified, ref nRevision) does.
+		/// </summary>
+		public bool Commit( ChangeSetItemColl items, string strComment, bool bKeepCheckedOut, bool bCheckInUnmodified, ref long nRevision )
+		{
 			_nLastCommitRevision = 0;
-			bool bRet = CommitItems( items, null, bKeepCheckedOut, bCheckInUnmodified );
+			bool bRet = CommitItems( items, strComment, bKeepCheckedOut, bCheckInUnmodified );
 			if ( bRet && _nLastCommitRevision != 0 )
 			{
 				nRevision = _nLastCommitRevision;

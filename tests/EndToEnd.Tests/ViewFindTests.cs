@@ -375,6 +375,22 @@ namespace EndToEnd.Tests
 			Assert.Equal( "$/docs/a.txt", Assert.Single( comment.VaultChangeSet.VaultChangeSetItems ).FullPath );
 		}
 
+		/// <summary>A commit from the change set view with the option "Keep files checked out after check in" keeps the file checked out.</summary>
+		[Fact]
+		public void CommitFromTheViewKeepsTheFileCheckedOutByTheOption()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			ci.UserOptions.SetBool( "KeepCheckedOut", true );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "kept\n" );
+			new ChangeSetViewWithWorkItems( gci ).CommitSelectedItems();
+			Assert.Equal( 2, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).Version );
+			Assert.Equal( ChangeSetItemType.Unmodified, ( (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( true ) ) ).Type );
+		}
+
 		/// <summary>A pending rename, committed, renames the working file, which stays current (not Missing).</summary>
 		[Fact]
 		public void CommittedRenameRenamesTheWorkingFile()
