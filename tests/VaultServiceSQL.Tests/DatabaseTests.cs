@@ -191,6 +191,9 @@ namespace VaultServiceSQL.Tests
 				int nReleasedListID;
 				Assert.Equal(0, VaultAdminSQL.ReleaseLocks(conn, nRepID, "hostA", AdminID, new List<long> { nObjID }, out nReleasedListID));
 				Assert.True(nReleasedListID > nCOListID);
+				// releasing what is no longer checked out changes no list (no check-out change event)
+				Assert.Equal(0, VaultSqlSCC.ReleaseLocks(conn, AdminID, "hostA", nRepID, string.Format("<ROOT><i i=\"0\" o=\"{0}\"/></ROOT>", nObjID), true, out nReleasedListID));
+				Assert.Equal(-1, nReleasedListID);
 
 				VaultSqlSCC.CheckOutItems(conn, 2, nRepID, "hostB", strXml, null, null, out nCOListID, out hd);
 				Assert.Equal(0, (int)hd[1]);

@@ -2975,7 +2975,7 @@ DECLARE
 	v_id integer;
 BEGIN
 	-- Undoes checkouts (items: i = entry, o = object id, uid = user, hn = host). With joinonuserid only the checkouts of that
-	-- user (and host) are released, otherwise every checkout of the object.
+	-- user (and host) are released, otherwise every checkout of the object. The new list id, NULL when nothing was released.
 	FOR r IN SELECT x.* FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS i integer PATH 'attribute::i', o bigint PATH 'attribute::o',
 			uid integer PATH 'attribute::uid', hn text PATH 'attribute::hn') x LOOP
 		IF coalesce(joinonuserid, true) THEN
@@ -2985,9 +2985,6 @@ BEGIN
 		END IF;
 		retcolistid := coalesce(v_id, retcolistid);
 	END LOOP;
-	IF retcolistid IS NULL THEN
-		SELECT c.colistid INTO retcolistid FROM sgvault.tblcheckoutlists c WHERE c.repid = spreleaselocks.repid;
-	END IF;
 END
 $$
 GO
