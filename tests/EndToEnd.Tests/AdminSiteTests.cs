@@ -131,7 +131,10 @@ namespace EndToEnd.Tests
 			_strBase = strURL.TrimEnd( '/' ) + "/";
 			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
 				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
-			string strURLPage = "Obliterate.aspx?repid=" + Regex.Match( Send( "Repositories.aspx", null ), "Repository.aspx\\?repid=(\\d+)" ).Groups[1].Value;
+			// a repository of its own (a fresh database has none)
+			string strName = "obl" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strURLPage = "Obliterate.aspx?repid=" + Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
 			string strPage = Send( strURLPage, null );
 			MatchCollection gets = Regex.Matches( strPage, "onclick=\"\\$get\\(&#39;([^&]*)&#39;\\)" );
 			Assert.Equal( 2, gets.Count );
