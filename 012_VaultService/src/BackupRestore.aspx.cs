@@ -91,6 +91,8 @@ namespace VaultService
 
         protected void ButtonBackupOK_Click(object sender, System.EventArgs e)
         {
+            // OK posts the page back while the dialog is open: close it, so the page does not come back with it
+            ModalPopupExtenderBackup.Hide();
             string fileName = TextBoxBackupFileName.Text.Trim();
 
             bool OK = fileName != String.Empty;

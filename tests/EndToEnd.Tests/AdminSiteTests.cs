@@ -253,5 +253,18 @@ namespace EndToEnd.Tests
 			listValues.AddRange( new string[] { "ButtonSave", "Save" } );
 			Assert.Contains( "Press OK to save them", Post( "AdvancedSettings.aspx", strPage, listValues.ToArray() ) );
 		}
+
+		[Fact]
+		public void BackupsOkClosesItsDialog()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			// OK pressed in the open dialog (with no name, so nothing is backed up) brings the page back with the dialog closed
+			Assert.Contains( "_message\" style=\"display:none\"", Post( "BackupRestore.aspx", Send( "BackupRestore.aspx", null ),
+				"ModalPopupExtenderBackup_ClientState", "true", "ButtonBackupOK", "OK" ) );
+		}
 	}
 }
