@@ -67,6 +67,11 @@ namespace VaultService
 
         protected void ButtonOK2_Click(object sender, EventArgs e)
         {
+            // The restore link opens the dialog on the client (it is its extender's target), so no row command names
+            // the backup: it is the one of the row whose dialog was left open.
+            foreach (GridViewRow row in GridViewBackups.Rows)
+                if (((ModalPopupExtender)row.FindControl("LinkButtonRestore_ModalPopupExtender")).IsShown)
+                    RestoreName = ((LinkButton)row.FindControl("LinkButtonRestore")).CommandArgument;
             var restore = new VaultRestore();
             restore.FileName = RestoreName;
             restore.SAPassword = TextBoxSAPassword.Text;
@@ -79,6 +84,9 @@ namespace VaultService
             }
             else
                 ShowErrorMessage("Unable to restore the database: " + Helpers.ErrorMessage(result));
+            // the dialog closes with this post back (the rows' dialogs, bound anew or not)
+            foreach (GridViewRow row in GridViewBackups.Rows)
+                ((ModalPopupExtender)row.FindControl("LinkButtonRestore_ModalPopupExtender")).Hide();
         }
 
         protected void TextBoxBackupFileName_TextChanged(object sender, System.EventArgs e)

@@ -266,5 +266,21 @@ namespace EndToEnd.Tests
 			Assert.Contains( "_message\" style=\"display:none\"", Post( "BackupRestore.aspx", Send( "BackupRestore.aspx", null ),
 				"ModalPopupExtenderBackup_ClientState", "true", "ButtonBackupOK", "OK" ) );
 		}
+
+		[Fact]
+		public void RestoreOfARowsBackupBringsItsStateBack()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			string strName = "rst" + DateTime.Now.Ticks;
+			string strPage = Post( "BackupRestore.aspx", Send( "BackupRestore.aspx", null ), "TextBoxBackupFileName", strName, "ButtonBackupOK", "OK" );
+			Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			// Restore in the dialog the link of the first (newest) row opened, on the client
+			Assert.DoesNotContain( "Unable to restore", Post( "BackupRestore.aspx", strPage, "ModalPopupExtender_0_ClientState", "true", "TextBoxSAPassword", "x", "ButtonOK2", "Restore" ) );
+			Assert.DoesNotContain( "alt=\"Expand " + strName + "\"", Send( "Repositories.aspx", null ) );
+		}
 	}
 }
