@@ -250,6 +250,7 @@ namespace EndToEnd.Tests
 			} ) );
 			ci.Refresh();
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/q.txt" ) );
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/p.txt" ) );
 		}
 	}
 }

@@ -5239,9 +5239,9 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- The folder rows below the newest version of a folder, leaving out pinned entries.
+	-- The folder rows below the newest version of a folder, pinned entries included (they are part of the folder).
 	OPEN rs1 FOR SELECT t.* FROM sgvault.tblrepositories r CROSS JOIN LATERAL sgvault.fntreerows(sgvault.fnobjverat(objid, r.currenttxid)) t
-		WHERE r.repid = spgetlatestunpinnedbranchstructure.repid AND t.pinfromobjverid = 0;
+		WHERE r.repid = spgetlatestunpinnedbranchstructure.repid;
 END
 $$
 GO
@@ -5261,11 +5261,11 @@ BEGIN
 	-- As spgetlatestunpinnedbranchstructure, with the objects deleted from its folders (and not brought back) as they
 	-- were deleted: a folder export with its deleted items (the ones an undelete could bring back).
 	OPEN rs1 FOR WITH cur AS (SELECT t.* FROM sgvault.tblrepositories r CROSS JOIN LATERAL sgvault.fntreerows(sgvault.fnobjverat(objid, r.currenttxid)) t
-			WHERE r.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND t.pinfromobjverid = 0)
+			WHERE r.repid = spgetlatestunpinnedundeletedbranchstructure.repid)
 		SELECT * FROM cur
 		UNION ALL
 		SELECT t.* FROM sgvault.tbldeletions d CROSS JOIN LATERAL sgvault.fntreerows(d.objverid) t
-		WHERE d.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND NOT d.undeleted AND t.pinfromobjverid = 0
+		WHERE d.repid = spgetlatestunpinnedundeletedbranchstructure.repid AND NOT d.undeleted
 			AND d.ownerfolderid IN (SELECT cur.objid FROM cur);
 END
 $$
