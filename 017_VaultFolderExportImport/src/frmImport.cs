@@ -583,8 +583,11 @@ namespace VaultFolderExportImport
 		{
 			if (_iwt != null && _isCurrentState != ImportState.Complete && _isCurrentState != ImportState.ErrorOccurred)
 			{
+				// the worker waits for the answer, as the export's does
+				_iwt.SignalPauseThreadProc();
 				if (MessageBox.Show(this, "Do you wish to cancel the Folder Import?", "Cancel Folder Import", MessageBoxButtons.YesNo) == DialogResult.No)
 				{
+					_iwt.SignalRunningThreadProc();
 					e.Cancel = true;
 					return;
 				}

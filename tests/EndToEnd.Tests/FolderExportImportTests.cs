@@ -251,6 +251,33 @@ namespace EndToEnd.Tests
 			ci.Refresh();
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/q.txt" ) );
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/p.txt" ) );
+
+			// closed while it imports: the import waits for the answer to its question, then stops
+			frmImport fc = new frmImport( gci, strFile );
+			bool bCompleteWhileAsked = false;
+			Timer tc = new Timer();
+			tc.Interval = 3000;
+			tc.Tick += delegate
+			{
+				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault( o => o != fc && o.Modal );
+				if ( box != null )
+				{
+					tc.Stop();
+					bCompleteWhileAsked = fc.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+					box.Close();
+				}
+			};
+			fc.Shown += delegate
+			{
+				fc.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/cancelled";
+				( (IButtonControl)fc.AcceptButton ).PerformClick();
+				tc.Start();
+				fc.BeginInvoke( new MethodInvoker( fc.Close ) );
+			};
+			Application.Run( fc );
+			Assert.False( bCompleteWhileAsked );
+			ci.Refresh();
+			Assert.Null( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/cancelled" ) );
 		}
 	}
 }
