@@ -231,10 +231,16 @@ namespace EndToEnd.Tests
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/pin" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "p.txt" ), "$/pin/p.txt" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "p.txt" ), "$/pin/q.txt" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/pin/sub" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "p.txt" ), "$/pin/sub/r.txt" ) );
 			Assert.True( ci.Commit( items, "added p" ) );
 			items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_Pin( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/pin/p.txt" ).ObjVerID, "$/pin/p.txt" ) );
 			Assert.True( ci.Commit( items, "pinned p" ) );
+			// and a snapshot of its subfolder
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Snapshot( VaultDateTime.Now, null, null, "$/pin/sub", "$/pin/snap", ci.TreeCache.Repository.Root.FindFolderRecursive( "$/pin/sub" ).ObjVerID, false ) );
+			Assert.True( ci.Commit( items, "snapshot" ) );
 			string strFile = Path.Combine( _strDir, "pin.vfe" );
 			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/pin", strFile, true, string.Empty ), f => false ) );
 			bool bClicked = false;
@@ -251,6 +257,7 @@ namespace EndToEnd.Tests
 			ci.Refresh();
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/q.txt" ) );
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/p.txt" ) );
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/pinned/pin/snap/r.txt" ) );
 
 			// closed while it imports: the import waits for the answer to its question, then stops
 			frmImport fc = new frmImport( gci, strFile );
