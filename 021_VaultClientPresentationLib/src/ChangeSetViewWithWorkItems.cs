@@ -496,7 +496,7 @@ namespace VaultClientPresentationLib
 
 		#region Commands (the GUI client calls them)
 
-		/// <summary>Commits the selected items (all when none is selected) with the change set comment and the checked work items, keeping the files checked out when the option KeepCheckedOut is set.</summary>
+		/// <summary>Commits the selected items (all when none is selected) with the change set comment and the checked work items, as Tools - Options' Check In page says (GUIClientInstance.CommitAsTheOptionsSay).</summary>
 		public void CommitSelectedItems()
 		{
 			ClientInstance ci = _gci.ClientInstance;
@@ -521,7 +521,7 @@ namespace VaultClientPresentationLib
 			try
 			{
 				long nRevision = 0;
-				if (ci.Commit(items, strComment, ci.UserOptions.GetBool("KeepCheckedOut"), false, ref nRevision))
+				if (_gci.CommitAsTheOptionsSay(items, strComment, ref nRevision))
 				{
 					if (arWorkItems != null && arWorkItems.Length > 0)
 					{

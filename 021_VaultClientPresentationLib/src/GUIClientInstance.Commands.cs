@@ -536,7 +536,7 @@ namespace VaultClientPresentationLib
 			try
 			{
 				long nRevision = 0;
-				bool bRet = _clientInstance.Commit(items, _clientInstance.UserOptions.GetBool("KeepCheckedOut"), false, ref nRevision);
+				bool bRet = CommitAsTheOptionsSay(items, null, ref nRevision);
 				if (bRet)
 				{
 					_clientInstance.InternalChangeSet_ResetComment();
@@ -549,6 +549,30 @@ namespace VaultClientPresentationLib
 				SetUnBusy();
 				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
 			}
+		}
+
+		/// <summary>
+		/// Commits items as Tools - Options' Check In page says: unchanged check outs are checked in or
+		/// released (CheckInUnchangedFiles), the files kept checked out (KeepCheckedOut), and the working
+		/// copies of the files no longer checked out removed (RemoveLocalCopy).
+		/// </summary>
+		internal bool CommitAsTheOptionsSay(ChangeSetItemColl items, string strComment, ref long nRevision)
+		{
+			UserOptions opts = _clientInstance.UserOptions;
+			bool bRet = _clientInstance.Commit(items, strComment, opts.GetBool("KeepCheckedOut"),
+				opts.GetInt(OptionKeys.CheckInUnchangedFiles) != (int)CheckInUnchangedOptions.DontCheckIn, ref nRevision);
+			foreach (ChangeSetItem item in (bRet && opts.GetBool("RemoveLocalCopy")) ? items : new ChangeSetItemColl())
+			{
+				VaultClientFile f = _clientInstance.TreeCache.Repository.Root.FindFileRecursive(item.DisplayRepositoryPath);
+				WorkingFolder wf = (f != null && !_clientInstance.IsCheckedOutByMeOnAnyMachine(f)) ? _clientInstance.GetWorkingFolder(f) : null;
+				if (wf != null && File.Exists(wf.GetWorkingFilename(f)))
+				{
+					File.SetAttributes(wf.GetWorkingFilename(f), FileAttributes.Normal);
+					File.Delete(wf.GetWorkingFilename(f));
+					wf.RemoveBaseline(f);
+				}
+			}
+			return bRet;
 		}
 
 		#endregion

@@ -391,6 +391,22 @@ namespace EndToEnd.Tests
 			Assert.Equal( ChangeSetItemType.Unmodified, ( (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( true ) ) ).Type );
 		}
 
+		/// <summary>A commit from the change set view with the options Unchanged files on check in = Check in (the list's first item) and "Remove local copy after check in" checks the unchanged file in and removes the working copies.</summary>
+		[Fact]
+		public void CommitFromTheViewChecksInUnchangedFilesAndRemovesLocalCopiesByTheOptions()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			ci.UserOptions.SetString( "CheckInUnchangedFiles", "0" );
+			ci.UserOptions.SetBool( "RemoveLocalCopy", true );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			new ChangeSetViewWithWorkItems( gci ).CommitSelectedItems();
+			Assert.Equal( 2, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).Version );
+			Assert.False( File.Exists( Path.Combine( _strDir, "work", "a.txt" ) ) );
+		}
+
 		/// <summary>A pending rename, committed, renames the working file, which stays current (not Missing).</summary>
 		[Fact]
 		public void CommittedRenameRenamesTheWorkingFile()
