@@ -189,12 +189,27 @@ namespace VaultClientPresentationLib
 				_autoRefreshTimer = new Timer();
 				_autoRefreshTimer.Interval = nMinutes * 60 * 1000;
 				_autoRefreshTimer.Tick += new EventHandler(AutoRefreshTimer_Tick);
-				_autoRefreshTimer.Start();
+				// a timer ticks on the thread that starts it: the worker thread runs no message loop, so the window's thread starts it
+				Control owner = _dialogOwner as Control;
+				if (owner != null && owner.InvokeRequired)
+				{
+					owner.Invoke(new MethodInvoker(_autoRefreshTimer.Start));
+				}
+				else
+				{
+					_autoRefreshTimer.Start();
+				}
 			}
 		}
 
 		private void AutoRefreshTimer_Tick(object sender, EventArgs e)
 		{
+			if (HasControllingThread)
+			{
+				// the worker thread runs the refresh, after the command it may be running
+				ControllingThread.BeginCommand(new GUIClientThreadCommand(ControllingThread.MakeNewCommandID(), GUIClientThreadCommandType.Refresh, false));
+				return;
+			}
 			AutoRefresh();
 		}
 

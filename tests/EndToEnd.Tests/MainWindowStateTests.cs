@@ -239,6 +239,45 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void TimedRefreshOfTheOptionsRunsOnTheWorkerThread()
+		{
+			// OK in Tools > Options (run by the worker) starts the General page's timed refresh; its timer must tick in the owner's loop
+			Form owner = new Form();
+			owner.Show();
+			Thread thread;
+			GUIClientThread threadClass;
+			Assert.True( GUIClientThread.CreateThreadInstance( owner, VaultConnection.AccessLevelType.Normal, out thread, out threadClass ) );
+			thread.Start();
+			LoginWithRepository( threadClass.GUIClientInstance.ClientInstance );
+			using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
+			{
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach ( Form f in Application.OpenForms )
+						if ( f is FormOptions && f.Visible && f.IsHandleCreated )
+							f.BeginInvoke( new MethodInvoker( f.AcceptButton.PerformClick ) );
+				};
+				timer.Start();
+				long nCmd = threadClass.MakeNewCommandID();
+				threadClass.BeginCommand( new GUIClientThreadCommand( nCmd, GUIClientThreadCommandType.Options, true ) );
+				IAsyncResult ar = new Func<long, bool, bool>( threadClass.GetCommandResult ).BeginInvoke( nCmd, true, null, null );
+				for ( DateTime dtEnd = DateTime.Now.AddSeconds( 30 ); !ar.IsCompleted && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
+					Application.DoEvents();
+			}
+			System.Windows.Forms.Timer refresh = (System.Windows.Forms.Timer)typeof( GUIClientInstance ).GetField( "_autoRefreshTimer", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( threadClass.GUIClientInstance );
+			Assert.NotNull( refresh );
+			refresh.Interval = 100;
+			StatusText status = new StatusText();
+			threadClass.GUIClientInstance.ClientInstance.EventEngine.addListener( status, typeof( StatusMessageEvent ) );
+			for ( DateTime dtEnd = DateTime.Now.AddSeconds( 5 ); status.Last == null && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
+				Application.DoEvents();
+			threadClass.BeginCommand( new GUIClientThreadCommand( threadClass.MakeNewCommandID(), GUIClientThreadCommandType.Shutdown, false ) );
+			owner.Dispose();
+			Assert.True( status.Last != null, "the timed refresh never ran" );
+		}
+
+		[Fact]
 		public void ExplorerShowsADeleteAndANewFolderAtOnce()
 		{
 			GUIClientInstance gci = new GUIClientInstance();
