@@ -132,6 +132,8 @@ namespace VaultClientPresentationLib
 				return false;
 			}
 			PopulateRepositoryExplorer();
+			// the timed refresh of the General options starts with the session
+			ApplyServerSettings();
 			return true;
 		}
 

@@ -278,6 +278,30 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void LoginStartsTheTimedRefreshOfTheOptions()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
+			{
+				// takes the repository the chooser offers first
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach ( Form f in Application.OpenForms )
+						if ( f is FormChooseRepository && f.Visible && f.IsHandleCreated )
+							f.BeginInvoke( new MethodInvoker( f.AcceptButton.PerformClick ) );
+				};
+				timer.Start();
+				Assert.True( gci.LoginAndChooseRepository( strURL, "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", null ) );
+			}
+			Assert.NotNull( typeof( GUIClientInstance ).GetField( "_autoRefreshTimer", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( gci ) );
+			gci.ClientInstance.Logout();
+		}
+
+		[Fact]
 		public void ExplorerShowsADeleteAndANewFolderAtOnce()
 		{
 			GUIClientInstance gci = new GUIClientInstance();
