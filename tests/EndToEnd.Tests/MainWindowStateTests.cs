@@ -197,19 +197,17 @@ namespace EndToEnd.Tests
 			threadClass.BeginCommand( new GUIClientThreadCommand( threadClass.MakeNewCommandID(), GUIClientThreadCommandType.Shutdown, false ) );
 		}
 
-		[Fact]
-		public void OptionsCommandShowsItsDialogOnTheOwnersThread()
+		/// <summary>
+		/// A worker thread for owner, logged in with a repository, runs Tools > Options while this (the owner's)
+		/// thread pumps its loop; answer gets the dialog, in this thread, each time it is seen shown. Returns the worker.
+		/// </summary>
+		GUIClientThread RunOptionsCommand( Form owner, Action<Form> answer )
 		{
-			// Tools > Options from the worker: the dialog must run in the loop of the owner's thread (this one)
-			Form owner = new Form();
-			owner.Show();
 			Thread thread;
 			GUIClientThread threadClass;
 			Assert.True( GUIClientThread.CreateThreadInstance( owner, VaultConnection.AccessLevelType.Normal, out thread, out threadClass ) );
 			thread.Start();
 			LoginWithRepository( threadClass.GUIClientInstance.ClientInstance );
-			Thread threadDialog = null;
-			bool bAnswered = false;
 			using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
 			{
 				// ticks in this thread's loops, the dialog's own included; the dialog's messages go to the thread running it
@@ -217,14 +215,8 @@ namespace EndToEnd.Tests
 				timer.Tick += delegate
 				{
 					foreach ( Form f in Application.OpenForms )
-					{
-						if ( f is FormOptions && f.Visible && f.IsHandleCreated && !bAnswered )
-						{
-							Form dialog = f;
-							bAnswered = true;
-							dialog.BeginInvoke( new MethodInvoker( delegate { threadDialog = Thread.CurrentThread; dialog.DialogResult = DialogResult.Cancel; } ) );
-						}
-					}
+						if ( f is FormOptions && f.Visible && f.IsHandleCreated )
+							answer( f );
 				};
 				timer.Start();
 				long nCmd = threadClass.MakeNewCommandID();
@@ -233,6 +225,25 @@ namespace EndToEnd.Tests
 				for ( DateTime dtEnd = DateTime.Now.AddSeconds( 30 ); !ar.IsCompleted && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
 					Application.DoEvents();
 			}
+			return threadClass;
+		}
+
+		[Fact]
+		public void OptionsCommandShowsItsDialogOnTheOwnersThread()
+		{
+			// Tools > Options from the worker: the dialog must run in the loop of the owner's thread (this one)
+			Form owner = new Form();
+			owner.Show();
+			Thread threadDialog = null;
+			bool bAnswered = false;
+			GUIClientThread threadClass = RunOptionsCommand( owner, delegate( Form dialog )
+			{
+				if ( !bAnswered )
+				{
+					bAnswered = true;
+					dialog.BeginInvoke( new MethodInvoker( delegate { threadDialog = Thread.CurrentThread; dialog.DialogResult = DialogResult.Cancel; } ) );
+				}
+			} );
 			threadClass.BeginCommand( new GUIClientThreadCommand( threadClass.MakeNewCommandID(), GUIClientThreadCommandType.Shutdown, false ) );
 			owner.Dispose();
 			Assert.True( threadDialog == Thread.CurrentThread, "the Options dialog did not run on the owner's thread" );
@@ -244,27 +255,7 @@ namespace EndToEnd.Tests
 			// OK in Tools > Options (run by the worker) starts the General page's timed refresh; its timer must tick in the owner's loop
 			Form owner = new Form();
 			owner.Show();
-			Thread thread;
-			GUIClientThread threadClass;
-			Assert.True( GUIClientThread.CreateThreadInstance( owner, VaultConnection.AccessLevelType.Normal, out thread, out threadClass ) );
-			thread.Start();
-			LoginWithRepository( threadClass.GUIClientInstance.ClientInstance );
-			using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
-			{
-				timer.Interval = 100;
-				timer.Tick += delegate
-				{
-					foreach ( Form f in Application.OpenForms )
-						if ( f is FormOptions && f.Visible && f.IsHandleCreated )
-							f.BeginInvoke( new MethodInvoker( f.AcceptButton.PerformClick ) );
-				};
-				timer.Start();
-				long nCmd = threadClass.MakeNewCommandID();
-				threadClass.BeginCommand( new GUIClientThreadCommand( nCmd, GUIClientThreadCommandType.Options, true ) );
-				IAsyncResult ar = new Func<long, bool, bool>( threadClass.GetCommandResult ).BeginInvoke( nCmd, true, null, null );
-				for ( DateTime dtEnd = DateTime.Now.AddSeconds( 30 ); !ar.IsCompleted && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
-					Application.DoEvents();
-			}
+			GUIClientThread threadClass = RunOptionsCommand( owner, dialog => dialog.BeginInvoke( new MethodInvoker( dialog.AcceptButton.PerformClick ) ) );
 			System.Windows.Forms.Timer refresh = (System.Windows.Forms.Timer)typeof( GUIClientInstance ).GetField( "_autoRefreshTimer", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( threadClass.GUIClientInstance );
 			Assert.NotNull( refresh );
 			refresh.Interval = 100;
