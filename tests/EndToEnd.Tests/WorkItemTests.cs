@@ -87,6 +87,9 @@ namespace EndToEnd.Tests
 			browse.ShowGotoItemOrKeywordResults( sq.QueryID.ToString() );
 			Assert.Equal( 2, tabs.Items.Count );
 			Assert.Equal( "Query Results (Default Project)", tabs.SelectedItem.Text );
+			// the project tree the window loads in the background comes back to it before it closes
+			for ( DateTime dtEnd = DateTime.Now.AddSeconds( 30 ); browse.Cursor == Cursors.WaitCursor && DateTime.Now < dtEnd; )
+				Application.DoEvents();
 			form.Close();
 		}
 
