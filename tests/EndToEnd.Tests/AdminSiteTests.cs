@@ -57,6 +57,16 @@ namespace EndToEnd.Tests
 			return new int[] { int.Parse( m.Groups[1].Value ), int.Parse( m.Groups[2].Value ) };
 		}
 
+		/// <summary>Logs in to the admin site of VAULT_E2E_URL as admin.</summary>
+		void LogIn()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
+				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+		}
+
 		void AddUser( string strLogin, string strUserType )
 		{
 			string strPage = Send( "User.aspx?uid=new", null );
@@ -92,11 +102,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void ARepositoryOpensWithItsNameAndSavesAnOptionAsShown()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			string strName = "page" + DateTime.Now.Ticks;
 			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
 			string strPage = "Repository.aspx?repid=" + Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
@@ -110,11 +116,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void ADeletedRepositoryLeavesTheTreeOfThePageThatComesBack()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			string strName = "del" + DateTime.Now.Ticks;
 			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
 			Assert.Contains( "alt=\"Expand " + strName + "\"", strList );
@@ -126,11 +128,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void ObliteratesOkAndCancelHideEachOtherAndCloseTheDialog()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			// a repository of its own (a fresh database has none)
 			string strName = "obl" + DateTime.Now.Ticks;
 			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
@@ -147,11 +145,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void AGroupGivenRightsShowsAtOnceInItsMembersRights()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			string strName = "grp" + DateTime.Now.Ticks;
 			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
 			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
@@ -178,11 +172,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void ARepositorysGroupNamesItsRepositoryAsOwner()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			string strName = "owner" + DateTime.Now.Ticks;
 			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
 			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
@@ -237,11 +227,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void SavingSettingsThatEndSessionsAsksFirst()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			Assert.Contains( "Press OK to save them", Post( "Logging.aspx", Send( "Logging.aspx", null ), "ButtonSave", "Save" ) );
 			// the advanced settings as shown, with a new session timeout
 			string strPage = Send( "AdvancedSettings.aspx", null );
@@ -257,11 +243,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void BackupsOkClosesItsDialog()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			// OK pressed in the open dialog (with no name, so nothing is backed up) brings the page back with the dialog closed
 			Assert.Contains( "_message\" style=\"display:none\"", Post( "BackupRestore.aspx", Send( "BackupRestore.aspx", null ),
 				"ModalPopupExtenderBackup_ClientState", "true", "ButtonBackupOK", "OK" ) );
@@ -270,11 +252,7 @@ namespace EndToEnd.Tests
 		[Fact]
 		public void RestoreOfARowsBackupBringsItsStateBack()
 		{
-			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
-			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
-			_strBase = strURL.TrimEnd( '/' ) + "/";
-			Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", "admin",
-				"TextBoxPassword", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", "ButtonLogin", "Log In" );
+			LogIn();
 			string strName = "rst" + DateTime.Now.Ticks;
 			string strPage = Post( "BackupRestore.aspx", Send( "BackupRestore.aspx", null ), "TextBoxBackupFileName", strName, "ButtonBackupOK", "OK" );
 			Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
