@@ -466,6 +466,8 @@ namespace VaultService
                     int repID = int.Parse(((HiddenField)r.FindControl("HiddenFieldRepID")).Value);
                     if( this.PageType == PageTypes.RepositorySpecific && repID == this.RepID)
                         continue;
+                    if (this.OwnerType == 'R' && repID == this.OwnerID)
+                        continue;
                     
                     VaultGroupShare s = new VaultGroupShare();
                     s.ShareType = 'R';

@@ -192,6 +192,26 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void SavingARepositorysGroupFromEitherListKeepsItsAccessThereAndTheListsNameEachOwner()
+		{
+			LogIn();
+			string strName = "keep" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			string strPage = "Group.aspx?gid=new&repid=" + strRepID;
+			string strGroupID = Regex.Match( Post( strPage, Send( strPage, null ), "TextBoxName", strName, "ButtonSubmit", "Save" ),
+				"gid=(\\d+)&amp;[^>]*>" + strName + "<" ).Groups[1].Value;
+			// saved unchanged from the list of every group and from the repository's: each list that comes back names the Admin group's owner
+			foreach ( string strGroupPage in new string[] { "Group.aspx?gid=" + strGroupID, "Group.aspx?gid=" + strGroupID + "&repid=" + strRepID } )
+				Assert.Contains( ">Admin</a></td><td>admin</td>", Post( strGroupPage, Send( strGroupPage, null ), "TextBoxName", strName, "ButtonSubmit", "Save" ) );
+			// the group still has no access on its repository
+			Assert.Contains( "No groups are assigned.", Send( "RepositoryAccess.aspx?repid=" + strRepID, null ) );
+			// and a project's group is named with its project
+			strPage = "Group.aspx?gid=new&pid=1";
+			Assert.Contains( ">" + strName + "p</a></td><td>Default Project</td>", Post( strPage, Send( strPage, null ), "TextBoxName", strName + "p", "ButtonSubmit", "Save" ) );
+		}
+
+		[Fact]
 		public void VaultWebsTreeLeavesOutTheFoldersTheUserMayNotRead()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );

@@ -144,11 +144,13 @@ DECLARE
 BEGIN
 	-- The groups a repository (jointype R) or a work-item project (P) can use: the global groups, the groups it owns
 	-- and, in a repository, the groups shared with it (given access there); id 0 lists every group. The owner name is
-	-- the owning repository's.
+	-- the owning repository's, project's or user's.
 	OPEN rs1 FOR SELECT g.groupid::integer, g.name::text, g.description::text, coalesce(g.ownerid, 0)::integer,
-			g.ownertype::text, coalesce(r.name, '')::text
+			g.ownertype::text, coalesce(CASE g.ownertype WHEN 'R' THEN r.name WHEN 'P' THEN p.name ELSE o.login END, '')::text
 		FROM sgmaster.groups g
 		LEFT JOIN sgvault.tblrepositories r ON g.ownertype = 'R' AND r.repid = g.ownerid AND g.ownerid <> 0
+		LEFT JOIN sgmaster.users o ON o.userid = g.ownerid
+		LEFT JOIN sgdragnet.tblprojects p ON g.ownertype = 'P' AND p.projectid = g.ownerid
 		WHERE coalesce(id, 0) = 0 OR coalesce(g.ownerid, 0) = 0 OR g.ownertype = 'U'
 			OR (g.ownertype = upper(coalesce(jointype, 'R')) AND g.ownerid = id)
 			OR (upper(coalesce(jointype, 'R')) = 'R' AND EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a
