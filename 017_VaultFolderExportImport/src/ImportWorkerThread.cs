@@ -990,10 +990,11 @@ namespace VaultFolderExportImport
 					}
 
 					VaultClientFolder				vcfImportFolder	= m_ci.TreeCache.Repository.Root.FindFolderRecursive( m_strImportFolderPath );
-					// A new import folder is made in the same commit as the moves into it.
-					if (vcfImportFolder == null)
+					// A new import folder is made, from its first missing parent down, in the same commit as the moves into it.
+					for (string strNewFolder = m_strImportFolderPath; vcfImportFolder == null; strNewFolder = RepositoryPath.GetFolder( strNewFolder ))
 					{
-						ocstCollection.Add( new ChangeSetItem_CreateFolder( serverNow, null, null, m_strImportFolderPath ) );
+						ocstCollection.Insert( 0, new ChangeSetItem_CreateFolder( serverNow, null, null, strNewFolder ) );
+						vcfImportFolder	= m_ci.TreeCache.Repository.Root.FindFolderRecursive( RepositoryPath.GetFolder( strNewFolder ) );
 					}
 					// Subfolder mode moves the exported folder as a whole. Otherwise its direct
 					// files and folders move so the exported folder's name is not kept.

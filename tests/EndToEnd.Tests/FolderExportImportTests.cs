@@ -219,6 +219,42 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void FolderImportsIntoANewFolderOfANewParent()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "n.txt" ), "new\n" );
+			foreach ( string strName in new string[] { "n.txt", "o.txt" } )
+			{
+				ChangeSetItemColl items = new ChangeSetItemColl();
+				if ( strName == "n.txt" )
+				{
+					items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/two" ) );
+				}
+				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "n.txt" ), "$/two/" + strName ) );
+				Assert.True( ci.Commit( items, "added " + strName ) );
+			}
+			string strFile = Path.Combine( _strDir, "two.vfe" );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/two", strFile, true, string.Empty ), f => false ) );
+			// neither $/np nor $/np/inner exists: the last step makes both with the moves into them
+			bool bClicked = false;
+			Assert.Equal( "closed\n", RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/np/inner";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} ) );
+			ci.Refresh();
+			Assert.Equal( new string[] { "n.txt", "o.txt" }, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/np/inner" ).Files.Cast<VaultClientFile>().Select( x => x.Name ).OrderBy( x => x ).ToArray() );
+			Assert.Equal( new string[] { "np", "two" }, ci.TreeCache.Repository.Root.Folders.Cast<VaultClientFolder>().Select( x => x.Name ).OrderBy( x => x ).ToArray() );
+		}
+
+		[Fact]
 		public void FolderWithAPinImportsIntoANewFolder()
 		{
 			VaultRepositoryInfo rep;
