@@ -279,6 +279,24 @@ namespace VaultClientPresentationLib
 			MergeType mt = (MergeType)opts.GetInt("Merge");
 			string strComment = null;
 
+			// the folder warning, as the history explorer's folder check out gives it
+			if (bFolder && opts.GetBool("WarnCheckOutFolder"))
+			{
+				WarningDialog warnDlg = new WarningDialog(Resources.DialogStrings.GetString("FormCheckOut_FolderCheckOutWarning"));
+				DialogResult result = ShowModalDialog(warnDlg);
+				bool bDontShowWarningAgain = warnDlg.bDontShowWarning;
+				warnDlg.Dispose();
+				if (bDontShowWarningAgain)
+				{
+					opts.SetBool("WarnCheckOutFolder", false);
+					opts.SaveToServer();
+				}
+				if (result == DialogResult.Cancel)
+				{
+					return false;
+				}
+			}
+
 			if (bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
 			{
 				Hashtable inprop = new Hashtable();
@@ -573,6 +591,11 @@ namespace VaultClientPresentationLib
 					File.Delete(wf.GetWorkingFilename(f));
 					wf.RemoveBaseline(f);
 				}
+			}
+			if (bRet && opts.GetBool("KeepCheckedOut"))
+			{
+				// the files checked out again come back into the pending change set
+				_clientInstance.LocalRefresh();
 			}
 			return bRet;
 		}

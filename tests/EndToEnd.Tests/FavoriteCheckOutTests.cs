@@ -215,6 +215,31 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>Check Out of a folder with "Warn before checking out a folder" set gives the warning; Cancel checks out nothing.</summary>
+		[Fact]
+		public void FolderCheckOutWarnsAndCancelChecksOutNothing()
+		{
+			GUIClientInstance gci = Start();
+			ClientInstance ci = gci.ClientInstance;
+			ci.UserOptions.SetBool( "WarnCheckOutFolder", true );
+			Form shown = null;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += ( s, e ) => { foreach ( Form form in Application.OpenForms.Cast<Form>().Where( f => f.Modal ).ToList() ) { shown = form; form.DialogResult = DialogResult.Cancel; } };
+			timer.Start();
+			try
+			{
+				Assert.False( gci.CheckOut( Select( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ) ) );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.IsType<WarningDialog>( shown );
+			Assert.False( ci.IsCheckedOutByMeOnThisMachine( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ) ) );
+			ci.Logout();
+		}
+
 		[Fact]
 		public void RefusedCheckOutsAreToldInTheMessages()
 		{

@@ -375,7 +375,7 @@ namespace EndToEnd.Tests
 			Assert.Equal( "$/docs/a.txt", Assert.Single( comment.VaultChangeSet.VaultChangeSetItems ).FullPath );
 		}
 
-		/// <summary>A commit from the change set view with the option "Keep files checked out after check in" keeps the file checked out.</summary>
+		/// <summary>A commit from the change set view with the option "Keep files checked out after check in" keeps the file checked out, listed in the view at once.</summary>
 		[Fact]
 		public void CommitFromTheViewKeepsTheFileCheckedOutByTheOption()
 		{
@@ -386,9 +386,10 @@ namespace EndToEnd.Tests
 			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
 			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
 			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "kept\n" );
-			new ChangeSetViewWithWorkItems( gci ).CommitSelectedItems();
+			ChangeSetViewWithWorkItems view = new ChangeSetViewWithWorkItems( gci );
+			view.CommitSelectedItems();
 			Assert.Equal( 2, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).Version );
-			Assert.Equal( ChangeSetItemType.Unmodified, ( (ChangeSetItem)Assert.Single( ci.InternalChangeSet_GetItems( true ) ) ).Type );
+			Assert.Equal( ChangeSetItemType.Unmodified, ( (ChangeSetItem)( (ListViewItem)Assert.Single( ( (ListView)view.Controls.Find( "listviewChangeSetItems", true )[0] ).Items ) ).Tag ).Type );
 		}
 
 		/// <summary>A commit from the change set view with the options Unchanged files on check in = Check in (the list's first item) and "Remove local copy after check in" checks the unchanged file in and removes the working copies.</summary>
