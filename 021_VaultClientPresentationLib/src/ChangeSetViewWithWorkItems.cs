@@ -489,7 +489,7 @@ namespace VaultClientPresentationLib
 				nFileID = ((ChangeSetItem_Unmodified)item).FileID;
 			else if (item is ChangeSetItem_CheckedOutMissing)
 				return _gci.ClientInstance.Repository.Root.FindFileRecursive(item.DisplayRepositoryPath);
-			return (nFileID != 0) ? _gci.ClientInstance.Repository.Root.FindFileRecursive(nFileID) : null;
+			return (nFileID != 0) ? _gci.ClientInstance.Repository.Root.FindFileRecursive(item.DisplayRepositoryPath) : null;
 		}
 
 		#endregion

@@ -322,7 +322,7 @@ namespace VaultClientOperationsLib
 				case ChangeSetItemType.Modified:
 				{
 					ChangeSetItem_Modified mod = (ChangeSetItem_Modified)item;
-					VaultClientFile f = Repository.Root.FindFileRecursive( mod.FileID );
+					VaultClientFile f = FindCheckedOutFile( mod.FileID );
 					WorkingFolder wf = GetWorkingFolder( f );
 					long nBase = ( wf != null ) ? wf.GetBaselineVersion( f ) : 0;
 					string strBaseline = ( wf != null ) ? wf.GetBaselineFilename( f.ID, nBase ) : null;

@@ -254,6 +254,27 @@ namespace VaultClientOperationsLib
 			return null;
 		}
 
+		/// <summary>
+		/// The place of the file nFileID that the user checked out on this machine: a shared file
+		/// is in more than one folder, the check out names the working file of its place. The
+		/// first place in the tree when no place's working file is the check out's.
+		/// </summary>
+		private VaultClientFile FindCheckedOutFile( long nFileID )
+		{
+			VaultClientFile file = Repository.Root.FindFileRecursive( nFileID );
+			VaultClientCheckOutUser co = FindCheckOut( file, true, true, false );
+			VaultClientTreeObjectColl places = null;
+			Repository.Root.FindTreeObjectsRecursive( nFileID, ref places );
+			foreach ( VaultClientTreeObject o in places )
+			{
+				if ( co != null && o is VaultClientFile && string.Compare( GetWorkingFilename( (VaultClientFile)o ), co.LocalPath, StringComparison.OrdinalIgnoreCase ) == 0 )
+				{
+					return (VaultClientFile)o;
+				}
+			}
+			return file;
+		}
+
 		/// <summary>True when the user has file checked out on this machine.</summary>
 		public bool IsCheckedOutByMeOnThisMachine( VaultClientFile file )
 		{
@@ -416,7 +437,7 @@ namespace VaultClientOperationsLib
 			{
 				foreach ( VaultClientCheckOutItem co in _treeCache.CheckOuts )
 				{
-					VaultClientFile file = Repository.Root.FindFileRecursive( co.FileID );
+					VaultClientFile file = FindCheckedOutFile( co.FileID );
 					WorkingFolder wf = GetWorkingFolder( file );
 					if ( wf != null && wf.IsCheckedOutByMeOnThisMachine( file ) )
 					{

@@ -359,6 +359,20 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ASharedFileEditedAtThePlaceTheTreeListsSecondGetsANewVersion()
+		{
+			string strLocal = Start();
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Share( VaultDateTime.Now, null, null, _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID, "$/docs/a.txt", "$" ) );
+			Assert.True( _ci.Commit( items, "shared" ) );
+			// the tree finds the share's place in $ itself ($/a.txt) before the one checked out here
+			_ci.TreeCache.SetWorkingFolder( "$", Path.Combine( _strDir, "root" ) );
+			CheckIn( strLocal, "v2\n" );
+			_ci.Get( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" ), true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null );
+			Assert.Equal( "v2\n", File.ReadAllText( Path.Combine( _strDir, "root", "a.txt" ) ) );
+		}
+
+		[Fact]
 		public void EmailOptionsKeepEveryOption()
 		{
 			Start();
