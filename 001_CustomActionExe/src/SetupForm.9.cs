@@ -120,9 +120,9 @@ namespace CustomActionExe
 
                         // Port defaults to "80" and Host to empty when the value is absent; a
                         // value of another registry type would fail this cast and be caught below.
-                        strPort = (string)_regkey.GetValue("Port", "80");
+                        strPort = (string)_regkey.GetValue("port", "80");
 
-                        strHost = (string)_regkey.GetValue("Host", "");
+                        strHost = (string)_regkey.GetValue("host", "");
                     }
                     else
                     {

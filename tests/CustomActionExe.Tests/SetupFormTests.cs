@@ -169,6 +169,18 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void GetServerBinding_ReadsThePortAndHostTheIIS7SiteSaved()
+        {
+            using (SetupForm f = NewForm("/params=1"))
+            {
+                Call(f, "SetInstallationSettings", "Default Web Site", "0.0.0.0", "vaulthost", 8080);
+                object[] args = { null, null, null, null };
+                typeof(SetupForm).GetMethod("GetServerBinding", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, args);
+                Assert.Equal(new object[] { null, "", "8080", "vaulthost" }, args);
+            }
+        }
+
+        [Fact]
         public void GetSqlCommandsFromFile_SplitsOnGoLinesAndDropsTextAfterTheLast()
         {
             using (SetupForm f = NewForm())
