@@ -33,7 +33,7 @@ namespace CustomActionExe
             bool bUpgraded = false;
             Console.WriteLine("Looking for saved shadow folder web.config file");
             ProgressText("Looking for saved shadow folder web.config file...");
-            string tempdir = Path.Combine(Path.GetTempPath(), "VaultShadowFolderWebConfig");
+            string tempdir = Path.Combine(Path.GetTempPath(), "vaultShadowFolderWebConfig");
             string shadowfolderdir = Path.Combine(_strVaultServiceDir, "VaultShadowFolder");
 
             // A Web.config saved in the temp folder is copied back over the installed one before

@@ -169,6 +169,25 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            string strCfg = Path.Combine(strService, "VaultShadowFolder", "web.config");
+            File.WriteAllText(Path.Combine(strService, "Web.config"), "<configuration />");
+            File.WriteAllText(strCfg, "<configuration>\r\n  <appSettings>\r\n    <add key=\"shadowfolder_login\" value=\"saved\" />\r\n  </appSettings>\r\n</configuration>");
+            typeof(SetupForm).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new[] { "backup;" + strService } });
+            Directory.Delete(Path.Combine(Path.GetTempPath(), "vaultWebConfig"), true);
+            File.WriteAllText(strCfg, "<configuration>\r\n  <appSettings>\r\n    <add key=\"shadowfolder_login\" value=\"\" />\r\n  </appSettings>\r\n</configuration>");
+            using (SetupForm f = NewForm("/targetdir=" + strService))
+            {
+                Call(f, "UpdateShadowFolderWebConfig");
+            }
+            XmlDocument xdoc = new XmlDocument();
+            xdoc.Load(strCfg);
+            Assert.Equal("saved", AppSetting(xdoc, "shadowfolder_login"));
+        }
+
+        [Fact]
         public void GetServerBinding_ReadsThePortAndHostTheIIS7SiteSaved()
         {
             using (SetupForm f = NewForm("/params=1"))
