@@ -599,7 +599,7 @@ namespace CustomActionExe
 					}
 					else if(_bDropDb)
 					{
-						ProgressText("true, Dropping database.");
+						ProgressText(true, "Dropping database.");
 						nFate = 3;
 					}
 				}

@@ -276,6 +276,21 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void CheckDatabaseFate_SilentDropDb_ShowsDroppingDatabaseOnItsOwnLine()
+        {
+            // against the SQL Server stand-in holding the databases, as above
+            using (SetupForm f = NewForm("/params=1", "/dropdb=1"))
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Assert.Equal(3, Call(f, "CheckDatabaseFate"));
+                Assert.EndsWith("Found." + Environment.NewLine + "Asking for database's fate...Dropping database." + Environment.NewLine,
+                    ((System.Windows.Forms.TextBox)Get(f, "textBoxProgress")).Text);
+            }
+        }
+
+        [Fact]
         public void UpdateUpgradeHistoryTable_RecordsEachDatabasesSchemaVersion()
         {
             // against the SQL Server stand-in holding the databases, as above
