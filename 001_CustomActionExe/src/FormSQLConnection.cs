@@ -304,6 +304,9 @@ namespace CustomActionExe
 			this.AcceptButton = this.buttonOK;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.buttonCancel;
+			// the Click handlers set the result themselves: under Mono a button's result closes the modal form before its
+			// handler runs, so a failed check or a 'No' to cancelling ended the dialog (Cancel) instead of letting the user retry
+			this.buttonOK.DialogResult = this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.ClientSize = new System.Drawing.Size(402, 360);
 			this.ControlBox = false;
 			this.Controls.Add(this.labelbottom);

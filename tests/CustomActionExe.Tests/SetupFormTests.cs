@@ -188,6 +188,35 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void FormSQLConnection_StaysOpenAfterAFailedCheckAndANoToCancelling()
+        {
+            using (FormSQLConnection f = new FormSQLConnection())
+            {
+                // Connect with no server, then Cancel: each shows a message box, closed here (= not Yes)
+                string[] arButtons = { "buttonOK", "buttonCancel" };
+                int nBoxes = 0;
+                bool bOpen = false;
+                System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 400 };
+                t.Tick += delegate
+                {
+                    foreach (System.Windows.Forms.Form o in System.Windows.Forms.Application.OpenForms)
+                    {
+                        if (o != f) { nBoxes++; o.Close(); return; }
+                    }
+                    if (nBoxes == arButtons.Length) { t.Stop(); bOpen = f.Visible; f.Close(); return; }
+                    f.Controls["textBoxServer"].Text = "";
+                    System.Windows.Forms.Button b = (System.Windows.Forms.Button)f.Controls[arButtons[nBoxes]];
+                    f.BeginInvoke(new Action(b.PerformClick));
+                };
+                t.Start();
+                f.ShowDialog();
+                t.Stop();
+                Assert.Equal(2, nBoxes);
+                Assert.True(bOpen);
+            }
+        }
+
+        [Fact]
         public void GetServerBinding_ReadsThePortAndHostTheIIS7SiteSaved()
         {
             using (SetupForm f = NewForm("/params=1"))
