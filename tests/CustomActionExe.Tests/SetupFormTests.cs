@@ -169,6 +169,66 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            string strCfg = Path.Combine(strService, "VaultShadowFolder", "web.config");
+            File.WriteAllText(Path.Combine(strService, "Web.config"), "<configuration />");
+            File.WriteAllText(strCfg, "<configuration>\r\n  <appSettings>\r\n    <add key=\"shadowfolder_login\" value=\"saved\" />\r\n  </appSettings>\r\n</configuration>");
+            typeof(SetupForm).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new[] { "backup;" + strService } });
+            Directory.Delete(Path.Combine(Path.GetTempPath(), "vaultWebConfig"), true);
+            File.WriteAllText(strCfg, "<configuration>\r\n  <appSettings>\r\n    <add key=\"shadowfolder_login\" value=\"\" />\r\n  </appSettings>\r\n</configuration>");
+            using (SetupForm f = NewForm("/targetdir=" + strService))
+            {
+                Call(f, "UpdateShadowFolderWebConfig");
+            }
+            XmlDocument xdoc = new XmlDocument();
+            xdoc.Load(strCfg);
+            Assert.Equal("saved", AppSetting(xdoc, "shadowfolder_login"));
+        }
+
+        [Fact]
+        public void FormSQLConnection_StaysOpenAfterAFailedCheckAndANoToCancelling()
+        {
+            using (FormSQLConnection f = new FormSQLConnection())
+            {
+                // Connect with no server, then Cancel: each shows a message box, closed here (= not Yes)
+                string[] arButtons = { "buttonOK", "buttonCancel" };
+                int nBoxes = 0;
+                bool bOpen = false;
+                System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 400 };
+                t.Tick += delegate
+                {
+                    foreach (System.Windows.Forms.Form o in System.Windows.Forms.Application.OpenForms)
+                    {
+                        if (o != f) { nBoxes++; o.Close(); return; }
+                    }
+                    if (nBoxes == arButtons.Length) { t.Stop(); bOpen = f.Visible; f.Close(); return; }
+                    f.Controls["textBoxServer"].Text = "";
+                    System.Windows.Forms.Button b = (System.Windows.Forms.Button)f.Controls[arButtons[nBoxes]];
+                    f.BeginInvoke(new Action(b.PerformClick));
+                };
+                t.Start();
+                f.ShowDialog();
+                t.Stop();
+                Assert.Equal(2, nBoxes);
+                Assert.True(bOpen);
+            }
+        }
+
+        [Fact]
+        public void GetServerBinding_ReadsThePortAndHostTheIIS7SiteSaved()
+        {
+            using (SetupForm f = NewForm("/params=1"))
+            {
+                Call(f, "SetInstallationSettings", "Default Web Site", "0.0.0.0", "vaulthost", 8080);
+                object[] args = { null, null, null, null };
+                typeof(SetupForm).GetMethod("GetServerBinding", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, args);
+                Assert.Equal(new object[] { null, "", "8080", "vaulthost" }, args);
+            }
+        }
+
+        [Fact]
         public void GetSqlCommandsFromFile_SplitsOnGoLinesAndDropsTextAfterTheLast()
         {
             using (SetupForm f = NewForm())
@@ -241,6 +301,21 @@ namespace CustomActionExe.Tests
                 Call(f, "ResetSQLOptionsAfterInstall", "sgvault", false, false, true);
                 Assert.Equal(1, new SqlCommand("SELECT DATABASEPROPERTYEX('sgvault', 'IsAutoUpdateStatistics')", conn).ExecuteScalar());
                 Assert.Equal("SQL_Latin1_General_CP1_CI_AS", Call(f, "ExecuteSQLStatementWhichReturnsAString", "SELECT DATABASEPROPERTYEX('sgvault', 'Collation')"));
+            }
+        }
+
+        [Fact]
+        public void CheckDatabaseFate_SilentDropDb_ShowsDroppingDatabaseOnItsOwnLine()
+        {
+            // against the SQL Server stand-in holding the databases, as above
+            using (SetupForm f = NewForm("/params=1", "/dropdb=1"))
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Assert.Equal(3, Call(f, "CheckDatabaseFate"));
+                Assert.EndsWith("Found." + Environment.NewLine + "Asking for database's fate...Dropping database." + Environment.NewLine,
+                    ((System.Windows.Forms.TextBox)Get(f, "textBoxProgress")).Text);
             }
         }
 
