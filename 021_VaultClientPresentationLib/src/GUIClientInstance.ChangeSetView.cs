@@ -66,6 +66,10 @@ namespace VaultClientPresentationLib
 				_clientInstance.Shelve(strName, _clientInstance.TreeCache.ChangeSetComment, coll, false, caretLines);
 				EmitMessage(new ProgressMessage(ProgressMessage.MessageLevel.Information,
 					String.Format("Shelved {0} pending change(s) as {1}.", coll.Count, strName)));
+				if (_clientInstance.UserOptions.GetBool("ShelveUndoChanges"))
+				{
+					UndoChangeSetItems(coll, false, false);
+				}
 				return true;
 			}
 			catch (Exception e)

@@ -499,6 +499,35 @@ namespace EndToEnd.Tests
 			Assert.Equal( "a.txt\n", File.ReadAllText( Path.Combine( _strDir, "work", "a.txt" ) ) );
 		}
 
+		/// <summary>With the option "Undo the changes after shelving" (ShelveUndoChanges), Shelve All undoes the shelved edit's check out.</summary>
+		[Fact]
+		public void ShelveAllWithUndoChangesUndoesTheCheckOut()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			ci.UserOptions.SetBool( "ShelveUndoChanges", true );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			string strA = Path.Combine( _strDir, "work", "a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( strA, "shelved edit\n" );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				Assert.True( gci.ShelveAll() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.False( ci.IsCheckedOutByMeOnAnyMachine( a ) );
+			Assert.Empty( ci.InternalChangeSet_GetItems( true ) );
+			Assert.Equal( "a.txt\n", File.ReadAllText( strA ) );
+		}
+
 		/// <summary>The GUI client's worker runs StatusSearchQuery in the status search view: Checked Out By finds the file checked out.</summary>
 		[Fact]
 		public void WorkerStatusSearchFindsCheckedOutFiles()
