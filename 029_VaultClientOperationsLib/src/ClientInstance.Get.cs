@@ -34,6 +34,10 @@ namespace VaultClientOperationsLib
 				// again. The server's deltas only lead forward: a baseline newer than the requested
 				// version is no base either.
 				WorkingFolder wf = GetWorkingFolder( file );
+				if ( wf != null && file.ObjVerID > 0 && wf.GetBaselineVersion( file ) > file.ObjVerID )
+				{
+					return null;
+				}
 				return ( wf != null && wf.HasManagedFile( file ) && File.Exists( wf.GetBaselineFilename( file.ID, wf.GetBaselineVersion( file ) ) )
 					&& File.Exists( wf.GetWorkingFilename( file ) )
 					&& ( wf.GetDisplayVersion( file ) < file.Version || ( wf.GetDisplayVersion( file ) == file.Version && wf.IsModified( file ) == false ) ) )

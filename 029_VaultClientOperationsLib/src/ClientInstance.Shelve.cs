@@ -216,6 +216,11 @@ namespace VaultClientOperationsLib
 					{
 						ui.DoCheckOut = true;
 					}
+					// the shelved edit goes onto its own baseline: a missing or unmodified working copy of another version is got at that one first
+					if ( file != null && wf != null && ( wf.Exists( file ) == false || ( wf.IsModified( file ) == false && wf.GetBaselineVersion( file ) != si.ObjVerId ) ) )
+					{
+						ui.RollbackBaseline = true;
+					}
 				}
 				else if ( ui.TransType == UnshelveItem.TransactionType.Add && ui.VaultObject != null )
 				{

@@ -528,6 +528,38 @@ namespace EndToEnd.Tests
 			Assert.Equal( "a.txt\n", File.ReadAllText( strA ) );
 		}
 
+		/// <summary>An edit shelved on version 1, unshelved onto a working copy of version 2, goes onto version 1 and needs a merge (not plain Edited, whose commit would drop version 2).</summary>
+		[Fact]
+		public void UnshelveOntoANewerVersionNeedsAMerge()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			string strA = Path.Combine( _strDir, "work", "a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( strA, "shelved edit\n" );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				Assert.True( gci.ShelveAll() );
+				File.WriteAllText( strA, "version 2\n" );
+				ci.LocalRefresh();
+				Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "v2" ) );
+				Assert.True( gci.Unshelve() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( "shelved edit\n", File.ReadAllText( strA ) );
+			Assert.Equal( WorkingFolderFileStatus.Conflict, ci.GetWorkingFolder( a ).GetStatus( a ) );
+		}
+
 		/// <summary>The GUI client's worker runs StatusSearchQuery in the status search view: Checked Out By finds the file checked out.</summary>
 		[Fact]
 		public void WorkerStatusSearchFindsCheckedOutFiles()
