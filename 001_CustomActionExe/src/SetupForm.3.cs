@@ -73,6 +73,8 @@ private void ModifyIndexServiceWebConfig(bool bIdentityImpersonate,
 					// _vaultUser.
 					if (strVaultServiceDBConnectString.IndexOf("User ID=UUUUUUUU") >= 0)
 						strVaultServiceDBConnectString = SetConnectStringAttribute(strVaultServiceDBConnectString, "User ID", _vaultUser);
+					// The service decrypts the password with its own key (vc), not the Vault server's.
+					strVaultServiceDBConnectString = SetConnectStringAttribute(strVaultServiceDBConnectString, "pwd", vc.Encrypt(strVaultPassword));
 
 					string xPath1 = null;
 					string xPath2 = null;
@@ -200,6 +202,7 @@ private void ModifyNotifyServiceWebConfig(bool bIdentityImpersonate,
 						strVaultServiceDBConnectString = SetConnectStringAttribute(strVaultServiceDBConnectString, "Server", _sqlServer);
 					if (strVaultServiceDBConnectString.IndexOf("User ID=UUUUUUUU") >= 0)
 						strVaultServiceDBConnectString = SetConnectStringAttribute(strVaultServiceDBConnectString, "User ID", _vaultUser);
+					strVaultServiceDBConnectString = SetConnectStringAttribute(strVaultServiceDBConnectString, "pwd", vc.Encrypt(strVaultPassword));
 
 					string xPath1 = null;
 					string xPath2 = null;

@@ -61,8 +61,8 @@ namespace VaultNotifyService
         // security token used for communicating with the Vault Server.
         Guid _guidSecurityToken;
 
-        string _strX = "<crypto-key-x-placeholder>";
-        string _strY = "<crypto-key-y-placeholder>";
+        string _strX = "NOTIFY_CRYPTO_PASSWORD_PLACEHOLDER";
+        string _strY = "NOTIFY_CRYPTO_SALT_PLACEHOLDER";
 
         #endregion
 

@@ -168,6 +168,35 @@ namespace CustomActionExe.Tests
             }
         }
 
+        /// <summary>
+        /// Installs the package's web.config of a plugin service (019 or 020) as the installer does, for a site on port 8080.
+        /// </summary>
+        private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod)
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            string strCfg = Path.Combine(Directory.CreateDirectory(Path.Combine(strService, strPlugin)).FullName, "web.config");
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(SetupFormTests).Assembly.Location), "../../../../..", strProject, "web.config"), strCfg);
+            string strConn = "Server=db1;Database=sgvault;User ID=sgvaultuser;pwd=" + new VaultServiceCrypt().Encrypt("pw") + ";Application Name='x'";
+            using (SetupForm f = NewForm("/targetdir=" + strService))
+            {
+                Call(f, "CreateCryptoRegistryValues");
+                Call(f, strMethod, false, "", "", "http", "8080", strConn, "admin", "pw");
+            }
+            XmlDocument xdoc = new XmlDocument();
+            xdoc.Load(strCfg);
+            return xdoc;
+        }
+
+        [Fact]
+        public void ModifyIndexAndNotifyServiceWebConfig_ConnectionStringsHoldThePasswordEncryptedWithTheServicesKeys()
+        {
+            // the installed string follows the package's own (the last add wins); each install makes new machine secrets
+            string strIdx = ((XmlElement)ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig").SelectSingleNode("(//add[@key='idxsql_connectstring'])[last()]")).GetAttribute("value");
+            Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "INDEX_CRYPTO_PASSWORD_PLACEHOLDER", "INDEX_CRYPTO_SALT_PLACEHOLDER").Decrypt(strIdx.Split(';')[3].Substring("pwd=".Length)));
+            string strNtfy = ((XmlElement)ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig").SelectSingleNode("(//add[@key='sgnotifysql_connectstring'])[last()]")).GetAttribute("value");
+            Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "NOTIFY_CRYPTO_PASSWORD_PLACEHOLDER", "NOTIFY_CRYPTO_SALT_PLACEHOLDER").Decrypt(strNtfy.Split(';')[3].Substring("pwd=".Length)));
+        }
+
         [Fact]
         public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
         {
