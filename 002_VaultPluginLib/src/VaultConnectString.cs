@@ -114,6 +114,11 @@ namespace VaultPluginLib
                 }
               }
             }
+            // A password written before other entries (as the installer writes it) goes last: it needs a separator.
+            if (_strPwdHdr.Length > 0 && sb.Length > 0 && sb[sb.Length - 1] != ';')
+            {
+              sb.Append(@";");
+            }
 
             _strBase = sb.ToString();
           }

@@ -22,6 +22,14 @@ namespace VaultPluginLib.Tests
       Assert.Null(new VaultConnectString(new VaultCrypto("other", "s4lt"), "Server=s;Pwd=" + strEnc, true).ConnectString);
     }
 
+    [Fact]
+    public void ConnectString_PasswordBeforeOtherEntries_KeepsTheSeparator()
+    {
+      VaultCrypto vc = new VaultCrypto("p4ss", "s4lt");
+      Assert.Equal("Server=s;User ID=u;Application Name='a';pwd=secret",
+        new VaultConnectString(vc, "Server=s;User ID=u;pwd=" + vc.Encrypt("secret") + ";Application Name='a'", false).ConnectString);
+    }
+
     static void AddItem(VaultUserSecurityRightsBase rights, string strType, string strPath, uint nRight)
     {
       rights.VaultUserSecurityItems[Misc.GetStringMD5HashCodeHexString(strPath.ToLower())] =
