@@ -198,6 +198,13 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void ModifyIndexAndNotifyServiceWebConfig_VaultServerCarriesTheSitesPort()
+        {
+            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig"), "vault_server"));
+            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig"), "vault_server"));
+        }
+
+        [Fact]
         public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
         {
             string strService = Path.Combine(_strDir, "VaultService");
