@@ -582,6 +582,9 @@ namespace CustomActionExe
             // Each plugin is registered twice: under the public URL as inactive, and under a
             // loopback URL as active, so the server calls the services through 127.0.0.1.
             string strLocalURL = MakeUrl("127.0.0.1", strPort, false, ref strLocalHost);
+            // The services' applications sit beside the VaultService application, at the site's root.
+            if (strMainURL.EndsWith("/VaultService", StringComparison.OrdinalIgnoreCase))
+                strMainURL = strMainURL.Substring(0, strMainURL.Length - "/VaultService".Length);
 
             ulong nIndexEvents = 8;
             RegisterPlugin(_SGVAULT_DB_NAME, RepositoryPath.Combine(strMainURL, "VaultIndexService/VaultIndexService.asmx"), "VaultIndexService.VaultIndexService", nIndexEvents, false);

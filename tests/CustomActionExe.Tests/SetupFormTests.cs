@@ -205,6 +205,24 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void RegisterIndexAndNotifyPlugins_PublicURLsNameTheApplicationsAtTheSitesRoot()
+        {
+            // against the SQL Server stand-in holding the databases (SQLSERVER_PORT, default 1433); the rows are removed again
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Call(f, "RegisterIndexAndNotifyPlugins", "http://caehost:8079/VaultService", "8079");
+                string strURLs = "";
+                using (SqlDataReader r = new SqlCommand("SELECT url FROM [sgvault].dbo.tblplugins WHERE url LIKE 'http://caehost:8079/%' ORDER BY url", conn).ExecuteReader())
+                    while (r.Read()) strURLs += r.GetString(0) + " ";
+                new SqlCommand("DELETE FROM [sgvault].dbo.tblplugins WHERE url LIKE 'http://caehost:8079/%' OR url LIKE 'http://127.0.0.1:8079/%'", conn).ExecuteNonQuery();
+                Assert.Equal("http://caehost:8079/VaultIndexService/VaultIndexService.asmx http://caehost:8079/VaultNotifyService/VaultNotifyService.asmx ", strURLs);
+            }
+        }
+
+        [Fact]
         public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
         {
             string strService = Path.Combine(_strDir, "VaultService");
