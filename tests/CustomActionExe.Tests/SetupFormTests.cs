@@ -168,6 +168,60 @@ namespace CustomActionExe.Tests
             }
         }
 
+        /// <summary>
+        /// Installs the package's web.config of a plugin service (019 or 020) as the installer does, for a site on port 8080.
+        /// </summary>
+        private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod)
+        {
+            string strService = Path.Combine(_strDir, "VaultService");
+            string strCfg = Path.Combine(Directory.CreateDirectory(Path.Combine(strService, strPlugin)).FullName, "web.config");
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(SetupFormTests).Assembly.Location), "../../../../..", strProject, "web.config"), strCfg);
+            string strConn = "Server=db1;Database=sgvault;User ID=sgvaultuser;pwd=" + new VaultServiceCrypt().Encrypt("pw") + ";Application Name='x'";
+            using (SetupForm f = NewForm("/targetdir=" + strService))
+            {
+                Call(f, "CreateCryptoRegistryValues");
+                Call(f, strMethod, false, "", "", "http", "8080", strConn, "admin", "pw");
+            }
+            XmlDocument xdoc = new XmlDocument();
+            xdoc.Load(strCfg);
+            return xdoc;
+        }
+
+        [Fact]
+        public void ModifyIndexAndNotifyServiceWebConfig_ConnectionStringsHoldThePasswordEncryptedWithTheServicesKeys()
+        {
+            // the installed string follows the package's own (the last add wins); each install makes new machine secrets
+            string strIdx = ((XmlElement)ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig").SelectSingleNode("(//add[@key='idxsql_connectstring'])[last()]")).GetAttribute("value");
+            Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "INDEX_CRYPTO_PASSWORD_PLACEHOLDER", "INDEX_CRYPTO_SALT_PLACEHOLDER").Decrypt(strIdx.Split(';')[3].Substring("pwd=".Length)));
+            string strNtfy = ((XmlElement)ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig").SelectSingleNode("(//add[@key='sgnotifysql_connectstring'])[last()]")).GetAttribute("value");
+            Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "NOTIFY_CRYPTO_PASSWORD_PLACEHOLDER", "NOTIFY_CRYPTO_SALT_PLACEHOLDER").Decrypt(strNtfy.Split(';')[3].Substring("pwd=".Length)));
+        }
+
+        [Fact]
+        public void ModifyIndexAndNotifyServiceWebConfig_VaultServerCarriesTheSitesPort()
+        {
+            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig"), "vault_server"));
+            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig"), "vault_server"));
+        }
+
+        [Fact]
+        public void RegisterIndexAndNotifyPlugins_PublicURLsNameTheApplicationsAtTheSitesRoot()
+        {
+            // against the SQL Server stand-in holding the databases (SQLSERVER_PORT, default 1433); the rows are removed again
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Call(f, "RegisterIndexAndNotifyPlugins", "http://caehost:8079/VaultService", "8079");
+                string strURLs = "";
+                using (SqlDataReader r = new SqlCommand("SELECT url FROM [sgvault].dbo.tblplugins WHERE url LIKE 'http://caehost:8079/%' ORDER BY url", conn).ExecuteReader())
+                    while (r.Read()) strURLs += r.GetString(0) + " ";
+                new SqlCommand("DELETE FROM [sgvault].dbo.tblplugins WHERE url LIKE 'http://caehost:8079/%' OR url LIKE 'http://127.0.0.1:8079/%'", conn).ExecuteNonQuery();
+                Assert.Equal("http://caehost:8079/VaultIndexService/VaultIndexService.asmx http://caehost:8079/VaultNotifyService/VaultNotifyService.asmx ", strURLs);
+            }
+        }
+
         [Fact]
         public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
         {
