@@ -221,6 +221,12 @@ namespace VaultClientOperationsLib
 					{
 						ui.RollbackBaseline = true;
 					}
+					// a modified working copy would be overwritten: the user is asked first
+					if ( file != null && wf != null && wf.IsModified( file ) && wf.Exists( file ) )
+					{
+						ui.IsDiskFileModified = true;
+						ui.ComplicationFound = true;
+					}
 				}
 				else if ( ui.TransType == UnshelveItem.TransactionType.Add && ui.VaultObject != null )
 				{

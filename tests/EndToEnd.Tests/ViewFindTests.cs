@@ -561,6 +561,46 @@ namespace EndToEnd.Tests
 			Assert.Equal( WorkingFolderFileStatus.Conflict, ci.GetWorkingFolder( a ).GetStatus( a ) );
 		}
 
+		/// <summary>Unshelve onto a working copy edited since asks first (FormGetPrompt): "Keep the local file" keeps the edit.</summary>
+		[Fact]
+		public void UnshelveOntoALocalEditAsksBeforeOverwriting()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			string strA = Path.Combine( _strDir, "work", "a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( strA, "shelved edit\n" );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += delegate( object sender, EventArgs e )
+			{
+				foreach ( Form form in Application.OpenForms )
+				{
+					if ( form is FormGetPrompt )
+					{
+						( (RadioButton)form.Controls[2] ).Checked = true; // Keep the local file
+					}
+				}
+				AnswerDialogs( sender, e );
+			};
+			timer.Start();
+			try
+			{
+				Assert.True( gci.ShelveAll() );
+				ci.UndoCheckOut( new VaultClientFile[] { a }, LocalCopyType.Replace );
+				File.SetAttributes( strA, FileAttributes.Normal );
+				File.WriteAllText( strA, "local edit\n" );
+				Assert.True( gci.Unshelve() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.Equal( "local edit\n", File.ReadAllText( strA ) );
+		}
+
 		/// <summary>The GUI client's worker runs StatusSearchQuery in the status search view: Checked Out By finds the file checked out.</summary>
 		[Fact]
 		public void WorkerStatusSearchFindsCheckedOutFiles()
