@@ -273,6 +273,8 @@ namespace MantisSQLService
 
 					foreach (MantisItemQuerySort mantisItemQuerySort in miqf.Sorts)
 					{
+						// The clients name a sort by its column's title: the query sorts by that column of the items' view.
+						mantisItemQuerySort.Column = ViewSortColumn(mantisItemQuerySort.Column);
 						// Only plain column names may be pasted into the ORDER BY clause.
 						if (IsSafeSortColumn(mantisItemQuerySort.Column) && !addedColumns.ContainsKey(mantisItemQuerySort.Column))
 						{
@@ -668,6 +670,25 @@ namespace MantisSQLService
 
 			return nRetval;
 		}
+
+		/// <summary>
+		/// The column of the items' view (vwitems) for a sort column's title (MantisItemBase's sort
+		/// columns, "Date Commented" too); any other name as it is.
+		/// </summary>
+		private static string ViewSortColumn(string strColumn)
+		{
+			string strViewColumn = (strColumn == null) ? null : (string)_htViewSortColumns[strColumn];
+			return (strViewColumn != null) ? strViewColumn : strColumn;
+		}
+
+		private static readonly Hashtable _htViewSortColumns = new Hashtable {
+			{ "Item ID", "iid" }, { "Project", "iproject" }, { "Description", "idescription" }, { "Type", "itype" },
+			{ "Status", "istatus" }, { "Priority", "ipriority" }, { "Platform", "iplatform" }, { "Category", "icategory" },
+			{ "Milestone", "imilestonegoaldate" }, { "Assignee", "iassignee" }, { "Resolver", "iresolver" }, { "Reporter", "ireporter" },
+			{ "Version", "iversion" }, { "Custom1", "icustom1" }, { "Custom2", "icustom2" }, { "Due Date", "iduedate" },
+			{ "Date Created", "icreated" }, { "Date Modified", "ilastmodified" }, { "Modified By", "ilastmodifieduser" },
+			{ "Last Commented", "ilastcommented" }, { "Date Commented", "ilastcommented" }, { "Time Estimate", "itimeestimateminutes" },
+			{ "Tags", "itags" } };
 
 		/// <summary>
 		/// True if the sort column is a plain column name that may be pasted into

@@ -117,5 +117,29 @@ namespace EndToEnd.Tests
 			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
 			Assert.Equal( "second", full.Custom1 );
 		}
+
+		/// <summary>The tree's Updates query lists the item modified last first: its sort, named by the column's title, reaches the server's query.</summary>
+		[Fact]
+		public void UpdatesListTheItemModifiedLastFirst()
+		{
+			DragnetWebService svc = LoggedIn().Connection.DragnetServiceInstance;
+			MantisItem older = new MantisItem();
+			older.ProjectID = 1;
+			older.Description = "e2e updated last";
+			MantisItem newer = new MantisItem();
+			newer.ProjectID = 1;
+			newer.Description = "e2e updated first";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref older ) );
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref newer ) );
+			newer.Version = "2";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ModifyItem( newer ) );
+			older.Version = "2";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ModifyItem( older ) );
+
+			MantisItemExpanded[] items;
+			CloudColl clouds;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.QueryItems( QueryTreeNode.BuildQueryFilter( QueryActionType.RecentUpdates, 1, null, 0 ), false, out items, out clouds ) );
+			Assert.Equal( older.ID, items[0].ID );
+		}
 	}
 }
