@@ -205,6 +205,43 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void AdminReleaseLocks_UndoesAnotherUsersCheckOut()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("uco"));
+				Assert.True(conn.BeginTransaction());
+				long nTxID = 0;
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				long nObjID = 0, nObjVerID = 0, nVersion = 0;
+				int nMergeable = 0, nEOL = 0;
+				byte[] fileptr = null;
+				Assert.Equal(0, VaultSqlSCC.AddFileInfo(conn, nRepID, "b.txt", 0, 0, 0u, VaultDateTime.Now,
+					nTxID, 1, "$/b.txt", null, ref nObjID, ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+
+				// user 2 checks the file out exclusively; the admin (Undo Check Out page, from its own host) releases it
+				string strXml = string.Format("<ROOT><i i=\"1\" o=\"{0}\" ov=\"1\" ct=\"2\" p=\"$/b.txt\"/></ROOT>", nObjID);
+				int nCOListID;
+				HybridDictionary hd;
+				VaultSqlSCC.CheckOutItems(conn, 2, nRepID, "hostB", strXml, null, null, out nCOListID, out hd);
+				Assert.Equal(0, (int)hd[1]);
+				int nReleasedListID;
+				Assert.Equal(0, VaultAdminSQL.ReleaseLocks(conn, nRepID, "Admin Web Client", AdminID, new List<long> { nObjID }, out nReleasedListID));
+
+				VaultSqlSCC.CheckOutItems(conn, AdminID, nRepID, "hostA", strXml, null, null, out nCOListID, out hd);
+				Assert.Equal(0, (int)hd[1]);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void LabelQuery_PagedFromZeroAsTheCallersPage_ReturnsEveryLabel()
 		{
 			VaultSqlConn conn = Open();

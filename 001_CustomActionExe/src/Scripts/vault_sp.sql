@@ -3026,9 +3026,9 @@ DECLARE
 	r record;
 	v_id integer;
 BEGIN
-	-- An administrator undoes the checkouts of several objects (items: oid = object id), of one user when userid is given.
+	-- An administrator (userid, the one acting) undoes every user's checkouts of several objects (items: oid = object id).
 	FOR r IN SELECT x.oid FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS oid bigint PATH 'attribute::oid') x LOOP
-		v_id := sgvault.fnreleasecheckouts(repid, r.oid, nullif(userid, 0), NULL);
+		v_id := sgvault.fnreleasecheckouts(repid, r.oid, NULL, NULL);
 		retcolistid := coalesce(v_id, retcolistid);
 	END LOOP;
 	IF retcolistid IS NULL THEN
