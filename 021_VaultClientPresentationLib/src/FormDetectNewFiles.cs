@@ -58,6 +58,11 @@ namespace VaultClientPresentationLib
 			ResumeLayout(false);
 
 			addFileExplorer.clientInstance = ci;
+			if (ci.TreeCache.RepositoryOptions != null)
+			{
+				addFileExplorer.FileExclusionList = ci.TreeCache.RepositoryOptions.FileExclusionList;
+				addFileExplorer.FolderExclusionList = ci.TreeCache.RepositoryOptions.FolderExclusionList;
+			}
 			addFileExplorer.RootVaultFolder = folder;
 			addFileExplorer.WorkingFolderMode = true;
 			addFileExplorer.PendingListView = listViewPending;

@@ -37,6 +37,13 @@ namespace VaultClientPresentationLib.Tests
 			{
 				return (int)Invoke("AddRepository", new object[] { strRepName, bSecEnabled })[0];
 			}
+
+			[SoapHeader("VaultAuthValue")]
+			[SoapDocumentMethod(NS + "/SetRepositoryOptions", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+			public int SetRepositoryOptions(VaultRepositoryOptions vOptions)
+			{
+				return (int)Invoke("SetRepositoryOptions", new object[] { vOptions })[0];
+			}
 		}
 
 		/// <summary>Runs command while a timer hands each new dialog to answer.</summary>
@@ -202,6 +209,53 @@ namespace VaultClientPresentationLib.Tests
 			Assert.True(ci.Commit(ci.InternalChangeSet_GetItems(false)));
 			Assert.NotNull(ServerTree(strURL, strPassword, rep).FindFileRecursive("$/ns/sub/c.txt"));
 			Assert.False(File.Exists(Path.Combine(strWork, "new.txt")));
+			ci.Logout();
+		}
+
+		[Fact]
+		public void DetectNewFilesLeavesOutTheFileTypesPagesExclusions()
+		{
+			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
+			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
+			string strRepName = "excl" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			Assert.Equal(0, adm.AddRepository(strRepName, false));
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories(ref reps);
+			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
+			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+
+			// the File Types page's file exclusions, as it saves them
+			VaultRepositoryOptions vro = ci.RefreshRepositoryOptions();
+			vro.FileExclusionList = new string[] { "*.tmp" };
+			Assert.Equal(0, adm.SetRepositoryOptions(vro));
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/d"));
+			Assert.True(ci.Commit(items));
+			ci.RefreshRepositoryOptions();
+			string strWork = Path.Combine(_strDir, "work");
+			Directory.CreateDirectory(strWork);
+			ci.TreeCache.SetWorkingFolder("$/d", strWork);
+			File.WriteAllText(Path.Combine(strWork, "a.txt"), "a\n");
+			File.WriteAllText(Path.Combine(strWork, "a.tmp"), "a\n");
+			using (FormDetectNewFiles f = new FormDetectNewFiles(ci, ci.TreeCache.Repository.Root.FindFolderRecursive("$/d")))
+			{
+				f.Show();
+				Application.DoEvents();
+				// the folder checked (space on the selected folder): its new files, less the excluded ones, are to be added
+				typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(f.Explorer.TreeViewFolders, new object[] { new KeyEventArgs(Keys.Space) });
+				Assert.Equal("$/d/a.txt", Assert.Single(f.PendingItems.Cast<ChangeSetItem>()).DisplayRepositoryPath);
+			}
 			ci.Logout();
 		}
 	}
