@@ -978,7 +978,7 @@ namespace VaultClientPresentationLib
 			string compareRepositoryPath;
 
 			// Remove all included files from the selected working folder
-			foreach(ListViewItem liCurPendingItem in _pendingListView.Items)
+			foreach(ListViewItem liCurPendingItem in new ArrayList(_pendingListView.Items))
 			{		
 				// All working folder ListViewItems contain ChangeSetItem_AddFile as their tag
 				compareRepositoryPath = ((ChangeSetItem_AddFile)liCurPendingItem.Tag).RepositoryPath;
