@@ -55,7 +55,9 @@ namespace VaultServiceAPILib
             }
             if (!bHeader)
             {
-                util.Err(string.Format("[{0}] is not a solution file", m_strPath));
+                // Program.RebindSolution rebinds any other file as a single project.
+                if (m_strPath.EndsWith(".sln"))
+                    util.Err(string.Format("[{0}] is not a solution file", m_strPath));
                 return;
             }
 

@@ -195,6 +195,18 @@ public class RebindTests : IDisposable
     }
 
     [Fact]
+    public void RebindSolution_OfAProjectFile_RebindsItAsAProjectWithoutAnError()
+    {
+        // The admin site's Rebind page hands each listed .csproj to RebindSolution as well.
+        string path = Write("P.csproj", CsProj("<SccProjectName>P</SccProjectName><SccAuxPath>http://old/VaultService</SccAuxPath>"));
+        ArrayList errors = new ArrayList();
+        Program.RebindSolution(path, "http://srv/VaultService", 3, "abc", true, errors);
+
+        Assert.Empty(errors);
+        Assert.Contains("<SccAuxPath>http://srv/VaultService</SccAuxPath>", File.ReadAllText(path + ".test"));
+    }
+
+    [Fact]
     public void Main_WithTest_WritesTestCopiesBoundToTheServerOfTheMsscciFile()
     {
         string sln = Write("S.sln", "Microsoft Visual Studio Solution File, Format Version 9.00\r\n" +
