@@ -983,7 +983,9 @@ namespace VaultClientPresentationLib
 				// All working folder ListViewItems contain ChangeSetItem_AddFile as their tag
 				compareRepositoryPath = ((ChangeSetItem_AddFile)liCurPendingItem.Tag).RepositoryPath;
 
-				if (compareRepositoryPath.StartsWith(repositoryPath))
+				// The files' paths are the folder's path, "/" and their names (AddWorkingFilesToPendingList),
+				// so a sibling folder whose name begins with this one's ("$/sub", "$/subx") keeps its files.
+				if (compareRepositoryPath.StartsWith(repositoryPath + "/"))
 				{
 					_pendingListView.Items.Remove(liCurPendingItem);
 				}

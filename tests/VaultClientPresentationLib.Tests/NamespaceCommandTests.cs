@@ -309,5 +309,60 @@ namespace VaultClientPresentationLib.Tests
 			Assert.Equal(2, nAfterCheck);
 			Assert.Equal(0, nAfterUncheck);
 		}
+
+		[Fact]
+		public void DetectNewFilesUncheckingAFolderKeepsTheFilesOfASiblingWhoseNameItBegins()
+		{
+			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init(null, VaultConnection.AccessLevelType.Normal);
+			ClientInstance ci = gci.ClientInstance;
+			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
+			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
+			string strRepName = "ds" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			Assert.Equal(0, adm.AddRepository(strRepName, false));
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories(ref reps);
+			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
+			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ds"));
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ds/s"));
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ds/sx"));
+			Assert.True(ci.Commit(items));
+			string strWork = Path.Combine(_strDir, "work");
+			Directory.CreateDirectory(Path.Combine(strWork, "s"));
+			Directory.CreateDirectory(Path.Combine(strWork, "sx"));
+			ci.TreeCache.SetWorkingFolder("$/ds", strWork);
+			File.WriteAllText(Path.Combine(strWork, "s", "a.txt"), "a\n");
+			File.WriteAllText(Path.Combine(strWork, "sx", "b.txt"), "b\n");
+
+			// all checked, then $/ds/s unchecked: $/ds/sx/b.txt stays
+			int nAfterCheck = -1;
+			string[] afterUncheck = null;
+			WithDialogs(() => gci.DetectFiles(Select(ci, null, "$/ds")), f =>
+			{
+				AddFileExplorer explorer = ((FormDetectNewFiles)f).Explorer;
+				System.Reflection.MethodInfo toggle = typeof(VaultClientUILib.TriStateTreeView).GetMethod("Toggle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+				TreeNode root = explorer.TreeViewFolders.Nodes[0];
+				toggle.Invoke(explorer.TreeViewFolders, new object[] { root, TreeViewAction.ByMouse });
+				nAfterCheck = ((FormDetectNewFiles)f).PendingItems.Count;
+				toggle.Invoke(explorer.TreeViewFolders, new object[] { root.Nodes.Cast<TreeNode>().First(n => n.Text == "s"), TreeViewAction.ByMouse });
+				afterUncheck = ((FormDetectNewFiles)f).PendingItems.Cast<ChangeSetItem_AddFile>().Select(i => i.RepositoryPath).ToArray();
+				f.DialogResult = DialogResult.Cancel;
+			});
+			ci.Logout();
+			Assert.Equal(2, nAfterCheck);
+			Assert.Equal(new string[] { "$/ds/sx/b.txt" }, afterUncheck);
+		}
 	}
 }
