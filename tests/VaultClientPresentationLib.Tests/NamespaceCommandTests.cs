@@ -260,58 +260,7 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
-		public void DetectNewFilesUncheckingAFolderTakesBackEachOfItsFiles()
-		{
-			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
-			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
-			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
-			GUIClientInstance gci = new GUIClientInstance();
-			gci.Init(null, VaultConnection.AccessLevelType.Normal);
-			ClientInstance ci = gci.ClientInstance;
-			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
-			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
-			string strRepName = "dn" + DateTime.Now.Ticks;
-			AdminProxy adm = new AdminProxy();
-			adm.Url = ci.Connection.AdminService.Url;
-			adm.CookieContainer = new System.Net.CookieContainer();
-			string strToken = string.Empty;
-			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
-			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
-			adm.VaultAuthValue.Token = strToken;
-			Assert.Equal(0, adm.AddRepository(strRepName, false));
-			VaultRepositoryInfo[] reps = null;
-			ci.ListRepositories(ref reps);
-			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
-			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
-			string strFolder = "$/dn";
-			ChangeSetItemColl items = new ChangeSetItemColl();
-			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, strFolder));
-			Assert.True(ci.Commit(items));
-			string strWork = Path.Combine(_strDir, "work");
-			Directory.CreateDirectory(strWork);
-			ci.TreeCache.SetWorkingFolder(strFolder, strWork);
-			File.WriteAllText(Path.Combine(strWork, "a.txt"), "a\n");
-			File.WriteAllText(Path.Combine(strWork, "b.txt"), "b\n");
-
-			// the folder's check box checked, then unchecked, as a click on it does
-			int nAfterCheck = -1, nAfterUncheck = -1;
-			WithDialogs(() => gci.DetectFiles(Select(ci, null, strFolder)), f =>
-			{
-				AddFileExplorer explorer = ((FormDetectNewFiles)f).Explorer;
-				System.Reflection.MethodInfo toggle = typeof(VaultClientUILib.TriStateTreeView).GetMethod("Toggle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-				toggle.Invoke(explorer.TreeViewFolders, new object[] { explorer.TreeViewFolders.Nodes[0], TreeViewAction.ByMouse });
-				nAfterCheck = ((FormDetectNewFiles)f).PendingItems.Count;
-				toggle.Invoke(explorer.TreeViewFolders, new object[] { explorer.TreeViewFolders.Nodes[0], TreeViewAction.ByMouse });
-				nAfterUncheck = ((FormDetectNewFiles)f).PendingItems.Count;
-				f.DialogResult = DialogResult.Cancel;
-			});
-			ci.Logout();
-			Assert.Equal(2, nAfterCheck);
-			Assert.Equal(0, nAfterUncheck);
-		}
-
-		[Fact]
-		public void DetectNewFilesUncheckingAFolderKeepsTheFilesOfASiblingWhoseNameItBegins()
+		public void DetectNewFilesUncheckingAFolderTakesBackEachOfItsFilesAndNoneOfASiblingWhoseNameItBegins()
 		{
 			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
 			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
@@ -344,9 +293,10 @@ namespace VaultClientPresentationLib.Tests
 			Directory.CreateDirectory(Path.Combine(strWork, "sx"));
 			ci.TreeCache.SetWorkingFolder("$/ds", strWork);
 			File.WriteAllText(Path.Combine(strWork, "s", "a.txt"), "a\n");
+			File.WriteAllText(Path.Combine(strWork, "s", "c.txt"), "c\n");
 			File.WriteAllText(Path.Combine(strWork, "sx", "b.txt"), "b\n");
 
-			// all checked, then $/ds/s unchecked: $/ds/sx/b.txt stays
+			// all checked, then $/ds/s unchecked: both its files go, $/ds/sx/b.txt stays
 			int nAfterCheck = -1;
 			string[] afterUncheck = null;
 			WithDialogs(() => gci.DetectFiles(Select(ci, null, "$/ds")), f =>
@@ -361,7 +311,7 @@ namespace VaultClientPresentationLib.Tests
 				f.DialogResult = DialogResult.Cancel;
 			});
 			ci.Logout();
-			Assert.Equal(2, nAfterCheck);
+			Assert.Equal(3, nAfterCheck);
 			Assert.Equal(new string[] { "$/ds/sx/b.txt" }, afterUncheck);
 		}
 	}
