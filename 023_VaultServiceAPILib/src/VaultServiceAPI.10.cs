@@ -52,6 +52,11 @@ namespace VaultServiceAPILib
 							// temp file. Seeking back afterwards matters because CreateFullFile
 							// leaves the position at the end, and the VCDiff source must be read
 							// from the start.
+							// A client with no baseline sends ObjVerID 0 and a delta against
+							// nothing (the whole file): the source stays empty.
+							if (vrc.ObjVerID == 0)
+								nReturn = VaultConstants.VERR_OK;
+							else
 							nReturn = VaultDelta.CreateFullFile(conn, nRepID, vrc.ObjVerID, null, ref foundDeltaStreamPosition, fsSourceFullFile);
 							fsSourceFullFile.Seek(0, System.IO.SeekOrigin.Begin);
 

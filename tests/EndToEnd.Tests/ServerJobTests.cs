@@ -223,6 +223,61 @@ namespace EndToEnd.Tests
 		}
 
 		/// <summary>
+		/// A file checked out with one client cache and committed through a new cache over the same working folder: with
+		/// no baseline the client sends the whole file and no base version, and the server takes it as the next version.
+		/// </summary>
+		[Fact]
+		public void CheckInWithNoLocalBaselineCommitsTheWholeFile()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			string strRepName = "e2enb" + DateTime.Now.Ticks;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			string strWork = Path.Combine( _strDir, "work" );
+			Directory.CreateDirectory( strWork );
+			string strLocal = Path.Combine( strWork, "a.txt" );
+			File.WriteAllText( strLocal, "one\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strLocal, "$/a.txt" ) );
+			Assert.True( ci.Commit( items, "added" ) );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( ci.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" ), VaultCheckOutTypes.CheckOut, "editing" ) ).Status );
+			ci.Logout();
+			File.WriteAllText( strLocal, "two\n" );
+
+			ClientInstance ciNew = new ClientInstance();
+			ciNew.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache2" ) );
+			Messages msgs = new Messages();
+			ciNew.EventEngine.addListener( msgs, typeof( MessageEvent ) );
+			Assert.Equal( 0, ciNew.Login( strURL, "admin", strPassword ) );
+			ciNew.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			ciNew.TreeCache.SetWorkingFolder( "$", strWork );
+			long nRevision = 0;
+			Assert.True( ciNew.Commit( ciNew.InternalChangeSet_GetItems( true ), "changed", false, true, ref nRevision ), msgs.Text.ToString() );
+			VaultClientFile f = ciNew.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" );
+			Assert.Equal( 2, f.Version );
+			string strOther = Path.Combine( _strDir, "other" );
+			Directory.CreateDirectory( strOther );
+			ciNew.GetToNonWorkingFolder( f, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$", strOther, null );
+			Assert.Equal( "two\n", File.ReadAllText( Path.Combine( strOther, "a.txt" ) ) );
+			ciNew.Logout();
+		}
+
+		/// <summary>
 		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
 		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL (the repository is secured,
