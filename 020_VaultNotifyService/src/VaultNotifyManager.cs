@@ -4466,7 +4466,7 @@ namespace VaultNotifyService
                             nStatus = _vaultNotifyDataStore.GetDigestDetails(nDigestUserID, ref listItems);
                             if (nStatus == 0)
                             {
-                                strSubject = string.Format("[Email Digest Notification From {0} - {1}", Brander.ProductName, edigest.Created.ToString());
+                                strSubject = string.Format("[Email Digest Notification From {0} - {1}]", Brander.ProductName, edigest.Created.ToString());
                                 bIsHTML = emailSettings.Html;
 
                                 if (bIsHTML)

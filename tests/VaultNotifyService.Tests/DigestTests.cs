@@ -67,6 +67,7 @@ public class DigestTests
 		Assert.Contains("UpdateDigestLastSent", _store.Calls);
 		// only the digest user gets mail, with both messages, and his digest is cleared
 		Assert.Equal(new[] { "SendEmail \"Ann\" <ann@example.test>" }, _store.Calls.FindAll(c => c.StartsWith("SendEmail")));
+		Assert.Matches("^\\[Email Digest Notification From .* - [^\\]\n]+\\]\n", _store.SentBodies[0]);
 		Assert.Contains("first body", _store.SentBodies[0]);
 		Assert.Contains("2.  [Vault] second", _store.SentBodies[0]);
 		Assert.DoesNotContain("ClearDigest 6", _store.Calls);

@@ -53,7 +53,7 @@ internal class FakeNotifyStore : IVaultNotifyDataStore
 	public int MarkEventProcessed(int nNotificationEventID) { return 0; }
 	public int PurgeNotificationData() { return 0; }
 	public int SaveEmailForDigest(int nUserID, string strSubject, string strBody, string strBodyHtml) { return 0; }
-	public int SendEmail(string subject, string to, string body, bool bHtml) { Calls.Add("SendEmail " + to); SentBodies.Add(body); return 0; }
+	public int SendEmail(string subject, string to, string body, bool bHtml) { Calls.Add("SendEmail " + to); SentBodies.Add(subject + "\n" + body); return 0; }
 	public int UpdateDigestLastSent(VaultDateTime dtDigestLastSent) { Calls.Add("UpdateDigestLastSent"); return 0; }
 	public int UserLimitedToPublicAccess(int nProjectID, int nUserID, out bool bPublicAccessOnly) { bPublicAccessOnly = default(bool); return 0; }
 }
