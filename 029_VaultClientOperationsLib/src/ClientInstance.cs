@@ -472,14 +472,14 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// Gives file its Modified, Unmodified or CheckedOutMissing item in pending as its working
-		/// copy is. An item of that kind already there stays (with its comment, and the callers
+		/// copy is (a working copy with no baseline, of unknown state, is committed whole). An item of that kind already there stays (with its comment, and the callers
 		/// holding it, e.g. a view's selection being committed, still find it in pending).
 		/// </summary>
 		private static void UpdateKnownChanges_File( ChangeSetItemColl pending, WorkingFolder wf, VaultClientFile file )
 		{
 			string strDisk = wf.GetWorkingFilename( file );
 			ChangeSetItemType type = ( File.Exists( strDisk ) == false ) ? ChangeSetItemType.CheckedOutMissing
-				: wf.IsModified( file ) ? ChangeSetItemType.Modified : ChangeSetItemType.Unmodified;
+				: ( wf.IsModified( file ) || wf.HasManagedFile( file ) == false ) ? ChangeSetItemType.Modified : ChangeSetItemType.Unmodified;
 			bool bKept = false;
 			for ( int i = pending.Count - 1; i >= 0; i-- )
 			{

@@ -267,7 +267,8 @@ namespace EndToEnd.Tests
 			ciNew.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
 			ciNew.TreeCache.SetWorkingFolder( "$", strWork );
 			long nRevision = 0;
-			Assert.True( ciNew.Commit( ciNew.InternalChangeSet_GetItems( true ), "changed", false, true, ref nRevision ), msgs.Text.ToString() );
+			// its state unknown, the file is listed as modified: even a commit that releases unchanged files sends it
+			Assert.True( ciNew.Commit( ciNew.InternalChangeSet_GetItems( true ), "changed", false, false, ref nRevision ), msgs.Text.ToString() );
 			VaultClientFile f = ciNew.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" );
 			Assert.Equal( 2, f.Version );
 			string strOther = Path.Combine( _strDir, "other" );
