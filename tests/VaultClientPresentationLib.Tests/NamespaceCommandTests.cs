@@ -103,6 +103,30 @@ namespace VaultClientPresentationLib.Tests
 			return sel;
 		}
 
+		/// <summary>Logs ci in to the server (VAULT_E2E_URL) as admin and into a new repository of the test's own; adm is logged in to its admin service.</summary>
+		VaultRepositoryInfo LogInToANewRepository(ClientInstance ci, string strPrefix, out AdminProxy adm)
+		{
+			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
+			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
+			string strRepName = strPrefix + DateTime.Now.Ticks;
+			adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			Assert.Equal(0, adm.AddRepository(strRepName, false));
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories(ref reps);
+			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
+			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+			return rep;
+		}
+
 		/// <summary>The repository's tree as a new client reads it from the server.</summary>
 		VaultClientFolder ServerTree(string strURL, string strPassword, VaultRepositoryInfo rep)
 		{
@@ -125,21 +149,8 @@ namespace VaultClientPresentationLib.Tests
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
 			ClientInstance ci = gci.ClientInstance;
-			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
-			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
-			string strRepName = "ns" + DateTime.Now.Ticks;
-			AdminProxy adm = new AdminProxy();
-			adm.Url = ci.Connection.AdminService.Url;
-			adm.CookieContainer = new System.Net.CookieContainer();
-			string strToken = string.Empty;
-			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
-			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
-			adm.VaultAuthValue.Token = strToken;
-			Assert.Equal(0, adm.AddRepository(strRepName, false));
-			VaultRepositoryInfo[] reps = null;
-			ci.ListRepositories(ref reps);
-			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
-			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+			AdminProxy adm;
+			VaultRepositoryInfo rep = LogInToANewRepository(ci, "ns", out adm);
 
 			string strSrc = Path.Combine(_strDir, "src");
 			Directory.CreateDirectory(strSrc);
@@ -215,25 +226,9 @@ namespace VaultClientPresentationLib.Tests
 		[Fact]
 		public void DetectNewFilesLeavesOutTheFileTypesPagesExclusions()
 		{
-			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
-			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
-			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
 			ClientInstance ci = new ClientInstance();
-			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
-			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
-			string strRepName = "excl" + DateTime.Now.Ticks;
-			AdminProxy adm = new AdminProxy();
-			adm.Url = ci.Connection.AdminService.Url;
-			adm.CookieContainer = new System.Net.CookieContainer();
-			string strToken = string.Empty;
-			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
-			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
-			adm.VaultAuthValue.Token = strToken;
-			Assert.Equal(0, adm.AddRepository(strRepName, false));
-			VaultRepositoryInfo[] reps = null;
-			ci.ListRepositories(ref reps);
-			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
-			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+			AdminProxy adm;
+			VaultRepositoryInfo rep = LogInToANewRepository(ci, "excl", out adm);
 
 			// the File Types page's file exclusions, as it saves them
 			VaultRepositoryOptions vro = ci.RefreshRepositoryOptions();
@@ -262,27 +257,11 @@ namespace VaultClientPresentationLib.Tests
 		[Fact]
 		public void DetectNewFilesUncheckingAFolderTakesBackEachOfItsFilesAndNoneOfASiblingWhoseNameItBegins()
 		{
-			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
-			Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
-			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
 			ClientInstance ci = gci.ClientInstance;
-			ci.InitFromShadowFolders(VaultConnection.AccessLevelType.Normal, Path.Combine(_strDir, "cache"));
-			Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
-			string strRepName = "ds" + DateTime.Now.Ticks;
-			AdminProxy adm = new AdminProxy();
-			adm.Url = ci.Connection.AdminService.Url;
-			adm.CookieContainer = new System.Net.CookieContainer();
-			string strToken = string.Empty;
-			Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
-			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
-			adm.VaultAuthValue.Token = strToken;
-			Assert.Equal(0, adm.AddRepository(strRepName, false));
-			VaultRepositoryInfo[] reps = null;
-			ci.ListRepositories(ref reps);
-			VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
-			ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+			AdminProxy adm;
+			VaultRepositoryInfo rep = LogInToANewRepository(ci, "ds", out adm);
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ds"));
 			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ds/s"));
