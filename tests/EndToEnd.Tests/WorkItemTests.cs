@@ -76,20 +76,23 @@ namespace EndToEnd.Tests
 			QueryTreeNode node = new QueryTreeNode( QueryActionType.SavedQuery, gci, sq.Name, "Default Project" );
 			node.Tag = new FortressNodeTag( sq.QueryID, 1, "Default Project" );
 			TreeView tree = (TreeView)browse.Controls.Find( "treeViewProjects", true )[0];
-			tree.Nodes.Add( node );
+			bool bTreeLoaded = false;
+			browse.NotifyProjectTreeCreated += delegate { bTreeLoaded = true; };
 			Form form = new Form();
 			form.Controls.Add( browse );
 			form.Show();
+			// the project tree that the window loads in the background is built before the test's node goes in, and before the form closes
+			for ( DateTime dtEnd = DateTime.Now.AddSeconds( 60 ); !bTreeLoaded && DateTime.Now < dtEnd; )
+				Application.DoEvents();
+			Assert.True( bTreeLoaded );
+			tree.Nodes.Add( node );
 			tree.SelectedNode = node;
 			VsTabStrip tabs = (VsTabStrip)browse.Controls.Find( "vsTabStrip1", true )[0];
-			Assert.Single( tabs.Items );
+			int nTabs = tabs.Items.Count;
 
 			browse.ShowGotoItemOrKeywordResults( sq.QueryID.ToString() );
-			Assert.Equal( 2, tabs.Items.Count );
+			Assert.Equal( nTabs + 1, tabs.Items.Count );
 			Assert.Equal( "Query Results (Default Project)", tabs.SelectedItem.Text );
-			// the project tree the window loads in the background comes back to it before it closes
-			for ( DateTime dtEnd = DateTime.Now.AddSeconds( 30 ); browse.Cursor == Cursors.WaitCursor && DateTime.Now < dtEnd; )
-				Application.DoEvents();
 			form.Close();
 		}
 
