@@ -24,11 +24,11 @@ namespace VaultLib
 
       /// <summary>
       /// The group's fully-qualified name: a group owned by a repository or project is named
-      /// after its owner ("Owner\Group"); a group without owner name goes by its own name.
+      /// after its owner ("Owner\Group"); any other group (global, or owned by a user) goes by its own name.
       /// </summary>
       public string FullName
       {
-         get { return string.IsNullOrEmpty(OwnerName) ? Name : OwnerName + "\\" + Name; }
+         get { return string.IsNullOrEmpty(OwnerName) || (OwnerType != "R" && OwnerType != "P") ? Name : OwnerName + "\\" + Name; }
       }
    }
 }

@@ -212,6 +212,21 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void TheGroupPickersNameTheAdminGroupByItsOwnNameAndAProjectsGroupWithItsProject()
+		{
+			LogIn();
+			string strName = "pick" + DateTime.Now.Ticks;
+			string strPage = "Group.aspx?gid=new&pid=1";
+			Post( strPage, Send( strPage, null ), "TextBoxName", strName, "ButtonSubmit", "Save" );
+			// the Users page's group filter and the admin's Groups boxes
+			foreach ( string strPicker in new string[] { Send( "Users.aspx", null ), Send( "User.aspx?uid=1", null ) } )
+			{
+				Assert.Contains( ">Admin</option>", strPicker );
+				Assert.Contains( ">Default Project\\" + strName + "</option>", strPicker );
+			}
+		}
+
+		[Fact]
 		public void VaultWebsTreeLeavesOutTheFoldersTheUserMayNotRead()
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
