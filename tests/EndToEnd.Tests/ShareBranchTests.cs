@@ -133,6 +133,8 @@ namespace EndToEnd.Tests
 				Assert.Equal( 0, ci.Connection.GetHistoryQueryItems( strToken, 0, nRows - 1, ref rows ) );
 				ci.Connection.EndHistoryQuery( strToken );
 				Assert.Single( rows, h => h.ID == shared.ID && h.HistItemType == 70 );
+				// its share row (190) names the shared path, then where it was shared to ("Share $/docs/a.txt as $/other/a.txt")
+				Assert.Single( rows, h => h.ID == shared.ID && h.HistItemType == 190 && h.MiscInfo1 == "$/docs/a.txt" && h.MiscInfo2 == "$/other/a.txt" );
 
 				// a branch to a path that is taken is refused before anything is pended
 				_answers.Enqueue( "$/other/a.txt" );

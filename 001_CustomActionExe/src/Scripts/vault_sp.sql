@@ -2609,12 +2609,13 @@ BEGIN
 		SELECT txid, x.id, x.v, x.t, coalesce(x.i, 0), x.m1, x.m2 FROM XMLTABLE('/*/*' PASSING xmlparse(document xml)
 			COLUMNS id bigint PATH 'attribute::id', v bigint PATH 'attribute::v', t integer PATH 'attribute::t', i integer PATH 'attribute::i',
 				m1 text PATH 'attribute::m1', m2 text PATH 'attribute::m2') x;
-	-- A move's (4) and an obliterate's (9) transaction item, recorded without details (spcreatetransactiondetail), takes
-	-- them from its folder history item (130 moved to: the name and the new path; 140 obliterated: the name and the path).
+	-- A move's (4), a share's (6) and an obliterate's (9) transaction item, recorded without details (spcreatetransactiondetail,
+	-- spsharefsobject), takes them from its folder history item (130 moved to: the name and the new path; 190 shared: the
+	-- source path and the share's path; 140 obliterated: the name and the path).
 	UPDATE sgvault.tbltransactiondetails AS d SET miscinfo1 = h.miscinfo1, miscinfo2 = h.miscinfo2
 		FROM sgvault.tblhistoryitems h
 		WHERE d.txid = spcreatehistoryitems.txid AND h.txid = d.txid AND h.txitem = d.txitem AND d.miscinfo1 IS NULL AND d.miscinfo2 IS NULL
-			AND ((d.txtype = 4 AND h.histitemtype = 130) OR (d.txtype = 9 AND h.histitemtype = 140));
+			AND ((d.txtype = 4 AND h.histitemtype = 130) OR (d.txtype = 6 AND h.histitemtype = 190) OR (d.txtype = 9 AND h.histitemtype = 140));
 END
 $$
 GO
