@@ -96,6 +96,9 @@ namespace VaultClientPresentationLib
 			this.Cursor = Cursors.WaitCursor;
 			try
 			{
+				// the range of a recent list ends when it runs, not when it was opened
+				if (_queryType == QueryActionType.RecentAdds || _queryType == QueryActionType.RecentUpdates || _queryType == QueryActionType.RecentComments)
+					_queryFilter.DateTo = DateTime.Now;
 				Items = _gci.QueryDragnetItems(_queryFilter, false);
 			}
 			catch (Exception e)

@@ -141,5 +141,27 @@ namespace EndToEnd.Tests
 			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.QueryItems( QueryTreeNode.BuildQueryFilter( QueryActionType.RecentUpdates, 1, null, 0 ), false, out items, out clouds ) );
 			Assert.Equal( older.ID, items[0].ID );
 		}
+
+		/// <summary>The tree's Updates list, refreshed, shows first an item modified after it was opened: its date range ends when it runs.</summary>
+		[Fact]
+		public void RefreshedUpdatesListShowsTheItemModifiedSinceItOpened()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e modified after the list opened";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			TabManager tm = new TabManager( new VsTabStrip(), gci, false, null );
+			QueryTreeNode node = new QueryTreeNode( QueryActionType.RecentUpdates, gci, "Updates", "Default Project" );
+			node.Tag = new FortressNodeTag( -1, 1, "Default Project" );
+			node.ShowTabPage( tm );
+			mi.Version = "2";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ModifyItem( mi ) );
+
+			tm.RefreshQuery();
+			QueryResults page = (QueryResults)tm.TabStrip.SelectedItem.Controls[0];
+			Assert.Equal( mi.ID, page.Items.Select( i => i.ID ).FirstOrDefault() );
+		}
 	}
 }
