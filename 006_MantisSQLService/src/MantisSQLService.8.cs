@@ -683,7 +683,7 @@ namespace MantisSQLService
 
 		private static readonly Hashtable _htViewSortColumns = new Hashtable {
 			{ "Item ID", "iid" }, { "Project", "iproject" }, { "Description", "idescription" }, { "Type", "itype" },
-			{ "Status", "istatus" }, { "Priority", "ipriority" }, { "Platform", "iplatform" }, { "Category", "icategory" },
+			{ "Status", "istatus" }, { "Priority", "ipriorityrank" }, { "Platform", "iplatform" }, { "Category", "icategory" },
 			{ "Milestone", "imilestonegoaldate" }, { "Assignee", "iassignee" }, { "Resolver", "iresolver" }, { "Reporter", "ireporter" },
 			{ "Version", "iversion" }, { "Custom1", "icustom1" }, { "Custom2", "icustom2" }, { "Due Date", "iduedate" },
 			{ "Date Created", "icreated" }, { "Date Modified", "ilastmodified" }, { "Modified By", "ilastmodifieduser" },

@@ -163,5 +163,35 @@ namespace EndToEnd.Tests
 			QueryResults page = (QueryResults)tm.TabStrip.SelectedItem.Controls[0];
 			Assert.Equal( mi.ID, page.Items.Select( i => i.ID ).FirstOrDefault() );
 		}
+
+		/// <summary>The Query page's default sort, Priority descending, lists the items by the priority's rank (Urgent, High, Normal, Low), not by its name.</summary>
+		[Fact]
+		public void QueryPageSortsByThePrioritysRank()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			string strVersion = "e2e rank " + DateTime.Now.Ticks;
+			int[] priorities = { 2, 3, 1, 4 };	// Low, High, Normal, Urgent
+			int[] ids = new int[priorities.Length];
+			for ( int i = 0; i < priorities.Length; i++ )
+			{
+				MantisItem mi = new MantisItem();
+				mi.ProjectID = 1;
+				mi.Description = "e2e priority " + priorities[i];
+				mi.PriorityID = priorities[i];
+				mi.Version = strVersion;
+				Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+				ids[i] = mi.ID;
+			}
+			TabManager tm = new TabManager( new VsTabStrip(), gci, false, null );
+			GuiClientQueryControl page = new GuiClientQueryControl( null, 1, FormMode.New, tm, gci, null, null );
+			MantisItemQueryFilter qf = new MantisItemQueryFilter();
+			qf.Version = strVersion;
+			page.QueryFilter = qf;
+			page.RunQuery( page.QueryFilter, false );
+
+			QueryResults results = (QueryResults)tm.TabStrip.SelectedItem.Controls[0];
+			Assert.Equal( new int[] { ids[3], ids[1], ids[2], ids[0] }, results.Items.Select( i => i.ID ) );
+		}
 	}
 }

@@ -400,7 +400,9 @@ SELECT i.itemid AS iid, i.itemtypeid AS itypeid, coalesce(t.label, '') AS itype,
 	i.lastmodifieduid AS ilastmodifieduid, coalesce(um.name, '') AS ilastmodifieduser, i.lastmodified AS ilastmodified,
 	i.lastcommenteduid AS ilastcommenteduid, coalesce(ul.name, '') AS ilastcommenteduser, i.lastcommented AS ilastcommented,
 	coalesce(m.content, '') AS idetails, i.version AS iversion, coalesce(m.html, 0) AS ihtml, i.custom1 AS icustom1, i.custom2 AS icustom2,
-	i.duedate AS iduedate, ms.goaldate AS imilestonegoaldate, i.rawtags AS itags, i.msgid AS imsgid
+	i.duedate AS iduedate, ms.goaldate AS imilestonegoaldate, i.rawtags AS itags, i.msgid AS imsgid,
+	-- the priority's rank, the order of the Priority sort: Low, Normal (ID 1, the default of new items), High, Urgent, later ones by ID
+	CASE i.priorityid WHEN 1 THEN 2 WHEN 2 THEN 1 ELSE i.priorityid END AS ipriorityrank
 FROM sgdragnet.tblitems i
 JOIN sgdragnet.tblprojects p ON p.projectid = i.projectid
 LEFT JOIN sgdragnet.tblmessages m ON m.msgid = i.msgid
