@@ -283,7 +283,8 @@ namespace EndToEnd.Tests
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
 		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL (the repository is secured,
 		/// so its creation, a transaction with no item to see, is left out of the feed), a link naming the repository opens it
-		/// in a new session, and once the repository is deleted the session is asked for another.
+		/// in a new session, a folder named with '&amp;', '#' and '+' chosen in the tree of the history page opens whole, and
+		/// once the repository is deleted the session is asked for another.
 		/// </summary>
 		[Fact]
 		public void WebClientMenuActsOnTheChosenFileAndLinksTheRightItems()
@@ -313,6 +314,8 @@ namespace EndToEnd.Tests
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs/sub" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/R&D #1+" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/R&D #1+/a.txt" ) );
 			Assert.True( ci.Commit( items, "web" ) );
 			ci.Logout();
 
@@ -324,6 +327,8 @@ namespace EndToEnd.Tests
 			string strHistory = Http( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null );
 			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs%2fa.txt&amp;version=1", strHistory );
 			Assert.DoesNotContain( "&amp;path=%24%2fdocs&amp;version", strHistory );
+			string strNode = System.Text.RegularExpressions.Regex.Match( strHistory, "&#39;(sel\\|[0-9_]+)&#39;\\)\">&nbsp;R&amp;D #1\\+<" ).Groups[1].Value;
+			Assert.Contains( "VaultHistory.aspx?File=" + rep.RepID + "%24%2fR%26D+%231%2b%2fa.txt", WebPost( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", strHistory, "RepositoryTree1", null, strNode ) );
 			string strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs", null ), "LinkButtonFile", null );
 			Assert.Equal( "web file\n", WebPost( cookies, strWeb + "ShowFolder.aspx", strPage, "WebMenuEntryDownload", null ) );
 			strPage = WebPost( cookies, strWeb + "ShowFolder.aspx", Http( cookies, strWeb + "ShowFolder.aspx?path=%24%2fdocs%2fsub", null ), "WebMenuEntryDelete", null );
@@ -411,18 +416,19 @@ namespace EndToEnd.Tests
 
 		/// <summary>
 		/// Posts the page strBody (at strUrl) back as its control whose name ends in strTarget does (a link, strValue null,
-		/// or a list with strValue chosen), with the page's hidden fields; redirects are followed.
+		/// or a list with strValue chosen; a tree with the node strArgument names), with the page's hidden fields; redirects are followed.
 		/// </summary>
-		static string WebPost( System.Net.CookieContainer cookies, string strUrl, string strBody, string strTarget, string strValue )
+		static string WebPost( System.Net.CookieContainer cookies, string strUrl, string strBody, string strTarget, string strValue, string strArgument = "" )
 		{
 			string strName = System.Text.RegularExpressions.Regex.Match( strBody, "(\\w+\\$[\\w$]*" + strTarget + ")(&#39;|\")" ).Groups[1].Value;
 			Assert.False( strName.Length == 0, strTarget + " is not on " + strUrl );
 			System.Collections.Generic.List<string> fields = new System.Collections.Generic.List<string>();
-			foreach ( System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches( strBody, "<input type=\"hidden\" name=\"(?!__EVENTT)([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"" ) )
+			foreach ( System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches( strBody, "<input type=\"hidden\" name=\"(?!__EVENT(?:TARGET|ARGUMENT)\")([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"" ) )
 			{
 				fields.Add( m.Groups[1].Value + "=" + Uri.EscapeDataString( System.Net.WebUtility.HtmlDecode( m.Groups[2].Value ) ) );
 			}
 			fields.Add( "__EVENTTARGET=" + Uri.EscapeDataString( strName ) );
+			fields.Add( "__EVENTARGUMENT=" + Uri.EscapeDataString( strArgument ) );
 			if ( strValue != null )
 				fields.Add( Uri.EscapeDataString( strName ) + "=" + strValue );
 			return Http( cookies, strUrl, string.Join( "&", fields ), true );

@@ -240,7 +240,7 @@ namespace VaultService.VaultWeb
         private void WebRepository1_NotifySelectionChanged(object sender, EventArgs e) {
             SelectedRepPath = ((RepositoryTree)sender).SelectedPath;
             if (!(Page is ShowFolder)) {
-                Response.Redirect("Default.aspx?repid=" + RepID + "&path=" + SelectedRepPath);
+                Response.Redirect("Default.aspx?repid=" + RepID + "&path=" + HttpUtility.UrlEncode(SelectedRepPath));
             }
             Page.Title = SelectedRepPath + " - " + Page.Title;
         }
