@@ -147,9 +147,10 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// Takes the check out changes since the cache's check out list revision: the list
-		/// the server sends replaces each file's record (or, when the server says so, the whole
-		/// list), a release takes that user's check out off the file.
+		/// Takes the check out changes since the cache's check out list revision: a release takes
+		/// that user's check out off the file, then the list the server sends (the check outs it
+		/// holds now) replaces each file's record (or, when the server says so, the whole list),
+		/// so a file checked out again after a release stays checked out.
 		/// </summary>
 		private void RefreshCheckOuts()
 		{
@@ -163,22 +164,6 @@ namespace VaultClientOperationsLib
 			if ( bRefreshList )
 			{
 				list.Clear();
-			}
-			if ( items != null )
-			{
-				foreach ( VaultCheckOutItem item in items )
-				{
-					System.Collections.Generic.List<VaultClientCheckOutUser> users = new System.Collections.Generic.List<VaultClientCheckOutUser>();
-					if ( item.CheckOutUsers != null )
-					{
-						foreach ( VaultCheckOutUser u in item.CheckOutUsers )
-						{
-							VaultClientFile file = ( Repository.Root != null ) ? Repository.Root.FindFileRecursive( item.FileID ) : null;
-							users.Add( new VaultClientCheckOutUser( u.Name, u.Hostname, u.LocalPath, ( file != null ) ? file.FullPath : string.Empty, u.LockType ) );
-						}
-					}
-					list.Set( new VaultClientCheckOutItem( item.FileID, users.ToArray() ) );
-				}
 			}
 			if ( released != null )
 			{
@@ -194,6 +179,22 @@ namespace VaultClientOperationsLib
 						} );
 						list.Set( new VaultClientCheckOutItem( rel.FileID, users.ToArray() ) );
 					}
+				}
+			}
+			if ( items != null )
+			{
+				foreach ( VaultCheckOutItem item in items )
+				{
+					System.Collections.Generic.List<VaultClientCheckOutUser> users = new System.Collections.Generic.List<VaultClientCheckOutUser>();
+					if ( item.CheckOutUsers != null )
+					{
+						foreach ( VaultCheckOutUser u in item.CheckOutUsers )
+						{
+							VaultClientFile file = ( Repository.Root != null ) ? Repository.Root.FindFileRecursive( item.FileID ) : null;
+							users.Add( new VaultClientCheckOutUser( u.Name, u.Hostname, u.LocalPath, ( file != null ) ? file.FullPath : string.Empty, u.LockType ) );
+						}
+					}
+					list.Set( new VaultClientCheckOutItem( item.FileID, users.ToArray() ) );
 				}
 			}
 			_treeCache.CheckOutListRevision = nRevision;

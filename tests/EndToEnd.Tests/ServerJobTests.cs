@@ -279,6 +279,60 @@ namespace EndToEnd.Tests
 		}
 
 		/// <summary>
+		/// A file checked out (and the check out list refreshed), its check out undone and checked out again: the next
+		/// refresh, which brings the release and the new check out together, leaves it checked out here, so its edit is
+		/// listed Modified and a commit that releases unchanged files makes a new version of it.
+		/// </summary>
+		[Fact]
+		public void FileCheckedOutAgainAfterUndoStaysCheckedOutThroughARefresh()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Messages msgs = new Messages();
+			ci.EventEngine.addListener( msgs, typeof( MessageEvent ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			string strRepName = "e2eco" + DateTime.Now.Ticks;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			string strWork = Path.Combine( _strDir, "work" );
+			Directory.CreateDirectory( strWork );
+			ci.TreeCache.SetWorkingFolder( "$", strWork );
+			string strLocal = Path.Combine( strWork, "a.txt" );
+			File.WriteAllText( strLocal, "one\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strLocal, "$/a.txt" ) );
+			Assert.True( ci.Commit( items, "added" ), msgs.Text.ToString() );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing" ) ).Status );
+			Assert.True( ci.Refresh() );
+			Assert.True( ci.UndoCheckOut( new VaultClientFile[] { f }, LocalCopyType.Replace ), msgs.Text.ToString() );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing again" ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "two\n" );
+			Assert.True( ci.Refresh() );
+			Assert.True( ci.IsCheckedOutByMeOnThisMachine( f ) );
+			ChangeSetItemColl changes = ci.InternalChangeSet_GetItems( true );
+			Assert.IsType<ChangeSetItem_Modified>( Assert.Single( changes ) );
+			long nRevision = 0;
+			Assert.True( ci.Commit( changes, "changed", false, false, ref nRevision ), msgs.Text.ToString() );
+			Assert.Equal( 2, ci.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" ).Version );
+			ci.Logout();
+		}
+
+		/// <summary>
 		/// The web client on a folder $/docs (a.txt, sub): a missing path shows the tree once, Up one folder opens the parent,
 		/// each row of the folder's history links its own item, the file chosen in the grid is what the menu downloads, a
 		/// deleted folder leaves its parent shown, a feed reader gets the RSS with the login in its URL (the repository is secured,
