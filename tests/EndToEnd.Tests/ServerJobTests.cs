@@ -344,6 +344,47 @@ namespace EndToEnd.Tests
 			Assert.Contains( "Choose a repository.", Http( cookies, strWeb + "Default.aspx", null ) );
 		}
 
+		/// <summary>The web history of a file in a folder branched with it names where it was branched from.</summary>
+		[Fact]
+		public void WebHistoryOfAFileInABranchedFolderShowsItsBranch()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			string strRepName = "webbr" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = new System.Net.CookieContainer();
+			string strAdminToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", strPassword, null, ref strAdminToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strAdminToken;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			Directory.CreateDirectory( _strDir );
+			File.WriteAllText( Path.Combine( _strDir, "b.cs" ), "lib\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src/lib" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "b.cs" ), "$/src/lib/b.cs" ) );
+			Assert.True( ci.Commit( items, "lib" ) );
+			VaultClientFolder lib = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/src/lib" );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, null, null, lib.FullPath, "$/libbranch", lib.ObjVerID, false ) );
+			Assert.True( ci.Commit( items, "branched" ) );
+			ci.Logout();
+
+			string strHistory = WebGet( strURL, strPassword, "VaultWeb/VaultHistory.aspx?File=" + rep.RepID + "%24%2flibbranch%2fb.cs" );
+			Assert.DoesNotContain( "Unable to get the history", strHistory );
+			Assert.Contains( "Branched from $/src/lib/b.cs", strHistory );
+		}
+
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>
 		[Fact]
 		public void WebClientWithNoRepositoryChosenLinksNoFolder()

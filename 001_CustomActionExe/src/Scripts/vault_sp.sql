@@ -5722,10 +5722,10 @@ BEGIN
 	-- asks for under Branch (UNSHARE, DELINK); txtype is the request's type (VaultRequestType), which the tx item does not keep,
 	-- except 12 (COPIED, 008's VAULT_TX_ADDED_BRANCH_FOLDER: a copy branch to a new path), stored as it is (read as 20, copy branch).
 	PERFORM sgvault.fntxdetail(txid, txitem, itempath, (CASE WHEN txtype = 12 THEN 12 ELSE 14 END)::smallint, v_copy.p_newroot, v_src, txcomment, rootname);
-	-- a copy branch: the new folder is "branched from" (30) its source
+	-- a copy branch: the new folder and every object in it are "branched from" (30) their sources
 	IF txtype = 12 THEN
 		PERFORM sgvault.fncopyhistoryitems(txid, txitem, 30, v_copy.p_newroot, sgvault.fnobjpath((SELECT v.objid FROM sgvault.tblfsobjectversions v
-			WHERE v.objverid = v_src)), itempath, false);
+			WHERE v.objverid = v_src)), itempath, true);
 	END IF;
 	OPEN rs1 FOR SELECT floor(extract(epoch FROM coalesce(moddate, txbegin, sgvault.fnutcnow())))::bigint, 0::bigint;
 	OPEN rs2 FOR SELECT * FROM sgvault.fntreesharehints(v_copy.p_newroot);
