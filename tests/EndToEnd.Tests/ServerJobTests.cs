@@ -425,13 +425,23 @@ namespace EndToEnd.Tests
 			File.WriteAllText( Path.Combine( _strDir, "b.cs" ), "lib\n" );
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "b.cs" ), "$/src/b.cs" ) );
+			Assert.True( ci.Commit( items, "b" ) );
+			// the folder made after its file, which is moved into it
+			items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src/lib" ) );
-			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "b.cs" ), "$/src/lib/b.cs" ) );
 			Assert.True( ci.Commit( items, "lib" ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Move( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/src/b.cs" ).ID, "$/src/b.cs", "$/src/lib" ) );
+			Assert.True( ci.Commit( items, "moved b" ) );
 			VaultClientFolder lib = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/src/lib" );
 			items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, null, null, lib.FullPath, "$/libbranch", lib.ObjVerID, false ) );
 			Assert.True( ci.Commit( items, "branched" ) );
+			// the branch's first "branched from" item, the one the folder export takes for the new folder, is the folder's
+			VaultHistoryItem branch = FolderExportImportTests.History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/libbranch" ) ).First( h => h.Comment == "branched" );
+			VaultTxDetailHistoryItem txItem = ci.GetTxDetailForFolderExport( branch.TxID ).Items.First( i => i.HistoryItems != null && i.HistoryItems.Any( h => h.HistItemType == 30 ) );
+			Assert.Equal( "$/libbranch", txItem.HistoryItems.First( h => h.HistItemType == 30 ).Misc2 );
 			ci.Logout();
 
 			string strHistory = WebGet( strURL, strPassword, "VaultWeb/VaultHistory.aspx?File=" + rep.RepID + "%24%2flibbranch%2fb.cs" );

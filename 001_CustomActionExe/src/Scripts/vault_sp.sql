@@ -229,7 +229,8 @@ BEGIN
 	OPEN c3 FOR SELECT h.txitem::integer, h.objid::bigint, h.objversion::bigint, h.histitemtype,
 			coalesce(v.objverid, 0)::bigint, h.miscinfo1::text, h.miscinfo2::text
 		FROM sgvault.tblhistoryitems h LEFT JOIN sgvault.tblfsobjectversions v ON v.objid = h.objid AND v.objversion = h.objversion
-		WHERE h.txid = p_txid ORDER BY h.txitem;
+		-- a copy branch's or a snapshot's items (one per object of the copy) come with the copy's root first, the one the folder export takes
+		WHERE h.txid = p_txid ORDER BY h.txitem, length(h.miscinfo2);
 END
 $$
 GO
