@@ -333,8 +333,9 @@ namespace VaultServiceAPILib
     }
 
     /// <summary>
-    /// Prepares one historical get. Rights are not checked here. Ownership checks for both base and
-    /// target use the current revision of the repository.
+    /// Prepares one historical get. As for a latest get, the user needs nRightsReqd on the file's
+    /// folder (1009 otherwise). Ownership checks for both base and target use the current revision
+    /// of the repository.
     /// </summary>
     private static int PrepareGetFilesHistorical(VaultSqlConn conn, VaultUserSecurityRights vusr, 
       int nUserID, VaultRepository rep, VaultRequestGetFile request, string strFileName, 
@@ -343,6 +344,13 @@ namespace VaultServiceAPILib
       VaultResponseGetFile response = (VaultResponseGetFile)request.Response;
 
       response.Status = VssApi.OK;
+
+      // Security checks
+      if (false == CheckPermissions(rep, request.SearchFolderPath, nRightsReqd, vusr))
+      {
+        response.Status = 1009; // VssApi.USER_IS_NOT_AUTHORIZED;
+        return response.Status;
+      }
       
       long nObjVerID = 0;
       

@@ -251,6 +251,22 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void NoVersionOfAFileComesToAUserWhoMayNotReadItsFolder()
+		{
+			string strLocal = Start( true );
+			VaultClientFile v1 = new VaultClientFile( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ) );
+			CheckIn( strLocal, "v2\n" );
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			string strGetFile = "VaultWeb/GetFile.aspx?repid=" + _rep.RepID + "&path=%24%2fdocs%2fa.txt&version=1";
+			Assert.Equal( "v1\n", ServerJobTests.WebGet( strURL, strPassword, strGetFile ) );
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( v1.Parent.ID, 1, 0, 0, "$/docs" ) } ) );
+			// neither VaultWeb's download of the older version nor the client core's get of it (a get by version) gives it
+			Assert.Contains( "Permission Denied", ServerJobTests.WebGet( strURL, strPassword, strGetFile ) );
+			Assert.Equal( 1009, Assert.Single( _ci.Get( v1, true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null ) ).Response.Status );
+		}
+
+		[Fact]
 		public void LabelsBelowAFolderLeaveOutTheItemsTheUserMayNotRead()
 		{
 			Start( true );

@@ -390,7 +390,7 @@ namespace EndToEnd.Tests
 		}
 
 		/// <summary>Logs in as admin on the web client's login page, as a browser posts it, and reads one of its pages.</summary>
-		static string WebGet( string strURL, string strPassword, string strPage )
+		internal static string WebGet( string strURL, string strPassword, string strPage )
 		{
 			return Http( WebLogin( strURL, strPassword ), strURL + "/" + strPage, null );
 		}
