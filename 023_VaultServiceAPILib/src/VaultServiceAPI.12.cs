@@ -99,6 +99,7 @@ namespace VaultServiceAPILib
         /// in line order) added to blameOut. Lines already in startVersion count as changed there
         /// when it is the first version, else as older (OriginatingVersion 0). A version of -1 or
         /// beyond the last means the last; the versions used are returned in the ref parameters.
+        /// A path not in the current tree gives ERROR_OBJECT_DOES_NOT_EXIST, a folder 1205.
         /// </summary>
         public static int Blame(int nRepID, int nUserID, string strPath, ref long startVersion, ref long endVersion, ref ArrayList blameOut)
         {
@@ -115,8 +116,10 @@ namespace VaultServiceAPILib
                 VaultRepository rep = null;
                 VaultServiceAPISystem.GetCurrentTree(conn, nRepID, ref rep);
                 VaultFindFolderEntry ffe = (rep == null) ? null : rep.GetFFEObjectByPath(VaultServiceSQLSystem.MakeCheckedPath(strPath));
-                if (ffe == null || !(ffe.FSObject is VaultFile))
+                if (ffe == null || ffe.FSObject == null)
                     return VaultError.ERROR_OBJECT_DOES_NOT_EXIST;
+                if (!(ffe.FSObject is VaultFile))
+                    return 1205; // a folder: blame is only for files
                 ret = CheckPermissions(conn, rep, strPath, VaultUserPermissions.READ, nUserID);
                 if (ret != VaultError.Success)
                     return ret;

@@ -102,6 +102,9 @@ namespace EndToEnd.Tests
 			Assert.Equal( 1, region[0].FirstLine );
 			// a folder has no blame: the server's refusal comes back as its SoapException
 			Assert.Throws<SoapException>( () => ci.Blame( "$/docs", 0, -1 ) );
+			// and VaultWeb's blame page (the folder menu's Blame) says so
+			Assert.Contains( "The object at $/docs is a folder.  Blame can only be used on files.",
+				ServerJobTests.WebGet( strURL, strPassword, "VaultWeb/Blame.aspx?repid=" + rep.RepID + "&path=%24%2fdocs&version=-1&includedversions=0" ) );
 			// a file that isn't there: the refusal's status comes back as the status code's text
 			VaultClientException eNone = Assert.Throws<VaultClientException>( () => ci.BlameRegion( "$/docs/none.txt", 3, 1, 2 ) );
 			Assert.Equal( "BlameRegion: The object does not exist.", eNone.Message );
