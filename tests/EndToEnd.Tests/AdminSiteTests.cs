@@ -97,6 +97,14 @@ namespace EndToEnd.Tests
 			// each login opens that user's form
 			Match link = Regex.Match( strUsers, "href=\"([^\"]*)\">web" + strSuffix + "<" );
 			Assert.Contains( "value=\"web" + strSuffix + "\"", Send( HttpUtility.HtmlDecode( link.Groups[1].Value ), null ) );
+			// both made inactive again on their forms, so that no later test meets more active users than the licences allow
+			foreach ( string strType in new string[] { "0", "1" } )
+			{
+				string strUser = ( strType == "0" ? "full" : "web" ) + strSuffix;
+				string strPage = HttpUtility.HtmlDecode( Regex.Match( strUsers, "href=\"([^\"]*)\">" + strUser + "<" ).Groups[1].Value );
+				Post( strPage, Send( strPage, null ), "TextBoxLogin", strUser, "TextBoxFullName", strUser, "DropDownListUserType", strType, "DropDownListStatus", "1", "ButtonSubmit", "Submit" );
+			}
+			Assert.Equal( arBefore, ActiveUsers( Send( "Users.aspx", null ) ) );
 		}
 
 		[Fact]
