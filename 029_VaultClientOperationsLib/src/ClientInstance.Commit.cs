@@ -85,6 +85,7 @@ namespace VaultClientOperationsLib
 			List<VaultClientFile> unmodified = new List<VaultClientFile>();
 			List<ChangeSetItem> done = new List<ChangeSetItem>();
 			Dictionary<long, int> lockTypes = new Dictionary<long, int>();
+			Dictionary<long, string> localPaths = new Dictionary<long, string>();
 			string strTempFolder = Path.Combine( Path.GetTempPath(), "vaultcommit-" + Guid.NewGuid().ToString( "N" ) );
 			Directory.CreateDirectory( strTempFolder );
 			try
@@ -123,6 +124,7 @@ namespace VaultClientOperationsLib
 					if ( co != null )
 					{
 						lockTypes[( (VaultRequestCheckIn)r.Request ).ID] = co.LockType;
+						localPaths[( (VaultRequestCheckIn)r.Request ).ID] = co.LocalPath;
 					}
 				}
 				if ( txRequests.Count > 0 && RunTransaction( txRequests, strComment ) == false )
@@ -183,7 +185,7 @@ namespace VaultClientOperationsLib
 			}
 			if ( bKeepCheckedOut )
 			{
-				CheckOutAgain( lockTypes );
+				CheckOutAgain( lockTypes, localPaths );
 			}
 			if ( unmodified.Count > 0 )
 			{
@@ -205,14 +207,15 @@ namespace VaultClientOperationsLib
 		}
 
 		/// <summary>
-		/// Checks out again the checked in files of lockTypes (file ID, lock it had); a check
+		/// Checks out again the checked in files of lockTypes (file ID, lock it had), each at the
+		/// place whose working file its check out named (localPaths: file ID, local path); a check
 		/// out the server refuses is reported as a message.
 		/// </summary>
-		private void CheckOutAgain( Dictionary<long, int> lockTypes )
+		private void CheckOutAgain( Dictionary<long, int> lockTypes, Dictionary<long, string> localPaths )
 		{
 			foreach ( KeyValuePair<long, int> kv in lockTypes )
 			{
-				VaultClientFile f = Repository.Root.FindFileRecursive( kv.Key );
+				VaultClientFile f = FindCheckedOutFile( kv.Key, localPaths[kv.Key] );
 				if ( f == null )
 				{
 					continue;

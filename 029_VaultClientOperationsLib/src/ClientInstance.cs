@@ -261,13 +261,22 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		private VaultClientFile FindCheckedOutFile( long nFileID )
 		{
+			VaultClientCheckOutUser co = FindCheckOut( Repository.Root.FindFileRecursive( nFileID ), true, true, false );
+			return FindCheckedOutFile( nFileID, ( co != null ) ? co.LocalPath : null );
+		}
+
+		/// <summary>
+		/// The place of the file nFileID whose working file is strLocalPath (a check out's local
+		/// path); the first place in the tree when no place's working file is.
+		/// </summary>
+		private VaultClientFile FindCheckedOutFile( long nFileID, string strLocalPath )
+		{
 			VaultClientFile file = Repository.Root.FindFileRecursive( nFileID );
-			VaultClientCheckOutUser co = FindCheckOut( file, true, true, false );
 			VaultClientTreeObjectColl places = null;
 			Repository.Root.FindTreeObjectsRecursive( nFileID, ref places );
 			foreach ( VaultClientTreeObject o in places )
 			{
-				if ( co != null && o is VaultClientFile && string.Compare( GetWorkingFilename( (VaultClientFile)o ), co.LocalPath, StringComparison.OrdinalIgnoreCase ) == 0 )
+				if ( strLocalPath != null && o is VaultClientFile && string.Compare( GetWorkingFilename( (VaultClientFile)o ), strLocalPath, StringComparison.OrdinalIgnoreCase ) == 0 )
 				{
 					return (VaultClientFile)o;
 				}

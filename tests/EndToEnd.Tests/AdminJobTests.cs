@@ -373,6 +373,28 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ASharedFileCommittedKeepingItCheckedOutStaysCheckedOutAtItsPlace()
+		{
+			string strLocal = Start();
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Share( VaultDateTime.Now, null, null, _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID, "$/docs/a.txt", "$" ) );
+			Assert.True( _ci.Commit( items, "shared" ) );
+			// the tree finds the share's place in $ itself ($/a.txt) before the one checked out here
+			_ci.TreeCache.SetWorkingFolder( "$", Path.Combine( _strDir, "root" ) );
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "v2\n" );
+			long nRevision = 0;
+			Assert.True( _ci.Commit( _ci.InternalChangeSet_GetItems( true ), "v2\n", true, false, ref nRevision ) );
+			Assert.Equal( strLocal, Assert.Single( _ci.TreeCache.CheckOuts.FindByID( f.ID ).CheckOutUsers ).LocalPath );
+			Assert.Equal( (FileAttributes)0, File.GetAttributes( strLocal ) & FileAttributes.ReadOnly );
+			File.WriteAllText( strLocal, "v3\n" );
+			Assert.True( _ci.Commit( _ci.InternalChangeSet_GetItems( true ), "v3\n" ) );
+			Assert.Equal( 3, _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).Version );
+		}
+
+		[Fact]
 		public void EmailOptionsKeepEveryOption()
 		{
 			Start();
