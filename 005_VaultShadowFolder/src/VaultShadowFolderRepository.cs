@@ -1114,8 +1114,13 @@ namespace VaultShadowFolder
 											// The delta for the mapped folder is the root delta if
 											// the mapping is the repository root. Otherwise it is
 											// found by matching IDs in a flattened list of all
-											// nested folder deltas.
-											if ( vcfTreeCacheRootSearch.ID == _ci.TreeCache.Repository.Root.ID )
+											// nested folder deltas. A mapped folder no longer in the
+											// tree (deleted, renamed or moved) gets nothing.
+											if ( vcfTreeCacheRootSearch == null )
+											{
+												SimpleLogger.Log.WriteLine( null, "Although a shadow folder has a working folder assignment, the Repository Path " + sfa.RepositoryPath + " was not found in the current tree for " + _ci.Repository.RepName + "." );
+											}
+											else if ( vcfTreeCacheRootSearch.ID == _ci.TreeCache.Repository.Root.ID )
 											{
 												vfdFinalDeltaForGet = repositoryDelta.Root;
 											}

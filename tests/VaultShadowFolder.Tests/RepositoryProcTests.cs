@@ -1,0 +1,129 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Security.Principal;
+using System.Threading;
+using System.Web.Services.Protocols;
+using VaultClientNetLib;
+using VaultClientNetLib.ClientService;
+using VaultClientOperationsLib;
+using VaultLib;
+using VaultShadowFolder;
+using Xunit;
+
+/// <summary>
+/// A repository's worker following commits on the server under the web host (VAULT_E2E_URL), logged in as the admin.
+/// </summary>
+public class RepositoryProcTests : IDisposable
+{
+	private readonly string _strDir = Path.Combine(Path.GetTempPath(), "vsf-" + Guid.NewGuid().ToString("N"));
+
+	public void Dispose()
+	{
+		try { Directory.Delete(_strDir, true); } catch (Exception) { }
+	}
+
+	class AdminProxy : VaultAdminService
+	{
+		const string NS = "http://www.dorlaren.com/schemas/vault";
+
+		[SoapHeader("VaultAuthValue")]
+		[SoapDocumentMethod(NS + "/AddRepository", RequestNamespace = NS, ResponseNamespace = NS, Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+		public int AddRepository(string strRepName, bool bSecEnabled)
+		{
+			return (int)Invoke("AddRepository", new object[] { strRepName, bSecEnabled })[0];
+		}
+	}
+
+	static ClientInstance LogIn(string strURL, string strCache, VaultConnection.AccessLevelType alt)
+	{
+		ClientInstance ci = new ClientInstance();
+		ci.UseUpdateThread = false;
+		ci.InitFromShadowFolders(alt, strCache);
+		Assert.Equal(0, ci.Login(strURL, "admin", Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin"));
+		return ci;
+	}
+
+	static bool WaitFor(string strFile)
+	{
+		for (DateTime dtEnd = DateTime.Now.AddSeconds(60); DateTime.Now < dtEnd; Thread.Sleep(100))
+		{
+			if (File.Exists(strFile))
+				return true;
+		}
+		return false;
+	}
+
+	[Fact]
+	public void ASpeedOptimizedShadowFolderWhoseFolderWasDeletedLeavesTheOtherShadowFoldersFollowing()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		ClientInstance ci = LogIn(strURL, Path.Combine(_strDir, "cache"), VaultConnection.AccessLevelType.Normal);
+		string strRepName = "vsf" + DateTime.Now.Ticks;
+		AdminProxy adm = new AdminProxy();
+		adm.Url = ci.Connection.AdminService.Url;
+		adm.CookieContainer = new System.Net.CookieContainer();
+		string strAdminToken = string.Empty;
+		Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin", null, ref strAdminToken));
+		adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+		adm.VaultAuthValue.Token = strAdminToken;
+		Assert.Equal(0, adm.AddRepository(strRepName, false));
+		VaultRepositoryInfo[] reps = null;
+		ci.ListRepositories(ref reps);
+		VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
+		ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+		string strSrc = Path.Combine(_strDir, "a.txt");
+		File.WriteAllText(strSrc, "a\n");
+		ChangeSetItemColl items = new ChangeSetItemColl();
+		items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/gone"));
+		items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strSrc, "$/gone/a.txt"));
+		items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/keep"));
+		items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strSrc, "$/keep/a.txt"));
+		Assert.True(ci.Commit(items, "two folders"));
+
+		// two speed-optimized shadow folders, $/gone's first
+		string strWeb = Path.Combine(_strDir, "web");
+		Directory.CreateDirectory(strWeb);
+		File.WriteAllText(Path.Combine(strWeb, "web.config"), "<configuration><appSettings /><WorkingFolderAssociations /></configuration>");
+		ArrayList associations = new ArrayList();
+		foreach (string strPath in new[] { "$/gone", "$/keep" })
+		{
+			ShadowFolderAssociation sfa = new ShadowFolderAssociation();
+			sfa.RepID = rep.RepID;
+			sfa.RepositoryPath = strPath;
+			sfa.LocalPath = Path.Combine(_strDir, "shadow" + strPath.Substring(2));
+			sfa.SynchRepository = false;
+			associations.Add(sfa);
+		}
+		VaultShadowFolderService.UpdateWorkingFolderAssociations(strWeb, rep.RepID, associations);
+		VaultShadowFolderRepository vsfr = new VaultShadowFolderRepository(strWeb, null, rep.RepID, WindowsIdentity.GetCurrent());
+		typeof(VaultShadowFolderRepository).GetField("_ci", BindingFlags.Instance | BindingFlags.NonPublic)
+			.SetValue(vsfr, LogIn(strURL, Path.Combine(_strDir, "shadowcache"), VaultConnection.AccessLevelType.Shadow_Read));
+		vsfr.ThreadProc = new Thread(vsfr.VaultShadowFolderRepositoryProc);
+		vsfr.ThreadProc.Start();
+		try
+		{
+			lock (vsfr.TxStack)
+				vsfr.TxStack.Push(0L);
+			Assert.True(WaitFor(Path.Combine(_strDir, "shadowkeep", "a.txt")));
+
+			// $/gone is deleted; a file added to $/keep afterwards still comes
+			items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_DeleteFolder(VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive("$/gone").ID, "$/gone"));
+			Assert.True(ci.Commit(items, "gone"));
+			items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strSrc, "$/keep/b.txt"));
+			Assert.True(ci.Commit(items, "b.txt"));
+			lock (vsfr.TxStack)
+				vsfr.TxStack.Push(0L);
+			Assert.True(WaitFor(Path.Combine(_strDir, "shadowkeep", "b.txt")));
+		}
+		finally
+		{
+			vsfr.SetExitFlag();
+			vsfr.ThreadProc.Join();
+		}
+	}
+}
