@@ -277,7 +277,9 @@ namespace VaultShadowFolder
 								ScanForDeletionsAndNewEmptyFolders( vfOldTreeCache, strFolderWorkingFolder, vfdItem, listFolderDeletions, listFileDeletions, listFolderRenames, listAddedEmptyFolders );
 								break;
 							case VaultChange.renamed:
-								if ( string.IsNullOrEmpty( strFolderWorkingFolder ) == false )
+								// The shadow folder itself (its parent not shadowed) keeps the
+								// local path it was given.
+								if ( string.IsNullOrEmpty( strFolderWorkingFolder ) == false && string.IsNullOrEmpty( strTreeCacheWorkingFolder ) == false )
 								{
 									// The old path and the new name are added as a pair. See the
 									// loop over ListProcessedRenamedFolders.

@@ -111,6 +111,21 @@ public class ScanForDeletionsTests : IDisposable
 	}
 
 	[Fact]
+	public void RenamingTheShadowedFolderItselfLeavesTheShadowDirectoryWhereItIs()
+	{
+		VaultClientFolder root = new VaultClientFolder(Folder(1, "$", VaultChange.unchanged, null,
+			Folder(2, "src", VaultChange.unchanged, new[] { File(3, "a.cs", 0) })), null);
+		_ci.TreeCache.SetWorkingFolder("$/src", Path.Combine(_strShadow, "src"));
+		VaultFolderDelta delta = Folder(1, "$", VaultChange.modified, null, Folder(2, "src2", VaultChange.renamed, null));
+
+		List<string> listFolderRenames = new List<string>();
+		typeof(VaultShadowFolderRepository).GetMethod("ScanForDeletionsAndNewEmptyFolders", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(_vsfr, new object[] { root, _ci.TreeCache.GetBestWorkingFolder(root), delta, new List<string>(), new List<string>(), listFolderRenames, new List<string>() });
+
+		Assert.Empty(listFolderRenames);
+	}
+
+	[Fact]
 	public void DeletingAShadowedFolderRemovesReadOnlyFilesToo()
 	{
 		string strFolder = Path.Combine(_strShadow, "gone");
