@@ -945,8 +945,11 @@ namespace VaultShadowFolder
 											// local path at an even index, then the new leaf name.
 											// The step of 2 depends on
 											// ScanForDeletionsAndNewEmptyFolders always adding
-											// both entries together.
-											for ( int i = 0, length = ListProcessedRenamedFolders.Count; i < length; i = i + 2 )
+											// both entries together. A renamed folder's pair comes
+											// before its renamed subfolders', so the pairs are taken
+											// from the last: a subfolder is renamed before its
+											// parent's rename moves it.
+											for ( int i = ListProcessedRenamedFolders.Count - 2; i >= 0; i = i - 2 )
 											{
 												string strProcessedRenameOldPath = ListProcessedRenamedFolders[i];
 												string strProcessedRenameNewName = ListProcessedRenamedFolders[i + 1];

@@ -45,22 +45,26 @@ public class RepositoryProcTests : IDisposable
 		return ci;
 	}
 
-	static bool WaitFor(string strFile)
+	static bool WaitFor(string strPath)
 	{
 		for (DateTime dtEnd = DateTime.Now.AddSeconds(60); DateTime.Now < dtEnd; Thread.Sleep(100))
 		{
-			if (File.Exists(strFile))
+			if (File.Exists(strPath) || Directory.Exists(strPath))
 				return true;
 		}
 		return false;
 	}
 
-	[Fact]
-	public void ASpeedOptimizedShadowFolderWhoseFolderWasDeletedLeavesTheOtherShadowFoldersFollowing()
+	/// <summary>
+	/// A new repository made by a commit of the folders and files given ("$/x/" a folder, "$/x/a.txt" a file), and its
+	/// worker, started, for speed-optimized shadow folders of the given repository folders in shadow + the folder's name.
+	/// </summary>
+	VaultShadowFolderRepository Start(out ClientInstance ci, string[] arItems, params string[] arShadowed)
 	{
 		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
 		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
-		ClientInstance ci = LogIn(strURL, Path.Combine(_strDir, "cache"), VaultConnection.AccessLevelType.Normal);
+		Environment.SetEnvironmentVariable("VSF_TEST_CACHE", Path.Combine(_strDir, "vsfcache"));
+		ci = LogIn(strURL, Path.Combine(_strDir, "cache"), VaultConnection.AccessLevelType.Normal);
 		string strRepName = "vsf" + DateTime.Now.Ticks;
 		AdminProxy adm = new AdminProxy();
 		adm.Url = ci.Connection.AdminService.Url;
@@ -74,21 +78,22 @@ public class RepositoryProcTests : IDisposable
 		ci.ListRepositories(ref reps);
 		VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
 		ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
-		string strSrc = Path.Combine(_strDir, "a.txt");
-		File.WriteAllText(strSrc, "a\n");
+		File.WriteAllText(Path.Combine(_strDir, "a.txt"), "a\n");
 		ChangeSetItemColl items = new ChangeSetItemColl();
-		items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/gone"));
-		items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strSrc, "$/gone/a.txt"));
-		items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/keep"));
-		items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strSrc, "$/keep/a.txt"));
-		Assert.True(ci.Commit(items, "two folders"));
+		foreach (string strItem in arItems)
+		{
+			if (strItem.EndsWith("/"))
+				items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, strItem.TrimEnd('/')));
+			else
+				items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, Path.Combine(_strDir, "a.txt"), strItem));
+		}
+		Assert.True(ci.Commit(items, "start"));
 
-		// two speed-optimized shadow folders, $/gone's first
 		string strWeb = Path.Combine(_strDir, "web");
 		Directory.CreateDirectory(strWeb);
 		File.WriteAllText(Path.Combine(strWeb, "web.config"), "<configuration><appSettings /><WorkingFolderAssociations /></configuration>");
 		ArrayList associations = new ArrayList();
-		foreach (string strPath in new[] { "$/gone", "$/keep" })
+		foreach (string strPath in arShadowed)
 		{
 			ShadowFolderAssociation sfa = new ShadowFolderAssociation();
 			sfa.RepID = rep.RepID;
@@ -103,6 +108,26 @@ public class RepositoryProcTests : IDisposable
 			.SetValue(vsfr, LogIn(strURL, Path.Combine(_strDir, "shadowcache"), VaultConnection.AccessLevelType.Shadow_Read));
 		vsfr.ThreadProc = new Thread(vsfr.VaultShadowFolderRepositoryProc);
 		vsfr.ThreadProc.Start();
+		return vsfr;
+	}
+
+	/// <summary>Commits the changes and has the worker follow.</summary>
+	static void Commit(ClientInstance ci, VaultShadowFolderRepository vsfr, params ChangeSetItem[] arItems)
+	{
+		ChangeSetItemColl items = new ChangeSetItemColl();
+		foreach (ChangeSetItem item in arItems)
+			items.Add(item);
+		Assert.True(ci.Commit(items, "change"));
+		lock (vsfr.TxStack)
+			vsfr.TxStack.Push(0L);
+	}
+
+	[Fact]
+	public void ASpeedOptimizedShadowFolderWhoseFolderWasDeletedLeavesTheOtherShadowFoldersFollowing()
+	{
+		ClientInstance ci;
+		// two speed-optimized shadow folders, $/gone's first
+		VaultShadowFolderRepository vsfr = Start(out ci, new[] { "$/gone/", "$/gone/a.txt", "$/keep/", "$/keep/a.txt" }, "$/gone", "$/keep");
 		try
 		{
 			lock (vsfr.TxStack)
@@ -110,15 +135,33 @@ public class RepositoryProcTests : IDisposable
 			Assert.True(WaitFor(Path.Combine(_strDir, "shadowkeep", "a.txt")));
 
 			// $/gone is deleted; a file added to $/keep afterwards still comes
-			items = new ChangeSetItemColl();
-			items.Add(new ChangeSetItem_DeleteFolder(VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive("$/gone").ID, "$/gone"));
-			Assert.True(ci.Commit(items, "gone"));
-			items = new ChangeSetItemColl();
-			items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strSrc, "$/keep/b.txt"));
-			Assert.True(ci.Commit(items, "b.txt"));
+			Commit(ci, vsfr, new ChangeSetItem_DeleteFolder(VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive("$/gone").ID, "$/gone"));
+			Commit(ci, vsfr, new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, Path.Combine(_strDir, "a.txt"), "$/keep/b.txt"));
+			Assert.True(WaitFor(Path.Combine(_strDir, "shadowkeep", "b.txt")));
+		}
+		finally
+		{
+			vsfr.SetExitFlag();
+			vsfr.ThreadProc.Join();
+		}
+	}
+
+	[Fact]
+	public void AFolderAndItsSubfolderRenamedInOneCommitAreBothRenamedInTheShadowFolder()
+	{
+		ClientInstance ci;
+		VaultShadowFolderRepository vsfr = Start(out ci, new[] { "$/src/", "$/src/p/", "$/src/p/c/", "$/src/p/c/a.txt" }, "$/src");
+		try
+		{
 			lock (vsfr.TxStack)
 				vsfr.TxStack.Push(0L);
-			Assert.True(WaitFor(Path.Combine(_strDir, "shadowkeep", "b.txt")));
+			Assert.True(WaitFor(Path.Combine(_strDir, "shadowsrc", "p", "c", "a.txt")));
+
+			VaultClientFolder root = ci.TreeCache.Repository.Root;
+			Commit(ci, vsfr, new ChangeSetItem_Rename(VaultDateTime.Now, null, null, root.FindFolderRecursive("$/src/p/c").ID, "$/src/p/c", "c2"),
+				new ChangeSetItem_Rename(VaultDateTime.Now, null, null, root.FindFolderRecursive("$/src/p").ID, "$/src/p", "p2"));
+			Assert.True(WaitFor(Path.Combine(_strDir, "shadowsrc", "p2", "c2", "a.txt")));
+			Assert.False(Directory.Exists(Path.Combine(_strDir, "shadowsrc", "p2", "c")));
 		}
 		finally
 		{
