@@ -277,7 +277,9 @@ namespace VaultShadowFolder
 								ScanForDeletionsAndNewEmptyFolders( vfOldTreeCache, strFolderWorkingFolder, vfdItem, listFolderDeletions, listFileDeletions, listFolderRenames, listAddedEmptyFolders );
 								break;
 							case VaultChange.renamed:
-								if ( string.IsNullOrEmpty( strFolderWorkingFolder ) == false )
+								// The shadow folder itself (its parent not shadowed) keeps the
+								// local path it was given.
+								if ( string.IsNullOrEmpty( strFolderWorkingFolder ) == false && string.IsNullOrEmpty( strTreeCacheWorkingFolder ) == false )
 								{
 									// The old path and the new name are added as a pair. See the
 									// loop over ListProcessedRenamedFolders.
@@ -943,8 +945,11 @@ namespace VaultShadowFolder
 											// local path at an even index, then the new leaf name.
 											// The step of 2 depends on
 											// ScanForDeletionsAndNewEmptyFolders always adding
-											// both entries together.
-											for ( int i = 0, length = ListProcessedRenamedFolders.Count; i < length; i = i + 2 )
+											// both entries together. A renamed folder's pair comes
+											// before its renamed subfolders', so the pairs are taken
+											// from the last: a subfolder is renamed before its
+											// parent's rename moves it.
+											for ( int i = ListProcessedRenamedFolders.Count - 2; i >= 0; i = i - 2 )
 											{
 												string strProcessedRenameOldPath = ListProcessedRenamedFolders[i];
 												string strProcessedRenameNewName = ListProcessedRenamedFolders[i + 1];
@@ -1114,8 +1119,13 @@ namespace VaultShadowFolder
 											// The delta for the mapped folder is the root delta if
 											// the mapping is the repository root. Otherwise it is
 											// found by matching IDs in a flattened list of all
-											// nested folder deltas.
-											if ( vcfTreeCacheRootSearch.ID == _ci.TreeCache.Repository.Root.ID )
+											// nested folder deltas. A mapped folder no longer in the
+											// tree (deleted, renamed or moved) gets nothing.
+											if ( vcfTreeCacheRootSearch == null )
+											{
+												SimpleLogger.Log.WriteLine( null, "Although a shadow folder has a working folder assignment, the Repository Path " + sfa.RepositoryPath + " was not found in the current tree for " + _ci.Repository.RepName + "." );
+											}
+											else if ( vcfTreeCacheRootSearch.ID == _ci.TreeCache.Repository.Root.ID )
 											{
 												vfdFinalDeltaForGet = repositoryDelta.Root;
 											}
