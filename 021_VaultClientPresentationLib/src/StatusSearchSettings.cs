@@ -14,7 +14,7 @@ namespace VaultClientPresentationLib
 		public string SearchType = StatusSearchType.DONTSEARCH;
 		/// <summary>The check-out user searched for, or StatusSearchType.ALLUSERS.</summary>
 		public string CheckOutUser = StatusSearchType.ALLUSERS;
-		/// <summary>Part of the file names searched for (case ignored).</summary>
+		/// <summary>Part of the file names searched for, * and ? as wildcards (case ignored).</summary>
 		public string Filename = string.Empty;
 		/// <summary>Repository path of the folder searched.</summary>
 		public string FolderPath = "$";

@@ -66,7 +66,7 @@ namespace VaultClientPresentationLib
 			SetColumns();
 
 			// The search offered: a StatusSearchType choice, the user (Checked Out By; empty for
-			// all users) or part of the file name (Filename Search), and the button that runs it.
+			// all users) or part of the file name, * and ? as wildcards (Filename Search), and the button that runs it.
 			FlowLayoutPanel panel = new FlowLayoutPanel();
 			panel.Dock = DockStyle.Top;
 			panel.AutoSize = true;
@@ -258,7 +258,7 @@ namespace VaultClientPresentationLib
 						}
 						break;
 					case StatusSearchType.FILENAME:
-						if (settings.Filename != null && file.Name.IndexOf(settings.Filename, StringComparison.OrdinalIgnoreCase) >= 0)
+						if (settings.Filename != null && System.Text.RegularExpressions.Regex.IsMatch(file.Name, new Wildcard(settings.Filename).ToRegex(false), System.Text.RegularExpressions.RegexOptions.IgnoreCase))
 						{
 							found.Add(new StatusSearchViewItem(file, strLocalPath, string.Empty, StatusSearchType.FILENAME, strStatus));
 						}

@@ -618,5 +618,17 @@ namespace EndToEnd.Tests
 			Assert.Equal( "$/docs/b.txt", Assert.Single( view.Items ).DisplayRepositoryPath );
 			worker.BeginCommand( new GUIClientThreadCommand( worker.MakeNewCommandID(), GUIClientThreadCommandType.JoinThread, false ) );
 		}
+
+		/// <summary>The search view's Filename Search takes * and ? as wildcards: "b*.txt" finds $/docs/b.txt.</summary>
+		[Fact]
+		public void FilenameSearchTakesWildcards()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			StatusSearchSettings settings = new StatusSearchSettings( StatusSearchType.FILENAME );
+			settings.Filename = "b*.txt";
+			Assert.Equal( "$/docs/b.txt", ( (StatusSearchViewItem)Assert.Single( StatusSearchView.FindItems( ci, settings ) ) ).DisplayRepositoryPath );
+		}
 	}
 }
