@@ -454,7 +454,10 @@ namespace VaultClientPresentationLib
         if ( selectedFolder == null )
           return false;
 
-        return this.SetWorkingFolder( selectedFolder, _dialogOwner );
+        bool bRet = this.SetWorkingFolder( selectedFolder, _dialogOwner );
+        // the file list's statuses follow the working folder set or removed
+        PopulateRepositoryExplorer();
+        return bRet;
       }
       finally
       {

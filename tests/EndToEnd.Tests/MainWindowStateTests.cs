@@ -316,6 +316,57 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>Set Working Folder (its dialog given a path) shows the files' statuses at once: Missing, nothing got yet.</summary>
+		[Fact]
+		public void ExplorerShowsTheStatusesOfANewWorkingFolderAtOnce()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 300;
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( Form form in Application.OpenForms )
+				{
+					if ( form is FormSetWorkingFolder && form.Visible )
+					{
+						FindTextBox( form ).Text = Path.Combine( _strDir, "work" );
+						form.DialogResult = DialogResult.OK;
+						return;
+					}
+				}
+			};
+			timer.Start();
+			try
+			{
+				Assert.True( gci.SetWorkingFolder( explorer.GetRepositoryExplorerSelection() ) );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.Equal( "Missing", explorer.FileList.Items[0].SubItems[2].Text );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
+		/// <summary>The dialog's first text box (FormSetWorkingFolder's folder path).</summary>
+		static TextBox FindTextBox( Control parent )
+		{
+			foreach ( Control c in parent.Controls )
+			{
+				if ( c is TextBox )
+				{
+					return (TextBox)c;
+				}
+			}
+			return null;
+		}
+
 		[Fact]
 		public void ExplorerKeepsShowingTheFolderItRenamed()
 		{
