@@ -301,6 +301,28 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void AccessListGivesAMemberTheMostAccessItsGroupsGive()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup denied;
+			AddUserAndGroup( out user, out denied );
+			Assert.Equal( 0, _adm.AddGroup( _rep.RepID, user.Login + "a", string.Empty, new VaultUser[] { user }, null ) );
+			VaultGroup[] groups;
+			Assert.Equal( 0, _adm.ListGroups( out groups ) );
+			VaultGroup allowed = Assert.Single( groups, g => g.Name == user.Login + "a" );
+			Assert.Equal( 0, _adm.AddRepositoryAccess( _rep.RepID, denied.GroupID, true, VaultRepositoryAccess.NoAccess ) );
+			Assert.Equal( 0, _adm.AddRepositoryAccess( _rep.RepID, allowed.GroupID, true, VaultRepositoryAccess.Access ) );
+
+			// the member may use the repository (its repository list names it): the list names it, with the group that gives the access
+			VaultUser[] users;
+			Assert.Equal( 0, _adm.GetRepositoryUserAccessList( _rep.RepID, false, out users ) );
+			VaultAccessInfo access = Assert.Single( users, u => u.UserID == user.UserID ).AccessInfo;
+			Assert.Equal( VaultRepositoryAccess.Access, access.AccessLevel );
+			Assert.Equal( allowed.GroupID, access.GroupID );
+		}
+
+		[Fact]
 		public void ACheckOutInAWatchedFolderReachesTheWatcher()
 		{
 			Start();

@@ -936,9 +936,9 @@ DECLARE
 	rs1 refcursor := 'rs1';
 	v_default text;
 BEGIN
-	-- Every user with the access they have to the repository: given to the user (U), through a group (G), or the
-	-- repository's default access (D). Columns: userid, login, default rights, name, active, access level, access type,
-	-- group name, group id.
+	-- Every user with the access they have to the repository: given to the user (U), through a group (G; of the user's
+	-- groups the one giving the most, Full Admin, Access, then No Access), or the repository's default access (D).
+	-- Columns: userid, login, default rights, name, active, access level, access type, group name, group id.
 	SELECT r.repdefaultaccess INTO v_default FROM sgvault.tblrepositories r WHERE r.repid = spgetrepositoryusers.repid;
 	IF v_default IS NULL THEN
 		returnvalue := 1;
@@ -953,7 +953,7 @@ BEGIN
 				JOIN sgmaster.groupmembers gm ON gm.groupid = a.xid AND gm.userid = u.userid
 				JOIN sgmaster.groups g ON g.groupid = a.xid
 				WHERE a.repid = spgetrepositoryusers.repid AND a.jointype = 'G'
-				ORDER BY a.accesslevel, g.name LIMIT 1) ag ON true
+				ORDER BY (CASE a.accesslevel WHEN 'F' THEN 0 WHEN 'U' THEN 1 ELSE 2 END), g.name LIMIT 1) ag ON true
 		WHERE (NOT coalesce(active, false) OR u.active)
 		ORDER BY u.login;
 END
