@@ -242,6 +242,29 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void RepositoryAccess_GivenOrTaken_MovesTheUsersLastChange()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				// the server's access check (VaultServiceAPI.CheckUserRepositoryAccess) reads a repository's users again only when this date moves
+				int nRepID = AddRepository(conn, NewName("acc"));
+				VaultDateTime dtBefore, dtGiven, dtTaken;
+				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtBefore));
+				Assert.Equal(0, VaultAdminSQL.AddRepositoryAccess(conn, nRepID, 2, false, VaultRepositoryAccess.NoAccess));
+				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtGiven));
+				Assert.True(dtGiven > dtBefore);
+				Assert.Equal(0, VaultAdminSQL.RemoveRepositoryAccess(conn, nRepID, 2, false));
+				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtTaken));
+				Assert.True(dtTaken > dtGiven);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void LabelQuery_PagedFromZeroAsTheCallersPage_ReturnsEveryLabel()
 		{
 			VaultSqlConn conn = Open();

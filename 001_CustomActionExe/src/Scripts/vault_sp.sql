@@ -903,6 +903,7 @@ AS $$
 BEGIN
 	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.repid = spaddrepositoryaccess.repid AND a.xid = spaddrepositoryaccess.xid AND a.jointype = upper(spaddrepositoryaccess.jointype);
 	INSERT INTO sgvault.tblrepositoryaccess (repid, xid, jointype, accesslevel) VALUES (repid, xid, upper(jointype), coalesce(accesslevel, 'U'));
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid = spaddrepositoryaccess.repid;
 END
 $$
 GO
@@ -919,6 +920,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.repid = spremoverepositoryaccess.repid AND a.xid = spremoverepositoryaccess.xid AND a.jointype = upper(spremoverepositoryaccess.jointype);
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid = spremoverepositoryaccess.repid;
 END
 $$
 GO
@@ -1736,6 +1738,7 @@ BEGIN
 		defaulteol = coalesce(spsetrepositoryoptions.defaulteol, r.defaulteol),
 		bugurl = coalesce(spsetrepositoryoptions.bugurl, r.bugurl),
 		repdefaultaccess = coalesce(spsetrepositoryoptions.repdefaultaccess, r.repdefaultaccess),
+		lastsecuritychange = CASE WHEN coalesce(spsetrepositoryoptions.repdefaultaccess, r.repdefaultaccess) <> r.repdefaultaccess THEN sgvault.fnutcnow() ELSE r.lastsecuritychange END,
 		bugtrackingapp = coalesce(spsetrepositoryoptions.bugtrackingapp, r.bugtrackingapp),
 		bugappextradata = coalesce(spsetrepositoryoptions.bugappextradata, r.bugappextradata),
 		fileext = spsetrepositoryoptions.fileext,
@@ -1806,10 +1809,12 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- The date of the newest committed change in the repository (UTC).
-	OPEN rs1 FOR SELECT coalesce(max(t.txdate), r.creationdate)::timestamp FROM sgvault.tblrepositories r
+	-- The date of the newest change in the repository or in who may use it (UTC): a committed change, a change of its
+	-- access (lastsecuritychange) or of a user; the server's access check reads its users' access again when it moves.
+	OPEN rs1 FOR SELECT greatest(coalesce(max(t.txdate), r.creationdate), r.lastsecuritychange, (SELECT max(u.modifieddate) FROM sgmaster.users u))::timestamp
+		FROM sgvault.tblrepositories r
 		LEFT JOIN sgvault.tbltransactions t ON t.repid = r.repid AND t.committed
-		WHERE r.repid = spgetuserrepositorylastchange.repid GROUP BY r.creationdate;
+		WHERE r.repid = spgetuserrepositorylastchange.repid GROUP BY r.creationdate, r.lastsecuritychange;
 END
 $$
 GO
