@@ -903,6 +903,7 @@ AS $$
 BEGIN
 	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.repid = spaddrepositoryaccess.repid AND a.xid = spaddrepositoryaccess.xid AND a.jointype = upper(spaddrepositoryaccess.jointype);
 	INSERT INTO sgvault.tblrepositoryaccess (repid, xid, jointype, accesslevel) VALUES (repid, xid, upper(jointype), coalesce(accesslevel, 'U'));
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid = spaddrepositoryaccess.repid;
 END
 $$
 GO
@@ -919,6 +920,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.repid = spremoverepositoryaccess.repid AND a.xid = spremoverepositoryaccess.xid AND a.jointype = upper(spremoverepositoryaccess.jointype);
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid = spremoverepositoryaccess.repid;
 END
 $$
 GO
@@ -936,9 +938,9 @@ DECLARE
 	rs1 refcursor := 'rs1';
 	v_default text;
 BEGIN
-	-- Every user with the access they have to the repository: given to the user (U), through a group (G), or the
-	-- repository's default access (D). Columns: userid, login, default rights, name, active, access level, access type,
-	-- group name, group id.
+	-- Every user with the access they have to the repository: given to the user (U), through a group (G; of the user's
+	-- groups the one giving the most, Full Admin, Access, then No Access), or the repository's default access (D).
+	-- Columns: userid, login, default rights, name, active, access level, access type, group name, group id.
 	SELECT r.repdefaultaccess INTO v_default FROM sgvault.tblrepositories r WHERE r.repid = spgetrepositoryusers.repid;
 	IF v_default IS NULL THEN
 		returnvalue := 1;
@@ -953,7 +955,7 @@ BEGIN
 				JOIN sgmaster.groupmembers gm ON gm.groupid = a.xid AND gm.userid = u.userid
 				JOIN sgmaster.groups g ON g.groupid = a.xid
 				WHERE a.repid = spgetrepositoryusers.repid AND a.jointype = 'G'
-				ORDER BY a.accesslevel, g.name LIMIT 1) ag ON true
+				ORDER BY (CASE a.accesslevel WHEN 'F' THEN 0 WHEN 'U' THEN 1 ELSE 2 END), g.name LIMIT 1) ag ON true
 		WHERE (NOT coalesce(active, false) OR u.active)
 		ORDER BY u.login;
 END
@@ -1736,6 +1738,7 @@ BEGIN
 		defaulteol = coalesce(spsetrepositoryoptions.defaulteol, r.defaulteol),
 		bugurl = coalesce(spsetrepositoryoptions.bugurl, r.bugurl),
 		repdefaultaccess = coalesce(spsetrepositoryoptions.repdefaultaccess, r.repdefaultaccess),
+		lastsecuritychange = CASE WHEN coalesce(spsetrepositoryoptions.repdefaultaccess, r.repdefaultaccess) <> r.repdefaultaccess THEN sgvault.fnutcnow() ELSE r.lastsecuritychange END,
 		bugtrackingapp = coalesce(spsetrepositoryoptions.bugtrackingapp, r.bugtrackingapp),
 		bugappextradata = coalesce(spsetrepositoryoptions.bugappextradata, r.bugappextradata),
 		fileext = spsetrepositoryoptions.fileext,
@@ -1806,10 +1809,12 @@ AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
-	-- The date of the newest committed change in the repository (UTC).
-	OPEN rs1 FOR SELECT coalesce(max(t.txdate), r.creationdate)::timestamp FROM sgvault.tblrepositories r
+	-- The date of the newest change in the repository or in who may use it (UTC): a committed change, a change of its
+	-- access (lastsecuritychange) or of a user; the server's access check reads its users' access again when it moves.
+	OPEN rs1 FOR SELECT greatest(coalesce(max(t.txdate), r.creationdate), r.lastsecuritychange, (SELECT max(u.modifieddate) FROM sgmaster.users u))::timestamp
+		FROM sgvault.tblrepositories r
 		LEFT JOIN sgvault.tbltransactions t ON t.repid = r.repid AND t.committed
-		WHERE r.repid = spgetuserrepositorylastchange.repid GROUP BY r.creationdate;
+		WHERE r.repid = spgetuserrepositorylastchange.repid GROUP BY r.creationdate, r.lastsecuritychange;
 END
 $$
 GO
