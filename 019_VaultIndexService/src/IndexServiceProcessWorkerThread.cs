@@ -655,9 +655,11 @@ namespace VaultIndexService
                     nBatchSizeAggregate = 0;
                     VaultClientFile f = null;
                     // Files are taken in ascending size order until the next file would push the
-                    // batch total above maxBatchSize.
-                    while ((nBatchSizeAggregate + (f = listFiles.Keys[nBatchIndex++]).FileLength) <= maxBatchSize)
+                    // batch total above maxBatchSize; that file starts the next batch, and a file
+                    // larger than maxBatchSize makes a batch of its own.
+                    while ((nBatchSizeAggregate + (f = listFiles.Keys[nBatchIndex]).FileLength) <= maxBatchSize || batchFilesList.Count == 0)
                     {
+                        nBatchIndex++;
                         // A version whose data is already ADDED in the index is left out of the
                         // batch, but its length still does not count toward the batch size.
                         if (f.FileLength > 0)

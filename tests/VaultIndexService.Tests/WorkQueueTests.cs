@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web.Services.Protocols;
 using VaultClientOperationsLib;
 using VaultIndexService;
 using VaultLib;
@@ -13,6 +14,7 @@ public class WorkQueueTests
 	private class RecordingStore : IVaultIndexDataStore
 	{
 		public List<string> Calls = new List<string>();
+		public List<string> Saved = new List<string>();
 		public RepositoryIndexInfo Settings;
 		public int GetRepositoryIndexSettings(int nRepID, out RepositoryIndexInfo rii) { rii = Settings ?? new RepositoryIndexInfo(); rii.RepID = nRepID; return (Settings != null) ? 0 : 1; }
 		public int UpdateRepositoryIndexStatusMessage(int nRepID, string strStatusMsg, out string strOldStatusMsg) { strOldStatusMsg = null; return 0; }
@@ -29,7 +31,7 @@ public class WorkQueueTests
 		public int ListObjVerIDLineHashes(int nRepID, long nObjVerID, out Dictionary<string, byte[]> hashLineHashes) { hashLineHashes = null; return 0; }
 		public int AddActivityLogItem(object oTxContext, int nRepID, int nLogType, long nObjID, string strItemPath, string strDescription, DateTime dtLogItem) { return 0; }
 		public int UpdateIndexStatus(object oTxContext, int nRepID, long nTxID, List<VaultClientFileIndexStatus> list) { return 0; }
-		public int AddUpdateIndexData(object oTxContext, int nRepID, long nTxID, ParsedFileBucket pfBucket, bool bProcessUnusedLineHashes) { return 0; }
+		public int AddUpdateIndexData(object oTxContext, int nRepID, long nTxID, ParsedFileBucket pfBucket, bool bProcessUnusedLineHashes) { Saved.Add(pfBucket.ToXml()); return 0; }
 		public int DelIndexDataByObjVerIDs(object oTxContext, int nRepID, List<long> listObjVerIDs) { return 0; }
 		public int DeleteUnusedLineHashData(object oTxContext, int nRepID, ParsedFileBucket pfBucket) { return 0; }
 	}
@@ -152,6 +154,67 @@ public class WorkQueueTests
 		IndexServiceUpdateIndexData again = Assert.IsType<IndexServiceUpdateIndexData>(Assert.Single(_vim.GetWorkRequests()));
 		Assert.Equal(6L, again.TxID);
 		Assert.Equal(IndexServiceProcessWorkRequestBase.RequestState.QUEUED, again.State);
+	}
+
+	/// <summary>The admin service's AddRepository, as the admin tool sends it.</summary>
+	private class AdminProxy : VaultClientNetLib.ClientService.VaultAdminService
+	{
+		[SoapHeader("VaultAuthValue"), SoapDocumentMethod("http://www.dorlaren.com/schemas/vault/AddRepository", RequestNamespace = "http://www.dorlaren.com/schemas/vault", ResponseNamespace = "http://www.dorlaren.com/schemas/vault")]
+		public int AddRepository(string strRepName, bool bSecEnabled) { return (int)Invoke("AddRepository", new object[] { strRepName, bSecEnabled })[0]; }
+	}
+
+	[Fact]
+	public void ABuildIndexesTheFileThatOverflowsABundleAndAFileLargerThanABundle()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+		string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N"));
+		ClientInstance ci = new ClientInstance();
+		ci.InitFromShadowFolders(VaultClientNetLib.VaultConnection.AccessLevelType.Normal, strDir);
+		Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
+		AdminProxy adm = new AdminProxy();
+		adm.Url = ci.Connection.AdminService.Url;
+		adm.CookieContainer = new System.Net.CookieContainer();
+		string strToken = string.Empty, strRepName = "idxwq" + DateTime.Now.Ticks;
+		Assert.Equal(0, adm.Login(Environment.MachineName, false, "admin", strPassword, null, ref strToken));
+		adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+		adm.VaultAuthValue.Token = strToken;
+		Assert.Equal(0, adm.AddRepository(strRepName, false));
+		VaultRepositoryInfo[] reps = null;
+		ci.ListRepositories(ref reps);
+		VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
+		ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+		// with bundles of 10 bytes: a.txt fills the first, b.txt overflows it, c.txt is larger than a bundle
+		ChangeSetItemColl items = new ChangeSetItemColl();
+		foreach (string strText in new string[] { "aaaaa\n", "bbbbbb\n", "ccccccccccccccccccc\n" })
+		{
+			string strFile = System.IO.Path.Combine(strDir, strText[0] + ".txt");
+			System.IO.File.WriteAllText(strFile, strText);
+			items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strFile, "$/" + strText[0] + ".txt"));
+		}
+		Assert.True(ci.Commit(items, "three sizes"));
+
+		VaultIndexManager vim = new VaultIndexManager(_store, strDir, 10, null);
+		PluginRepositoryConnection repConn = new PluginRepositoryConnection(ci, rep.RepID, strRepName, new VaultIndexCacheRepository(System.IO.Path.Combine(strDir, "idx"), rep.RepID.ToString()));
+		long nTxID;
+		Assert.Equal(0, repConn.UpdateTreeStructure(-1, true, true, true, out nTxID));
+		vim.EnqueueChgRepoStateItem(Change(rep.RepID, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, true));
+		IndexServiceProcessWorkRequestBase build = vim.GetNextRunnableWorkRequest();
+		IndexServiceProcessWorkerThread worker = new IndexServiceProcessWorkerThread();
+		for (int i = 0; i < 5 && build.State != IndexServiceProcessWorkRequestBase.RequestState.COMPLETE; i++)
+		{
+			vim.ChangeWorkRequestCurrentThread(build, worker, true);
+			worker.ProcessWorkRequest(new object[] { vim, build, repConn });
+		}
+
+		Assert.Equal(IndexServiceProcessWorkRequestBase.RequestState.COMPLETE, build.State);
+		string strSaved = string.Join(string.Empty, _store.Saved);
+		foreach (string strName in new string[] { "$/a.txt", "$/b.txt", "$/c.txt" })
+		{
+			Assert.Contains("vid=\"" + ci.TreeCache.Repository.Root.FindFileRecursive(strName).ObjVerID + "\"", strSaved);
+		}
+		ci.Logout();
 	}
 
 	[Fact]
