@@ -163,14 +163,10 @@ public class WorkQueueTests
 		public int AddRepository(string strRepName, bool bSecEnabled) { return (int)Invoke("AddRepository", new object[] { strRepName, bSecEnabled })[0]; }
 	}
 
-	[Fact]
-	public void ABuildIndexesTheFileThatOverflowsABundleAndAFileLargerThanABundle()
+	/// <summary>Logs a client in (its cache in strDir) and adds a repository, made its active one.</summary>
+	private static VaultRepositoryInfo AddRepository(string strURL, string strPassword, string strDir, out ClientInstance ci)
 	{
-		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
-		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
-		string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
-		string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N"));
-		ClientInstance ci = new ClientInstance();
+		ci = new ClientInstance();
 		ci.InitFromShadowFolders(VaultClientNetLib.VaultConnection.AccessLevelType.Normal, strDir);
 		Assert.Equal(0, ci.Login(strURL, "admin", strPassword));
 		AdminProxy adm = new AdminProxy();
@@ -185,6 +181,18 @@ public class WorkQueueTests
 		ci.ListRepositories(ref reps);
 		VaultRepositoryInfo rep = Array.Find(reps, r => r.RepName == strRepName);
 		ci.SetActiveRepositoryID(rep.RepID, "admin", rep.UniqueRepID, true, true);
+		return rep;
+	}
+
+	[Fact]
+	public void ABuildIndexesTheFileThatOverflowsABundleAndAFileLargerThanABundle()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+		string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N"));
+		ClientInstance ci;
+		VaultRepositoryInfo rep = AddRepository(strURL, strPassword, strDir, out ci);
 		// with bundles of 10 bytes: a.txt fills the first, b.txt overflows it, c.txt is larger than a bundle
 		ChangeSetItemColl items = new ChangeSetItemColl();
 		foreach (string strText in new string[] { "aaaaa\n", "bbbbbb\n", "ccccccccccccccccccc\n" })
@@ -196,7 +204,7 @@ public class WorkQueueTests
 		Assert.True(ci.Commit(items, "three sizes"));
 
 		VaultIndexManager vim = new VaultIndexManager(_store, strDir, 10, null);
-		PluginRepositoryConnection repConn = new PluginRepositoryConnection(ci, rep.RepID, strRepName, new VaultIndexCacheRepository(System.IO.Path.Combine(strDir, "idx"), rep.RepID.ToString()));
+		PluginRepositoryConnection repConn = new PluginRepositoryConnection(ci, rep.RepID, rep.RepName, new VaultIndexCacheRepository(System.IO.Path.Combine(strDir, "idx"), rep.RepID.ToString()));
 		long nTxID;
 		Assert.Equal(0, repConn.UpdateTreeStructure(-1, true, true, true, out nTxID));
 		vim.EnqueueChgRepoStateItem(Change(rep.RepID, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, true));
@@ -215,6 +223,58 @@ public class WorkQueueTests
 			Assert.Contains("vid=\"" + ci.TreeCache.Repository.Root.FindFileRecursive(strName).ObjVerID + "\"", strSaved);
 		}
 		ci.Logout();
+	}
+
+	private static string Http(System.Net.CookieContainer cookies, string strUrl, string strForm)
+	{
+		System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(strUrl);
+		req.CookieContainer = cookies;
+		if (strForm != null)
+		{
+			req.Method = "POST";
+			req.ContentType = "application/x-www-form-urlencoded";
+			byte[] buf = System.Text.Encoding.UTF8.GetBytes(strForm);
+			using (System.IO.Stream st = req.GetRequestStream())
+				st.Write(buf, 0, buf.Length);
+		}
+		using (System.Net.WebResponse resp = req.GetResponse())
+		using (System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream()))
+			return sr.ReadToEnd();
+	}
+
+	/// <summary>
+	/// A repository suspended by the index service (the admin page's Suspend) shows as suspended on the admin's Find
+	/// in Files page, where it is turned on again.
+	/// </summary>
+	[Fact]
+	public void TheAdminPageShowsASuspendedRepositoryAsSuspended()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+		System.Net.CookieContainer cookies = new System.Net.CookieContainer();
+		string strLogin = strURL + "/VaultWeb/Login.aspx", strForm = Http(cookies, strLogin, null), strFields = string.Empty;
+		foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(strForm, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+			strFields += m.Groups[1].Value + "=" + Uri.EscapeDataString(System.Net.WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
+		string strPrefix = Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(strForm, "name=\"([^\"]*)TextBoxLogin\"").Groups[1].Value);
+		Http(cookies, strLogin, strFields + strPrefix + "TextBoxLogin=admin&" + strPrefix + "TextBoxPassword=" + Uri.EscapeDataString(strPassword) + "&" + strPrefix + "ButtonLogin=Log+In");
+		ClientInstance ci;
+		int nRepID = AddRepository(strURL, strPassword, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N")), out ci).RepID;
+		ci.Logout();
+
+		IVaultIndexDataStore store = VaultIndexDataStoreFactory.CreateVaultIndexDataStore(VaultIndexDataStoreFactory.VaultIndexDataStoreType.SQLServer,
+			new string[] { "Server=127.0.0.1,1433;Database=sgvaultindex;User ID=sa;Password=x", "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x", "360" });
+		VaultIndexManager vim = new VaultIndexManager(store, System.IO.Path.GetTempPath(), 1024, null);
+		vim.EnqueueChgRepoStateItem(Change(nRepID, RepositoryIndexInfo.RepositoryIndexStatus.IndexSuspended, false));
+		IndexServiceProcessWorkRequestBase suspend = vim.GetNextRunnableWorkRequest();
+		IndexServiceProcessWorkerThread worker = new IndexServiceProcessWorkerThread();
+		vim.ChangeWorkRequestCurrentThread(suspend, worker, true);
+		worker.ProcessWorkRequest(new object[] { vim, suspend, null });
+		string strPage = Http(cookies, strURL + "/Admin/FindInFiles.aspx?repid=" + nRepID, null);
+		store.DeleteRepositoryIndexDataStorage(nRepID);
+
+		Assert.DoesNotContain("An error occurred retrieving Find In Files status information", strPage);
+		Assert.Matches("_rbFindInFilesStatus\" value=\"6\" checked=\"checked\"", strPage);
 	}
 
 	[Fact]

@@ -43,7 +43,7 @@ namespace VaultService.Admin
         {
           _liOn.Selected = true;
         }
-        else if (riiRepositoryIndexInfo.IndexStatus == RepositoryIndexInfo.RepositoryIndexStatus.SuspendBuildRequested)
+        else if (riiRepositoryIndexInfo.IndexStatus == RepositoryIndexInfo.RepositoryIndexStatus.SuspendBuildRequested || riiRepositoryIndexInfo.IndexStatus == RepositoryIndexInfo.RepositoryIndexStatus.DisabledAndSuspended)
         {
           _liSuspend.Selected = true;
           _liSuspend.Enabled = true;
