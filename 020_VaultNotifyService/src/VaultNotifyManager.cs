@@ -4245,7 +4245,8 @@ namespace VaultNotifyService
                                 // If not found for this user, get this user's rights, and then
                                 // set with the latest known rights
                                 if (!hashChangeUsers.ContainsKey(nUserID) ||
-                                    !hashChangeUsers[nUserID].ContainsKey(vfdPath))
+                                    !hashChangeUsers[nUserID].ContainsKey(vfdPath) ||
+                                    !hashChangeUsers[nUserID][vfdPath].Exists(ucListed => ucListed.TxChgDesc == txChangeDesc))
                                 {
                                     if (!hashUserSecurityRights.TryGetValue(nUserID, out vusrb))
                                     {

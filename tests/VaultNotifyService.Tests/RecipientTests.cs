@@ -160,4 +160,37 @@ public class RecipientTests
 		vusrb.DefaultRight = 6; // check in and add: includes read
 		Assert.True(VaultNotifyManager.CheckPermissions(true, "$/a", nRead, vusrb));
 	}
+
+	[Fact]
+	public void AWatcherGetsEveryChangeOfAnObjectInOneCommit()
+	{
+		// $/src/b.cs (4) renamed and checked in by one commit; user 10 watches $ and src
+		VaultFolderDelta src = new VaultFolderDelta();
+		src.ID = 2;
+		src.Name = "src";
+		src.Files = new VaultFileDelta[] { File(4, "b.cs") };
+		VaultFolderDelta root = new VaultFolderDelta();
+		root.ID = 1;
+		root.Name = "$";
+		root.Folders = new VaultFolderDelta[] { src };
+		List<long> listAncestorIDs = new List<long>();
+		Dictionary<long, List<VaultWatcher>> hashWatchers = new Dictionary<long, List<VaultWatcher>>();
+		hashWatchers[1] = new List<VaultWatcher> { Watcher(10, 1) };
+		hashWatchers[2] = new List<VaultWatcher> { Watcher(10, 2) };
+		Dictionary<int, List<int>> hashSubscriptions = new Dictionary<int, List<int>>();
+		VaultTxDetail txDetails = new VaultTxDetail();
+		TxChangeDescription tcdRename = new TxChangeDescription();
+		tcdRename.TxType = 15;
+		tcdRename.ChangeDescription = "Renamed from a.cs";
+		Dictionary<long, List<TxChangeDescription>> hashChangeDescriptions = new Dictionary<long, List<TxChangeDescription>>();
+		hashChangeDescriptions[4] = new List<TxChangeDescription> { tcdRename, CheckIn(101) };
+		Dictionary<int, Dictionary<string, List<UserChange>>> hashChangeUsers = new Dictionary<int, Dictionary<string, List<UserChange>>>();
+		Dictionary<int, VaultUserSecurityRightsBase> hashRights = new Dictionary<int, VaultUserSecurityRightsBase>();
+
+		Assert.Equal(0, new VaultNotifyManager(_store).WalkRepositoryDelta(7, 55, root, "$", ref listAncestorIDs, ref hashWatchers, ref hashSubscriptions,
+		                                                                   ref txDetails, ref hashChangeDescriptions, ref hashChangeUsers, ref hashRights));
+
+		// both changes, each once
+		Assert.Equal(new[] { "Renamed from a.cs", "Checked in" }, hashChangeUsers[10]["$/src/b.cs"].ConvertAll(uc => uc.TxChgDesc.ChangeDescription));
+	}
 }
