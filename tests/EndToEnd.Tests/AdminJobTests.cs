@@ -349,6 +349,23 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void TheNotifyServiceSeesWhichUsersMayUseARepository()
+		{
+			// the check before a check-out's in-client notification goes to a user
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			Assert.Equal( 0, _adm.AddRepositoryAccess( _rep.RepID, user.UserID, false, VaultRepositoryAccess.NoAccess ) );
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			bool bAdmin, bUser;
+			Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, 1, out bAdmin ) );
+			Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, user.UserID, out bUser ) );
+			Assert.Equal( "True False", bAdmin + " " + bUser );
+		}
+
+		[Fact]
 		public void ACheckOutOrALoginReachesTheUserWhoseCriteriaChooseIt()
 		{
 			Start();

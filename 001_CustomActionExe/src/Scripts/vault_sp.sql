@@ -556,11 +556,12 @@ AS $$
 DECLARE
 	v_access text;
 BEGIN
-	-- retval 1: the user may use the repository (its default access, or access given to the user or a group).
+	-- retval 1: the user may use the repository (its default access, or access given to the user or a group); the
+	-- return status says the same (the notify service reads that).
 	SELECT r.repdefaultaccess INTO v_access FROM sgvault.tblrepositories r WHERE r.repid = spcheckuserrepository.repid AND NOT r.deleted;
 	IF v_access IS NULL THEN
 		retval := 0;
-		returnvalue := 1;
+		returnvalue := 0;
 		RETURN;
 	END IF;
 	IF EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = spcheckuserrepository.repid AND a.jointype = 'U' AND a.xid = userid) THEN
@@ -570,9 +571,7 @@ BEGIN
 		v_access := 'U';
 	END IF;
 	retval := CASE WHEN v_access IN ('U', 'F') OR userid = 1 THEN 1 ELSE 0 END;
-	IF retval = 0 THEN
-		returnvalue := 1;
-	END IF;
+	returnvalue := retval;
 END
 $$
 GO
