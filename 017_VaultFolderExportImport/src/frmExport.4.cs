@@ -228,6 +228,9 @@ namespace VaultFolderExportImport
                         SortedList originalTxIDs = (SortedList)_hdObjectOriginalTxIDs[changeItem.DeltaNode.ID];
 
                         VltOpsLib.VaultClientTreeObject treeObj = _vcrExportRepository.Root.FindTreeObjectRecursiveByObjPath(changeItem.ObjPath);
+                        // An object this transaction deleted is not in the tree either.
+                        if (treeObj == null)
+                            continue;
 
                         // Only modified items whose delta version is older than the current tree
                         // version, or adds whose version matches it, get an updated id.

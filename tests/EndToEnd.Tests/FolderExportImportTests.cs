@@ -322,5 +322,30 @@ namespace EndToEnd.Tests
 			ci.Refresh();
 			Assert.Null( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/cancelled" ) );
 		}
+
+		[Fact]
+		public void FolderWithAFilePinnedAfterItsUndeleteExports()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "u.txt" ), "u\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/und" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "u.txt" ), "$/und/u.txt" ) );
+			Assert.True( ci.Commit( items, "added u" ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/und/u.txt" ).ID, "$/und/u.txt" ) );
+			Assert.True( ci.Commit( items, "deleted u" ) );
+			VaultDeletedObject vdo = Assert.Single( ci.ListDeletedObjects( "$/und", true ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Undelete( VaultDateTime.Now, null, null, vdo.ID, vdo.FullPath, vdo.DeletionID ) );
+			Assert.True( ci.Commit( items, "undeleted u" ) );
+			// the pin ties u's version to a transaction; the export walks back through the delete
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Pin( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/und/u.txt" ).ObjVerID, "$/und/u.txt" ) );
+			Assert.True( ci.Commit( items, "pinned u" ) );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/und", Path.Combine( _strDir, "und.vfe" ), true, string.Empty ), f => false ) );
+		}
 	}
 }
