@@ -549,7 +549,13 @@ namespace VaultFolderExportImport
 					continue;
 				}
 				_htImportedObjIDs[vcto.ID] = nExportedObjID;
-				RecordImportedVersions(vcto, csTx.TxID);
+				// a shared file's change gives the folders of each of its places new versions
+				VaultClientTreeObjectColl vctcPlaces = null;
+				ci.TreeCache.Repository.Root.FindTreeObjectsRecursive(vcto.ID, ref vctcPlaces);
+				foreach (VaultClientTreeObject vctoPlace in vctcPlaces)
+				{
+					RecordImportedVersions(vctoPlace, csTx.TxID);
+				}
 			}
 		}
 

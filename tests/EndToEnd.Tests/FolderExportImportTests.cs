@@ -347,5 +347,49 @@ namespace EndToEnd.Tests
 			Assert.True( ci.Commit( items, "pinned u" ) );
 			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/und", Path.Combine( _strDir, "und.vfe" ), true, string.Empty ), f => false ) );
 		}
+
+		[Fact]
+		public void BranchOfAFolderChangedThroughItsSharedFileImports()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "b.txt" ), "b1\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/sb" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/sb/sub" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "b.txt" ), "$/sb/sub/b.txt" ) );
+			Assert.True( ci.Commit( items, "added b" ) );
+			VaultClientFile fb = ci.TreeCache.Repository.Root.FindFileRecursive( "$/sb/sub/b.txt" );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Share( VaultDateTime.Now, null, null, fb.ID, fb.FullPath, "$/sb" ) );
+			Assert.True( ci.Commit( items, "shared b" ) );
+			// b changed at its other place makes the version of sub that is branched
+			File.WriteAllText( Path.Combine( _strDir, "b.txt" ), "b2\n" );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Modified( VaultDateTime.Now, null, null, fb.ID, fb.ObjVerID, Path.Combine( _strDir, "b.txt" ), "$/sb/b.txt" ) );
+			Assert.True( ci.Commit( items, "changed b" ) );
+			VaultClientFolder sub = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/sb/sub" );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, null, null, sub.FullPath, "$/sb/br", sub.ObjVerID, false ) );
+			Assert.True( ci.Commit( items, "branched sub" ) );
+			string strFile = Path.Combine( _strDir, "sb.vfe" );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/sb", strFile, true, string.Empty ), f => false ) );
+			bool bClicked = false;
+			Assert.Equal( "closed\n", RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/sbi";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} ) );
+			ci.Refresh();
+			string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get" ) ).FullName;
+			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/sbi/br/b.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/sbi/br", strGet, null );
+			Assert.Equal( "b2\n", File.ReadAllText( Path.Combine( strGet, "b.txt" ) ) );
+		}
 	}
 }
