@@ -1765,7 +1765,7 @@ namespace VaultNotifyService
                                                     if (emailSettings.SuppressMyEvents == false || vte.UserID != nSubscriber)
                                                     {
                                                         nStatus = _vaultNotifyDataStore.CheckUserRepository(nRepID, nSubscriber, out bUserHasRepository);
-                                                        if (nStatus == 0)
+                                                        if (nStatus == 0 && bUserHasRepository)
                                                         {
                                                             if (bSecurityEnabled)
                                                             {

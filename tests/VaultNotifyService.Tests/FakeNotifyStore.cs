@@ -18,13 +18,16 @@ internal class FakeNotifyStore : IVaultNotifyDataStore
 	public List<EmailDigest> Digests = new List<EmailDigest>();
 	public List<DigestItem> DigestItems = new List<DigestItem>();
 	public List<EmailSettings> EmailSettings = new List<EmailSettings>();
+	public List<int> Subscribers;
+	public List<int> RepositoryUsers = new List<int>();
+	public NotifySCCLockChange LockChange;
 
 	public int AddNotificationEvent(int nEventType, long nNativeID, VaultDateTime dtEvent, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int AddNotificationEvent(int nEventType, long nNativeID, VaultDateTime dtEvent, int nChgCommentMsgID, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int AddNotificationEvent(int nEventType, long nNativeID, VaultDateTime dtEvent, string strDeletedEventValuesXml, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int AddNotificationEvent(int nEventType, int[] nCoListIDs, VaultDateTime dtEvent, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int ClearDigest(int nDigestID) { Calls.Add("ClearDigest " + nDigestID); return 0; }
-	public int CheckUserRepository(int nRepID, int nUserID, out bool bUserHasAccess) { bUserHasAccess = default(bool); return 0; }
+	public int CheckUserRepository(int nRepID, int nUserID, out bool bUserHasAccess) { bUserHasAccess = RepositoryUsers.Contains(nUserID); return 0; }
 	public int CompareVaultSessionIDToLogin(int nUserID, string strSessionID, out bool bValidSessionID) { bValidSessionID = default(bool); return 0; }
 	public VaultPluginLib.PluginSQLConn GetSqlNotifyConn(int nCmdTimeout) { return null; }
 	public VaultPluginLib.PluginSQLConn GetSqlVaultConn(int nCmdTimeout) { return null; }
@@ -33,14 +36,14 @@ internal class FakeNotifyStore : IVaultNotifyDataStore
 	public int GetDigestDetails(int nUserID, ref List<DigestItem> listDigestDetails) { listDigestDetails.AddRange(DigestItems); return 0; }
 	public int GetDigestHeaders(ref Dictionary<int, EmailDigest> hashDigestHeaders) { Calls.Add("GetDigestHeaders"); foreach (EmailDigest d in Digests) hashDigestHeaders.Add(d.DigestID, d); return 0; }
 	public int GetDigestSendTime(ref VaultDateTime dtDigestSendTime, ref VaultDateTime dtDigestLastSent) { dtDigestSendTime = DigestSendTime; dtDigestLastSent = DigestLastSent; return 0; }
-	public int GetEventSubscribers(int nNotificationEventID, int nProjectID, int nItemID, out List<int> listEventSubscribers) { listEventSubscribers = default(List<int>); return 0; }
+	public int GetEventSubscribers(int nNotificationEventID, int nProjectID, int nItemID, out List<int> listEventSubscribers) { listEventSubscribers = Subscribers; return 0; }
 	public int GetNotificationEventDetails(int nNotificationEventID, out string strUserName, out VaultDateTime dtEventDateTime) { strUserName = default(string); dtEventDateTime = default(VaultDateTime); return 0; }
 	public int GetNotificationItemDetails(int nUserID, int nNotificationEventID, ref NotifyWITItem nwiti) { return 0; }
 	public int GetNotificationItemDetails(int nUserID, ref NotifyWITAttachment nwita) { return 0; }
 	public int GetNotificationItemDetails(int nUserID, int nNotificationEventID, ref NotifyWITAttachment nwita) { return 0; }
 	public int GetNotificationItemDetails(int nUserID, bool bCheckLoginAgainstOrig, ref NotifyWITComment nwitc) { return 0; }
 	public int GetNotificationItemDetails(int nUserID, int nNotificationEventID, ref NotifyWITComment nwitc) { return 0; }
-	public int GetNotificationItemDetails(long nCOListID, int nNotificationID, bool bForDisplay, int nDetailThreshold, ref NotifySCCLockChange nscclc) { return 0; }
+	public int GetNotificationItemDetails(long nCOListID, int nNotificationID, bool bForDisplay, int nDetailThreshold, ref NotifySCCLockChange nscclc) { if (LockChange != null) nscclc = LockChange; return 0; }
 	public int GetNotificationItems(int nUserID, string strSessionID, string strVaultServerBaseURL, int nDetailThreshold, ref List<NotificationItem> listItems) { return 0; }
 	public int GetProjectSubscriptions(int nNotificationEventID, int nProjectID, int nItemTypeID, out Dictionary<int, NotifyProjectSubscription> htProjectSubscriptions) { htProjectSubscriptions = null; return 0; }
 	public int GetSubscriptions(long nTxID, ref Dictionary<int, List<int>> hashSubscriptions) { return 0; }

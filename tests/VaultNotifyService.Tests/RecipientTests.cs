@@ -150,6 +150,33 @@ public class RecipientTests
 	}
 
 	[Fact]
+	public void CheckOutMailGoesOnlyToUsersWithAccessToTheRepository()
+	{
+		// users 5 and 6 chose check-outs; only user 5 has access to repository 7, where b.cs was checked out
+		for (int nUserID = 5; nUserID <= 6; nUserID++)
+		{
+			EmailSettings es = new EmailSettings();
+			es.UserID = nUserID;
+			es.UserName = "u" + nUserID;
+			es.EmailAddress = es.UserName + "@example.test";
+			_store.EmailSettings.Add(es);
+		}
+		_store.Subscribers = new List<int> { 5, 6 };
+		_store.RepositoryUsers.Add(5);
+		NotifySCCLockChangeDetailItem item = new NotifySCCLockChangeDetailItem();
+		item.RepositoryPath = "$/src/b.cs";
+		item.LockChangeType = (byte)NotifySCCLockChangeDetailItem.ChangeType.ct_Locked;
+		_store.LockChange = new NotifySCCLockChange(VaultDateTime.Now);
+		_store.LockChange.RepID = 7;
+		_store.LockChange.SCCLockDetails = new NotifySCCLockChangeDetailItem[] { item };
+
+		Assert.Equal(0, new VaultNotifyManager(_store).ProcessEmailNotifications(1, new VaultTriggerEventCheckOutChange(30, 8), null, 7, 0, "rep",
+		                                                                          new Dictionary<int, Dictionary<string, List<UserChange>>>()));
+
+		Assert.Equal(new[] { "SendEmail \"u5\" <u5@example.test>" }, _store.Calls);
+	}
+
+	[Fact]
 	public void CheckPermissionsNeedsReadOnlyWhenSecurityIsOn()
 	{
 		VaultUserSecurityRightsBase vusrb = new VaultUserSecurityRightsBase(5, false);
