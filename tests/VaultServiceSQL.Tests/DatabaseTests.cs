@@ -368,6 +368,27 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void DeleteRepository_DeletesTheGroupsItOwns()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("del"));
+				string strName = NewName("del");
+				Assert.Equal(0, VaultAdminSQL.AddGroup(conn, nRepID, true, strName, "", new VaultUser[0], null));
+				Assert.Equal(0, VaultSqlSCC.DeleteRepository(conn, nRepID, AdminID));
+				VaultGroupColl groups = new VaultGroupColl();
+				Assert.Equal(0, VaultAdminSQL.GetGroupList(conn, AdminID, ref groups));
+				foreach (VaultGroup vg in groups)
+					Assert.NotEqual(strName, vg.Name);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void AddUser_AndEditUser_RefuseATakenLogin()
 		{
 			VaultSqlConn conn = Open();

@@ -1565,11 +1565,17 @@ LANGUAGE plpgsql
 SET search_path = sgvault, sgmaster, public
 AS $$
 #variable_conflict use_variable
+DECLARE
+	v_groupid integer;
 BEGIN
 	IF NOT EXISTS (SELECT 1 FROM sgvault.tblrepositories r WHERE r.repid = spdeleterepository.repid) THEN
 		returnvalue := 1;
 		RETURN;
 	END IF;
+	-- the repository's own groups go with it (their members, shares and rights as spdeletegroup deletes them)
+	FOR v_groupid IN SELECT g.groupid FROM sgmaster.groups g WHERE g.ownertype = 'R' AND g.ownerid = spdeleterepository.repid LOOP
+		CALL sgvault.spdeletegroup(userid => userid, groupid => v_groupid, returnvalue => returnvalue);
+	END LOOP;
 	DELETE FROM sgvault.tblcheckoutitems c WHERE c.repid = spdeleterepository.repid;
 	DELETE FROM sgvault.tblcheckoutchanges c WHERE c.repid = spdeleterepository.repid;
 	DELETE FROM sgvault.tblsecurityrights s WHERE s.repid = spdeleterepository.repid;
