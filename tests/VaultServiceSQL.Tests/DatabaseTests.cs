@@ -265,6 +265,38 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void GroupMembership_Changed_MovesTheUsersLastChange()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				// a user given access through a group (the Group page's members) must reach the server's access check as well
+				int nRepID = AddRepository(conn, NewName("acc"));
+				string strName = NewName("acc");
+				VaultGroupShare share = new VaultGroupShare();
+				share.ShareID = nRepID;
+				share.ShareType = 'R';
+				share.SharePermission = VaultGroupSharePermission.User;
+				Assert.Equal(0, VaultAdminSQL.AddGroup(conn, nRepID, true, strName, "", new VaultUser[0], new VaultGroupShare[] { share }));
+				VaultGroupSummary[] groups;
+				Assert.Equal(0, VaultAdminSQL.GetGroupsWithAssignmentsForRep(conn, nRepID, out groups));
+				VaultGroupDetails g;
+				Assert.Equal(0, VaultAdminSQL.GetGroupDetails(conn, AdminID, Array.Find(groups, gs => gs.Name == strName).GroupID, out g));
+				VaultDateTime dtBefore, dtAdded;
+				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtBefore));
+				g.Shares = null;
+				g.GroupMembers = new VaultUser[] { new VaultUser(AdminID, "", 0, 0) };
+				Assert.Equal(0, VaultAdminSQL.EditGroup(conn, AdminID, g));
+				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtAdded));
+				Assert.True(dtAdded > dtBefore);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void LabelQuery_PagedFromZeroAsTheCallersPage_ReturnsEveryLabel()
 		{
 			VaultSqlConn conn = Open();

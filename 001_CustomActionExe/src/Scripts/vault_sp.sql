@@ -300,7 +300,9 @@ GO
 -- work-item server), sp = U user or M manager): replaces the group's repository access.
 CREATE OR REPLACE FUNCTION sgvault.fnsavegroupshares(p_groupid integer, p_xml text) RETURNS void LANGUAGE sql AS $$
 	-- The shares name the other repositories only: a global group (owner 0) has none, and a group's own repository is
-	-- left out, so the access they were given on the Repository Access page stays.
+	-- left out, so the access they were given on the Repository Access page stays. The repositories where the group's
+	-- access was or is now move their lastsecuritychange (spgetuserrepositorylastchange).
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid IN (SELECT a.repid FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = p_groupid);
 	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = p_groupid AND p_xml IS NOT NULL
 		AND EXISTS (SELECT 1 FROM sgmaster.groups g WHERE g.groupid = p_groupid AND g.ownerid <> 0 AND NOT (g.ownertype = 'R' AND g.ownerid = a.repid));
 	INSERT INTO sgvault.tblrepositoryaccess (repid, xid, jointype, accesslevel)
@@ -309,7 +311,8 @@ CREATE OR REPLACE FUNCTION sgvault.fnsavegroupshares(p_groupid integer, p_xml te
 			COLUMNS sid integer PATH 'attribute::sid', st text PATH 'attribute::st', sp text PATH 'attribute::sp') x
 		JOIN sgvault.tblrepositories r ON r.repid = x.sid
 		WHERE upper(coalesce(x.st, 'R')) = 'R'
-			AND NOT EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = x.sid AND a.xid = p_groupid AND a.jointype = 'G')
+			AND NOT EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = x.sid AND a.xid = p_groupid AND a.jointype = 'G');
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid IN (SELECT a.repid FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = p_groupid);
 $$
 GO
 -- Transactions (up to a ceiling) that changed the given objects (all of the repository's when p_objids is NULL), one row
@@ -745,6 +748,7 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	DELETE FROM sgvault.tblsecurityrights sr WHERE sr.groupid = spdeletegroup.groupid;
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid IN (SELECT a.repid FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = spdeletegroup.groupid);
 	DELETE FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = groupid;
 	DELETE FROM sgmaster.groups g WHERE g.groupid = spdeletegroup.groupid;
 END
@@ -763,6 +767,7 @@ AS $$
 BEGIN
 	IF NOT EXISTS (SELECT 1 FROM sgmaster.groupmembers gm WHERE gm.groupid = spaddgroupmember.groupid AND gm.userid = spaddgroupmember.userid) THEN
 		INSERT INTO sgmaster.groupmembers (groupid, userid) VALUES (groupid, userid);
+		UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid IN (SELECT a.repid FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = spaddgroupmember.groupid);
 	END IF;
 END
 $$
@@ -779,6 +784,9 @@ AS $$
 #variable_conflict use_variable
 BEGIN
 	-- groupid -1: the user leaves every group; userid -1: the group loses every member; otherwise one membership.
+	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid IN (SELECT a.repid FROM sgvault.tblrepositoryaccess a
+		JOIN sgmaster.groupmembers gm ON gm.groupid = a.xid AND a.jointype = 'G' AND (spdeletegroupmembers.userid = -1 OR gm.userid = spdeletegroupmembers.userid)
+		WHERE spdeletegroupmembers.groupid = -1 OR gm.groupid = spdeletegroupmembers.groupid);
 	DELETE FROM sgmaster.groupmembers gm
 		WHERE (spdeletegroupmembers.groupid = -1 OR gm.groupid = spdeletegroupmembers.groupid)
 			AND (spdeletegroupmembers.userid = -1 OR gm.userid = spdeletegroupmembers.userid)
