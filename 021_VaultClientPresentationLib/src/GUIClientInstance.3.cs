@@ -296,6 +296,7 @@ namespace VaultClientPresentationLib {
                     ShowMessageBox( vhgcc.Owner, Resources.DialogStrings.GetString( "GetLatestVersionFailed_Message" ), Vault.Brander.CompanyWithProductName );
                     return ( false );
                 }
+                PopulateRepositoryExplorer();
                 return ( true );
             }
             finally {
@@ -537,6 +538,7 @@ namespace VaultClientPresentationLib {
                     ShowMessageBox( vhgcc.Owner, Resources.DialogStrings.GetString( "CheckOutFailed_Message" ), Vault.Brander.CompanyWithProductName );
                 }
                 ClientInstance.Refresh();
+                PopulateRepositoryExplorer();
                 return ( true );
             }
             finally {

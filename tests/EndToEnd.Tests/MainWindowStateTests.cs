@@ -354,6 +354,60 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>The history explorer's Get of an older version (its Get dialog answered OK) shows the file's status at once: Old, no longer Missing.</summary>
+		[Fact]
+		public void ExplorerShowsTheStatusOfAnOlderVersionGotAtOnce()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			VaultClientFile file = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			File.WriteAllText( Path.Combine( _strDir, "a.txt" ), "b\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Modified( VaultDateTime.Now, null, null, file.ID, file.ObjVerID, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items ) );
+			ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			Assert.Equal( "Missing", explorer.FileList.Items[0].SubItems[2].Text );
+			// the row of a.txt's first version, as FormHistoryExplorer's Get passes it
+			VaultHistoryItem row = Array.Find( FolderExportImportTests.History( ci, ci.ActiveRepositoryID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ),
+				h => h.Type == (ushort)VaultItemType.File && h.Version == 1 );
+			VaultHistoryItemBase first = new VaultHistoryItemBase();
+			first.ID = row.ID;
+			first.Version = row.Version;
+			first.ObjVerID = row.ObjVerID;
+			first.TxDate = row.TxDate;
+			first.Type = row.Type;
+			first.Name = file.FullPath;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 300;
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( Form form in Application.OpenForms )
+				{
+					if ( form is FormGetLatestVersion && form.Visible )
+					{
+						form.DialogResult = DialogResult.OK;
+						return;
+					}
+				}
+			};
+			timer.Start();
+			try
+			{
+				Assert.True( gci.GetHistoricalVersion( false, new VaultHistoryGetCheckoutCommand( first, null ) ) );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			Assert.Equal( "Old", explorer.FileList.Items[0].SubItems[2].Text );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
 		/// <summary>The dialog's first text box (FormSetWorkingFolder's folder path).</summary>
 		static TextBox FindTextBox( Control parent )
 		{
