@@ -65,6 +65,15 @@ namespace EndToEnd.Tests
 				return (int)Invoke( "AddRepositoryAccess", new object[] { nRepID, nUserIDorGroupID, isGroup, accessLevel } )[0];
 			}
 
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/RemoveRepositoryAccess", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int RemoveRepositoryAccess( int nRepID, int nUserIDorGroupID, bool isGroup ) { return (int)Invoke( "RemoveRepositoryAccess", new object[] { nRepID, nUserIDorGroupID, isGroup } )[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/EditUser", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int EditUser( VaultUser vUser ) { return (int)Invoke( "EditUser", new object[] { vUser } )[0]; }
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/GetUserRepositoriesAccessList", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int GetUserRepositoriesAccessList( int nUserID, out VaultRepositoryInfo[] vriArray ) { object[] r = Invoke( "GetUserRepositoriesAccessList", new object[] { nUserID } ); vriArray = (VaultRepositoryInfo[])r[1]; return (int)r[0]; }
+
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/GetRepositoryUserAccessList", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int GetRepositoryUserAccessList( int nRepID, bool bActiveUsersOnly, out VaultUser[] vUsers )
 			{
@@ -363,6 +372,53 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, 1, out bAdmin ) );
 			Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, user.UserID, out bUser ) );
 			Assert.Equal( "True False", bAdmin + " " + bUser );
+		}
+
+		[Fact]
+		public void TheUsersRepositoryListsAndTheNotifyCheckAnswerAsTheServersAccessCheck()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
+			user.isActive = true;
+			user.BelongToGroups = new VaultGroup[] { group };
+			Assert.Equal( 0, _adm.EditUser( user ) );
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
+			string strAnswers = string.Empty;
+			try
+			{
+				Assert.Equal( 0, ci.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), user.Login, "secret" ) );
+				// the repository's default is Access: the user's own No Access; that with a group giving Access; only the group's No
+				// Access; the user's own Access given back. Each: the server's check, the user's list, the admin's list, the notify check.
+				foreach ( Action change in new Action[] {
+					() => _adm.AddRepositoryAccess( _rep.RepID, user.UserID, false, VaultRepositoryAccess.NoAccess ),
+					() => _adm.AddRepositoryAccess( _rep.RepID, group.GroupID, true, VaultRepositoryAccess.Access ),
+					() => { _adm.RemoveRepositoryAccess( _rep.RepID, user.UserID, false ); _adm.AddRepositoryAccess( _rep.RepID, group.GroupID, true, VaultRepositoryAccess.NoAccess ); },
+					() => _adm.AddRepositoryAccess( _rep.RepID, user.UserID, false, VaultRepositoryAccess.Access ) } )
+				{
+					change();
+					VaultUser[] users;
+					VaultRepositoryInfo[] reps = null, userReps;
+					bool bNotify;
+					Assert.Equal( 0, _adm.GetRepositoryUserAccessList( _rep.RepID, false, out users ) ); // those it lets in
+					ci.ListRepositories( ref reps );
+					Assert.Equal( 0, _adm.GetUserRepositoriesAccessList( user.UserID, out userReps ) );
+					Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, user.UserID, out bNotify ) );
+					strAnswers += Array.Exists( users, u => u.UserID == user.UserID ) + " "
+						+ Array.Exists( reps, r => r.RepID == _rep.RepID ) + " " + Array.Exists( userReps ?? new VaultRepositoryInfo[0], r => r.RepID == _rep.RepID ) + " " + bNotify + "; ";
+				}
+			}
+			finally
+			{
+				user.isActive = false;
+				_adm.EditUser( user );
+			}
+			Assert.Equal( "False False False False; False False False False; False False False False; True True True True; ", strAnswers );
 		}
 
 		[Fact]

@@ -77,6 +77,16 @@ BEGIN
 END
 $$
 GO
+-- A user's access to a repository as the server's access check reads it (spgetrepositoryusers): the user's own row, else
+-- the most that the user's groups give (Full Admin, Access, No Access), else the repository's default.
+CREATE OR REPLACE FUNCTION sgvault.fnuserrepositoryaccess(p_repid integer, p_userid integer) RETURNS text LANGUAGE sql STABLE AS $$
+	SELECT coalesce((SELECT a.accesslevel FROM sgvault.tblrepositoryaccess a WHERE a.repid = p_repid AND a.jointype = 'U' AND a.xid = p_userid LIMIT 1),
+		(SELECT a.accesslevel FROM sgvault.tblrepositoryaccess a JOIN sgmaster.groupmembers gm ON gm.groupid = a.xid AND gm.userid = p_userid
+			JOIN sgmaster.groups g ON g.groupid = a.xid WHERE a.repid = p_repid AND a.jointype = 'G'
+			ORDER BY (CASE a.accesslevel WHEN 'F' THEN 0 WHEN 'U' THEN 1 ELSE 2 END) LIMIT 1),
+		(SELECT r.repdefaultaccess FROM sgvault.tblrepositories r WHERE r.repid = p_repid), 'N')::text
+$$
+GO
 -- The folder rows a tree is built from (parents before children), in the layout the service reads:
 -- level, parent path hash, parent folder version, version id, object id, version number, name, name, flags
 -- (1 folder, 2 file, 4 branched, 8 snapshot, 16 virtual), pinned-from version, modified date, transaction date,
@@ -559,7 +569,7 @@ AS $$
 DECLARE
 	v_access text;
 BEGIN
-	-- retval 1: the user may use the repository (its default access, or access given to the user or a group); the
+	-- retval 1: the user may use the repository (its access as fnuserrepositoryaccess reads it); the
 	-- return status says the same (the notify service reads that).
 	SELECT r.repdefaultaccess INTO v_access FROM sgvault.tblrepositories r WHERE r.repid = spcheckuserrepository.repid AND NOT r.deleted;
 	IF v_access IS NULL THEN
@@ -567,12 +577,7 @@ BEGIN
 		returnvalue := 0;
 		RETURN;
 	END IF;
-	IF EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = spcheckuserrepository.repid AND a.jointype = 'U' AND a.xid = userid) THEN
-		SELECT a.accesslevel INTO v_access FROM sgvault.tblrepositoryaccess a WHERE a.repid = spcheckuserrepository.repid AND a.jointype = 'U' AND a.xid = userid;
-	ELSIF EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a JOIN sgmaster.groupmembers gm ON gm.groupid = a.xid AND gm.userid = spcheckuserrepository.userid
-			WHERE a.repid = spcheckuserrepository.repid AND a.jointype = 'G' AND a.accesslevel IN ('U', 'F')) THEN
-		v_access := 'U';
-	END IF;
+	v_access := sgvault.fnuserrepositoryaccess(spcheckuserrepository.repid, userid);
 	retval := CASE WHEN v_access IN ('U', 'F') OR userid = 1 THEN 1 ELSE 0 END;
 	returnvalue := retval;
 END
@@ -986,11 +991,11 @@ BEGIN
 	CALL sgvault.spisuserglobaladmin(userid => userid, returnvalue => v_global);
 	OPEN rs1 FOR SELECT r.repid::integer, r.name::text, (CASE WHEN r.secenabled THEN 1 ELSE 0 END)::integer
 		FROM sgvault.tblrepositories r
-		WHERE NOT r.deleted AND (v_global = 1 OR EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a
-			WHERE a.repid = r.repid AND (CASE WHEN coalesce(adminonly, false) THEN a.accesslevel = 'F' ELSE a.accesslevel IN ('U', 'F') END)
+		WHERE NOT r.deleted AND (v_global = 1 OR (coalesce(adminonly, false) AND EXISTS (SELECT 1 FROM sgvault.tblrepositoryaccess a
+			WHERE a.repid = r.repid AND a.accesslevel = 'F'
 			AND ((a.jointype = 'U' AND a.xid = spgetuserrepositories.userid)
-				OR (a.jointype = 'G' AND a.xid IN (SELECT gm.groupid FROM sgmaster.groupmembers gm WHERE gm.userid = spgetuserrepositories.userid))))
-			OR (NOT coalesce(adminonly, false) AND r.repdefaultaccess IN ('U', 'F')))
+				OR (a.jointype = 'G' AND a.xid IN (SELECT gm.groupid FROM sgmaster.groupmembers gm WHERE gm.userid = spgetuserrepositories.userid)))))
+			OR (NOT coalesce(adminonly, false) AND sgvault.fnuserrepositoryaccess(r.repid, spgetuserrepositories.userid) IN ('U', 'F')))
 		ORDER BY r.name;
 END
 $$
@@ -1627,10 +1632,7 @@ BEGIN
 			r.repdefaultaccess::text
 		FROM sgvault.tblrepositories r
 		WHERE NOT r.deleted AND (coalesce(spgetrepositories.repid, 0) <= 0 OR r.repid = spgetrepositories.repid)
-			AND (coalesce(adminmode, false) OR v_global = 1 OR r.repdefaultaccess IN ('U', 'F') OR EXISTS (
-			SELECT 1 FROM sgvault.tblrepositoryaccess a WHERE a.repid = r.repid AND a.accesslevel IN ('U', 'F')
-			AND ((a.jointype = 'U' AND a.xid = spgetrepositories.userid)
-				OR (a.jointype = 'G' AND a.xid IN (SELECT gm.groupid FROM sgmaster.groupmembers gm WHERE gm.userid = spgetrepositories.userid)))))
+			AND (coalesce(adminmode, false) OR v_global = 1 OR sgvault.fnuserrepositoryaccess(r.repid, spgetrepositories.userid) IN ('U', 'F'))
 		ORDER BY r.name;
 END
 $$
