@@ -492,8 +492,8 @@ namespace VaultServiceSQL
       {
         command.ExecuteNonQuery();
 
-        // Next, save the file extensions for keyword expansion
-        ret = SaveKeywordExtensions(conn, vOptions.RepID, vOptions.KeywordExpansionInfo);
+        // Next, save the file extensions for keyword expansion (options sent without the list leave it as it is)
+        ret = (vOptions.KeywordExpansionInfo == null) ? 0 : SaveKeywordExtensions(conn, vOptions.RepID, vOptions.KeywordExpansionInfo);
       }
       catch (System.Exception e)
       {

@@ -73,6 +73,9 @@ namespace EndToEnd.Tests
 				return (int)r[0];
 			}
 
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/SetRepositoryOptions", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int SetRepositoryOptions( VaultRepositoryOptions vOptions ) { return (int)Invoke( "SetRepositoryOptions", new object[] { vOptions } )[0]; }
+
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/RegisterPluginNotification", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int RegisterPluginNotification( string strPluginServerCallbackURL, string strName, ulong[] arTriggerEvents )
 			{
@@ -471,6 +474,20 @@ namespace EndToEnd.Tests
 			Assert.True( reps.Length >= 2 );
 			Assert.All( reps, r => new Guid( r.UniqueRepID ) );
 			Assert.Equal( reps.Length, reps.Select( r => r.UniqueRepID ).Distinct().Count() );
+		}
+
+		[Fact]
+		public void RepositoryOptionsSentWithoutTheKeywordListKeepIt()
+		{
+			Start();
+			VaultRepositoryOptions vro = _ci.RefreshRepositoryOptions();
+			vro.KeywordExpansionInfo = new KeywordFile[] { new KeywordFile( "txt", "#", string.Empty ) };
+			Assert.Equal( 0, _adm.SetRepositoryOptions( vro ) );
+			// an admin tool that does not carry the list
+			vro.KeywordExpansionInfo = null;
+			vro.CheckInCommentReq = true;
+			Assert.Equal( 0, _adm.SetRepositoryOptions( vro ) );
+			Assert.Equal( "txt", Assert.Single( _ci.RefreshRepositoryOptions().KeywordExpansionInfo ).Extension );
 		}
 
 		[Fact]
