@@ -6,7 +6,7 @@
 		<tr><td>E-mail:</td><td><asp:TextBox ID="TextBoxEmail" runat="server" /></td></tr>
 		<tr><td>Login:</td><td><asp:TextBox ID="TextBoxLogin" runat="server" /></td></tr>
 		<tr><td>Status:</td><td><asp:DropDownList ID="DropDownListStatus" runat="server"><asp:ListItem Text="Active" Value="0" /><asp:ListItem Text="Inactive" Value="1" /></asp:DropDownList></td></tr>
-		<tr><td>Authentication:</td><td><asp:DropDownList ID="DropDownListADDomain" runat="server"><asp:ListItem Text="(Vault authentication)" Value="" /><asp:ListItem Text="(Windows, no domain)" Value="" /></asp:DropDownList></td></tr>
+		<tr><td>Authentication:</td><td><asp:DropDownList ID="DropDownListADDomain" runat="server"><asp:ListItem Text="(Vault authentication)" /><asp:ListItem Text="(Windows, no domain)" /></asp:DropDownList></td></tr>
 	</table>
 	<div id="UserTypeDiv" runat="server">User type:
 		<asp:DropDownList ID="DropDownListUserType" runat="server"><asp:ListItem Text="Full client user" Value="0" /><asp:ListItem Text="Web-only user" Value="1" /><asp:ListItem Text="External user" Value="2" /></asp:DropDownList></div>

@@ -283,6 +283,39 @@ namespace EndToEnd.Tests
 			Assert.Contains( "Press OK to save them", Post( "AdvancedSettings.aspx", strPage, listValues.ToArray() ) );
 		}
 
+		/// <summary>The admin service's AddUser, as the admin tool sends it.</summary>
+		class AdminProxy : VaultClientNetLib.ClientService.VaultAdminService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[System.Web.Services.Protocols.SoapHeader( "VaultAuthValue" ), System.Web.Services.Protocols.SoapDocumentMethod( NS + "/AddUser", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int AddUser( ref VaultLib.VaultUser vUser ) { object[] r = Invoke( "AddUser", new object[] { vUser } ); vUser = (VaultLib.VaultUser)r[1]; return (int)r[0]; }
+		}
+
+		[Fact]
+		public void AWindowsUserWithNoDomainStaysOneWhenSaved()
+		{
+			LogIn();
+			AdminProxy adm = new AdminProxy();
+			adm.Url = _strBase + "VaultAdminService.asmx";
+			adm.CookieContainer = new CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", null, ref strToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			string strLogin = "win" + DateTime.Now.Ticks;
+			VaultLib.VaultUser user = new VaultLib.VaultUser( 0, strLogin, strLogin, "pw", string.Empty, string.Empty, false, 1, 0, new VaultLib.VaultFolderRightsItem[0], new VaultLib.VaultGroup[0],
+				VaultLib.UserAuthType.AuthWindows, string.Empty, VaultLib.VaultUserType.FullClientUser );
+			adm.AddUser( ref user );
+
+			// the user's form saved as shown: the browser sends the value of the chosen authentication
+			string strPage = "User.aspx?uid=" + user.UserID;
+			string strForm = Send( strPage, null );
+			string strAuth = HttpUtility.HtmlDecode( Regex.Match( strForm, "<option selected=\"selected\" value=\"([^\"]*)\">\\(Windows, no domain\\)<" ).Groups[1].Value );
+			Post( strPage, strForm, "TextBoxLogin", strLogin, "TextBoxFullName", strLogin, "DropDownListStatus", "1", "DropDownListADDomain", strAuth, "DropDownListUserType", "0", "ButtonSubmit", "Submit" );
+			Assert.Matches( "<option selected=\"selected\" value=\"[^\"]*\">\\(Windows, no domain\\)<", Send( strPage, null ) );
+		}
+
 		[Fact]
 		public void BackupsOkClosesItsDialog()
 		{
