@@ -172,8 +172,9 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The selected row as the commands take it: its object, version and time, named by the
-		/// item's current repository path (found by its ID in the tree; the queried path for a
-		/// file's own history; else the row's name). Null when no row is selected.
+		/// item's current repository path (for a folder's history found by its ID in the tree; the
+		/// queried path, the place the window was opened on, for a file's own history, so that a
+		/// shared file is named at that place; else the row's name). Null when no row is selected.
 		/// </summary>
 		private VaultHistoryItemBase GetSelectedItem()
 		{
@@ -190,7 +191,7 @@ namespace VaultClientPresentationLib
 			item.Type = row.Type;
 			item.Name = row.Name;
 			VaultClientTreeObject obj = null;
-			if (_gci.ClientInstance.TreeCache != null)
+			if (_gci.ClientInstance.TreeCache != null && _hqr.IsFolder)
 			{
 				VaultClientFolder root = _gci.ClientInstance.TreeCache.Repository.Root;
 				obj = (row.Type == (ushort)VaultItemType.Folder) ? (VaultClientTreeObject)root.FindFolderRecursive(row.ID) : root.FindFileRecursive(row.ID);

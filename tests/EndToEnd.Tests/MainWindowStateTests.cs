@@ -408,6 +408,64 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>The history explorer opened on a shared file at either of its places gets an older version into that place's working folder.</summary>
+		[Fact]
+		public void HistoryExplorerGetsASharedFileAtThePlaceItWasOpenedOn()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			VaultClientFile file = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			File.WriteAllText( Path.Combine( _strDir, "a.txt" ), "b\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Modified( VaultDateTime.Now, null, null, file.ID, file.ObjVerID, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/sh" ) );
+			Assert.True( ci.Commit( items ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Share( VaultDateTime.Now, null, null, file.ID, "$/docs/a.txt", "$/sh" ) );
+			Assert.True( ci.Commit( items ) );
+			ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "docs" ) );
+			ci.TreeCache.SetWorkingFolder( "$/sh", Path.Combine( _strDir, "sh" ) );
+			VaultHistoryItem row = Array.Find( FolderExportImportTests.History( ci, ci.ActiveRepositoryID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ),
+				h => h.Type == (ushort)VaultItemType.File && h.Version == 1 );
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 300;
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( Form form in Application.OpenForms )
+				{
+					if ( form is FormGetLatestVersion && form.Visible )
+					{
+						form.DialogResult = DialogResult.OK;
+						return;
+					}
+				}
+			};
+			timer.Start();
+			try
+			{
+				foreach ( string strPlace in new string[] { "docs", "sh" } )
+				{
+					VaultHistoryQueryRequest hqr = new VaultHistoryQueryRequest();
+					hqr.RepID = ci.ActiveRepositoryID;
+					hqr.TopID = file.ID;
+					hqr.TopName = "$/" + strPlace + "/a.txt";
+					FormHistoryExplorer explorer = new FormHistoryExplorer( gci, hqr, new VaultHistoryItem[] { row } );
+					explorer.Show();
+					( (ListView)typeof( FormHistoryExplorer ).GetField( "listViewHistory", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( explorer ) ).Items[0].Selected = true;
+					( (Button)typeof( FormHistoryExplorer ).GetField( "buttonGet", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( explorer ) ).PerformClick();
+					explorer.Close();
+					Assert.Equal( "a\n", File.ReadAllText( Path.Combine( _strDir, strPlace, "a.txt" ) ) );
+				}
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			ci.Logout();
+		}
+
 		/// <summary>The dialog's first text box (FormSetWorkingFolder's folder path).</summary>
 		static TextBox FindTextBox( Control parent )
 		{
