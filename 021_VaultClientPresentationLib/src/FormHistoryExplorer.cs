@@ -172,8 +172,8 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The selected row as the commands take it: its object, version and time, named by the
-		/// item's current repository path (for a folder's history found by its ID in the tree; the
-		/// queried path, the place the window was opened on, for a file's own history, so that a
+		/// item's current repository path (found by its ID in the tree; for a file's own history the
+		/// queried path, the place the window was opened on, while it holds that file, so that a
 		/// shared file is named at that place; else the row's name). Null when no row is selected.
 		/// </summary>
 		private VaultHistoryItemBase GetSelectedItem()
@@ -191,10 +191,15 @@ namespace VaultClientPresentationLib
 			item.Type = row.Type;
 			item.Name = row.Name;
 			VaultClientTreeObject obj = null;
-			if (_gci.ClientInstance.TreeCache != null && _hqr.IsFolder)
+			if (_gci.ClientInstance.TreeCache != null)
 			{
 				VaultClientFolder root = _gci.ClientInstance.TreeCache.Repository.Root;
 				obj = (row.Type == (ushort)VaultItemType.Folder) ? (VaultClientTreeObject)root.FindFolderRecursive(row.ID) : root.FindFileRecursive(row.ID);
+				VaultClientFile fileAtTop = _hqr.IsFolder ? null : root.FindFileRecursive(_hqr.TopName);
+				if (fileAtTop != null && fileAtTop.ID == row.ID)
+				{
+					obj = fileAtTop;
+				}
 			}
 			if (obj != null)
 			{
