@@ -83,6 +83,8 @@ namespace VaultWebLib
                       RepositoryIndexInfo.RepositoryIndexStatus.INQUEUE,
                       RepositoryIndexInfo.RepositoryIndexStatus.UNKNOWN,
                       RepositoryIndexInfo.RepositoryIndexStatus.OUT_OF_SYNC,
+                      RepositoryIndexInfo.RepositoryIndexStatus.Off,
+                      RepositoryIndexInfo.RepositoryIndexStatus.DisabledAndSuspended,
                     };
             else
                 indexStatusses = new RepositoryIndexInfo.RepositoryIndexStatus[]

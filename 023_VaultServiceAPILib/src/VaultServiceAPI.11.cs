@@ -615,7 +615,7 @@ namespace VaultServiceAPILib
             // from that step is returned.
             if (srFiles != null)
             {
-                VaultFindFolderEntry currentEntry = srFiles.GetFFEObjectByPath(q.FolderPath);
+                VaultFindFolderEntry currentEntry = srFiles.GetFFEObjectByPath(VaultServiceSQLSystem.MakeCheckedPath(q.FolderPath));
                 if (currentEntry != null && currentEntry.FSObject.Type == VaultFSObject.FSObjectType.FOLDER)
                 {
                     List<long> listObjVerIDs = new List<long>();

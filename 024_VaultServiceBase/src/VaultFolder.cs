@@ -1073,9 +1073,9 @@ namespace VaultServiceBase
                     found = null; // reset for each iteration
 					string item = split[ n ];
 
-                    // Empty segments from doubled or trailing slashes are skipped. A path that
-                    // ends in a slash still succeeds, because found is reset to null only for
-                    // segments that have text.
+                    // Empty segments from doubled slashes are skipped. A path that ends in a
+                    // slash fails, because found is reset to null for every segment (callers
+                    // trim it first with MakeCheckedPath).
                     if (item.Length > 0)
 					{
                         found = parent.GetFolderEntry( item );

@@ -619,6 +619,23 @@ namespace EndToEnd.Tests
 			worker.BeginCommand( new GUIClientThreadCommand( worker.MakeNewCommandID(), GUIClientThreadCommandType.JoinThread, false ) );
 		}
 
+		/// <summary>Find in files takes a folder typed with a trailing slash as the folder: "$/docs/" answers as "$/docs" does (not 1221, path not found).</summary>
+		[Fact]
+		public void FindInFilesTakesAFolderTypedWithATrailingSlash()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			FindInFilesByFolderQuery q = new FindInFilesByFolderQuery();
+			q.RepID = ci.ActiveRepositoryID;
+			q.SearchString = "a";
+			q.FolderPath = "$/docs";
+			FindInFilesData[] arData;
+			int nStatus = ci.Connection.FindInFilesByFolder( q, out arData );
+			q.FolderPath = "$/docs/";
+			Assert.Equal( nStatus, ci.Connection.FindInFilesByFolder( q, out arData ) );
+		}
+
 		/// <summary>The search view's Filename Search takes * and ? as wildcards: "b*.txt" finds $/docs/b.txt.</summary>
 		[Fact]
 		public void FilenameSearchTakesWildcards()

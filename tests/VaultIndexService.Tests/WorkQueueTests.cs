@@ -277,6 +277,48 @@ public class WorkQueueTests
 		Assert.Matches("_rbFindInFilesStatus\" value=\"6\" checked=\"checked\"", strPage);
 	}
 
+	/// <summary>
+	/// The default settings' Find in Files "Apply to Repositories" for On offers a repository turned off without purging
+	/// (the index service's Off) and a suspended one, which the index service builds again.
+	/// </summary>
+	[Fact]
+	public void TurningFindInFilesOnOffersARepositoryTurnedOffOrSuspended()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+		System.Net.CookieContainer cookies = new System.Net.CookieContainer();
+		// gets the page and posts it back with its hidden fields and the given controls ("@" stands for their name prefix)
+		Func<string, string, string> post = (strUrl, strControls) =>
+		{
+			string strForm = Http(cookies, strUrl, null), strFields = string.Empty;
+			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(strForm, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+				strFields += m.Groups[1].Value + "=" + Uri.EscapeDataString(System.Net.WebUtility.HtmlDecode(m.Groups[2].Value)) + "&";
+			return Http(cookies, strUrl, strFields + strControls.Replace("@", Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(strForm, "name=\"([^\"]*\\$)(TextBoxLogin|CheckBoxFindInFiles)\"").Groups[1].Value)));
+		};
+		post(strURL + "/VaultWeb/Login.aspx", "@TextBoxLogin=admin&@TextBoxPassword=" + Uri.EscapeDataString(strPassword) + "&@ButtonLogin=Log+In");
+		ClientInstance ci;
+		VaultRepositoryInfo rep = AddRepository(strURL, strPassword, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N")), out ci);
+		ci.Logout();
+
+		IVaultIndexDataStore store = VaultIndexDataStoreFactory.CreateVaultIndexDataStore(VaultIndexDataStoreFactory.VaultIndexDataStoreType.SQLServer,
+			new string[] { "Server=127.0.0.1,1433;Database=sgvaultindex;User ID=sa;Password=x", "Server=127.0.0.1,1433;Database=sgvault;User ID=sa;Password=x", "360" });
+		VaultIndexManager vim = new VaultIndexManager(store, System.IO.Path.GetTempPath(), 1024, null);
+		List<string> listPages = new List<string>();
+		foreach (RepositoryIndexInfo.RepositoryIndexStatus ris in new RepositoryIndexInfo.RepositoryIndexStatus[] { RepositoryIndexInfo.RepositoryIndexStatus.Off, RepositoryIndexInfo.RepositoryIndexStatus.IndexSuspended })
+		{
+			vim.EnqueueChgRepoStateItem(Change(rep.RepID, ris, false));
+			IndexServiceProcessWorkRequestBase req = vim.GetNextRunnableWorkRequest();
+			IndexServiceProcessWorkerThread worker = new IndexServiceProcessWorkerThread();
+			vim.ChangeWorkRequestCurrentThread(req, worker, true);
+			worker.ProcessWorkRequest(new object[] { vim, req, null });
+			listPages.Add(post(strURL + "/Repository.aspx?repid=default", "@CheckBoxFindInFiles=on&@ButtonApplyFindInFilesSetting=Apply"));
+		}
+		store.DeleteRepositoryIndexDataStorage(rep.RepID);
+
+		Assert.All(listPages, strPage => Assert.Contains("<td>" + rep.RepName + "</td>", strPage));
+	}
+
 	[Fact]
 	public void ExcludedExtensionsAreMatchedWithTheirDotAndWithoutCase()
 	{
