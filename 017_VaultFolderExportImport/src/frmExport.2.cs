@@ -282,6 +282,24 @@ namespace VaultFolderExportImport
 
 			return bFoundMatchInCollection;
 		}
+		/// <summary>
+		/// Adds the object and, for a folder, everything below it to the collection.
+		/// </summary>
+		private void AddSubItemsForMove(VaultClientOperationsLib.VaultClientTreeObject to, System.Collections.Specialized.HybridDictionary hd)
+		{
+			hd[to.ID] = to.ID;
+			if (to is VaultClientOperationsLib.VaultClientFolder)
+			{
+				foreach (VaultClientOperationsLib.VaultClientFile vcfile in ((VaultClientOperationsLib.VaultClientFolder)to).Files)
+				{
+					hd[vcfile.ID] = vcfile.ID;
+				}
+				foreach (VaultClientOperationsLib.VaultClientFolder sf in ((VaultClientOperationsLib.VaultClientFolder)to).Folders)
+				{
+					AddSubItemsForMove(sf, hd);
+				}
+			}
+		}
 		private void CreateAddChangeSetItemsFromTreeObject_ProcessTransaction(ChangeSet_Transaction csTx, VaultLib.VaultTxDetailHistoryItem txDetailItem,
 			string strParentPath, string strParentObjPath, VaultClientOperationsLib.VaultClientFolder vcf)
 		{

@@ -882,6 +882,14 @@ namespace VaultFolderExportImport
                                 " Dest Folder = " + strMisc2);
                         }
 
+                        // An object moved out of an exported folder is exported from here on back,
+                        // so the import carries its history up to the move out.
+                        if (vfolder != null && vctoDest != null && _esCurrentState == ExportState.ProcessTransaction
+                                && hdObjectIDsToExport.Contains (vfolder.ID))
+                        {
+                            AddSubItemsForMove (vctoDest, hdObjectIDsToExport);
+                        }
+
                         // Inclusion for a move is decided here. Both ends must exist in the export
                         // tree, and in the indirect pass only folders qualify.
                         bObjectIDsToExportContainsItemId = vfolder != null

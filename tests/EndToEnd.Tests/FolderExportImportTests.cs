@@ -391,5 +391,46 @@ namespace EndToEnd.Tests
 			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/sbi/br/b.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/sbi/br", strGet, null );
 			Assert.Equal( "b2\n", File.ReadAllText( Path.Combine( strGet, "b.txt" ) ) );
 		}
+
+		[Fact]
+		public void FilesMovedOutOfTheFolderKeepTheirHistoryInTheImport()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "b.txt" ), "b\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			foreach ( string strPath in new string[] { "$/out", "$/mo", "$/mo/sub" } )
+			{
+				items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, strPath ) );
+			}
+			foreach ( string strPath in new string[] { "$/mo/a.txt", "$/mo/b.txt", "$/mo/sub/s.txt" } )
+			{
+				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "b.txt" ), strPath ) );
+			}
+			Assert.True( ci.Commit( items, "added" ) );
+			// b and sub (with s) moved out of $/mo: their history in $/mo stays in the export
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Move( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/mo/b.txt" ).ID, "$/mo/b.txt", "$/out" ) );
+			items.Add( new ChangeSetItem_Move( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/mo/sub" ).ID, "$/mo/sub", "$/out" ) );
+			Assert.True( ci.Commit( items, "moved out" ) );
+			string strFile = Path.Combine( _strDir, "mo.vfe" );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/mo", strFile, true, string.Empty ), f => false ) );
+			bool bClicked = false;
+			Assert.Equal( "closed\n", RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/moi";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} ) );
+			ci.Refresh();
+			Func<string, string[]> rows = strPath => History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( strPath ) )
+				.Select( h => h.HistItemType + " " + h.Comment + " " + h.MiscInfo1 ).OrderBy( x => x ).ToArray();
+			Assert.Equal( rows( "$/mo" ), rows( "$/moi" ) );
+		}
 	}
 }
