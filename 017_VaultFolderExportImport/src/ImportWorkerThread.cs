@@ -259,6 +259,11 @@ namespace VaultFolderExportImport
 					{
 						m_bStagingFolderCreated		= true;
 						nResult						= FolderCommandResult.ResultOk;
+						// An exported root has no folder of its own to create: the staging folder stands for it.
+						if (m_strExportedFolderPath == "$")
+						{
+							m_htDependentImportedObjIDs[m_ci.TreeCache.Repository.Root.FindFolderRecursive( m_strStagingFolderPath ).ID]	= m_nExportedObjID;
+						}
 					}
 				}
 				catch(Exception exCreate)

@@ -432,5 +432,34 @@ namespace EndToEnd.Tests
 				.Select( h => h.HistItemType + " " + h.Comment + " " + h.MiscInfo1 ).OrderBy( x => x ).ToArray();
 			Assert.Equal( rows( "$/mo" ), rows( "$/moi" ) );
 		}
+
+		[Fact]
+		public void RepositoryRootImportsIntoAFolder()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "a.txt" ), "a\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/ra" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/ra/a.txt" ) );
+			Assert.True( ci.Commit( items, "added a" ) );
+			// $ is exported with the repository's objects and imported with the staging folder standing for it
+			string strFile = Path.Combine( _strDir, "root.vfe" );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$", strFile, true, string.Empty ), f => false ) );
+			bool bClicked = false;
+			Assert.Equal( "closed\n", RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/rooti";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} ) );
+			ci.Refresh();
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/rooti/ra/a.txt" ) );
+		}
 	}
 }

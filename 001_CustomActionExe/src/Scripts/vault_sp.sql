@@ -5342,10 +5342,10 @@ DECLARE
 	rs1 refcursor := 'rs1';
 	rs2 refcursor := 'rs2';
 BEGIN
-	-- Every transaction up to txid with the objects it changed, then the deleted objects of the repository.
+	-- Every transaction up to txid with the objects it changed, then the objects of the repository (in its tree or deleted).
 	OPEN rs1 FOR SELECT * FROM sgvault.fnobjecttxrows(repid, txid, NULL);
-	OPEN rs2 FOR SELECT DISTINCT d.objid::bigint FROM sgvault.tbldeletions d WHERE d.repid = spgetreptxidsobjids.repid AND NOT d.undeleted
-		AND (coalesce(txid, 0) <= 0 OR d.txid <= txid);
+	OPEN rs2 FOR SELECT o.objid::bigint FROM sgvault.tblfsobjects o WHERE o.repid = spgetreptxidsobjids.repid
+		AND (coalesce(txid, 0) <= 0 OR o.createtxid <= txid);
 END
 $$
 GO
