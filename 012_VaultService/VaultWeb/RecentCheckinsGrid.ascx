@@ -7,7 +7,7 @@
 			<ItemTemplate>
 				<div>
 					<%# GetOperation(((VaultLib.VaultTxDetailHistoryItem)Container.DataItem).RequestType) %>
-					<a href='<%# GetHistoryURL(Container.DataItem) %>'><%# HttpUtility.HtmlEncode(GetPath(Container.DataItem)) %></a>
+					<asp:HyperLink runat="server" NavigateUrl='<%# GetHistoryURL(Container.DataItem) %>' Text='<%# HttpUtility.HtmlEncode(GetPath(Container.DataItem)) %>' />
 				</div>
 			</ItemTemplate>
 		</asp:Repeater>

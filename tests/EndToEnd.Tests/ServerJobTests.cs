@@ -449,6 +449,58 @@ namespace EndToEnd.Tests
 			Assert.Contains( "Branched from $/src/lib/b.cs", strHistory );
 		}
 
+		/// <summary>A transaction's details offer no version or blame link for a file deleted since: both find the file by its path.</summary>
+		[Fact]
+		public void WebTransactionDetailsLinkNoFileOrBlameOfADeletedFile()
+		{
+			string strPage = WebPageAfterADelete( "VaultWeb/TransactionDetails.aspx?repid={0}&txid={1}" );
+			Assert.Contains( ">Delete<", strPage );
+			Assert.DoesNotContain( "GetFile.aspx", strPage );
+			Assert.DoesNotContain( "Blame.aspx", strPage );
+		}
+
+		/// <summary>The recent check-ins do not link a file deleted since to its history, which is found by its path.</summary>
+		[Fact]
+		public void WebRecentCheckinsLinkNoHistoryOfADeletedFile()
+		{
+			string strPage = WebPageAfterADelete( "VaultWeb/RecentCheckins.aspx?repid={0}&days=7" );
+			Assert.Contains( "ShowFolder.aspx?repid=", strPage );
+			Assert.DoesNotContain( "VaultHistory.aspx", strPage );
+		}
+
+		/// <summary>Adds $/docs/a.txt to a new repository and deletes it, then reads a web page ({0} the repository, {1} the delete's transaction).</summary>
+		string WebPageAfterADelete( string strPage )
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			string strPassword = Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin";
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cache" ) );
+			Assert.Equal( 0, ci.Login( strURL, "admin", strPassword ) );
+			string strRepName = "webdel" + DateTime.Now.Ticks;
+			AdminProxy adm = new AdminProxy();
+			adm.Url = ci.Connection.AdminService.Url;
+			adm.CookieContainer = ci.Connection.Cookies;
+			adm.VaultAuthValue = ci.Connection.AdminService.VaultAuthValue;
+			Assert.Equal( 0, adm.AddRepository( strRepName, false ) );
+			VaultRepositoryInfo[] reps = null;
+			ci.ListRepositories( ref reps );
+			VaultRepositoryInfo rep = Array.Find( reps, r => r.RepName == strRepName );
+			ci.SetActiveRepositoryID( rep.RepID, "admin", rep.UniqueRepID, true, true );
+			Directory.CreateDirectory( _strDir );
+			File.WriteAllText( Path.Combine( _strDir, "a.txt" ), "one\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items, "added" ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID, "$/docs/a.txt" ) );
+			Assert.True( ci.Commit( items, "deleted" ) );
+			long nTxID = FolderExportImportTests.History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ).First( h => h.HistItemType == 80 ).TxID;
+			ci.Logout();
+			return WebGet( strURL, strPassword, string.Format( strPage, rep.RepID, nTxID ) );
+		}
+
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>
 		[Fact]
 		public void WebClientWithNoRepositoryChosenLinksNoFolder()

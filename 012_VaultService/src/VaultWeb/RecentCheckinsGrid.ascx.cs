@@ -58,6 +58,12 @@ namespace VaultService.VaultWeb {
 					isFile = folders[folders.Count - 1].IsFile();
 				}
 			}
+			// an item deleted since is at no path, so neither its history nor its folder can be shown: no link
+			VaultFSObjects found;
+			int depth;
+			if(rep != null && rep.GetObjectsByPath(path, out found, out depth) != SuccessResult) {
+				return string.Empty;
+			}
 			
 			if(isFile) {
 				return String.Format("VaultHistory.aspx?File={0}{1}", _repid, HttpUtility.UrlEncode(path));
