@@ -468,7 +468,19 @@ namespace EndToEnd.Tests
 			Assert.DoesNotContain( "VaultHistory.aspx", strPage );
 		}
 
-		/// <summary>Adds $/docs/a.txt to a new repository and deletes it, then reads a web page ({0} the repository, {1} the delete's transaction).</summary>
+		/// <summary>The RSS feed does not link a file deleted since to its history, which is found by its path.</summary>
+		[Fact]
+		public void RssLinksNoHistoryOfADeletedFile()
+		{
+			string strFeed = WebPageAfterADelete( "VaultWeb/rss2.aspx?login=admin&password={3}&repository={2}" );
+			Assert.Contains( "%24%2fdocs\"", strFeed );
+			Assert.DoesNotContain( "%2fa.txt", strFeed );
+		}
+
+		/// <summary>
+		/// Adds $/docs/a.txt to a new repository and deletes it, then reads a web page ({0} the repository, {1} the delete's
+		/// transaction, {2} the repository's name, {3} the password).
+		/// </summary>
 		string WebPageAfterADelete( string strPage )
 		{
 			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
@@ -498,7 +510,7 @@ namespace EndToEnd.Tests
 			Assert.True( ci.Commit( items, "deleted" ) );
 			long nTxID = FolderExportImportTests.History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ).First( h => h.HistItemType == 80 ).TxID;
 			ci.Logout();
-			return WebGet( strURL, strPassword, string.Format( strPage, rep.RepID, nTxID ) );
+			return WebGet( strURL, strPassword, string.Format( strPage, rep.RepID, nTxID, strRepName, Uri.EscapeDataString( strPassword ) ) );
 		}
 
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>

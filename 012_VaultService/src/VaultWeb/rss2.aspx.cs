@@ -161,7 +161,13 @@ namespace VaultService.VaultWeb
 										string szPath = WebCommon.GetPathFromDetails(item);
 										
 										string szUrl = String.Format("{0}VaultHistory.aspx?File={1}{2}", szBaseUrl, work.RepID, System.Web.HttpUtility.UrlEncode(szPath) );
-										desc.AppendFormat("<td><a href=\"{0}\">{1}</a></td>", szUrl, System.Web.HttpUtility.HtmlEncode(szPath));
+										VaultFSObjects fsos;
+										int nPinCount;
+										// an item deleted since is at no path, so its history cannot be shown: no link
+										if ( repo.GetObjectsByPath(szPath, out fsos, out nPinCount) == 0 )
+											desc.AppendFormat("<td><a href=\"{0}\">{1}</a></td>", szUrl, System.Web.HttpUtility.HtmlEncode(szPath));
+										else
+											desc.AppendFormat("<td>{0}</td>", System.Web.HttpUtility.HtmlEncode(szPath));
 										
 										if ( item.RequestType == VaultRequestType.Checkin )
 										{
