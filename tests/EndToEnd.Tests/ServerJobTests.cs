@@ -477,9 +477,19 @@ namespace EndToEnd.Tests
 			Assert.DoesNotContain( "%2fa.txt", strFeed );
 		}
 
+		/// <summary>The diff of a file deleted since links no file or history, which are found by its path; its versions' details are.</summary>
+		[Fact]
+		public void WebDiffOfADeletedFileLinksNoFileOrHistory()
+		{
+			string strPage = WebPageAfterADelete( "VaultWeb/VaultDiff.aspx?File={0}%24%2fdocs%2fa.txt&Object={4}&Version=1&Baseline=1" );
+			Assert.Contains( "TransactionDetails.aspx", strPage );
+			Assert.DoesNotContain( "GetFile.aspx", strPage );
+			Assert.DoesNotContain( "VaultHistory.aspx", strPage );
+		}
+
 		/// <summary>
 		/// Adds $/docs/a.txt to a new repository and deletes it, then reads a web page ({0} the repository, {1} the delete's
-		/// transaction, {2} the repository's name, {3} the password).
+		/// transaction, {2} the repository's name, {3} the password, {4} the file's object).
 		/// </summary>
 		string WebPageAfterADelete( string strPage )
 		{
@@ -505,12 +515,13 @@ namespace EndToEnd.Tests
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
 			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/a.txt" ) );
 			Assert.True( ci.Commit( items, "added" ) );
+			long nObjID = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID;
 			items = new ChangeSetItemColl();
-			items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID, "$/docs/a.txt" ) );
+			items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, null, null, nObjID, "$/docs/a.txt" ) );
 			Assert.True( ci.Commit( items, "deleted" ) );
 			long nTxID = FolderExportImportTests.History( ci, rep.RepID, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ).First( h => h.HistItemType == 80 ).TxID;
 			ci.Logout();
-			return WebGet( strURL, strPassword, string.Format( strPage, rep.RepID, nTxID, strRepName, Uri.EscapeDataString( strPassword ) ) );
+			return WebGet( strURL, strPassword, string.Format( strPage, rep.RepID, nTxID, strRepName, Uri.EscapeDataString( strPassword ), nObjID ) );
 		}
 
 		/// <summary>Before a repository is chosen the web client asks for one and has no folder of none to go up to.</summary>

@@ -894,6 +894,8 @@ namespace VaultService.VaultWeb
 
         private string _makeViewHistoryLink()
         {
+            if (!WebCommon.IsAtPath(m_nFileRepositoryID, m_strFileRepositoryPath, m_nObjectID))
+                return Server.HtmlEncode(m_strFileRepositoryPath);
             return (string.Format("<a href=\"/VaultService/VaultWeb/VaultHistory.aspx?File={0}{1}\">{2}</a>", m_nFileRepositoryID, Server.UrlEncode(m_strFileRepositoryPath), Server.HtmlEncode(m_strFileRepositoryPath)));
         }
 
@@ -902,8 +904,9 @@ namespace VaultService.VaultWeb
             string s = "";
 
             s += string.Format("Version {0} (", version);
-            s += string.Format("<a href=\"/VaultService/VaultWeb/GetFile.aspx?repid={1}&path={2}&version={0}\">File</a> ",
-                                version, m_nFileRepositoryID, Server.UrlEncode(m_strFileRepositoryPath));
+            if (WebCommon.IsAtPath(m_nFileRepositoryID, m_strFileRepositoryPath, m_nObjectID))
+                s += string.Format("<a href=\"/VaultService/VaultWeb/GetFile.aspx?repid={1}&path={2}&version={0}\">File</a> ",
+                                    version, m_nFileRepositoryID, Server.UrlEncode(m_strFileRepositoryPath));
 
             if (transaction_id != -1)
                 s += string.Format(" <a href=\"/VaultService/VaultWeb/TransactionDetails.aspx?repid={0}&txid={1}\">Details</a>", 

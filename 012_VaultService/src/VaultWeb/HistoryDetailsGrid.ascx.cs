@@ -92,7 +92,8 @@ namespace VaultService.VaultWeb
 
             VaultTxDetailHistoryItem vItem = (VaultTxDetailHistoryItem)o;
 
-            return vItem.Type == 2 && IsAtItsPath(vItem);
+            // GetFile and Blame find the file by its path: none for a file deleted (or moved) since, as in a Delete row
+            return vItem.Type == 2 && WebCommon.IsAtPath(_nRepID, WebCommon.GetPathFromDetails(vItem), vItem.ID);
 
 
         }
@@ -123,25 +124,12 @@ namespace VaultService.VaultWeb
             return strTempString;
         }
 
-        /// <summary>
-        /// GetFile and Blame find the file by its path in the current tree, so a file deleted (or moved) since, as
-        /// in a Delete row, has no version or blame link there.
-        /// </summary>
-        private bool IsAtItsPath(VaultTxDetailHistoryItem vItem)
-        {
-            VaultRepository rep;
-            VaultFSObjects fsos;
-            int nPinCount;
-            ((VaultTreeManager)ApplicationState.Instance["TreeManager"]).GetCurrentTree(_nRepID, out rep);
-            return rep != null && rep.GetObjectsByPath(WebCommon.GetPathFromDetails(vItem), out fsos, out nPinCount) == 0 && fsos[fsos.Count - 1].ID == vItem.ID;
-        }
-
         public string GetFileURL(Object o)
         {
             if (o != null)
             {
                 VaultTxDetailHistoryItem vItem = (VaultTxDetailHistoryItem)o;
-                if (vItem.Type == 2 && IsAtItsPath(vItem))
+                if (vItem.Type == 2 && WebCommon.IsAtPath(_nRepID, WebCommon.GetPathFromDetails(vItem), vItem.ID))
                 {
                     return string.Format("GetFile.aspx?repid={0}&path={1}&version={2}",
                                                     _nRepID, 

@@ -226,6 +226,19 @@ namespace VaultService.VaultWeb
         }
 
         /// <summary>
+        /// Whether the object is still at the path in the repository's current tree. The pages that take a file by its
+        /// path (GetFile, Blame, the history) cannot show one deleted or moved since, so no link is made to them.
+        /// </summary>
+        public static bool IsAtPath(int nRepID, string strPath, long nObjID)
+        {
+            VaultRepository rep;
+            VaultFSObjects fsos;
+            int nPinCount;
+            ((VaultTreeManager)ApplicationState.Instance["TreeManager"]).GetCurrentTree(nRepID, out rep);
+            return rep != null && rep.GetObjectsByPath(strPath, out fsos, out nPinCount) == 0 && fsos[fsos.Count - 1].ID == nObjID;
+        }
+
+        /// <summary>
         /// Picks the path to show for one change record.
         /// </summary>
         public static string GetPathFromDetails(VaultTxDetailHistoryItem dit)
