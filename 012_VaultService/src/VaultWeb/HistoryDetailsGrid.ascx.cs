@@ -92,7 +92,8 @@ namespace VaultService.VaultWeb
 
             VaultTxDetailHistoryItem vItem = (VaultTxDetailHistoryItem)o;
 
-            return vItem.Type == 2;
+            // GetFile and Blame find the file by its path: none for a file deleted (or moved) since, as in a Delete row
+            return vItem.Type == 2 && WebCommon.IsAtPath(_nRepID, WebCommon.GetPathFromDetails(vItem), vItem.ID);
 
 
         }
@@ -128,7 +129,7 @@ namespace VaultService.VaultWeb
             if (o != null)
             {
                 VaultTxDetailHistoryItem vItem = (VaultTxDetailHistoryItem)o;
-                if (vItem.Type == 2)
+                if (vItem.Type == 2 && WebCommon.IsAtPath(_nRepID, WebCommon.GetPathFromDetails(vItem), vItem.ID))
                 {
                     return string.Format("GetFile.aspx?repid={0}&path={1}&version={2}",
                                                     _nRepID, 
