@@ -33,7 +33,7 @@ namespace VaultNotifyService
         /// ID.
         /// </summary>
         int AddNotificationEvent(int nEventType, int[] nCoListIDs, VaultDateTime dtEvent, out int nNotificationEventID);
-        int ClearDigest(int nDigestID);
+        int ClearDigest(int nDigestID, int nNumItems);
         int CheckUserRepository(int nRepID, int nUserID, out bool bUserHasAccess);
         int CompareVaultSessionIDToLogin(int nUserID, string strSessionID, out bool bValidSessionID);
         VaultPluginLib.PluginSQLConn GetSqlNotifyConn(int nCmdTimeout);

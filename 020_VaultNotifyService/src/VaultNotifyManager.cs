@@ -4587,7 +4587,7 @@ namespace VaultNotifyService
                                                     string.Format("Email digest sent to [{0}], subject [{1}]", emailSettings.UserName, strSubject));
 
                                     // Clear the digest that was just sent
-                                    nStatus = _vaultNotifyDataStore.ClearDigest(edigest.DigestID);
+                                    nStatus = _vaultNotifyDataStore.ClearDigest(edigest.DigestID, listItems.Count);
                                     if (nStatus != 0)
                                     {
                                         SimpleLogger.Log.WriteLine("pluginnotifydebug",

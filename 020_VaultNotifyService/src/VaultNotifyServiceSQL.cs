@@ -3751,10 +3751,10 @@ namespace VaultNotifyService
 		}
 
 		/// <summary>
-		/// Clears the digest with the given ID. An open failure is logged and returns 1101 without
-		/// throwing.
+		/// Clears the digest with the given ID of the nNumItems messages sent, the oldest; messages kept since stay. An
+		/// open failure is logged and returns 1101 without throwing.
 		/// </summary>
-		public int ClearDigest( int nDigestID )
+		public int ClearDigest( int nDigestID, int nNumItems )
 		{
 			int ret = 1101;
 
@@ -3771,6 +3771,10 @@ namespace VaultNotifyService
 					SqlParameter digestid = new SqlParameter("@digestid", SqlDbType.Int);
 					digestid.Value = nDigestID;
 					SqlCmd.Parameters.Add(digestid);
+
+					SqlParameter numitems = new SqlParameter("@numitems", SqlDbType.Int);
+					numitems.Value = nNumItems;
+					SqlCmd.Parameters.Add(numitems);
 
 					SqlParameter spRet = new SqlParameter( "@errval", SqlDbType.Int );
 					spRet.Direction = ParameterDirection.ReturnValue;

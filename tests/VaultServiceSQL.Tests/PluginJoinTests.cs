@@ -134,5 +134,23 @@ namespace VaultServiceSQL.Tests
 				conn.CloseConn();
 			}
 		}
+
+		[Fact]
+		public void ClearingASentDigest_KeepsAnEmailKeptWhileItWasBeingSent()
+		{
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+				ConnString.Replace("sgvault", "sgnotify"), ConnString, ConnString.Replace("sgvault", "sgdragnet"), ConnString.Replace("sgvault", "sgmaster"), 30);
+			int nUserID = new Random().Next(1000000, 2000000); // no user: no digest thread sends it
+			Assert.Equal(0, store.SaveEmailForDigest(nUserID, "first", "1", "<p>1</p>"));
+			List<VaultNotifyService.DigestItem> listSent = new List<VaultNotifyService.DigestItem>();
+			Assert.Equal(0, store.GetDigestDetails(nUserID, ref listSent));
+			// a commit's e-mail kept after the digest was read, before it is cleared (SendEmailDigests)
+			Assert.Equal(0, store.SaveEmailForDigest(nUserID, "second", "2", "<p>2</p>"));
+			Assert.Equal(0, store.ClearDigest(nUserID, listSent.Count));
+			List<VaultNotifyService.DigestItem> listLeft = new List<VaultNotifyService.DigestItem>();
+			Assert.Equal(0, store.GetDigestDetails(nUserID, ref listLeft));
+			Assert.Equal("second", Assert.Single(listLeft).Subject);
+			store.ClearDigest(nUserID, 1);
+		}
 	}
 }

@@ -584,16 +584,19 @@ BEGIN
 END
 $$
 GO
--- Empties a sent digest (the digest id is the user id spgetdigestheaders returned).
+-- Empties a sent digest (the digest id is the user id spgetdigestheaders returned) of the numitems e-mails sent,
+-- the oldest as spgetdigestdetails lists them; an e-mail kept while the digest was being sent stays for the next one.
 DROP PROCEDURE IF EXISTS sgnotify.spcleardigest
 GO
 CREATE PROCEDURE sgnotify.spcleardigest(
 	digestid integer DEFAULT NULL,
+	numitems integer DEFAULT NULL,
 	INOUT returnvalue integer DEFAULT 0
 )
 LANGUAGE plpgsql AS $$
 BEGIN
-	DELETE FROM sgnotify.digestemails AS d WHERE d.userid = spcleardigest.digestid;
+	DELETE FROM sgnotify.digestemails AS d WHERE d.digestemailid IN (SELECT e.digestemailid FROM sgnotify.digestemails e
+		WHERE e.userid = spcleardigest.digestid ORDER BY e.createdate, e.digestemailid LIMIT spcleardigest.numitems);
 	returnvalue := 0;
 END
 $$
