@@ -4191,6 +4191,10 @@ namespace VaultNotifyService
                                     }
                                 }
                             }
+                            else
+                            {
+                                hashUserSecurityRights.TryGetValue(nUserID, out vusrb);
+                            }
                             if (CheckPermissions(bSecurityEnabled, vfdPath, (uint)PermissionsUtils.enumRepositoryRight.enumRepositoryRightRead, vusrb))
                             {
                                 UserChange uc = new UserChange();

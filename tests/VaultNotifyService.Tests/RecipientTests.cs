@@ -220,4 +220,36 @@ public class RecipientTests
 		// both changes, each once
 		Assert.Equal(new[] { "Renamed from a.cs", "Checked in" }, hashChangeUsers[10]["$/src/b.cs"].ConvertAll(uc => uc.TxChgDesc.ChangeDescription));
 	}
+
+	[Fact]
+	public void ASubscriberIsToldEveryChangeHeMayReadWhateverTheUserBeforeHimMayRead()
+	{
+		// $/src/b.cs (4) renamed and checked in by one commit, security on; user 12 subscribes to both kinds, user 11
+		// (asked before him for the check-in) to check-ins but may not read b.cs
+		_store.SecurityEnabled = true;
+		_store.Rights = (nUserID, vusrb) => vusrb.DefaultRight = nUserID == 11 ? 0u : 1u;
+		VaultFolderDelta root = new VaultFolderDelta();
+		root.ID = 2;
+		root.Name = "src";
+		root.Files = new VaultFileDelta[] { File(4, "b.cs") };
+		List<long> listAncestorIDs = new List<long>();
+		Dictionary<long, List<VaultWatcher>> hashWatchers = new Dictionary<long, List<VaultWatcher>>();
+		Dictionary<int, List<int>> hashSubscriptions = new Dictionary<int, List<int>>();
+		hashSubscriptions[15] = new List<int> { 12 };
+		hashSubscriptions[1] = new List<int> { 11, 12 };
+		VaultTxDetail txDetails = new VaultTxDetail();
+		TxChangeDescription tcdRename = new TxChangeDescription();
+		tcdRename.TxType = 15;
+		tcdRename.ChangeDescription = "Renamed from a.cs";
+		Dictionary<long, List<TxChangeDescription>> hashChangeDescriptions = new Dictionary<long, List<TxChangeDescription>>();
+		hashChangeDescriptions[4] = new List<TxChangeDescription> { tcdRename, CheckIn(101) };
+		Dictionary<int, Dictionary<string, List<UserChange>>> hashChangeUsers = new Dictionary<int, Dictionary<string, List<UserChange>>>();
+		Dictionary<int, VaultUserSecurityRightsBase> hashRights = new Dictionary<int, VaultUserSecurityRightsBase>();
+
+		Assert.Equal(0, new VaultNotifyManager(_store).WalkRepositoryDelta(7, 55, root, "$/src", ref listAncestorIDs, ref hashWatchers, ref hashSubscriptions,
+		                                                                   ref txDetails, ref hashChangeDescriptions, ref hashChangeUsers, ref hashRights));
+
+		Assert.False(hashChangeUsers.ContainsKey(11));
+		Assert.Equal(new[] { "Renamed from a.cs", "Checked in" }, hashChangeUsers[12]["$/src/b.cs"].ConvertAll(uc => uc.TxChgDesc.ChangeDescription));
+	}
 }
