@@ -242,6 +242,50 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void ReleasingSeveralCheckOuts_IsOneCheckOutListChangeNamingThemAll()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("rco"));
+				Assert.True(conn.BeginTransaction());
+				long nTxID = 0;
+				VaultDateTime dtBegin = VaultDateTime.Now;
+				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
+				long[] arObjIDs = new long[2];
+				for (int i = 0; i < 2; i++)
+				{
+					long nObjVerID = 0, nVersion = 0;
+					int nMergeable = 0, nEOL = 0;
+					byte[] fileptr = null;
+					Assert.Equal(0, VaultSqlSCC.AddFileInfo(conn, nRepID, "f" + i + ".txt", 0, 0, 0u, VaultDateTime.Now,
+						nTxID, i + 1, "$/f" + i + ".txt", null, ref arObjIDs[i], ref nObjVerID, ref nVersion, ref nMergeable, ref nEOL, ref fileptr));
+				}
+				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
+				Assert.True(conn.CommitTransaction());
+				string strXml = string.Format("<ROOT><i i=\"1\" o=\"{0}\" ov=\"1\" ct=\"1\" p=\"$/f0.txt\"/><i i=\"2\" o=\"{1}\" ov=\"1\" ct=\"1\" p=\"$/f1.txt\"/></ROOT>", arObjIDs[0], arObjIDs[1]);
+				VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+					ConnString.Replace("sgvault", "sgnotify"), ConnString, ConnString.Replace("sgvault", "sgdragnet"), ConnString.Replace("sgvault", "sgmaster"), 30);
+				// a commit or Undo Check Out of both, then the admin's Undo Check Out of both: the check-out change event names the list returned, which the notify service reads
+				for (int nRelease = 0; nRelease < 2; nRelease++)
+				{
+					int nCOListID;
+					HybridDictionary hd;
+					Assert.Equal(0, VaultSqlSCC.CheckOutItems(conn, AdminID, nRepID, "hostA", strXml, null, null, out nCOListID, out hd));
+					Assert.Equal(0, nRelease == 0 ? VaultSqlSCC.ReleaseLocks(conn, AdminID, "hostA", nRepID, strXml, true, out nCOListID)
+						: VaultAdminSQL.ReleaseLocks(conn, nRepID, "Admin Web Client", AdminID, new List<long>(arObjIDs), out nCOListID));
+					VaultNotifyService.NotifySCCLockChange lc = new VaultNotifyService.NotifySCCLockChange(new VaultDateTime());
+					Assert.Equal(0, store.GetNotificationItemDetails((long)nCOListID, 0, false, int.MaxValue, ref lc));
+					Assert.Equal(arObjIDs, Array.ConvertAll(lc.SCCLockDetails, d => d.FileID));
+				}
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void RepositoryAccess_GivenOrTaken_MovesTheUsersLastChange()
 		{
 			VaultSqlConn conn = Open();

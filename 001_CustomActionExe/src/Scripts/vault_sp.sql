@@ -2993,9 +2993,11 @@ AS $$
 DECLARE
 	r record;
 	v_id integer;
+	v_first integer;
 BEGIN
 	-- Undoes checkouts (items: i = entry, o = object id, uid = user, hn = host). With joinonuserid only the checkouts of that
-	-- user (and host) are released, otherwise every checkout of the object. The new list id, NULL when nothing was released.
+	-- user (and host) are released, otherwise every checkout of the object. The new list id, NULL when nothing was released;
+	-- every release of the call is recorded under it (the check-out change event names that list alone).
 	FOR r IN SELECT x.* FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS i integer PATH 'attribute::i', o bigint PATH 'attribute::o',
 			uid integer PATH 'attribute::uid', hn text PATH 'attribute::hn') x LOOP
 		IF coalesce(joinonuserid, true) THEN
@@ -3004,7 +3006,9 @@ BEGIN
 			v_id := sgvault.fnreleasecheckouts(repid, r.o, NULL, NULL);
 		END IF;
 		retcolistid := coalesce(v_id, retcolistid);
+		v_first := coalesce(v_first, v_id);
 	END LOOP;
+	UPDATE sgvault.tblcheckoutchanges AS c SET colistid = retcolistid WHERE c.repid = repid AND c.colistid >= v_first AND c.colistid < retcolistid;
 END
 $$
 GO
@@ -3045,12 +3049,16 @@ AS $$
 DECLARE
 	r record;
 	v_id integer;
+	v_first integer;
 BEGIN
-	-- An administrator (userid, the one acting) undoes every user's checkouts of several objects (items: oid = object id).
+	-- An administrator (userid, the one acting) undoes every user's checkouts of several objects (items: oid = object id),
+	-- all under one new list id.
 	FOR r IN SELECT x.oid FROM XMLTABLE('/*/*' PASSING xmlparse(document xml) COLUMNS oid bigint PATH 'attribute::oid') x LOOP
 		v_id := sgvault.fnreleasecheckouts(repid, r.oid, NULL, NULL);
 		retcolistid := coalesce(v_id, retcolistid);
+		v_first := coalesce(v_first, v_id);
 	END LOOP;
+	UPDATE sgvault.tblcheckoutchanges AS c SET colistid = retcolistid WHERE c.repid = repid AND c.colistid >= v_first AND c.colistid < retcolistid;
 	IF retcolistid IS NULL THEN
 		SELECT c.colistid INTO retcolistid FROM sgvault.tblcheckoutlists c WHERE c.repid = spadminreleaselocks.repid;
 	END IF;
