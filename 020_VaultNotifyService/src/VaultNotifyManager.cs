@@ -4191,6 +4191,10 @@ namespace VaultNotifyService
                                     }
                                 }
                             }
+                            else
+                            {
+                                hashUserSecurityRights.TryGetValue(nUserID, out vusrb);
+                            }
                             if (CheckPermissions(bSecurityEnabled, vfdPath, (uint)PermissionsUtils.enumRepositoryRight.enumRepositoryRightRead, vusrb))
                             {
                                 UserChange uc = new UserChange();
@@ -4587,7 +4591,7 @@ namespace VaultNotifyService
                                                     string.Format("Email digest sent to [{0}], subject [{1}]", emailSettings.UserName, strSubject));
 
                                     // Clear the digest that was just sent
-                                    nStatus = _vaultNotifyDataStore.ClearDigest(edigest.DigestID);
+                                    nStatus = _vaultNotifyDataStore.ClearDigest(edigest.DigestID, listItems.Count);
                                     if (nStatus != 0)
                                     {
                                         SimpleLogger.Log.WriteLine("pluginnotifydebug",
