@@ -434,6 +434,44 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void MovedFolderImportsWithItsHistory()
+		{
+			VaultRepositoryInfo rep;
+			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
+			ClientInstance ci = gci.ClientInstance;
+			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "m.txt" ), "m1\n" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/src2" ) );
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/parent" ) );
+			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "m.txt" ), "$/src2/m.txt" ) );
+			Assert.True( ci.Commit( items, "added m" ) );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Move( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/src2" ).ID, "$/src2", "$/parent" ) );
+			Assert.True( ci.Commit( items, "moved src2" ) );
+			// changed after the move: the export holds the add, the move (in which src2 itself gets no version) and the change
+			VaultClientFile fm = ci.TreeCache.Repository.Root.FindFileRecursive( "$/parent/src2/m.txt" );
+			File.WriteAllText( Path.Combine( _strDir, "m.txt" ), "m2\n" );
+			items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Modified( VaultDateTime.Now, null, null, fm.ID, fm.ObjVerID, Path.Combine( _strDir, "m.txt" ), fm.FullPath ) );
+			Assert.True( ci.Commit( items, "changed m" ) );
+			string strFile = Path.Combine( _strDir, "src2.vfe" );
+			Assert.Equal( "Folder Export Complete\nclosed\n", RunWindow( new frmExport( gci, "$/parent/src2", strFile, true, string.Empty ), f => false ) );
+			bool bClicked = false;
+			Assert.Equal( "closed\n", RunWindow( new frmImport( gci, strFile ), f =>
+			{
+				if ( !bClicked )
+				{
+					f.Controls.OfType<TextBox>().First( t => !t.ReadOnly ).Text = "$/src2i";
+					( (IButtonControl)f.AcceptButton ).PerformClick();
+					bClicked = true;
+				}
+				return f.Controls.OfType<TextBox>().Any( t => t.Text == "The import is complete." );
+			} ) );
+			ci.Refresh();
+			Assert.Equal( 2, ci.TreeCache.Repository.Root.FindFileRecursive( "$/src2i/m.txt" ).Version );
+		}
+
+		[Fact]
 		public void RepositoryRootImportsIntoAFolder()
 		{
 			VaultRepositoryInfo rep;

@@ -325,7 +325,7 @@ CREATE OR REPLACE FUNCTION sgvault.fnsavegroupshares(p_groupid integer, p_xml te
 	UPDATE sgvault.tblrepositories AS r SET lastsecuritychange = sgvault.fnutcnow() WHERE r.repid IN (SELECT a.repid FROM sgvault.tblrepositoryaccess a WHERE a.jointype = 'G' AND a.xid = p_groupid);
 $$
 GO
--- Transactions (up to a ceiling) that changed the given objects (all of the repository's when p_objids is NULL), one row
+-- Transactions (up to a ceiling) that changed or moved the given objects (all of the repository's when p_objids is NULL), one row
 -- per transaction and object, grouped by transaction: row type (2 the transaction created a branched object, 1 otherwise),
 -- transaction, begin, end, user, login, object id, version, version id.
 CREATE OR REPLACE FUNCTION sgvault.fnobjecttxrows(p_repid integer, p_ceiling bigint, p_xml text)
@@ -334,7 +334,22 @@ RETURNS TABLE (rowtype integer, txid bigint, txbegin timestamp, txdate timestamp
 LANGUAGE sql STABLE AS $$
 	SELECT (CASE WHEN (o.properties & 4) <> 0 AND o.createtxid = t.txid THEN 2 ELSE 1 END)::integer, t.txid::bigint, t.txbegin::timestamp,
 		t.txdate::timestamp, t.userid::integer, coalesce(u.login, '')::text, o.objid::bigint, v.objversion::bigint, v.objverid::bigint
-	FROM sgvault.tbltransactionfsobjectversions tv
+	FROM (SELECT tv.txid, tv.objid, tv.lastobjversion FROM sgvault.tbltransactionfsobjectversions tv
+		-- a move makes versions only of the old and new parent folders: the moved object's transaction is the one in
+		-- which it entered a folder version and left another
+		UNION SELECT fv.origintxid, e.entryobjid, ev.objversion FROM sgvault.tblfsobjectversions fv
+		JOIN sgvault.tblfolderentries e ON e.folderobjverid = fv.objverid
+		JOIN sgvault.tblfsobjectversions ev ON ev.objverid = e.entryobjverid
+		JOIN sgvault.tblfsobjects eo ON eo.objid = e.entryobjid AND eo.repid = p_repid
+		WHERE (p_xml IS NULL OR e.entryobjid IN (SELECT x.id FROM XMLTABLE('/*/*' PASSING xmlparse(document coalesce(nullif(p_xml, ''), '<root/>'))
+				COLUMNS id bigint PATH 'attribute::id') x))
+			AND NOT EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions pv JOIN sgvault.tblfolderentries pe ON pe.folderobjverid = pv.objverid
+				WHERE pv.objid = fv.objid AND pv.objversion = fv.objversion - 1 AND pe.entryobjid = e.entryobjid)
+			AND EXISTS (SELECT 1 FROM sgvault.tblfsobjectversions lv
+				JOIN sgvault.tblfsobjectversions lp ON lp.objid = lv.objid AND lp.objversion = lv.objversion - 1
+				JOIN sgvault.tblfolderentries le ON le.folderobjverid = lp.objverid AND le.entryobjid = e.entryobjid
+				WHERE lv.origintxid = fv.origintxid AND NOT EXISTS (SELECT 1 FROM sgvault.tblfolderentries ne
+					WHERE ne.folderobjverid = lv.objverid AND ne.entryobjid = e.entryobjid))) tv
 	JOIN sgvault.tbltransactions t ON t.txid = tv.txid AND t.committed
 	JOIN sgvault.tblfsobjects o ON o.objid = tv.objid
 	JOIN sgvault.tblfsobjectversions v ON v.objid = tv.objid AND v.objversion = tv.lastobjversion
