@@ -387,7 +387,6 @@ namespace EndToEnd.Tests
 			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
 			user.isActive = true;
 			user.BelongToGroups = new VaultGroup[] { group };
-			Assert.Equal( 0, _adm.EditUser( user ) );
 			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
 			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
 			ClientInstance ci = new ClientInstance();
@@ -395,6 +394,7 @@ namespace EndToEnd.Tests
 			string strAnswers = string.Empty;
 			try
 			{
+				Assert.Equal( 0, _adm.EditUser( user ) );
 				Assert.Equal( 0, ci.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), user.Login, "secret" ) );
 				// the repository's default is Access: the user's own No Access; that with a group giving Access; only the group's No
 				// Access; the user's own Access given back. Each: the server's check, the user's list, the admin's list, the notify check.
