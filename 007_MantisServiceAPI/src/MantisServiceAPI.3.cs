@@ -584,7 +584,7 @@ namespace MantisServiceAPI
 		public static int ListSummary(int nAuthUID, int nProjectID, string strSummaryCol, out MilestoneSummaryColl msColl)
 		{
 			MilestoneSummaryColl coll = new MilestoneSummaryColl();
-			string strCol = (strSummaryCol ?? string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
+			string strCol = "i" + (strSummaryCol ?? string.Empty).Replace(" ", string.Empty).ToLowerInvariant();
 			string strIDCol = strCol.EndsWith("id") ? strCol : strCol + "id";
 			string strLabelCol = strCol.EndsWith("id") ? strCol.Substring(0, strCol.Length - 2) : strCol;
 			int nRet = Run("ListSummary", delegate(MantisSqlConn conn) { return MSS.ListSummary(conn, nAuthUID, nProjectID, strIDCol, strLabelCol, strLabelCol, coll); });

@@ -196,5 +196,49 @@ namespace EndToEnd.Tests
 			QueryResults results = (QueryResults)tm.TabStrip.SelectedItem.Controls[0];
 			Assert.Equal( new int[] { ids[3], ids[1], ids[2], ids[0] }, results.Items.Select( i => i.ID ) );
 		}
+
+		/// <summary>The admin site's proxy of the work item service, under the Vault login of gci.</summary>
+		static VaultWebLib.DragnetService.DragnetWebService AdminProxy( GUIClientInstance gci )
+		{
+			VaultWebLib.DragnetService.DragnetWebService admin = new VaultWebLib.DragnetService.DragnetWebService();
+			admin.Url = gci.Connection.DragnetServiceInstance.Url;
+			admin.VaultAuthValue = gci.Connection.DragnetServiceInstance.VaultAuthValue;
+			return admin;
+		}
+
+		/// <summary>An item's audit trail names the item in each of its rows (not the row's own number).</summary>
+		[Fact]
+		public void AuditTrailRowsNameTheirItem()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e audited item";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			mi.Version = "2";
+			mi.PriorityID = 3;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ModifyItem( mi ) );
+
+			AuditTrail[] rows;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, AdminProxy( gci ).ListItemAudit( mi.ID, out rows ) );
+			Assert.Equal( 2, rows.Length );
+			Assert.All( rows, r => Assert.Equal( mi.ID, r.ItemID ) );
+		}
+
+		/// <summary>The summaries count a project's open items by a field (here Status) per milestone.</summary>
+		[Fact]
+		public void SummariesCountOpenItemsByStatus()
+		{
+			GUIClientInstance gci = LoggedIn();
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e summarised item";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+
+			MilestoneSummary[] summaries;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, AdminProxy( gci ).ListSummaries( 1, "Status", out summaries ) );
+			Assert.Contains( summaries.SelectMany( m => m.SummaryRows ), r => r.Label == "New" && r.Count > 0 );
+		}
 	}
 }

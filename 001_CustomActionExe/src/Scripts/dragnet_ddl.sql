@@ -2657,7 +2657,7 @@ BEGIN
 END
 $$
 GO
--- audit ID, user ID, user name, when, field, old value, new value
+-- item ID, user ID, user name, when, field, old value, new value
 DROP PROCEDURE IF EXISTS sgdragnet.splistaudittrail
 GO
 CREATE PROCEDURE sgdragnet.splistaudittrail(
@@ -2674,7 +2674,7 @@ BEGIN
 	IF NOT sgdragnet.fncanseeitem(authuid, itemid) THEN
 		returnvalue := 51402;
 	END IF;
-	OPEN rs1 FOR SELECT a.auditid, a.uid, coalesce(u.name, ''), a.whenchanged, a.fieldname, coalesce(a.oldvalue, ''), coalesce(a.newvalue, '')
+	OPEN rs1 FOR SELECT a.itemid, a.uid, coalesce(u.name, ''), a.whenchanged, a.fieldname, coalesce(a.oldvalue, ''), coalesce(a.newvalue, '')
 		FROM sgdragnet.tblaudittrail a LEFT JOIN sgmaster.users u ON u.userid = a.uid
 		WHERE a.itemid = splistaudittrail.itemid AND returnvalue = 0 ORDER BY a.whenchanged, a.auditid;
 END
