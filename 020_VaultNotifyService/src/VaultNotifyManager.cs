@@ -4551,7 +4551,7 @@ namespace VaultNotifyService
                                         sbDigestTxtBody.Append(string.Format("Subject:  {1}<br>{0}<br>{0}"
                                                                     , Environment.NewLine,
                                                                     System.Web.HttpUtility.HtmlEncode(di.Subject)));
-                                        sbDigestTxtBody.Append(di.BodyHtml);
+                                        sbDigestTxtBody.Append(System.Text.RegularExpressions.Regex.Replace(di.BodyHtml, "</?(html|body)>", string.Empty));   // the message's body only, inside the digest's own
                                     }
                                     else
                                     {
@@ -4581,6 +4581,10 @@ namespace VaultNotifyService
                                     }
                                     nCounter++;
                                 }
+                                if (bIsHTML)
+                                {
+                                    sbDigestTxtBody.Append(string.Format("</body>{0}</html>", Environment.NewLine));
+                                }
                                 // send the assembled email that consists of multiple emails
                                 nStatus = _vaultNotifyDataStore.SendEmail(strSubject,
                                                                           string.Format(@"""{0}"" <{1}>", emailSettings.UserName, emailSettings.EmailAddress),
@@ -4595,7 +4599,7 @@ namespace VaultNotifyService
                                     if (nStatus != 0)
                                     {
                                         SimpleLogger.Log.WriteLine("pluginnotifydebug",
-                                                        string.Format("Email digest sent to [{0}], subject [{1}]", emailSettings.UserName, strSubject));
+                                                        string.Format("Clearing the email digest sent to [{0}], subject [{1}] failed with status {2}", emailSettings.UserName, strSubject, nStatus));
                                         break;
                                     }
                                 }

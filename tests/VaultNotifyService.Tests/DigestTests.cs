@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Threading;
 using VaultLib;
@@ -82,5 +85,44 @@ public class DigestTests
 		Assert.False(RunDigestThread(1500));
 		Assert.DoesNotContain("UpdateDigestLastSent", _store.Calls);
 		Assert.DoesNotContain("GetDigestHeaders", _store.Calls);
+	}
+
+	[Fact]
+	public void TheHtmlDigestIsOneDocumentWithEveryMessage()
+	{
+		VaultNotifyManager manager = new VaultNotifyManager(_store);
+		_store.EmailSettings[0].Html = true;
+		_store.DigestItems.ForEach(di => di.BodyHtml = manager.ConstructLoginLogoutHtmlEmailBody("Vault", "ann", di.Subject, "now"));
+
+		Assert.Equal(0, manager.SendEmailDigests());
+		string strHtml = _store.SentBodies[0];
+		Assert.Equal("<html><body></body></html>", string.Concat(Regex.Matches(strHtml, "</?(html|body)>").Cast<Match>().Select(m => m.Value)));
+		Assert.Equal(2, Regex.Matches(strHtml, "Action: \\[Vault\\] ").Count);
+		Assert.EndsWith("</html>", strHtml);
+	}
+
+	private class LogLines : SimpleLogger
+	{
+		public readonly List<string> Lines = new List<string>();
+		public LogLines() : base(null, true, false, false) { EnableClass("all"); }
+		protected override void RealWriteLine(string strLogClass, string strMessage) { Lines.Add(strMessage); }
+	}
+
+	[Fact]
+	public void AFailedClearingOfTheDigestIsLoggedAsSuch()
+	{
+		LogLines log = new LogLines();
+		SimpleLogger.SetInstance(log);
+		_store.ClearDigestStatus = 1101;
+		try
+		{
+			Assert.Equal(1101, new VaultNotifyManager(_store).SendEmailDigests());
+		}
+		finally
+		{
+			SimpleLogger.SetInstance(null);
+		}
+		Assert.Single(log.Lines, l => l.StartsWith("Email digest sent"));
+		Assert.Contains(log.Lines, l => l.StartsWith("Clearing the email digest sent to [Ann]") && l.EndsWith("failed with status 1101"));
 	}
 }

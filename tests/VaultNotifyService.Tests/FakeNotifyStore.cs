@@ -21,12 +21,13 @@ internal class FakeNotifyStore : IVaultNotifyDataStore
 	public List<int> Subscribers;
 	public List<int> RepositoryUsers = new List<int>();
 	public NotifySCCLockChange LockChange;
+	public int ClearDigestStatus;
 
 	public int AddNotificationEvent(int nEventType, long nNativeID, VaultDateTime dtEvent, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int AddNotificationEvent(int nEventType, long nNativeID, VaultDateTime dtEvent, int nChgCommentMsgID, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int AddNotificationEvent(int nEventType, long nNativeID, VaultDateTime dtEvent, string strDeletedEventValuesXml, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
 	public int AddNotificationEvent(int nEventType, int[] nCoListIDs, VaultDateTime dtEvent, out int nNotificationEventID) { nNotificationEventID = default(int); return 0; }
-	public int ClearDigest(int nDigestID, int nNumItems) { Calls.Add("ClearDigest " + nDigestID); return 0; }
+	public int ClearDigest(int nDigestID, int nNumItems) { Calls.Add("ClearDigest " + nDigestID); return ClearDigestStatus; }
 	public int CheckUserRepository(int nRepID, int nUserID, out bool bUserHasAccess) { bUserHasAccess = RepositoryUsers.Contains(nUserID); return 0; }
 	public int CompareVaultSessionIDToLogin(int nUserID, string strSessionID, out bool bValidSessionID) { bValidSessionID = default(bool); return 0; }
 	public VaultPluginLib.PluginSQLConn GetSqlNotifyConn(int nCmdTimeout) { return null; }
