@@ -521,8 +521,8 @@ namespace CustomActionExe
                 xElem = (XmlElement)xNode;
                 // Attributes are written even when empty, overwriting any earlier values.
                 xElem.SetAttribute("impersonate", "true");
-                xElem.SetAttribute("userName", HttpUtility.HtmlEncode(strUser));
-                xElem.SetAttribute("password", HttpUtility.HtmlEncode(strPassword));
+                xElem.SetAttribute("userName", strUser);
+                xElem.SetAttribute("password", strPassword);
             }
             else
             {
@@ -543,8 +543,8 @@ namespace CustomActionExe
                             //Identity node does not exist, use processModel
                             xElem = xDoc.CreateElement("identity");
                             xElem.SetAttribute("impersonate", "true");
-                            xElem.SetAttribute("userName", HttpUtility.HtmlEncode(strUser));
-                            xElem.SetAttribute("password", HttpUtility.HtmlEncode(strPassword));
+                            xElem.SetAttribute("userName", strUser);
+                            xElem.SetAttribute("password", strPassword);
                             xSysWeb.InsertAfter(xElem, xNode);
                             // Stops right after the insert so the enumeration does not run on over
                             // the changed child list.
@@ -557,8 +557,8 @@ namespace CustomActionExe
                         //Identity node does not exist, and processModel does not exist -- just add identity
                         xElem = xDoc.CreateElement("identity");
                         xElem.SetAttribute("impersonate", "true");
-                        xElem.SetAttribute("userName", HttpUtility.HtmlEncode(strUser));
-                        xElem.SetAttribute("password", HttpUtility.HtmlEncode(strPassword));
+                        xElem.SetAttribute("userName", strUser);
+                        xElem.SetAttribute("password", strPassword);
                         xSysWeb.AppendChild(xElem);
                     }
                 }

@@ -171,7 +171,7 @@ namespace CustomActionExe.Tests
         /// <summary>
         /// Installs the package's web.config of a plugin service (019 or 020) as the installer does, for a site on port 8080.
         /// </summary>
-        private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod)
+        private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod, string strIdentityPwd = null)
         {
             string strService = Path.Combine(_strDir, "VaultService");
             string strCfg = Path.Combine(Directory.CreateDirectory(Path.Combine(strService, strPlugin)).FullName, "web.config");
@@ -180,7 +180,7 @@ namespace CustomActionExe.Tests
             using (SetupForm f = NewForm("/targetdir=" + strService))
             {
                 Call(f, "CreateCryptoRegistryValues");
-                Call(f, strMethod, false, "", "", "http", "8080", strConn, "admin", "pw");
+                Call(f, strMethod, strIdentityPwd != null, "DOM\\svc", strIdentityPwd ?? "", "http", "8080", strConn, "admin", "pw");
             }
             XmlDocument xdoc = new XmlDocument();
             xdoc.Load(strCfg);
@@ -202,6 +202,13 @@ namespace CustomActionExe.Tests
         {
             Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig"), "vault_server"));
             Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig"), "vault_server"));
+        }
+
+        [Fact]
+        public void ModifyIndexAndNotifyServiceWebConfig_ImpersonateTheCustomAccountWithThePasswordAsTyped()
+        {
+            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
+            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
         }
 
         [Fact]
