@@ -49,7 +49,7 @@ namespace CustomActionExe
 				strCurrentDatabase = MASTER_DB;
 			}
 
-			if (_nSQLServerMajorVer >= 9)
+			if (_nSQLServerMajorVer >= 9 && !bExistingDbs[2]) // an existing sgdragnet stops the upgrade below, before the options are reset
 			{
 				if (bExistingDbs[0])
 					SetSQLDatabaseOptionsForInstall(_SGMASTER_DB_NAME, ref bOriginalJobStateValues[0], ref bOriginalEnableStateValues[0],

@@ -366,6 +366,21 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void UpgradeExistingDatabases_RefusedForAWorkItemDatabase_LeavesAutoStatisticsOn()
+        {
+            // against the SQL Server stand-in holding the databases (sgdragnet with its tables, as create-databases.sh makes it)
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Set(f, "_nSQLServerMajorVer", 11);
+                Assert.Throws<Exception>(() => Call(f, "UpgradeExistingDatabases", false));
+                Assert.Equal(1, new SqlCommand("SELECT DATABASEPROPERTYEX('sgvault', 'IsAutoUpdateStatistics')", conn).ExecuteScalar());
+            }
+        }
+
+        [Fact]
         public void CheckDatabaseFate_SilentDropDb_ShowsDroppingDatabaseOnItsOwnLine()
         {
             // against the SQL Server stand-in holding the databases, as above
