@@ -171,7 +171,7 @@ namespace CustomActionExe.Tests
         /// <summary>
         /// Installs the package's web.config of a plugin service (019 or 020) as the installer does, for a site on port 8080.
         /// </summary>
-        private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod)
+        private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod, string strIdentityPwd = null)
         {
             string strService = Path.Combine(_strDir, "VaultService");
             string strCfg = Path.Combine(Directory.CreateDirectory(Path.Combine(strService, strPlugin)).FullName, "web.config");
@@ -180,7 +180,7 @@ namespace CustomActionExe.Tests
             using (SetupForm f = NewForm("/targetdir=" + strService))
             {
                 Call(f, "CreateCryptoRegistryValues");
-                Call(f, strMethod, false, "", "", "http", "8080", strConn, "admin", "pw");
+                Call(f, strMethod, strIdentityPwd != null, "DOM\\svc", strIdentityPwd ?? "", "http", "8080", strConn, "admin", "pw");
             }
             XmlDocument xdoc = new XmlDocument();
             xdoc.Load(strCfg);
@@ -202,6 +202,13 @@ namespace CustomActionExe.Tests
         {
             Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig"), "vault_server"));
             Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig"), "vault_server"));
+        }
+
+        [Fact]
+        public void ModifyIndexAndNotifyServiceWebConfig_ImpersonateTheCustomAccountWithThePasswordAsTyped()
+        {
+            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
+            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
         }
 
         [Fact]
@@ -355,6 +362,21 @@ namespace CustomActionExe.Tests
                 Call(f, "ResetSQLOptionsAfterInstall", "sgvault", false, false, true);
                 Assert.Equal(1, new SqlCommand("SELECT DATABASEPROPERTYEX('sgvault', 'IsAutoUpdateStatistics')", conn).ExecuteScalar());
                 Assert.Equal("SQL_Latin1_General_CP1_CI_AS", Call(f, "ExecuteSQLStatementWhichReturnsAString", "SELECT DATABASEPROPERTYEX('sgvault', 'Collation')"));
+            }
+        }
+
+        [Fact]
+        public void UpgradeExistingDatabases_RefusedForAWorkItemDatabase_LeavesAutoStatisticsOn()
+        {
+            // against the SQL Server stand-in holding the databases (sgdragnet with its tables, as create-databases.sh makes it)
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Set(f, "_nSQLServerMajorVer", 11);
+                Assert.Throws<Exception>(() => Call(f, "UpgradeExistingDatabases", false));
+                Assert.Equal(1, new SqlCommand("SELECT DATABASEPROPERTYEX('sgvault', 'IsAutoUpdateStatistics')", conn).ExecuteScalar());
             }
         }
 
