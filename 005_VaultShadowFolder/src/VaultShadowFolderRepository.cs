@@ -370,6 +370,18 @@ namespace VaultShadowFolder
 			Directory.Delete( directory.FullName, true );
 		}
 
+		/// <summary>
+		/// Makes the local folders of every folder below vcf.
+		/// </summary>
+		private void CreateFolders( VaultClientFolder vcf )
+		{
+			foreach ( VaultClientFolder vcfSub in vcf.Folders )
+			{
+				Directory.CreateDirectory( _ci.TreeCache.GetBestWorkingFolder( vcfSub ) );
+				CreateFolders( vcfSub );
+			}
+		}
+
 		void StartListeningForErrors()
 		{
 			if ( _ci != null )
@@ -1079,6 +1091,8 @@ namespace VaultShadowFolder
 													// SkipFileIfModified leaves locally changed files in
 													// place, not overwriting them.
 													_ci.Get( vcfTemp, true, true, sfa.ReadOnly ? VaultClientOperationsLib.MakeWritableType.Off : VaultClientOperationsLib.MakeWritableType.CleanOnly, (VaultClientOperationsLib.SetFileTimeType)sfa.FileDateOption, VaultClientOperationsLib.MergeType.SkipFileIfModified, null );
+													// Get brings files only: the folders without files are made here.
+													CreateFolders( vcfTemp );
 
 													// InitialGet is cleared and saved only after the Get
 													// succeeds, so a failed first Get is tried again in

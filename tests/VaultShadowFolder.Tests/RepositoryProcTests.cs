@@ -100,6 +100,7 @@ public class RepositoryProcTests : IDisposable
 			sfa.RepositoryPath = strPath;
 			sfa.LocalPath = Path.Combine(_strDir, "shadow" + strPath.Substring(2));
 			sfa.SynchRepository = false;
+			sfa.InitialGet = true; // as the admin page's Add
 			associations.Add(sfa);
 		}
 		VaultShadowFolderService.UpdateWorkingFolderAssociations(strWeb, rep.RepID, associations);
@@ -138,6 +139,25 @@ public class RepositoryProcTests : IDisposable
 			Commit(ci, vsfr, new ChangeSetItem_DeleteFolder(VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive("$/gone").ID, "$/gone"));
 			Commit(ci, vsfr, new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, Path.Combine(_strDir, "a.txt"), "$/keep/b.txt"));
 			Assert.True(WaitFor(Path.Combine(_strDir, "shadowkeep", "b.txt")));
+		}
+		finally
+		{
+			vsfr.SetExitFlag();
+			vsfr.ThreadProc.Join();
+		}
+	}
+
+	[Fact]
+	public void EmptyFoldersThatWereThereBeforeTheShadowFolderWasAddedAreMade()
+	{
+		ClientInstance ci;
+		VaultShadowFolderRepository vsfr = Start(out ci, new[] { "$/src/", "$/src/a.txt", "$/src/empty/", "$/src/p/", "$/src/p/e/" }, "$/src");
+		try
+		{
+			lock (vsfr.TxStack)
+				vsfr.TxStack.Push(0L);
+			Assert.True(WaitFor(Path.Combine(_strDir, "shadowsrc", "p", "e")));
+			Assert.True(Directory.Exists(Path.Combine(_strDir, "shadowsrc", "empty")));
 		}
 		finally
 		{
