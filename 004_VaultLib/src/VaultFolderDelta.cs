@@ -42,6 +42,50 @@ namespace VaultLib
          }
       }
 
+      /// <summary>
+      /// Reads into this folder what Write wrote to br: the folder, its files and (recursively)
+      /// its folders; a time written as 0 is read as not set.
+      /// </summary>
+      public void Read(System.IO.BinaryReader br)
+      {
+         ReadObject(br, this);
+         Files = new VaultFileDelta[br.ReadInt32()];
+         for (int i = 0; i < Files.Length; i++)
+         {
+            VaultFileDelta fd = Files[i] = new VaultFileDelta();
+            ReadObject(br, fd);
+            fd.FileLength = br.ReadInt64();
+            fd.FileCRC = br.ReadUInt32();
+            fd.EOL = br.ReadInt32();
+            fd.Mergeable = br.ReadInt32();
+         }
+         Folders = new VaultFolderDelta[br.ReadInt32()];
+         for (int i = 0; i < Folders.Length; i++)
+         {
+            Folders[i] = new VaultFolderDelta();
+            Folders[i].Read(br);
+         }
+      }
+
+      private static void ReadObject(System.IO.BinaryReader br, VaultFSObjectDelta d)
+      {
+         d.ID = br.ReadInt64();
+         d.ObjVerID = br.ReadInt64();
+         d.Version = br.ReadInt64();
+         d.Name = br.ReadString();
+         d.Name2 = br.ReadString();
+         d.Change = br.ReadInt32();
+         d.PinFromObjVerID = br.ReadInt64();
+         long nTicks = br.ReadInt64();
+         d.ModifiedDate = (nTicks != 0) ? new VaultDateTime(nTicks) : null;
+         nTicks = br.ReadInt64();
+         d.TxDate = (nTicks != 0) ? new VaultDateTime(nTicks) : null;
+         d.RefCount = br.ReadInt32();
+         d.Snapshot = br.ReadBoolean();
+         d.Branched = br.ReadBoolean();
+         d.Virtual = br.ReadBoolean();
+      }
+
       private static void WriteObject(System.IO.BinaryWriter bw, VaultFSObjectDelta d)
       {
          bw.Write(d.ID);

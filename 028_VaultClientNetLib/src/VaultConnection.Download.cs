@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 
 using VaultLib;
 
@@ -8,7 +9,8 @@ namespace VaultClientNetLib
 	/// <summary>
 	/// The file download of a connection: BeginDownloadFiles has the server prepare the
 	/// requested versions, GetDownloadFileStream fetches them (each a VaultStreamHeader and
-	/// its data, then with CRC=1 the data's CRC-32), EndDownloadFiles ends the download.
+	/// its data, then with CRC=1 the data's CRC-32), EndDownloadFiles ends the download. A
+	/// large tree delta comes through the same page (ReadTreeDeltaDownload).
 	/// </summary>
 	public partial class VaultConnection
 	{
@@ -63,6 +65,53 @@ namespace VaultClientNetLib
 			}
 			nCalcCRC = crc ^ 0xFFFFFFFFu;
 			return true;
+		}
+
+		/// <summary>
+		/// A large tree delta comes as a download: its root is an empty folder named after the
+		/// download ID, and the download holds the root folder's delta (VaultFolderDelta.Write)
+		/// VCDIFF-encoded against nothing. Fetches it (and ends the download), decodes it and
+		/// reads it back into delta.Root; any other delta (root "$") is left as it is.
+		/// </summary>
+		private void ReadTreeDeltaDownload( VaultRepositoryDelta delta )
+		{
+			if ( delta == null || delta.Root == null || delta.Root.Name == VaultConstItemPath.cnRoot )
+			{
+				return;
+			}
+			MemoryStream msDelta = new MemoryStream();
+			try
+			{
+				using ( HttpWebResponse http = GetDownloadFileStream( delta.Root.Name, false ) )
+				using ( Stream s = http.GetResponseStream() )
+				{
+					string strToken;
+					long nBytes = 0;
+					uint nCRC;
+					if ( ReadDownloadFileFromStream( s, msDelta, out strToken, 0, ref nBytes, null, false, out nCRC ) == false )
+					{
+						throw new InvalidDataException( "The tree delta's download " + delta.Root.Name + " is incomplete." );
+					}
+				}
+			}
+			finally
+			{
+				// frees the session's download, so the next one can begin
+				EndDownloadFiles( delta.Root.Name );
+			}
+			msDelta.Position = 0;
+			MemoryStream msFolder = new MemoryStream();
+			VCDiff.VCDiff dif = new VCDiff.VCDiff();
+			dif.SetSource();
+			dif.SetDelta( msDelta );
+			dif.SetTarget( msFolder );
+			if ( dif.Apply() == false )
+			{
+				throw new InvalidDataException( "The tree delta's download " + delta.Root.Name + " could not be decoded." );
+			}
+			msFolder.Position = 0;
+			delta.Root = new VaultFolderDelta();
+			delta.Root.Read( new BinaryReader( msFolder ) );
 		}
 	}
 }

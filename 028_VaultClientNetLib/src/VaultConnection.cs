@@ -258,7 +258,9 @@ namespace VaultClientNetLib
 			nNewRevision = 0;
 			dtLastCheck = ( dtLastClientCheck != null ) ? dtLastClientCheck : VaultDate.EmptyDate();
 			delta = null;
-			return Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, true );
+			int nStatus = Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, true );
+			ReadTreeDeltaDownload( delta );
+			return nStatus;
 		}
 
 		/// <summary>
@@ -268,7 +270,9 @@ namespace VaultClientNetLib
 		public int GetRepositoryStructure( int nRepID, long nBaseRevision, long nTargetRevision, bool bUseDBDeltaOnCacheMiss,
 			ref long nNewRevision, VaultDateTime dtLastClientCheck, ref VaultDateTime dtLastCheck, ref VaultRepositoryDelta delta )
 		{
-			return Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, bUseDBDeltaOnCacheMiss );
+			int nStatus = Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, bUseDBDeltaOnCacheMiss );
+			ReadTreeDeltaDownload( delta );
+			return nStatus;
 		}
 
 		/// <summary>

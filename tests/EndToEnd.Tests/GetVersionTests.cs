@@ -149,5 +149,32 @@ namespace EndToEnd.Tests
 				sel.SelectedFiles = new VaultClientFile[0];
 			}
 		}
+
+		[Fact]
+		public void AFreshCacheOfARepositoryOfAThousandFilesGetsItsTreeFromTheServersDownload()
+		{
+			string strLocal;
+			ClientInstance ci = Start( out strLocal );
+			// a tree delta of 1000 nodes or more (the server's default threshold) comes as a download
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/big" ) );
+			for ( int i = 1; i <= 1000; i++ )
+			{
+				string strSrc = Path.Combine( _strDir, "f" + i + ".txt" );
+				File.WriteAllText( strSrc, i + "\n" );
+				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, strSrc, "$/big/f" + i + ".txt" ) );
+			}
+			Assert.True( ci.Commit( items, "1000 files" ) );
+			ClientInstance ciFresh = new ClientInstance();
+			ciFresh.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cacheFresh" ) );
+			Assert.Equal( 0, ciFresh.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+			ciFresh.SetActiveRepositoryID( ci.ActiveRepositoryID, "admin", null, true, true );
+			string strWork = Directory.CreateDirectory( Path.Combine( _strDir, "workFresh" ) ).FullName;
+			ciFresh.TreeCache.SetWorkingFolder( "$/big", strWork );
+			VaultClientFile f = ciFresh.TreeCache.Repository.Root.FindFileRecursive( "$/big/f1000.txt" );
+			Assert.NotNull( f );
+			Get( ciFresh, f, MergeType.OverWrite );
+			Assert.Equal( "1000\n", File.ReadAllText( Path.Combine( strWork, "f1000.txt" ) ) );
+		}
 	}
 }
