@@ -1723,8 +1723,9 @@ namespace VaultClientPresentationLib
 			string backupLocation = String.Empty;
 			try
 			{
-				bool bUseWorkingFolder = false;
-				if (LocalSettingsCore.KeyExists("BackupFilesInWorkingFolder"))
+				// as the backups are made (BackupFile.GetBackupLocation): in the working folder unless a backup location is set and chosen
+				bool bUseWorkingFolder = true;
+				if (LocalSettings.GetString("BackupLocation").Length > 0)
 				{
 					bUseWorkingFolder = LocalSettings.GetBool("BackupFilesInWorkingFolder");
 				}

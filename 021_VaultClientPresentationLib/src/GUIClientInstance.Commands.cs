@@ -176,6 +176,7 @@ namespace VaultClientPresentationLib
 			MergeType mt = (MergeType)opts.GetInt("Merge");
 			MakeWritableType mwt = (MakeWritableType)opts.GetInt("MakeWritable");
 			bool bPrompt = opts.GetBool("PromptForOverwrite");
+			PerformDeletionsType pdt = (PerformDeletionsType)opts.GetInt("DeleteLocally");
 			string strDestination = null;
 
 			if (bForceDialog || bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
@@ -191,7 +192,7 @@ namespace VaultClientPresentationLib
 				inprop.Add(FormGetLatestVersion.Properties.DisableMerge, false);
 				inprop.Add(FormGetLatestVersion.Properties.MakeWritable, mwt);
 				inprop.Add(FormGetLatestVersion.Properties.PromptForOverwrite, bPrompt);
-				inprop.Add(FormGetLatestVersion.Properties.PerformDeletions, (PerformDeletionsType)opts.GetInt("DeleteLocally"));
+				inprop.Add(FormGetLatestVersion.Properties.PerformDeletions, pdt);
 				if (InvokeDialog(typeof(FormGetLatestVersion), inprop, out outprop) != DialogResult.OK)
 				{
 					return false;
@@ -206,6 +207,7 @@ namespace VaultClientPresentationLib
 				mt = (MergeType)outprop[FormGetLatestVersion.Properties.Merge];
 				mwt = (MakeWritableType)outprop[FormGetLatestVersion.Properties.MakeWritable];
 				bPrompt = (bool)outprop[FormGetLatestVersion.Properties.PromptForOverwrite];
+				pdt = (PerformDeletionsType)outprop[FormGetLatestVersion.Properties.PerformDeletions];
 				bool bShow = !(bool)outprop[FormGetLatestVersion.Properties.OnlyShowWithShift];
 				if (bShow != bDialogNeeded)
 				{
@@ -225,7 +227,11 @@ namespace VaultClientPresentationLib
 				if (bFolder)
 				{
 					if (strDestination == null)
+					{
 						_clientInstance.Get(folder, bRecursive, false, mwt, sftt, mt, prompt);
+						// the working copies of files deleted in the repository, as the dialog or the options say
+						_clientInstance.PerformPendingLocalDeletions(folder.FullPath, pdt);
+					}
 					else
 						_clientInstance.GetToNonWorkingFolder(folder, bRecursive, false, mt == MergeType.OverWrite, mwt, sftt, strDestination, prompt);
 				}

@@ -149,5 +149,33 @@ namespace EndToEnd.Tests
 				sel.SelectedFiles = new VaultClientFile[0];
 			}
 		}
+
+		/// <summary>The GUI's Get Latest of a folder removes the working copy of a file another client deleted since, as the options (Local Files: Remove working copy) say.</summary>
+		[Fact]
+		public void GuiGetLatestOfAFolderRemovesTheWorkingCopyOfADeletedFileAsTheOptionsSay()
+		{
+			string strLocal;
+			ClientInstance ci = Start( out strLocal );
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ciA = gci.ClientInstance;
+			ciA.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cacheA" ) );
+			Assert.Equal( 0, ciA.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+			ciA.SetActiveRepositoryID( ci.ActiveRepositoryID, "admin", null, true, true );
+			ciA.UserOptions.SetBool( "ShowGetLatestFolder", false );
+			ciA.UserOptions.SetString( "DeleteLocally", ( (int)PerformDeletionsType.RemoveWorkingCopy ).ToString() );
+			string strWorkA = Directory.CreateDirectory( Path.Combine( _strDir, "workA" ) ).FullName;
+			ciA.TreeCache.SetWorkingFolder( "$/docs", strWorkA );
+			RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+			sel.SelectedFolder = ciA.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			Assert.True( gci.GetLatestVersion( sel, false ) );
+			Assert.True( File.Exists( Path.Combine( strWorkA, "a.txt" ) ) );
+			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, string.Empty, string.Empty, f.ID, f.FullPath ) );
+			Assert.True( ci.Commit( items ) );
+			Assert.True( gci.GetLatestVersion( sel, false ) );
+			Assert.False( File.Exists( Path.Combine( strWorkA, "a.txt" ) ) );
+		}
 	}
 }

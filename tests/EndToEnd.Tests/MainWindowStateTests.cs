@@ -521,5 +521,41 @@ namespace EndToEnd.Tests
 			gci.DestroyManagedViewControl( explorer );
 			ci.Logout();
 		}
+
+		/// <summary>A folder's Properties list the backup a get made of an edited file, for a user who never saved the local options.</summary>
+		[Fact]
+		public void FolderPropertiesListTheBackupsWithoutSavedLocalSettings()
+		{
+			string strOldConfigHome = Environment.GetEnvironmentVariable( "XDG_CONFIG_HOME" );
+			Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", Path.Combine( _strDir, "config" ) );
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			try
+			{
+				GUIClientInstance gci = new GUIClientInstance();
+				gci.Init( null, VaultConnection.AccessLevelType.Normal );
+				ClientInstance ci = gci.ClientInstance;
+				LoginWithRepository( ci );
+				string strWork = Path.Combine( _strDir, "work" );
+				ci.TreeCache.SetWorkingFolder( "$/docs", strWork );
+				VaultClientFile file = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+				ci.Get( file, true, MakeWritableType.CleanOnly, SetFileTimeType.Current, MergeType.OverWrite, null );
+				File.WriteAllText( Path.Combine( strWork, "a.txt" ), "edited\n" );
+				// the get over the edit keeps it as a backup
+				ci.Get( file, true, MakeWritableType.CleanOnly, SetFileTimeType.Current, MergeType.OverWrite, null );
+				VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+				using ( FormFolderProperties form = new FormFolderProperties( gci, ci.GetFolderProperties( docs.FullPath, docs.ObjVerID ), docs ) )
+				{
+					form.Show();
+					TreeView tree = (TreeView)typeof( FormFolderProperties ).GetField( "treeViewBackups", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( form );
+					Assert.Equal( 1, tree.Nodes.Count );
+				}
+				ci.Logout();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", strOldConfigHome );
+				LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			}
+		}
 	}
 }
