@@ -67,13 +67,28 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The diff program for the file strFileName (null for folders) and its arguments: the
-		/// program and arguments of the local settings ("DiffApp", "DiffArgs"; the arguments
-		/// default to the two paths). False, after telling the user, when no program is set.
+		/// first program of the options' external programs ("CustomExternalApps") that diffs
+		/// files with its extension, else the program and arguments of the local settings
+		/// ("DiffApp", "DiffArgs"; the arguments default to the two paths). False, after telling
+		/// the user, when no program is set.
 		/// </summary>
 		public bool GetDiffApp(string strFileName, out string appName, out string appArgs, IWin32Window owner)
 		{
 			appName = LocalSettings.GetString("DiffApp");
 			appArgs = LocalSettings.GetString("DiffArgs");
+			string strExt = (strFileName != null) ? System.IO.Path.GetExtension(strFileName).TrimStart('.') : string.Empty;
+			int nCount = LocalSettings.GetInt("CustomExternalApps");
+			for (int i = 0; i < nCount && strExt.Length > 0; i++)
+			{
+				string strKey = "CustomExternalApps." + i + ".";
+				LocalSettings.CustomExternalApp app = new LocalSettings.CustomExternalApp(LocalSettings.GetString(strKey + "Name"), LocalSettings.GetString(strKey + "Extensions"));
+				if (LocalSettings.GetBool(strKey + "DiffEnabled") && app.HasExtension(strExt, true))
+				{
+					appName = LocalSettings.GetString(strKey + "DiffApp");
+					appArgs = LocalSettings.GetString(strKey + "DiffArgs");
+					break;
+				}
+			}
 			if (string.IsNullOrEmpty(appName))
 			{
 				ShowMessageBox(owner, "No diff program is set. Choose one in the options (Diff/Merge).", Brander.CompanyWithProductName);

@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
+using VaultLib;
 using Xunit;
 
 namespace VaultClientPresentationLib.Tests
@@ -41,6 +44,36 @@ namespace VaultClientPresentationLib.Tests
 		{
 			Assert.Equal(DiffAgainstType.ExternalFolder, Choose(Client("HistoryDiff", DiffAgainstType.ExternalFile), FormDiffDlg.DiffDlgStyle.DiffRepFolder, "/tmp"));
 			Assert.Equal(DiffAgainstType.FileInVault, Choose(Client("HistoryDiff", DiffAgainstType.FolderInVault), FormDiffDlg.DiffDlgStyle.DiffRepFile, "$/a.txt"));
+		}
+
+		[Fact]
+		public void AFileIsDiffedWithTheExternalProgramOfItsExtension()
+		{
+			string strOldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			string strDir = Path.Combine(Path.GetTempPath(), "diffapp-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strDir);
+			LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+			try
+			{
+				// Tools - Options: the diff program, and an external program diffing *.xml files
+				string[] arKeys = { "DiffApp", "CustomExternalApps", "CustomExternalApps.0.Name", "CustomExternalApps.0.Extensions", "CustomExternalApps.0.DiffEnabled", "CustomExternalApps.0.DiffApp" };
+				string[] arValues = { "diff", "1", "xml", "*.xml", "True", "xmldiff" };
+				for (int i = 0; i < arKeys.Length; i++)
+				{
+					LocalSettings.SetString(arKeys[i], arValues[i]);
+				}
+				string strApp, strArgs;
+				Assert.True(new GUIClientInstance().GetDiffApp("a.xml", out strApp, out strArgs, null));
+				Assert.Equal("xmldiff", strApp);
+				Assert.True(new GUIClientInstance().GetDiffApp("a.txt", out strApp, out strArgs, null));
+				Assert.Equal("diff", strApp);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strOldConfigHome);
+				LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+				Directory.Delete(strDir, true);
+			}
 		}
 	}
 }
