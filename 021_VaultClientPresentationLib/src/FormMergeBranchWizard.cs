@@ -525,6 +525,7 @@ namespace VaultClientPresentationLib
 						MergeBranchChange c = new MergeBranchChange();
 						c.RequestType = item.RequestType;
 						c.OriginPath = item.ItemPath1;
+						c.OriginID = item.ID;
 						c.TargetPath = MergeBranchChange.MapToTarget(_folderOrigin.FullPath, _folderTarget.FullPath, item.ItemPath1);
 						c.Version = h.Version;
 						c.User = h.UserLogin;
@@ -647,7 +648,8 @@ namespace VaultClientPresentationLib
 					{
 						continue;
 					}
-					VaultClientFile file = _ci.Repository.Root.FindFileRecursive(c.OriginPath);
+					// by its ID when it was renamed or moved since
+					VaultClientFile file = _ci.Repository.Root.FindFileRecursive(c.OriginPath) ?? _ci.Repository.Root.FindFileRecursive(c.OriginID);
 					if (file == null)
 					{
 						c.Warning = "The origin file no longer exists.";

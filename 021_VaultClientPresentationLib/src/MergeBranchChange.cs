@@ -27,6 +27,8 @@ namespace VaultClientPresentationLib
 		public int RequestType;
 		/// <summary>The origin item's repository path.</summary>
 		public string OriginPath;
+		/// <summary>The origin item's object ID.</summary>
+		public long OriginID;
 		/// <summary>Where the item is in the target folder.</summary>
 		public string TargetPath;
 		/// <summary>A rename's new name, or a move's / share's new parent folder in the target.</summary>
