@@ -1537,6 +1537,8 @@ namespace VaultClientPresentationLib
 				// There is always one share path, and we don't want to see it,
 				// so any hidden folders will have more than one share path.
 				listBoxShareLinks.BeginUpdate();
+				// filled anew each time the properties are loaded (after an undelete too)
+				listBoxShareLinks.Items.Clear();
 				listBoxShareLinks.Visible = true;
 				labelShareLinks.Text = String.Format(
 					Resources.DialogStrings.GetString("FormFolderProperties_labelShareLinks"),
@@ -1650,6 +1652,7 @@ namespace VaultClientPresentationLib
 			if (null != _vFolder)
 			{
 				this.treeViewBackups.BeginUpdate();
+				this.treeViewBackups.Nodes.Clear();
 
 				TreeNode top = new TreeNode(_vFolder.Name, 0, 1, AddChildrenRecurse(_vFolder.Name, _vFolder, true));
 				top.Tag = _vFolder;

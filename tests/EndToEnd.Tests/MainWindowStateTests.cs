@@ -522,9 +522,12 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
-		/// <summary>A folder's Properties list the backup a get made of an edited file, for a user who never saved the local options.</summary>
-		[Fact]
-		public void FolderPropertiesListTheBackupsWithoutSavedLocalSettings()
+		/// <summary>
+		/// Logs a new client in with $/docs/a.txt, whose edit a get kept as a backup in the working folder, under the local
+		/// settings of a user who never saved them; before changes the repository, then test gets $/docs' Properties (shown), and the
+		/// settings come back.
+		/// </summary>
+		void WithFolderPropertiesOfABackup( Action<ClientInstance> before, Action<FormFolderProperties> test )
 		{
 			string strOldConfigHome = Environment.GetEnvironmentVariable( "XDG_CONFIG_HOME" );
 			Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", Path.Combine( _strDir, "config" ) );
@@ -542,12 +545,12 @@ namespace EndToEnd.Tests
 				File.WriteAllText( Path.Combine( strWork, "a.txt" ), "edited\n" );
 				// the get over the edit keeps it as a backup
 				ci.Get( file, true, MakeWritableType.CleanOnly, SetFileTimeType.Current, MergeType.OverWrite, null );
+				before( ci );
 				VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
 				using ( FormFolderProperties form = new FormFolderProperties( gci, ci.GetFolderProperties( docs.FullPath, docs.ObjVerID ), docs ) )
 				{
 					form.Show();
-					TreeView tree = (TreeView)typeof( FormFolderProperties ).GetField( "treeViewBackups", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( form );
-					Assert.Equal( 1, tree.Nodes.Count );
+					test( form );
 				}
 				ci.Logout();
 			}
@@ -556,6 +559,43 @@ namespace EndToEnd.Tests
 				Environment.SetEnvironmentVariable( "XDG_CONFIG_HOME", strOldConfigHome );
 				LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
 			}
+		}
+
+		static T FormField<T>( FormFolderProperties form, string strName )
+		{
+			return (T)typeof( FormFolderProperties ).GetField( strName, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( form );
+		}
+
+		/// <summary>A folder's Properties list the backup a get made of an edited file, for a user who never saved the local options.</summary>
+		[Fact]
+		public void FolderPropertiesListTheBackupsWithoutSavedLocalSettings()
+		{
+			WithFolderPropertiesOfABackup( ci => { }, form => Assert.Equal( 1, FormField<TreeView>( form, "treeViewBackups" ).Nodes.Count ) );
+		}
+
+		/// <summary>An undelete in a folder's Properties reads the folder again: its backups and its share links are listed once still.</summary>
+		[Fact]
+		public void FolderPropertiesListTheBackupsAndLinksOnceAfterAnUndelete()
+		{
+			WithFolderPropertiesOfABackup( ci =>
+			{
+				// $/docs shared to $/sh, and a deleted $/docs/b.txt
+				ChangeSetItemColl items = new ChangeSetItemColl();
+				items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/sh" ) );
+				items.Add( new ChangeSetItem_Share( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ID, "$/docs", "$/sh" ) );
+				items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/docs/b.txt" ) );
+				Assert.True( ci.Commit( items ) );
+				items = new ChangeSetItemColl();
+				items.Add( new ChangeSetItem_DeleteFile( VaultDateTime.Now, string.Empty, string.Empty, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" ).ID, "$/docs/b.txt" ) );
+				Assert.True( ci.Commit( items ) );
+			}, form =>
+			{
+				FormField<TabControl>( form, "tabControlProperties" ).SelectedIndex = 1;
+				FormField<ListView>( form, "listViewDeletedObjects" ).Items[0].Selected = true;
+				FormField<Button>( form, "buttonUndelete" ).PerformClick();
+				Assert.Equal( 1, FormField<TreeView>( form, "treeViewBackups" ).Nodes.Count );
+				Assert.Equal( 1, FormField<ListBox>( form, "listBoxShareLinks" ).Items.Count );
+			} );
 		}
 	}
 }
