@@ -32,12 +32,14 @@ namespace VaultClientOperationsLib
 		#region Setup
 
 		/// <summary>
-		/// Prepares the client for the given access, with its caches in the user's local
+		/// Prepares the client for the given access, with its caches in the cache location of the
+		/// local settings ("CacheLocation", Tools - Options), else in the user's local
 		/// application data.
 		/// </summary>
 		public void Init( VaultConnection.AccessLevelType accessLevel )
 		{
-			Init( accessLevel, Path.Combine( Path.Combine( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "DorlaRen" ), "Vault" ), "Client Cache" ) );
+			string strCacheLocation = LocalSettings.GetString( "CacheLocation" );
+			Init( accessLevel, ( strCacheLocation.Length > 0 ) ? strCacheLocation : Path.Combine( Path.Combine( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "DorlaRen" ), "Vault" ), "Client Cache" ) );
 		}
 
 		/// <summary>

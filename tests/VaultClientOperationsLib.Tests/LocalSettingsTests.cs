@@ -39,5 +39,17 @@ namespace VaultClientOperationsLib.Tests
 			Assert.True( LocalSettingsCore.KeyExists( "lastprofilename" ) );
 			Assert.False( LocalSettingsCore.KeyExists( "BackupLocation" ) );
 		}
+
+		[Fact]
+		public void TheClientKeepsItsCachesInTheCacheLocationOfTheSettings()
+		{
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			string strCache = Path.Combine( _tmp.Path, "cache" );
+			LocalSettings.SetString( "CacheLocation", strCache );
+			ClientInstance ci = new ClientInstance();
+			ci.Init( VaultClientNetLib.VaultConnection.AccessLevelType.Normal );
+			ci.SetActiveRepositoryID( 7, "admin", "rep7", false, false );
+			Assert.StartsWith( strCache, ci.TreeCache.LocalStoragePath );
+		}
 	}
 }
