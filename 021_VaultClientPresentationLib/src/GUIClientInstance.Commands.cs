@@ -101,6 +101,8 @@ namespace VaultClientPresentationLib
 			int nStatus;
 			try
 			{
+				// the proxy chosen in Tools - Options (Network Settings), as the IDE's login takes it
+				_clientInstance.Connection.ResetProxy(LocalSettings.GetInt("ProxySetting"), LocalSettings.GetString("ProxyManualServer"), LocalSettings.GetString("ProxyManualPort"));
 				nStatus = _clientInstance.Login(strURL, strUser, strPassword);
 			}
 			catch (Exception e)

@@ -1,6 +1,10 @@
+using System;
+using System.IO;
 using System.Windows.Forms;
+using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
+using VaultLib;
 using Xunit;
 
 namespace VaultClientPresentationLib.Tests
@@ -116,6 +120,31 @@ namespace VaultClientPresentationLib.Tests
 						Assert.True(c.Bottom <= tab.ClientSize.Height, c.Name);
 					}
 				}
+			}
+		}
+
+		[Fact]
+		public void TheLoginTakesTheProxyOfTheNetworkSettings()
+		{
+			string strOldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			string strDir = Path.Combine(Path.GetTempPath(), "proxy-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strDir);
+			LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+			try
+			{
+				// Network Settings: no proxy
+				LocalSettings.SetString("ProxySetting", "1");
+				GUIClientInstance gci = new GUIClientInstance();
+				gci.Init(null, VaultConnection.AccessLevelType.Normal);
+				gci.BeginQueueingErrorMessages();
+				Assert.False(gci.LoginAndChooseRepository("http://127.0.0.1:1/VaultService", "admin", "x", null));
+				Assert.Null(gci.ClientInstance.Connection.Proxy);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strOldConfigHome);
+				LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+				Directory.Delete(strDir, true);
 			}
 		}
 	}
