@@ -101,6 +101,8 @@ namespace VaultClientPresentationLib
 			int nStatus;
 			try
 			{
+				// the proxy chosen in Tools - Options (Network Settings), as the IDE's login takes it
+				_clientInstance.Connection.ResetProxy(LocalSettings.GetInt("ProxySetting"), LocalSettings.GetString("ProxyManualServer"), LocalSettings.GetString("ProxyManualPort"));
 				nStatus = _clientInstance.Login(strURL, strUser, strPassword);
 			}
 			catch (Exception e)
@@ -176,6 +178,7 @@ namespace VaultClientPresentationLib
 			MergeType mt = (MergeType)opts.GetInt("Merge");
 			MakeWritableType mwt = (MakeWritableType)opts.GetInt("MakeWritable");
 			bool bPrompt = opts.GetBool("PromptForOverwrite");
+			PerformDeletionsType pdt = (PerformDeletionsType)opts.GetInt("DeleteLocally");
 			string strDestination = null;
 
 			if (bForceDialog || bDialogNeeded || ParentWindowReportsShiftKeyIsDown())
@@ -191,7 +194,7 @@ namespace VaultClientPresentationLib
 				inprop.Add(FormGetLatestVersion.Properties.DisableMerge, false);
 				inprop.Add(FormGetLatestVersion.Properties.MakeWritable, mwt);
 				inprop.Add(FormGetLatestVersion.Properties.PromptForOverwrite, bPrompt);
-				inprop.Add(FormGetLatestVersion.Properties.PerformDeletions, (PerformDeletionsType)opts.GetInt("DeleteLocally"));
+				inprop.Add(FormGetLatestVersion.Properties.PerformDeletions, pdt);
 				if (InvokeDialog(typeof(FormGetLatestVersion), inprop, out outprop) != DialogResult.OK)
 				{
 					return false;
@@ -206,6 +209,7 @@ namespace VaultClientPresentationLib
 				mt = (MergeType)outprop[FormGetLatestVersion.Properties.Merge];
 				mwt = (MakeWritableType)outprop[FormGetLatestVersion.Properties.MakeWritable];
 				bPrompt = (bool)outprop[FormGetLatestVersion.Properties.PromptForOverwrite];
+				pdt = (PerformDeletionsType)outprop[FormGetLatestVersion.Properties.PerformDeletions];
 				bool bShow = !(bool)outprop[FormGetLatestVersion.Properties.OnlyShowWithShift];
 				if (bShow != bDialogNeeded)
 				{
@@ -225,7 +229,11 @@ namespace VaultClientPresentationLib
 				if (bFolder)
 				{
 					if (strDestination == null)
+					{
 						_clientInstance.Get(folder, bRecursive, false, mwt, sftt, mt, prompt);
+						// the working copies of files deleted in the repository, as the dialog or the options say
+						_clientInstance.PerformPendingLocalDeletions(folder.FullPath, pdt);
+					}
 					else
 						_clientInstance.GetToNonWorkingFolder(folder, bRecursive, false, mt == MergeType.OverWrite, mwt, sftt, strDestination, prompt);
 				}
