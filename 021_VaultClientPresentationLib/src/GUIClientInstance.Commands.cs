@@ -230,6 +230,8 @@ namespace VaultClientPresentationLib
 				{
 					if (strDestination == null)
 					{
+						// the working copies of files renamed or moved in the repository go to their new places first
+						_clientInstance.PerformPendingServerNamespaceChanges(folder.FullPath);
 						_clientInstance.Get(folder, bRecursive, false, mwt, sftt, mt, prompt);
 						// the working copies of files deleted in the repository, as the dialog or the options say
 						_clientInstance.PerformPendingLocalDeletions(folder.FullPath, pdt);

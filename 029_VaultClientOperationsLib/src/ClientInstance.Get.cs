@@ -27,6 +27,17 @@ namespace VaultClientOperationsLib
 		/// </summary>
 		public VaultGetResponse[] Get( VaultClientFile[] files, bool bOverwriteReadOnly, MakeWritableType mwt, SetFileTimeType sftt, MergeType mt, OverwritePrompt prompt )
 		{
+			// the server gives a renamed or moved file a new version of the same content and sends
+			// nothing for it from the old baseline: an unmodified working copy of it takes that version
+			foreach ( VaultClientFile f in files )
+			{
+				WorkingFolder wf = GetWorkingFolder( f );
+				if ( wf != null && wf.HasManagedFile( f ) && File.Exists( wf.GetWorkingFilename( f ) ) && wf.GetDisplayVersion( f ) < f.Version && wf.IsModified( f ) == false
+					&& new FileCRC32().GetCRC( wf.GetWorkingFilename( f ) ) == f.FileCRC )
+				{
+					wf.SetBaseline( f );
+				}
+			}
 			return Download( files, false, delegate( VaultClientFile file )
 			{
 				// A missing working file comes whole: from a baseline at the requested version the

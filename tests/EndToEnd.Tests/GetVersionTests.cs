@@ -204,5 +204,31 @@ namespace EndToEnd.Tests
 			Assert.True( gci.GetLatestVersion( sel, false ) );
 			Assert.False( File.Exists( Path.Combine( strWorkA, "a.txt" ) ) );
 		}
+
+		/// <summary>The GUI's Get Latest of a folder moves the working copy of a file another client renamed since to its new name.</summary>
+		[Fact]
+		public void GuiGetLatestOfAFolderMovesTheWorkingCopyOfARenamedFile()
+		{
+			string strLocal;
+			ClientInstance ci = Start( out strLocal );
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ciA = gci.ClientInstance;
+			ciA.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "cacheA" ) );
+			Assert.Equal( 0, ciA.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+			ciA.SetActiveRepositoryID( ci.ActiveRepositoryID, "admin", null, true, true );
+			ciA.UserOptions.SetBool( "ShowGetLatestFolder", false );
+			string strWorkA = Directory.CreateDirectory( Path.Combine( _strDir, "workA" ) ).FullName;
+			ciA.TreeCache.SetWorkingFolder( "$/docs", strWorkA );
+			RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+			sel.SelectedFolder = ciA.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			Assert.True( gci.GetLatestVersion( sel, false ) );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID, "$/docs/a.txt", "b.txt" ) );
+			Assert.True( ci.Commit( items ) );
+			Assert.True( gci.GetLatestVersion( sel, false ) );
+			Assert.Equal( new string[] { Path.Combine( strWorkA, "b.txt" ) }, Directory.GetFiles( strWorkA ) );
+			Assert.Equal( "one\n", File.ReadAllText( Path.Combine( strWorkA, "b.txt" ) ) );
+		}
 	}
 }
