@@ -76,18 +76,11 @@ namespace VaultClientPresentationLib
 		{
 			appName = LocalSettings.GetString("DiffApp");
 			appArgs = LocalSettings.GetString("DiffArgs");
-			string strExt = (strFileName != null) ? System.IO.Path.GetExtension(strFileName).TrimStart('.') : string.Empty;
-			int nCount = LocalSettings.GetInt("CustomExternalApps");
-			for (int i = 0; i < nCount && strExt.Length > 0; i++)
+			string strKey = GetCustomExternalAppKey(strFileName, "Diff");
+			if (strKey != null)
 			{
-				string strKey = "CustomExternalApps." + i + ".";
-				LocalSettings.CustomExternalApp app = new LocalSettings.CustomExternalApp(LocalSettings.GetString(strKey + "Name"), LocalSettings.GetString(strKey + "Extensions"));
-				if (LocalSettings.GetBool(strKey + "DiffEnabled") && app.HasExtension(strExt, true))
-				{
-					appName = LocalSettings.GetString(strKey + "DiffApp");
-					appArgs = LocalSettings.GetString(strKey + "DiffArgs");
-					break;
-				}
+				appName = LocalSettings.GetString(strKey + "DiffApp");
+				appArgs = LocalSettings.GetString(strKey + "DiffArgs");
 			}
 			if (string.IsNullOrEmpty(appName))
 			{

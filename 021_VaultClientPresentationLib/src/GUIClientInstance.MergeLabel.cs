@@ -117,6 +117,27 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// The local settings' key ("CustomExternalApps.N.") of the first of the options' external
+		/// programs whose strUse ("Diff", "Merge") is on for the extension of strFileName; null
+		/// when none is (or no file is named).
+		/// </summary>
+		private static string GetCustomExternalAppKey(string strFileName, string strUse)
+		{
+			string strExt = (strFileName != null) ? Path.GetExtension(strFileName).TrimStart('.') : string.Empty;
+			int nCount = LocalSettings.GetInt("CustomExternalApps");
+			for (int i = 0; i < nCount && strExt.Length > 0; i++)
+			{
+				string strKey = "CustomExternalApps." + i + ".";
+				LocalSettings.CustomExternalApp app = new LocalSettings.CustomExternalApp(LocalSettings.GetString(strKey + "Name"), LocalSettings.GetString(strKey + "Extensions"));
+				if (LocalSettings.GetBool(strKey + strUse + "Enabled") && app.HasExtension(strExt, true))
+				{
+					return strKey;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The merge program for the file strFileName and its arguments: the first program of
 		/// the options' external programs ("CustomExternalApps") that merges files with its
 		/// extension (with whether it resolves the merge status, and on which exit code), else
@@ -129,22 +150,15 @@ namespace VaultClientPresentationLib
 			appArgs = LocalSettings.GetString("MergeArgs");
 			bAutoResolve = false;
 			nSuccessCode = 0;
-			string strExt = (strFileName != null) ? Path.GetExtension(strFileName).TrimStart('.') : string.Empty;
-			int nCount = LocalSettings.GetInt("CustomExternalApps");
-			for (int i = 0; i < nCount && strExt.Length > 0; i++)
+			string strKey = GetCustomExternalAppKey(strFileName, "Merge");
+			if (strKey != null)
 			{
-				string strKey = "CustomExternalApps." + i + ".";
-				LocalSettings.CustomExternalApp app = new LocalSettings.CustomExternalApp(LocalSettings.GetString(strKey + "Name"), LocalSettings.GetString(strKey + "Extensions"));
-				if (LocalSettings.GetBool(strKey + "MergeEnabled") && app.HasExtension(strExt, true))
+				appName = LocalSettings.GetString(strKey + "MergeApp");
+				appArgs = LocalSettings.GetString(strKey + "MergeArgs");
+				bAutoResolve = LocalSettings.GetBool(strKey + "MergeAutoResolve");
+				if (!int.TryParse(LocalSettings.GetString(strKey + "MergeAppReturnCode"), out nSuccessCode))
 				{
-					appName = LocalSettings.GetString(strKey + "MergeApp");
-					appArgs = LocalSettings.GetString(strKey + "MergeArgs");
-					bAutoResolve = LocalSettings.GetBool(strKey + "MergeAutoResolve");
-					if (!int.TryParse(LocalSettings.GetString(strKey + "MergeAppReturnCode"), out nSuccessCode))
-					{
-						nSuccessCode = 0;
-					}
-					break;
+					nSuccessCode = 0;
 				}
 			}
 			if (string.IsNullOrEmpty(appArgs))
