@@ -33,12 +33,24 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// Prepares the client for the given access, with its caches in the cache location of the
-		/// local settings ("CacheLocation", Tools - Options), else in the user's local
-		/// application data.
+		/// local settings ("CacheLocation", Tools - Options), else (none set, or one that cannot be
+		/// made) in the user's local application data.
 		/// </summary>
 		public void Init( VaultConnection.AccessLevelType accessLevel )
 		{
 			string strCacheLocation = LocalSettings.GetString( "CacheLocation" );
+			try
+			{
+				if ( strCacheLocation.Length > 0 )
+				{
+					Directory.CreateDirectory( strCacheLocation );
+				}
+			}
+			catch ( Exception e )
+			{
+				SimpleLogger.Log.WriteLine( null, "The cache location \"" + strCacheLocation + "\" cannot be made; the default one is used.", e );
+				strCacheLocation = string.Empty;
+			}
 			Init( accessLevel, ( strCacheLocation.Length > 0 ) ? strCacheLocation : Path.Combine( Path.Combine( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "DorlaRen" ), "Vault" ), "Client Cache" ) );
 		}
 

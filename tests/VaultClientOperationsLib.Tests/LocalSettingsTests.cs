@@ -51,5 +51,27 @@ namespace VaultClientOperationsLib.Tests
 			ci.SetActiveRepositoryID( 7, "admin", "rep7", false, false );
 			Assert.StartsWith( strCache, ci.TreeCache.LocalStoragePath );
 		}
+
+		[Fact]
+		public void ACacheLocationThatCannotBeMadeLeavesTheCachesInTheDefaultFolder()
+		{
+			string strOldDataHome = Environment.GetEnvironmentVariable( "XDG_DATA_HOME" );
+			Environment.SetEnvironmentVariable( "XDG_DATA_HOME", _tmp.Path );
+			try
+			{
+				LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+				string strFile = Path.Combine( _tmp.Path, "file" );
+				File.WriteAllText( strFile, "" );
+				LocalSettings.SetString( "CacheLocation", Path.Combine( strFile, "cache" ) );
+				ClientInstance ci = new ClientInstance();
+				ci.Init( VaultClientNetLib.VaultConnection.AccessLevelType.Normal );
+				ci.SetActiveRepositoryID( 7, "admin", "rep7", false, false );
+				Assert.StartsWith( Path.Combine( _tmp.Path, "DorlaRen" ), ci.TreeCache.LocalStoragePath );
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable( "XDG_DATA_HOME", strOldDataHome );
+			}
+		}
 	}
 }
