@@ -378,7 +378,7 @@ namespace VaultClientPresentationLib
 			}
 			if (StartOptions != null)
 			{
-				if (_optionsOrigin != OptionsOrigin.fromParent && _gci != null && _gci.ClientInstance != null && _gci.ClientInstance.Connection != null)
+				if (_optionsOrigin != OptionsOrigin.fromParent && _gci != null && _gci.ClientInstance != null && SelectionStateTypeNone.IsLoggedIn(_gci.ClientInstance))
 				{
 					StartOptions.SaveOnlyTheseOptions(col);
 				}

@@ -32,9 +32,10 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The options dialog for this instance's options, opened from origin; OK writes them (to
-		/// the server unless origin is fromParent) and applies them. False when cancelled. Unless
-		/// origin is fromParent the notification pages start from the user's stored criteria and OK
-		/// sends their changes (nothing is sent when the criteria could not be loaded).
+		/// the server unless origin is fromParent or the client is not logged in) and applies them.
+		/// False when cancelled. Unless origin is fromParent or the client is not logged in, the
+		/// notification pages start from the user's stored criteria and OK sends their changes
+		/// (nothing is sent when the criteria could not be loaded).
 		/// </summary>
 		public bool Options(FormOptions.OptionsOrigin origin)
 		{
@@ -45,7 +46,7 @@ namespace VaultClientPresentationLib
 			using (FormOptions form = new FormOptions(this, _clientInstance.UserOptions, origin))
 			{
 				NotificationCriteriaOptions nco = null;
-				bool bServer = origin != FormOptions.OptionsOrigin.fromParent && _clientInstance.Connection != null;
+				bool bServer = origin != FormOptions.OptionsOrigin.fromParent && IsLoggedIn();
 				// criteria that could not be loaded are not sent: the pages' defaults would overwrite the stored ones
 				bServer = bServer && _clientInstance.Connection.GetNotificationCriteriaOptions(_clientInstance.ActiveRepositoryID, out nco) == (int)VaultStatusCode.Success;
 				if (bServer)

@@ -35,8 +35,9 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Connect, Exit, Abort and Help are always enabled; Disconnect, the repository choice,
-		/// the password and the options need a login, the rest a login and an active repository.
+		/// Connect, Exit, Abort, Help and the options (their local pages need no server) are always
+		/// enabled; Disconnect, the repository choice and the password need a login, the rest a
+		/// login and an active repository.
 		/// </summary>
 		protected override bool PassesContextCheck(VaultGUIClientCommand cmd)
 		{
@@ -59,11 +60,11 @@ namespace VaultClientPresentationLib
 				case VaultGUIClientCommand.HelpVSS:
 				case VaultGUIClientCommand.HelpTechSupport:
 				case VaultGUIClientCommand.HelpAbout:
+				case VaultGUIClientCommand.Options:
 					return true;
 				case VaultGUIClientCommand.DisconnectFromServer:
 				case VaultGUIClientCommand.ChooseRepository:
 				case VaultGUIClientCommand.ChangePassword:
-				case VaultGUIClientCommand.Options:
 					return IsLoggedIn(instance);
 			}
 			return IsLoggedIn(instance) && instance.HasActiveRepository;

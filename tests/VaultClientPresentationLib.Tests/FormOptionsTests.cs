@@ -147,5 +147,50 @@ namespace VaultClientPresentationLib.Tests
 				Directory.Delete(strDir, true);
 			}
 		}
+
+		[Fact]
+		public void NotLoggedInToolsOptionsOpensAndSavesTheNetworkSettings()
+		{
+			string strOldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			string strDir = Path.Combine(Path.GetTempPath(), "options-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strDir);
+			LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+			try
+			{
+				// Network Settings: a manual proxy, set back to none while not logged in
+				LocalSettings.SetString("ProxySetting", "2");
+				GUIClientInstance gci = new GUIClientInstance();
+				gci.Init(null, VaultConnection.AccessLevelType.Normal);
+				MenuItem item = new MenuItem("Options") { Tag = VaultGUIClientCommand.Options };
+				gci.AreCommandsEnabled(new ContextMenu(new MenuItem[] { item }).MenuItems, new RepositoryExplorer.RepositoryExplorerSelection());
+				Assert.True(item.Enabled);
+				using (Timer timer = new Timer())
+				{
+					timer.Interval = 100;
+					timer.Tick += delegate
+					{
+						foreach (Form f in Application.OpenForms)
+						{
+							if (f is FormOptions && f.Visible)
+							{
+								timer.Stop();
+								((RadioButton)f.Controls.Find("rbUseNoProxy", true)[0]).Checked = true;
+								((Button)f.Controls.Find("buttonOK", true)[0]).PerformClick();
+								return;
+							}
+						}
+					};
+					timer.Start();
+					Assert.True(gci.Options(FormOptions.OptionsOrigin.fromVaultInstance));
+				}
+				Assert.Equal(1, LocalSettings.GetInt("ProxySetting"));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strOldConfigHome);
+				LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+				Directory.Delete(strDir, true);
+			}
+		}
 	}
 }
