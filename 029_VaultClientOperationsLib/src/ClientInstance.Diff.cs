@@ -47,7 +47,8 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// A diff program's arguments with the placeholders (%LEFT_PATH%, %LEFT_LABEL%,
-		/// %RIGHT_PATH%, %RIGHT_LABEL%, in any case) replaced by the two files and their captions.
+		/// %RIGHT_PATH%, %RIGHT_LABEL%, in any case, and those of the custom external programs'
+		/// legend: %1, %t1, %2, %t2) replaced by the two files and their captions.
 		/// </summary>
 		public string ReplaceDiffArgs( string strArgs, string strOrigFile, string strOrigCaption, string strWorkFile, string strWorkCaption )
 		{
@@ -55,7 +56,8 @@ namespace VaultClientOperationsLib
 			{
 				return string.Empty;
 			}
-			string strRet = ReplaceNoCase( strArgs, DIFF_ARG_LEFT_PATH, strOrigFile );
+			string strRet = strArgs.Replace( "%t1", strOrigCaption ).Replace( "%t2", strWorkCaption ).Replace( "%1", strOrigFile ).Replace( "%2", strWorkFile );
+			strRet = ReplaceNoCase( strRet, DIFF_ARG_LEFT_PATH, strOrigFile );
 			strRet = ReplaceNoCase( strRet, DIFF_ARG_LEFT_LABEL, strOrigCaption );
 			strRet = ReplaceNoCase( strRet, DIFF_ARG_RIGHT_PATH, strWorkFile );
 			return ReplaceNoCase( strRet, DIFF_ARG_RIGHT_LABEL, strWorkCaption );

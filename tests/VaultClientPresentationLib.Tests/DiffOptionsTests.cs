@@ -75,5 +75,11 @@ namespace VaultClientPresentationLib.Tests
 				Directory.Delete(strDir, true);
 			}
 		}
+
+		[Fact]
+		public void TheCustomProgramsDefaultDiffArgumentsAndTitlesBecomeTheFilesAndTheirCaptions()
+		{
+			Assert.Equal("\"/a\" \"/b\" A B", new ClientInstance().ReplaceDiffArgs("\"%1\" \"%2\" %t1 %t2", "/a", "A", "/b", "B"));
+		}
 	}
 }
