@@ -197,6 +197,32 @@ namespace EndToEnd.Tests
 			Assert.Equal( new int[] { ids[3], ids[1], ids[2], ids[0] }, results.Items.Select( i => i.ID ) );
 		}
 
+		/// <summary>A list sorted by Due Date descending lists the items with no due date last, as SQL Server sorts empty values.</summary>
+		[Fact]
+		public void DueDateDescendingListsItemsWithoutADueDateLast()
+		{
+			DragnetWebService svc = LoggedIn().Connection.DragnetServiceInstance;
+			MantisItem undated = new MantisItem();
+			undated.ProjectID = 1;
+			undated.Description = "e2e no due date";
+			undated.Version = "e2e due " + DateTime.Now.Ticks;
+			MantisItem dated = new MantisItem();
+			dated.ProjectID = 1;
+			dated.Description = "e2e due date";
+			dated.Version = undated.Version;
+			dated.DueDate = DateTime.Today.AddDays( 7 );
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref dated ) );
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref undated ) );
+			MantisItemQueryFilter qf = new MantisItemQueryFilter();
+			qf.Version = undated.Version;
+			qf.Sorts = new MantisItemQuerySort[] { new MantisItemQuerySort( "Due Date", false ) };
+
+			MantisItemExpanded[] items;
+			CloudColl clouds;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.QueryItems( qf, false, out items, out clouds ) );
+			Assert.Equal( new int[] { dated.ID, undated.ID }, items.Select( i => i.ID ) );
+		}
+
 		/// <summary>The admin site's proxy of the work item service, under the Vault login of gci.</summary>
 		static VaultWebLib.DragnetService.DragnetWebService AdminProxy( GUIClientInstance gci )
 		{

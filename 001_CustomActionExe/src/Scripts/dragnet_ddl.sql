@@ -486,7 +486,7 @@ LANGUAGE sql STABLE AS $$
 	ORDER BY e.originated, e.timelogentryid
 $$
 GO
--- the items visible to a user that match the filters of QueryItems, in sort order (sqlsort: an ORDER BY over vwitems columns)
+-- the items visible to a user that match the filters of QueryItems, in sort order (sqlsort: an ORDER BY over vwitems columns; empty values sort as in SQL Server: first ascending, last descending)
 CREATE OR REPLACE FUNCTION sgdragnet.fnqueryitems(nuid integer, nrowlimit integer, ndateareas integer, ntimefrom integer, ntimeto integer,
 	dtfrom timestamp, dtto timestamp, bcasesensitive boolean, ballinclusive boolean, nkeywordareas integer, strxmlkeywords text,
 	strprojects text, nprojectid integer, strcategories text, strmilestones text, strtypes text, strstatuses text, strpriorities text,
@@ -548,7 +548,7 @@ BEGIN
 	END IF;
 	IF strsort IS NOT NULL AND strsort ~* '^\s*ORDER BY\s+[A-Za-z0-9_.]+\s+(ASC|DESC)(\s*,\s*[A-Za-z0-9_.]+\s+(ASC|DESC))*\s*$' THEN
 		BEGIN
-			EXECUTE 'SELECT array_agg(s.iid ORDER BY s.rn) FROM (SELECT v.iid, row_number() OVER (' || strsort || ', v.iid DESC) AS rn
+			EXECUTE 'SELECT array_agg(s.iid ORDER BY s.rn) FROM (SELECT v.iid, row_number() OVER (' || regexp_replace(regexp_replace(strsort, '\mASC\M', 'ASC NULLS FIRST', 'gi'), '\mDESC\M', 'DESC NULLS LAST', 'gi') || ', v.iid DESC) AS rn
 				FROM sgdragnet.vwitems v WHERE v.iid = ANY ($1)) s' INTO nsorted USING nids;
 		EXCEPTION WHEN undefined_column OR syntax_error THEN
 			nsorted := NULL;
