@@ -199,6 +199,26 @@ namespace VaultClientPresentationLib
 			{
 				if (ctl is QueryResults)
 				{
+					// a saved query's page runs the query as it is saved now (it may have been edited since the page opened)
+					GUIClientQueryResults gqr = ctl as GUIClientQueryResults;
+					FortressNodeTag tag = (gqr != null && gqr.QueryType == QueryActionType.SavedQuery && gqr.Node != null) ? gqr.Node.Tag as FortressNodeTag : null;
+					if (tag != null)
+					{
+						SavedQuery sq = null;
+						try
+						{
+							_gci.GetDragnetSavedQuery(tag.QID, ref sq);
+							if (sq != null)
+							{
+								gqr.QueryFilter = tag.QueryFilter = sq.QueryFilter;
+							}
+						}
+						catch (Exception e)
+						{
+							// the page keeps the filter it has; the failure is shown
+							_gci.ShowIssueTrackingCommandException(e, _owner);
+						}
+					}
 					((QueryResults)ctl).ReloadItems();
 				}
 				else if (ctl is GuiClientQueryControl)

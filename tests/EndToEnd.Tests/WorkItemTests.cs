@@ -167,6 +167,34 @@ namespace EndToEnd.Tests
 			Assert.Equal( mi.ID, page.Items.Select( i => i.ID ).FirstOrDefault() );
 		}
 
+		/// <summary>A saved query's results page, refreshed after the query was edited, runs the query as it now stands.</summary>
+		[Fact]
+		public void RefreshedSavedQueryResultsFollowTheEditedQuery()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e edited query item";
+			mi.Version = "e2e edited " + DateTime.Now.Ticks;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			SavedQuery sq = null;
+			MantisItemQueryFilter qf = new MantisItemQueryFilter();
+			qf.Version = mi.Version + " before";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.SaveQuery( mi.Version, qf, ref sq ) );
+			TabManager tm = new TabManager( new VsTabStrip(), gci, false, null );
+			QueryTreeNode node = new QueryTreeNode( QueryActionType.SavedQuery, gci, sq.Name, "Default Project" );
+			node.Tag = new FortressNodeTag( sq.QueryID, 1, "Default Project" );
+			node.ShowTabPage( tm );
+			qf.Version = mi.Version;
+			sq.QueryFilter = qf;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ModifyQuery( sq ) );
+
+			tm.RefreshQuery();
+			QueryResults page = (QueryResults)tm.TabStrip.SelectedItem.Controls[0];
+			Assert.Equal( new int[] { mi.ID }, page.Items.Select( i => i.ID ) );
+		}
+
 		/// <summary>The Query page's default sort, Priority descending, lists the items by the priority's rank (Urgent, High, Normal, Low), not by its name.</summary>
 		[Fact]
 		public void QueryPageSortsByThePrioritysRank()
