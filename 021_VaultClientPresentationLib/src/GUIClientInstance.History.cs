@@ -30,7 +30,7 @@ namespace VaultClientPresentationLib
 			{
 				return;
 			}
-			hqr.Recursive = hqr.IsFolder && _clientInstance.UserOptions.GetBool("Recursive");
+			hqr.Recursive = hqr.IsFolder && _clientInstance.UserOptions.GetBool("QueryRecursively");
 
 			UserOptions opts = _clientInstance.UserOptions;
 			string strShowKey = hqr.IsFolder ? "ShowHistoryFilterFolder" : "ShowHistoryFilterFile";

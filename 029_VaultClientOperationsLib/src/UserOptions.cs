@@ -40,6 +40,7 @@ namespace VaultClientOperationsLib
 			{ "ShowDiffFile", "True" },
 			{ "HistoryDiff", ( (int)DiffAgainstType.ds_Net_Prev_Version ).ToString() },
 			{ "FolderDiff", "True" },
+			{ "QueryRecursively", "True" },
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }

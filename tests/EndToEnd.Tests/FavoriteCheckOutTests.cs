@@ -194,6 +194,24 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void FolderHistoryListsItsFilesRowsOnlyWhenQueryRecursivelyIsOn()
+		{
+			GUIClientInstance gci = Start();
+			ClientInstance ci = gci.ClientInstance;
+			VaultClientFolder root = ci.TreeCache.Repository.Root;
+			ci.UserOptions.SetBool( "ShowHistoryFilterFolder", false );
+			// the General option "Recursive" is not the history's
+			ci.UserOptions.SetBool( "Recursive", false );
+			string strOn = HistoryWindow( () => gci.History( Select( root ) ) );
+			ci.UserOptions.SetBool( "Recursive", true );
+			ci.UserOptions.SetBool( "QueryRecursively", false );
+			string strOff = HistoryWindow( () => gci.History( Select( root ) ) );
+			Assert.EndsWith( "(12 items)", strOn );
+			Assert.EndsWith( "(8 items)", strOff );
+			ci.Logout();
+		}
+
+		[Fact]
 		public void CheckOutGetsAFileNotYetInTheWorkingFolder()
 		{
 			GUIClientInstance gci = Start();
