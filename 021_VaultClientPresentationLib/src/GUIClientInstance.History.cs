@@ -150,23 +150,27 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Runs hqr on the server (begin, read every row, end) and returns its rows. Throws
+		/// Runs hqr on the server (begin, read the rows in pieces of the option HistoryFetchRows,
+		/// end) and returns its rows, at most the option HistoryMaxRows. Throws
 		/// VaultClientException when the server refuses the query.
 		/// </summary>
 		internal VaultHistoryItem[] RunHistoryQuery(VaultHistoryQueryRequest hqr)
 		{
 			VaultConnection conn = _clientInstance.Connection;
 			int nRows = 0;
+			int nFetch = _clientInstance.UserOptions.GetInt("HistoryFetchRows");
 			string strToken = null;
-			CheckHistoryStatus(conn.BeginHistoryQuery(MakeServerQuery(hqr), 0, ref nRows, ref strToken), "BeginHistoryQuery");
+			CheckHistoryStatus(conn.BeginHistoryQuery(MakeServerQuery(hqr), _clientInstance.UserOptions.GetInt("HistoryMaxRows"), ref nRows, ref strToken), "BeginHistoryQuery");
 			try
 			{
-				VaultHistoryItem[] items = new VaultHistoryItem[0];
-				if (nRows > 0)
+				VaultHistoryItem[] items = new VaultHistoryItem[nRows];
+				for (int nStart = 0; nStart < nRows; nStart += nFetch)
 				{
-					CheckHistoryStatus(conn.GetHistoryQueryItems(strToken, 0, nRows - 1, ref items), "GetHistoryQueryItems");
+					VaultHistoryItem[] part = null;
+					CheckHistoryStatus(conn.GetHistoryQueryItems(strToken, nStart, Math.Min(nStart + nFetch, nRows) - 1, ref part), "GetHistoryQueryItems");
+					part.CopyTo(items, nStart);
 				}
-				return (items != null) ? items : new VaultHistoryItem[0];
+				return items;
 			}
 			finally
 			{

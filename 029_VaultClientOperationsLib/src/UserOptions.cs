@@ -41,6 +41,8 @@ namespace VaultClientOperationsLib
 			{ "HistoryDiff", ( (int)DiffAgainstType.ds_Net_Prev_Version ).ToString() },
 			{ "FolderDiff", "True" },
 			{ "QueryRecursively", "True" },
+			{ "HistoryMaxRows", "1000" },
+			{ "HistoryFetchRows", "200" },
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }

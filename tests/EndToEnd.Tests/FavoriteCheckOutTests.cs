@@ -212,6 +212,18 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void HistoryStopsAtTheMostRowsOfTheOptions()
+		{
+			GUIClientInstance gci = Start();
+			ClientInstance ci = gci.ClientInstance;
+			ci.UserOptions.SetBool( "ShowHistoryFilterFolder", false );
+			ci.UserOptions.SetString( "HistoryMaxRows", "3" );
+			ci.UserOptions.SetString( "HistoryFetchRows", "2" );
+			Assert.EndsWith( "(3 items)", HistoryWindow( () => gci.History( Select( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ) ) ) );
+			ci.Logout();
+		}
+
+		[Fact]
 		public void CheckOutGetsAFileNotYetInTheWorkingFolder()
 		{
 			GUIClientInstance gci = Start();
