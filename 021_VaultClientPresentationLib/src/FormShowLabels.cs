@@ -215,8 +215,9 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Diffs the labeled version of the item with what the user chooses in the diff dialog
-		/// (its previous version, the working copy, the latest version, ...).
+		/// Diffs the labeled version of the item with the label diff choice of the options, or
+		/// what the user chooses in the diff dialog (its previous version, the working copy, the
+		/// latest version, ...) when the options show it.
 		/// </summary>
 		private void buttonDiff_Click(object sender, EventArgs e)
 		{
@@ -232,7 +233,7 @@ namespace VaultClientPresentationLib
 			version.ObjVerID = label.ObjVerID;
 			version.TxDate = label.TxDate;
 			version.Name = !string.IsNullOrEmpty(label.CurrentPath) ? label.CurrentPath : _item.FullPath;
-			_gci.DiffHistorical_SingleItem(true, new VaultHistoryDiffCommand(new VaultHistoryItemBase[] { version }, this));
+			_gci.DiffHistorical_SingleItem(false, new VaultHistoryDiffCommand(new VaultHistoryItemBase[] { version }, this));
 		}
 
 		/// <summary>

@@ -45,17 +45,20 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Decides what the item is compared with. The stored choice ("HistoryDiff" for repository
-		/// items, "WorkingDiff" for an item at a local path) is used as it is unless the dialog is
-		/// forced, the "show" option of the kind of item is on, Shift is down, or the choice still
-		/// needs an item (a label, another item or a local path) or is "any other version"; then
-		/// the diff dialog asks. False when the user cancels.
+		/// items, "LabelDiff" for a diff from the labels window, "WorkingDiff" for an item at a
+		/// local path) is used as it is unless the dialog is forced, the "show" option of the
+		/// command and kind of item is on, Shift is down, or the choice still needs an item (a
+		/// label, another item or a local path) or is "any other version"; then the diff dialog
+		/// asks. False when the user cancels.
 		/// </summary>
 		public bool GetDiffOptions(bool forceDialogShow, FormDiffDlg.DiffDlgStyle style, ref DiffAgainstType diffAgainstType, ref bool takeLatest,
 			ref string externalItem, IWin32Window owner, VaultClientFile file, VaultClientFolder folder, ref object resultedLabel)
 		{
 			bool bFolder = (style == FormDiffDlg.DiffDlgStyle.DiffRepFolder);
-			string strChoiceOption = (style == FormDiffDlg.DiffDlgStyle.DiffVSSFile) ? "WorkingDiff" : "HistoryDiff";
-			string strShowOption = (style == FormDiffDlg.DiffDlgStyle.DiffRepFolder) ? "ShowHistoryDiffFolder"
+			bool bLabel = owner is FormShowLabels;
+			string strChoiceOption = (style == FormDiffDlg.DiffDlgStyle.DiffVSSFile) ? "WorkingDiff" : bLabel ? "LabelDiff" : "HistoryDiff";
+			string strShowOption = bLabel ? (bFolder ? "ShowLabelDiffFolder" : "ShowLabelDiffFile")
+				: (style == FormDiffDlg.DiffDlgStyle.DiffRepFolder) ? "ShowHistoryDiffFolder"
 				: (style == FormDiffDlg.DiffDlgStyle.DiffRepFile) ? "ShowHistoryDiffFile" : "ShowDiffFile";
 			int nStored = _clientInstance.UserOptions.GetInt(strChoiceOption);
 			diffAgainstType = MapStoredDiffChoice(nStored, bFolder, diffAgainstType);

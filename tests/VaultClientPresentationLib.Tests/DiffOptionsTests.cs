@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
@@ -31,6 +33,23 @@ namespace VaultClientPresentationLib.Tests
 			return choice;
 		}
 
+		/// <summary>Whether the diff of an item of style, with dialogs owned by owner, shows the diff dialog (cancelled).</summary>
+		private static bool Asks(GUIClientInstance gci, FormDiffDlg.DiffDlgStyle style, IWin32Window owner)
+		{
+			bool bAsked = false;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += (s, e) => { foreach (FormDiffDlg f in Application.OpenForms.OfType<FormDiffDlg>().ToList()) { bAsked = true; f.DialogResult = DialogResult.Cancel; } };
+			timer.Start();
+			DiffAgainstType choice = DiffAgainstType.PreviousVersion;
+			bool bTakeLatest = true;
+			string strItem = null;
+			object label = null;
+			gci.GetDiffOptions(false, style, ref choice, ref bTakeLatest, ref strItem, owner, null, null, ref label);
+			timer.Stop();
+			return bAsked;
+		}
+
 		[Fact]
 		public void StoredDiffStylesBecomeTheComparisonTheyMean()
 		{
@@ -44,6 +63,19 @@ namespace VaultClientPresentationLib.Tests
 		{
 			Assert.Equal(DiffAgainstType.ExternalFolder, Choose(Client("HistoryDiff", DiffAgainstType.ExternalFile), FormDiffDlg.DiffDlgStyle.DiffRepFolder, "/tmp"));
 			Assert.Equal(DiffAgainstType.FileInVault, Choose(Client("HistoryDiff", DiffAgainstType.FolderInVault), FormDiffDlg.DiffDlgStyle.DiffRepFile, "$/a.txt"));
+		}
+
+		[Fact]
+		public void ALabelDiffTakesTheLabelDiffChoiceAndShowsItsDialogAsChosen()
+		{
+			// "any other version" for the history diff would always ask
+			GUIClientInstance gci = Client("HistoryDiff", DiffAgainstType.ds_AnyOtherVersion);
+			using (FormShowLabels labels = new FormShowLabels(gci, new VaultClientFile()))
+			{
+				gci.ClientInstance.UserOptions.SetBool("ShowLabelDiffFile", false);
+				Assert.False(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFile, labels));
+				Assert.True(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, labels));
+			}
 		}
 
 		[Fact]
