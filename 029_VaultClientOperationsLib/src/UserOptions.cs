@@ -38,6 +38,7 @@ namespace VaultClientOperationsLib
 			{ "ShowHistoryDiffFile", "True" },
 			{ "ShowHistoryDiffFolder", "True" },
 			{ "ShowDiffFile", "True" },
+			{ "ShowDiffFolder", "True" },
 			{ "ShowLabelDiffFile", "True" },
 			{ "ShowLabelDiffFolder", "True" },
 			{ "HistoryDiff", ( (int)DiffAgainstType.ds_Net_Prev_Version ).ToString() },

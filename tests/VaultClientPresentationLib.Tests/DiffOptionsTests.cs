@@ -17,7 +17,7 @@ namespace VaultClientPresentationLib.Tests
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
 			gci.ClientInstance.UserOptions.SetString(strChoiceOption, ((int)stored).ToString());
-			foreach (string strShow in new string[] { "ShowHistoryDiffFile", "ShowHistoryDiffFolder", "ShowDiffFile" })
+			foreach (string strShow in new string[] { "ShowHistoryDiffFile", "ShowHistoryDiffFolder", "ShowDiffFile", "ShowDiffFolder" })
 			{
 				gci.ClientInstance.UserOptions.SetBool(strShow, false);
 			}
@@ -76,6 +76,18 @@ namespace VaultClientPresentationLib.Tests
 				Assert.False(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFile, labels));
 				Assert.True(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, labels));
 			}
+		}
+
+		[Fact]
+		public void AFolderDiffOfTheMainWindowShowsItsDialogAsShowDiffFolderSays()
+		{
+			GUIClientInstance gci = Client("HistoryDiff", DiffAgainstType.ds_Net_Prev_Version);
+			// the main window owns its Diff's dialogs (here the client was given no owner)
+			gci.ClientInstance.UserOptions.SetBool("ShowDiffFolder", true);
+			Assert.True(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, null));
+			gci.ClientInstance.UserOptions.SetBool("ShowDiffFolder", false);
+			gci.ClientInstance.UserOptions.SetBool("ShowHistoryDiffFolder", true);
+			Assert.False(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, null));
 		}
 
 		[Fact]
