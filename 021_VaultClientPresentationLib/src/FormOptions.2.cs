@@ -521,13 +521,14 @@ namespace VaultClientPresentationLib
 								radioButtonLocaleUseCustom.Checked		= true;
 							break;
 						case "CustomLocale":
-							// An empty stored locale means the default locale. A name not found in
-							// the list leaves the selection unchanged.
+							// An empty stored locale means the default locale. The culture's name is
+							// stored (the list's ValueMember); a name not found in the list leaves
+							// the selection unchanged.
 							if(optionUserData.GetValueAt(i)=="")		
 								radioButtonLocaleUseDefault.Checked		= true;
 							else
 							{
-								c		=	comboBoxLocale.FindString(optionUserData.GetValueAt(i));
+								c		=	Array.FindIndex((System.Globalization.CultureInfo[])comboBoxLocale.DataSource, ci => ci.Name == optionUserData.GetValueAt(i));
 								if (c >= 0)
 									comboBoxLocale.SelectedIndex		=	c;
 							}

@@ -124,6 +124,19 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
+		public void TheSavedCustomLocaleIsShownAgain()
+		{
+			UserOptions uo = new UserOptions(null);
+			uo.SetString("UseDefaultLocale", "False");
+			uo.SetString("CustomLocale", "de-DE");
+			using (OptionsForm form = new OptionsForm(uo))
+			{
+				form.Show();
+				Assert.Equal("de-DE", form.FormData.GetOption("CustomLocale"));
+			}
+		}
+
+		[Fact]
 		public void TheLoginTakesTheProxyOfTheNetworkSettings()
 		{
 			string strOldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
