@@ -2514,6 +2514,9 @@ namespace VaultGUIClient
 
 			// The tray icon is shown only when the MinimizeToTray option can be read and is true.
 			this.notifyIcon1.Visible = ((userOptions != null) && userOptions.GetBool("MinimizeToTray"));
+			// Dates and numbers follow the General options' custom locale; null gives each thread back its default.
+			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = ((userOptions != null) && !userOptions.GetBool("UseDefaultLocale"))
+				? new System.Globalization.CultureInfo(userOptions.GetString("CustomLocale")) : null;
 		}
 		#endregion
 		

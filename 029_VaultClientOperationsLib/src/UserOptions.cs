@@ -49,6 +49,7 @@ namespace VaultClientOperationsLib
 			{ "HistoryFetchRows", "200" },
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
+			{ "UseDefaultLocale", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

@@ -167,6 +167,26 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void DatesFollowTheCustomLocaleOfTheOptions()
+		{
+			FormSplash splash = null;
+			using ( FormMain form = new FormMain( ref splash ) )
+			{
+				form.Show();
+				GUIClientThread thread = (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form );
+				UserOptions uo = thread.GUIClientInstance.ClientInstance.UserOptions;
+				uo.SetBool( "UseDefaultLocale", false );
+				uo.SetString( "CustomLocale", "de-DE" );
+				thread.GUIClientInstance.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+				string strDate = new DateTime( 2026, 12, 31 ).ToString();
+				uo.SetBool( "UseDefaultLocale", true );
+				thread.GUIClientInstance.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+				Assert.Equal( "31.12.2026 00:00:00", strDate );
+				Assert.NotEqual( strDate, new DateTime( 2026, 12, 31 ).ToString() );
+			}
+		}
+
+		[Fact]
 		public void ClosingWhileConnectedLogsOutWithoutWaitingOnTheWindow()
 		{
 			FormSplash splash = null;
