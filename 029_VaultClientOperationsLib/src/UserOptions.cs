@@ -38,10 +38,18 @@ namespace VaultClientOperationsLib
 			{ "ShowHistoryDiffFile", "True" },
 			{ "ShowHistoryDiffFolder", "True" },
 			{ "ShowDiffFile", "True" },
+			{ "ShowDiffFolder", "True" },
+			{ "ShowLabelDiffFile", "True" },
+			{ "ShowLabelDiffFolder", "True" },
 			{ "HistoryDiff", ( (int)DiffAgainstType.ds_Net_Prev_Version ).ToString() },
+			{ "LabelDiff", ( (int)DiffAgainstType.ds_Net_Prev_Version ).ToString() },
 			{ "FolderDiff", "True" },
+			{ "QueryRecursively", "True" },
+			{ "HistoryMaxRows", "1000" },
+			{ "HistoryFetchRows", "200" },
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
+			{ "UseDefaultLocale", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using VaultClientNetLib;
 using VaultClientOperationsLib;
 using VaultClientPresentationLib;
@@ -15,7 +17,7 @@ namespace VaultClientPresentationLib.Tests
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init(null, VaultConnection.AccessLevelType.Normal);
 			gci.ClientInstance.UserOptions.SetString(strChoiceOption, ((int)stored).ToString());
-			foreach (string strShow in new string[] { "ShowHistoryDiffFile", "ShowHistoryDiffFolder", "ShowDiffFile" })
+			foreach (string strShow in new string[] { "ShowHistoryDiffFile", "ShowHistoryDiffFolder", "ShowDiffFile", "ShowDiffFolder" })
 			{
 				gci.ClientInstance.UserOptions.SetBool(strShow, false);
 			}
@@ -31,6 +33,23 @@ namespace VaultClientPresentationLib.Tests
 			return choice;
 		}
 
+		/// <summary>Whether the diff of an item of style, with dialogs owned by owner, shows the diff dialog (cancelled).</summary>
+		private static bool Asks(GUIClientInstance gci, FormDiffDlg.DiffDlgStyle style, IWin32Window owner)
+		{
+			bool bAsked = false;
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += (s, e) => { foreach (FormDiffDlg f in Application.OpenForms.OfType<FormDiffDlg>().ToList()) { bAsked = true; f.DialogResult = DialogResult.Cancel; } };
+			timer.Start();
+			DiffAgainstType choice = DiffAgainstType.PreviousVersion;
+			bool bTakeLatest = true;
+			string strItem = null;
+			object label = null;
+			gci.GetDiffOptions(false, style, ref choice, ref bTakeLatest, ref strItem, owner, null, null, ref label);
+			timer.Stop();
+			return bAsked;
+		}
+
 		[Fact]
 		public void StoredDiffStylesBecomeTheComparisonTheyMean()
 		{
@@ -44,6 +63,31 @@ namespace VaultClientPresentationLib.Tests
 		{
 			Assert.Equal(DiffAgainstType.ExternalFolder, Choose(Client("HistoryDiff", DiffAgainstType.ExternalFile), FormDiffDlg.DiffDlgStyle.DiffRepFolder, "/tmp"));
 			Assert.Equal(DiffAgainstType.FileInVault, Choose(Client("HistoryDiff", DiffAgainstType.FolderInVault), FormDiffDlg.DiffDlgStyle.DiffRepFile, "$/a.txt"));
+		}
+
+		[Fact]
+		public void ALabelDiffTakesTheLabelDiffChoiceAndShowsItsDialogAsChosen()
+		{
+			// "any other version" for the history diff would always ask
+			GUIClientInstance gci = Client("HistoryDiff", DiffAgainstType.ds_AnyOtherVersion);
+			using (FormShowLabels labels = new FormShowLabels(gci, new VaultClientFile()))
+			{
+				gci.ClientInstance.UserOptions.SetBool("ShowLabelDiffFile", false);
+				Assert.False(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFile, labels));
+				Assert.True(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, labels));
+			}
+		}
+
+		[Fact]
+		public void AFolderDiffOfTheMainWindowShowsItsDialogAsShowDiffFolderSays()
+		{
+			GUIClientInstance gci = Client("HistoryDiff", DiffAgainstType.ds_Net_Prev_Version);
+			// the main window owns its Diff's dialogs (here the client was given no owner)
+			gci.ClientInstance.UserOptions.SetBool("ShowDiffFolder", true);
+			Assert.True(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, null));
+			gci.ClientInstance.UserOptions.SetBool("ShowDiffFolder", false);
+			gci.ClientInstance.UserOptions.SetBool("ShowHistoryDiffFolder", true);
+			Assert.False(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFolder, null));
 		}
 
 		[Fact]
