@@ -38,6 +38,7 @@ namespace VaultGUIClient
 				_changeSetView.NewChangeSetItem -= new EventHandler(ChangeSetView_NewChangeSetItem);
 				_messagesView.NewMessage -= new EventHandler(this.MessagesView_NewMessage);
 				_repositoryExplorer.SelectionStateChanged -= new EventHandler(this.RepositoryExplorerSelectionStateChangedHandler);
+				_repositoryExplorer.FileDoubleClick -= new EventHandler(this.RepositoryExplorerFileDoubleClickHandler);
 
 				_changeSetView.Dispose();
 				_messagesView.Dispose();
@@ -1073,6 +1074,7 @@ namespace VaultGUIClient
 				_repositoryExplorer.AllowGhostedFolders = true;
 			}
 			tempRepositoryExplorer.SelectionStateChanged += new EventHandler(this.RepositoryExplorerSelectionStateChangedHandler);
+			tempRepositoryExplorer.FileDoubleClick += new EventHandler(this.RepositoryExplorerFileDoubleClickHandler);
 			tempRepositoryExplorer.Dock = DockStyle.Fill;
 			panelTop.Controls.Add(tempRepositoryExplorer);
 
@@ -1107,6 +1109,19 @@ namespace VaultGUIClient
 		private void RepositoryExplorerSelectionStateChangedHandler(object sender, EventArgs e)
 		{
 			EnableDisableToolBar();
+		}
+
+		/// <summary>
+		/// A double-click on a file runs the double-click action of Tools - Options (General):
+		/// View, Edit or Diff.
+		/// </summary>
+		private void RepositoryExplorerFileDoubleClickHandler(object sender, EventArgs e)
+		{
+			VaultGUIClientCommand[] commands = new VaultGUIClientCommand[] { VaultGUIClientCommand.View, VaultGUIClientCommand.Edit, VaultGUIClientCommand.Diff };
+			if (VerifyClientThread())
+			{
+				ExecuteCommand(commands[_clientThreadClass.GUIClientInstance.ClientInstance.UserOptions.GetInt("DoubleClickAction")]);
+			}
 		}
 		#endregion
 

@@ -48,6 +48,10 @@ namespace VaultClientPresentationLib
 		/// <summary>Raised whenever the selection changes between files, a folder and nothing.</summary>
 		public event EventHandler SelectionStateChanged;
 
+		/// <summary>Raised when a file of the list is double-clicked (the main window runs the
+		/// double-click action of the options).</summary>
+		public event EventHandler FileDoubleClick;
+
 		/// <summary>
 		/// An explorer over the repository tree of clientInstance; Populate fills it.
 		/// </summary>
@@ -77,6 +81,7 @@ namespace VaultClientPresentationLib
 			_fileList.Columns.Add("Version", 60, HorizontalAlignment.Right);
 			_fileList.Columns.Add("Status", 120, HorizontalAlignment.Left);
 			_fileList.SelectedIndexChanged += new EventHandler(FileList_SelectedIndexChanged);
+			_fileList.DoubleClick += new EventHandler(FileList_DoubleClick);
 
 			Controls.Add(_fileList);
 			Controls.Add(_splitter);
@@ -490,6 +495,14 @@ namespace VaultClientPresentationLib
 		private void FileList_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			UpdateSelectionState();
+		}
+
+		private void FileList_DoubleClick(object sender, EventArgs e)
+		{
+			if (FileDoubleClick != null && _fileList.SelectedItems.Count > 0)
+			{
+				FileDoubleClick(this, e);
+			}
 		}
 
 		private class FolderNameComparer : IComparer

@@ -466,6 +466,61 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>A double-click on a file runs the double-click action of the options: Edit, whose dialog is answered Cancel.</summary>
+		[Fact]
+		public void DoubleClickOnAFileRunsTheActionOfTheOptions()
+		{
+			bool bAsked = false;
+			Exception failure = null;
+			// a thread of its own: Mono keeps the closed dialog as its thread's window, which the next main window would take
+			Thread ui = new Thread( () =>
+			{
+				try
+				{
+					FormSplash splash = null;
+					using ( FormMain form = new FormMain( ref splash ) )
+					{
+						form.Show();
+						GUIClientThread thread = (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form );
+						LoginWithRepository( thread.GUIClientInstance.ClientInstance );
+						thread.GUIClientInstance.ClientInstance.UserOptions.SetString( "DoubleClickAction", "1" );
+						thread.GUIClientInstance.ClientInstance.TreeCache.SetWorkingFolder( "$/docs", _strDir );
+						RepositoryExplorer explorer = thread.GUIClientInstance.Repository_Explorer;
+						Assert.True( explorer.SelectFolder( "$/docs" ) );
+						explorer.FileList.Items[0].Selected = true;
+						using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
+						{
+							// ticks in the dialog's own loop too
+							timer.Interval = 100;
+							timer.Tick += delegate
+							{
+								foreach ( Form f in Application.OpenForms )
+									if ( f is FormEdit && f.Visible )
+									{
+										bAsked = true;
+										f.DialogResult = DialogResult.Cancel;
+									}
+							};
+							timer.Start();
+							typeof( Control ).GetMethod( "OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( explorer.FileList, new object[] { EventArgs.Empty } );
+							for ( DateTime dtEnd = DateTime.Now.AddSeconds( 20 ); !bAsked && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
+								Application.DoEvents();
+						}
+						thread.GUIClientInstance.ClientInstance.Logout();
+					}
+				}
+				catch ( Exception e )
+				{
+					failure = e;
+				}
+			} );
+			ui.SetApartmentState( ApartmentState.STA );
+			ui.Start();
+			ui.Join();
+			Assert.Null( failure );
+			Assert.True( bAsked, "Edit did not run" );
+		}
+
 		/// <summary>The dialog's first text box (FormSetWorkingFolder's folder path).</summary>
 		static TextBox FindTextBox( Control parent )
 		{
