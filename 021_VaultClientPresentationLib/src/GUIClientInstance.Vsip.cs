@@ -164,8 +164,9 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Applies the user's settings kept on the server (read anew): the timed refresh runs
-		/// every AutoRefreshInterval minutes when AutoRefresh is on, and stops otherwise.
+		/// Applies the user's settings kept on the server (read anew): the views are told
+		/// (UserOptionsChangedEvent), and the timed refresh runs every AutoRefreshInterval
+		/// minutes when AutoRefresh is on, and stops otherwise.
 		/// </summary>
 		protected void ApplyServerSettings()
 		{
@@ -183,6 +184,7 @@ namespace VaultClientPresentationLib
 				SimpleLogger.Log.WriteLine_Urgent(e);
 			}
 			ApplyCommitMode();
+			FireEvent(new UserOptionsChangedEvent());
 			if (_clientInstance.UserOptions.GetBool("AutoRefresh"))
 			{
 				int nMinutes = Math.Max(1, _clientInstance.UserOptions.GetInt("AutoRefreshInterval"));

@@ -80,6 +80,7 @@ namespace VaultClientPresentationLib
 			_fileList.Columns.Add("Name", 200, HorizontalAlignment.Left);
 			_fileList.Columns.Add("Version", 60, HorizontalAlignment.Right);
 			_fileList.Columns.Add("Status", 120, HorizontalAlignment.Left);
+			ApplyUserOptions();
 			_fileList.SelectedIndexChanged += new EventHandler(FileList_SelectedIndexChanged);
 			_fileList.DoubleClick += new EventHandler(FileList_DoubleClick);
 
@@ -419,6 +420,7 @@ namespace VaultClientPresentationLib
 			try
 			{
 				_fileList.Items.Clear();
+				ApplyUserOptions();
 				if (folder == null || folder.Files == null)
 				{
 					return;
@@ -440,6 +442,15 @@ namespace VaultClientPresentationLib
 			{
 				_fileList.EndUpdate();
 			}
+		}
+
+		/// <summary>
+		/// Gives the file list the check boxes of the user's options ("Use check boxes to select files").
+		/// </summary>
+		private void ApplyUserOptions()
+		{
+			UserOptions opts = (_clientInstance != null) ? _clientInstance.UserOptions : new UserOptions(null);
+			_fileList.CheckBoxes = _fileList.EnableCheckBoxSelection = opts.GetBool("UseCheckBoxForSelect");
 		}
 
 		private void UpdateSelectionState()
@@ -477,6 +488,15 @@ namespace VaultClientPresentationLib
 		/// Another repository was chosen: the tree and the list show its tree.
 		/// </summary>
 		private void HandleEvent(ActiveRepositoryChangedEvent e)
+		{
+			Populate();
+		}
+
+		/// <summary>
+		/// The user's options were read again (login, Tools - Options): the list takes their
+		/// check boxes.
+		/// </summary>
+		private void HandleEvent(UserOptionsChangedEvent e)
 		{
 			Populate();
 		}

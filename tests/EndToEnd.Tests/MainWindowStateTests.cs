@@ -577,6 +577,25 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>By default (the options never saved) the file list selects by check boxes; turned off it has none.</summary>
+		[Fact]
+		public void ExplorerSelectsByCheckBoxesAsTheOptionsSay()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			explorer.FileList.Items[0].Selected = true;
+			Assert.True( explorer.FileList.CheckBoxes && explorer.FileList.Items[0].Checked );
+			ci.UserOptions.SetBool( "UseCheckBoxForSelect", false );
+			ci.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+			Assert.False( explorer.FileList.CheckBoxes );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
 		/// <summary>
 		/// Logs a new client in with $/docs/a.txt, whose edit a get kept as a backup in the working folder, under the local
 		/// settings of a user who never saved them; before changes the repository, then test gets $/docs' Properties (shown), and the
