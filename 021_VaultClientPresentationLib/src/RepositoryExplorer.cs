@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
@@ -36,6 +37,25 @@ namespace VaultClientPresentationLib
 			public VaultClientFile[] SelectedFiles = new VaultClientFile[0];
 		}
 
+		/// <summary>
+		/// The file list's columns after Name, in display order: the option of Tools - Options
+		/// (Display Columns) that shows each, and the file property (RepositoryExplorerFileProperties)
+		/// that gives its header and values.
+		/// </summary>
+		private static readonly string[,] COLUMNS = new string[,] {
+			{ "ShowColumn_RemoteVersion", "FileRemoteVersion" },
+			{ "ShowColumn_Status", "Status" },
+			{ "ShowColumn_LocalVersion", "FileLocalVersion" },
+			{ "ShowColumn_Checkouts", "CheckOutUsers" },
+			{ "ShowColumn_CheckoutLocation", "CheckoutLocations" },
+			{ "ShowColumn_ModifiedDate", "ModifiedDate" },
+			{ "ShowColumn_RemoteDate", "RemoteDate" },
+			{ "ShowColumn_LocalDate", "LocalDate" },
+			{ "ShowColumn_RemoteSize", "RemoteSize" },
+			{ "ShowColumn_LocalSize", "LocalSize" },
+			{ "ShowColumn_FileType", "Type" }
+		};
+
 		private ClientInstance _clientInstance;
 		private SGTreeView _folderTree;
 		private SortedListView _fileList;
@@ -44,6 +64,7 @@ namespace VaultClientPresentationLib
 		private bool _bAllowGhostedFolders = false;
 		private bool _bContextMenuVisible = true;
 		private bool _bEnableContextMenuShortcuts = true;
+		private PropertyDescriptor[] _arShownColumns = new PropertyDescriptor[0];
 
 		/// <summary>Raised whenever the selection changes between files, a folder and nothing.</summary>
 		public event EventHandler SelectionStateChanged;
@@ -77,9 +98,6 @@ namespace VaultClientPresentationLib
 			_fileList.FullRowSelect = true;
 			_fileList.HideSelection = false;
 			_fileList.Name = "FileList";
-			_fileList.Columns.Add("Name", 200, HorizontalAlignment.Left);
-			_fileList.Columns.Add("Version", 60, HorizontalAlignment.Right);
-			_fileList.Columns.Add("Status", 120, HorizontalAlignment.Left);
 			ApplyUserOptions();
 			_fileList.SelectedIndexChanged += new EventHandler(FileList_SelectedIndexChanged);
 			_fileList.DoubleClick += new EventHandler(FileList_DoubleClick);
@@ -425,15 +443,17 @@ namespace VaultClientPresentationLib
 				{
 					return;
 				}
-				WorkingFolder wf = (_clientInstance != null) ? _clientInstance.GetWorkingFolder(folder) : null;
+				RepositoryExplorerFileProperties props = new RepositoryExplorerFileProperties();
 				foreach (VaultClientFile file in folder.Files)
 				{
-					string strStatus = string.Empty;
-					if (wf != null)
+					props.SetProperties(_clientInstance, file);
+					string[] arTexts = new string[_arShownColumns.Length + 1];
+					arTexts[0] = file.Name;
+					for (int i = 0; i < _arShownColumns.Length; i++)
 					{
-						strStatus = GetWorkingFolderFileStatusAsString(wf.GetStatus(file));
+						arTexts[i + 1] = (string)_arShownColumns[i].GetValue(props);
 					}
-					ListViewItem item = new ListViewItem(new string[] { file.Name, file.Version.ToString(), strStatus });
+					ListViewItem item = new ListViewItem(arTexts);
 					item.Tag = file;
 					_fileList.Items.Add(item);
 				}
@@ -445,12 +465,38 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Gives the file list the check boxes of the user's options ("Use check boxes to select files").
+		/// Gives the file list the columns (Display Columns) and the check boxes ("Use check boxes to
+		/// select files") of the user's options; the columns are made again only when their choice changed.
 		/// </summary>
 		private void ApplyUserOptions()
 		{
 			UserOptions opts = (_clientInstance != null) ? _clientInstance.UserOptions : new UserOptions(null);
 			_fileList.CheckBoxes = _fileList.EnableCheckBoxSelection = opts.GetBool("UseCheckBoxForSelect");
+			PropertyDescriptorCollection pdc = TypeDescriptor.GetProperties(typeof(RepositoryExplorerFileProperties));
+			ArrayList alShown = new ArrayList();
+			for (int i = 0; i < COLUMNS.GetLength(0); i++)
+			{
+				if (opts.GetBool(COLUMNS[i, 0]))
+				{
+					alShown.Add(pdc[COLUMNS[i, 1]]);
+				}
+			}
+			PropertyDescriptor[] arShown = (PropertyDescriptor[])alShown.ToArray(typeof(PropertyDescriptor));
+			bool bSame = (_fileList.Columns.Count == arShown.Length + 1);
+			for (int i = 0; bSame && i < arShown.Length; i++)
+			{
+				bSame = (arShown[i].Name == _arShownColumns[i].Name);
+			}
+			if (!bSame)
+			{
+				_fileList.Columns.Clear();
+				_fileList.Columns.Add("Name", 200, HorizontalAlignment.Left);
+				foreach (PropertyDescriptor pd in arShown)
+				{
+					_fileList.Columns.Add(pd.DisplayName, 100, HorizontalAlignment.Left);
+				}
+				_arShownColumns = arShown;
+			}
 		}
 
 		private void UpdateSelectionState()
@@ -494,7 +540,7 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The user's options were read again (login, Tools - Options): the list takes their
-		/// check boxes.
+		/// columns and check boxes.
 		/// </summary>
 		private void HandleEvent(UserOptionsChangedEvent e)
 		{

@@ -655,11 +655,12 @@ namespace VaultClientPresentationLib
                             hashAssignedProps[STATUS] = RepositoryExplorer.GetWorkingFolderFileStatusAsString(status);
 
                             // Local date, version and size are read from disk only for a managed
-                            // local file whose status is neither NEW_EXTERNAL nor EXTRA. Otherwise
-                            // those three properties stay empty.
+                            // local file whose status is neither NEW_EXTERNAL, EXTRA nor Missing
+                            // (gone from disk). Otherwise those three properties stay empty.
                             if (blHasLocalFile
                                     && (status != WorkingFolderFileStatus.NEW_EXTERNAL
-                                        && status != WorkingFolderFileStatus.EXTRA))
+                                        && status != WorkingFolderFileStatus.EXTRA
+                                        && status != WorkingFolderFileStatus.Missing))
                             {
                                 // The local date and size come from the working file on disk, not
                                 // from the repository record. The local version comes from the

@@ -43,6 +43,10 @@ namespace VaultClientOperationsLib
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
 			{ "UseCheckBoxForSelect", "True" },
+			{ "ShowColumn_Checkouts", "True" },
+			{ "ShowColumn_LocalVersion", "True" },
+			{ "ShowColumn_RemoteVersion", "True" },
+			{ "ShowColumn_Status", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

@@ -596,6 +596,29 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>The file list shows the Display Columns of the options: by default the versions, status and check outs; Check Out Location when chosen.</summary>
+		[Fact]
+		public void ExplorerShowsTheColumnsOfTheOptions()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
+			ci.UserOptions.SetBool( "ShowColumn_CheckoutLocation", true );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			string strHeaders = string.Empty;
+			foreach ( ColumnHeader h in explorer.FileList.Columns )
+				strHeaders += h.Text + ";";
+			Assert.Equal( "Name;Remote Version;Status;Local Version;Check Out Users;Check Out Locations;", strHeaders );
+			Assert.Equal( "admin", explorer.FileList.Items[0].SubItems[4].Text );
+			Assert.Equal( Path.Combine( _strDir, "work", "a.txt" ) + " (" + Environment.MachineName + ")", explorer.FileList.Items[0].SubItems[5].Text );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
 		/// <summary>
 		/// Logs a new client in with $/docs/a.txt, whose edit a get kept as a backup in the working folder, under the local
 		/// settings of a user who never saved them; before changes the repository, then test gets $/docs' Properties (shown), and the
