@@ -164,9 +164,9 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
-		/// Applies the user's settings kept on the server (read anew): the timed refresh runs
-		/// every AutoRefreshInterval minutes when AutoRefresh is on, and stops otherwise; the
-		/// listeners of UserOptionsChangedEvent apply the others.
+		/// Applies the user's settings kept on the server (read anew): the views are told
+		/// (UserOptionsChangedEvent), and the timed refresh runs every AutoRefreshInterval
+		/// minutes when AutoRefresh is on, and stops otherwise.
 		/// </summary>
 		protected void ApplyServerSettings()
 		{

@@ -50,6 +50,11 @@ namespace VaultClientOperationsLib
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
 			{ "UseDefaultLocale", "True" },
+			{ "UseCheckBoxForSelect", "True" },
+			{ "ShowColumn_Checkouts", "True" },
+			{ "ShowColumn_LocalVersion", "True" },
+			{ "ShowColumn_RemoteVersion", "True" },
+			{ "ShowColumn_Status", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

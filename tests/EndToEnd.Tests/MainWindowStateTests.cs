@@ -486,6 +486,61 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>A double-click on a file runs the double-click action of the options: Edit, whose dialog is answered Cancel.</summary>
+		[Fact]
+		public void DoubleClickOnAFileRunsTheActionOfTheOptions()
+		{
+			bool bAsked = false;
+			Exception failure = null;
+			// a thread of its own: Mono keeps the closed dialog as its thread's window, which the next main window would take
+			Thread ui = new Thread( () =>
+			{
+				try
+				{
+					FormSplash splash = null;
+					using ( FormMain form = new FormMain( ref splash ) )
+					{
+						form.Show();
+						GUIClientThread thread = (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form );
+						LoginWithRepository( thread.GUIClientInstance.ClientInstance );
+						thread.GUIClientInstance.ClientInstance.UserOptions.SetString( "DoubleClickAction", "1" );
+						thread.GUIClientInstance.ClientInstance.TreeCache.SetWorkingFolder( "$/docs", _strDir );
+						RepositoryExplorer explorer = thread.GUIClientInstance.Repository_Explorer;
+						Assert.True( explorer.SelectFolder( "$/docs" ) );
+						explorer.FileList.Items[0].Selected = true;
+						using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
+						{
+							// ticks in the dialog's own loop too
+							timer.Interval = 100;
+							timer.Tick += delegate
+							{
+								foreach ( Form f in Application.OpenForms )
+									if ( f is FormEdit && f.Visible )
+									{
+										bAsked = true;
+										f.DialogResult = DialogResult.Cancel;
+									}
+							};
+							timer.Start();
+							typeof( Control ).GetMethod( "OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( explorer.FileList, new object[] { EventArgs.Empty } );
+							for ( DateTime dtEnd = DateTime.Now.AddSeconds( 20 ); !bAsked && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
+								Application.DoEvents();
+						}
+						thread.GUIClientInstance.ClientInstance.Logout();
+					}
+				}
+				catch ( Exception e )
+				{
+					failure = e;
+				}
+			} );
+			ui.SetApartmentState( ApartmentState.STA );
+			ui.Start();
+			ui.Join();
+			Assert.Null( failure );
+			Assert.True( bAsked, "Edit did not run" );
+		}
+
 		/// <summary>The dialog's first text box (FormSetWorkingFolder's folder path).</summary>
 		static TextBox FindTextBox( Control parent )
 		{
@@ -538,6 +593,48 @@ namespace EndToEnd.Tests
 				Assert.Equal( strRepName == strFirst, explorer.SelectFolder( "$/docs" ) );
 			}
 			Assert.Single( explorer.FileList.Items );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
+		/// <summary>By default (the options never saved) the file list selects by check boxes; turned off it has none.</summary>
+		[Fact]
+		public void ExplorerSelectsByCheckBoxesAsTheOptionsSay()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			explorer.FileList.Items[0].Selected = true;
+			Assert.True( explorer.FileList.CheckBoxes && explorer.FileList.Items[0].Checked );
+			ci.UserOptions.SetBool( "UseCheckBoxForSelect", false );
+			ci.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+			Assert.False( explorer.FileList.CheckBoxes );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
+		/// <summary>The file list shows the Display Columns of the options: by default the versions, status and check outs; Check Out Location when chosen.</summary>
+		[Fact]
+		public void ExplorerShowsTheColumnsOfTheOptions()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+			Assert.Equal( 0, Assert.Single( ci.CheckOut( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
+			ci.UserOptions.SetBool( "ShowColumn_CheckoutLocation", true );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) );
+			string strHeaders = string.Empty;
+			foreach ( ColumnHeader h in explorer.FileList.Columns )
+				strHeaders += h.Text + ";";
+			Assert.Equal( "Name;Remote Version;Status;Local Version;Check Out Users;Check Out Locations;", strHeaders );
+			Assert.Equal( "admin", explorer.FileList.Items[0].SubItems[4].Text );
+			Assert.Equal( Path.Combine( _strDir, "work", "a.txt" ) + " (" + Environment.MachineName + ")", explorer.FileList.Items[0].SubItems[5].Text );
 			gci.DestroyManagedViewControl( explorer );
 			ci.Logout();
 		}
