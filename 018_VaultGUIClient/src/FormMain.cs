@@ -2514,6 +2514,9 @@ namespace VaultGUIClient
 
 			// The tray icon is shown only when the MinimizeToTray option can be read and is true.
 			this.notifyIcon1.Visible = ((userOptions != null) && userOptions.GetBool("MinimizeToTray"));
+
+			// the tree's cloaked and snapshot folders as chosen
+			_repositoryExplorer.Populate();
 		}
 		#endregion
 		

@@ -183,6 +183,7 @@ namespace VaultClientPresentationLib
 				SimpleLogger.Log.WriteLine_Urgent(e);
 			}
 			ApplyCommitMode();
+			FireEvent(new UserOptionsChangedEvent());
 			if (_clientInstance.UserOptions.GetBool("AutoRefresh"))
 			{
 				int nMinutes = Math.Max(1, _clientInstance.UserOptions.GetInt("AutoRefreshInterval"));

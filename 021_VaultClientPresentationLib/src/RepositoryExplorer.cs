@@ -346,18 +346,27 @@ namespace VaultClientPresentationLib
 
 		private bool HasSubFolders(VaultClientFolder folder)
 		{
-			if (folder.Folders == null)
-			{
-				return false;
-			}
+			return SubFolders(folder).Count > 0;
+		}
+
+		/// <summary>
+		/// The subfolders of folder the tree lists: cloaked and snapshot folders as Tools - Options
+		/// says (DisplayCloakedFolders, DisplayVirtualFolders).
+		/// </summary>
+		private ArrayList SubFolders(VaultClientFolder folder)
+		{
+			ArrayList subs = new ArrayList();
+			UserOptions opts = _clientInstance.UserOptions;
 			foreach (VaultClientFolder sub in folder.Folders)
 			{
-				if (_bAllowGhostedFolders || !sub.IsGhost)
+				if ((_bAllowGhostedFolders || !sub.IsGhost)
+					&& (opts.GetBool("DisplayCloakedFolders") || !_clientInstance.TreeCache.IsFolderCloaked(sub.FullPath))
+					&& (opts.GetBool("DisplayVirtualFolders") || !sub.Snapshot))
 				{
-					return true;
+					subs.Add(sub);
 				}
 			}
-			return false;
+			return subs;
 		}
 
 		private void FillChildren(TreeNode node)
@@ -365,15 +374,7 @@ namespace VaultClientPresentationLib
 			if (node.Nodes.Count == 1 && node.Nodes[0].Tag == null)
 			{
 				node.Nodes.Clear();
-				VaultClientFolder folder = (VaultClientFolder)node.Tag;
-				ArrayList subs = new ArrayList();
-				foreach (VaultClientFolder sub in folder.Folders)
-				{
-					if (_bAllowGhostedFolders || !sub.IsGhost)
-					{
-						subs.Add(sub);
-					}
-				}
+				ArrayList subs = SubFolders((VaultClientFolder)node.Tag);
 				subs.Sort(new FolderNameComparer());
 				foreach (VaultClientFolder sub in subs)
 				{

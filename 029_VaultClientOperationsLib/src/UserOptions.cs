@@ -42,6 +42,8 @@ namespace VaultClientOperationsLib
 			{ "FolderDiff", "True" },
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
+			{ "DisplayVirtualFolders", "True" },
+			{ "DisplayCloakedFolders", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

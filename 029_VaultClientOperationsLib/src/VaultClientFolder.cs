@@ -10,6 +10,7 @@ namespace VaultClientOperationsLib
 	public class VaultClientFolder : VaultClientTreeObject
 	{
 		private bool _bLabeled = false;
+		private bool _bSnapshot = false;
 		private VaultClientFileColl _files = new VaultClientFileColl();
 		private VaultClientFolderColl _folders = new VaultClientFolderColl();
 		private string _strGhostFolderDiskPath = null;
@@ -80,6 +81,7 @@ namespace VaultClientOperationsLib
 			PinFromObjVerID = fd.PinFromObjVerID;
 			TxDate = fd.TxDate;
 			ModifiedDate = fd.ModifiedDate;
+			_bSnapshot = fd.Snapshot;
 		}
 
 		/// <summary>
@@ -208,6 +210,13 @@ namespace VaultClientOperationsLib
 		{
 			get { return _bLabeled; }
 			set { _bLabeled = value; }
+		}
+
+		/// <summary>True for a snapshot folder (made by a snapshot of another folder).</summary>
+		public bool Snapshot
+		{
+			get { return _bSnapshot; }
+			set { _bSnapshot = value; }
 		}
 
 		/// <summary>True for a folder on disk that the repository does not have.</summary>

@@ -12,7 +12,7 @@ namespace VaultClientOperationsLib
 	/// </summary>
 	public class VaultClientRepository
 	{
-		private const int STREAM_VERSION = 1;
+		private const int STREAM_VERSION = 2;
 		private const byte TAG_FILE = 1;
 		private const byte TAG_FOLDER = 2;
 
@@ -197,7 +197,8 @@ namespace VaultClientOperationsLib
 		public void Read( BinaryReader br )
 		{
 			int nVersion = br.ReadInt32();
-			if ( nVersion != STREAM_VERSION )
+			// version 1 is the same without the folders' snapshot flags
+			if ( nVersion != STREAM_VERSION && nVersion != 1 )
 			{
 				throw new InvalidDataException( "Unknown repository cache version " + nVersion.ToString() );
 			}
@@ -205,7 +206,7 @@ namespace VaultClientOperationsLib
 			_strRepName = br.ReadString();
 			_nRevID = br.ReadInt64();
 			_dtStructureGetLastCheck = ReadDate( br );
-			_root = br.ReadBoolean() ? ReadFolder( br, null ) : null;
+			_root = br.ReadBoolean() ? ReadFolder( br, null, nVersion ) : null;
 			ComputeShares();
 		}
 
@@ -249,6 +250,7 @@ namespace VaultClientOperationsLib
 		{
 			bw.Write( TAG_FOLDER );
 			WriteObject( bw, f );
+			bw.Write( f.Snapshot );
 			bw.Write( f.Files.Count );
 			foreach ( VaultClientFile file in f.Files )
 			{
@@ -274,7 +276,7 @@ namespace VaultClientOperationsLib
 			return new VaultClientFolder();
 		}
 
-		private VaultClientFolder ReadFolder( BinaryReader br, VaultClientFolder parent )
+		private VaultClientFolder ReadFolder( BinaryReader br, VaultClientFolder parent, int nVersion )
 		{
 			if ( br.ReadByte() != TAG_FOLDER )
 			{
@@ -283,6 +285,7 @@ namespace VaultClientOperationsLib
 			VaultClientFolder f = NewEmptyFolder();
 			f.Parent = parent;
 			ReadObject( br, f );
+			f.Snapshot = ( nVersion > 1 ) && br.ReadBoolean();
 			int nFiles = br.ReadInt32();
 			for ( int i = 0; i < nFiles; i++ )
 			{
@@ -302,7 +305,7 @@ namespace VaultClientOperationsLib
 			int nFolders = br.ReadInt32();
 			for ( int i = 0; i < nFolders; i++ )
 			{
-				f.Folders.Add( ReadFolder( br, f ) );
+				f.Folders.Add( ReadFolder( br, f, nVersion ) );
 			}
 			return f;
 		}

@@ -479,6 +479,28 @@ namespace EndToEnd.Tests
 			return null;
 		}
 
+		/// <summary>Cloaked and snapshot folders are listed (never saved, as Tools - Options shows), not with Show cloaked folders and Show snapshot folders off.</summary>
+		[Fact]
+		public void ExplorerListsCloakedAndSnapshotFoldersAsTheOptionsSay()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Snapshot( VaultDateTime.Now, null, null, "$/docs", "$/snap", ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ObjVerID, false ) );
+			Assert.True( ci.Commit( items ) );
+			ci.TreeCache.SetCloakedPaths( new string[] { "$/docs" } );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) && explorer.SelectFolder( "$/snap" ) );
+			ci.UserOptions.SetBool( "DisplayCloakedFolders", false );
+			ci.UserOptions.SetBool( "DisplayVirtualFolders", false );
+			explorer.Populate();
+			Assert.False( explorer.SelectFolder( "$/docs" ) || explorer.SelectFolder( "$/snap" ) );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
 		[Fact]
 		public void ExplorerKeepsShowingTheFolderItRenamed()
 		{
