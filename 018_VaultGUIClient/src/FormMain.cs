@@ -1070,7 +1070,7 @@ namespace VaultGUIClient
 			// follow use the explorer directly.
 			if (_repositoryExplorer != null)
 			{
-				_repositoryExplorer.AllowGhostedFolders = true;
+				_repositoryExplorer.AllowGhostedFolders = _clientThreadClass.GUIClientInstance.ClientInstance.UserOptions.GetBool("ShowGhostFolders");
 			}
 			tempRepositoryExplorer.SelectionStateChanged += new EventHandler(this.RepositoryExplorerSelectionStateChangedHandler);
 			tempRepositoryExplorer.Dock = DockStyle.Fill;
@@ -2515,7 +2515,8 @@ namespace VaultGUIClient
 			// The tray icon is shown only when the MinimizeToTray option can be read and is true.
 			this.notifyIcon1.Visible = ((userOptions != null) && userOptions.GetBool("MinimizeToTray"));
 
-			// the tree's cloaked and snapshot folders as chosen
+			// the tree's ghost, cloaked and snapshot folders and the list's ghost files as chosen
+			_repositoryExplorer.AllowGhostedFolders = (userOptions != null) && userOptions.GetBool("ShowGhostFolders");
 			_repositoryExplorer.Populate();
 		}
 		#endregion

@@ -234,6 +234,7 @@ namespace VaultClientPresentationLib
 					_repositoryExplorer.Populate();
 					_guiEventEngine.addListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
 					_guiEventEngine.addListener(_repositoryExplorer, typeof(ActiveRepositoryChangedEvent));
+					_guiEventEngine.addListener(_repositoryExplorer, typeof(GhostFolderRefreshNeededEvent));
 					return _repositoryExplorer;
 				case ViewControlType.StatusSearchView:
 					_statusSearchView = new StatusSearchView(this);
@@ -271,6 +272,7 @@ namespace VaultClientPresentationLib
 			{
 				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
 				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ActiveRepositoryChangedEvent));
+				_guiEventEngine.removeListener(_repositoryExplorer, typeof(GhostFolderRefreshNeededEvent));
 				_repositoryExplorer = null;
 			}
 			if (view == _changeSetView)

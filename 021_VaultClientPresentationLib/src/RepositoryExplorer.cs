@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Drawing;
+using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
@@ -336,6 +338,10 @@ namespace VaultClientPresentationLib
 		{
 			TreeNode node = new TreeNode(folder.Parent == null ? folder.FullPath : folder.Name);
 			node.Tag = folder;
+			if (folder.IsGhost)
+			{
+				node.ForeColor = SystemColors.GrayText;
+			}
 			if (HasSubFolders(folder))
 			{
 				// A placeholder child shows the expander; BeforeExpand fills the real children.
@@ -351,7 +357,8 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// The subfolders of folder the tree lists: cloaked and snapshot folders as Tools - Options
-		/// says (DisplayCloakedFolders, DisplayVirtualFolders).
+		/// says (DisplayCloakedFolders, DisplayVirtualFolders), and with AllowGhostedFolders the
+		/// folders on disk in its working folder that the repository does not have (ghosts).
 		/// </summary>
 		private ArrayList SubFolders(VaultClientFolder folder)
 		{
@@ -364,6 +371,18 @@ namespace VaultClientPresentationLib
 					&& (opts.GetBool("DisplayVirtualFolders") || !sub.Snapshot))
 				{
 					subs.Add(sub);
+				}
+			}
+			string strLocal = _bAllowGhostedFolders ? _clientInstance.TreeCache.GetBestWorkingFolder(folder) : null;
+			if (strLocal != null && Directory.Exists(strLocal))
+			{
+				foreach (string strDir in Directory.GetDirectories(strLocal))
+				{
+					string strName = Path.GetFileName(strDir);
+					if (folder.Folders.Get(strName) == null && strName != WorkingFolder.HiddenFolderName && strName != WorkingFolder.BackupFolderName)
+					{
+						subs.Add(new VaultClientFolder(strDir, folder));
+					}
 				}
 			}
 			return subs;
@@ -431,6 +450,20 @@ namespace VaultClientPresentationLib
 					item.Tag = file;
 					_fileList.Items.Add(item);
 				}
+				// the files on disk in its working folder that the repository does not have (ghosts)
+				if (wf != null && _clientInstance.UserOptions.GetBool("ShowGhostFiles") && Directory.Exists(wf.GetLocalFolderPath()))
+				{
+					foreach (string strFile in Directory.GetFiles(wf.GetLocalFolderPath()))
+					{
+						if (folder.Files.Get(Path.GetFileName(strFile)) == null)
+						{
+							ListViewItem item = new ListViewItem(new string[] { Path.GetFileName(strFile), string.Empty, GetWorkingFolderFileStatusAsString(WorkingFolderFileStatus.NEW_EXTERNAL) });
+							item.Tag = new VaultClientFile(strFile, folder);
+							item.ForeColor = SystemColors.GrayText;
+							_fileList.Items.Add(item);
+						}
+					}
+				}
 			}
 			finally
 			{
@@ -473,6 +506,15 @@ namespace VaultClientPresentationLib
 		/// Another repository was chosen: the tree and the list show its tree.
 		/// </summary>
 		private void HandleEvent(ActiveRepositoryChangedEvent e)
+		{
+			Populate();
+		}
+
+		/// <summary>
+		/// A working folder was set or removed with ghost folders shown: the tree and the list are
+		/// redrawn with the ghosts now on disk.
+		/// </summary>
+		private void HandleEvent(GhostFolderRefreshNeededEvent e)
 		{
 			Populate();
 		}

@@ -501,6 +501,34 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>With Show folders and Show files that exist only in the working folder on, the main window lists a folder and a file made there (greyed); off, it doesn't.</summary>
+		[Fact]
+		public void MainWindowShowsTheWorkingFoldersOwnItemsAsTheOptionsSay()
+		{
+			FormSplash splash = null;
+			using ( FormMain form = new FormMain( ref splash ) )
+			{
+				form.Show();
+				GUIClientInstance gci = ( (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form ) ).GUIClientInstance;
+				ClientInstance ci = gci.ClientInstance;
+				LoginWithRepository( ci );
+				ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+				Directory.CreateDirectory( Path.Combine( _strDir, "work", "mine" ) );
+				File.WriteAllText( Path.Combine( _strDir, "work", "mine.txt" ), "m\n" );
+				foreach ( bool bShow in new bool[] { true, false } )
+				{
+					ci.UserOptions.SetBool( "ShowGhostFolders", bShow );
+					ci.UserOptions.SetBool( "ShowGhostFiles", bShow );
+					gci.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+					Assert.Equal( bShow, gci.Repository_Explorer.SelectFolder( "$/docs/mine" ) );
+					Assert.True( gci.Repository_Explorer.SelectFolder( "$/docs" ) );
+					ListViewItem mine = gci.Repository_Explorer.FileList.FindItemWithText( "mine.txt" );
+					Assert.Equal( bShow, mine != null && mine.ForeColor == System.Drawing.SystemColors.GrayText );
+				}
+				ci.Logout();
+			}
+		}
+
 		[Fact]
 		public void ExplorerKeepsShowingTheFolderItRenamed()
 		{
