@@ -2515,9 +2515,10 @@ namespace VaultGUIClient
 			// The tray icon is shown only when the MinimizeToTray option can be read and is true.
 			this.notifyIcon1.Visible = ((userOptions != null) && userOptions.GetBool("MinimizeToTray"));
 
-			// the tree's ghost, cloaked and snapshot folders and the list's ghost files as chosen
+			// the tree's ghost, cloaked and snapshot folders, the list's ghost files and the change set's work items as chosen
 			_repositoryExplorer.AllowGhostedFolders = (userOptions != null) && userOptions.GetBool("ShowGhostFolders");
 			_repositoryExplorer.Populate();
+			_changeSetView.ApplyWorkItemOption();
 		}
 		#endregion
 		

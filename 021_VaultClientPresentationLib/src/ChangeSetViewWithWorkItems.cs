@@ -272,6 +272,7 @@ namespace VaultClientPresentationLib
 				b.Enabled = false;
 			}
 			tbBtnViewOnTime.Visible = (OnTime != null);
+			ApplyWorkItemOption();
 
 			_gci.EventEngine.addListener(this, typeof(ChangeSetItemsChangedEvent));
 			_gci.EventEngine.addListener(this, typeof(ActiveRepositoryChangedEvent));
@@ -689,13 +690,32 @@ namespace VaultClientPresentationLib
 			ShowContext(panelChangeSet, tbBtnViewChangeSet);
 		}
 
-		/// <summary>Shows the Vault Pro work items.</summary>
+		/// <summary>Shows the Vault Pro work items (when Tools - Options enables them).</summary>
 		public void ShowVaultProWorkItemContext()
 		{
+			if (!tbBtnViewVaultProWorkItems.Visible)
+			{
+				return;
+			}
 			ShowContext(panelVaultProWorkItems, tbBtnViewVaultProWorkItems);
 			if (_gci.CheckDragnetConnection(FindForm(), false) && browseForFortressItems.GetProjectCount() == 0)
 			{
 				browseForFortressItems.LoadFortressTree();
+			}
+		}
+
+		/// <summary>
+		/// Shows the context tool bar with the Vault Pro work items' button as Tools - Options' work
+		/// item integration (VaultProWorkItemEnabled) says; off, the work items shown give way to the
+		/// change set.
+		/// </summary>
+		public void ApplyWorkItemOption()
+		{
+			tbBtnViewVaultProWorkItems.Visible = _gci.ClientInstance.UserOptions.GetBool("VaultProWorkItemEnabled");
+			toolBarContext.Visible = tbBtnViewVaultProWorkItems.Visible;
+			if (!tbBtnViewVaultProWorkItems.Visible && tbBtnViewVaultProWorkItems.Pushed)
+			{
+				ShowSourceControlContext();
 			}
 		}
 
