@@ -1071,7 +1071,7 @@ namespace VaultGUIClient
 			// follow use the explorer directly.
 			if (_repositoryExplorer != null)
 			{
-				_repositoryExplorer.AllowGhostedFolders = true;
+				_repositoryExplorer.AllowGhostedFolders = _clientThreadClass.GUIClientInstance.ClientInstance.UserOptions.GetBool("ShowGhostFolders");
 			}
 			tempRepositoryExplorer.SelectionStateChanged += new EventHandler(this.RepositoryExplorerSelectionStateChangedHandler);
 			tempRepositoryExplorer.FileDoubleClick += new EventHandler(this.RepositoryExplorerFileDoubleClickHandler);
@@ -2532,6 +2532,11 @@ namespace VaultGUIClient
 			// Dates and numbers follow the General options' custom locale; null gives each thread back its default.
 			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = ((userOptions != null) && !userOptions.GetBool("UseDefaultLocale"))
 				? new System.Globalization.CultureInfo(userOptions.GetString("CustomLocale")) : null;
+
+			// the tree's ghost, cloaked and snapshot folders, the list's ghost files and the change set's work items as chosen
+			_repositoryExplorer.AllowGhostedFolders = (userOptions != null) && userOptions.GetBool("ShowGhostFolders");
+			_repositoryExplorer.Populate();
+			_changeSetView.ApplyWorkItemOption();
 		}
 		#endregion
 		

@@ -235,6 +235,7 @@ namespace VaultClientPresentationLib
 					_guiEventEngine.addListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
 					_guiEventEngine.addListener(_repositoryExplorer, typeof(ActiveRepositoryChangedEvent));
 					_guiEventEngine.addListener(_repositoryExplorer, typeof(UserOptionsChangedEvent));
+					_guiEventEngine.addListener(_repositoryExplorer, typeof(GhostFolderRefreshNeededEvent));
 					return _repositoryExplorer;
 				case ViewControlType.StatusSearchView:
 					_statusSearchView = new StatusSearchView(this);
@@ -273,6 +274,7 @@ namespace VaultClientPresentationLib
 				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ChangeSetItemsChangedEvent));
 				_guiEventEngine.removeListener(_repositoryExplorer, typeof(ActiveRepositoryChangedEvent));
 				_guiEventEngine.removeListener(_repositoryExplorer, typeof(UserOptionsChangedEvent));
+				_guiEventEngine.removeListener(_repositoryExplorer, typeof(GhostFolderRefreshNeededEvent));
 				_repositoryExplorer = null;
 			}
 			if (view == _changeSetView)

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Drawing;
+using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using VaultClientOperationsLib;
@@ -360,6 +362,10 @@ namespace VaultClientPresentationLib
 		{
 			TreeNode node = new TreeNode(folder.Parent == null ? folder.FullPath : folder.Name);
 			node.Tag = folder;
+			if (folder.IsGhost)
+			{
+				node.ForeColor = SystemColors.GrayText;
+			}
 			if (HasSubFolders(folder))
 			{
 				// A placeholder child shows the expander; BeforeExpand fills the real children.
@@ -370,18 +376,40 @@ namespace VaultClientPresentationLib
 
 		private bool HasSubFolders(VaultClientFolder folder)
 		{
-			if (folder.Folders == null)
-			{
-				return false;
-			}
+			return SubFolders(folder).Count > 0;
+		}
+
+		/// <summary>
+		/// The subfolders of folder the tree lists: cloaked and snapshot folders as Tools - Options
+		/// says (DisplayCloakedFolders, DisplayVirtualFolders), and with AllowGhostedFolders the
+		/// folders on disk in its working folder that the repository does not have (ghosts).
+		/// </summary>
+		private ArrayList SubFolders(VaultClientFolder folder)
+		{
+			ArrayList subs = new ArrayList();
+			UserOptions opts = _clientInstance.UserOptions;
 			foreach (VaultClientFolder sub in folder.Folders)
 			{
-				if (_bAllowGhostedFolders || !sub.IsGhost)
+				if ((_bAllowGhostedFolders || !sub.IsGhost)
+					&& (opts.GetBool("DisplayCloakedFolders") || !_clientInstance.TreeCache.IsFolderCloaked(sub.FullPath))
+					&& (opts.GetBool("DisplayVirtualFolders") || !sub.Snapshot))
 				{
-					return true;
+					subs.Add(sub);
 				}
 			}
-			return false;
+			string strLocal = _bAllowGhostedFolders ? _clientInstance.TreeCache.GetBestWorkingFolder(folder) : null;
+			if (strLocal != null && Directory.Exists(strLocal))
+			{
+				foreach (string strDir in Directory.GetDirectories(strLocal))
+				{
+					string strName = Path.GetFileName(strDir);
+					if (folder.Folders.Get(strName) == null && strName != WorkingFolder.HiddenFolderName && strName != WorkingFolder.BackupFolderName)
+					{
+						subs.Add(new VaultClientFolder(strDir, folder));
+					}
+				}
+			}
+			return subs;
 		}
 
 		private void FillChildren(TreeNode node)
@@ -389,15 +417,7 @@ namespace VaultClientPresentationLib
 			if (node.Nodes.Count == 1 && node.Nodes[0].Tag == null)
 			{
 				node.Nodes.Clear();
-				VaultClientFolder folder = (VaultClientFolder)node.Tag;
-				ArrayList subs = new ArrayList();
-				foreach (VaultClientFolder sub in folder.Folders)
-				{
-					if (_bAllowGhostedFolders || !sub.IsGhost)
-					{
-						subs.Add(sub);
-					}
-				}
+				ArrayList subs = SubFolders((VaultClientFolder)node.Tag);
 				subs.Sort(new FolderNameComparer());
 				foreach (VaultClientFolder sub in subs)
 				{
@@ -443,8 +463,25 @@ namespace VaultClientPresentationLib
 				{
 					return;
 				}
-				RepositoryExplorerFileProperties props = new RepositoryExplorerFileProperties();
+				ArrayList files = new ArrayList();
 				foreach (VaultClientFile file in folder.Files)
+				{
+					files.Add(file);
+				}
+				// the files on disk in its working folder that the repository does not have (ghosts)
+				WorkingFolder wf = (_clientInstance != null) ? _clientInstance.GetWorkingFolder(folder) : null;
+				if (wf != null && _clientInstance.UserOptions.GetBool("ShowGhostFiles") && Directory.Exists(wf.GetLocalFolderPath()))
+				{
+					foreach (string strFile in Directory.GetFiles(wf.GetLocalFolderPath()))
+					{
+						if (folder.Files.Get(Path.GetFileName(strFile)) == null)
+						{
+							files.Add(new VaultClientFile(strFile, folder));
+						}
+					}
+				}
+				RepositoryExplorerFileProperties props = new RepositoryExplorerFileProperties();
+				foreach (VaultClientFile file in files)
 				{
 					props.SetProperties(_clientInstance, file);
 					string[] arTexts = new string[_arShownColumns.Length + 1];
@@ -455,6 +492,10 @@ namespace VaultClientPresentationLib
 					}
 					ListViewItem item = new ListViewItem(arTexts);
 					item.Tag = file;
+					if (file.IsGhost)
+					{
+						item.ForeColor = SystemColors.GrayText;
+					}
 					_fileList.Items.Add(item);
 				}
 			}
@@ -543,6 +584,15 @@ namespace VaultClientPresentationLib
 		/// columns and check boxes.
 		/// </summary>
 		private void HandleEvent(UserOptionsChangedEvent e)
+		{
+			Populate();
+		}
+
+		/// <summary>
+		/// A working folder was set or removed with ghost folders shown: the tree and the list are
+		/// redrawn with the ghosts now on disk.
+		/// </summary>
+		private void HandleEvent(GhostFolderRefreshNeededEvent e)
 		{
 			Populate();
 		}

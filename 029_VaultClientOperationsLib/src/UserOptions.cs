@@ -55,6 +55,8 @@ namespace VaultClientOperationsLib
 			{ "ShowColumn_LocalVersion", "True" },
 			{ "ShowColumn_RemoteVersion", "True" },
 			{ "ShowColumn_Status", "True" },
+			{ "DisplayVirtualFolders", "True" },
+			{ "DisplayCloakedFolders", "True" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

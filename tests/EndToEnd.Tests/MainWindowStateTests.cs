@@ -554,6 +554,56 @@ namespace EndToEnd.Tests
 			return null;
 		}
 
+		/// <summary>Cloaked and snapshot folders are listed (never saved, as Tools - Options shows), not with Show cloaked folders and Show snapshot folders off.</summary>
+		[Fact]
+		public void ExplorerListsCloakedAndSnapshotFoldersAsTheOptionsSay()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Snapshot( VaultDateTime.Now, null, null, "$/docs", "$/snap", ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ObjVerID, false ) );
+			Assert.True( ci.Commit( items ) );
+			ci.TreeCache.SetCloakedPaths( new string[] { "$/docs" } );
+			RepositoryExplorer explorer = (RepositoryExplorer)gci.CreateManagedViewControl( ViewControlType.RepositoryExplorer );
+			Assert.True( explorer.SelectFolder( "$/docs" ) && explorer.SelectFolder( "$/snap" ) );
+			ci.UserOptions.SetBool( "DisplayCloakedFolders", false );
+			ci.UserOptions.SetBool( "DisplayVirtualFolders", false );
+			explorer.Populate();
+			Assert.False( explorer.SelectFolder( "$/docs" ) || explorer.SelectFolder( "$/snap" ) );
+			gci.DestroyManagedViewControl( explorer );
+			ci.Logout();
+		}
+
+		/// <summary>With Show folders and Show files that exist only in the working folder on, the main window lists a folder and a file made there (greyed); off, it doesn't.</summary>
+		[Fact]
+		public void MainWindowShowsTheWorkingFoldersOwnItemsAsTheOptionsSay()
+		{
+			FormSplash splash = null;
+			using ( FormMain form = new FormMain( ref splash ) )
+			{
+				form.Show();
+				GUIClientInstance gci = ( (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form ) ).GUIClientInstance;
+				ClientInstance ci = gci.ClientInstance;
+				LoginWithRepository( ci );
+				ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+				Directory.CreateDirectory( Path.Combine( _strDir, "work", "mine" ) );
+				File.WriteAllText( Path.Combine( _strDir, "work", "mine.txt" ), "m\n" );
+				foreach ( bool bShow in new bool[] { true, false } )
+				{
+					ci.UserOptions.SetBool( "ShowGhostFolders", bShow );
+					ci.UserOptions.SetBool( "ShowGhostFiles", bShow );
+					gci.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+					Assert.Equal( bShow, gci.Repository_Explorer.SelectFolder( "$/docs/mine" ) );
+					Assert.True( gci.Repository_Explorer.SelectFolder( "$/docs" ) );
+					ListViewItem mine = gci.Repository_Explorer.FileList.FindItemWithText( "mine.txt" );
+					Assert.Equal( bShow, mine != null && mine.ForeColor == System.Drawing.SystemColors.GrayText );
+				}
+				ci.Logout();
+			}
+		}
+
 		[Fact]
 		public void ExplorerKeepsShowingTheFolderItRenamed()
 		{
