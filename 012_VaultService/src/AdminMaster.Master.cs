@@ -39,6 +39,11 @@ namespace VaultService
 
         public string InnerPageTitle { set { LabelPageTitle.Text = value; h1Title.Visible = true; } }
 
+        /// <summary>
+        /// The navigation tree, built before the page's events: a page changing what it shows sets its node too.
+        /// </summary>
+        public VaultWebLib.AdminTree Tree { get { return AdminTree0; } }
+
         protected void Page_Load(object sender, EventArgs e)
         {
              ((VaultSite)Master).SelectedLink = "admin";

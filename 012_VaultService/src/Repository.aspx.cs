@@ -402,6 +402,10 @@ namespace VaultService
                     ShowErrorMessage("An error occurred: " + Helpers.ErrorMessage(status));
                     return;
                 }
+                // the tree was built before this click, with the old name
+                TreeNode node = ((AdminMaster)Master).Tree.FindNode("Repositories.aspx/Repository.aspx?repid=" + RepID);
+                if (node != null)
+                    node.Text = repositoryName;
             }
 
             VaultRepositoryOptions repoOptions = new VaultRepositoryOptions();

@@ -134,6 +134,16 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ARenamedRepositoryHasItsNewNameInTheTreeOfThePageThatComesBack()
+		{
+			LogIn();
+			string strName = "ren" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strPage = "Repository.aspx?repid=" + Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			Assert.Contains( "alt=\"Expand " + strName + "x\"", Post( strPage, Send( strPage, null ), "TextBoxRepositoryName", strName + "x", "ButtonSave", "Save" ) );
+		}
+
+		[Fact]
 		public void ObliteratesOkAndCancelHideEachOtherAndCloseTheDialog()
 		{
 			LogIn();
