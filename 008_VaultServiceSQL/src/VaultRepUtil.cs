@@ -1046,7 +1046,7 @@ namespace VaultServiceSQL
 
 		/// <summary>
 		/// Loads one item at objverid, either a whole folder subtree or a single file. Returns null
-		/// on any non-zero result from the database.
+		/// on any non-zero result from the database, or when objverid is not a version of that kind of item.
 		/// </summary>
 		public static VaultFSObject GetObject(long objverid, ushort nObjType, int repid, long nRevID, VaultSqlConn vsConn, int nUserID, bool bTxDirectModified, HybridDictionary htTxModifiedItems)
 		{
@@ -1066,7 +1066,7 @@ namespace VaultServiceSQL
 			{
 				VaultFile vf2 = null;
 				nResult = VaultSqlSCC.GetFileInfo(vsConn, nUserID, repid, objverid, ref vf2);
-				if (nResult == 0)
+				if ((nResult == 0) && (vf2 != null))
 				{
 					((VaultFSObject)vf2).SetTxDirectModified(bTxDirectModified, htTxModifiedItems);
 					vfso2 = (VaultFSObject)vf2;

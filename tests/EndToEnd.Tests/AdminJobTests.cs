@@ -171,6 +171,19 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void RollbackToAVersionOfAnotherKindOfItemIsRefused()
+		{
+			CheckIn( Start(), "v2\n" );
+			VaultRequestRollback req = new VaultRequestRollback();
+			req.ItemPath = "$/docs/a.txt";
+			req.RollbackToObjVerID = _ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ObjVerID;
+			VaultRequestItem[] requests = new VaultRequestItem[] { req };
+			string strTxID;
+			_ci.Connection.BeginTx( _rep.RepID, "rolled back", ref requests, out strTxID );
+			Assert.Equal( 1209, requests[0].Response.Status );
+		}
+
+		[Fact]
 		public void FolderPropertiesGiveTheFoldersVersionCommentAndSize()
 		{
 			string strLocal = Start();
