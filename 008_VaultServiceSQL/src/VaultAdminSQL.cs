@@ -2015,7 +2015,7 @@ namespace VaultServiceSQL
         ret = 1100;
         throw new VaultDbException(ret);
       }
-      if (ret == 0)
+      if (ret == 0 && vUser.BelongToGroups != null)      // no groups sent (null): the memberships stay
       {
         // Clean everything up
         command.Parameters.Clear();
@@ -2070,7 +2070,7 @@ namespace VaultServiceSQL
           }
         }
       }
-      else
+      else if (ret != 0)
       {
         ret = 1100;
         throw new VaultDbException(ret);

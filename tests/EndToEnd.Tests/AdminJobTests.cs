@@ -71,6 +71,9 @@ namespace EndToEnd.Tests
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/EditUser", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int EditUser( VaultUser vUser ) { return (int)Invoke( "EditUser", new object[] { vUser } )[0]; }
 
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/ListUsers", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int ListUsers( out VaultUser[] vUsers ) { object[] r = Invoke( "ListUsers", new object[0] ); vUsers = (VaultUser[])r[1]; return (int)r[0]; }
+
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/GetUserRepositoriesAccessList", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int GetUserRepositoriesAccessList( int nUserID, out VaultRepositoryInfo[] vriArray ) { object[] r = Invoke( "GetUserRepositoriesAccessList", new object[] { nUserID } ); vriArray = (VaultRepositoryInfo[])r[1]; return (int)r[0]; }
 
@@ -181,6 +184,22 @@ namespace EndToEnd.Tests
 			string strTxID;
 			_ci.Connection.BeginTx( _rep.RepID, "rolled back", ref requests, out strTxID );
 			Assert.Equal( 1209, requests[0].Response.Status );
+		}
+
+		[Fact]
+		public void EditUserWithoutGroupsKeepsTheUsersGroups()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Name = user.Login + " renamed";
+			user.BelongToGroups = null;
+			user.FolderRights = null;
+			Assert.Equal( 0, _adm.EditUser( user ) );
+			VaultUser[] users;
+			Assert.Equal( 0, _adm.ListUsers( out users ) );
+			Assert.Equal( group.GroupID, Assert.Single( Assert.Single( users, u => u.UserID == user.UserID ).BelongToGroups ).GroupID );
 		}
 
 		[Fact]
