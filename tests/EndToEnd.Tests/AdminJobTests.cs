@@ -71,6 +71,9 @@ namespace EndToEnd.Tests
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/EditUser", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int EditUser( VaultUser vUser ) { return (int)Invoke( "EditUser", new object[] { vUser } )[0]; }
 
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/ListUsers", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int ListUsers( out VaultUser[] vUsers ) { object[] r = Invoke( "ListUsers", new object[0] ); vUsers = (VaultUser[])r[1]; return (int)r[0]; }
+
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/GetUserRepositoriesAccessList", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int GetUserRepositoriesAccessList( int nUserID, out VaultRepositoryInfo[] vriArray ) { object[] r = Invoke( "GetUserRepositoriesAccessList", new object[] { nUserID } ); vriArray = (VaultRepositoryInfo[])r[1]; return (int)r[0]; }
 
@@ -168,6 +171,35 @@ namespace EndToEnd.Tests
 			Directory.CreateDirectory( strOther );
 			_ci.GetToNonWorkingFolder( f, true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/docs", strOther, null );
 			Assert.Equal( "v1\n", File.ReadAllText( Path.Combine( strOther, "a.txt" ) ) );
+		}
+
+		[Fact]
+		public void RollbackToAVersionOfAnotherKindOfItemIsRefused()
+		{
+			CheckIn( Start(), "v2\n" );
+			VaultRequestRollback req = new VaultRequestRollback();
+			req.ItemPath = "$/docs/a.txt";
+			req.RollbackToObjVerID = _ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ).ObjVerID;
+			VaultRequestItem[] requests = new VaultRequestItem[] { req };
+			string strTxID;
+			_ci.Connection.BeginTx( _rep.RepID, "rolled back", ref requests, out strTxID );
+			Assert.Equal( 1209, requests[0].Response.Status );
+		}
+
+		[Fact]
+		public void EditUserWithoutGroupsKeepsTheUsersGroups()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Name = user.Login + " renamed";
+			user.BelongToGroups = null;
+			user.FolderRights = null;
+			Assert.Equal( 0, _adm.EditUser( user ) );
+			VaultUser[] users;
+			Assert.Equal( 0, _adm.ListUsers( out users ) );
+			Assert.Equal( group.GroupID, Assert.Single( Assert.Single( users, u => u.UserID == user.UserID ).BelongToGroups ).GroupID );
 		}
 
 		[Fact]
