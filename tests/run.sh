@@ -12,8 +12,10 @@ PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 passed=0; failed=0
 for dll in tests/*/bin/Release/net48/*.Tests.dll; do
-	# EndToEnd runs in the runner's domain: unloading its own domain aborted Mono's timer thread, leaving the runner spinning at exit
-	domains=""; case "$dll" in *EndToEnd*) domains="-appdomains denied";; esac
+	# the assemblies that reach the server run in the runner's domain: unloading their own domain aborted Mono's timer thread while it
+	# sorted the timers of their finished requests (Array.Sort wraps the abort), leaving the runner spinning at exit. VaultShadowFolder's
+	# keeps its domain: its App.config holds the service's settings, which the runner's domain would not have.
+	domains=""; case "$dll" in *EndToEnd*|*VaultIndexService*|*DragnetVsipClient*|*VaultClientPresentationLib*|*VaultVsipClient*) domains="-appdomains denied";; esac
 	out=$(MONO_IOMAP=all MONO_XMLSERIALIZER_THS=no timeout 600 xvfb-run -a mono "$RUNNER" "$dll" -nologo -noshadow -parallel none $domains 2>&1)
 	echo "$out" | grep -v '^\s*$'
 	line=$(echo "$out" | grep -E "Total: [0-9]+" | tail -1)
