@@ -166,7 +166,7 @@ namespace VaultClientOperationsLib
 			file = new VaultClientFile();
 			file.ID = nID;
 			file.Name = Path.GetFileName( strLocalPath );
-			return new WorkingFolder( _treeCache, null, Path.GetDirectoryName( strLocalPath ), _strUserLogin );
+			return new WorkingFolder( _treeCache, null, Path.GetDirectoryName( strLocalPath ), _strUserLogin, UserOptions );
 		}
 
 		#endregion
@@ -350,7 +350,7 @@ namespace VaultClientOperationsLib
 			{
 				return;
 			}
-			WorkingFolder wf = new WorkingFolder( _treeCache, file.Parent, strLocalFolderPath, _strUserLogin );
+			WorkingFolder wf = new WorkingFolder( _treeCache, file.Parent, strLocalFolderPath, _strUserLogin, UserOptions );
 			if ( wf.IsCheckedOutByMeOnThisMachine( file ) )
 			{
 				UpdateKnownChanges_File( _treeCache.ChangeSetItems, wf, file );

@@ -255,7 +255,8 @@ namespace VaultClientOperationsLib
 		/// Fetches the shelved content of ui (an added, edited or checked out file) into
 		/// ui.NonWorkingFolderPath, replacing the file there (a read-only one only with
 		/// bOverwriteReadOnly); mwt, sftt say how it is left. A working copy in its working folder
-		/// then shows as edited (unmodified when the content is its baseline's). mt is accepted for
+		/// then shows as edited (unmodified when CRCs tell the content is its baseline's, see
+		/// WorkingFolder.IsModified). mt is accepted for
 		/// callers: shelved content always replaces.
 		/// </summary>
 		public VaultGetResponse[] Unshelve( UnshelveItem ui, bool bOverwriteReadOnly, MakeWritableType mwt, SetFileTimeType sftt, MergeType mt )

@@ -217,7 +217,7 @@ namespace VaultClientOperationsLib
 				return null;
 			}
 			string strLocal = _treeCache.GetBestWorkingFolder( folder );
-			return ( strLocal != null ) ? new WorkingFolder( _treeCache, folder, strLocal, _strUserLogin ) : null;
+			return ( strLocal != null ) ? new WorkingFolder( _treeCache, folder, strLocal, _strUserLogin, UserOptions ) : null;
 		}
 
 		/// <summary>

@@ -42,6 +42,7 @@ namespace VaultClientOperationsLib
 			{ "FolderDiff", "True" },
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
+			{ "MaximumSizeForCRCs", "1024" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

@@ -13,7 +13,8 @@ namespace VaultClientOperationsLib
 	/// fetched there: the baseline, i.e. the version fetched with its length and CRC and the
 	/// time the file had on disk right after. A copy of each baseline is kept in the tree
 	/// cache (below HiddenFolderName) for diffs and merges. A file is modified when its length
-	/// differs from the baseline's, or its time differs and its CRC does too.
+	/// differs from the baseline's, or its time differs and, where the user options compare
+	/// CRCs, its CRC does too.
 	/// </summary>
 	public class WorkingFolder
 	{
@@ -44,18 +45,21 @@ namespace VaultClientOperationsLib
 		private string _strUserLogin;
 		private string _strStatePath;
 		private Dictionary<long, Baseline> _baselines = new Dictionary<long, Baseline>();
+		private UserOptions _uo;
 		private DateTime _dtLastGhostFolderUpdate = DateTime.MinValue;
 
 		/// <summary>
 		/// The working folder strLocalFolderPath of folder, for the user strUserLogin (whose
-		/// check outs count as "mine"); its saved baselines are read back from tc.
+		/// check outs count as "mine"), treated as the user options uo say; its saved baselines
+		/// are read back from tc.
 		/// </summary>
-		public WorkingFolder( TreeCache tc, VaultClientFolder folder, string strLocalFolderPath, string strUserLogin )
+		public WorkingFolder( TreeCache tc, VaultClientFolder folder, string strLocalFolderPath, string strUserLogin, UserOptions uo )
 		{
 			_tc = tc;
 			_folder = folder;
 			_strLocalFolderPath = strLocalFolderPath;
 			_strUserLogin = ( strUserLogin != null ) ? strUserLogin : string.Empty;
+			_uo = uo;
 			_strStatePath = Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
 			Load();
 		}
@@ -266,7 +270,9 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// True when the working file differs from its baseline: another length, or another
-		/// time and another CRC. A file without baseline or not on disk is not modified.
+		/// time and, with the user option DetectModifiedFilesWithCRCs for a file smaller than
+		/// MaximumSizeForCRCs (when MaximumSizeForCRCsEnabled), another CRC. A file without
+		/// baseline or not on disk is not modified.
 		/// </summary>
 		public bool IsModified( VaultClientFile file )
 		{
@@ -283,6 +289,11 @@ namespace VaultClientOperationsLib
 			if ( fi.LastWriteTimeUtc.Ticks == b.WriteTimeUtcTicks )
 			{
 				return false;
+			}
+			long nUnit = ( _uo.GetString( "MaximumSizeForCRCsUnits" ) == "GB" ) ? 1L << 30 : ( _uo.GetString( "MaximumSizeForCRCsUnits" ) == "MB" ) ? 1L << 20 : 1L << 10;
+			if ( _uo.GetBool( "DetectModifiedFilesWithCRCs" ) == false || ( _uo.GetBool( "MaximumSizeForCRCsEnabled" ) && fi.Length >= _uo.GetInt( "MaximumSizeForCRCs" ) * nUnit ) )
+			{
+				return true;
 			}
 			return new FileCRC32().GetCRC( fi.FullName ) != b.CRC;
 		}

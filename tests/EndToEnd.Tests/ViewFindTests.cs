@@ -479,6 +479,8 @@ namespace EndToEnd.Tests
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init( null, VaultConnection.AccessLevelType.Normal );
 			ClientInstance ci = StartWithDocs( gci );
+			// the unshelved copy has a new time: only CRCs tell that its content is the baseline's
+			ci.UserOptions.SetBool( "DetectModifiedFilesWithCRCs", true );
 			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
 			Assert.Equal( 0, Assert.Single( ci.CheckOut( a, VaultCheckOutTypes.CheckOut, null ) ).Status );
 			Timer timer = new Timer();

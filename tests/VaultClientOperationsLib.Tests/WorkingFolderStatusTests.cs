@@ -13,6 +13,7 @@ namespace VaultClientOperationsLib.Tests
 		readonly VaultClientFolder _folder;
 		readonly VaultClientFile _file;
 		readonly string _strLocal;
+		readonly UserOptions _uo = new UserOptions( null );
 
 		public WorkingFolderStatusTests()
 		{
@@ -37,7 +38,7 @@ namespace VaultClientOperationsLib.Tests
 		WorkingFolder Fetched( string strContent )
 		{
 			File.WriteAllText( Path.Combine( _strLocal, "a.txt" ), strContent );
-			WorkingFolder wf = new WorkingFolder( _tc, _folder, _strLocal, "joe" );
+			WorkingFolder wf = new WorkingFolder( _tc, _folder, _strLocal, "joe", _uo );
 			wf.SetBaseline( _file );
 			return wf;
 		}
@@ -61,12 +62,19 @@ namespace VaultClientOperationsLib.Tests
 		}
 
 		[Fact]
-		public void NewerTimeWithSameContentIsNotAnEdit()
+		public void NewerTimeWithSameContentIsAnEditUnlessCRCsCompareIt()
 		{
-			WorkingFolder wf = Fetched( "one" );
-			Edit( "one" );
+			WorkingFolder wf = Fetched( new string( 'x', 1500 ) );
+			Edit( new string( 'x', 1500 ) );
+			Assert.True( wf.IsModified( _file ) );
+			_uo.SetBool( "DetectModifiedFilesWithCRCs", true );
 			Assert.False( wf.IsModified( _file ) );
 			Assert.Equal( WorkingFolderFileStatus.Current, wf.GetStatus( _file ) );
+			_uo.SetBool( "MaximumSizeForCRCsEnabled", true );
+			_uo.SetString( "MaximumSizeForCRCs", "2" );
+			Assert.False( wf.IsModified( _file ) );
+			_uo.SetString( "MaximumSizeForCRCs", "1" );
+			Assert.True( wf.IsModified( _file ) );
 		}
 
 		[Fact]
@@ -94,13 +102,13 @@ namespace VaultClientOperationsLib.Tests
 		[Fact]
 		public void MissingUnknownAndNeverFetched()
 		{
-			WorkingFolder wf = new WorkingFolder( _tc, _folder, _strLocal, "joe" );
+			WorkingFolder wf = new WorkingFolder( _tc, _folder, _strLocal, "joe", _uo );
 			Assert.Equal( WorkingFolderFileStatus.NotInWorkingFolder, wf.GetStatus( _file ) );
 			File.WriteAllText( Path.Combine( _strLocal, "a.txt" ), "x" );
 			Assert.Equal( WorkingFolderFileStatus.NotManaged, wf.GetStatus( _file ) );
 			wf.SetBaseline( _file );
 			File.Delete( Path.Combine( _strLocal, "a.txt" ) );
-			Assert.Equal( WorkingFolderFileStatus.Missing, new WorkingFolder( _tc, _folder, _strLocal, "joe" ).GetStatus( _file ) );
+			Assert.Equal( WorkingFolderFileStatus.Missing, new WorkingFolder( _tc, _folder, _strLocal, "joe", _uo ).GetStatus( _file ) );
 		}
 
 		[Fact]
