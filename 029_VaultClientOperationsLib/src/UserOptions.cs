@@ -43,6 +43,8 @@ namespace VaultClientOperationsLib
 			{ "AutoRefresh", "True" },
 			{ "AutoRefreshInterval", "10" },
 			{ "MaximumSizeForCRCs", "1024" },
+			{ "MakeBackups", "True" },
+			{ "BackupsToKeep", "5" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

@@ -414,7 +414,9 @@ namespace VaultClientOperationsLib
 		/// file's current version) into the working folder. A working file that was modified
 		/// (or that is not managed and differs) is kept with SkipFileIfModified; with None it is
 		/// kept too and, when the fetched version is newer than its baseline, the merge is left
-		/// to the user (Merged); with OverWrite it is backed up (see BackupFile) and replaced.
+		/// to the user (Merged); with OverWrite it is replaced, backed up first (see BackupFile)
+		/// with the user option MakeBackups, the oldest backups going beyond BackupsToKeep with
+		/// LimitBackups.
 		/// A replaced file gets the time sftt names and the writability mwt names, and becomes
 		/// the baseline. Returns true when the working file was replaced.
 		/// </summary>
@@ -438,7 +440,16 @@ namespace VaultClientOperationsLib
 						}
 						return false;
 					}
-					BackupFile.MakeBackup( file, strDisk, GetDisplayVersion( file ), BackupFile.GetBackupLocation( this, file ) );
+					if ( _uo.GetBool( "MakeBackups" ) )
+					{
+						string strBackups = BackupFile.GetBackupLocation( this, file );
+						BackupFile.MakeBackup( file, strDisk, GetDisplayVersion( file ), strBackups );
+						BackupFile[] backups = new BackupDirectory( strBackups, file ).GetBackupFiles();
+						for ( int i = 0; _uo.GetBool( "LimitBackups" ) && i < backups.Length - _uo.GetInt( "BackupsToKeep" ); i++ )
+						{
+							backups[i].DeleteBackup();
+						}
+					}
 				}
 				File.SetAttributes( strDisk, FileAttributes.Normal );
 			}

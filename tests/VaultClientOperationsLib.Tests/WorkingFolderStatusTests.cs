@@ -152,5 +152,25 @@ namespace VaultClientOperationsLib.Tests
 			Assert.Equal( "one, mine", File.ReadAllText( bf.DiskPath ) );
 			Assert.Equal( "1", bf.DisplayVersion );
 		}
+
+		[Fact]
+		public void OverwritesAreBackedUpOnlyWhenChosenAndAtMostTheNumberKept()
+		{
+			WorkingFolder wf = Fetched( "one" );
+			string strLatest = Path.Combine( _tmp.Path, "latest" );
+			File.WriteAllText( strLatest, "new" );
+			_uo.SetBool( "LimitBackups", true );
+			_uo.SetString( "BackupsToKeep", "1" );
+			for ( int i = 2; i <= 4; i++ )
+			{
+				_uo.SetBool( "MakeBackups", i < 4 );
+				Edit( "mine " + i );
+				_file.ObjVerID = 70 + i;
+				_file.Version = i;
+				Assert.True( wf.PlaceFetchedFile( _file, strLatest, MakeWritableType.Off, SetFileTimeType.None, MergeType.OverWrite ) );
+			}
+			BackupFile bf = Assert.Single( new BackupDirectory( Path.Combine( _strLocal, WorkingFolder.BackupFolderName ), _file ).GetBackupFiles() );
+			Assert.Equal( "mine 3", File.ReadAllText( bf.DiskPath ) );
+		}
 	}
 }
