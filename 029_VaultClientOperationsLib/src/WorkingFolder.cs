@@ -11,14 +11,15 @@ namespace VaultClientOperationsLib
 	/// <summary>
 	/// A repository folder's local folder and what the client knows about each file it
 	/// fetched there: the baseline, i.e. the version fetched with its length and CRC and the
-	/// time the file had on disk right after. A copy of each baseline is kept in the tree
-	/// cache (below HiddenFolderName) for diffs and merges. A file is modified when its length
-	/// differs from the baseline's, or its time differs and, where the user options compare
-	/// CRCs, its CRC does too.
+	/// time the file had on disk right after. These records and a copy of each baseline are
+	/// kept in the tree cache (below HiddenFolderName), or with the local setting
+	/// BaselinesInWorkingFolder in the working folder's own HiddenFolderName folder, for
+	/// diffs and merges. A file is modified when its length differs from the baseline's, or
+	/// its time differs and, where the user options compare CRCs, its CRC does too.
 	/// </summary>
 	public class WorkingFolder
 	{
-		/// <summary>The folder in the tree cache that holds the baselines.</summary>
+		/// <summary>The folder in the tree cache (or in a working folder) that holds the baselines.</summary>
 		public const string HiddenFolderName = "_sgvault";
 
 		/// <summary>The folder in a working folder that holds backups of replaced files.</summary>
@@ -51,7 +52,7 @@ namespace VaultClientOperationsLib
 		/// <summary>
 		/// The working folder strLocalFolderPath of folder, for the user strUserLogin (whose
 		/// check outs count as "mine"), treated as the user options uo say; its saved baselines
-		/// are read back from tc.
+		/// are read back from tc, or from the working folder (BaselinesInWorkingFolder).
 		/// </summary>
 		public WorkingFolder( TreeCache tc, VaultClientFolder folder, string strLocalFolderPath, string strUserLogin, UserOptions uo )
 		{
@@ -60,7 +61,8 @@ namespace VaultClientOperationsLib
 			_strLocalFolderPath = strLocalFolderPath;
 			_strUserLogin = ( strUserLogin != null ) ? strUserLogin : string.Empty;
 			_uo = uo;
-			_strStatePath = Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
+			_strStatePath = LocalSettings.GetBool( "BaselinesInWorkingFolder" ) ? Path.Combine( strLocalFolderPath, HiddenFolderName )
+				: Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
 			Load();
 		}
 

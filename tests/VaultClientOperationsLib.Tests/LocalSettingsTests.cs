@@ -51,5 +51,17 @@ namespace VaultClientOperationsLib.Tests
 			ci.SetActiveRepositoryID( 7, "admin", "rep7", false, false );
 			Assert.StartsWith( strCache, ci.TreeCache.LocalStoragePath );
 		}
+
+		[Fact]
+		public void BaselinesAreKeptWhereTheSettingsSay()
+		{
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			TreeCache tc = new TreeCache( _tmp.Sub( "cache" ) );
+			string strLocal = _tmp.Sub( "wf" );
+			LocalSettings.SetBool( "BaselinesInWorkingFolder", true );
+			Assert.StartsWith( Path.Combine( strLocal, WorkingFolder.HiddenFolderName ), new WorkingFolder( tc, null, strLocal, "joe", null ).GetBaselineFilename( 7, 70 ) );
+			LocalSettings.SetBool( "BaselinesInWorkingFolder", false );
+			Assert.StartsWith( tc.LocalStoragePath, new WorkingFolder( tc, null, strLocal, "joe", null ).GetBaselineFilename( 7, 70 ) );
+		}
 	}
 }
