@@ -7,7 +7,9 @@ namespace VaultLib
    /// </summary>
    public enum BranchingModTime
    {
+      /// <summary>The items all get the same modification time, the branch's (the current time).</summary>
+      Same = 0,
       /// <summary>The items keep the modification time of the originals.</summary>
-      Same = 0
+      Original = 1
    }
 }

@@ -9,5 +9,8 @@ namespace VaultLib
       {
          _mtType = VaultRequestType.Branch;
       }
+
+      /// <summary>Which modification time the items of the branch get.</summary>
+      public BranchingModTime ModTime;
    }
 }

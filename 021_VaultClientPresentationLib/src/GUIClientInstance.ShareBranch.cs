@@ -63,7 +63,9 @@ namespace VaultClientPresentationLib
 		/// <summary>
 		/// Branches the selected files or folder. A shared item becomes a branch where it is (its
 		/// own copy, no longer shared); any other item is branched as a copy to a new path the
-		/// user names (for several files, the folder the copies go into).
+		/// user names (for several files, the folder the copies go into). The branch's files keep
+		/// their sources' modification time unless the user option BranchModificationTime says
+		/// Current.
 		/// </summary>
 		public bool Branch(RepositoryExplorer.RepositoryExplorerSelection selection)
 		{
@@ -74,10 +76,11 @@ namespace VaultClientPresentationLib
 			}
 			ChangeSetItemColl coll = new ChangeSetItemColl();
 			ArrayList copies = new ArrayList();
+			bool bOrigModTime = _clientInstance.UserOptions.GetString("BranchModificationTime") != "Current";
 			foreach (VaultClientTreeObject obj in items)
 			{
 				if (_clientInstance.TreeCache.IsShared(obj.ID))
-					coll.Add(new ChangeSetItem_ShareBranch(VaultDateTime.Now, string.Empty, string.Empty, obj.FullPath, obj.FullPath, obj.ObjVerID, false));
+					coll.Add(new ChangeSetItem_ShareBranch(VaultDateTime.Now, string.Empty, string.Empty, obj.FullPath, obj.FullPath, obj.ObjVerID, bOrigModTime));
 				else
 					copies.Add(obj);
 			}
@@ -90,7 +93,7 @@ namespace VaultClientPresentationLib
 				{
 					return false;
 				}
-				coll.Add(new ChangeSetItem_CopyBranch(VaultDateTime.Now, string.Empty, string.Empty, obj.FullPath, strBranch, obj.ObjVerID, false));
+				coll.Add(new ChangeSetItem_CopyBranch(VaultDateTime.Now, string.Empty, string.Empty, obj.FullPath, strBranch, obj.ObjVerID, bOrigModTime));
 			}
 			else if (copies.Count > 1)
 			{
@@ -108,7 +111,7 @@ namespace VaultClientPresentationLib
 					{
 						return false;
 					}
-					coll.Add(new ChangeSetItem_CopyBranch(VaultDateTime.Now, string.Empty, string.Empty, obj.FullPath, strBranch, obj.ObjVerID, false));
+					coll.Add(new ChangeSetItem_CopyBranch(VaultDateTime.Now, string.Empty, string.Empty, obj.FullPath, strBranch, obj.ObjVerID, bOrigModTime));
 				}
 			}
 			return AppendPendingItems(coll);

@@ -719,7 +719,7 @@ namespace VaultServiceAPILib
 				VaultFolder vfOut = null;
 				nStatus = VaultSqlSCC.BranchFolder(container.SQLConn, strSessionID, container.Rep.RepID, container.Rep.SharedItems, container.TxModifiedItems,
 					container.TxID, container.TxItem, (byte)req.Type, container.dtBeginTx, req.ItemPath, fso.Name, String.Empty,
-					BranchingModTime.Same, (VaultFolder)fso, Comment(null, container), out nCopiedRights, out vfOut);
+					req.ModTime, (VaultFolder)fso, Comment(null, container), out nCopiedRights, out vfOut);
 				if (nCopiedRights > 0)
 					container.RefreshSecurityAssignments = true;
 				fsoBranch = vfOut;
@@ -729,7 +729,7 @@ namespace VaultServiceAPILib
 				VaultFile vfOut = null;
 				nStatus = VaultSqlSCC.BranchFile(container.SQLConn, strSessionID, container.Rep.RepID, container.Rep.SharedItems, container.TxModifiedItems,
 					container.TxID, container.TxItem, (byte)req.Type, container.dtBeginTx, req.ItemPath, fso.Name, String.Empty,
-					BranchingModTime.Same, (VaultFile)fso, Comment(null, container), out vfOut);
+					req.ModTime, (VaultFile)fso, Comment(null, container), out vfOut);
 				fsoBranch = vfOut;
 			}
 
@@ -810,7 +810,7 @@ namespace VaultServiceAPILib
 					VaultFolder vfOut = null;
 					nStatus = VaultSqlSCC.BranchFolder(container.SQLConn, strSessionID, container.Rep.RepID, container.Rep.SharedItems, container.TxModifiedItems,
 						container.TxID, container.TxItem, (byte)Constants.VAULT_TX_ADDED_BRANCH_FOLDER, container.dtBeginTx, strNewPath, strName, strXml,
-						BranchingModTime.Same, (VaultFolder)fso, Comment(null, container), out nCopiedRights, out vfOut);
+						req.ModTime, (VaultFolder)fso, Comment(null, container), out nCopiedRights, out vfOut);
 					if (nCopiedRights > 0)
 						container.RefreshSecurityAssignments = true;
 					fsoCopy = vfOut;
@@ -820,7 +820,7 @@ namespace VaultServiceAPILib
 					VaultFile vfOut = null;
 					nStatus = VaultSqlSCC.BranchFile(container.SQLConn, strSessionID, container.Rep.RepID, container.Rep.SharedItems, container.TxModifiedItems,
 						container.TxID, container.TxItem, (byte)Constants.VAULT_TX_ADDED_BRANCH_FOLDER, container.dtBeginTx, strNewPath, strName, strXml,
-						BranchingModTime.Same, (VaultFile)fso, Comment(null, container), out vfOut);
+						req.ModTime, (VaultFile)fso, Comment(null, container), out vfOut);
 					fsoCopy = vfOut;
 				}
 			}

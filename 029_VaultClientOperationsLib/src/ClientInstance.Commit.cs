@@ -404,12 +404,17 @@ namespace VaultClientOperationsLib
 				{
 					VaultRequestCopyBranch r = NewRequest<VaultRequestCopyBranch>( ( (ChangeSetItem_CopyBranch)item ).RepositoryPath );
 					r.DestBranchPath = ( (ChangeSetItem_CopyBranch)item ).BranchPath;
+					r.ModTime = ( (ChangeSetItem_CopyBranch)item ).BranchWithOrigModTime ? BranchingModTime.Original : BranchingModTime.Same;
 					txRequests.Add( Plain( r, item ) );
 					break;
 				}
 				case ChangeSetItemType.ShareBranch:
-					txRequests.Add( Plain( NewRequest<VaultRequestBranch>( ( (ChangeSetItem_ShareBranch)item ).BranchPath ), item ) );
+				{
+					VaultRequestBranch r = NewRequest<VaultRequestBranch>( ( (ChangeSetItem_ShareBranch)item ).BranchPath );
+					r.ModTime = ( (ChangeSetItem_ShareBranch)item ).BranchWithOrigModTime ? BranchingModTime.Original : BranchingModTime.Same;
+					txRequests.Add( Plain( r, item ) );
 					break;
+				}
 				case ChangeSetItemType.Snapshot:
 				{
 					VaultRequestSnapshot r = NewRequest<VaultRequestSnapshot>( ( (ChangeSetItem_Snapshot)item ).RepositoryPath );

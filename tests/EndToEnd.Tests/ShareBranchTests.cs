@@ -99,6 +99,7 @@ namespace EndToEnd.Tests
 			Directory.CreateDirectory( _strDir );
 			string strSrc = Path.Combine( _strDir, "a.txt" );
 			File.WriteAllText( strSrc, "shared text\n" );
+			File.SetLastWriteTimeUtc( strSrc, new DateTime( 2001, 2, 3, 4, 5, 6, DateTimeKind.Utc ) );
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs" ) );
 			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/other" ) );
@@ -155,10 +156,14 @@ namespace EndToEnd.Tests
 				Assert.Contains( itBranch.HistoryItems, h => h.HistItemType == 40 && h.Misc1 == "$/other/a.txt" );
 
 				// Branch of an unshared file to a new path, snapshot of a folder to a new path
+				// (the branch's files keep the source's modification time, or with BranchModificationTime Current take the branch's)
 				_answers.Enqueue( "$/other/b2.txt" );
 				Assert.True( gci.Branch( Select( docs, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" ) ) ) );
+				Assert.Equal( 2001, ci.TreeCache.Repository.Root.FindFileRecursive( "$/other/b2.txt" ).ModifiedDate.GetDateTime().Year );
+				ci.UserOptions.SetString( "BranchModificationTime", "Current" );
 				_answers.Enqueue( "$/docs-branch" );
 				Assert.True( gci.Branch( Select( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ) ) ) );
+				Assert.Equal( DateTime.Now.Year, ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs-branch/b.txt" ).ModifiedDate.GetDateTime().Year );
 				Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs-branch/b.txt" ) );
 				// a copy branch as 017's export reads it: the folder's item (20: source, branch) and the new folder's "branched from" (30)
 				var itCopy = ci.GetTxDetail( ci.TreeCache.Repository.RevID ).Items[0];
