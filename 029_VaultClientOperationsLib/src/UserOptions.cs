@@ -57,6 +57,9 @@ namespace VaultClientOperationsLib
 			{ "ShowColumn_Status", "True" },
 			{ "DisplayVirtualFolders", "True" },
 			{ "DisplayCloakedFolders", "True" },
+			{ "MaximumSizeForCRCs", "1024" },
+			{ "MakeBackups", "True" },
+			{ "BackupsToKeep", "5" },
 			{ OptionKeys.FileTime, ( (int)SetFileTimeType.Current ).ToString() }
 		};
 

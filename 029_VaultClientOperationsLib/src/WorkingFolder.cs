@@ -11,13 +11,15 @@ namespace VaultClientOperationsLib
 	/// <summary>
 	/// A repository folder's local folder and what the client knows about each file it
 	/// fetched there: the baseline, i.e. the version fetched with its length and CRC and the
-	/// time the file had on disk right after. A copy of each baseline is kept in the tree
-	/// cache (below HiddenFolderName) for diffs and merges. A file is modified when its length
-	/// differs from the baseline's, or its time differs and its CRC does too.
+	/// time the file had on disk right after. These records and a copy of each baseline are
+	/// kept in the tree cache (below HiddenFolderName), or with the local setting
+	/// BaselinesInWorkingFolder in the working folder's own HiddenFolderName folder, for
+	/// diffs and merges. A file is modified when its length differs from the baseline's, or
+	/// its time differs and, where the user options compare CRCs, its CRC does too.
 	/// </summary>
 	public class WorkingFolder
 	{
-		/// <summary>The folder in the tree cache that holds the baselines.</summary>
+		/// <summary>The folder in the tree cache (or in a working folder) that holds the baselines.</summary>
 		public const string HiddenFolderName = "_sgvault";
 
 		/// <summary>The folder in a working folder that holds backups of replaced files.</summary>
@@ -44,19 +46,23 @@ namespace VaultClientOperationsLib
 		private string _strUserLogin;
 		private string _strStatePath;
 		private Dictionary<long, Baseline> _baselines = new Dictionary<long, Baseline>();
+		private UserOptions _uo;
 		private DateTime _dtLastGhostFolderUpdate = DateTime.MinValue;
 
 		/// <summary>
 		/// The working folder strLocalFolderPath of folder, for the user strUserLogin (whose
-		/// check outs count as "mine"); its saved baselines are read back from tc.
+		/// check outs count as "mine"), treated as the user options uo say; its saved baselines
+		/// are read back from tc, or from the working folder (BaselinesInWorkingFolder).
 		/// </summary>
-		public WorkingFolder( TreeCache tc, VaultClientFolder folder, string strLocalFolderPath, string strUserLogin )
+		public WorkingFolder( TreeCache tc, VaultClientFolder folder, string strLocalFolderPath, string strUserLogin, UserOptions uo )
 		{
 			_tc = tc;
 			_folder = folder;
 			_strLocalFolderPath = strLocalFolderPath;
 			_strUserLogin = ( strUserLogin != null ) ? strUserLogin : string.Empty;
-			_strStatePath = Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
+			_uo = uo;
+			_strStatePath = LocalSettings.GetBool( "BaselinesInWorkingFolder" ) ? Path.Combine( strLocalFolderPath, HiddenFolderName )
+				: Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
 			Load();
 		}
 
@@ -266,7 +272,9 @@ namespace VaultClientOperationsLib
 
 		/// <summary>
 		/// True when the working file differs from its baseline: another length, or another
-		/// time and another CRC. A file without baseline or not on disk is not modified.
+		/// time and, with the user option DetectModifiedFilesWithCRCs for a file smaller than
+		/// MaximumSizeForCRCs (when MaximumSizeForCRCsEnabled), another CRC. A file without
+		/// baseline or not on disk is not modified.
 		/// </summary>
 		public bool IsModified( VaultClientFile file )
 		{
@@ -283,6 +291,11 @@ namespace VaultClientOperationsLib
 			if ( fi.LastWriteTimeUtc.Ticks == b.WriteTimeUtcTicks )
 			{
 				return false;
+			}
+			long nUnit = ( _uo.GetString( "MaximumSizeForCRCsUnits" ) == "GB" ) ? 1L << 30 : ( _uo.GetString( "MaximumSizeForCRCsUnits" ) == "MB" ) ? 1L << 20 : 1L << 10;
+			if ( _uo.GetBool( "DetectModifiedFilesWithCRCs" ) == false || ( _uo.GetBool( "MaximumSizeForCRCsEnabled" ) && fi.Length >= _uo.GetInt( "MaximumSizeForCRCs" ) * nUnit ) )
+			{
+				return true;
 			}
 			return new FileCRC32().GetCRC( fi.FullName ) != b.CRC;
 		}
@@ -403,7 +416,9 @@ namespace VaultClientOperationsLib
 		/// file's current version) into the working folder. A working file that was modified
 		/// (or that is not managed and differs) is kept with SkipFileIfModified; with None it is
 		/// kept too and, when the fetched version is newer than its baseline, the merge is left
-		/// to the user (Merged); with OverWrite it is backed up (see BackupFile) and replaced.
+		/// to the user (Merged); with OverWrite it is replaced, backed up first (see BackupFile)
+		/// with the user option MakeBackups, the oldest backups going beyond BackupsToKeep with
+		/// LimitBackups.
 		/// A replaced file gets the time sftt names and the writability mwt names, and becomes
 		/// the baseline. Returns true when the working file was replaced.
 		/// </summary>
@@ -427,7 +442,16 @@ namespace VaultClientOperationsLib
 						}
 						return false;
 					}
-					BackupFile.MakeBackup( file, strDisk, GetDisplayVersion( file ), BackupFile.GetBackupLocation( this, file ) );
+					if ( _uo.GetBool( "MakeBackups" ) )
+					{
+						string strBackups = BackupFile.GetBackupLocation( this, file );
+						BackupFile.MakeBackup( file, strDisk, GetDisplayVersion( file ), strBackups );
+						BackupFile[] backups = new BackupDirectory( strBackups, file ).GetBackupFiles();
+						for ( int i = 0; _uo.GetBool( "LimitBackups" ) && i < backups.Length - _uo.GetInt( "BackupsToKeep" ); i++ )
+						{
+							backups[i].DeleteBackup();
+						}
+					}
 				}
 				File.SetAttributes( strDisk, FileAttributes.Normal );
 			}

@@ -73,5 +73,17 @@ namespace VaultClientOperationsLib.Tests
 				Environment.SetEnvironmentVariable( "XDG_DATA_HOME", strOldDataHome );
 			}
 		}
+
+		[Fact]
+		public void BaselinesAreKeptWhereTheSettingsSay()
+		{
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			TreeCache tc = new TreeCache( _tmp.Sub( "cache" ) );
+			string strLocal = _tmp.Sub( "wf" );
+			LocalSettings.SetBool( "BaselinesInWorkingFolder", true );
+			Assert.StartsWith( Path.Combine( strLocal, WorkingFolder.HiddenFolderName ), new WorkingFolder( tc, null, strLocal, "joe", null ).GetBaselineFilename( 7, 70 ) );
+			LocalSettings.SetBool( "BaselinesInWorkingFolder", false );
+			Assert.StartsWith( tc.LocalStoragePath, new WorkingFolder( tc, null, strLocal, "joe", null ).GetBaselineFilename( 7, 70 ) );
+		}
 	}
 }
