@@ -151,7 +151,7 @@ namespace VaultWebLib {
                     // Prefers the group's full name from the summaries, keeping the access info's
                     // group name when no id matches.
                     foreach (VaultGroupSummary groupSummary in groups) { if (groupSummary.GroupID == user.AccessInfo.GroupID) { fullName = groupSummary.FullName; break; } }
-                    list.Add(new RepositoryAccessForUserData(user.UserID, user.Login, user.AccessInfo.AccessLevel, user.AccessInfo.AccessType, fullName));
+                    list.Add(new RepositoryAccessForUserData(user.UserID, user.Login, (user.AccessInfo.AccessType == VaultAccessType.GlobalAdmin) ? VaultRepositoryAccess.FullAdmin : user.AccessInfo.AccessLevel, user.AccessInfo.AccessType, fullName));
                 }
                 list.Sort(new Comparer(sortExpression));
                 return list;

@@ -50,6 +50,12 @@ namespace EndToEnd.Tests
 			return Send( strPage, sb.ToString() );
 		}
 
+		/// <summary>The page as a click on the link button whose ID ends with strButton posts it (its name as the event target).</summary>
+		static string Click( string strBody, string strButton )
+		{
+			return strBody.Replace( "id=\"__EVENTTARGET\" value=\"\"", "id=\"__EVENTTARGET\" value=\"" + Regex.Match( strBody, "ctl00\\$[\\w$]*" + strButton ).Value + "\"" );
+		}
+
 		static int[] ActiveUsers( string strUsersPage )
 		{
 			Match m = Regex.Match( strUsersPage, "LabelNumActiveUsers\">(\\d+)<.*LabelNumActiveWebUsers\">(\\d+)<", RegexOptions.Singleline );
@@ -159,22 +165,38 @@ namespace EndToEnd.Tests
 			string strRepID = Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
 			string strPage = Send( "Repository.aspx?repid=" + strRepID, null );
 			Post( "Repository.aspx?repid=" + strRepID, strPage, "TextBoxRepositoryName", strName, "CheckBoxEnableFolderSecurity", "on", "ButtonSave", "Save" );
-			// a group with the admin in it
-			strPage = Post( "Group.aspx?gid=new", Send( "Group.aspx?gid=new", null ), "TextBoxName", strName, "ListBoxUsersNotInGroup", "1", "ButtonArrowRight", ">" );
+			// a group with the admin and a new (inactive) user in it
+			Post( "User.aspx?uid=new", Send( "User.aspx?uid=new", null ), "TextBoxLogin", strName, "TextBoxFullName", strName, "TextBoxPassword1", "pw",
+				"TextBoxPassword2", "pw", "DropDownListStatus", "1", "ButtonSubmit", "Submit" );
+			strPage = Send( "Group.aspx?gid=new", null );
+			strPage = Post( "Group.aspx?gid=new", strPage, "TextBoxName", strName, "ListBoxUsersNotInGroup", "1",
+				"ListBoxUsersNotInGroup", Regex.Match( strPage, "value=\"(\\d+)\">" + strName + "<" ).Groups[1].Value, "ButtonArrowRight", ">" );
 			string strGroupID = Regex.Match( Post( "Group.aspx?gid=new", strPage, "TextBoxName", strName, "ButtonSubmit", "Submit" ), "gid=(\\d+)&amp;[^>]*>" + strName + "<" ).Groups[1].Value;
 
 			// the page that sets the rights shows them in the rows that get them at once (the boxes posted as a browser posts them)
 			strPage = "RepositoryAccess.aspx?repid=" + strRepID;
-			Func<string, string, string> click = ( strBody, strButton ) => strBody.Replace( "id=\"__EVENTTARGET\" value=\"\"",
-				"id=\"__EVENTTARGET\" value=\"" + Regex.Match( strBody, "ctl00\\$[\\w$]*" + strButton ).Value + "\"" );
-			string strForm = Post( strPage, click( Send( strPage, null ), "ButtonEditDefaultAccess" ), "HideInactiveUsersCheckbox0", "on" );
-			Assert.Contains( "admin</td><td>No Access</td><td>Repository default", Post( strPage, click( strForm, "ButtonSaveDefaultAccess" ),
-				"DropDownListDefaultAccess", "No Access", "HideInactiveUsersCheckbox0", "on" ) );
-			Assert.Contains( strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListNewGroupAssignmentRights", "Access",
-				"HideInactiveUsersCheckbox0", "on", "ButtonInsert", "Add" ) );
+			string strForm = Post( strPage, Click( Send( strPage, null ), "ButtonEditDefaultAccess" ) );
+			Assert.Contains( strName + "</td><td>No Access</td><td>Repository default", Post( strPage, Click( strForm, "ButtonSaveDefaultAccess" ),
+				"DropDownListDefaultAccess", "No Access" ) );
+			Assert.Contains( strName + "</td><td>Access</td><td>" + strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID,
+				"DropDownListNewGroupAssignmentRights", "Access", "ButtonInsert", "Add" ) );
 			strPage = "FolderSecurity.aspx?repid=" + strRepID;
 			Assert.Contains( "RC</td><td>" + strName + " group", Post( strPage, Send( strPage, null ), "DropDownListGroups", strGroupID, "DropDownListRights", "RC",
 				"HideInactiveUsersCheckbox0", "on", "CheckBoxHideUsersWithoutRepAccess", "on", "ButtonInsert", "Add" ) );
+		}
+
+		[Fact]
+		public void TheRepositoryAccessPageListsTheAdminAsAGlobalAdminWhateverTheDefault()
+		{
+			LogIn();
+			string strName = "ga" + DateTime.Now.Ticks;
+			string strList = Post( "Repository.aspx?repid=new", Send( "Repository.aspx?repid=new", null ), "TextBoxRepositoryName", strName, "ButtonSave", "Create" );
+			string strPage = "RepositoryAccess.aspx?repid=" + Regex.Match( strList, "repid=(\\d+)&#39;[^>]*><img alt=\"Expand " + strName + "\"" ).Groups[1].Value;
+			// with the new repository's default (Access) and with No Access: Full Admin from "Global admin", with no Edit or Remove
+			string strAdminRow = "<td>admin</td><td>Full Admin</td><td>Global admin</td><td>\\s*</td>";
+			Assert.Matches( strAdminRow, Send( strPage, null ) );
+			Assert.Matches( strAdminRow, Post( strPage, Click( Post( strPage, Click( Send( strPage, null ), "ButtonEditDefaultAccess" ) ), "ButtonSaveDefaultAccess" ),
+				"DropDownListDefaultAccess", "No Access" ) );
 		}
 
 		[Fact]

@@ -966,7 +966,8 @@ DECLARE
 	v_default text;
 BEGIN
 	-- Every user with the access they have to the repository: given to the user (U), through a group (G; of the user's
-	-- groups the one giving the most, Full Admin, Access, then No Access), or the repository's default access (D).
+	-- groups the one giving the most, Full Admin, Access, then No Access), or the repository's default access (D); a global
+	-- admin (spisuserglobaladmin) is typed A, with the access level the server's access check reads as for any other user.
 	-- Columns: userid, login, default rights, name, active, access level, access type, group name, group id.
 	SELECT r.repdefaultaccess INTO v_default FROM sgvault.tblrepositories r WHERE r.repid = spgetrepositoryusers.repid;
 	IF v_default IS NULL THEN
@@ -974,7 +975,8 @@ BEGIN
 	END IF;
 	OPEN rs1 FOR SELECT u.userid::integer, u.login::text, u.defaultrights::integer, u.name::text, u.active::boolean,
 			coalesce(au.accesslevel, ag.accesslevel, v_default, 'N')::text,
-			(CASE WHEN au.xid IS NOT NULL THEN 'U' WHEN ag.xid IS NOT NULL THEN 'G' ELSE 'D' END)::text,
+			(CASE WHEN u.userid = 1 OR EXISTS (SELECT 1 FROM sgmaster.groupmembers gm JOIN sgmaster.groups g ON g.groupid = gm.groupid
+				WHERE gm.userid = u.userid AND lower(g.name) = 'admin') THEN 'A' WHEN au.xid IS NOT NULL THEN 'U' WHEN ag.xid IS NOT NULL THEN 'G' ELSE 'D' END)::text,
 			coalesce(ag.name, '')::text, coalesce(ag.xid, 0)::integer
 		FROM sgmaster.users u
 		LEFT JOIN sgvault.tblrepositoryaccess au ON au.repid = spgetrepositoryusers.repid AND au.jointype = 'U' AND au.xid = u.userid
