@@ -432,9 +432,17 @@ namespace VaultServiceAPILib
                                                             bAdd = true;
                                                         }
 
+                                                        //a check out this transaction releases anyway (the caller's check-in of the object) is not moved as well:
+                                                        //that would release it twice
+                                                        bool bReleased = false;
+                                                        foreach ( VaultRequestUndoCheckOut vUndo in containerTrans.UndoCheckouts )
+                                                        {
+                                                            bReleased |= ( vUndo.ID == vCOItem.FileID && String.Compare(vUndo.Hostname, vCOUser.Hostname, true) == 0 );
+                                                        }
+
                                                         //Move or rename only applies to the caller who checked out the object being moved or renamed
                                                         //this must check the appropriate value for multi-object requests
-                                                        if ( !bAdd && String.Compare(vCOUser.Name, VaultLoginInfo.Current.LoginVaultUser.Login, true) == 0 )
+                                                        if ( !bAdd && !bReleased && String.Compare(vCOUser.Name, VaultLoginInfo.Current.LoginVaultUser.Login, true) == 0 )
                                                         {
                                                             newRepPath = containerTrans.NamespaceChangeList.GetNewPath(vCOUser.RepPath);
                                                             // Paths are also compared ignoring case, so a rename

@@ -473,6 +473,28 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ACheckInThatAlsoRenamesTheFileReleasesItsCheckOutOnce()
+		{
+			string strLocal = Start();
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			_ci.Refresh();
+			long nRevision = _ci.TreeCache.CheckOutListRevision;
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "v2\n" );
+			ChangeSetItemColl items = _ci.InternalChangeSet_GetItems( true );
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, f.ID, "$/docs/a.txt", "b.txt" ) );
+			Assert.True( _ci.Commit( items, "checked in and renamed" ) );
+			// each release is a check-out list change of its own, and the notify service mails each
+			VaultDateTime dtLock = VaultDateTime.Now;
+			bool bRefresh;
+			VaultCheckOutItem[] cos;
+			VaultCheckOutRelease[] released;
+			Assert.Equal( 0, _ci.Connection.GetCheckOutListChanges( _rep.RepID, ref nRevision, ref dtLock, out bRefresh, out cos, out released ) );
+			Assert.Single( released, r => r.FileID == f.ID );
+		}
+
+		[Fact]
 		public void ASharedFileEditedAtThePlaceTheTreeListsSecondGetsANewVersion()
 		{
 			string strLocal = Start();
