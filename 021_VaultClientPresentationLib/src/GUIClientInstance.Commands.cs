@@ -226,13 +226,14 @@ namespace VaultClientPresentationLib
 				// (its objects are updated in place, so the selected ones stay current)
 				_clientInstance.Refresh();
 				GuiOverwritePrompt prompt = bPrompt ? new GuiOverwritePrompt(mt, new GuiPromptForOverwriteCallback(PromptForOverwrite), _dialogOwner) : null;
+				VaultGetResponse[] responses = new VaultGetResponse[0];
 				if (bFolder)
 				{
 					if (strDestination == null)
 					{
 						// the working copies of files renamed or moved in the repository go to their new places first
 						_clientInstance.PerformPendingServerNamespaceChanges(folder.FullPath);
-						_clientInstance.Get(folder, bRecursive, false, mwt, sftt, mt, prompt);
+						responses = _clientInstance.Get(folder, bRecursive, false, mwt, sftt, mt, prompt);
 						// the working copies of files deleted in the repository, as the dialog or the options say
 						_clientInstance.PerformPendingLocalDeletions(folder.FullPath, pdt);
 					}
@@ -242,11 +243,21 @@ namespace VaultClientPresentationLib
 				else
 				{
 					if (strDestination == null)
-						_clientInstance.Get(selection.SelectedFiles, false, mwt, sftt, mt, prompt);
+						responses = _clientInstance.Get(selection.SelectedFiles, false, mwt, sftt, mt, prompt);
 					else
 						_clientInstance.GetToNonWorkingFolder(selection.SelectedFiles, false, mt == MergeType.OverWrite, mwt, sftt, folder.FullPath, strDestination, prompt);
 				}
 				PopulateRepositoryExplorer();
+				// a modified working file that could not take the latest version waits for a merge
+				foreach (VaultGetResponse r in opts.GetBool("WarnMergeFailedOnGet") ? responses : new VaultGetResponse[0])
+				{
+					WorkingFolder wf = _clientInstance.GetWorkingFolder(r.File);
+					if (wf != null && wf.GetStatus(r.File) == WorkingFolderFileStatus.Merged)
+					{
+						Warn("WarnMergeFailedOnGet", string.Format(Resources.DialogStrings.GetString("Message_MergeFailedOnGetWarning"), r.File.FullPath));
+						break;
+					}
+				}
 				return true;
 			}
 			catch (GetLatestVersionFailedException)
@@ -584,13 +595,24 @@ namespace VaultClientPresentationLib
 		/// <summary>
 		/// Commits items as Tools - Options' Check In page says: unchanged check outs are checked in or
 		/// released (CheckInUnchangedFiles), the files kept checked out (KeepCheckedOut), and the working
-		/// copies of the files no longer checked out removed (RemoveLocalCopy).
+		/// copies of the files no longer checked out removed (RemoveLocalCopy). The Warnings page's
+		/// options warn of new files left to add in the items' working folders (WarnFilesToAdd) and
+		/// of a failed commit (WarnCommitFailed).
 		/// </summary>
 		internal bool CommitAsTheOptionsSay(ChangeSetItemColl items, string strComment, ref long nRevision)
 		{
 			UserOptions opts = _clientInstance.UserOptions;
+			string strFilesToAdd = opts.GetBool("WarnFilesToAdd") ? FolderWithFilesToAdd(items) : null;
+			if (strFilesToAdd != null && !Warn("WarnFilesToAdd", string.Format(Resources.DialogStrings.GetString("Message_FilesToAddWarning"), strFilesToAdd)))
+			{
+				return false;
+			}
 			bool bRet = _clientInstance.Commit(items, strComment, opts.GetBool("KeepCheckedOut"),
 				opts.GetInt(OptionKeys.CheckInUnchangedFiles) != (int)CheckInUnchangedOptions.DontCheckIn, ref nRevision);
+			if (!bRet)
+			{
+				Warn("WarnCommitFailed", Resources.DialogStrings.GetString("Message_CommitFailedWarning"));
+			}
 			foreach (ChangeSetItem item in (bRet && opts.GetBool("RemoveLocalCopy")) ? items : new ChangeSetItemColl())
 			{
 				VaultClientFile f = _clientInstance.TreeCache.Repository.Root.FindFileRecursive(item.DisplayRepositoryPath);
@@ -608,6 +630,35 @@ namespace VaultClientPresentationLib
 				_clientInstance.LocalRefresh();
 			}
 			return bRet;
+		}
+
+		/// <summary>
+		/// The first local folder of the items' working folders that holds a file its repository
+		/// folder lacks and no pending add names; null when there is none.
+		/// </summary>
+		private string FolderWithFilesToAdd(ChangeSetItemColl items)
+		{
+			ArrayList alAdds = new ArrayList();
+			foreach (ChangeSetItem item in _clientInstance.InternalChangeSet_GetItems(true))
+			{
+				if (item is ChangeSetItem_AddFile)
+				{
+					alAdds.Add(Path.GetFullPath(((ChangeSetItem_AddFile)item).DiskFile));
+				}
+			}
+			foreach (ChangeSetItem item in items)
+			{
+				VaultClientFolder folder = _clientInstance.TreeCache.Repository.Root.FindFolderRecursive(RepositoryPath.GetFolder(item.DisplayRepositoryPath));
+				string strLocal = (folder != null) ? _clientInstance.TreeCache.GetBestWorkingFolder(folder) : null;
+				foreach (string strFile in (strLocal != null && Directory.Exists(strLocal)) ? Directory.GetFiles(strLocal) : new string[0])
+				{
+					if (folder.Files.Get(Path.GetFileName(strFile)) == null && !alAdds.Contains(Path.GetFullPath(strFile)))
+					{
+						return strLocal;
+					}
+				}
+			}
+			return null;
 		}
 
 		#endregion

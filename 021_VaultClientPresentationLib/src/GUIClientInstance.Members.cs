@@ -604,6 +604,30 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// Shows the warning strMessage when the user option strOption (Tools - Options' Warnings) is
+		/// on, as the folder check out's warning shows; its "don't show again" turns the option off.
+		/// Returns false when the user cancels.
+		/// </summary>
+		internal bool Warn(string strOption, string strMessage)
+		{
+			UserOptions opts = _clientInstance.UserOptions;
+			if (!opts.GetBool(strOption))
+			{
+				return true;
+			}
+			WarningDialog warnDlg = new WarningDialog(strMessage);
+			DialogResult result = ShowModalDialog(warnDlg);
+			bool bDontShowWarningAgain = warnDlg.bDontShowWarning;
+			warnDlg.Dispose();
+			if (bDontShowWarningAgain)
+			{
+				opts.SetBool(strOption, false);
+				opts.SaveToServer();
+			}
+			return result != DialogResult.Cancel;
+		}
+
+		/// <summary>
 		/// Shows form modally over owner (or the dialog owner when owner is null).
 		/// </summary>
 		public DialogResult ShowModalDialog(Form form, IWin32Window owner)

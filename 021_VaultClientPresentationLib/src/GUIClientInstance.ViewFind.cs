@@ -101,7 +101,8 @@ namespace VaultClientPresentationLib
 		/// Opens the working copy of the selected file with the editor (FormEdit asks which, and
 		/// whether to check the file out first, when the "ShowEdit" option or the Shift key says
 		/// so). A file not yet checked out here is checked out first unless the user says no; a
-		/// missing working copy is fetched.
+		/// missing working copy is fetched. A binary (not mergeable) file is warned of first when
+		/// the "WarnEditBinaryFile" option is on.
 		/// </summary>
 		public bool Edit(RepositoryExplorer.RepositoryExplorerSelection selection)
 		{
@@ -111,6 +112,10 @@ namespace VaultClientPresentationLib
 			}
 			VaultClientFile file = selection.SelectedFiles[0];
 			UserOptions opts = _clientInstance.UserOptions;
+			if (!_clientInstance.TreeCache.IsMergeable(file) && !Warn("WarnEditBinaryFile", string.Format(Resources.DialogStrings.GetString("Message_EditBinaryFileWarning"), file.Name)))
+			{
+				return false;
+			}
 			if (_clientInstance.GetWorkingFolder(file) == null)
 			{
 				SetWorkingFolder((VaultClientFolder)file.Parent, _dialogOwner);

@@ -136,6 +136,44 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
+		public void EditOfABinaryFileWarnsUntilTheWarningIsTurnedOff()
+		{
+			VaultClientFile f;
+			string strLocal;
+			GUIClientInstance gci = LoginWithEditedFile(out f, out strLocal);
+			gci.ClientInstance.UserOptions.SetString("ShowEdit", "False");
+			gci.ClientInstance.UserOptions.SetString("CustomEditor", "/bin/true");
+			int nWarnings = 0;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 200;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form is WarningDialog)
+					{
+						nWarnings++;
+						foreach (Control c in form.Controls)
+						{
+							if (c is CheckBox)
+								((CheckBox)c).Checked = true;
+						}
+						form.DialogResult = DialogResult.Cancel;
+						return;
+					}
+				}
+			};
+			timer.Start();
+			RepositoryExplorer.RepositoryExplorerSelection selection = new RepositoryExplorer.RepositoryExplorerSelection();
+			selection.SelectedFiles = new VaultClientFile[] { f };
+			// a.txt is not mergeable: the warning shows, its "don't show again" turns the option off
+			Assert.False(gci.Edit(selection));
+			timer.Stop();
+			Assert.Equal(1, nWarnings);
+			Assert.False(gci.ClientInstance.UserOptions.GetBool("WarnEditBinaryFile"));
+		}
+
+		[Fact]
 		public void UndoCheckOutLeavesNothingPending()
 		{
 			ClientInstance ci = new ClientInstance();
