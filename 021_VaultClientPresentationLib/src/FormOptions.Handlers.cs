@@ -464,6 +464,7 @@ namespace VaultClientPresentationLib
 			if (_gci != null && _gci.ClientInstance != null && _gci.ClientInstance.Connection != null)
 			{
 				_gci.ClientInstance.Connection.ResetProxy(nProxy, proxyServer.Text.Trim(), proxyPort.Text.Trim());
+				_gci.ClientInstance.Connection.ResetNetworkSettings(checkBoxExpectContinue.Checked, checkBox_UseHTTP11.Checked, checkBoxRequestDBRepositoryDelta.Checked);
 			}
 
 			SaveCustomApps();

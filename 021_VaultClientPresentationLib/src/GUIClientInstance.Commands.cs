@@ -101,8 +101,9 @@ namespace VaultClientPresentationLib
 			int nStatus;
 			try
 			{
-				// the proxy chosen in Tools - Options (Network Settings), as the IDE's login takes it
+				// the proxy and the other network choices of Tools - Options (Network Settings), as the IDE's login takes the proxy
 				_clientInstance.Connection.ResetProxy(LocalSettings.GetInt("ProxySetting"), LocalSettings.GetString("ProxyManualServer"), LocalSettings.GetString("ProxyManualPort"));
+				_clientInstance.Connection.ResetNetworkSettings(LocalSettings.GetBool("ExpectContinue"), LocalSettings.GetBool("UseHTTP11"), LocalSettings.GetBool("RequestDBRepositoryDelta"));
 				nStatus = _clientInstance.Login(strURL, strUser, strPassword);
 			}
 			catch (Exception e)

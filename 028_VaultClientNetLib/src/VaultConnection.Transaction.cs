@@ -63,6 +63,7 @@ namespace VaultClientNetLib
 			HttpWebRequest req = (HttpWebRequest)WebRequest.Create( strUrl );
 			req.CookieContainer = Svc.CookieContainer;
 			req.Proxy = _proxy;
+			NetworkRequest( req );
 			req.Method = "POST";
 			req.ContentType = "application/octet-stream";
 			req.Timeout = Svc.Timeout;

@@ -46,6 +46,9 @@ namespace VaultClientNetLib
 		private string _strPassword = string.Empty;
 		private bool _bConnected = false;
 		private IWebProxy _proxy = WebRequest.DefaultWebProxy;
+		private bool _bExpectContinue = true;
+		private bool _bUseHTTP11 = true;
+		private bool _bRequestDBRepositoryDelta = true;
 
 		public VaultConnection( AccessLevelType accessLevel )
 		{
@@ -157,6 +160,28 @@ namespace VaultClientNetLib
 			}
 		}
 
+		/// <summary>
+		/// Takes the network settings: requests with a body first send "Expect: 100-continue"
+		/// (bExpectContinue), requests go as HTTP/1.1 (bUseHTTP11) or HTTP/1.0, and a tree delta
+		/// missing from the server's cache is built from the database (bRequestDBRepositoryDelta)
+		/// instead of from an empty tree.
+		/// </summary>
+		public void ResetNetworkSettings( bool bExpectContinue, bool bUseHTTP11, bool bRequestDBRepositoryDelta )
+		{
+			_bExpectContinue = bExpectContinue;
+			_bUseHTTP11 = bUseHTTP11;
+			_bRequestDBRepositoryDelta = bRequestDBRepositoryDelta;
+		}
+
+		/// <summary>The request req with the HTTP version and Expect: 100-continue the network settings give.</summary>
+		internal HttpWebRequest NetworkRequest( WebRequest req )
+		{
+			HttpWebRequest http = (HttpWebRequest)req;
+			http.ProtocolVersion = _bUseHTTP11 ? HttpVersion.Version11 : HttpVersion.Version10;
+			http.ServicePoint.Expect100Continue = _bExpectContinue;
+			return http;
+		}
+
 		#region Login
 
 		/// <summary>
@@ -175,6 +200,7 @@ namespace VaultClientNetLib
 			svc.Url = strBase + "/" + SERVICE_PAGE;
 			svc.CookieContainer = new CookieContainer();
 			svc.Proxy = _proxy;
+			svc.Connection = this;
 			svc.VaultAuthValue = new VaultAuth();
 
 			string strToken = string.Empty;
@@ -250,7 +276,8 @@ namespace VaultClientNetLib
 		/// <summary>
 		/// The changes of a repository's tree from nBaseRevision to nTargetRevision (-1: the
 		/// latest): nNewRevision is the revision reached, dtLastCheck the server time to send
-		/// with the next request.
+		/// with the next request. A delta missing from the server's cache is built as the network
+		/// settings say (ResetNetworkSettings).
 		/// </summary>
 		public int GetRepositoryStructure( int nRepID, long nBaseRevision, long nTargetRevision, out long nNewRevision,
 			VaultDateTime dtLastClientCheck, out VaultDateTime dtLastCheck, out VaultRepositoryDelta delta )
@@ -258,7 +285,7 @@ namespace VaultClientNetLib
 			nNewRevision = 0;
 			dtLastCheck = ( dtLastClientCheck != null ) ? dtLastClientCheck : VaultDate.EmptyDate();
 			delta = null;
-			int nStatus = Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, true );
+			int nStatus = Svc.GetRepositoryStructure( nRepID, nBaseRevision, nTargetRevision, dtLastClientCheck, ref dtLastCheck, ref nNewRevision, ref delta, _bRequestDBRepositoryDelta );
 			ReadTreeDeltaDownload( delta );
 			return nStatus;
 		}
@@ -345,6 +372,7 @@ namespace VaultClientNetLib
 			HttpWebRequest req = (HttpWebRequest)WebRequest.Create( strUrl );
 			req.CookieContainer = Svc.CookieContainer;
 			req.Proxy = _proxy;
+			NetworkRequest( req );
 			req.Method = "GET";
 			req.Timeout = Svc.Timeout;
 			return (HttpWebResponse)req.GetResponse();

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using VaultClientNetLib;
 using VaultClientOperationsLib;
@@ -142,6 +147,77 @@ namespace VaultClientPresentationLib.Tests
 			}
 			finally
 			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strOldConfigHome);
+				LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+				Directory.Delete(strDir, true);
+			}
+		}
+		[Fact]
+		public void TheRequestsTakeTheNetworkSettings()
+		{
+			string strOldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			string strDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "network-" + Guid.NewGuid().ToString("N"))).FullName;
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strDir);
+			LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string strBase = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/VaultService";
+			probe.Stop();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(strBase + "/");
+			listener.Start();
+			List<string> requests = new List<string>();
+			// records each request's HTTP version, Expect header and body; each answers 0
+			Thread t = new Thread(delegate()
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = listener.GetContext();
+						string strName = ctx.Request.Headers["SOAPAction"].Trim('"').Substring(ctx.Request.Headers["SOAPAction"].Trim('"').LastIndexOf('/') + 1);
+						lock (requests)
+							requests.Add(ctx.Request.ProtocolVersion + " " + ctx.Request.Headers["Expect"] + " " + new StreamReader(ctx.Request.InputStream).ReadToEnd());
+						byte[] buf = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><"
+							+ strName + "Response xmlns=\"http://www.dorlaren.com/schemas/vault\"><" + strName + "Result>0</" + strName + "Result><strAuthToken>tok</strAuthToken></" + strName + "Response></soap:Body></soap:Envelope>");
+						ctx.Response.ContentType = "text/xml; charset=utf-8";
+						ctx.Response.ContentLength64 = buf.Length;
+						ctx.Response.OutputStream.Write(buf, 0, buf.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (Exception)
+				{
+				}
+			});
+			t.IsBackground = true;
+			t.Start();
+			try
+			{
+				// never saved: Expect: 100-continue, HTTP 1.1 and database deltas off, as the dialog shows them
+				GUIClientInstance gci = new GUIClientInstance();
+				gci.Init(null, VaultConnection.AccessLevelType.Normal);
+				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+				timer.Interval = 200;
+				timer.Tick += delegate { if (Application.OpenForms.Count > 0) Application.OpenForms[0].DialogResult = DialogResult.Cancel; };
+				timer.Start();
+				// no repository chosen: the login ends, the connection keeps the settings for the next
+				Assert.False(gci.LoginAndChooseRepository(strBase, "joe", "pw", null));
+				timer.Stop();
+				Assert.Equal(0, gci.ClientInstance.Login(strBase, "joe", "pw"));
+				long nRevision;
+				VaultDateTime dtLastCheck;
+				VaultRepositoryDelta delta;
+				gci.ClientInstance.Connection.GetRepositoryStructure(1, 0, -1, out nRevision, null, out dtLastCheck, out delta);
+				lock (requests)
+				{
+					Assert.All(requests, r => Assert.StartsWith("1.0  ", r));
+					Assert.Contains("<bUseDBDeltaOnCacheMiss>false</bUseDBDeltaOnCacheMiss>", requests[requests.Count - 1]);
+				}
+			}
+			finally
+			{
+				listener.Close();
 				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", strOldConfigHome);
 				LocalSettings.Init(LocalSettingsCore.LocalSettingsScope.User);
 				Directory.Delete(strDir, true);

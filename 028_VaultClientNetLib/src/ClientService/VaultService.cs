@@ -21,6 +21,15 @@ namespace VaultClientNetLib.ClientService
 		
 		/// <remarks/>
 		public VaultAuth VaultAuthValue;
+
+		/// <summary>The connection whose network settings the requests take (none: the defaults).</summary>
+		internal VaultConnection Connection;
+
+		/// <remarks/>
+		protected override System.Net.WebRequest GetWebRequest(Uri uri)
+		{
+			return (Connection != null) ? Connection.NetworkRequest(base.GetWebRequest(uri)) : base.GetWebRequest(uri);
+		}
 		
 		/// <remarks/>
 		public VaultService() 
