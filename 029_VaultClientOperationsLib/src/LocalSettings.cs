@@ -107,7 +107,10 @@ namespace VaultClientOperationsLib
 			{ "ShowSplash", "True" },
 			{ "BackupFilesInWorkingFolder", "True" },
 			{ "NotifyAppLimit", "100" },
-			{ "NotifyAppDetailsThreshold", "10" }
+			{ "NotifyAppDetailsThreshold", "10" },
+			{ "ExpectContinue", "True" },
+			{ "UseHTTP11", "True" },
+			{ "RequestDBRepositoryDelta", "True" }
 		};
 
 		protected LocalSettings()
