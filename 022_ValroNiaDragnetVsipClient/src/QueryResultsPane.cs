@@ -105,6 +105,24 @@ namespace ValroNia.DragnetVsipClient
 
 		private void _node_NotifyRefreshNeeded()
 		{
+			// a saved query's results run the query as it is saved now (it may have been edited since they opened)
+			if (editorControl.QueryType == QueryActionType.SavedQuery)
+			{
+				SavedQuery sq = null;
+				try
+				{
+					Vault.Instance.GCI.GetDragnetSavedQuery(_node.QueryID, ref sq);
+					if (sq != null)
+					{
+						editorControl.QueryFilter = sq.QueryFilter;
+					}
+				}
+				catch (Exception e)
+				{
+					// the results keep the query they have; the failure is shown
+					Vault.Instance.GCI.ShowIssueTrackingCommandException(e, editorControl);
+				}
+			}
 			editorControl.ReloadItems();
 		}
 
@@ -169,7 +187,7 @@ namespace ValroNia.DragnetVsipClient
 			// Results reload each time the pane is shown (fShow 1) once construction has finished.
 			if( (bReload && fShow == 1) )
 			{
-				editorControl.ReloadItems();
+				_node_NotifyRefreshNeeded();
 			}
 						
 			return Microsoft.VisualStudio.VSConstants.S_OK;

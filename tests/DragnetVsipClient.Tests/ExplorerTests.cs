@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -130,6 +131,50 @@ namespace DragnetVsipClient.Tests
 					Assert.True(Vault.Instance.IsConnectedToServer);
 				}
 				Vault.Instance.CI.Logout();
+			}
+		}
+
+		/// <summary>A saved query's results, reloaded when shown again or refreshed after the query was edited, follow the query as it now stands.</summary>
+		[Fact]
+		public void SavedQueryResultsShownAgainFollowTheEditedQuery()
+		{
+			using (Form mainWindow = new Form())
+			{
+				ValroNia.DragnetVsipClient.DragnetVsipClient pkg = new ValroNia.DragnetVsipClient.DragnetVsipClient();
+				((IServiceContainer)pkg).AddService(typeof(SVsUIShell), Shell.Of<IVsUIShell>((name, args) => { args[0] = mainWindow.Handle; return 0; }));
+				((IServiceContainer)pkg).AddService(typeof(SFortressService), new ConnectionService(null));
+				typeof(ValroNia.DragnetVsipClient.DragnetVsipClient).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pkg, null);
+				GUIClientInstance gci = (GUIClientInstance)Vault.Instance.GCI;
+				Assert.Equal(0, gci.ClientInstance.Login(Environment.GetEnvironmentVariable("VAULT_E2E_URL"), "admin", Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin"));
+				try
+				{
+					MantisItem mi = new MantisItem();
+					mi.ProjectID = 1;
+					mi.Description = "vsip edited query item";
+					mi.Version = "vsip edited " + DateTime.Now.Ticks;
+					Assert.True(gci.AddItem(ref mi));
+					MantisItemQueryFilter qf = new MantisItemQueryFilter();
+					qf.Version = mi.Version + " before";
+					SavedQuery sq = null;
+					Assert.True(gci.SaveDragnetQuery(mi.Version, qf, ref sq));
+					DragnetMgrNode root = new DragnetMgrNode();
+					DragnetRecentFolder folder = new DragnetRecentFolder(root, root.ID, 1);
+					root.AddChild(folder);
+					DragnetActionQueryNode node = folder.AddQueryNode(sq);
+					// The shell's document table, looked up once for every pane, isn't reached here (ThreadHelper needs WPF).
+					typeof(QueryResultsPane).GetField("rdt", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Shell.Of<IVsRunningDocumentTable>((name, args) => 0));
+					QueryResultsPane pane = new QueryResultsPane(pkg, pkg, node, sq.QueryFilter, new MantisItemExpanded[0], QueryActionType.SavedQuery);
+					qf.Version = mi.Version;
+					sq.QueryFilter = qf;
+					Assert.Equal(0, node.ModifyQuery(sq));
+
+					Assert.Equal(0, pane.OnShow(1));
+					Assert.Equal(new int[] { mi.ID }, ((VsipQueryResults)pane.Window).Items.Select(i => i.ID));
+				}
+				finally
+				{
+					gci.ClientInstance.Logout();
+				}
 			}
 		}
 	}
