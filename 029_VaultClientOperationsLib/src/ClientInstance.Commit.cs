@@ -157,13 +157,14 @@ namespace VaultClientOperationsLib
 					{
 						string strDest = ( (ChangeSetItemNamespaceChange)item ).DestReposPath;
 						PerformPendingServerNamespaceChanges( strDest );
-						// the server gives a renamed or moved file a new version of the same content
+						// the server gives a renamed or moved file a new version of the same content (or of the content checked in with it)
 						VaultClientFile f = Repository.Root.FindFileRecursive( strDest );
 						WorkingFolder wf = GetWorkingFolder( f );
-						if ( wf != null && wf.HasManagedFile( f ) && File.Exists( wf.GetWorkingFilename( f ) ) && wf.IsModified( f ) == false
+						if ( wf != null && wf.HasManagedFile( f ) && File.Exists( wf.GetWorkingFilename( f ) )
 							&& new FileCRC32().GetCRC( wf.GetWorkingFilename( f ) ) == f.FileCRC )
 						{
 							wf.SetBaseline( f );
+							wf.MakeWritable( f, _wfOptions.MakeWritable );
 						}
 					}
 				}

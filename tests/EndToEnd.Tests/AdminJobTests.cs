@@ -527,6 +527,23 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void AFileCheckedInAndRenamedInOneCommitCanBeCheckedInAgain()
+		{
+			string strLocal = Start();
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "v2\n" );
+			ChangeSetItemColl items = _ci.InternalChangeSet_GetItems( true );
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, f.ID, "$/docs/a.txt", "b.txt" ) );
+			Assert.True( _ci.Commit( items, "checked in and renamed" ) );
+			f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/b.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.WriteAllText( Path.Combine( Path.GetDirectoryName( strLocal ), "b.txt" ), "v3\n" );
+			Assert.True( _ci.Commit( _ci.InternalChangeSet_GetItems( true ), "v3" ) );
+		}
+
+		[Fact]
 		public void ASharedFileEditedAtThePlaceTheTreeListsSecondGetsANewVersion()
 		{
 			string strLocal = Start();
