@@ -47,7 +47,7 @@ namespace VaultClientPresentationLib
 		/// Decides what the item is compared with. The stored choice ("HistoryDiff" for repository
 		/// items, "LabelDiff" for a diff from the labels window, "WorkingDiff" for an item at a
 		/// local path) is used as it is unless the dialog is forced, the "show" option of the
-		/// command (a folder's Diff when owner is the main window) and kind of item is on, Shift
+		/// command (the Diff when owner is the main window) and kind of item is on, Shift
 		/// is down, or the choice still needs an item (a label, another item or a local path) or
 		/// is "any other version"; then the diff dialog asks. False when the user cancels.
 		/// </summary>
@@ -59,7 +59,7 @@ namespace VaultClientPresentationLib
 			string strChoiceOption = (style == FormDiffDlg.DiffDlgStyle.DiffVSSFile) ? "WorkingDiff" : bLabel ? "LabelDiff" : "HistoryDiff";
 			string strShowOption = bLabel ? (bFolder ? "ShowLabelDiffFolder" : "ShowLabelDiffFile")
 				: (style == FormDiffDlg.DiffDlgStyle.DiffRepFolder) ? ((owner == _dialogOwner) ? "ShowDiffFolder" : "ShowHistoryDiffFolder")
-				: (style == FormDiffDlg.DiffDlgStyle.DiffRepFile) ? "ShowHistoryDiffFile" : "ShowDiffFile";
+				: (style == FormDiffDlg.DiffDlgStyle.DiffRepFile && owner != _dialogOwner) ? "ShowHistoryDiffFile" : "ShowDiffFile";
 			int nStored = _clientInstance.UserOptions.GetInt(strChoiceOption);
 			diffAgainstType = MapStoredDiffChoice(nStored, bFolder, diffAgainstType);
 

@@ -91,6 +91,16 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
+		public void AFileDiffOfTheMainWindowShowsItsDialogAsShowDiffFileSays()
+		{
+			GUIClientInstance gci = Client("HistoryDiff", DiffAgainstType.ds_Net_Prev_Version);
+			gci.ClientInstance.UserOptions.SetBool("ShowHistoryDiffFile", true);
+			Assert.False(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFile, null));
+			gci.ClientInstance.UserOptions.SetBool("ShowDiffFile", true);
+			Assert.True(Asks(gci, FormDiffDlg.DiffDlgStyle.DiffRepFile, null));
+		}
+
+		[Fact]
 		public void AFileIsDiffedWithTheExternalProgramOfItsExtension()
 		{
 			string strOldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
