@@ -295,9 +295,11 @@ namespace VaultServiceSQL.Tests
 				int nRepID = AddRepository(conn, NewName("acc"));
 				VaultDateTime dtBefore, dtGiven, dtTaken;
 				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtBefore));
+				System.Threading.Thread.Sleep(10); // datetime moves in ticks of 1/300 s: let the clock move between the changes, as between a person's clicks
 				Assert.Equal(0, VaultAdminSQL.AddRepositoryAccess(conn, nRepID, 2, false, VaultRepositoryAccess.NoAccess));
 				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtGiven));
 				Assert.True(dtGiven > dtBefore);
+				System.Threading.Thread.Sleep(10);
 				Assert.Equal(0, VaultAdminSQL.RemoveRepositoryAccess(conn, nRepID, 2, false));
 				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtTaken));
 				Assert.True(dtTaken > dtGiven);
@@ -329,6 +331,7 @@ namespace VaultServiceSQL.Tests
 				VaultDateTime dtBefore, dtAdded;
 				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtBefore));
 				g.Shares = null;
+				System.Threading.Thread.Sleep(10);
 				g.GroupMembers = new VaultUser[] { new VaultUser(AdminID, "", 0, 0) };
 				Assert.Equal(0, VaultAdminSQL.EditGroup(conn, AdminID, g));
 				Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtAdded));
