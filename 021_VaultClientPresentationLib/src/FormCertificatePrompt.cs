@@ -333,6 +333,11 @@ namespace VaultClientPresentationLib
             {
                 sb.Append( "An unknown error was encountered with the SSL Certificate." );
             }
+            // a certificate for another name can have a chain without problems
+            if ( ( _problem & SslPolicyErrors.RemoteCertificateNameMismatch ) != 0 )
+            {
+                sb.AppendFormat("{0}{1}",VaultConnection.GetCertificateProblemMessage( unchecked((int)0x800B010F) ),Environment.NewLine);
+            }
 
             problemLabel.Text = sb.ToString();
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using VaultLib;
 using VaultClientOperationsLib;
@@ -138,6 +141,50 @@ namespace VaultClientPresentationLib
 			// the timed refresh of the General options starts with the session
 			ApplyServerSettings();
 			return true;
+		}
+
+		/// <summary>
+		/// The hashes of the server certificates accepted for this session in FormCertificatePrompt.
+		/// </summary>
+		private static System.Collections.Generic.List<string> _listSessionCertificates = new System.Collections.Generic.List<string>();
+
+		/// <summary>
+		/// The check of the server certificates of the client's requests (set by Init): one without
+		/// problems passes, as does one accepted for this session or always (its hash listed in the
+		/// local setting "AcceptedCertificates"); otherwise FormCertificatePrompt asks the user.
+		/// </summary>
+		private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+		{
+			if (sslPolicyErrors == SslPolicyErrors.None)
+			{
+				return true;
+			}
+			if (certificate == null)
+			{
+				return false;
+			}
+			string strHash = certificate.GetCertHashString();
+			if (_listSessionCertificates.Contains(strHash) || LocalSettings.GetString("AcceptedCertificates").Contains(strHash))
+			{
+				return true;
+			}
+			Hashtable inputs = new Hashtable();
+			Hashtable outputs = null;
+			inputs[FormCertificatePrompt.Properties.CertProblem] = sslPolicyErrors;
+			inputs[FormCertificatePrompt.Properties.CertChain] = chain;
+			inputs[FormCertificatePrompt.Properties.RequestURI] = (sender is WebRequest) ? ((WebRequest)sender).RequestUri.ToString() : null;
+			inputs[FormCertificatePrompt.Properties.Issuer] = certificate.Issuer;
+			// 1 accept always, 2 accept for this session, 3 reject (as is closing the prompt)
+			int nDecision = (InvokeDialog(typeof(FormCertificatePrompt), inputs, out outputs) == DialogResult.OK) ? (int)outputs[FormCertificatePrompt.Properties.Decision] : 3;
+			if (nDecision == 1)
+			{
+				LocalSettings.SetString("AcceptedCertificates", LocalSettings.GetString("AcceptedCertificates") + strHash + ";");
+			}
+			if (nDecision != 3)
+			{
+				_listSessionCertificates.Add(strHash);
+			}
+			return nDecision != 3;
 		}
 
 		#endregion

@@ -165,7 +165,8 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Makes the client instance (for the access level accessLevel) whose dialogs are owned by
-		/// dialogOwner; its events reach the listeners of EventEngine on their own threads.
+		/// dialogOwner; its events reach the listeners of EventEngine on their own threads. Server
+		/// certificates with problems are asked about (ValidateServerCertificate).
 		/// </summary>
 		public void Init(IWin32Window dialogOwner, VaultConnection.AccessLevelType accessLevel)
 		{
@@ -173,6 +174,7 @@ namespace VaultClientPresentationLib
 			_clientInstance = new ClientInstance();
 			_clientInstance.Init(accessLevel);
 			_guiEventEngine = new GUIEventEngine(_clientInstance.EventEngine);
+			System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidateServerCertificate;
 			if (_isVsipIDE)
 			{
 				_ideInstance = this;

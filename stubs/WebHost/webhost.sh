@@ -8,6 +8,8 @@
 # Start (one application, xsp4-like):   webhost.sh --port 8080 --address 127.0.0.1 --root DIR [--vpath /]
 # Start (several applications on one port, as IIS virtual directories):
 #   webhost.sh --port 80 --app /VaultService:012_VaultService --app /VaultIndexService:019_VaultIndexService ...
+# HTTPS as well: --https PORT serves the same applications over TLS there too, with the certificate WEBHOST_CERT and
+# its key WEBHOST_KEY (PEM files), by default a self-signed one for the address made once by openssl in the run folder.
 # Stop:                                  webhost.sh --port 8080 --stop
 # Settings (environment): WEBHOST_DIR (run folder, default /tmp/webhost-PORT: nginx.conf, fastcgi socket, logs,
 # pids), WEBHOST_TIMEOUT (seconds a request may take, default 600), MONO_IOMAP (default all), WEBHOST_VERBOSE=1
@@ -20,6 +22,7 @@ ROOT=
 VPATH=/
 APPS=()
 STOP=0
+HTTPS_PORT=
 while [ $# -gt 0 ]; do
 	case "$1" in
 		--port) PORT="$2"; shift 2 ;;
@@ -28,7 +31,8 @@ while [ $# -gt 0 ]; do
 		--vpath) VPATH="$2"; shift 2 ;;
 		--app) APPS+=("$2"); shift 2 ;;
 		--stop) STOP=1; shift ;;
-		-h|--help) sed -n '2,15p' "$0"; exit 0 ;;
+		--https) HTTPS_PORT="$2"; shift 2 ;;
+		-h|--help) sed -n '2,17p' "$0"; exit 0 ;;
 		*) echo "webhost.sh: unknown argument $1" >&2; exit 2 ;;
 	esac
 done
@@ -71,6 +75,10 @@ if port_open "$PORT"; then
 	echo "webhost.sh: something already answers on $ADDRESS:$PORT; stop it first (webhost.sh --port $PORT --stop)" >&2
 	exit 1
 fi
+if [ -n "$HTTPS_PORT" ] && port_open "$HTTPS_PORT"; then
+	echo "webhost.sh: something already answers on $ADDRESS:$HTTPS_PORT" >&2
+	exit 1
+fi
 
 # applications: VPATH:DIR pairs with absolute folders, each holding Web.config and bin/
 # (nginx maps each virtual path to its folder: fastcgi-mono-server4 finds the file from SCRIPT_FILENAME)
@@ -101,6 +109,12 @@ rm -f "$RUN/fastcgi.sock"
 
 USERLINE=
 [ "$(id -u)" = 0 ] && USERLINE="user root;"
+SSL=
+if [ -n "$HTTPS_PORT" ]; then
+	CERT="${WEBHOST_CERT:-$RUN/cert.pem}"; KEY="${WEBHOST_KEY:-$RUN/key.pem}"
+	[ -f "$CERT" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$ADDRESS" -keyout "$KEY" -out "$CERT" 2>/dev/null
+	SSL="		listen $ADDRESS:$HTTPS_PORT ssl; ssl_certificate $CERT; ssl_certificate_key $KEY;"
+fi
 # a folder URL gets its default document, as IIS serves it; everything else goes to the application
 cat >"$RUN/fastcgi.conf" <<EOF
 if (-f \${request_filename}Default.aspx) { rewrite ^(.*/)\$ \$1Default.aspx last; }
@@ -126,6 +140,7 @@ fastcgi_param REQUEST_URI \$request_uri;
 fastcgi_param DOCUMENT_URI \$document_uri;
 fastcgi_param SERVER_PROTOCOL \$server_protocol;
 fastcgi_param REQUEST_SCHEME \$scheme;
+fastcgi_param HTTPS \$https if_not_empty;
 fastcgi_param GATEWAY_INTERFACE CGI/1.1;
 fastcgi_param SERVER_SOFTWARE nginx;
 fastcgi_param REMOTE_ADDR \$remote_addr;
@@ -163,6 +178,7 @@ http {
 	upstream webhost_fastcgi { server unix:$RUN/fastcgi.sock; keepalive 32; }
 	server {
 		listen $ADDRESS:$PORT;
+$SSL
 		server_name localhost;
 $LOCATIONS	}
 }
@@ -179,4 +195,4 @@ for _ in $(seq 120); do [ -S "$RUN/fastcgi.sock" ] && break; kill -0 "$(cat "$RU
 nohup /usr/sbin/nginx -c "$RUN/nginx.conf" -p "$RUN" >"$RUN/logs/nginx.out" 2>&1 </dev/null &
 for _ in $(seq 120); do port_open "$PORT" && break; sleep 0.25; done
 port_open "$PORT" || { echo "webhost.sh: nginx did not start; see $RUN/logs:" >&2; cat "$RUN/logs/nginx.out" "$RUN/logs/error.log" >&2 2>/dev/null; exit 1; }
-echo "webhost.sh: serving $LIST on http://$ADDRESS:$PORT (fastcgi-mono-server4 pid $(cat "$RUN/fastcgi.pid"), nginx pid $(cat "$RUN/nginx.pid" 2>/dev/null)); logs in $RUN/logs"
+echo "webhost.sh: serving $LIST on http://$ADDRESS:$PORT${HTTPS_PORT:+ and https://$ADDRESS:$HTTPS_PORT} (fastcgi-mono-server4 pid $(cat "$RUN/fastcgi.pid"), nginx pid $(cat "$RUN/nginx.pid" 2>/dev/null)); logs in $RUN/logs"
