@@ -1075,6 +1075,8 @@ namespace VaultGUIClient
 			}
 			tempRepositoryExplorer.SelectionStateChanged += new EventHandler(this.RepositoryExplorerSelectionStateChangedHandler);
 			tempRepositoryExplorer.FileDoubleClick += new EventHandler(this.RepositoryExplorerFileDoubleClickHandler);
+			tempRepositoryExplorer.FolderTree.ContextMenu.Popup += new EventHandler(this.RepositoryExplorerContextMenuPopupHandler);
+			tempRepositoryExplorer.FileList.ContextMenu.Popup += new EventHandler(this.RepositoryExplorerContextMenuPopupHandler);
 			tempRepositoryExplorer.Dock = DockStyle.Fill;
 			panelTop.Controls.Add(tempRepositoryExplorer);
 
@@ -1122,6 +1124,43 @@ namespace VaultGUIClient
 			{
 				ExecuteCommand(commands[_clientThreadClass.GUIClientInstance.ClientInstance.UserOptions.GetInt("DoubleClickAction")]);
 			}
+		}
+
+		/// <summary>
+		/// A right-click on a folder of the tree (a folder selection) or on files of the list (a
+		/// file selection): its menu holds the main menus' commands, shown and enabled as those
+		/// menus show them for the selection; on a folder or files only in the working folder,
+		/// Add This Folder / Add This File and Delete. With nothing selected there it stays empty.
+		/// </summary>
+		private void RepositoryExplorerContextMenuPopupHandler(object sender, EventArgs e)
+		{
+			ContextMenu menu = (ContextMenu)sender;
+			RepositoryExplorer.RepositoryExplorerSelection selection = _repositoryExplorer.GetRepositoryExplorerSelection();
+			bool bFolder = (menu == _repositoryExplorer.FolderTree.ContextMenu);
+			menu.MenuItems.Clear();
+			if (selection.SelectionState != (bFolder ? RepositoryExplorer.SelectionStateType.Folder : RepositoryExplorer.SelectionStateType.File))
+			{
+				return;
+			}
+			EventHandler handler = new EventHandler(this.MenuHandler);
+			if (bFolder ? selection.SelectedFolder.IsGhost : selection.SelectedFiles[0].IsGhost)
+			{
+				menu.MenuItems.Add(new VaultMenuItem(Resources.MenuStrings.GetString(bFolder ? "AddThisFolder" : "AddThisFile"), handler, bFolder ? VaultGUIClientCommand.AddThisFolder : VaultGUIClientCommand.AddThisFile));
+				menu.MenuItems.Add(new VaultMenuItem(menuItemDelete.Text, handler, bFolder ? VaultGUIClientCommand.DeleteGhostFolder : VaultGUIClientCommand.DeleteGhostFile));
+				return;
+			}
+			foreach (MenuItem item in new MenuItem[] { menuItemGetLatestVersion, menuItemCheckOut, menuItemCheckIn, menuItemUndoCheckOut, menuItemSep,
+				menuItemView, menuItemEdit, menuItemDiff, menuItemBlame, menuItemHistory, menuItemLineHistory, menuItemShowLabels, menuItemSep,
+				menuItemMerge, menuItemResolveMergeStatus, menuItemLabel, menuItemShare, menuItemBranch, menuItemSnapshot, menuItemPin, menuItemUnPin, menuItemCloak, menuItemUnCloak, menuItemSep,
+				menuItemCreateFolder, menuItemAddFiles, menuItemDetectFiles, menuItemDelete, menuItemRename, menuItemMove, menuItemSep,
+				menuItemSetWorkingFolder, menuItemExploreWorkingFolder, menuItemFindInFiles, menuItemSep, menuItemProperties })
+			{
+				// a copy runs MenuHandler with the item's shortcut; the command goes with it
+				MenuItem copy = item.CloneMenu();
+				copy.Tag = item.Tag;
+				menu.MenuItems.Add(copy);
+			}
+			_clientThreadClass.GUIClientInstance.AreCommandsEnabled(menu.MenuItems, selection);
 		}
 		#endregion
 
@@ -2043,6 +2082,22 @@ namespace VaultGUIClient
 					if (VerifyClientThread())
 					{
 						_clientThreadClass.BeginCommand(new GUIClientThreadCommand(_clientThreadClass.MakeNewCommandID(), GUIClientThreadCommandType.UnCloak, false, _repositoryExplorer.GetRepositoryExplorerSelection()));
+					}
+					break;
+
+				case VaultGUIClientCommand.AddThisFolder:
+				case VaultGUIClientCommand.AddThisFile:
+					if (VerifyClientThread())
+					{
+						_clientThreadClass.BeginCommand(new GUIClientThreadCommand(_clientThreadClass.MakeNewCommandID(), (command == VaultGUIClientCommand.AddThisFolder) ? GUIClientThreadCommandType.AddThisFolder : GUIClientThreadCommandType.AddThisFile, false, _repositoryExplorer.GetRepositoryExplorerSelection()));
+					}
+					break;
+
+				case VaultGUIClientCommand.DeleteGhostFolder:
+				case VaultGUIClientCommand.DeleteGhostFile:
+					if (VerifyClientThread())
+					{
+						_clientThreadClass.BeginCommand(new GUIClientThreadCommand(_clientThreadClass.MakeNewCommandID(), (command == VaultGUIClientCommand.DeleteGhostFolder) ? GUIClientThreadCommandType.DeleteGhostFolder : GUIClientThreadCommandType.DeleteGhostFile, false, _repositoryExplorer.GetRepositoryExplorerSelection()));
 					}
 					break;
 

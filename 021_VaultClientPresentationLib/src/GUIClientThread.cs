@@ -313,6 +313,14 @@ namespace VaultClientPresentationLib
 				case GUIClientThreadCommandType.Delete:
 					return _gci.Delete(selection);
 
+				case GUIClientThreadCommandType.AddThisFolder:
+				case GUIClientThreadCommandType.AddThisFile:
+					return _gci.AddThisFolderOrFiles(selection);
+
+				case GUIClientThreadCommandType.DeleteGhostFolder:
+				case GUIClientThreadCommandType.DeleteGhostFile:
+					return _gci.DeleteGhostFolderOrFiles(selection);
+
 				case GUIClientThreadCommandType.Rename:
 					return _gci.Rename(selection);
 

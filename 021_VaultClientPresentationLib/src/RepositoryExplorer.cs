@@ -90,6 +90,9 @@ namespace VaultClientPresentationLib
 			_folderTree.Name = "FolderTree";
 			_folderTree.BeforeExpand += new TreeViewCancelEventHandler(FolderTree_BeforeExpand);
 			_folderTree.AfterSelect += new TreeViewEventHandler(FolderTree_AfterSelect);
+			_folderTree.MouseDown += new MouseEventHandler(FolderTree_MouseDown);
+			// filled by the window showing the explorer when they open (ContextMenuVisible false: none)
+			_folderTree.ContextMenu = new ContextMenu();
 
 			_splitter = new Splitter();
 			_splitter.Dock = DockStyle.Left;
@@ -103,6 +106,7 @@ namespace VaultClientPresentationLib
 			ApplyUserOptions();
 			_fileList.SelectedIndexChanged += new EventHandler(FileList_SelectedIndexChanged);
 			_fileList.DoubleClick += new EventHandler(FileList_DoubleClick);
+			_fileList.ContextMenu = new ContextMenu();
 
 			Controls.Add(_fileList);
 			Controls.Add(_splitter);
@@ -606,6 +610,20 @@ namespace VaultClientPresentationLib
 		{
 			FillFileList(e.Node.Tag as VaultClientFolder);
 			UpdateSelectionState();
+		}
+
+		/// <summary>
+		/// A right-click selects the folder under the mouse alone (no files), so its context menu
+		/// acts on it as a folder selection.
+		/// </summary>
+		private void FolderTree_MouseDown(object sender, MouseEventArgs e)
+		{
+			TreeNode node = _folderTree.GetNodeAt(e.X, e.Y);
+			if (e.Button == MouseButtons.Right && node != null)
+			{
+				_folderTree.SelectedNode = node;
+				_fileList.SelectedItems.Clear();
+			}
 		}
 
 		private void FileList_SelectedIndexChanged(object sender, EventArgs e)

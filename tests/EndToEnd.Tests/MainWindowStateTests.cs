@@ -604,6 +604,48 @@ namespace EndToEnd.Tests
 			}
 		}
 
+		/// <summary>
+		/// A right-click on a folder of the main window's tree opens its menu: Get Latest Version (Ctrl+G) on $/docs; Add This Folder
+		/// and Delete on a folder only in the working folder, whose Add This Folder commits it with its file (automatic commit mode).
+		/// </summary>
+		[Fact]
+		public void RightClickOnAFolderOnlyInTheWorkingFolderOffersToAddIt()
+		{
+			FormSplash splash = null;
+			using ( FormMain form = new FormMain( ref splash ) )
+			{
+				form.Show();
+				GUIClientInstance gci = ( (GUIClientThread)typeof( FormMain ).GetField( "_clientThreadClass", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( form ) ).GUIClientInstance;
+				ClientInstance ci = gci.ClientInstance;
+				LoginWithRepository( ci );
+				ci.TreeCache.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ) );
+				Directory.CreateDirectory( Path.Combine( _strDir, "work", "mine" ) );
+				File.WriteAllText( Path.Combine( _strDir, "work", "mine", "m.txt" ), "m\n" );
+				ci.UserOptions.SetBool( "ShowGhostFolders", true );
+				gci.EventEngine.fireEvent( new UserOptionsChangedEvent() );
+				TreeView tree = gci.Repository_Explorer.FolderTree;
+				string strMenus = string.Empty;
+				foreach ( string strPath in new string[] { "$/docs", "$/docs/mine" } )
+				{
+					// a right-click on its node, $ selected
+					Assert.True( gci.Repository_Explorer.SelectFolder( strPath ) );
+					System.Drawing.Rectangle r = tree.SelectedNode.Bounds;
+					gci.Repository_Explorer.SelectFolder( "$" );
+					typeof( Control ).GetMethod( "OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( tree, new object[] { new MouseEventArgs( MouseButtons.Right, 1, r.X + 2, r.Y + 2, 0 ) } );
+					typeof( ContextMenu ).GetMethod( "OnPopup", BindingFlags.Instance | BindingFlags.NonPublic ).Invoke( tree.ContextMenu, new object[] { EventArgs.Empty } );
+					Assert.Equal( strPath, gci.Repository_Explorer.GetSelectedFolder().FullPath );
+					MenuItem first = tree.ContextMenu.MenuItems[0];
+					strMenus += first.Text + " " + first.Enabled + " " + first.Shortcut + "|" + tree.ContextMenu.MenuItems[1].Text + "|";
+				}
+				Assert.Equal( "&Get Latest Version... True CtrlG|Check &Out...|&Add This Folder True None|De&lete...|", strMenus );
+				tree.ContextMenu.MenuItems[0].PerformClick();
+				for ( DateTime dtEnd = DateTime.Now.AddSeconds( 20 ); ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/mine/m.txt" ) == null && DateTime.Now < dtEnd; Thread.Sleep( 20 ) )
+					Application.DoEvents();
+				Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/mine/m.txt" ) );
+				ci.Logout();
+			}
+		}
+
 		[Fact]
 		public void ExplorerKeepsShowingTheFolderItRenamed()
 		{
