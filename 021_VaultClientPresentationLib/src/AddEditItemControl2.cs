@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using MantisLib;
 using VaultClientUILib;
@@ -11,7 +12,8 @@ namespace VaultClientPresentationLib
 	/// <summary>
 	/// Work item page of the work item browser: a new item of a project (FormMode.Add) or a stored
 	/// one (FormMode.Edit) with description, details, the choice fields of the project, version
-	/// and, when editing, a comment to add. Save stores it through the work item service.
+	/// and, when editing, a comment to add, and its attachments. Save stores it through the work
+	/// item service.
 	/// </summary>
 	public class AddEditItemControl2 : UserControl
 	{
@@ -35,6 +37,7 @@ namespace VaultClientPresentationLib
 		private ComboBox comboBoxPlatform;
 		private Button buttonSave;
 		private Button buttonComments;
+		private AttachmentControl attachmentControl;
 
 		/// <summary>
 		/// A new item of the project nProjectID.
@@ -62,6 +65,10 @@ namespace VaultClientPresentationLib
 				if (_item != null)
 				{
 					Display();
+				}
+				else
+				{
+					attachmentControl.Init(0, new MantisItemAttachmentColl());
 				}
 			}
 			finally
@@ -170,6 +177,12 @@ namespace VaultClientPresentationLib
 			Select(comboBoxCategory, _item.Category, _item.CategoryID);
 			Select(comboBoxMilestone, _item.Milestone, _item.MilestoneID);
 			Select(comboBoxPlatform, _item.Platform, _item.PlatformID);
+			// the control lists a copy: the rows it adds don't go out with the item
+			MantisItemAttachmentColl atts = new MantisItemAttachmentColl();
+			if (_item.Attachments != null)
+				atts.AddRange(_item.Attachments);
+			attachmentControl.Init(_item.MsgID, atts);
+			attachmentControl.DeletedAttachments.Clear();
 		}
 
 		private static void Select(ComboBox combo, string strLabel, int nID)
@@ -189,7 +202,9 @@ namespace VaultClientPresentationLib
 
 		/// <summary>
 		/// Stores the page: a new item is added (the page then edits it), a stored one is changed
-		/// with the comment typed, if any. False, with the reason shown, when it was not stored.
+		/// with the comment typed, if any; then the attachments added on the page are stored with it
+		/// and the deleted ones removed. False, with the reason shown, when it was not stored (a
+		/// file added that can't be read stores nothing).
 		/// </summary>
 		public bool Save()
 		{
@@ -204,6 +219,14 @@ namespace VaultClientPresentationLib
 			{
 				int nStatus;
 				int nItemID;
+				int nMsgID;
+				MantisItemAttachmentFullDetailColl added = attachmentControl.AddedAttachments;
+				byte[][] arContents = new byte[added.Count][];
+				for (int i = 0; i < added.Count; i++)
+				{
+					if (!attachmentControl.DeletedAttachments.Contains(added[i]))
+						arContents[i] = File.ReadAllBytes(added[i].LocalPath);
+				}
 				if (_mode == FormMode.Add)
 				{
 					MantisItem mi = new MantisItem();
@@ -220,6 +243,7 @@ namespace VaultClientPresentationLib
 					mi.PlatformID = SelectedID(comboBoxPlatform);
 					nStatus = _gci.Connection.DragnetServiceInstance.AddItem2(ref mi);
 					nItemID = (mi != null) ? mi.ID : 0;
+					nMsgID = (mi != null) ? mi.MsgID : 0;
 				}
 				else
 				{
@@ -242,6 +266,18 @@ namespace VaultClientPresentationLib
 					}
 					nStatus = _gci.Connection.DragnetServiceInstance.ModifyItemFromSCC(_item, comment);
 					nItemID = _item.ID;
+					nMsgID = _item.MsgID;
+				}
+				for (int i = 0; i < added.Count && nStatus == EnumFuncRetVal.SUCCESS; i++)
+				{
+					int nAttID;
+					if (arContents[i] != null)
+						nStatus = _gci.Connection.DragnetServiceInstance.AddAttachment(nMsgID, added[i].FileName, added[i].Description, arContents[i], out nAttID);
+				}
+				foreach (MantisItemAttachment att in attachmentControl.DeletedAttachments)
+				{
+					if (nStatus == EnumFuncRetVal.SUCCESS && !(att is MantisItemAttachmentFullDetail))
+						nStatus = _gci.Connection.DragnetServiceInstance.DeleteAttachment(att.MsgID, att.AttID, nItemID);
 				}
 				if (nStatus != EnumFuncRetVal.SUCCESS)
 				{
@@ -295,6 +331,64 @@ namespace VaultClientPresentationLib
 			{
 				fc.ShowDialog(this);
 			}
+		}
+
+		private void attachmentControl_Changed()
+		{
+			SetDirty(true);
+		}
+
+		/// <summary>
+		/// Writes the stored attachments atts into the folder strFolder under their names; the
+		/// path of the last one, or null (with the reason shown) when one could not be fetched.
+		/// </summary>
+		private string GetAttachments(MantisItemAttachmentColl atts, string strFolder)
+		{
+			string strPath = null;
+			try
+			{
+				foreach (MantisItemAttachment att in atts)
+				{
+					byte[] arContents;
+					int nStatus = _gci.Connection.DragnetServiceInstance.GetAttachment(att.MsgID, att.AttID, out arContents);
+					if (nStatus != EnumFuncRetVal.SUCCESS)
+					{
+						throw new IssueTrackingException(string.Format("The attachment {0} could not be fetched (error {1}).", att.FileName, nStatus), nStatus);
+					}
+					strPath = Path.Combine(strFolder, att.FileName);
+					File.WriteAllBytes(strPath, arContents);
+				}
+				return strPath;
+			}
+			catch (Exception e)
+			{
+				_gci.ShowIssueTrackingCommandException(e, this);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Opens a copy of the one stored attachment selected (a double click asks even when none is).
+		/// </summary>
+		private void attachmentControl_NotifyViewButtonClicked(object sender, EventArgs e)
+		{
+			MantisItemAttachmentColl atts = attachmentControl.SelectedAttachments;
+			if (atts.Count != 1 || atts[0] is MantisItemAttachmentFullDetail)
+				return;
+			string strPath = GetAttachments(atts, _gci.MakeTempPath());
+			if (strPath != null)
+				_gci.ViewLocalFile(strPath);
+		}
+
+		/// <summary>
+		/// Saves the selected attachments into a folder the user picks.
+		/// </summary>
+		private void attachmentControl_NotifyGetButtonClicked(object sender, EventArgs e)
+		{
+			MantisItemAttachmentColl atts = attachmentControl.SelectedAttachments;
+			ShellFolderBrowser dlg = new ShellFolderBrowser();
+			if (atts.Count > 0 && dlg.ShowDialog())
+				GetAttachments(atts, dlg.FolderPath);
 		}
 
 		private Label AddLabel(string strText, int x, int y)
@@ -365,23 +459,35 @@ namespace VaultClientPresentationLib
 			this.textBoxComment.TextChanged += new EventHandler(field_Changed);
 			this.Controls.Add(this.textBoxComment);
 
+			AddLabel("Attachments:", 8, 446);
+			this.attachmentControl = new AttachmentControl();
+			this.attachmentControl.Gci = _gci;
+			this.attachmentControl.Location = new Point(8, 466);
+			this.attachmentControl.Size = new Size(532, 150);
+			this.attachmentControl.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+			this.attachmentControl.NotifyAttachmentsAdded += new AttachmentControl.AttachementsAddedEvent(attachmentControl_Changed);
+			this.attachmentControl.NotifyAttachmentsDeleted += new AttachmentControl.AttachmentsDeletedEvent(attachmentControl_Changed);
+			this.attachmentControl.NotifyViewButtonClicked += new EventHandler(attachmentControl_NotifyViewButtonClicked);
+			this.attachmentControl.NotifyGetButtonClicked += new EventHandler(attachmentControl_NotifyGetButtonClicked);
+			this.Controls.Add(this.attachmentControl);
+
 			this.buttonSave = new Button();
 			this.buttonSave.Text = "Save";
-			this.buttonSave.Location = new Point(384, 446);
+			this.buttonSave.Location = new Point(384, 624);
 			this.buttonSave.Size = new Size(75, 23);
 			this.buttonSave.Click += new EventHandler(this.buttonSave_Click);
 			this.Controls.Add(this.buttonSave);
 
 			this.buttonComments = new Button();
 			this.buttonComments.Text = "Comments...";
-			this.buttonComments.Location = new Point(465, 446);
+			this.buttonComments.Location = new Point(465, 624);
 			this.buttonComments.Size = new Size(75, 23);
 			this.buttonComments.Click += new EventHandler(this.buttonComments_Click);
 			this.Controls.Add(this.buttonComments);
 
 			this.AutoScroll = true;
 			this.Name = "AddEditItemControl2";
-			this.Size = new Size(552, 480);
+			this.Size = new Size(552, 658);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

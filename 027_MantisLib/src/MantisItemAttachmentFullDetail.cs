@@ -7,12 +7,8 @@ namespace MantisLib
 	/// An attachment with its contents.
 	/// </summary>
 	[Serializable]
-	public class MantisItemAttachmentFullDetail
+	public class MantisItemAttachmentFullDetail : MantisItemAttachment
 	{
-		private int _attID;
-		private int _msgID;
-		private string _fileName;
-		private string _description;
 		private string _contentType;
 		private int _fileCRC;
 		private long _fileLength;
@@ -32,46 +28,10 @@ namespace MantisLib
 		/// </summary>
 		public MantisItemAttachmentFullDetail(int nMsgID, string strFileName, string strLocalPath, string strDescription)
 		{
-			_msgID = nMsgID;
-			_fileName = strFileName;
+			MsgID = nMsgID;
+			FileName = strFileName;
 			_localPath = strLocalPath;
-			_description = strDescription;
-		}
-
-		/// <summary>
-		/// Attachment ID.
-		/// </summary>
-		public int AttID
-		{
-			get { return _attID; }
-			set { _attID = value; }
-		}
-
-		/// <summary>
-		/// Comment (message) it belongs to.
-		/// </summary>
-		public int MsgID
-		{
-			get { return _msgID; }
-			set { _msgID = value; }
-		}
-
-		/// <summary>
-		/// File name.
-		/// </summary>
-		public string FileName
-		{
-			get { return _fileName; }
-			set { _fileName = value; }
-		}
-
-		/// <summary>
-		/// Description.
-		/// </summary>
-		public string Description
-		{
-			get { return _description; }
-			set { _description = value; }
+			Description = strDescription;
 		}
 
 		/// <summary>

@@ -701,6 +701,70 @@ namespace DragnetWebService
 			return Helpers.ListAttachmentInfo(CurrentSession, msgID, attId, out maifd);
 		}
 
+		/// <summary>
+		/// Attaches contents, as fileName with description, to message msgID (an item's MsgID for
+		/// the item itself); attId is the new attachment's ID.
+		/// </summary>
+		[WebMethod(EnableSession = true)]
+		[SoapHeader("VaultAuthValue")]
+		public int AddAttachment(int msgID, string fileName, string description, byte[] contents, out int attId)
+		{
+			attId = 0;
+			if (!IsLoggedIn)
+			{
+				return NotLoggedIn;
+			}
+			if (string.IsNullOrEmpty(fileName) || contents == null)
+			{
+				return EnumFuncRetVal.INVALIDPARAM;
+			}
+			MantisItemAttachmentFullDetail att = new MantisItemAttachmentFullDetail(msgID, fileName, null, description);
+			att.FileCRC = (int)new FileCRC32().GetCRC(new System.IO.MemoryStream(contents));
+			att.FileLength = contents.Length;
+			att.AttStream = new System.IO.MemoryStream(contents);
+			MantisItemAttachmentFullDetailColl atts = new MantisItemAttachmentFullDetailColl();
+			atts.Add(att);
+			int nStatus = Helpers.AddAttachment(CurrentSession, msgID, atts);
+			attId = att.AttID;
+			return nStatus;
+		}
+
+		/// <summary>
+		/// The contents of attachment attId of message msgID.
+		/// </summary>
+		[WebMethod(EnableSession = true)]
+		[SoapHeader("VaultAuthValue")]
+		public int GetAttachment(int msgID, int attId, out byte[] contents)
+		{
+			contents = null;
+			int nUID = GetAuthUID();
+			if (nUID < 0)
+			{
+				return NotLoggedIn;
+			}
+			System.IO.Stream s = null;
+			int nStatus = Helpers.GetAttachment(nUID, msgID, attId, 262144, ref s);
+			if (nStatus == EnumFuncRetVal.SUCCESS)
+			{
+				contents = ((System.IO.MemoryStream)s).ToArray();
+			}
+			return nStatus;
+		}
+
+		/// <summary>
+		/// Removes attachment attId of message msgID of item itemid.
+		/// </summary>
+		[WebMethod(EnableSession = true)]
+		[SoapHeader("VaultAuthValue")]
+		public int DeleteAttachment(int msgID, int attId, int itemid)
+		{
+			if (!IsLoggedIn)
+			{
+				return NotLoggedIn;
+			}
+			return Helpers.DeleteAttachment(CurrentSession, msgID, attId, itemid);
+		}
+
 		[WebMethod(EnableSession = true)]
 		[SoapHeader("VaultAuthValue")]
 		public int ListItemAudit(int itemid, out AuditTrail[] auditTrail)

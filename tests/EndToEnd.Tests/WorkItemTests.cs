@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 using MantisLib;
@@ -61,6 +63,37 @@ namespace EndToEnd.Tests
 
 			Assert.True( page.Save() );
 			Assert.Null( tm.FindTab( "1/default project/add/additem" ) );
+		}
+
+		/// <summary>Two files added with a description on a stored item's page are stored with its Save, byte for byte, and listed again.</summary>
+		[Fact]
+		public void FilesAddedOnAnItemPageAreStoredWithItsSave()
+		{
+			GUIClientInstance gci = LoggedIn();
+			DragnetWebService svc = gci.Connection.DragnetServiceInstance;
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e attachments item";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.AddItem2( ref mi ) );
+			MantisItemFullDetail full;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
+			string strDir = gci.MakeTempPath();
+			byte[] arBig = new byte[300000];
+			new Random( 87 ).NextBytes( arBig );
+			File.WriteAllBytes( Path.Combine( strDir, "big.bin" ), arBig );
+			File.WriteAllText( Path.Combine( strDir, "small.txt" ), "e2e small" );
+			AddEditItemControl2 page = new AddEditItemControl2( FormMode.Edit, full, 1, gci );
+			AttachmentControl control = page.Controls.OfType<AttachmentControl>().Single();
+			typeof( AttachmentControl ).GetMethod( "AddFiles", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof( string[] ), typeof( string ) }, null )
+				.Invoke( control, new object[] { new string[] { Path.Combine( strDir, "big.bin" ), Path.Combine( strDir, "small.txt" ) }, "e2e two files" } );
+			Assert.True( page.IsDirty );
+
+			Assert.True( page.Save() );
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
+			Assert.Equal( new string[] { "big.bin", "small.txt" }, full.Attachments.Select( a => a.FileName + ( a.Description == "e2e two files" ? "" : "?" ) ).OrderBy( n => n ) );
+			byte[] arRead;
+			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.GetAttachment( full.MsgID, full.Attachments.Single( a => a.FileName == "big.bin" ).AttID, out arRead ) );
+			Assert.Equal( arBig, arRead );
 		}
 
 		/// <summary>With a saved query selected, an item ID equal to the query's ID typed in the goto box opens its own results page, not the query's.</summary>
