@@ -37,6 +37,9 @@ namespace MantisLib
 		/// <summary>
 		/// MIME type.
 		/// </summary>
+		// its own members are not browsable: a grid of MantisItemAttachment rows (AttachmentControl)
+		// shows a new one by the base's columns (Mono's binding takes the first row's properties)
+		[System.ComponentModel.Browsable(false)]
 		public string ContentType
 		{
 			get { return _contentType; }
@@ -46,6 +49,7 @@ namespace MantisLib
 		/// <summary>
 		/// CRC32 of the contents.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public int FileCRC
 		{
 			get { return _fileCRC; }
@@ -55,6 +59,7 @@ namespace MantisLib
 		/// <summary>
 		/// Length in bytes.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public long FileLength
 		{
 			get { return _fileLength; }
@@ -64,6 +69,7 @@ namespace MantisLib
 		/// <summary>
 		/// Local file holding the contents, if any.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public string LocalPath
 		{
 			get { return _localPath; }
@@ -73,6 +79,7 @@ namespace MantisLib
 		/// <summary>
 		/// Stream with the contents.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public System.IO.Stream AttStream
 		{
 			get { return _attStream; }

@@ -83,10 +83,14 @@ namespace EndToEnd.Tests
 			File.WriteAllBytes( Path.Combine( strDir, "big.bin" ), arBig );
 			File.WriteAllText( Path.Combine( strDir, "small.txt" ), "e2e small" );
 			AddEditItemControl2 page = new AddEditItemControl2( FormMode.Edit, full, 1, gci );
+			Form form = new Form();
+			form.Controls.Add( page );
+			form.Show();
 			AttachmentControl control = page.Controls.OfType<AttachmentControl>().Single();
 			typeof( AttachmentControl ).GetMethod( "AddFiles", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof( string[] ), typeof( string ) }, null )
 				.Invoke( control, new object[] { new string[] { Path.Combine( strDir, "big.bin" ), Path.Combine( strDir, "small.txt" ) }, "e2e two files" } );
 			Assert.True( page.IsDirty );
+			Assert.Equal( "big.bin", control.Controls.OfType<DataGridView>().Single().Rows[0].Cells["FileName"].Value );
 
 			Assert.True( page.Save() );
 			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.ListItemFullDetails( mi.ID, out full ) );
@@ -94,6 +98,7 @@ namespace EndToEnd.Tests
 			byte[] arRead;
 			Assert.Equal( EnumFuncRetVal.SUCCESS, svc.GetAttachment( full.MsgID, full.Attachments.Single( a => a.FileName == "big.bin" ).AttID, out arRead ) );
 			Assert.Equal( arBig, arRead );
+			form.Close();
 		}
 
 		/// <summary>With a saved query selected, an item ID equal to the query's ID typed in the goto box opens its own results page, not the query's.</summary>
