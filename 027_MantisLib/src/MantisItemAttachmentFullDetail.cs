@@ -7,12 +7,8 @@ namespace MantisLib
 	/// An attachment with its contents.
 	/// </summary>
 	[Serializable]
-	public class MantisItemAttachmentFullDetail
+	public class MantisItemAttachmentFullDetail : MantisItemAttachment
 	{
-		private int _attID;
-		private int _msgID;
-		private string _fileName;
-		private string _description;
 		private string _contentType;
 		private int _fileCRC;
 		private long _fileLength;
@@ -32,51 +28,18 @@ namespace MantisLib
 		/// </summary>
 		public MantisItemAttachmentFullDetail(int nMsgID, string strFileName, string strLocalPath, string strDescription)
 		{
-			_msgID = nMsgID;
-			_fileName = strFileName;
+			MsgID = nMsgID;
+			FileName = strFileName;
 			_localPath = strLocalPath;
-			_description = strDescription;
-		}
-
-		/// <summary>
-		/// Attachment ID.
-		/// </summary>
-		public int AttID
-		{
-			get { return _attID; }
-			set { _attID = value; }
-		}
-
-		/// <summary>
-		/// Comment (message) it belongs to.
-		/// </summary>
-		public int MsgID
-		{
-			get { return _msgID; }
-			set { _msgID = value; }
-		}
-
-		/// <summary>
-		/// File name.
-		/// </summary>
-		public string FileName
-		{
-			get { return _fileName; }
-			set { _fileName = value; }
-		}
-
-		/// <summary>
-		/// Description.
-		/// </summary>
-		public string Description
-		{
-			get { return _description; }
-			set { _description = value; }
+			Description = strDescription;
 		}
 
 		/// <summary>
 		/// MIME type.
 		/// </summary>
+		// its own members are not browsable: a grid of MantisItemAttachment rows (AttachmentControl)
+		// shows a new one by the base's columns (Mono's binding takes the first row's properties)
+		[System.ComponentModel.Browsable(false)]
 		public string ContentType
 		{
 			get { return _contentType; }
@@ -86,6 +49,7 @@ namespace MantisLib
 		/// <summary>
 		/// CRC32 of the contents.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public int FileCRC
 		{
 			get { return _fileCRC; }
@@ -95,6 +59,7 @@ namespace MantisLib
 		/// <summary>
 		/// Length in bytes.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public long FileLength
 		{
 			get { return _fileLength; }
@@ -104,6 +69,7 @@ namespace MantisLib
 		/// <summary>
 		/// Local file holding the contents, if any.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public string LocalPath
 		{
 			get { return _localPath; }
@@ -113,6 +79,7 @@ namespace MantisLib
 		/// <summary>
 		/// Stream with the contents.
 		/// </summary>
+		[System.ComponentModel.Browsable(false)]
 		public System.IO.Stream AttStream
 		{
 			get { return _attStream; }
