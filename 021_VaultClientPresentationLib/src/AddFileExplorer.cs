@@ -456,6 +456,10 @@ namespace VaultClientPresentationLib
 							// back when listing files or reading folders.
 							rootNode.Text = rootNode.Text.TrimEnd('\\');
 						}
+						// Under Mono on Linux the one drive is "/": its node has no text, so the paths of the
+						// nodes below it ("\tmp\dir") name their folders (MONO_IOMAP).
+						else if(rootNode.Text == "/")
+							rootNode.Text = "";
 						treeViewFolders.Nodes.Add(rootNode);
 						// Drives with no root directory get no node. Removable, CD and unknown
 						// drives get a node but are not scanned up front, to avoid waiting on

@@ -22,7 +22,15 @@ namespace VaultClientPresentationLib
 		/// <summary>
 		/// The dialog for the working folders of folder (which must have one).
 		/// </summary>
-		public FormDetectNewFiles(ClientInstance ci, VaultClientFolder folder)
+		public FormDetectNewFiles(ClientInstance ci, VaultClientFolder folder) : this(ci, folder, true)
+		{
+		}
+
+		/// <summary>
+		/// Without bWorkingFolderMode the dialog of Add Files: the explorer shows the disk's folders, and
+		/// the folders and files checked there are to be added under folder.
+		/// </summary>
+		public FormDetectNewFiles(ClientInstance ci, VaultClientFolder folder, bool bWorkingFolderMode)
 		{
 			addFileExplorer = new AddFileExplorer();
 			listViewPending = new SortedListView();
@@ -54,7 +62,7 @@ namespace VaultClientPresentationLib
 			CancelButton = buttonCancel;
 			ClientSize = new Size(600, 451);
 			Controls.AddRange(new Control[] { addFileExplorer, labelPending, listViewPending, buttonOK, buttonCancel });
-			Text = "Detect New Files in " + folder.FullPath;
+			Text = (bWorkingFolderMode ? "Detect New Files in " : "Add Files to ") + folder.FullPath;
 			ResumeLayout(false);
 
 			addFileExplorer.clientInstance = ci;
@@ -64,7 +72,7 @@ namespace VaultClientPresentationLib
 				addFileExplorer.FolderExclusionList = ci.TreeCache.RepositoryOptions.FolderExclusionList;
 			}
 			addFileExplorer.RootVaultFolder = folder;
-			addFileExplorer.WorkingFolderMode = true;
+			addFileExplorer.WorkingFolderMode = bWorkingFolderMode;
 			addFileExplorer.PendingListView = listViewPending;
 			addFileExplorer.FillRootDirectoryTree();
 			// The folder tags only serve to build the tree; afterwards the tree view keeps each
@@ -73,7 +81,10 @@ namespace VaultClientPresentationLib
 			if (addFileExplorer.TreeViewFolders.Nodes.Count > 0)
 			{
 				// Gives every folder its (empty) check box.
-				addFileExplorer.TreeViewFolders.SetChecked(addFileExplorer.TreeViewFolders.Nodes[0], TriStateTreeView.CheckState.Unchecked);
+				foreach (TreeNode node in addFileExplorer.TreeViewFolders.Nodes)
+				{
+					addFileExplorer.TreeViewFolders.SetChecked(node, TriStateTreeView.CheckState.Unchecked);
+				}
 				// Shows the new files of the folder itself at once.
 				addFileExplorer.TreeViewFolders.SelectedNode = addFileExplorer.TreeViewFolders.Nodes[0];
 			}

@@ -455,8 +455,8 @@ namespace VaultClientPresentationLib
 		#region Add files
 
 		/// <summary>
-		/// Asks for files on disk and pends their adds under the selected folder; with automatic
-		/// commit mode they are committed at once.
+		/// Asks for files and folders on disk (FormDetectNewFiles on the disk's folders) and pends their
+		/// adds under the selected folder; with automatic commit mode they are committed at once.
 		/// </summary>
 		public bool AddFiles(RepositoryExplorer.RepositoryExplorerSelection selection)
 		{
@@ -464,23 +464,24 @@ namespace VaultClientPresentationLib
 			{
 				return false;
 			}
-			string[] arPaths = null;
-			using (OpenFileDialog dlg = new OpenFileDialog())
+			ChangeSetItemColl items = null;
+			using (FormDetectNewFiles window = new FormDetectNewFiles(_clientInstance, selection.SelectedFolder, false))
 			{
-				dlg.Multiselect = true;
-				dlg.Title = "Add Files to " + selection.SelectedFolder.FullPath;
-				string strWorkingFolder = _clientInstance.TreeCache.GetBestWorkingFolder(selection.SelectedFolder);
-				if (strWorkingFolder != null && Directory.Exists(strWorkingFolder))
-				{
-					dlg.InitialDirectory = strWorkingFolder;
-				}
-				if (ShowOnOwnerThread(_dialogOwner, delegate { return (_dialogOwner != null) ? dlg.ShowDialog(_dialogOwner) : dlg.ShowDialog(); }) != DialogResult.OK)
+				if (ShowModalDialog(window) != DialogResult.OK)
 				{
 					return false;
 				}
-				arPaths = dlg.FileNames;
+				items = window.PendingItems;
 			}
-			return AddFiles(selection.SelectedFolder, arPaths);
+			if (!_clientInstance.InternalChangeSet_Append(items))
+			{
+				return false;
+			}
+			if (CommitMode == CommitModeType.Automatic)
+			{
+				return CommitItems(items);
+			}
+			return true;
 		}
 
 		/// <summary>

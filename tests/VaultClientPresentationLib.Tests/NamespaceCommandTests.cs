@@ -13,7 +13,7 @@ using Xunit;
 namespace VaultClientPresentationLib.Tests
 {
 	/// <summary>
-	/// Rename, move, detect new files, folder properties (undelete) and, with Use Change Sets on, the pending
+	/// Rename, move, detect new files, add files, folder properties (undelete) and, with Use Change Sets on, the pending
 	/// change set as the main window runs them, against the server under the web host (VAULT_E2E_URL, set by
 	/// tests/run.sh as root); a timer answers each dialog as the user would.
 	/// </summary>
@@ -292,6 +292,60 @@ namespace VaultClientPresentationLib.Tests
 			ci.Logout();
 			Assert.Equal(3, nAfterCheck);
 			Assert.Equal(new string[] { "$/ds/sx/b.txt" }, afterUncheck);
+		}
+
+		[Fact]
+		public void AddFilesAddsAFolderTreeCheckedOnDiskLessTheExcludedFiles()
+		{
+			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+			string strPassword = Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin";
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init(null, VaultConnection.AccessLevelType.Normal);
+			ClientInstance ci = gci.ClientInstance;
+			AdminProxy adm;
+			VaultRepositoryInfo rep = LogInToANewRepository(ci, "af", out adm);
+			VaultRepositoryOptions vro = ci.RefreshRepositoryOptions();
+			vro.FileExclusionList = new string[] { "*.tmp" };
+			Assert.Equal(0, adm.SetRepositoryOptions(vro));
+			ci.RefreshRepositoryOptions();
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/af"));
+			Assert.True(ci.Commit(items));
+			string strTree = Path.Combine(_strDir, "tree");
+			Directory.CreateDirectory(Path.Combine(strTree, "sub"));
+			File.WriteAllBytes(Path.Combine(strTree, "a.bin"), new byte[] { 0, 1, 2, 255, 13, 10 });
+			File.WriteAllText(Path.Combine(strTree, "sub", "b.txt"), "b\r\n");
+			File.WriteAllText(Path.Combine(strTree, "sub", "c.tmp"), "c\n");
+
+			// the tree's folder, opened down from its drive, checked: it is to be added with what it holds
+			int nPending = -1;
+			Assert.True(WithDialogs(() => gci.AddFiles(Select(ci, null, "$/af")), f =>
+			{
+				FormDetectNewFiles window = f as FormDetectNewFiles;
+				if (window != null)
+				{
+					TreeNode node = null;
+					TreeNodeCollection nodes = window.Explorer.TreeViewFolders.Nodes;
+					foreach (string strPart in strTree.Split(Path.DirectorySeparatorChar))
+					{
+						node = nodes.Cast<TreeNode>().First(n => n.Text == strPart);
+						node.Expand();
+						nodes = node.Nodes;
+					}
+					typeof(VaultClientUILib.TriStateTreeView).GetMethod("Toggle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window.Explorer.TreeViewFolders, new object[] { node, TreeViewAction.ByMouse });
+					nPending = window.PendingItems.Count;
+				}
+				f.DialogResult = (window != null) ? DialogResult.OK : DialogResult.Cancel;
+			}), "add files");
+			Assert.Equal(1, nPending);
+			VaultClientFolder tree = ServerTree(strURL, strPassword, rep).FindFolderRecursive("$/af/tree");
+			Assert.Equal(new string[] { "a.bin" }, tree.Files.Cast<VaultClientFile>().Select(x => x.Name).ToArray());
+			Assert.Equal(new string[] { "b.txt" }, tree.FindFolderRecursive("$/af/tree/sub").Files.Cast<VaultClientFile>().Select(x => x.Name).ToArray());
+			string strGet = Path.Combine(_strDir, "get");
+			ci.GetToNonWorkingFolder(ci.TreeCache.Repository.Root.FindFolderRecursive("$/af/tree"), true, true, true, MakeWritableType.Off, SetFileTimeType.Current, strGet, null);
+			Assert.Equal(File.ReadAllBytes(Path.Combine(strTree, "a.bin")), File.ReadAllBytes(Path.Combine(strGet, "a.bin")));
+			Assert.Equal(File.ReadAllBytes(Path.Combine(strTree, "sub", "b.txt")), File.ReadAllBytes(Path.Combine(strGet, "sub", "b.txt")));
+			ci.Logout();
 		}
 	}
 }
