@@ -1135,13 +1135,9 @@ namespace VaultClientPresentationLib
 
 		private void buttonResetRepositoryCache_Click(object sender, EventArgs e)
 		{
-			if (_gci == null || _gci.ClientInstance == null || _gci.ClientInstance.TreeCache == null)
+			using (FormClearClientCacheMembers dlg = new FormClearClientCacheMembers(_gci))
 			{
-				return;
-			}
-			if (MessageBox.Show(this, "Reset the cached copy of the repository tree? It is fetched again from the server.", Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-			{
-				_gci.ClientInstance.TreeCache.ResetRepositoryCache();
+				dlg.ShowDialog(this);
 			}
 		}
 

@@ -28,11 +28,12 @@ namespace VaultClientOperationsLib
 		public VaultGetResponse[] Get( VaultClientFile[] files, bool bOverwriteReadOnly, MakeWritableType mwt, SetFileTimeType sftt, MergeType mt, OverwritePrompt prompt )
 		{
 			// the server gives a renamed or moved file a new version of the same content and sends
-			// nothing for it from the old baseline: an unmodified working copy of it takes that version
+			// nothing for it from the old baseline: an unmodified working copy of it takes that version,
+			// as does a working copy with no baseline (its baselines cleared) that holds it
 			foreach ( VaultClientFile f in files )
 			{
 				WorkingFolder wf = GetWorkingFolder( f );
-				if ( wf != null && wf.HasManagedFile( f ) && File.Exists( wf.GetWorkingFilename( f ) ) && wf.GetDisplayVersion( f ) < f.Version && wf.IsModified( f ) == false
+				if ( wf != null && File.Exists( wf.GetWorkingFilename( f ) ) && wf.GetDisplayVersion( f ) < f.Version && wf.IsModified( f ) == false
 					&& new FileCRC32().GetCRC( wf.GetWorkingFilename( f ) ) == f.FileCRC )
 				{
 					wf.SetBaseline( f );

@@ -336,6 +336,59 @@ namespace EndToEnd.Tests
 			ci.Logout();
 		}
 
+		/// <summary>Tools > Options, Cache Location, Reset repository cache: the Clear Client Cache dialog clears the baselines chosen there, and a Get makes them again.</summary>
+		[Fact]
+		public void ResetRepositoryCacheClearsTheChosenBaselinesAndAGetMakesThemAgain()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = gci.ClientInstance;
+			LoginWithRepository( ci );
+			int nRepID = ci.ActiveRepositoryID;
+			string strUniqueRepID = ci.ActiveUniqueRepID;
+			TreeCache tc = ci.TreeCache;
+			tc.SetWorkingFolder( "$/docs", Path.Combine( _strDir, "work" ), false, true );
+			ci.Get( ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" ), true, false, MakeWritableType.Off, SetFileTimeType.Current, MergeType.SkipFileIfModified, null );
+			string strBaselines = Path.Combine( tc.LocalStoragePath, WorkingFolder.HiddenFolderName );
+			Assert.True( Directory.Exists( strBaselines ) );
+			using ( FormOptions form = new FormOptions( gci, new UserOptions( null ) ) )
+			using ( System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() )
+			{
+				// the dialog: Baseline Files, OK; its question: Yes
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach ( Form f in Application.OpenForms )
+					{
+						if ( f is FormClearClientCacheMembers && f.Visible )
+						{
+							( (CheckBox)f.Controls.Find( "chkBaselineFiles", true )[0] ).Checked = true;
+							f.BeginInvoke( new MethodInvoker( ( (Button)f.Controls.Find( "btnOK", true )[0] ).PerformClick ) );
+							return;
+						}
+						if ( f.Modal && f.Visible && !( f is FormClearClientCacheMembers ) )
+						{
+							f.DialogResult = DialogResult.Yes;
+							return;
+						}
+					}
+				};
+				timer.Start();
+				form.Show();
+				TreeView tree = (TreeView)form.Controls.Find( "treeViewOptions", true )[0];
+				tree.SelectedNode = tree.Nodes[3].Nodes[0];
+				( (Button)form.Controls.Find( "buttonResetRepositoryCache", true )[0] ).PerformClick();
+			}
+			Assert.False( Directory.Exists( strBaselines ) );
+			Assert.True( File.Exists( tc.CacheMember_Repository_Filename ) && File.Exists( tc.CacheMember_WorkingFolderAssignments_Filename ) );
+
+			ci.SetActiveRepositoryID( nRepID, "admin", strUniqueRepID, true, true );
+			VaultClientFile file = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			ci.Get( file, false, MakeWritableType.Off, SetFileTimeType.Current, MergeType.SkipFileIfModified, null );
+			Assert.True( ci.GetWorkingFolder( file ).HasManagedFile( file ) );
+			ci.Logout();
+		}
+
 		/// <summary>Set Working Folder (its dialog given a path) shows the files' statuses at once: Missing, nothing got yet.</summary>
 		[Fact]
 		public void ExplorerShowsTheStatusesOfANewWorkingFolderAtOnce()
