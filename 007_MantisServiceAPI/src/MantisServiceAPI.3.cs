@@ -6,6 +6,7 @@ using System.Web;
 
 using MantisLib;
 using MantisSQLService;
+using VaultLib;
 using MSS = MantisSQLService.MantisSQLService;
 
 namespace MantisServiceAPI
@@ -41,7 +42,7 @@ namespace MantisServiceAPI
 				return n;
 			});
 			mItem = mi;
-			return nRet;
+			return GenerateEventTriggerPlugins(nRet, new VaultTriggerEventAddWorkItem { ItemID = mi.ID }, nAuthUID, strLogin);
 		}
 
 		/// <summary>
@@ -50,7 +51,8 @@ namespace MantisServiceAPI
 		/// </summary>
 		public static int ModifyItem(int nAuthUID, string strLogin, MantisItem mItem, int nAttDBBufSize)
 		{
-			return Run("ModifyItem", false, true, delegate(MantisSqlConn conn)
+			VaultTriggerEventModifyWorkItem evt = new VaultTriggerEventModifyWorkItem { ItemID = mItem.ID };
+			return GenerateEventTriggerPlugins(Run("ModifyItem", false, true, delegate(MantisSqlConn conn)
 			{
 				bool bDescChanged, bDetailsChanged, bTagsChanged = false;
 				string strOldDesc, strOldDetails;
@@ -74,8 +76,11 @@ namespace MantisServiceAPI
 				{
 					n = ApplyTimeLogEntries(conn, nAuthUID, mItem.ID, mItem.AddedTimeLogEntries, mItem.ModifiedTimeLogEntries, mItem.DeletedTimeLogEntries);
 				}
+				evt.WorkItemChanges = GetWorkItemChanges(mifd, mItem);
+				evt.ChangeCommentExists = (mItem.ChangeComment != null);
+				evt.ChangeCommentID = evt.ChangeCommentExists ? mItem.ChangeComment.MsgID : 0;
 				return n;
-			});
+			}), evt, nAuthUID, strLogin);
 		}
 
 		/// <summary>
@@ -93,7 +98,15 @@ namespace MantisServiceAPI
 
 		public static int DeleteItem(int nAuthUID, string strLogin, int nItemID)
 		{
-			return Run("DeleteItem", delegate(MantisSqlConn conn) { return MSS.DeleteItem(conn, nAuthUID, nItemID); });
+			VaultTriggerEventDeleteWorkItem evt = new VaultTriggerEventDeleteWorkItem { ItemID = nItemID };
+			return GenerateEventTriggerPlugins(Run("DeleteItem", delegate(MantisSqlConn conn)
+			{
+				// the item's last values, for the notification of its deletion
+				MantisItemFullDetail mifd;
+				MSS.ListItem(conn, nAuthUID, nItemID, false, out mifd);
+				evt.WorkItemChanges = GetWorkItemChanges(mifd, null);
+				return MSS.DeleteItem(conn, nAuthUID, nItemID);
+			}), evt, nAuthUID, strLogin);
 		}
 
 		/// <summary>
@@ -163,13 +176,15 @@ namespace MantisServiceAPI
 
 		public static int AddItemComment(int nAuthUID, string strLogin, MantisItemComment mic, int nAttDBBufSize)
 		{
-			return Run("AddItemComment", delegate(MantisSqlConn conn)
+			VaultTriggerEventAddWorkItemComment evt = new VaultTriggerEventAddWorkItemComment { ItemID = mic.ID, Subject = mic.Subject, Comment = mic.Content };
+			return GenerateEventTriggerPlugins(Run("AddItemComment", delegate(MantisSqlConn conn)
 			{
 				AddItemCommentNotifyParam aicn;
 				int n = MSS.AddMessage(conn, nAuthUID, mic, MantisKeywordParser.ParseIntoXmlKeywords(conn, mic), nAttDBBufSize, out aicn);
+				evt.MsgID = mic.MsgID;
 				// a check-in comment keeps the change set it tells of (none: nothing is added)
 				return (n != 0) ? n : MSS.AddVaultChangeSetItems(conn, nAuthUID, mic.MsgID, mic.VaultChangeSet);
-			});
+			}), evt, nAuthUID, strLogin);
 		}
 
 		/// <summary>
@@ -177,7 +192,9 @@ namespace MantisServiceAPI
 		/// </summary>
 		public static int ModifyItemComment(int nAuthUID, MantisItemComment mic, int nAttDBBufSize)
 		{
-			return Run("ModifyItemComment", delegate(MantisSqlConn conn)
+			VaultTriggerEventModifyWorkItemComment evt = new VaultTriggerEventModifyWorkItemComment { ItemID = mic.ID, MsgID = mic.MsgID };
+			string strLogin = null;
+			int nRet = Run("ModifyItemComment", delegate(MantisSqlConn conn)
 			{
 				bool bSubjectChanged, bContentChanged;
 				string strOldSubject, strOldContent, strAssignee, strAuthLogin;
@@ -189,13 +206,42 @@ namespace MantisServiceAPI
 					return n;
 				}
 				string strXml = (bSubjectChanged || bContentChanged) ? MantisKeywordParser.ParseIntoXmlKeywords(conn, mic) : null;
+				strLogin = strAuthLogin;
+				List<VaultTriggerEventWorkItemChange> listChanges = new List<VaultTriggerEventWorkItemChange>();
+				if (bSubjectChanged)
+				{
+					listChanges.Add(new VaultTriggerEventWorkItemChange { FieldName = "Description", OldValue = strOldSubject, NewValue = mic.Subject });
+				}
+				if (bContentChanged)
+				{
+					listChanges.Add(new VaultTriggerEventWorkItemChange { FieldName = "Details", OldValue = strOldContent, NewValue = mic.Content });
+				}
+				evt.CommentChange = listChanges.ToArray();
 				return MSS.ModifyMessage(conn, nAuthUID, mic, bSubjectChanged, bContentChanged, strXml, nAttDBBufSize);
 			});
+			return GenerateEventTriggerPlugins(nRet, evt, nAuthUID, strLogin);
 		}
 
 		public static int DeleteItemComment(int nAuthUID, string strLogin, int nItemID, int nMsgID)
 		{
-			return Run("DeleteItemComment", delegate(MantisSqlConn conn) { return MSS.DeleteMessage(conn, nAuthUID, nItemID, nMsgID); });
+			VaultTriggerEventDeleteWorkItemComment evt = new VaultTriggerEventDeleteWorkItemComment { ItemID = nItemID, MsgID = nMsgID };
+			return GenerateEventTriggerPlugins(Run("DeleteItemComment", delegate(MantisSqlConn conn)
+			{
+				// the comment and its item as they were, for the notification of its deletion
+				bool bSubjectChanged, bContentChanged;
+				string strSubject, strComment, strAssignee, strAuthLogin;
+				int nAccessType, nProjectID, nAssigneeID, nResolverID;
+				MSS.MessageTextChanged(conn, nAuthUID, nMsgID, null, null, out bSubjectChanged, out bContentChanged,
+					out strSubject, out strComment, out nAccessType, out nProjectID, out nAssigneeID, out strAssignee, out nResolverID, out strAuthLogin);
+				evt.Subject = strSubject;
+				evt.Comment = strComment;
+				evt.AccessType = nAccessType;
+				evt.ProjectID = nProjectID;
+				evt.AssigneeID = nAssigneeID;
+				evt.Assignee = strAssignee;
+				evt.ResolverID = nResolverID;
+				return MSS.DeleteMessage(conn, nAuthUID, nItemID, nMsgID);
+			}), evt, nAuthUID, strLogin);
 		}
 
 		/// <summary>
@@ -204,7 +250,9 @@ namespace MantisServiceAPI
 		/// </summary>
 		public static int AddAttachment(int nAuthUID, string strLogin, int nMsgID, MantisItemAttachmentFullDetailColl atts, int nAttDBBufSize)
 		{
-			return Run("AddAttachment", delegate(MantisSqlConn conn)
+			VaultTriggerEventAddWorkItemAttachment evt = new VaultTriggerEventAddWorkItemAttachment();
+			List<VaultTriggerEventAttachment> listAdded = new List<VaultTriggerEventAttachment>();
+			return GenerateEventTriggerPlugins(Run("AddAttachment", delegate(MantisSqlConn conn)
 			{
 				foreach (MantisItemAttachmentFullDetail att in atts)
 				{
@@ -227,6 +275,9 @@ namespace MantisServiceAPI
 						{
 							return n;
 						}
+						evt.ItemID = (aian != null) ? aian.ItemID : evt.ItemID;
+						listAdded.Add(new VaultTriggerEventAttachment { AttachmentID = att.AttID, FileName = att.FileName, Description = att.Description });
+						evt.Attachments = listAdded.ToArray();
 					}
 					finally
 					{
@@ -238,7 +289,7 @@ namespace MantisServiceAPI
 					}
 				}
 				return 0;
-			});
+			}), evt, nAuthUID, strLogin);
 		}
 
 		public static int ListAttachmentInfo(int nAuthUID, int nMsgID, int nAttID, out MantisItemAttachmentFullDetail att)
@@ -263,12 +314,27 @@ namespace MantisServiceAPI
 
 		public static int DeleteAttachment(int nAuthUID, string strLogin, int nMsgID, int nAttID, int nItemID)
 		{
-			return Run("DeleteAttachment", delegate(MantisSqlConn conn)
+			VaultTriggerEventDeleteWorkItemAttachment evt = new VaultTriggerEventDeleteWorkItemAttachment { ItemID = nItemID, MsgID = nMsgID };
+			return GenerateEventTriggerPlugins(Run("DeleteAttachment", delegate(MantisSqlConn conn)
 			{
 				string strAuthLogin, strAssignee;
 				int nItem, nAccessType, nProjectID, nAssigneeID, nResolverID;
-				return MSS.DeleteAttachment(conn, true, nAuthUID, nMsgID, nAttID, out strAuthLogin, out nItem, out nAccessType, out nProjectID, out nAssigneeID, out strAssignee, out nResolverID);
-			});
+				// the attachment as it was, for the notification of its deletion
+				MantisItemAttachmentFullDetail att;
+				MSS.ListAttachmentInfo(conn, nAuthUID, nMsgID, nAttID, out att);
+				evt.Attachment = new VaultTriggerEventAttachment { AttachmentID = nAttID, FileName = att?.FileName, Description = att?.Description };
+				int n = MSS.DeleteAttachment(conn, true, nAuthUID, nMsgID, nAttID, out strAuthLogin, out nItem, out nAccessType, out nProjectID, out nAssigneeID, out strAssignee, out nResolverID);
+				if (n == 0)
+				{
+					evt.ItemID = nItem;
+					evt.AccessType = nAccessType;
+					evt.ProjectID = nProjectID;
+					evt.AssigneeID = nAssigneeID;
+					evt.Assignee = strAssignee;
+					evt.ResolverID = nResolverID;
+				}
+				return n;
+			}), evt, nAuthUID, strLogin);
 		}
 
 		#endregion

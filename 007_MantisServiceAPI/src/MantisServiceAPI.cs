@@ -371,6 +371,65 @@ namespace MantisServiceAPI
 		}
 
 		/// <summary>
+		/// Hands a work-item event of nAuthUID (strLogin) to the plugins subscribed to it (WITEventController), as the
+		/// Vault server hands its source-control events on; only after the call behind it succeeded (nRet 0). Returns nRet.
+		/// </summary>
+		private static int GenerateEventTriggerPlugins(int nRet, VaultTriggerEvent evt, int nAuthUID, string strLogin)
+		{
+			if (nRet == 0)
+			{
+				evt.UserID = nAuthUID;
+				evt.UserLogin = strLogin;
+				WITEventController.GetInstance().EnqueueEvent(evt);
+			}
+			return nRet;
+		}
+
+		/// <summary>
+		/// The fields of miNew that differ from the item as it was (mifdOld), with the old and new values, as the
+		/// notify service names them: a list field whose new ID is set (0 keeps it) and differs, a text given
+		/// and differing. With miNew null (a deleted item): every field with its last value.
+		/// </summary>
+		private static VaultTriggerEventWorkItemChange[] GetWorkItemChanges(MantisItemFullDetail mifdOld, MantisItem miNew)
+		{
+			List<VaultTriggerEventWorkItemChange> listChanges = new List<VaultTriggerEventWorkItemChange>();
+			bool b = (miNew != null);
+			Action<string, int, string, int, string> add = delegate(string strField, int nOldID, string strOld, int nNewID, string strNew)
+			{
+				if (!b || (nNewID != 0 && nNewID != nOldID) || (strNew != null && strNew != (strOld ?? string.Empty)))
+				{
+					listChanges.Add(new VaultTriggerEventWorkItemChange { FieldName = strField, OldID = nOldID, OldValue = strOld, NewID = nNewID, NewValue = strNew });
+				}
+			};
+			if (mifdOld != null)
+			{
+				add("Project", mifdOld.ProjectID, mifdOld.Project, b ? miNew.ProjectID : 0, null);
+				add("Type", mifdOld.TypeID, mifdOld.Type, b ? miNew.TypeID : 0, null);
+				add("Status", mifdOld.StatusID, mifdOld.Status, b ? miNew.StatusID : 0, null);
+				add("Priority", mifdOld.PriorityID, mifdOld.Priority, b ? miNew.PriorityID : 0, null);
+				add("Platform", mifdOld.PlatformID, mifdOld.Platform, b ? miNew.PlatformID : 0, null);
+				add("Category", mifdOld.CategoryID, mifdOld.Category, b ? miNew.CategoryID : 0, null);
+				add("Milestone", mifdOld.MilestoneID, mifdOld.Milestone, b ? miNew.MilestoneID : 0, null);
+				add("Assignee", mifdOld.AssigneeID, mifdOld.Assignee, b ? miNew.AssigneeID : 0, null);
+				add("Resolver", mifdOld.ResolverID, mifdOld.Resolver, b ? miNew.ResolverID : 0, null);
+				add("Reporter", mifdOld.ReporterID, mifdOld.Reporter, 0, null);
+				add("Access Type", (int)mifdOld.ItemAccessType, mifdOld.ItemAccessType.ToString(), 0, b ? miNew.ItemAccessType.ToString() : null);
+				add("Description", 0, mifdOld.Description, 0, b ? miNew.Description : null);
+				add("Details", 0, mifdOld.Details, 0, b ? miNew.Details : null);
+				add("Version", 0, mifdOld.Version, 0, b && !string.IsNullOrEmpty(miNew.Version) ? miNew.Version : null);
+				add("Custom1", 0, mifdOld.Custom1, 0, b && !string.IsNullOrEmpty(miNew.Custom1) ? miNew.Custom1 : null);
+				add("Custom2", 0, mifdOld.Custom2, 0, b && !string.IsNullOrEmpty(miNew.Custom2) ? miNew.Custom2 : null);
+				add("Tags", 0, mifdOld.Tags, 0, b ? miNew.Tags : null);
+				add("Due Date", 0, (mifdOld.DueDate == MantisDate.EmptyDate()) ? string.Empty : mifdOld.DueDate.ToShortDateString(), 0,
+					b && miNew.DueDate != MantisDate.EmptyDate() ? miNew.DueDate.ToShortDateString() : null);
+				add("Time Estimate Value", mifdOld.TimeEstimateValue, mifdOld.TimeEstimateValue.ToString(), 0,
+					b && miNew.TimeEstimateUnitID > 0 ? miNew.TimeEstimateValue.ToString() : null);
+				add("Time Estimate Unit", mifdOld.TimeEstimateUnitID, mifdOld.TimeEstimateUnitLabel, b ? miNew.TimeEstimateUnitID : 0, null);
+			}
+			return listChanges.ToArray();
+		}
+
+		/// <summary>
 		/// The server's e-mail settings (master database); null when they cannot be read.
 		/// </summary>
 		public static VaultServerEmailOptions GetEmailOptions()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -367,6 +368,71 @@ namespace EndToEnd.Tests
 			// Restore in the dialog the link of the first (newest) row opened, on the client
 			Assert.DoesNotContain( "Unable to restore", Post( "BackupRestore.aspx", strPage, "ModalPopupExtender_0_ClientState", "true", "TextBoxSAPassword", "x", "ButtonOK2", "Restore" ) );
 			Assert.DoesNotContain( "alt=\"Expand " + strName + "\"", Send( "Repositories.aspx", null ) );
+		}
+
+		/// <summary>A plugin registered on the Plugins page for the work-item database (its Notification Events) is called
+		/// with the event of an item added through the work-item service, naming the item.</summary>
+		[Fact]
+		public void APluginRegisteredForWorkItemsIsToldOfAnAddedItem()
+		{
+			LogIn();
+			TcpListener probe = new TcpListener( IPAddress.Loopback, 0 );
+			probe.Start();
+			string strPrefix = "http://127.0.0.1:" + ( (IPEndPoint)probe.LocalEndpoint ).Port + "/e2eplugin/";
+			probe.Stop();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add( strPrefix );
+			listener.Start();
+			List<string> listCalls = new List<string>();
+			new System.Threading.Thread( delegate()
+			{
+				try
+				{
+					while ( true )
+					{
+						HttpListenerContext ctx = listener.GetContext();
+						lock ( listCalls )
+							listCalls.Add( new StreamReader( ctx.Request.InputStream ).ReadToEnd() );
+						ctx.Response.Close();
+					}
+				}
+				catch ( Exception )
+				{
+				}
+			} ) { IsBackground = true }.Start();
+			string strURL = strPrefix + "Plugin.asmx";
+			string strName = "E2E.Plugin" + DateTime.Now.Ticks;
+			string strPage = Send( "PluginInfo.aspx", null );
+			// the work-item database is the second choice; choosing it offers its Notification Events
+			string strOrigin = Regex.Matches( strPage, "<option[^>]* value=\"([^\"]*)\"" )[1].Groups[1].Value;
+			strPage = Post( "PluginInfo.aspx", strPage, "DropDownListDatabaseOrigin", strOrigin );
+			Post( "PluginInfo.aspx", strPage, "DropDownListDatabaseOrigin", strOrigin, "TextBoxName", strName, "TextBoxURL", strURL,
+				"DropDownListEvents", "16355", "CheckBoxActive", "on", "ButtonSave", "Save" );
+			try
+			{
+				Assert.Contains( strURL, Send( "PluginConfiguration.aspx", null ) );
+				VaultClientPresentationLib.GUIClientInstance gci = new VaultClientPresentationLib.GUIClientInstance();
+				gci.Init( null, VaultClientNetLib.VaultConnection.AccessLevelType.Normal );
+				Assert.Equal( 0, gci.ClientInstance.Login( _strBase.TrimEnd( '/' ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+				MantisLib.MantisItem mi = new MantisLib.MantisItem();
+				mi.ProjectID = 1;
+				mi.Description = "e2e item told to plugins";
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+				string strCall = null;
+				for ( int i = 0; i < 100 && strCall == null; i++ )
+				{
+					System.Threading.Thread.Sleep( 100 );
+					lock ( listCalls )
+						strCall = listCalls.Find( delegate( string str ) { return str.Contains( "VaultTriggerEventAddWorkItem" ) && str.Contains( "<ItemID>" + mi.ID + "</ItemID>" ); } );
+				}
+				Assert.NotNull( strCall );
+			}
+			finally
+			{
+				string strDelete = "PluginConfiguration.aspx?mode=d&src=" + strOrigin + "&id=" + HttpUtility.UrlEncode( Convert.ToBase64String( VaultLib.Misc.GetStringMD5HashCode( strURL.ToLower() ) ) ) + "&name=" + strName;
+				Post( strDelete, Send( strDelete, null ), "ButtonDelete", "Delete" );
+				listener.Stop();
+			}
 		}
 	}
 }
