@@ -593,6 +593,15 @@ namespace CustomActionExe
             ulong nNotifyEvents = 27;
             RegisterPlugin(_SGVAULT_DB_NAME, RepositoryPath.Combine(strMainURL, "VaultNotifyService/VaultNotifyService.asmx"), "VaultNotifyService.VaultNotifyService", nNotifyEvents, false);
             RegisterPlugin(_SGVAULT_DB_NAME, RepositoryPath.Combine(strLocalURL, "VaultNotifyService/VaultNotifyService.asmx"), "VaultNotifyService.VaultNotifyService", nNotifyEvents, true);
+
+            // The work-item service calls the plugins of its own database (sgdragnet.tblplugins): the notify service gets
+            // the work-item events there, the admin's Plugins page's Notification Events of that database.
+            if (CheckForExistingDatabase(_SGDRAGNET_DB_NAME))
+            {
+                ulong nWorkItemNotifyEvents = 16355;
+                RegisterPlugin(_SGDRAGNET_DB_NAME, RepositoryPath.Combine(strMainURL, "VaultNotifyService/VaultNotifyService.asmx"), "VaultNotifyService.VaultNotifyService", nWorkItemNotifyEvents, false);
+                RegisterPlugin(_SGDRAGNET_DB_NAME, RepositoryPath.Combine(strLocalURL, "VaultNotifyService/VaultNotifyService.asmx"), "VaultNotifyService.VaultNotifyService", nWorkItemNotifyEvents, true);
+            }
         }
 
         #endregion

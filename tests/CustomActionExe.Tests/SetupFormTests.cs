@@ -230,6 +230,25 @@ namespace CustomActionExe.Tests
         }
 
         [Fact]
+        public void RegisterIndexAndNotifyPlugins_RegistersTheNotifyServiceForTheWorkItemEventsInTheWorkItemDatabase()
+        {
+            // the work-item service calls the plugins of sgdragnet.tblplugins; the rows are removed again
+            using (SetupForm f = NewForm())
+            using (SqlConnection conn = new SqlConnection("Server=127.0.0.1," + (Environment.GetEnvironmentVariable("SQLSERVER_PORT") ?? "1433") + ";Database=master;User ID=sa;Password=x"))
+            {
+                conn.Open();
+                Set(f, "_myConn", conn);
+                Call(f, "RegisterIndexAndNotifyPlugins", "http://caehost:8078/VaultService", "8078");
+                string strRows = "";
+                using (SqlDataReader r = new SqlCommand("SELECT url, triggerevents, active FROM [sgdragnet].dbo.tblplugins WHERE url LIKE 'http://caehost:8078/%' OR url LIKE 'http://127.0.0.1:8078/%' ORDER BY url", conn).ExecuteReader())
+                    while (r.Read()) strRows += r.GetString(0) + " " + r.GetInt64(1) + " " + r.GetBoolean(2) + "; ";
+                foreach (string strDb in new string[] { "sgvault", "sgdragnet" })
+                    new SqlCommand("DELETE FROM [" + strDb + "].dbo.tblplugins WHERE url LIKE 'http://caehost:8078/%' OR url LIKE 'http://127.0.0.1:8078/%'", conn).ExecuteNonQuery();
+                Assert.Equal("http://127.0.0.1:8078/VaultNotifyService/VaultNotifyService.asmx 16355 True; http://caehost:8078/VaultNotifyService/VaultNotifyService.asmx 16355 False; ", strRows);
+            }
+        }
+
+        [Fact]
         public void UpdateShadowFolderWebConfig_RestoresTheWebConfigTheBackupCallSaved()
         {
             string strService = Path.Combine(_strDir, "VaultService");
