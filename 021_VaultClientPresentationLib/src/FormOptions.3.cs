@@ -1658,6 +1658,9 @@ namespace VaultClientPresentationLib
             // tlvNotifyWITProjects
             // 
             this.tlvNotifyWITProjects.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.Flat;
+            this.tlvNotifyWITProjects.Columns.AddRange(new DevExpress.XtraTreeList.Columns.TreeListColumn[] {
+            this.tlcNotifyWITProjectName,
+            this.tlcNotifyWITProjectAssignedToMe});
             resources.ApplyResources(this.tlvNotifyWITProjects, "tlvNotifyWITProjects");
             this.tlvNotifyWITProjects.LookAndFeel.Style = DevExpress.LookAndFeel.LookAndFeelStyle.Style3D;
             this.tlvNotifyWITProjects.LookAndFeel.UseDefaultLookAndFeel = false;
@@ -1686,6 +1689,8 @@ namespace VaultClientPresentationLib
             this.tlcNotifyWITProjectName.OptionsColumn.AllowEdit = false;
             this.tlcNotifyWITProjectName.OptionsColumn.AllowMove = false;
             this.tlcNotifyWITProjectName.OptionsColumn.AllowSort = false;
+            this.tlcNotifyWITProjectName.Caption = "Project";
+            this.tlcNotifyWITProjectName.VisibleIndex = 0;
             // 
             // tlcNotifyWITProjectAssignedToMe
             // 
@@ -1694,6 +1699,8 @@ namespace VaultClientPresentationLib
             this.tlcNotifyWITProjectAssignedToMe.Name = "tlcNotifyWITProjectAssignedToMe";
             this.tlcNotifyWITProjectAssignedToMe.OptionsColumn.AllowMove = false;
             this.tlcNotifyWITProjectAssignedToMe.OptionsColumn.AllowSort = false;
+            this.tlcNotifyWITProjectAssignedToMe.Caption = "Notify me of";
+            this.tlcNotifyWITProjectAssignedToMe.VisibleIndex = 1;
             // 
             // tpNotifyWITEvents
             // 

@@ -660,6 +660,32 @@ namespace VaultClientPresentationLib
 			{
 				kv.Key.Checked = _ncoNotificationOptions.SCCEndTxRequestTypes != null && Array.IndexOf(_ncoNotificationOptions.SCCEndTxRequestTypes, kv.Value[0]) >= 0;
 			}
+			foreach (KeyValuePair<CheckBox, ulong> kv in WITEventTypeBoxes)
+			{
+				kv.Key.Checked = (_ncoNotificationOptions.WITEvents & kv.Value) != 0;
+			}
+			// the work item projects (those of the work item service, else the subscribed ones), each with the user's choice
+			List<WITProjectNotification> listProjects = new List<WITProjectNotification>(_ncoNotificationOptions.WITProjects ?? new WITProjectNotification[0]);
+			MantisLib.MantisProject[] projects;
+			if (_gci != null && _gci.CheckDragnetConnection(this, false) && _gci.GetDragnetProjectsAndRefresh(this, out projects))
+			{
+				foreach (MantisLib.MantisProject mp in projects)
+				{
+					WITProjectNotification wpn = listProjects.Find(p => p.ProjectID == mp.ID);
+					if (wpn == null)
+					{
+						listProjects.Add(wpn = new WITProjectNotification { ProjectID = mp.ID });
+					}
+					wpn.Project = mp.Name;
+				}
+			}
+			foreach (WITProjectNotification wpn in listProjects)
+			{
+				TreeListNode node = tlvNotifyWITProjects.AppendNode(new object[] { wpn.Project,
+					!wpn.Enabled ? NOTIFY_WIT_PROJECT_NO_ITEMS : (wpn.AssignmentCriteria == 2) ? NOTIFY_WIT_PROJECT_MY_ITEMS : NOTIFY_WIT_PROJECT_ALL_ITEMS }, null);
+				node.Tag = wpn.ProjectID;
+				node.Checked = wpn.Enabled;
+			}
 		}
 
 		/// <summary>
@@ -672,6 +698,19 @@ namespace VaultClientPresentationLib
 			NotificationCriteriaOptions ncoStart = (_ncoNotificationOptions != null) ? _ncoNotificationOptions : new NotificationCriteriaOptions();
 			UpdateNotificationCriteriaOptions unco = new UpdateNotificationCriteriaOptions();
 			unco.GeneralCriteriaUpdated = unco.EmailCriteriaUpdated = unco.ApplicationCriteriaUpdated = unco.SCCCriteriaUpdated = true;
+			unco.WITEventCriteriaUpdated = unco.WITProjectsSubscribedItemsUpdated = true;
+			foreach (KeyValuePair<CheckBox, ulong> kv in WITEventTypeBoxes)
+			{
+				unco.WITEvents |= kv.Key.Checked ? (uint)kv.Value : 0;
+			}
+			List<WITProjectNotification> listProjects = new List<WITProjectNotification>();
+			foreach (TreeListNode node in tlvNotifyWITProjects.Nodes)
+			{
+				// notify action: 1 all items, 2 the items assigned to the user
+				listProjects.Add(new WITProjectNotification { ProjectID = (int)node.Tag, Project = Convert.ToString(node.GetValue(tlcNotifyWITProjectName)), Enabled = node.Checked,
+					AssignmentCriteria = (Convert.ToString(node.GetValue(tlcNotifyWITProjectAssignedToMe)) == NOTIFY_WIT_PROJECT_MY_ITEMS) ? 2 : 1 });
+			}
+			unco.WITProjects = listProjects.ToArray();
 			List<int> requestTypes = new List<int>();
 			foreach (KeyValuePair<CheckBox, int[]> kv in SCCRequestTypeBoxes)
 			{
@@ -1332,6 +1371,21 @@ namespace VaultClientPresentationLib
 					chkNotifyWITAddComment, chkNotifyWITModifyComment, chkNotifyWITDeleteComment, chkNotifyWITAddAttachment,
 					chkNotifyWITModifyAttachment, chkNotifyWITDeleteAttachment, chkNotifyWITAddTimeLogEntry,
 					chkNotifyWITModifyTimeLogEntry, chkNotifyWITDeleteTimeLogEntry };
+			}
+		}
+
+		/// <summary>The boxes of the work-item events page that have an event, each with the event bits (VaultTriggerEventType) it stands for.</summary>
+		private Dictionary<CheckBox, ulong> WITEventTypeBoxes
+		{
+			get
+			{
+				return new Dictionary<CheckBox, ulong> {
+					{ chkNotifyWITLoginLogout, VaultTriggerEventType.login | VaultTriggerEventType.logout },
+					{ chkNotifyWITAddItem, VaultTriggerEventType.AddWorkItem }, { chkNotifyWITModifyItem, VaultTriggerEventType.ModifyWorkItem },
+					{ chkNotifyWITDeleteItem, VaultTriggerEventType.DeleteWorkItem }, { chkNotifyWITAddComment, VaultTriggerEventType.AddWorkItemComment },
+					{ chkNotifyWITModifyComment, VaultTriggerEventType.ModifyWorkItemComment }, { chkNotifyWITDeleteComment, VaultTriggerEventType.DeleteWorkItemComment },
+					{ chkNotifyWITAddAttachment, VaultTriggerEventType.AddWorkItemAttachment }, { chkNotifyWITModifyAttachment, VaultTriggerEventType.ModifyWorkItemAttachment },
+					{ chkNotifyWITDeleteAttachment, VaultTriggerEventType.DeleteWorkItemAttachment } };
 			}
 		}
 

@@ -456,6 +456,81 @@ namespace EndToEnd.Tests
 			Assert.Equal( "False False False False; False False False False; False False False False; True True True True; ", strAnswers );
 		}
 
+		/// <summary>Tools - Options, work item events page: the events and the project a user chooses are sent on OK and shown
+		/// again when the dialog opens next (from the server's criteria).</summary>
+		[Fact]
+		public void OptionsSavesTheChosenWorkItemEventsAndProjectAndShowsThemAgain()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
+			user.isActive = true;
+			user.BelongToGroups = new VaultGroup[] { group };
+			VaultClientPresentationLib.GUIClientInstance gci = new VaultClientPresentationLib.GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			gci.ClientInstance.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
+			Func<System.Windows.Forms.Form, string, object> field = ( f, strName ) => typeof( VaultClientPresentationLib.FormOptions ).GetField( strName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance ).GetValue( f );
+			string strSeen = null;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 300;
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms )
+				{
+					if ( f is VaultClientPresentationLib.FormOptions && f.Visible && strSeen == null )
+					{
+						// what the page starts from; then Add item, Modify item and the Default Project (1) chosen, OK
+						DevExpress.XtraTreeList.Nodes.TreeListNode node = ( (DevExpress.XtraTreeList.TreeList)field( f, "tlvNotifyWITProjects" ) ).Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().First( n => (int)n.Tag == 1 );
+						strSeen = ( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITAddItem" ) ).Checked + " " + ( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITDeleteItem" ) ).Checked + " " + node.Checked;
+						( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITAddItem" ) ).Checked = ( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITModifyItem" ) ).Checked = true;
+						node.Checked = true;
+						( (System.Windows.Forms.Button)field( f, "buttonOK" ) ).PerformClick();
+						return;
+					}
+				}
+			};
+			// the user may read the Default Project (as the admin site's Project Access page gives it)
+			System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection( "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgdragnet;User ID=sa;Password=x" );
+			conn.Open();
+			Action<string, string> access = ( strProc, strLevel ) =>
+			{
+				System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand( strProc, conn ) { CommandType = System.Data.CommandType.StoredProcedure };
+				cmd.Parameters.AddWithValue( "@projid", 1 );
+				cmd.Parameters.AddWithValue( "@xid", user.UserID );
+				cmd.Parameters.AddWithValue( "@jointype", "U" );
+				if ( strLevel != null )
+					cmd.Parameters.AddWithValue( "@accesslevel", strLevel );
+				cmd.ExecuteNonQuery();
+			};
+			access( "[sgdragnet].dbo.spaddprojectaccess", "R" );
+			try
+			{
+				Assert.Equal( 0, _adm.EditUser( user ) );
+				Assert.Equal( 0, gci.ClientInstance.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), user.Login, "secret" ) );
+				gci.ClientInstance.SetActiveRepositoryID( _rep.RepID, user.Login, _rep.UniqueRepID, true, true );
+				timer.Start();
+				Assert.True( gci.Options( VaultClientPresentationLib.FormOptions.OptionsOrigin.fromVaultInstance ) );
+				Assert.Equal( "False False False", strSeen );
+				NotificationCriteriaOptions nco;
+				Assert.Equal( 0, gci.ClientInstance.Connection.GetNotificationCriteriaOptions( _rep.RepID, out nco ) );
+				Assert.Equal( (uint)( VaultTriggerEventType.AddWorkItem | VaultTriggerEventType.ModifyWorkItem ), nco.WITEvents );
+				Assert.Equal( 1, Assert.Single( nco.WITProjects ).ProjectID );
+				strSeen = null;
+				Assert.True( gci.Options( VaultClientPresentationLib.FormOptions.OptionsOrigin.fromVaultInstance ) );
+				Assert.Equal( "True False True", strSeen );
+			}
+			finally
+			{
+				timer.Stop();
+				user.isActive = false;
+				_adm.EditUser( user );
+				access( "[sgdragnet].dbo.spremoveprojectaccess", null );
+				conn.Close();
+			}
+		}
+
 		[Fact]
 		public void ACheckOutOrALoginReachesTheUserWhoseCriteriaChooseIt()
 		{
