@@ -564,6 +564,58 @@ namespace EndToEnd.Tests
 			}
 		}
 
+		/// <summary>The notify service's project subscribers of a work-item event: those of the event's item's project whose
+		/// work-item criteria choose the event.</summary>
+		[Fact]
+		public void AWorkItemEventReachesTheProjectSubscribersWhoChoseIt()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
+			user.isActive = true;
+			user.BelongToGroups = new VaultGroup[] { group };
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgnotify;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
+			string strAnswers = string.Empty;
+			try
+			{
+				Assert.Equal( 0, _adm.EditUser( user ) );
+				Assert.Equal( 0, ci.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), user.Login, "secret" ) );
+				// the user chooses Add item in the Default Project (1)
+				UpdateNotificationCriteriaOptions unco = new UpdateNotificationCriteriaOptions();
+				unco.WITEventCriteriaUpdated = unco.WITProjectsSubscribedItemsUpdated = true;
+				unco.WITEvents = (uint)VaultTriggerEventType.AddWorkItem;
+				unco.WITProjects = new WITProjectNotification[] { new WITProjectNotification { ProjectID = 1, Enabled = true, AssignmentCriteria = 1 } };
+				Assert.Equal( 0, ci.Connection.SetUserOptionsAndNotificationCriteria( _rep.RepID, UserOptions.CATEGORY_CLIENT, new string[0], new string[0], unco ) );
+				// the admin adds an item to each project; the events as the notify service records them (item events name the item)
+				foreach ( int nProject in new int[] { 1, 2 } )
+				{
+					MantisLib.MantisItem mi = new MantisLib.MantisItem();
+					mi.ProjectID = nProject;
+					mi.Description = "e2e notify " + nProject;
+					Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+					foreach ( ulong nEvent in new ulong[] { VaultTriggerEventType.AddWorkItem, VaultTriggerEventType.ModifyWorkItem } )
+					{
+						int nEventID;
+						System.Collections.Generic.Dictionary<int, VaultNotifyService.NotifyProjectSubscription> subscribers;
+						Assert.Equal( 0, store.AddNotificationEvent( (int)nEvent, (long)mi.ID, VaultDateTime.Now, out nEventID ) );
+						Assert.Equal( 0, store.GetProjectSubscriptions( nEventID, -1, 0, out subscribers ) );
+						strAnswers += subscribers.ContainsKey( user.UserID ) + " ";
+					}
+				}
+			}
+			finally
+			{
+				user.isActive = false;
+				_adm.EditUser( user );
+			}
+			Assert.Equal( "True False False False ", strAnswers );
+		}
+
 		[Fact]
 		public void RenamingACheckedOutFileKeepsItCheckedOut()
 		{

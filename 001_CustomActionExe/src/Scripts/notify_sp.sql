@@ -398,7 +398,8 @@ BEGIN
 END
 $$
 GO
--- Users subscribed to a work item or to its whole project, or watching an item of a checkout-list change event.
+-- Users subscribed to a work item, or watching an item of a checkout-list change event (the subscribers of the item's
+-- project are spgetprojectsubscribers', with their choices).
 DROP PROCEDURE IF EXISTS sgnotify.spgetnotificationeventsubscribers
 GO
 CREATE PROCEDURE sgnotify.spgetnotificationeventsubscribers(
@@ -412,8 +413,6 @@ DECLARE
 	rs1 refcursor := 'rs1';
 BEGIN
 	OPEN rs1 FOR SELECT s.userid FROM sgnotify.itemsubscriptions s WHERE s.itemid = spgetnotificationeventsubscribers.itemid
-		UNION
-		SELECT p.userid FROM sgnotify.projectsubscriptions p WHERE p.projectid = spgetnotificationeventsubscribers.projectid
 		UNION
 		-- for a checkout-list change: the users whose e-mail watch (type 2) is on a changed item or a folder above it
 		SELECT w.userid FROM sgnotify.notificationeventcolists l
@@ -433,7 +432,9 @@ END
 $$
 GO
 -- A project's subscriptions for an item type (0 = any): the project id, then projsubscriptionid, userid, name, login,
--- e-mail, notifyonattachment, notifytriggeroption, notifyaction, attachedfiles.
+-- e-mail, notifyonattachment, notifytriggeroption, notifyaction, attachedfiles. Without a project (-1) the project is
+-- the one of the event's work item (an item event's item, a comment event's message, an attachment event's attachment).
+-- Only users whose work-item criteria choose the event (none stored: every event).
 DROP PROCEDURE IF EXISTS sgnotify.spgetprojectsubscribers
 GO
 CREATE PROCEDURE sgnotify.spgetprojectsubscribers(
@@ -446,15 +447,26 @@ LANGUAGE plpgsql AS $$
 DECLARE
 	rs1 refcursor := 'rs1';
 	rs2 refcursor := 'rs2';
+	v_eventtype integer;
+	v_projectid integer := projectid;
 BEGIN
-	OPEN rs1 FOR SELECT spgetprojectsubscribers.projectid;
+	SELECT e.eventtype INTO v_eventtype FROM sgnotify.notificationevents e WHERE e.notificationeventid = spgetprojectsubscribers.eventid;
+	IF coalesce(v_projectid, -1) < 1 THEN
+		SELECT i.projectid INTO v_projectid FROM sgnotify.notificationevents e
+			LEFT JOIN sgdragnet.tblattachments a ON e.eventtype IN (2048, 4096, 8192) AND a.attid = e.nativeid
+			LEFT JOIN sgdragnet.tblmessages m ON (e.eventtype IN (256, 512, 1024) AND m.msgid = e.nativeid) OR m.msgid = a.msgid
+			JOIN sgdragnet.tblitems i ON i.itemid = (CASE WHEN e.eventtype IN (32, 64, 128) THEN e.nativeid ELSE m.itemid END)
+			WHERE e.notificationeventid = spgetprojectsubscribers.eventid;
+	END IF;
+	OPEN rs1 FOR SELECT coalesce(v_projectid, -1);
 	OPEN rs2 FOR SELECT p.projsubscriptionid, p.userid, u.name, u.login, coalesce(nullif(c.email, ''), nullif(u.email, '')),
 			p.notifyonattachment, p.notifytriggeroption, p.notifyaction, p.attachedfiles
 		FROM sgnotify.projectsubscriptions p
 		JOIN sgmaster.users u ON u.userid = p.userid
 		LEFT JOIN sgnotify.notificationcriteria c ON c.userid = p.userid
-		WHERE p.projectid = spgetprojectsubscribers.projectid
+		WHERE p.projectid = v_projectid
 		AND (p.itemtypeid = 0 OR coalesce(spgetprojectsubscribers.itemtypeid, 0) = 0 OR p.itemtypeid = spgetprojectsubscribers.itemtypeid)
+		AND (coalesce(c.witevents, -1) & coalesce(v_eventtype, -1)) <> 0
 		AND u.active
 		ORDER BY p.projsubscriptionid;
 	returnvalue := 0;
