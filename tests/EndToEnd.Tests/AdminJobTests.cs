@@ -616,6 +616,31 @@ namespace EndToEnd.Tests
 			Assert.Equal( "True False False False ", strAnswers );
 		}
 
+		/// <summary>What the notify service reads of a work item's comment from the work-item database (the comment, its item
+		/// and project) and whether a user may be told of the project's private items.</summary>
+		[Fact]
+		public void TheNotifyServiceReadsAWorkItemsCommentAndWhoMayBeToldOfIt()
+		{
+			Start();
+			MantisLib.MantisItem mi = new MantisLib.MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e notify comment";
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+			MantisLib.MantisItemFullDetail full;
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ModifyItemFromSCC( full, new MantisLib.MantisItemComment { ID = mi.ID, Content = "e2e comment told" } ) );
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgdragnet;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.NotifyWITComment comment = new VaultNotifyService.NotifyWITComment( (long)VaultTriggerEventType.AddWorkItemComment, new VaultDateTime() );
+			comment.MsgID = full.Comments.Cast<MantisLib.MantisItemComment>().Last().MsgID;
+			bool bPublicOnly;
+			Assert.Equal( 0, store.GetNotificationItemDetails( 1, false, ref comment ) );
+			Assert.Equal( 0, store.UserLimitedToPublicAccess( 1, 1, out bPublicOnly ) );
+			Assert.Equal( mi.ID + " Default Project e2e notify comment: e2e comment told by admin False",
+				comment.ItemID + " " + comment.Project + " " + comment.ItemDescription + ": " + comment.Msg + " by " + comment.UserLogin + " " + bPublicOnly );
+		}
+
 		[Fact]
 		public void RenamingACheckedOutFileKeepsItCheckedOut()
 		{

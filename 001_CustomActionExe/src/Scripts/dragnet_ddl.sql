@@ -1185,6 +1185,92 @@ BEGIN
 END
 $$
 GO
+-- the items of a project a user may be told of (the notify service's check): 1 only the public ones (no access of his
+-- own or his groups', at most a public group's), 2 all
+DROP PROCEDURE IF EXISTS sgdragnet.spisuseraccesspublic
+GO
+CREATE PROCEDURE sgdragnet.spisuseraccesspublic(
+	projectid integer DEFAULT NULL,
+	userid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT CASE WHEN sgdragnet.fnprojectaccess(userid, projectid) >= 1 THEN 2 ELSE 1 END;
+	returnvalue := 0;
+END
+$$
+GO
+-- the notify service's view of a comment: item id, description, project id, project, assignee id, assignee, resolver id,
+-- resolver, access type, then the comment's msgid, subject, html, content and user id and login (the comment's user, and
+-- again as the user told of)
+DROP PROCEDURE IF EXISTS sgdragnet.spgetmessagetext
+GO
+CREATE PROCEDURE sgdragnet.spgetmessagetext(
+	authuid integer DEFAULT NULL,
+	msgid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT v.iid, v.idescription, v.iprojectid, v.iproject, v.iassigneeid, coalesce(v.iassignee, ''), v.iresolverid,
+			coalesce(v.iresolver, ''), v.iaccesstype, m.msgid, m.subject, m.html, m.content,
+			m.uid, coalesce(sgdragnet.fnuserlogin(m.uid), ''), m.uid, coalesce(sgdragnet.fnuserlogin(m.uid), '')
+		FROM sgdragnet.tblmessages m JOIN sgdragnet.vwitems v ON v.iid = m.itemid
+		WHERE m.msgid = spgetmessagetext.msgid;
+	returnvalue := 0;
+END
+$$
+GO
+-- the notify service's view of an attachment: item id, description, project id, project, assignee id, assignee, resolver
+-- id, resolver, access type, then the attachment's msgid, attid, description, file name and user id and login
+DROP PROCEDURE IF EXISTS sgdragnet.spgetattachmentinfo
+GO
+CREATE PROCEDURE sgdragnet.spgetattachmentinfo(
+	authuid integer DEFAULT NULL,
+	attid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT v.iid, v.idescription, v.iprojectid, v.iproject, v.iassigneeid, coalesce(v.iassignee, ''), v.iresolverid,
+			coalesce(v.iresolver, ''), v.iaccesstype, a.msgid, a.attid, a.description, a.filename, a.uid, coalesce(sgdragnet.fnuserlogin(a.uid), '')
+		FROM sgdragnet.tblattachments a JOIN sgdragnet.tblmessages m ON m.msgid = a.msgid JOIN sgdragnet.vwitems v ON v.iid = m.itemid
+		WHERE a.attid = spgetattachmentinfo.attid;
+	returnvalue := 0;
+END
+$$
+GO
+-- an item's description, project id and project name (the notify service's)
+DROP PROCEDURE IF EXISTS sgdragnet.spgetworkitemdescandproject
+GO
+CREATE PROCEDURE sgdragnet.spgetworkitemdescandproject(
+	itemid integer DEFAULT NULL,
+	INOUT returnvalue integer DEFAULT 0)
+LANGUAGE plpgsql
+SET search_path = sgdragnet, sgmaster, public
+AS $$
+#variable_conflict use_variable
+DECLARE
+	rs1 refcursor := 'rs1';
+BEGIN
+	OPEN rs1 FOR SELECT coalesce(v.idescription, ''), v.iprojectid, v.iproject FROM sgdragnet.vwitems v WHERE v.iid = spgetworkitemdescandproject.itemid;
+	returnvalue := 0;
+END
+$$
+GO
 -- a user's effective access per project, then the projects reached through a user or group assignment (not only public access)
 DROP PROCEDURE IF EXISTS sgdragnet.splistuserpermissions
 GO
