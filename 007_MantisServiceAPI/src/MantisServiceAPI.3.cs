@@ -52,7 +52,7 @@ namespace MantisServiceAPI
 		public static int ModifyItem(int nAuthUID, string strLogin, MantisItem mItem, int nAttDBBufSize)
 		{
 			VaultTriggerEventModifyWorkItem evt = new VaultTriggerEventModifyWorkItem { ItemID = mItem.ID };
-			return GenerateEventTriggerPlugins(Run("ModifyItem", false, true, delegate(MantisSqlConn conn)
+			int nRet = Run("ModifyItem", false, true, delegate(MantisSqlConn conn)
 			{
 				bool bDescChanged, bDetailsChanged, bTagsChanged = false;
 				string strOldDesc, strOldDetails;
@@ -80,7 +80,11 @@ namespace MantisServiceAPI
 				evt.ChangeCommentExists = (mItem.ChangeComment != null);
 				evt.ChangeCommentID = evt.ChangeCommentExists ? mItem.ChangeComment.MsgID : 0;
 				return n;
-			}), evt, nAuthUID, strLogin);
+			});
+			// a change that only adds its comment (as a commit does to its work items) is an added comment
+			return GenerateEventTriggerPlugins(nRet, (evt.ChangeCommentExists && evt.WorkItemChanges.Length == 0)
+				? new VaultTriggerEventAddWorkItemComment { ItemID = mItem.ID, MsgID = evt.ChangeCommentID, Subject = mItem.ChangeComment.Subject, Comment = mItem.ChangeComment.Content }
+				: (VaultTriggerEvent)evt, nAuthUID, strLogin);
 		}
 
 		/// <summary>
@@ -323,6 +327,8 @@ namespace MantisServiceAPI
 				MantisItemAttachmentFullDetail att;
 				MSS.ListAttachmentInfo(conn, nAuthUID, nMsgID, nAttID, out att);
 				evt.Attachment = new VaultTriggerEventAttachment { AttachmentID = nAttID, FileName = att?.FileName, Description = att?.Description };
+				evt.FileName = evt.Attachment.FileName;
+				evt.Description = evt.Attachment.Description;
 				int n = MSS.DeleteAttachment(conn, true, nAuthUID, nMsgID, nAttID, out strAuthLogin, out nItem, out nAccessType, out nProjectID, out nAssigneeID, out strAssignee, out nResolverID);
 				if (n == 0)
 				{

@@ -370,10 +370,10 @@ namespace EndToEnd.Tests
 			Assert.DoesNotContain( "alt=\"Expand " + strName + "\"", Send( "Repositories.aspx", null ) );
 		}
 
-		/// <summary>A plugin registered on the Plugins page for the work-item database (its Notification Events) is called
-		/// with the event of an item added through the work-item service, naming the item.</summary>
-		[Fact]
-		public void APluginRegisteredForWorkItemsIsToldOfAnAddedItem()
+		/// <summary>Registers a plugin for the work-item database on the Plugins page (its Notification Events) at a listener
+		/// here, runs act with a GUI client logged in as admin and gives the first call to the plugin holding every text act
+		/// gives back (null when none came within 10 s); the plugin is deleted on its page again.</summary>
+		string PluginCallOf( Func<VaultClientPresentationLib.GUIClientInstance, string[]> act )
 		{
 			LogIn();
 			TcpListener probe = new TcpListener( IPAddress.Loopback, 0 );
@@ -414,18 +414,15 @@ namespace EndToEnd.Tests
 				VaultClientPresentationLib.GUIClientInstance gci = new VaultClientPresentationLib.GUIClientInstance();
 				gci.Init( null, VaultClientNetLib.VaultConnection.AccessLevelType.Normal );
 				Assert.Equal( 0, gci.ClientInstance.Login( _strBase.TrimEnd( '/' ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
-				MantisLib.MantisItem mi = new MantisLib.MantisItem();
-				mi.ProjectID = 1;
-				mi.Description = "e2e item told to plugins";
-				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+				string[] arTexts = act( gci );
 				string strCall = null;
 				for ( int i = 0; i < 100 && strCall == null; i++ )
 				{
 					System.Threading.Thread.Sleep( 100 );
 					lock ( listCalls )
-						strCall = listCalls.Find( delegate( string str ) { return str.Contains( "VaultTriggerEventAddWorkItem" ) && str.Contains( "<ItemID>" + mi.ID + "</ItemID>" ); } );
+						strCall = listCalls.Find( str => Array.TrueForAll( arTexts, str.Contains ) );
 				}
-				Assert.NotNull( strCall );
+				return strCall;
 			}
 			finally
 			{
@@ -433,6 +430,39 @@ namespace EndToEnd.Tests
 				Post( strDelete, Send( strDelete, null ), "ButtonDelete", "Delete" );
 				listener.Stop();
 			}
+		}
+
+		/// <summary>An item added through the work-item service: a plugin registered for the work-item database is called
+		/// with its event.</summary>
+		[Fact]
+		public void APluginRegisteredForWorkItemsIsToldOfAnAddedItem()
+		{
+			Assert.NotNull( PluginCallOf( gci =>
+			{
+				MantisLib.MantisItem mi = new MantisLib.MantisItem();
+				mi.ProjectID = 1;
+				mi.Description = "e2e item told to plugins";
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+				return new string[] { "\"VaultTriggerEventAddWorkItem\"", "<ItemID>" + mi.ID + "</ItemID>" };
+			} ) );
+		}
+
+		/// <summary>The comment a commit adds to its work items (the client's ModifyItemFromSCC) is told to the plugins as an
+		/// added comment of the item.</summary>
+		[Fact]
+		public void ACommitsCommentOnAWorkItemIsToldAsAnAddedComment()
+		{
+			Assert.NotNull( PluginCallOf( gci =>
+			{
+				MantisLib.MantisItem mi = new MantisLib.MantisItem();
+				mi.ProjectID = 1;
+				mi.Description = "e2e item of a commit";
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+				MantisLib.MantisItemFullDetail full;
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.ModifyItemFromSCC( full, new MantisLib.MantisItemComment { ID = mi.ID, Content = "e2e commit comment" } ) );
+				return new string[] { "\"VaultTriggerEventAddWorkItemComment\"", "<ItemID>" + mi.ID + "</ItemID>", "e2e commit comment" };
+			} ) );
 		}
 	}
 }
