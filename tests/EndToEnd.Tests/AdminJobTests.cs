@@ -456,6 +456,81 @@ namespace EndToEnd.Tests
 			Assert.Equal( "False False False False; False False False False; False False False False; True True True True; ", strAnswers );
 		}
 
+		/// <summary>Tools - Options, work item events page: the events and the project a user chooses are sent on OK and shown
+		/// again when the dialog opens next (from the server's criteria).</summary>
+		[Fact]
+		public void OptionsSavesTheChosenWorkItemEventsAndProjectAndShowsThemAgain()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
+			user.isActive = true;
+			user.BelongToGroups = new VaultGroup[] { group };
+			VaultClientPresentationLib.GUIClientInstance gci = new VaultClientPresentationLib.GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			gci.ClientInstance.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
+			Func<System.Windows.Forms.Form, string, object> field = ( f, strName ) => typeof( VaultClientPresentationLib.FormOptions ).GetField( strName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance ).GetValue( f );
+			string strSeen = null;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 300;
+			timer.Tick += ( sender, e ) =>
+			{
+				foreach ( System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms )
+				{
+					if ( f is VaultClientPresentationLib.FormOptions && f.Visible && strSeen == null )
+					{
+						// what the page starts from; then Add item, Modify item and the Default Project (1) chosen, OK
+						DevExpress.XtraTreeList.Nodes.TreeListNode node = ( (DevExpress.XtraTreeList.TreeList)field( f, "tlvNotifyWITProjects" ) ).Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().First( n => (int)n.Tag == 1 );
+						strSeen = ( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITAddItem" ) ).Checked + " " + ( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITDeleteItem" ) ).Checked + " " + node.Checked;
+						( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITAddItem" ) ).Checked = ( (System.Windows.Forms.CheckBox)field( f, "chkNotifyWITModifyItem" ) ).Checked = true;
+						node.Checked = true;
+						( (System.Windows.Forms.Button)field( f, "buttonOK" ) ).PerformClick();
+						return;
+					}
+				}
+			};
+			// the user may read the Default Project (as the admin site's Project Access page gives it)
+			System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection( "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgdragnet;User ID=sa;Password=x" );
+			conn.Open();
+			Action<string, string> access = ( strProc, strLevel ) =>
+			{
+				System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand( strProc, conn ) { CommandType = System.Data.CommandType.StoredProcedure };
+				cmd.Parameters.AddWithValue( "@projid", 1 );
+				cmd.Parameters.AddWithValue( "@xid", user.UserID );
+				cmd.Parameters.AddWithValue( "@jointype", "U" );
+				if ( strLevel != null )
+					cmd.Parameters.AddWithValue( "@accesslevel", strLevel );
+				cmd.ExecuteNonQuery();
+			};
+			access( "[sgdragnet].dbo.spaddprojectaccess", "R" );
+			try
+			{
+				Assert.Equal( 0, _adm.EditUser( user ) );
+				Assert.Equal( 0, gci.ClientInstance.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), user.Login, "secret" ) );
+				gci.ClientInstance.SetActiveRepositoryID( _rep.RepID, user.Login, _rep.UniqueRepID, true, true );
+				timer.Start();
+				Assert.True( gci.Options( VaultClientPresentationLib.FormOptions.OptionsOrigin.fromVaultInstance ) );
+				Assert.Equal( "False False False", strSeen );
+				NotificationCriteriaOptions nco;
+				Assert.Equal( 0, gci.ClientInstance.Connection.GetNotificationCriteriaOptions( _rep.RepID, out nco ) );
+				Assert.Equal( (uint)( VaultTriggerEventType.AddWorkItem | VaultTriggerEventType.ModifyWorkItem ), nco.WITEvents );
+				Assert.Equal( 1, Assert.Single( nco.WITProjects ).ProjectID );
+				strSeen = null;
+				Assert.True( gci.Options( VaultClientPresentationLib.FormOptions.OptionsOrigin.fromVaultInstance ) );
+				Assert.Equal( "True False True", strSeen );
+			}
+			finally
+			{
+				timer.Stop();
+				user.isActive = false;
+				_adm.EditUser( user );
+				access( "[sgdragnet].dbo.spremoveprojectaccess", null );
+				conn.Close();
+			}
+		}
+
 		[Fact]
 		public void ACheckOutOrALoginReachesTheUserWhoseCriteriaChooseIt()
 		{
@@ -487,6 +562,83 @@ namespace EndToEnd.Tests
 				Assert.Equal( 0, store.GetNotificationEventDetails( nID, out strUserName, out dtEvent ) );
 				Assert.Equal( "Administrator", strUserName );
 			}
+		}
+
+		/// <summary>The notify service's project subscribers of a work-item event: those of the event's item's project whose
+		/// work-item criteria choose the event.</summary>
+		[Fact]
+		public void AWorkItemEventReachesTheProjectSubscribersWhoChoseIt()
+		{
+			Start();
+			VaultUser user;
+			VaultGroup group;
+			AddUserAndGroup( out user, out group );
+			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
+			user.isActive = true;
+			user.BelongToGroups = new VaultGroup[] { group };
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgnotify;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			ClientInstance ci = new ClientInstance();
+			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
+			string strAnswers = string.Empty;
+			try
+			{
+				Assert.Equal( 0, _adm.EditUser( user ) );
+				Assert.Equal( 0, ci.Login( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), user.Login, "secret" ) );
+				// the user chooses Add item in the Default Project (1)
+				UpdateNotificationCriteriaOptions unco = new UpdateNotificationCriteriaOptions();
+				unco.WITEventCriteriaUpdated = unco.WITProjectsSubscribedItemsUpdated = true;
+				unco.WITEvents = (uint)VaultTriggerEventType.AddWorkItem;
+				unco.WITProjects = new WITProjectNotification[] { new WITProjectNotification { ProjectID = 1, Enabled = true, AssignmentCriteria = 1 } };
+				Assert.Equal( 0, ci.Connection.SetUserOptionsAndNotificationCriteria( _rep.RepID, UserOptions.CATEGORY_CLIENT, new string[0], new string[0], unco ) );
+				// the admin adds an item to each project; the events as the notify service records them (item events name the item)
+				foreach ( int nProject in new int[] { 1, 2 } )
+				{
+					MantisLib.MantisItem mi = new MantisLib.MantisItem();
+					mi.ProjectID = nProject;
+					mi.Description = "e2e notify " + nProject;
+					Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+					foreach ( ulong nEvent in new ulong[] { VaultTriggerEventType.AddWorkItem, VaultTriggerEventType.ModifyWorkItem } )
+					{
+						int nEventID;
+						System.Collections.Generic.Dictionary<int, VaultNotifyService.NotifyProjectSubscription> subscribers;
+						Assert.Equal( 0, store.AddNotificationEvent( (int)nEvent, (long)mi.ID, VaultDateTime.Now, out nEventID ) );
+						Assert.Equal( 0, store.GetProjectSubscriptions( nEventID, -1, 0, out subscribers ) );
+						strAnswers += subscribers.ContainsKey( user.UserID ) + " ";
+					}
+				}
+			}
+			finally
+			{
+				user.isActive = false;
+				_adm.EditUser( user );
+			}
+			Assert.Equal( "True False False False ", strAnswers );
+		}
+
+		/// <summary>What the notify service reads of a work item's comment from the work-item database (the comment, its item
+		/// and project) and whether a user may be told of the project's private items.</summary>
+		[Fact]
+		public void TheNotifyServiceReadsAWorkItemsCommentAndWhoMayBeToldOfIt()
+		{
+			Start();
+			MantisLib.MantisItem mi = new MantisLib.MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e notify comment";
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+			MantisLib.MantisItemFullDetail full;
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ModifyItemFromSCC( full, new MantisLib.MantisItemComment { ID = mi.ID, Content = "e2e comment told" } ) );
+			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgdragnet;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.NotifyWITComment comment = new VaultNotifyService.NotifyWITComment( (long)VaultTriggerEventType.AddWorkItemComment, new VaultDateTime() );
+			comment.MsgID = full.Comments.Cast<MantisLib.MantisItemComment>().Last().MsgID;
+			bool bPublicOnly;
+			Assert.Equal( 0, store.GetNotificationItemDetails( 1, false, ref comment ) );
+			Assert.Equal( 0, store.UserLimitedToPublicAccess( 1, 1, out bPublicOnly ) );
+			Assert.Equal( mi.ID + " Default Project e2e notify comment: e2e comment told by admin False",
+				comment.ItemID + " " + comment.Project + " " + comment.ItemDescription + ": " + comment.Msg + " by " + comment.UserLogin + " " + bPublicOnly );
 		}
 
 		[Fact]

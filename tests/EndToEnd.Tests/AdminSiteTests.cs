@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -367,6 +368,101 @@ namespace EndToEnd.Tests
 			// Restore in the dialog the link of the first (newest) row opened, on the client
 			Assert.DoesNotContain( "Unable to restore", Post( "BackupRestore.aspx", strPage, "ModalPopupExtender_0_ClientState", "true", "TextBoxSAPassword", "x", "ButtonOK2", "Restore" ) );
 			Assert.DoesNotContain( "alt=\"Expand " + strName + "\"", Send( "Repositories.aspx", null ) );
+		}
+
+		/// <summary>Registers a plugin for the work-item database on the Plugins page (its Notification Events) at a listener
+		/// here, runs act with a GUI client logged in as admin and gives the first call to the plugin holding every text act
+		/// gives back (null when none came within 10 s); the plugin is deleted on its page again.</summary>
+		string PluginCallOf( Func<VaultClientPresentationLib.GUIClientInstance, string[]> act )
+		{
+			LogIn();
+			TcpListener probe = new TcpListener( IPAddress.Loopback, 0 );
+			probe.Start();
+			string strPrefix = "http://127.0.0.1:" + ( (IPEndPoint)probe.LocalEndpoint ).Port + "/e2eplugin/";
+			probe.Stop();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add( strPrefix );
+			listener.Start();
+			List<string> listCalls = new List<string>();
+			new System.Threading.Thread( delegate()
+			{
+				try
+				{
+					while ( true )
+					{
+						HttpListenerContext ctx = listener.GetContext();
+						lock ( listCalls )
+							listCalls.Add( new StreamReader( ctx.Request.InputStream ).ReadToEnd() );
+						ctx.Response.Close();
+					}
+				}
+				catch ( Exception )
+				{
+				}
+			} ) { IsBackground = true }.Start();
+			string strURL = strPrefix + "Plugin.asmx";
+			string strName = "E2E.Plugin" + DateTime.Now.Ticks;
+			string strPage = Send( "PluginInfo.aspx", null );
+			// the work-item database is the second choice; choosing it offers its Notification Events
+			string strOrigin = Regex.Matches( strPage, "<option[^>]* value=\"([^\"]*)\"" )[1].Groups[1].Value;
+			strPage = Post( "PluginInfo.aspx", strPage, "DropDownListDatabaseOrigin", strOrigin );
+			Post( "PluginInfo.aspx", strPage, "DropDownListDatabaseOrigin", strOrigin, "TextBoxName", strName, "TextBoxURL", strURL,
+				"DropDownListEvents", "16355", "CheckBoxActive", "on", "ButtonSave", "Save" );
+			try
+			{
+				Assert.Contains( strURL, Send( "PluginConfiguration.aspx", null ) );
+				VaultClientPresentationLib.GUIClientInstance gci = new VaultClientPresentationLib.GUIClientInstance();
+				gci.Init( null, VaultClientNetLib.VaultConnection.AccessLevelType.Normal );
+				Assert.Equal( 0, gci.ClientInstance.Login( _strBase.TrimEnd( '/' ), "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin" ) );
+				string[] arTexts = act( gci );
+				string strCall = null;
+				for ( int i = 0; i < 100 && strCall == null; i++ )
+				{
+					System.Threading.Thread.Sleep( 100 );
+					lock ( listCalls )
+						strCall = listCalls.Find( str => Array.TrueForAll( arTexts, str.Contains ) );
+				}
+				return strCall;
+			}
+			finally
+			{
+				string strDelete = "PluginConfiguration.aspx?mode=d&src=" + strOrigin + "&id=" + HttpUtility.UrlEncode( Convert.ToBase64String( VaultLib.Misc.GetStringMD5HashCode( strURL.ToLower() ) ) ) + "&name=" + strName;
+				Post( strDelete, Send( strDelete, null ), "ButtonDelete", "Delete" );
+				listener.Stop();
+			}
+		}
+
+		/// <summary>An item added through the work-item service: a plugin registered for the work-item database is called
+		/// with its event.</summary>
+		[Fact]
+		public void APluginRegisteredForWorkItemsIsToldOfAnAddedItem()
+		{
+			Assert.NotNull( PluginCallOf( gci =>
+			{
+				MantisLib.MantisItem mi = new MantisLib.MantisItem();
+				mi.ProjectID = 1;
+				mi.Description = "e2e item told to plugins";
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+				return new string[] { "\"VaultTriggerEventAddWorkItem\"", "<ItemID>" + mi.ID + "</ItemID>" };
+			} ) );
+		}
+
+		/// <summary>The comment a commit adds to its work items (the client's ModifyItemFromSCC) is told to the plugins as an
+		/// added comment of the item.</summary>
+		[Fact]
+		public void ACommitsCommentOnAWorkItemIsToldAsAnAddedComment()
+		{
+			Assert.NotNull( PluginCallOf( gci =>
+			{
+				MantisLib.MantisItem mi = new MantisLib.MantisItem();
+				mi.ProjectID = 1;
+				mi.Description = "e2e item of a commit";
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+				MantisLib.MantisItemFullDetail full;
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
+				Assert.Equal( MantisLib.EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.ModifyItemFromSCC( full, new MantisLib.MantisItemComment { ID = mi.ID, Content = "e2e commit comment" } ) );
+				return new string[] { "\"VaultTriggerEventAddWorkItemComment\"", "<ItemID>" + mi.ID + "</ItemID>", "e2e commit comment" };
+			} ) );
 		}
 	}
 }
