@@ -393,6 +393,34 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ACheckOutCheckedInBeforeTheNotifyServiceReadsItStillNamesTheLockedFile()
+		{
+			string strLocal = Start();
+			_ci.SubscribeWatcher( "$/docs", VaultWatcherType.EmailWatcher );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
+			_ci.Refresh();
+			int nCOListID = (int)_ci.TreeCache.CheckOutListRevision, nEventID;
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "v2\n" );
+			Assert.True( _ci.Commit( _ci.InternalChangeSet_GetItems( true ), "v2" ) );
+
+			// the notify service reads the check-out's event only after the check-in
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
+			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+				strConn.Replace( "sgvault", "sgnotify" ), strConn, strConn.Replace( "sgvault", "sgdragnet" ), strConn.Replace( "sgvault", "sgmaster" ), 30 );
+			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { nCOListID }, VaultDateTime.Now, out nEventID ) );
+			System.Collections.Generic.List<int> listSubscribers;
+			Assert.Equal( 0, store.GetEventSubscribers( nEventID, -1, -1, out listSubscribers ) );
+			Assert.Contains( 1, listSubscribers );
+			VaultNotifyService.NotifySCCLockChange lc = new VaultNotifyService.NotifySCCLockChange( new VaultDateTime() );
+			Assert.Equal( 0, store.GetNotificationItemDetails( (long)nCOListID, 0, false, int.MaxValue, ref lc ) );
+			Assert.Equal( _rep.RepID, lc.RepID );
+			VaultNotifyService.NotifySCCLockChangeDetailItem item = Assert.Single( lc.SCCLockDetails );
+			Assert.Equal( "$/docs/a.txt", item.RepositoryPath );
+			Assert.Equal( (byte)VaultNotifyService.NotifySCCLockChangeDetailItem.ChangeType.ct_Locked, item.LockChangeType );
+		}
+
+		[Fact]
 		public void TheNotifyServiceSeesWhichUsersMayUseARepository()
 		{
 			// the check before a check-out's in-client notification goes to a user

@@ -156,6 +156,8 @@ END
 $$
 GO
 -- Releases checkouts (rows of tblcheckoutitems) and records each release under a new checkout list id; returns that id.
+-- Each released checkout is kept too, under the list id that made it (change type 1), so that the check-out's change
+-- can still be read (the notify service reads it after the check-in).
 CREATE OR REPLACE FUNCTION sgvault.fnreleasecheckouts(p_repid integer, p_objid bigint, p_userid integer, p_hostname text) RETURNS integer LANGUAGE plpgsql AS $$
 DECLARE
 	v_id integer;
@@ -165,6 +167,9 @@ BEGIN
 		RETURN NULL;
 	END IF;
 	v_id := sgvault.fnnextcolistid(p_repid);
+	INSERT INTO sgvault.tblcheckoutchanges (repid, colistid, objid, userid, hostname, locktype, changetype, changedate)
+		SELECT c.repid, c.colistid, c.objid, c.userid, c.hostname, c.locktype, 1, c.checkoutdate FROM sgvault.tblcheckoutitems c WHERE c.repid = p_repid
+			AND c.objid = p_objid AND (p_userid IS NULL OR c.userid = p_userid) AND (p_hostname IS NULL OR lower(c.hostname) = lower(p_hostname));
 	INSERT INTO sgvault.tblcheckoutchanges (repid, colistid, objid, userid, hostname, locktype, changetype)
 		SELECT c.repid, v_id, c.objid, c.userid, c.hostname, c.locktype, 0 FROM sgvault.tblcheckoutitems c WHERE c.repid = p_repid AND c.objid = p_objid
 			AND (p_userid IS NULL OR c.userid = p_userid) AND (p_hostname IS NULL OR lower(c.hostname) = lower(p_hostname));
@@ -3125,7 +3130,7 @@ BEGIN
 		INSERT INTO tmpcheckoutchanges
 			SELECT 0, ch.objid, ch.hostname, ch.locktype, 0, ch.changedate, NULL, NULL, NULL, NULL, coalesce(u.login, ''), 0, NULL
 			FROM sgvault.tblcheckoutchanges ch LEFT JOIN sgmaster.users u ON u.userid = ch.userid
-			WHERE ch.repid = spgetlockedfilechanges.repid AND ch.colistid > basecheckoutlistid
+			WHERE ch.repid = spgetlockedfilechanges.repid AND ch.colistid > basecheckoutlistid AND ch.changetype = 0
 				AND (coalesce(targetcheckoutlistid, 0) <= 0 OR ch.colistid <= targetcheckoutlistid);
 	END IF;
 	OPEN rs1 FOR SELECT t.status, t.objid, t.hostname, t.locktype, t.objversion, t.changedate, t.comment, t.localpath, t.miscinfo,
