@@ -63,6 +63,18 @@ namespace VaultClientOperationsLib
 			_uo = uo;
 			_strStatePath = LocalSettings.GetBool( "BaselinesInWorkingFolder" ) ? Path.Combine( strLocalFolderPath, HiddenFolderName )
 				: Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) );
+			// records and baselines kept before the setting was switched move to where it says
+			string strOtherPath = LocalSettings.GetBool( "BaselinesInWorkingFolder" ) ? Path.Combine( Path.Combine( tc.LocalStoragePath, HiddenFolderName ), KeyOf( strLocalFolderPath ) )
+				: Path.Combine( strLocalFolderPath, HiddenFolderName );
+			if ( File.Exists( Path.Combine( _strStatePath, STATE_FILENAME ) ) == false && File.Exists( Path.Combine( strOtherPath, STATE_FILENAME ) ) )
+			{
+				Directory.CreateDirectory( _strStatePath );
+				foreach ( string strFile in Directory.GetFiles( strOtherPath ) )
+				{
+					File.Move( strFile, Path.Combine( _strStatePath, Path.GetFileName( strFile ) ) );
+				}
+				Directory.Delete( strOtherPath );
+			}
 			Load();
 		}
 

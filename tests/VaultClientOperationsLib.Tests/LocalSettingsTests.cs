@@ -85,5 +85,29 @@ namespace VaultClientOperationsLib.Tests
 			LocalSettings.SetBool( "BaselinesInWorkingFolder", false );
 			Assert.StartsWith( tc.LocalStoragePath, new WorkingFolder( tc, null, strLocal, "joe", null ).GetBaselineFilename( 7, 70 ) );
 		}
+
+		[Fact]
+		public void SwitchingWhereBaselinesAreKeptKeepsTheFetchedFilesAndMovesTheirBaselines()
+		{
+			LocalSettings.Init( LocalSettingsCore.LocalSettingsScope.User );
+			TreeCache tc = new TreeCache( _tmp.Sub( "cache" ) );
+			string strLocal = _tmp.Sub( "wf" );
+			VaultClientFile file = new VaultClientFile();
+			file.Name = "a.txt";
+			file.ID = 7;
+			file.ObjVerID = 70;
+			File.WriteAllText( Path.Combine( strLocal, "a.txt" ), "one" );
+			LocalSettings.SetBool( "BaselinesInWorkingFolder", false );
+			new WorkingFolder( tc, null, strLocal, "joe", null ).SetBaseline( file );
+			foreach ( bool bInWF in new bool[] { true, false } )
+			{
+				LocalSettings.SetBool( "BaselinesInWorkingFolder", bInWF );
+				WorkingFolder wf = new WorkingFolder( tc, null, strLocal, "joe", null );
+				Assert.Equal( WorkingFolderFileStatus.Current, wf.GetStatus( file ) );
+				Assert.Equal( "one", File.ReadAllText( wf.GetBaselineFilename( 7, 70 ) ) );
+				Assert.Equal( bInWF, Directory.Exists( Path.Combine( strLocal, WorkingFolder.HiddenFolderName ) ) );
+				Assert.Equal( bInWF, Directory.GetFileSystemEntries( Path.Combine( tc.LocalStoragePath, WorkingFolder.HiddenFolderName ) ).Length == 0 );
+			}
+		}
 	}
 }
