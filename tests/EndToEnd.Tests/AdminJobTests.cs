@@ -95,6 +95,14 @@ namespace EndToEnd.Tests
 			}
 		}
 
+		/// <summary>The notify service's store (a singleton: the first call's databases stay) on its four databases, as its web.config names them.</summary>
+		static VaultNotifyService.VaultNotifyServiceSQL NotifyStore()
+		{
+			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
+			return VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
+				strConn.Replace( "sgvault", "sgnotify" ), strConn, strConn.Replace( "sgvault", "sgdragnet" ), strConn.Replace( "sgvault", "sgmaster" ), 30 );
+		}
+
 		/// <summary>Logs the client core and the admin service in, adds a repository (with folder security when bSecured) holding $/docs/a.txt ("v1\n") and gets it into a working folder.</summary>
 		string Start( bool bSecured = false )
 		{
@@ -376,9 +384,7 @@ namespace EndToEnd.Tests
 			_ci.Refresh();
 
 			// what the notify service (020) reads for the check-out change event, in the server's databases
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
-				strConn.Replace( "sgvault", "sgnotify" ), strConn, strConn.Replace( "sgvault", "sgdragnet" ), strConn.Replace( "sgvault", "sgmaster" ), 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			int nCOListID = (int)_ci.TreeCache.CheckOutListRevision, nEventID;
 			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { nCOListID }, VaultDateTime.Now, out nEventID ) );
 			System.Collections.Generic.List<int> listSubscribers;
@@ -405,9 +411,7 @@ namespace EndToEnd.Tests
 			Assert.True( _ci.Commit( _ci.InternalChangeSet_GetItems( true ), "v2" ) );
 
 			// the notify service reads the check-out's event only after the check-in
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL(
-				strConn.Replace( "sgvault", "sgnotify" ), strConn, strConn.Replace( "sgvault", "sgdragnet" ), strConn.Replace( "sgvault", "sgmaster" ), 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { nCOListID }, VaultDateTime.Now, out nEventID ) );
 			System.Collections.Generic.List<int> listSubscribers;
 			Assert.Equal( 0, store.GetEventSubscribers( nEventID, -1, -1, out listSubscribers ) );
@@ -429,8 +433,7 @@ namespace EndToEnd.Tests
 			VaultGroup group;
 			AddUserAndGroup( out user, out group );
 			Assert.Equal( 0, _adm.AddRepositoryAccess( _rep.RepID, user.UserID, false, VaultRepositoryAccess.NoAccess ) );
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			bool bAdmin, bUser;
 			Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, 1, out bAdmin ) );
 			Assert.Equal( 0, store.CheckUserRepository( _rep.RepID, user.UserID, out bUser ) );
@@ -447,8 +450,7 @@ namespace EndToEnd.Tests
 			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
 			user.isActive = true;
 			user.BelongToGroups = new VaultGroup[] { group };
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgvault;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			ClientInstance ci = new ClientInstance();
 			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
 			string strAnswers = string.Empty;
@@ -565,8 +567,7 @@ namespace EndToEnd.Tests
 			Start();
 			Assert.Equal( 0, Assert.Single( _ci.CheckOut( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
 			_ci.Refresh();
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgnotify;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			int nEventID, nLoginEventID;
 			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { (int)_ci.TreeCache.CheckOutListRevision }, VaultDateTime.Now, out nEventID ) );
 			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.login, 1L, VaultDateTime.Now, out nLoginEventID ) );
@@ -604,8 +605,7 @@ namespace EndToEnd.Tests
 			user.Password = VaultUserCrypt.HashPassword( user.Login, "secret" );
 			user.isActive = true;
 			user.BelongToGroups = new VaultGroup[] { group };
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgnotify;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			ClientInstance ci = new ClientInstance();
 			ci.InitFromShadowFolders( VaultConnection.AccessLevelType.Normal, Path.Combine( _strDir, "usercache" ) );
 			string strAnswers = string.Empty;
@@ -658,8 +658,7 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
 			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ModifyItemFromSCC( full, new MantisLib.MantisItemComment { ID = mi.ID, Content = "e2e comment told" } ) );
 			Assert.Equal( 0, _ci.Connection.DragnetServiceInstance.ListItemFullDetails( mi.ID, out full ) );
-			string strConn = "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgdragnet;User ID=sa;Password=x";
-			VaultNotifyService.VaultNotifyServiceSQL store = VaultNotifyService.VaultNotifyServiceSQL.CreateVaultNotifyServiceSQL( strConn, strConn, strConn, strConn, 30 );
+			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			VaultNotifyService.NotifyWITComment comment = new VaultNotifyService.NotifyWITComment( (long)VaultTriggerEventType.AddWorkItemComment, new VaultDateTime() );
 			comment.MsgID = full.Comments.Cast<MantisLib.MantisItemComment>().Last().MsgID;
 			bool bPublicOnly;
