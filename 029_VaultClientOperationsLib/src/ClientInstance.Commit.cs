@@ -160,6 +160,11 @@ namespace VaultClientOperationsLib
 						// the server gives a renamed or moved file a new version of the same content (or of the content checked in with it)
 						VaultClientFile f = Repository.Root.FindFileRecursive( strDest );
 						WorkingFolder wf = GetWorkingFolder( f );
+						if ( f != null && localPaths.ContainsKey( f.ID ) && File.Exists( localPaths[f.ID] ) == false )
+						{
+							// its check out's working file went with it; a shared file's other places keep theirs
+							localPaths[f.ID] = GetWorkingFilename( f );
+						}
 						if ( wf != null && wf.HasManagedFile( f ) && File.Exists( wf.GetWorkingFilename( f ) )
 							&& new FileCRC32().GetCRC( wf.GetWorkingFilename( f ) ) == f.FileCRC )
 						{

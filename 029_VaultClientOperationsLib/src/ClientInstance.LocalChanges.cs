@@ -105,6 +105,11 @@ namespace VaultClientOperationsLib
 					continue;
 				}
 				List<string> candidates = ( paths != null ) ? paths.FindAll( delegate( string s ) { return before.ContainsKey( s.ToLowerInvariant() ) == false; } ) : new List<string>();
+				if ( candidates.Count > 1 )
+				{
+					// a shared file renamed: each place stays in its folder
+					candidates = candidates.FindAll( delegate( string s ) { return SamePath( RepositoryPath.GetFolder( s ), RepositoryPath.GetFolder( c.OldRepPath ) ); } );
+				}
 				if ( candidates.Count == 1 )
 				{
 					c.NewRepPath = candidates[0];

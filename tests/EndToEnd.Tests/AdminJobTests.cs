@@ -759,6 +759,28 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ASharedFileCheckedInAndRenamedKeepingItCheckedOutIsRenamedOnDiskAndStaysCheckedOut()
+		{
+			string strLocal = Start();
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Share( VaultDateTime.Now, null, null, _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ).ID, "$/docs/a.txt", "$" ) );
+			Assert.True( _ci.Commit( items, "shared" ) );
+			_ci.TreeCache.SetWorkingFolder( "$", Path.Combine( _strDir, "root" ) );
+			_ci.Get( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" ), true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null );
+			VaultClientFile f = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			Assert.Equal( 0, Assert.Single( _ci.CheckOut( f, VaultCheckOutTypes.CheckOut, null ) ).Status );
+			File.SetAttributes( strLocal, FileAttributes.Normal );
+			File.WriteAllText( strLocal, "v2\n" );
+			items = _ci.InternalChangeSet_GetItems( true );
+			items.Add( new ChangeSetItem_Rename( VaultDateTime.Now, null, null, f.ID, "$/docs/a.txt", "b.txt" ) );
+			long nRevision = 0;
+			Assert.True( _ci.Commit( items, "checked in and renamed", true, false, ref nRevision ) );
+			string strNew = Path.Combine( Path.GetDirectoryName( strLocal ), "b.txt" );
+			Assert.Equal( "v2\n", File.ReadAllText( strNew ) );
+			Assert.Equal( strNew, Assert.Single( _ci.TreeCache.CheckOuts.FindByID( f.ID ).CheckOutUsers ).LocalPath );
+		}
+
+		[Fact]
 		public void EmailOptionsKeepEveryOption()
 		{
 			Start();
