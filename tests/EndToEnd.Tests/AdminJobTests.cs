@@ -619,8 +619,23 @@ namespace EndToEnd.Tests
 				unco.WITEvents = (uint)VaultTriggerEventType.AddWorkItem;
 				unco.WITProjects = new WITProjectNotification[] { new WITProjectNotification { ProjectID = 1, Enabled = true, AssignmentCriteria = 1 } };
 				Assert.Equal( 0, ci.Connection.SetUserOptionsAndNotificationCriteria( _rep.RepID, UserOptions.CATEGORY_CLIENT, new string[0], new string[0], unco ) );
-				// the admin adds an item to each project; the events as the notify service records them (item events name the item)
-				foreach ( int nProject in new int[] { 1, 2 } )
+				// the admin adds an item to each project (and to another one, made as the admin site makes it); the events as the
+				// notify service records them (item events name the item)
+				int nOther;
+				using ( System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection( "Server=127.0.0.1," + ( Environment.GetEnvironmentVariable( "SQLSERVER_PORT" ) ?? "1433" ) + ";Database=sgdragnet;User ID=sa;Password=x" ) )
+				{
+					conn.Open();
+					System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand( "[sgdragnet].dbo.spaddproject", conn ) { CommandType = System.Data.CommandType.StoredProcedure };
+					cmd.Parameters.AddWithValue( "@authuid", 1 );
+					cmd.Parameters.AddWithValue( "@name", "e2e other " + Guid.NewGuid().ToString( "N" ) );
+					cmd.Parameters.AddWithValue( "@description", "" );
+					cmd.Parameters.AddWithValue( "@allowexternalsubmission", 0 );
+					cmd.Parameters.AddWithValue( "@allowpublicitems", 0 );
+					cmd.Parameters.Add( "@projectid", System.Data.SqlDbType.Int ).Direction = System.Data.ParameterDirection.Output;
+					cmd.ExecuteNonQuery();
+					nOther = (int)cmd.Parameters["@projectid"].Value;
+				}
+				foreach ( int nProject in new int[] { 1, nOther } )
 				{
 					MantisLib.MantisItem mi = new MantisLib.MantisItem();
 					mi.ProjectID = nProject;
