@@ -12,5 +12,8 @@ namespace VaultLib
 
       /// <summary>Path of the snapshot.</summary>
       public string SnapshotPath;
+
+      /// <summary>The folder version the snapshot copies (0: the folder's current version).</summary>
+      public long ObjVerID;
    }
 }

@@ -787,7 +787,7 @@ namespace VaultServiceAPILib
 			{
 				VaultFolder vfOut = null;
 				Hashtable htShares = null, htShareHints = null;
-				nStatus = VaultSqlSCC.CreateSnapshot(container.SQLConn, container.Rep.RepID, fso.ID, fso.ObjVerID, container.dtBeginTx, strName,
+				nStatus = VaultSqlSCC.CreateSnapshot(container.SQLConn, container.Rep.RepID, fso.ID, (((VaultRequestSnapshot)req).ObjVerID != 0) ? ((VaultRequestSnapshot)req).ObjVerID : fso.ObjVerID, container.dtBeginTx, strName,
 					container.TxID, container.TxItem, strNewPath, Comment(null, container), req.ItemPath, container.TxModifiedItems,
 					out vfOut, out htShares, out htShareHints);
 				if (nStatus == 0 && container.Rep.SharedItems != null)

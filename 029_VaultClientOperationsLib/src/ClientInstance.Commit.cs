@@ -425,6 +425,7 @@ namespace VaultClientOperationsLib
 				{
 					VaultRequestSnapshot r = NewRequest<VaultRequestSnapshot>( ( (ChangeSetItem_Snapshot)item ).RepositoryPath );
 					r.SnapshotPath = ( (ChangeSetItem_Snapshot)item ).SnapshotPath;
+					r.ObjVerID = ( (ChangeSetItem_Snapshot)item ).ObjVerID;
 					txRequests.Add( Plain( r, item ) );
 					break;
 				}
