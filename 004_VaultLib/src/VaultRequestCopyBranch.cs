@@ -12,5 +12,8 @@ namespace VaultLib
 
       /// <summary>Path of the new branch.</summary>
       public string DestBranchPath;
+
+      /// <summary>The version the branch copies (0: the item's current version).</summary>
+      public long ObjVerID;
    }
 }

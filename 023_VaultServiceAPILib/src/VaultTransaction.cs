@@ -803,7 +803,7 @@ namespace VaultServiceAPILib
 			else
 			{
 				// the source is named by its version, so the new path is what the transaction item records
-				string strXml = String.Format("<branch><s ov=\"{0}\"/></branch>", fso.ObjVerID);
+				string strXml = String.Format("<branch><s ov=\"{0}\"/></branch>", (((VaultRequestCopyBranch)req).ObjVerID != 0) ? ((VaultRequestCopyBranch)req).ObjVerID : fso.ObjVerID);
 				if (fso.IsFolder())
 				{
 					int nCopiedRights = 0;

@@ -410,6 +410,7 @@ namespace VaultClientOperationsLib
 				{
 					VaultRequestCopyBranch r = NewRequest<VaultRequestCopyBranch>( ( (ChangeSetItem_CopyBranch)item ).RepositoryPath );
 					r.DestBranchPath = ( (ChangeSetItem_CopyBranch)item ).BranchPath;
+					r.ObjVerID = ( (ChangeSetItem_CopyBranch)item ).objVerID;
 					r.ModTime = ( (ChangeSetItem_CopyBranch)item ).BranchWithOrigModTime ? BranchingModTime.Original : BranchingModTime.Same;
 					txRequests.Add( Plain( r, item ) );
 					break;
