@@ -89,6 +89,13 @@ namespace VaultClientOperationsLib
 				si.Name = item.DisplayName;
 				// where the object is now: a rename or move keeps it at its old path until committed
 				si.RepositoryPath = ( item is ChangeSetItemNamespaceChange ) ? ( (ChangeSetItemNamespaceChange)item ).SourceReposPath : item.DisplayRepositoryPath;
+				// a branch or snapshot names its source (not yet its destination): unshelving pends it from the item's name
+				string strSource = ( item is ChangeSetItem_Snapshot ) ? ( (ChangeSetItem_Snapshot)item ).RepositoryPath : ( item is ChangeSetItem_CopyBranch ) ? ( (ChangeSetItem_CopyBranch)item ).RepositoryPath
+					: ( item is ChangeSetItem_ShareBranch ) ? ( (ChangeSetItem_ShareBranch)item ).RepositoryPath : null;
+				if ( strSource != null )
+				{
+					si.Name = si.RepositoryPath = strSource;
+				}
 				si.Details = item.TypeString;
 				si.Comment = item.Comment;
 				si.ModifiedDate = item.Time;

@@ -472,6 +472,42 @@ namespace EndToEnd.Tests
 			Assert.Equal( "added\n", File.ReadAllText( strD ) );
 		}
 
+		/// <summary>Shelve All of a snapshot and a branch of $/docs, then Unshelve, pends both from $/docs again; their commit makes them.</summary>
+		[Fact]
+		public void ShelveAndUnshelveASnapshotAndABranch()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_Snapshot( VaultDateTime.Now, string.Empty, string.Empty, docs.FullPath, "$/snap", docs.ObjVerID, false ) );
+			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, string.Empty, string.Empty, docs.FullPath, "$/br", docs.ObjVerID, false ) );
+			ci.InternalChangeSet_Append( items );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				Assert.True( gci.ShelveAll() );
+				foreach ( ChangeSetItem item in ci.InternalChangeSet_GetItems( false ) )
+				{
+					ci.InternalChangeSet_Undo( item );
+				}
+				Assert.True( gci.Unshelve() );
+			}
+			finally
+			{
+				timer.Stop();
+			}
+			ChangeSetItemColl back = ci.InternalChangeSet_GetItems( true );
+			Assert.Equal( 2, back.Count );
+			Assert.True( ci.Commit( back, "snapshot and branch" ) );
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/a.txt" ) );
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/br/b.txt" ) );
+		}
+
 		/// <summary>Shelve All of a file checked out but not edited (Unmodified), then Unshelve, checks it out again unchanged.</summary>
 		[Fact]
 		public void ShelveAndUnshelveAnUnmodifiedCheckOut()
