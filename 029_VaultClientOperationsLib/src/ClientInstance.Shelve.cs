@@ -89,9 +89,9 @@ namespace VaultClientOperationsLib
 				si.Name = item.DisplayName;
 				// where the object is now: a rename or move keeps it at its old path until committed
 				si.RepositoryPath = ( item is ChangeSetItemNamespaceChange ) ? ( (ChangeSetItemNamespaceChange)item ).SourceReposPath : item.DisplayRepositoryPath;
-				// a branch or snapshot names its source (not yet its destination): unshelving pends it from the item's name
+				// a branch, snapshot or share names its source (not yet its destination): unshelving pends it from the item's name
 				string strSource = ( item is ChangeSetItem_Snapshot ) ? ( (ChangeSetItem_Snapshot)item ).RepositoryPath : ( item is ChangeSetItem_CopyBranch ) ? ( (ChangeSetItem_CopyBranch)item ).RepositoryPath
-					: ( item is ChangeSetItem_ShareBranch ) ? ( (ChangeSetItem_ShareBranch)item ).RepositoryPath : null;
+					: ( item is ChangeSetItem_ShareBranch ) ? ( (ChangeSetItem_ShareBranch)item ).RepositoryPath : ( item is ChangeSetItem_Share ) ? ( (ChangeSetItem_Share)item ).RepositoryPath : null;
 				if ( strSource != null )
 				{
 					si.Name = si.RepositoryPath = strSource;

@@ -472,9 +472,9 @@ namespace EndToEnd.Tests
 			Assert.Equal( "added\n", File.ReadAllText( strD ) );
 		}
 
-		/// <summary>Shelve All of a snapshot and a branch of $/docs, then Unshelve, pends both from $/docs again; their commit makes them.</summary>
+		/// <summary>Shelve All of a snapshot and a branch of $/docs and a share of its a.txt, then Unshelve, pends them from $/docs again; their commit makes them.</summary>
 		[Fact]
-		public void ShelveAndUnshelveASnapshotAndABranch()
+		public void ShelveAndUnshelveASnapshotABranchAndAShare()
 		{
 			GUIClientInstance gci = new GUIClientInstance();
 			gci.Init( null, VaultConnection.AccessLevelType.Normal );
@@ -483,6 +483,8 @@ namespace EndToEnd.Tests
 			ChangeSetItemColl items = new ChangeSetItemColl();
 			items.Add( new ChangeSetItem_Snapshot( VaultDateTime.Now, string.Empty, string.Empty, docs.FullPath, "$/snap", docs.ObjVerID, false ) );
 			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, string.Empty, string.Empty, docs.FullPath, "$/br", docs.ObjVerID, false ) );
+			VaultClientFile a = ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			items.Add( new ChangeSetItem_Share( VaultDateTime.Now, string.Empty, string.Empty, a.ID, a.FullPath, "$" ) );
 			ci.InternalChangeSet_Append( items );
 			Timer timer = new Timer();
 			timer.Interval = 300;
@@ -502,8 +504,9 @@ namespace EndToEnd.Tests
 				timer.Stop();
 			}
 			ChangeSetItemColl back = ci.InternalChangeSet_GetItems( true );
-			Assert.Equal( 2, back.Count );
-			Assert.True( ci.Commit( back, "snapshot and branch" ) );
+			Assert.Equal( 3, back.Count );
+			Assert.True( ci.Commit( back, "snapshot, branch and share" ) );
+			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/a.txt" ) );
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/a.txt" ) );
 			Assert.NotNull( ci.TreeCache.Repository.Root.FindFileRecursive( "$/br/b.txt" ) );
 		}
