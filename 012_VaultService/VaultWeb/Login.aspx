@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/SiteMaster.master" Inherits="VaultService.VaultWeb.Login" Title="Log In" %>
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.master" Inherits="VaultService.VaultWeb.Login" Title="Log In" ValidateRequest="false" %>
 <asp:Content ID="ContentLogin" ContentPlaceHolderID="SectionMaster" runat="server">
 	<vwl:CustomCaption ID="cc1" runat="server" />
 		<p>Server: <asp:Label ID="LabelServer" runat="server" /></p>

@@ -323,6 +323,9 @@ namespace EndToEnd.Tests
 
 			[System.Web.Services.Protocols.SoapHeader( "VaultAuthValue" ), System.Web.Services.Protocols.SoapDocumentMethod( NS + "/AddUser", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int AddUser( ref VaultLib.VaultUser vUser ) { object[] r = Invoke( "AddUser", new object[] { vUser } ); vUser = (VaultLib.VaultUser)r[1]; return (int)r[0]; }
+
+			[System.Web.Services.Protocols.SoapHeader( "VaultAuthValue" ), System.Web.Services.Protocols.SoapDocumentMethod( NS + "/EditUser", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int EditUser( VaultLib.VaultUser vUser ) { return (int)Invoke( "EditUser", new object[] { vUser } )[0]; }
 		}
 
 		[Fact]
@@ -347,6 +350,36 @@ namespace EndToEnd.Tests
 			string strAuth = HttpUtility.HtmlDecode( Regex.Match( strForm, "<option selected=\"selected\" value=\"([^\"]*)\">\\(Windows, no domain\\)<" ).Groups[1].Value );
 			Post( strPage, strForm, "TextBoxLogin", strLogin, "TextBoxFullName", strLogin, "DropDownListStatus", "1", "DropDownListADDomain", strAuth, "DropDownListUserType", "0", "ButtonSubmit", "Submit" );
 			Assert.Matches( "<option selected=\"selected\" value=\"[^\"]*\">\\(Windows, no domain\\)<", Send( strPage, null ) );
+		}
+
+		/// <summary>A password holding '<' before a letter, as the admin service takes it, logs in on the login page too.</summary>
+		[Fact]
+		public void APasswordWithALessThanSignLogsInOnTheLoginPage()
+		{
+			string strURL = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" );
+			Assert.False( string.IsNullOrEmpty( strURL ), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)" );
+			_strBase = strURL.TrimEnd( '/' ) + "/";
+			AdminProxy adm = new AdminProxy();
+			adm.Url = _strBase + "VaultAdminService.asmx";
+			adm.CookieContainer = new CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal( 0, adm.Login( Environment.MachineName, false, "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", null, ref strToken ) );
+			adm.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			adm.VaultAuthValue.Token = strToken;
+			string strLogin = "lt" + DateTime.Now.Ticks;
+			VaultLib.VaultUser user = new VaultLib.VaultUser( 0, strLogin, strLogin, VaultLib.VaultUserCrypt.HashPassword( strLogin, "a<b" ), string.Empty, string.Empty, true, 1, 0, new VaultLib.VaultFolderRightsItem[0], new VaultLib.VaultGroup[0],
+				VaultLib.UserAuthType.AuthVault, string.Empty, VaultLib.VaultUserType.FullClientUser );
+			Assert.Equal( 0, adm.AddUser( ref user ) );
+			try
+			{
+				string strPage = Post( "VaultWeb/Login.aspx", Send( "VaultWeb/Login.aspx", null ), "TextBoxLogin", strLogin, "TextBoxPassword", "a<b", "ButtonLogin", "Log In" );
+				Assert.DoesNotContain( "TextBoxPassword", strPage );
+			}
+			finally
+			{
+				user.isActive = false;
+				adm.EditUser( user );
+			}
 		}
 
 		[Fact]
