@@ -531,28 +531,6 @@ namespace VaultClientPresentationLib
 			return true;
 		}
 
-		/// <summary>
-		/// Pends the adds of the disk files arPaths into folder (committed at once in automatic
-		/// commit mode).
-		/// </summary>
-		public bool AddFiles(VaultClientFolder folder, string[] arPaths)
-		{
-			ChangeSetItemColl items = new ChangeSetItemColl();
-			foreach (string strPath in arPaths)
-			{
-				items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strPath, folder.FullPath + "/" + Path.GetFileName(strPath)));
-			}
-			if (!_clientInstance.InternalChangeSet_Append(items))
-			{
-				return false;
-			}
-			if (CommitMode == CommitModeType.Automatic)
-			{
-				return CommitItems(items);
-			}
-			return true;
-		}
-
 		#endregion
 
 		#region Check in / commit

@@ -324,7 +324,7 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
-		public void SnapshotCopiesTheFolderVersionItNames()
+		public void SnapshotAndCopyBranchCopyTheFolderVersionTheyName()
 		{
 			VaultRepositoryInfo rep;
 			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
@@ -343,42 +343,17 @@ namespace EndToEnd.Tests
 			ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing" );
 			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "v2\n" );
 			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "v2" ) );
-			// a snapshot of the older folder version (as an unshelved or imported snapshot names it) holds a.txt v1
-			items = new ChangeSetItemColl();
-			items.Add( new ChangeSetItem_Snapshot( VaultDateTime.Now, null, null, "$/s", "$/snap", nV1, false ) );
-			Assert.True( ci.Commit( items, "snapshot" ) );
-			string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get" ) ).FullName;
-			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/snap/a.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/snap", strGet, null );
-			Assert.Equal( "v1\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );
-		}
-
-		[Fact]
-		public void CopyBranchCopiesTheFolderVersionItNames()
-		{
-			VaultRepositoryInfo rep;
-			GUIClientInstance gci = NewRepository( Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ), Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", out rep );
-			ClientInstance ci = gci.ClientInstance;
-
-			// a.txt v1, the folder's version then noted, a.txt v2
-			File.WriteAllText( Path.Combine( Directory.CreateDirectory( _strDir ).FullName, "a.txt" ), "v1\n" );
-			ChangeSetItemColl items = new ChangeSetItemColl();
-			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/s" ) );
-			items.Add( new ChangeSetItem_AddFile( VaultDateTime.Now, null, null, Path.Combine( _strDir, "a.txt" ), "$/s/a.txt" ) );
-			Assert.True( ci.Commit( items, "v1" ) );
-			long nV1 = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/s" ).ObjVerID;
-			ci.TreeCache.SetWorkingFolder( "$/s", Directory.CreateDirectory( Path.Combine( _strDir, "work" ) ).FullName );
-			VaultClientFile f = ci.TreeCache.Repository.Root.FindFileRecursive( "$/s/a.txt" );
-			ci.Get( f, true, MakeWritableType.MakeWritable, SetFileTimeType.Current, MergeType.OverWrite, null );
-			ci.CheckOut( f, VaultCheckOutTypes.CheckOut, "editing" );
-			File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "v2\n" );
-			Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "v2" ) );
-			// a copy branch of the older folder version (as an imported or unshelved one names it) holds a.txt v1
-			items = new ChangeSetItemColl();
-			items.Add( new ChangeSetItem_CopyBranch( VaultDateTime.Now, null, null, "$/s", "$/br", nV1, false ) );
-			Assert.True( ci.Commit( items, "branch" ) );
-			string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get" ) ).FullName;
-			ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( "$/br/a.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, "$/br", strGet, null );
-			Assert.Equal( "v1\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );
+			// a snapshot and a copy branch of the older folder version (as unshelved or imported ones name it) hold a.txt v1
+			foreach ( ChangeSetItem item in new ChangeSetItem[] { new ChangeSetItem_Snapshot( VaultDateTime.Now, null, null, "$/s", "$/snap", nV1, false ),
+				new ChangeSetItem_CopyBranch( VaultDateTime.Now, null, null, "$/s", "$/br", nV1, false ) } )
+			{
+				items = new ChangeSetItemColl();
+				items.Add( item );
+				Assert.True( ci.Commit( items, item.TypeString ) );
+				string strGet = Directory.CreateDirectory( Path.Combine( _strDir, "get", RepositoryPath.GetLeafName( item.DisplayRepositoryPath ) ) ).FullName;
+				ci.GetToNonWorkingFolder( ci.TreeCache.Repository.Root.FindFileRecursive( item.DisplayRepositoryPath + "/a.txt" ), true, true, MakeWritableType.Off, SetFileTimeType.Current, item.DisplayRepositoryPath, strGet, null );
+				Assert.Equal( "v1\n", File.ReadAllText( Path.Combine( strGet, "a.txt" ) ) );
+			}
 		}
 
 		[Fact]
