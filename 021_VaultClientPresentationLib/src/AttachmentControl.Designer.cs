@@ -211,7 +211,6 @@ namespace VaultClientPresentationLib
             // 
             // panel1
             // 
-            this.panel1.AutoSize = true;
             this.panel1.Controls.Add(this.buttonDelete);
             this.panel1.Controls.Add(this.buttonAddFromClipboard);
             this.panel1.Controls.Add(this.buttonAdd);
