@@ -6,7 +6,8 @@ namespace VaultClientPresentationLib
 {
 	/// <summary>
 	/// The query results page of the GUI client: the query runs when the page is made, and a
-	/// double-clicked row opens the item's details (the query runs again when it was changed).
+	/// double-clicked row opens the item's page; the row shown for an item ID opens the item's
+	/// details (the query runs again when it was changed).
 	/// </summary>
 	public class GUIClientQueryResults : QueryResults
 	{
@@ -49,6 +50,9 @@ namespace VaultClientPresentationLib
 
 		protected override void ItemDoubleClicked(int projid, int itemid)
 		{
+			// the row shown for an item ID keeps the details dialog: resolver, custom fields, reporter and dates are not on the page
+			if (QueryType != QueryActionType.ItemID && _tabMgr != null && _tabMgr.GotoItem(itemid))
+				return;
 			using (FormBugDetails f = new FormBugDetails(GCI, projid, itemid))
 			{
 				f.ShowDialog(this);

@@ -129,6 +129,18 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// Opens the page of the stored item nItemID (NotifyLinkNotationLinkClicked); false when
+		/// nothing opens it.
+		/// </summary>
+		public bool GotoItem(int nItemID)
+		{
+			if (NotifyLinkNotationLinkClicked == null)
+				return false;
+			NotifyLinkNotationLinkClicked(nItemID);
+			return true;
+		}
+
+		/// <summary>
 		/// Saves the query of the selected page; false when there is none or it was not saved.
 		/// </summary>
 		public bool Save()

@@ -101,6 +101,48 @@ namespace EndToEnd.Tests
 			form.Close();
 		}
 
+		/// <summary>A stored item's row double-clicked in the tree's Additions list opens the item's page, whose attachment grid and buttons are seen in it.</summary>
+		[Fact]
+		public void DoubleClickedAdditionOpensItsPageWithTheAttachmentsSeen()
+		{
+			GUIClientInstance gci = LoggedIn();
+			MantisItem mi = new MantisItem();
+			mi.ProjectID = 1;
+			mi.Description = "e2e double-clicked item";
+			Assert.Equal( EnumFuncRetVal.SUCCESS, gci.Connection.DragnetServiceInstance.AddItem2( ref mi ) );
+			BrowseForFotressItems browse = new BrowseForFotressItems( null, gci, false );
+			browse.Dock = DockStyle.Fill;
+			bool bTreeLoaded = false;
+			browse.NotifyProjectTreeCreated += delegate { bTreeLoaded = true; };
+			Form form = new Form();
+			form.ClientSize = new System.Drawing.Size( 1000, 800 );
+			form.Controls.Add( browse );
+			form.Show();
+			for ( DateTime dtEnd = DateTime.Now.AddSeconds( 60 ); !bTreeLoaded && DateTime.Now < dtEnd; )
+				Application.DoEvents();
+			TreeView tree = (TreeView)browse.Controls.Find( "treeViewProjects", true )[0];
+			TreeNode project = tree.Nodes.Cast<TreeNode>().First( n => n.Text == "Default Project" );
+			tree.SelectedNode = project.Nodes.Cast<TreeNode>().SelectMany( n => n.Nodes.Cast<TreeNode>() ).First( n => n.Text == "Additions" );
+			VsTabStrip tabs = (VsTabStrip)browse.Controls.Find( "vsTabStrip1", true )[0];
+			QueryResults results = (QueryResults)tabs.SelectedItem.Controls[0];
+			ListView list = (ListView)results.Controls.Find( "listViewItems", true )[0];
+			list.Items.Cast<ListViewItem>().Single( i => ( (MantisItemExpanded)i.Tag ).ID == mi.ID ).Selected = true;
+			// the old details dialog is closed, so that the test goes on
+			EventHandler close = delegate { foreach ( Form f in Application.OpenForms.OfType<FormBugDetails>().ToArray() ) f.Close(); };
+			Application.Idle += close;
+			typeof( QueryResults ).GetMethod( "listViewItems_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( results, new object[] { list, EventArgs.Empty } );
+			Application.Idle -= close;
+
+			AttachmentControl control = Assert.IsType<AddEditItemControl2>( tabs.SelectedItem.Controls[0] ).Controls.OfType<AttachmentControl>().Single();
+			foreach ( string strName in new string[] { "dataGridViewAttachments", "buttonAdd", "buttonAddFromClipboard", "buttonDelete" } )
+			{
+				Control c = control.Controls.Find( strName, true )[0];
+				System.Drawing.Rectangle rc = control.RectangleToClient( c.Parent.RectangleToScreen( c.Bounds ) );
+				Assert.True( c.Height > 10 && c.Parent.ClientRectangle.Contains( c.Bounds ) && control.ClientRectangle.Contains( rc ), strName + " at " + rc );
+			}
+			form.Close();
+		}
+
 		/// <summary>With a saved query selected, an item ID equal to the query's ID typed in the goto box opens its own results page, not the query's.</summary>
 		[Fact]
 		public void GotoItemIDEqualToTheSelectedQueryIDOpensItsResults()
