@@ -52,7 +52,7 @@ namespace VaultClientPresentationLib
 			{
 				if (bDefault)
 				{
-					System.Diagnostics.Process.Start(strPath);
+					StartWithSystemProgram(strPath);
 				}
 				else
 				{
@@ -62,6 +62,22 @@ namespace VaultClientPresentationLib
 			catch (Exception e)
 			{
 				ShowCommandException(e);
+			}
+		}
+
+		/// <summary>
+		/// Starts the program the system associates with the file strPath: off Windows through
+		/// xdg-open, as the runtime there starts only a file that is itself a program.
+		/// </summary>
+		private static void StartWithSystemProgram(string strPath)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+			{
+				System.Diagnostics.Process.Start("xdg-open", "\"" + strPath + "\"");
+			}
+			else
+			{
+				System.Diagnostics.Process.Start(strPath);
 			}
 		}
 

@@ -218,7 +218,7 @@ namespace VaultClientPresentationLib
 			{
 				if (string.IsNullOrEmpty(strApp))
 				{
-					System.Diagnostics.Process.Start(strPath);
+					StartWithSystemProgram(strPath);
 				}
 				else
 				{

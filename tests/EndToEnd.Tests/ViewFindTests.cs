@@ -310,6 +310,43 @@ namespace EndToEnd.Tests
 		}
 
 		/// <summary>
+		/// With no program of their own set, View (of a working copy) and the attachments' and pending change set's
+		/// ViewLocalFile start xdg-open (here a script first in PATH) with the file's path.
+		/// </summary>
+		[Fact]
+		public void ViewWithNoProgramSetStartsXdgOpenOnTheFile()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init( null, VaultConnection.AccessLevelType.Normal );
+			ClientInstance ci = StartWithDocs( gci );
+			ci.UserOptions.SetBool( "ShowView", false );
+			string strBin = Path.Combine( _strDir, "bin" ), strSeen = Path.Combine( _strDir, "seen.txt" ), strPath = Environment.GetEnvironmentVariable( "PATH" );
+			Directory.CreateDirectory( strBin );
+			File.WriteAllText( Path.Combine( strBin, "xdg-open" ), "#!/bin/sh\ncp \"$1\" \"" + strSeen + "\"\necho \"$1\" >> \"" + strSeen + "\"\n" );
+			System.Diagnostics.Process.Start( "chmod", "+x " + Path.Combine( strBin, "xdg-open" ) ).WaitForExit();
+			Environment.SetEnvironmentVariable( "PATH", strBin + ":" + strPath );
+			Timer timer = new Timer();
+			timer.Interval = 300;
+			timer.Tick += AnswerDialogs;
+			timer.Start();
+			try
+			{
+				RepositoryExplorer.RepositoryExplorerSelection sel = new RepositoryExplorer.RepositoryExplorerSelection();
+				sel.SelectedFiles = new VaultClientFile[] { ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ) };
+				Assert.True( gci.View( new ViewCommand( sel ) ) );
+				Assert.Equal( "a.txt\n" + Path.Combine( _strDir, "work", "a.txt" ) + "\n", WaitForFile( strSeen ) );
+				File.Delete( strSeen );
+				gci.ViewLocalFile( Path.Combine( _strDir, "src", "b.txt" ) );
+				Assert.Equal( "b.txt\n" + Path.Combine( _strDir, "src", "b.txt" ) + "\n", WaitForFile( strSeen ) );
+			}
+			finally
+			{
+				timer.Stop();
+				Environment.SetEnvironmentVariable( "PATH", strPath );
+			}
+		}
+
+		/// <summary>
 		/// A file checked out through the GUI client is in the pending change set at once, its edit after
 		/// Refresh (F5); what the change set view had selected is committed and leaves it (the rescan before
 		/// the commit keeps the item).
