@@ -320,6 +320,7 @@ namespace EndToEnd.Tests
 			gci.Init( null, VaultConnection.AccessLevelType.Normal );
 			ClientInstance ci = StartWithDocs( gci );
 			ci.UserOptions.SetBool( "ShowView", false );
+			ci.UserOptions.SetBool( "UseDefaultViewer", true );
 			string strBin = Path.Combine( _strDir, "bin" ), strSeen = Path.Combine( _strDir, "seen.txt" ), strPath = Environment.GetEnvironmentVariable( "PATH" );
 			Directory.CreateDirectory( strBin );
 			File.WriteAllText( Path.Combine( strBin, "xdg-open" ), "#!/bin/sh\ncp \"$1\" \"" + strSeen + "\"\necho \"$1\" >> \"" + strSeen + "\"\n" );
