@@ -10,7 +10,7 @@ namespace VaultClientPresentationLib
 {
 	/// <summary>
 	/// The history explorer: the rows of a history query (what the query asked, in prose, above
-	/// them), with the commands on the selected row: diff, get or check out that version, and
+	/// them), with the commands on the selected row: diff, view, get or check out that version, and
 	/// changing the filter or running the query again.
 	/// </summary>
 	public class FormHistoryExplorer : Form
@@ -24,6 +24,7 @@ namespace VaultClientPresentationLib
 		private ListView listViewHistory;
 		private FlowLayoutPanel panelButtons;
 		private Button buttonDiff;
+		private Button buttonView;
 		private Button buttonGet;
 		private Button buttonCheckOut;
 		private Button buttonFilter;
@@ -57,6 +58,7 @@ namespace VaultClientPresentationLib
 			listViewHistory.SelectedIndexChanged += new EventHandler(listViewHistory_SelectedIndexChanged);
 
 			buttonDiff = MakeButton("&Diff...", new EventHandler(buttonDiff_Click));
+			buttonView = MakeButton("&View", new EventHandler(buttonView_Click));
 			buttonGet = MakeButton("&Get...", new EventHandler(buttonGet_Click));
 			buttonCheckOut = MakeButton("Check &Out...", new EventHandler(buttonCheckOut_Click));
 			buttonFilter = MakeButton("&Filter...", new EventHandler(buttonFilter_Click));
@@ -67,7 +69,7 @@ namespace VaultClientPresentationLib
 			panelButtons.Dock = DockStyle.Bottom;
 			panelButtons.Height = 36;
 			panelButtons.Padding = new Padding(4);
-			panelButtons.Controls.AddRange(new Control[] { buttonDiff, buttonGet, buttonCheckOut, buttonFilter, buttonRefresh, buttonClose });
+			panelButtons.Controls.AddRange(new Control[] { buttonDiff, buttonView, buttonGet, buttonCheckOut, buttonFilter, buttonRefresh, buttonClose });
 
 			SuspendLayout();
 			Controls.Add(listViewHistory);
@@ -214,7 +216,7 @@ namespace VaultClientPresentationLib
 
 		private void UpdateButtons()
 		{
-			buttonDiff.Enabled = buttonGet.Enabled = buttonCheckOut.Enabled = (listViewHistory.SelectedItems.Count > 0);
+			buttonDiff.Enabled = buttonView.Enabled = buttonGet.Enabled = buttonCheckOut.Enabled = (listViewHistory.SelectedItems.Count > 0);
 		}
 
 		private void listViewHistory_SelectedIndexChanged(object sender, EventArgs e)
@@ -228,6 +230,15 @@ namespace VaultClientPresentationLib
 			if (item != null)
 			{
 				_gci.DiffHistorical_SingleItem(false, new VaultHistoryDiffCommand(new VaultHistoryItemBase[] { item }, this));
+			}
+		}
+
+		private void buttonView_Click(object sender, EventArgs e)
+		{
+			VaultHistoryItemBase item = GetSelectedItem();
+			if (item != null)
+			{
+				_gci.ViewHistorical(new VaultHistoryGetCheckoutCommand(item, this));
 			}
 		}
 

@@ -98,6 +98,57 @@ namespace VaultClientPresentationLib
 		}
 
 		/// <summary>
+		/// Opens the version of the file that the history item of cmd names, fetched to a
+		/// temporary folder, with the viewer as View opens a file (the options' viewer, or the
+		/// custom external program of its type). False for a folder or a file no longer in the tree.
+		/// </summary>
+		public bool ViewHistorical(VaultHistoryGetCheckoutCommand cmd)
+		{
+			VaultHistoryItemBase h = cmd.vhib;
+			if (h == null || h.Type != (ushort)VaultItemType.File || !_clientInstance.HasActiveRepository)
+			{
+				return false;
+			}
+			VaultClientFile treeObject = _clientInstance.TreeCache.Repository.Root.FindFileRecursive(h.Name);
+			if (treeObject == null)
+			{
+				ShowMessageBox(cmd.Owner, String.Format(Resources.DialogStrings.GetString("Message_ObjectNotFound"), h.Version.ToString(), h.Name), Brander.CompanyWithProductName);
+				return false;
+			}
+			VaultClientFile file = new VaultClientFile(treeObject);
+			file.Version = h.Version;
+			file.ObjVerID = h.ObjVerID;
+			SetBusy();
+			SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Working"));
+			try
+			{
+				string strTemp = MakeTempPath();
+				_clientInstance.GetByDisplayVersionToNonWorkingFolder(file, MakeWritableType.Off, SetFileTimeType.Current, file.Parent.FullPath, strTemp, null);
+				string strPath = Path.Combine(strTemp, file.Name);
+				if (!File.Exists(strPath))
+				{
+					return false;
+				}
+				string strApp = GetViewEditApp(file.Name);
+				if (strApp == null && !_clientInstance.UserOptions.GetBool("UseDefaultViewer"))
+				{
+					strApp = _clientInstance.UserOptions.GetString("CustomViewer");
+				}
+				return OpenWithProgram(strApp, strPath);
+			}
+			catch (Exception e)
+			{
+				ShowCommandException(e, cmd.Owner);
+				return false;
+			}
+			finally
+			{
+				SetUnBusy();
+				SetStatus(VaultClientOperationsLib.Resources.StatusBarMessages.GetString("Ready"));
+			}
+		}
+
+		/// <summary>
 		/// Opens the working copy of the selected file with the editor (FormEdit asks which, and
 		/// whether to check the file out first, when the "ShowEdit" option or the Shift key says
 		/// so). A file not yet checked out here is checked out first unless the user says no; a

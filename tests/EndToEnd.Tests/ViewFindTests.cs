@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Web.Services.Protocols;
 using System.Windows.Forms;
 
@@ -310,8 +311,8 @@ namespace EndToEnd.Tests
 		}
 
 		/// <summary>
-		/// With no program of their own set, View (of a working copy) and the attachments' and pending change set's
-		/// ViewLocalFile start xdg-open (here a script first in PATH) with the file's path.
+		/// With no program of their own set, View (of a working copy), the attachments' and pending change set's
+		/// ViewLocalFile and the history explorer's View of version 1 start xdg-open (here a script first in PATH) with the file's path.
 		/// </summary>
 		[Fact]
 		public void ViewWithNoProgramSetStartsXdgOpenOnTheFile()
@@ -339,6 +340,21 @@ namespace EndToEnd.Tests
 				File.Delete( strSeen );
 				gci.ViewLocalFile( Path.Combine( _strDir, "src", "b.txt" ) );
 				Assert.Equal( "b.txt\n" + Path.Combine( _strDir, "src", "b.txt" ) + "\n", WaitForFile( strSeen ) );
+				File.Delete( strSeen );
+				Assert.Equal( 0, Assert.Single( ci.CheckOut( sel.SelectedFiles[0], VaultCheckOutTypes.CheckOut, null ) ).Status );
+				File.WriteAllText( Path.Combine( _strDir, "work", "a.txt" ), "version 2\n" );
+				ci.LocalRefresh();
+				Assert.True( ci.Commit( ci.InternalChangeSet_GetItems( true ), "v2" ) );
+				ci.UserOptions.SetBool( "ShowHistoryFilterFile", false );
+				sel.SelectionState = RepositoryExplorer.SelectionStateType.File;
+				gci.History( sel );
+				Form form = Application.OpenForms.OfType<FormHistoryExplorer>().Single();
+				form.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().First( i => ( (VaultHistoryItem)i.Tag ).Version == 1 ).Selected = true;
+				form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single( b => b.Text == "&View" ).PerformClick();
+				form.Close();
+				string strSeenV1 = WaitForFile( strSeen );
+				Assert.StartsWith( "a.txt\n" + Path.Combine( Path.GetTempPath(), "VaultTemp" ), strSeenV1 );
+				Assert.EndsWith( "a.txt\n", strSeenV1 );
 			}
 			finally
 			{
