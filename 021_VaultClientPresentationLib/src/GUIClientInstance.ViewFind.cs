@@ -83,12 +83,7 @@ namespace VaultClientPresentationLib
 						return false;
 					}
 				}
-				string strApp = GetViewEditApp(file.Name);
-				if (strApp == null && !opts.GetBool("UseDefaultViewer"))
-				{
-					strApp = opts.GetString("CustomViewer");
-				}
-				return OpenWithProgram(strApp, strPath);
+				return OpenWithViewer(file.Name, strPath);
 			}
 			finally
 			{
@@ -129,12 +124,7 @@ namespace VaultClientPresentationLib
 				{
 					return false;
 				}
-				string strApp = GetViewEditApp(file.Name);
-				if (strApp == null && !_clientInstance.UserOptions.GetBool("UseDefaultViewer"))
-				{
-					strApp = _clientInstance.UserOptions.GetString("CustomViewer");
-				}
-				return OpenWithProgram(strApp, strPath);
+				return OpenWithViewer(file.Name, strPath);
 			}
 			catch (Exception e)
 			{
@@ -257,6 +247,21 @@ namespace VaultClientPresentationLib
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Opens strPath, a copy of the file strFileName, with the view/edit program of the custom
+		/// external program of its type, else the options' viewer ("CustomViewer" unless
+		/// "UseDefaultViewer"), else the program the system associates with it.
+		/// </summary>
+		private bool OpenWithViewer(string strFileName, string strPath)
+		{
+			string strApp = GetViewEditApp(strFileName);
+			if (strApp == null && !_clientInstance.UserOptions.GetBool("UseDefaultViewer"))
+			{
+				strApp = _clientInstance.UserOptions.GetString("CustomViewer");
+			}
+			return OpenWithProgram(strApp, strPath);
 		}
 
 		/// <summary>
