@@ -137,10 +137,12 @@ namespace CustomActionExe
                 {
                     DirectoryInfo di = new DirectoryInfo(strDirectory);
 
-                    // The rule carries no inheritance flags, so it removes only matching
-                    // non-inherited rights.
+                    // Removes the matching rights on the directory itself and the inherit-only
+                    // rights for subfolders and files.
                     DirectorySecurity dSecurity = di.GetAccessControl();
                     dSecurity.RemoveAccessRule(new FileSystemAccessRule(strAccount, fsRights, act));
+                    dSecurity.RemoveAccessRule(new FileSystemAccessRule(strAccount, fsRights,
+                        InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, act));
 
                     // Apply the new security settings.
                     di.SetAccessControl(dSecurity);
