@@ -189,9 +189,11 @@ namespace CustomActionExe
 
 			Console.WriteLine("Putting sgvault database in single-user mode.");
 			// ROLLBACK IMMEDIATE disconnects other sessions and rolls back their open work. Every
-			// later failure path that rethrows should set MULTI_USER again first. Only the 3.1
-			// share-check block and the normal end do this.
+			// later failure path that rethrows should set MULTI_USER again first. The catch below,
+			// the 3.1 share-check block and the normal end do this.
 			ExecuteSqlCommand("ALTER DATABASE sgvault SET SINGLE_USER WITH ROLLBACK IMMEDIATE");
+			try
+			{
 
 			// This runs once per process. The collations are cached in fields so
 			// DoSqlCommandsFromFile can put them into the DDL scripts, and it must run before any
@@ -277,11 +279,10 @@ namespace CustomActionExe
 			{
 				ProgressText(true, "\tEnsuring that {0} has access to the database...", GetSqlString(_vaultUser));
 
-				strSql = @"IF ( EXISTS (SELECT sid FROM master.dbo.syslogins WHERE LOWER(name) = LOWER('sgvaultuser')) ) ";
+				strSql = string.Format(@"IF ( EXISTS (SELECT sid FROM master.dbo.syslogins WHERE LOWER(name) = LOWER(N'{0}')) ) ", GetSqlString(_vaultUser));
 				// The login name goes inside [] with ] doubled, and the password goes inside N''
-				// with ' doubled. The IF checks for a login named 'sgvaultuser', so when
-				// _vaultUser has another name, a login that already exists with that name falls to
-				// the CREATE LOGIN branch.
+				// with ' doubled. The IF checks for a login named _vaultUser, so an existing
+				// login is altered and a missing one is created.
 				strSql += string.Format(" ALTER LOGIN [{0}] WITH PASSWORD = N'{1}' ", _vaultUser.Replace("]", "]]"), GetSqlString(_adminPw));
 				strSql += string.Format(" ELSE CREATE LOGIN [{0}] WITH PASSWORD = N'{1}', DEFAULT_DATABASE = {2}, CHECK_POLICY = OFF ", _vaultUser.Replace("]", "]]"), GetSqlString(_adminPw), _SGVAULT_DB_NAME);
 
@@ -528,6 +529,14 @@ namespace CustomActionExe
 			// The upgrade history is written before sgvault goes back to multi-user mode, so only
 			// this connection is active when it is recorded.
 			UpdateUpgradeHistoryTable(dtUpgradeStart, dtUpgradeCompleted);
+			}
+			catch
+			{
+				Console.WriteLine("Putting sgvault database in back in multi-user mode.");
+				ExecuteSqlCommand("ALTER DATABASE sgvault SET MULTI_USER");
+				TouchWebConfig();
+				throw;
+			}
 
 			Console.WriteLine("Putting sgvault database in back in multi-user mode.");
 			ExecuteSqlCommand("ALTER DATABASE sgvault SET MULTI_USER");
@@ -543,10 +552,9 @@ namespace CustomActionExe
 			{
 			}
 
-			// Options are only changed when the major version is 9 or higher, but they are only
-			// restored when it is above 9. On version 9 the options that were changed stay
-			// changed. For databases that didn't exist, this restores the default false values.
-			if (_nSQLServerMajorVer > 9)
+			// Options are only changed when the major version is 9 or higher, and they are
+			// restored under the same condition. For databases that didn't exist, this restores the default false values.
+			if (_nSQLServerMajorVer >= 9)
 			{
 				ResetSQLOptionsAfterInstall(_SGMASTER_DB_NAME, bOriginalJobStateValues[0], bOriginalEnableStateValues[0], bOriginalTruncOutValues[0]);
 				ResetSQLOptionsAfterInstall(_SGVAULT_DB_NAME, bOriginalJobStateValues[1], bOriginalEnableStateValues[1], bOriginalTruncOutValues[1]);
