@@ -461,7 +461,8 @@ namespace CustomActionExe
             /* if the custom action was called in 'backup mode', we want to take the chance
              * to backup the web.config so we can pass it back to the next invocation.
              * (this allows us to save these values on uninstall)*/
-            if (args[0].ToLower().IndexOf(@"backup") >= 0)
+            string argHead = args[0].Split(';')[0];
+            if (argHead.ToLower().IndexOf(@"backup") >= 0 && argHead.IndexOf('=') < 0)
             {
                 string[] pieces = args[0].Split(';');   // sitePath = c:\dorlaren\\vaultservice
                 string sitePath = pieces[1];            // indicates if we have a sitePath, if not we exit gracefully.
@@ -635,7 +636,7 @@ namespace CustomActionExe
                     String[] ss = s1.Split('=');
                     if (ss != null && ss[0] != null)
                     {
-                        string argName = ss[0].ToLower().Trim();
+                        string argName = "/" + ss[0].Replace(@"/", "").ToLower().Trim();
                         // These names are compared after lowercasing and trimming, so "/SqlPw" is
                         // masked too. Only the value is hidden; the name is kept so the log shows
                         // which password was supplied.
@@ -679,9 +680,9 @@ namespace CustomActionExe
             {
                 foreach (string strArg in args)
                 {
-                    string[] strParts = strArg.Split('=');
-                    // A value containing '=' is cut at its second '='; only the text between the
-                    // first and second '=' is stored.
+                    string[] strParts = strArg.Split(new char[] { '=' }, 2);
+                    // Only the first '=' separates the name from the value; any later '=' stays
+                    // in the stored value.
                     if (strParts.Length >= 2)
                     {
                         // Keys are lowercased and every '/' is removed, so "/TargetDir=x" and

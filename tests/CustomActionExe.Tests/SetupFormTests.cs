@@ -65,7 +65,7 @@ namespace CustomActionExe.Tests
                 Assert.Equal(strService, Get(f, "_strVaultServiceDir"));
                 Assert.Equal(Path.Combine(strService, "VaultIndexService"), Get(f, "_strIndexServiceDir"));
                 Assert.Equal(Path.Combine(_strDir, "TelraRa"), Get(f, "_strWebDavDir"));
-                Assert.Equal("a", Get(f, "_adminPw"));
+                Assert.Equal("a=b", Get(f, "_adminPw"));
                 Assert.True((bool)Get(f, "_bSilent"));
                 Assert.True((bool)Get(f, "_bDropDb"));
                 Assert.Equal(2, Get(f, "_nAuthType"));
