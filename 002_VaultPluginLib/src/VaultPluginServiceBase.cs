@@ -46,13 +46,14 @@ namespace VaultPluginLib
 
             if (!string.IsNullOrEmpty(strSecurityToken))
             {
-              // An unparsable value throws and is swallowed, so the setting is read again on the
+              // An unparsable value throws and is logged, so the setting is read again on the
               // next access.
               _guidSecurityToken = new Guid(strSecurityToken);
             }
           }
           catch
           {
+            VaultLib.SimpleLogger.Log.WriteLine(null, "The SecurityToken setting could not be parsed.");
           }
 
           return (_guidSecurityToken.HasValue) ? _guidSecurityToken.Value : new Guid();
@@ -82,7 +83,8 @@ namespace VaultPluginLib
     {
 
       int nReturn = 0;
-      if (this.SecurityToken != guidSecurityToken)
+      Guid guidExpectedToken = this.SecurityToken;
+      if (guidExpectedToken == Guid.Empty || guidExpectedToken != guidSecurityToken)
       {
         nReturn = 1027;
         short nCount = IncrementInvalidTokenCount();

@@ -34,6 +34,23 @@ namespace VaultPluginLib.Tests
       Assert.Equal(1027, svc.Check(Guid.NewGuid()));
     }
 
+    /// <summary>
+    /// Reads the token from appSettings, which hold none here.
+    /// </summary>
+    class UnconfiguredService : VaultPluginServiceBase
+    {
+      public int Check(Guid guidToken)
+      {
+        return DoSecurityTokenCheck(guidToken, "Check");
+      }
+    }
+
+    [Fact]
+    public void WithoutAConfiguredToken_TheEmptyTokenIsRefused()
+    {
+      Assert.Equal(1027, new UnconfiguredService().Check(Guid.Empty));
+    }
+
     [Fact]
     public void RepeatedBadTokens_SlowDownFromTheFifthOn_ButNotGoodTokens()
     {
