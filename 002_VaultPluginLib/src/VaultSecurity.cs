@@ -97,7 +97,7 @@ namespace VaultPluginLib
 			// lookup do not affect paths already cached.
 			if (bCacheSecurityChecks)
 			{
-				_htCheckedItems = new Hashtable();
+				_htCheckedItems = Hashtable.Synchronized(new Hashtable());
 			}
 		}
 
