@@ -349,7 +349,7 @@ namespace CustomActionExe
         static public XmlElement GetAppSettingChildElement(XmlNode xAppSetting, string strSection)
         {
             // Returns null when no add element has this key.
-            return (XmlElement)xAppSetting.SelectSingleNode("//add[@key='" + strSection + "']");
+            return (XmlElement)xAppSetting.SelectSingleNode("add[@key='" + strSection + "']");
         }
 
         static public XmlElement GetAppSettingChildElement(XmlDocument xDoc, string strSection)
@@ -421,9 +421,8 @@ namespace CustomActionExe
                         XmlElement xElem = GetAppSettingChildElement(xAppSettings, strSection);
                         if (xElem != null)
                         {
-                            // The value is HTML-encoded before SetAttribute, which escapes again
-                            // on save: a&b is stored as a&amp;b and written as a&amp;amp;b.
-                            xElem.SetAttribute("value", HttpUtility.HtmlEncode(strValue));
+                            // The value is stored as given; the XML writer escapes it on save.
+                            xElem.SetAttribute("value", strValue);
                         }
                         else
                         {
@@ -436,8 +435,8 @@ namespace CustomActionExe
                             if (xWhiteSpace == null) xWhiteSpace = xDoc.CreateTextNode(String.Format("{0}    ", Environment.NewLine));
                             xLastChild = xAppSettings.InsertAfter(xWhiteSpace, xLastChild);
                             xElem = xDoc.CreateElement("add");
-                            xElem.SetAttribute("key", HttpUtility.HtmlEncode(strSection));
-                            xElem.SetAttribute("value", HttpUtility.HtmlEncode(strValue));
+                            xElem.SetAttribute("key", strSection);
+                            xElem.SetAttribute("value", strValue);
                             xLastChild = xAppSettings.InsertAfter(xElem, xLastChild);
                         }
 

@@ -225,10 +225,10 @@ namespace CustomActionExe
                             Helpers.SetSecurityToken(appSettingsNode, _guidSecurityToken, true);
                         }
 
-                        // The path "//add" searches the whole document, not only appSettings. The
+                        // Only the add children of appSettings are searched. The
                         // children of the old setting are moved into the WorkingFolderAssociations
                         // section.
-                        XmlNode oldNode = appSettingsNode.SelectSingleNode("//add[@key='shadowfolder_workingfolderassociations']");
+                        XmlNode oldNode = appSettingsNode.SelectSingleNode("add[@key='shadowfolder_workingfolderassociations']");
                         if (oldNode != null)
                         {
                             // AppendChild moves the node out of oldNode, so FirstChild advances on

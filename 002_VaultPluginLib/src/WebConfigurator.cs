@@ -58,7 +58,7 @@ namespace VaultPluginLib
 
     public static XmlElement GetAppSettingChildElement(XmlNode xAppSetting, string strSection)
     {
-      foreach (XmlNode xNode in xAppSetting.SelectNodes("//add"))
+      foreach (XmlNode xNode in xAppSetting.SelectNodes("add"))
       {
         XmlElement xElement = xNode as XmlElement;
         // The key comparison is exact and case-sensitive, and the first match wins.
@@ -101,9 +101,8 @@ namespace VaultPluginLib
             XmlElement xSection = GetAppSettingChildElement(xAppSettings, strSection);
             if (xSection != null)
             {
-              // The value is HTML-encoded before saving and GetWebConfigSetting does not decode
-              // it, so "a&b" reads back as "a&amp;b".
-              xSection.SetAttribute("value", HttpUtility.HtmlEncode(strValue));
+              // The value is stored as given; the XML writer escapes it, so "a&b" reads back as "a&b".
+              xSection.SetAttribute("value", strValue);
             }
             else
             {
@@ -111,7 +110,7 @@ namespace VaultPluginLib
               xSection = xDoc.CreateElement("add");
 
               xSection.SetAttribute("key", strSection);
-              xSection.SetAttribute("value", HttpUtility.HtmlEncode(strValue));
+              xSection.SetAttribute("value", strValue);
 
               xAppSettings.AppendChild(xSection);
             }

@@ -35,14 +35,27 @@ namespace VaultPluginLib.Tests
       Assert.True(WebConfigurator.SetWebConfigSetting(_strDir, "b", "x&y"));
 
       Assert.Equal("2", WebConfigurator.GetWebConfigSetting(_strDir, "a"));
-      // Values are stored HTML-encoded and read back as stored.
-      Assert.Equal("x&amp;y", WebConfigurator.GetWebConfigSetting(_strDir, "b"));
+      // Values are read back as given.
+      Assert.Equal("x&y", WebConfigurator.GetWebConfigSetting(_strDir, "b"));
       Assert.Null(WebConfigurator.GetWebConfigSetting(_strDir, "A"));
 
       XmlDocument xDoc = new XmlDocument();
       xDoc.Load(WebConfigurator.GetWebConfigFullPath(_strDir));
       Assert.Equal(2, xDoc.SelectNodes("/configuration/appSettings/add").Count);
       Assert.Equal("b", ((XmlElement)xDoc.SelectSingleNode("/configuration/appSettings").LastChild).GetAttribute("key"));
+    }
+
+    [Fact]
+    public void SetWebConfigSetting_LeavesTheSameKeyInAnotherSectionAlone()
+    {
+      WriteConfig("<configuration><other><add key=\"a\" value=\"0\"/></other><appSettings><add key=\"a\" value=\"1\"/></appSettings></configuration>");
+
+      Assert.True(WebConfigurator.SetWebConfigSetting(_strDir, "a", "2"));
+
+      Assert.Equal("2", WebConfigurator.GetWebConfigSetting(_strDir, "a"));
+      XmlDocument xDoc = new XmlDocument();
+      xDoc.Load(WebConfigurator.GetWebConfigFullPath(_strDir));
+      Assert.Equal("0", ((XmlElement)xDoc.SelectSingleNode("/configuration/other/add")).GetAttribute("value"));
     }
 
     [Fact]
