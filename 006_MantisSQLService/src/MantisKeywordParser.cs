@@ -652,11 +652,11 @@ namespace MantisSQLService
 						}
 
 						nTextStart = i + 1;
-						
-						// Entity counters reset only at a delimiter, so a non-delimiter entity
-						// remains part of the word's raw text.
-						nHtmlEntityLen = nExtra = 0;
 					}
+
+					// Entity counters reset after every parsed character, so a non-delimiter
+					// entity remains part of the word's raw text.
+					nHtmlEntityLen = nExtra = 0;
 				}
 
 				if( bInHtmlEntity )

@@ -80,4 +80,12 @@ public class MantisKeywordParserTests
 		Assert.Equal("<kw word=\"bold\" area=\"2\" idx=\"0\"/><kw word=\"x\" area=\"2\" idx=\"1\"/><kw word=\"&amp;amp;\" area=\"2\" idx=\"2\"/><kw word=\"y\" area=\"2\" idx=\"3\"/>",
 			MantisKeywordParser.ParseStringIntoXmlKeywords(conn, conn.GetDbResource("XmlFmtKeyword"), 2, true, "<b>bold</b>x&amp;y"));
 	}
+
+	[Fact]
+	public void EntityInsideAWordStaysWithTheWord()
+	{
+		MantisSqlConn conn = CreateConn();
+		Assert.Equal("<kw word=\"caf&amp;eacute;\" area=\"2\" idx=\"0\"/><kw word=\"x\" area=\"2\" idx=\"1\"/>",
+			MantisKeywordParser.ParseStringIntoXmlKeywords(conn, conn.GetDbResource("XmlFmtKeyword"), 2, true, "caf&eacute;,x"));
+	}
 }
