@@ -96,9 +96,15 @@ namespace MantisSQLService
 			{
 				// Any transaction still open is rolled back before the connection closes, so work
 				// that was never committed is discarded.
-				RollbackTransaction();
-
-				_conn.Close();
+				try
+				{
+					RollbackTransaction();
+				}
+				finally
+				{
+					_tran = null;
+					_conn.Close();
+				}
 			}
 		}
 
