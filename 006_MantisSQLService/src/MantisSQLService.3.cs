@@ -690,7 +690,7 @@ namespace MantisSQLService
 
 				try
 				{
-					reader = cmd.ExecuteReader(CommandBehavior.SingleResult | CommandBehavior.SingleRow);
+					reader = cmd.ExecuteReader(CommandBehavior.SingleResult);
 				}
 				catch(Exception)
 				{
@@ -812,8 +812,8 @@ namespace MantisSQLService
 						
 				if(reader != null)
 				{
-					// When no row comes back, the reader is not closed here, the return value is
-					// never checked, and arOldNewValues stays null.
+					// When no row comes back, the reader is closed without checking the return
+					// value, and arOldNewValues stays null.
 					if(reader.Read() == true)
 					{
 						try
@@ -845,6 +845,10 @@ namespace MantisSQLService
 							default:
 								break;
 						}
+					}
+					else
+					{
+						reader.Close();
 					}
 				}
 			}
