@@ -297,10 +297,10 @@ namespace MantisSQLService
 							// date is the sort column.
 							if (string.Compare(mantisItemQuerySort.Column, "imilestonegoaldate", true, CultureInfo.CurrentCulture) == 0)
 							{
-								// Records "imilestone" as used, so a later sort entry on that
+								// Records "imilestonename" as used, so a later sort entry on that
 								// exact column is skipped, because the goal-date sort has already
 								// brought the milestone name in as a tiebreaker.
-								addedColumns["imilestone"] = 1;
+								addedColumns["imilestonename"] = 1;
 
 								if (mantisItemQuerySort.SortAscending)
 								{
