@@ -429,7 +429,7 @@ namespace MantisSQLService {
             }
             // The out values keep their empty defaults unless the procedure returned a row,
             // regardless of the return code.
-            switch ((int)paramErrval.Value) {
+            switch ((paramErrval.Value is int) ? (int)paramErrval.Value : (int)ResultCode.DELETE_ATTACHMENT_FAILED) {
                 case (int)ResultCode.SUCCESS:
                     nRetVal = (int)ResultCode.SUCCESS;
                     break;
