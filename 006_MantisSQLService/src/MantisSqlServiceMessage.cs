@@ -891,9 +891,9 @@ namespace MantisSQLService
             objParamUID.Value = nUID;
             objCmd.Parameters.Add(objParamUID);
 
-            SqlParameter objParamValue = new SqlParameter(conn.GetDbResource("PrefValueParam"), SqlDbType.NVarChar, 3584);
-            objParamValue.Value = strValue;
-            objCmd.Parameters.Add(objParamValue);
+            SqlParameter objParamName = new SqlParameter(conn.GetDbResource("PrefNameParam"), SqlDbType.NVarChar, 128);
+            objParamName.Value = strName;
+            objCmd.Parameters.Add(objParamName);
 
             SqlDataReader objRdr = null;
             try
