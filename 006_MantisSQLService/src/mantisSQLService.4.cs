@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using MantisLib;
 using System.Text;
+using System.Globalization;
 using System.Web;
 using System.Collections.Generic;
 
@@ -281,7 +282,7 @@ namespace MantisSQLService
 						,tmp.TimeEstimateUnitID
 						,tmp.PlatformID
 						,HttpUtility.HtmlEncode(tmp.Tags)
-						,((tmp.DueDate != MantisDate.EmptyDate()) ? String.Format("dd=\"{0}\"",tmp.DueDate.ToUniversalTime()):String.Empty)
+						,((tmp.DueDate != MantisDate.EmptyDate()) ? String.Format("dd=\"{0}\"",tmp.DueDate.ToUniversalTime().ToString("s", CultureInfo.InvariantCulture)):String.Empty)
 						);
 				}
 				sbXML.Append(conn.GetDbResource("XmlRootClose"));
