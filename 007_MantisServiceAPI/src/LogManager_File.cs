@@ -214,11 +214,10 @@ namespace MantisServiceAPI
 							break;
 						case DNLogArchiveType.Weekly:
 							{
-								// Any entry stamped on a Sunday triggers archiving. The creation
-								// date is reset to that Sunday afterwards, so the check fires
-								// again on each later Sunday entry without a second archive copy
-								// clashing, because the name stays the same and Copy overwrites.
-								if ( ( dt.DayOfWeek == DayOfWeek.Sunday ) || HasWeekPassed(dtLogCreationTime, dt) ) 
+								// An entry stamped on a Sunday later than the creation day triggers
+								// archiving. The creation date is reset to that Sunday afterwards,
+								// so later entries on the same Sunday do not archive again.
+								if ( ( dt.DayOfWeek == DayOfWeek.Sunday && dt.Date > dtLogCreationTime.Date ) || HasWeekPassed(dtLogCreationTime, dt) ) 
 								{
 									bRetVal = true;
 									strArchivedName = strArchivePath;
@@ -398,11 +397,14 @@ namespace MantisServiceAPI
 					// Archiving closes the stream, copies the log to the dated name, truncates the
 					// original, then sets the creation date to the entry's day. This order keeps
 					// the copy complete before truncation. If the reopen fails, objStream is left
-					// closed and later writes go to the backup log.
+					// null and later entries are not written to the file.
 					if ( le != null && DoesLogNeedArchived( tmLogCreate, le.Timestamp, out strFileName ) && strFileName != null ) 
 					{
-						objStream.Flush();
-						objStream.Close();
+						if ( objStream != null )
+						{
+							objStream.Flush();
+							objStream.Close();
+						}
 
 						CopyLog( strFileName );
 
@@ -420,6 +422,7 @@ namespace MantisServiceAPI
 						}
 						catch( Exception e )
 						{
+							objStream = null;
 							MantisServiceAPI.WriteToBackupLog( string.Format( MantisServiceAPI.GetResourceString( "LogStreamOpenError" ), _strLogFile ) + " " + MantisServiceAPI.GetExceptionErrorString( e ) );
 						}
 					}

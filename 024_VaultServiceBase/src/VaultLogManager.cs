@@ -414,8 +414,11 @@ namespace VaultServiceBase
 									if (le != null && DoesLogNeedArchived(dtLogCreationTime, le.Timestamp, out strTemp) && strTemp != null)
 									{
 										// 1.  Flush and close the stream
-										sw.Flush();
-										sw.Close();
+										if (sw != null)
+										{
+											sw.Flush();
+											sw.Close();
+										}
 										// 2.  Copy the log as strTemp
 										CopyLog(strTemp);
 										// 3.  Delete the log
@@ -438,6 +441,7 @@ namespace VaultServiceBase
 										}
 										catch
 										{
+											sw = null;
 											// no worries, next time if it fails it'll be empty...again
 										}
 									}
