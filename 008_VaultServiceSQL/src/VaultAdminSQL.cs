@@ -542,6 +542,7 @@ namespace VaultServiceSQL
                                                 VaultDateTime.LocalKind);
           vbc.Add(backup);
         }
+        reader.Close();
       }
       if (conn != null && conn.GetLogLevel() == 1)
         conn.LogMessage(VaultLogEntryType.Verbose, "DB: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " finished.");
@@ -4182,8 +4183,11 @@ namespace VaultServiceSQL
         nLogLevel = connection.GetLogLevel();
         if (nLogLevel == 1)
           connection.LogMessage(VaultLogEntryType.Verbose, "DB: " + strMethodName + " started.");
-        // No name parameter is attached, so the plugin name argument does not reach the procedure.
+        // The plugin name is passed to the procedure as the name parameter.
         SqlCommand command = connection.CreateSqlStoredProc(connection.GetDbResource("GetPluginsByName"));
+        SqlParameter nameParam = new SqlParameter(connection.GetDbResource("NameParam"), SqlDbType.NVarChar, VaultStrings.MAX_PLUGIN_NAME_SIZE);
+        nameParam.Value = strPluginName;
+        command.Parameters.Add(nameParam);
         try
         {
           SqlDataReader reader = command.ExecuteReader();
@@ -4245,8 +4249,8 @@ namespace VaultServiceSQL
             reader = command.ExecuteReader(CommandBehavior.SingleResult | CommandBehavior.SingleRow);
             if (reader.Read())
             {
-              // The entry is always marked as the master table, whichever database was queried.
-              vpdi = new VaultPluginDatabaseInfo(VaultPluginDatabaseInfo.DatabaseOrigins.DatabaseMasterTable,
+              // The entry is marked with the database that was queried.
+              vpdi = new VaultPluginDatabaseInfo(dbo,
                                                   bufPluginURLHash, reader.GetString(1), reader.GetString(2), (ulong)(reader.GetInt64(3)), reader.GetBoolean(4));
               nRetVal = 0;
             }

@@ -56,10 +56,11 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(0, VaultAdminSQL.CreateBackup(conn, strFile, "before delete"));
 				Assert.Equal(0, VaultAdminSQL.DeleteGroup(conn, 1, FindGroup(conn, strName)));
 				Assert.Equal(0, FindGroup(conn, strName));
-				// ListBackups leaves its reader open, so it comes last on a connection
+				// ListBackups closes its reader, so the connection takes further commands
 				VaultBackupColl backups;
 				Assert.Equal(0, VaultAdminSQL.ListBackups(conn, out backups));
 				Assert.Contains(backups.ToArray(), b => ((VaultBackup)b).FileName == strFile && ((VaultBackup)b).Description == "before delete");
+				Assert.Equal(0, FindGroup(conn, strName));
 			}
 			finally
 			{

@@ -51,6 +51,11 @@ namespace VaultServiceSQL.Tests
 				// the plugins of an event as the Shadow Folders page reads them to find its stale registrations: one entry each, named
 				Assert.Equal(0, VaultSqlSCC.GetPluginInfo(conn, 8, out list));
 				Assert.Equal("VaultIndexService.VaultIndexService", Assert.Single(list, p => p.URL == strURL).Type);
+				// a name picks that plugin's URL, not the first registered one
+				string strName = "Acme.Url" + Guid.NewGuid().ToString("N"), strURLNamed = strURL.Replace("/p", "/z"), strURLFound;
+				Assert.Equal(0, VaultAdminSQL.RegisterPluginNotification(conn, strURLNamed, strName, new ulong[] { 8 }));
+				Assert.Equal(0, VaultAdminSQL.GetPluginURLByName(conn, strName, out strURLFound));
+				Assert.Equal(strURLNamed, strURLFound);
 			}
 			finally
 			{
@@ -73,6 +78,9 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(VaultPluginDatabaseInfo.DatabaseOrigins.Vault, vpdi1.DatabaseOrigin);
 				Assert.Equal(VaultPluginDatabaseInfo.DatabaseOrigins.Dragnet, vpdi2.DatabaseOrigin);
 				Assert.NotEqual(vpdi1.URLHashBase64, vpdi2.URLHashBase64);
+				// as the plugin page looks one up to edit it: marked with the database it was read from
+				Assert.Equal(0, VaultAdminSQL.GetPluginInfoByNameAndHash(conn, VaultPluginDatabaseInfo.DatabaseOrigins.Dragnet, "Acme.Two", vpdi2.URLHash, out vpdi2));
+				Assert.Equal(VaultPluginDatabaseInfo.DatabaseOrigins.Dragnet, vpdi2.DatabaseOrigin);
 			}
 			finally
 			{
