@@ -752,15 +752,14 @@ namespace VaultServiceSQL
 						if ((vfso.Version != vfso2.Version) || 
 							(vfso.PinFromObjVerID != vfso2.PinFromObjVerID))
 						{
-							// When bCreateFileDelta is false, file entries fall into the folder
-							// branch and are cast to VaultFolder.
+							// When bCreateFileDelta is false, file entries are left out.
 							if ((vfso.Type == (short)vSCC.ItemType.File) &&
 								(bCreateFileDelta != false))
 							{
 								numberOfDifferencesFound++;
 								fd = CreateFileDelta(htSharedItems, vfso2 as VaultFile, (vfso.Name == vfso2.Name) ? 5 : 4);
 							}
-							else
+							else if (vfso.Type != (short)vSCC.ItemType.File)
 							{
 								fdsd = DiffSubFolders(vusr, htSharedItems, strFolderPath, (VaultFolder)vfso, (VaultFolder)vfso2, ref numberOfDifferencesFound);
 							}
@@ -775,14 +774,15 @@ namespace VaultServiceSQL
 						// deletion and a target-only entry is an addition.
 						if (vfso.ID < vfso2.ID)
 						{
-							numberOfDifferencesFound++;
 							if ((vfso.Type == (short)vSCC.ItemType.File) &&
 								(bCreateFileDelta != false))
 							{
+								numberOfDifferencesFound++;
 								fd = CreateFileDelta(htSharedItems, vfso as VaultFile, 2);
 							}
-							else
+							else if (vfso.Type != (short)vSCC.ItemType.File)
 							{
+								numberOfDifferencesFound++;
 								// A deleted folder is reported as one entry with no files and no
 								// subtree, and it counts as one difference.
 								fdsd = CreateFolderDelta(htSharedItems, (VaultFolder)vfso, 2, false, ref numberOfDifferencesFound);
@@ -797,7 +797,7 @@ namespace VaultServiceSQL
 								numberOfDifferencesFound++;
 								fd = CreateFileDelta(htSharedItems, vfso2 as VaultFile, 1);
 							}
-							else
+							else if (vfso2.Type != (short)vSCC.ItemType.File)
 							{
 								fdsd = DiffSubFolders(vusr, htSharedItems, strFolderPath, null, (VaultFolder)vfso2, ref numberOfDifferencesFound);
 							}
@@ -814,7 +814,7 @@ namespace VaultServiceSQL
 						numberOfDifferencesFound++;
 						fd = CreateFileDelta(htSharedItems, vfso as VaultFile, 2);
 					}
-					else
+					else if (vfso.Type != (short)vSCC.ItemType.File)
 					{
 						fdsd = CreateFolderDelta(htSharedItems, (VaultFolder)vfso, 2, false, ref numberOfDifferencesFound);
 					}
@@ -828,7 +828,7 @@ namespace VaultServiceSQL
 						numberOfDifferencesFound++;
 						fd = CreateFileDelta(htSharedItems, vfso2 as VaultFile, 1);
 					}
-					else
+					else if (vfso2.Type != (short)vSCC.ItemType.File)
 					{
 						fdsd = DiffSubFolders(vusr, htSharedItems, strFolderPath, null, (VaultFolder)vfso2, ref numberOfDifferencesFound);
 					}
@@ -1752,7 +1752,7 @@ namespace VaultServiceSQL
 
 					// A folder that is visible only because of a readable descendant has its files
 					// removed.
-					if((result > 0) && ((rights <= 1)))
+					if((result > 0) && ((rights & 1) == 0))
 					{
 						vfd.Folders[i].Files = null;
 					}

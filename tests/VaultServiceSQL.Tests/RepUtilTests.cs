@@ -133,6 +133,23 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void DiffRepTrees_LeavesOutChangedFilesOfAFolderSeenOnlyThroughAChild()
+		{
+			VaultFolder vfBase = Folder(1, 1, "$"), vfTarget = Folder(1, 2, "$");
+			VaultFolder subBase = Folder(20, 1, "sub"), subTarget = Folder(20, 2, "sub");
+			File(subBase, 21, 1, "b.txt");
+			File(subTarget, 21, 2, "b.txt");
+			vfBase.AddFolderEntryForBuild(1, subBase);
+			vfTarget.AddFolderEntryForBuild(2, subTarget);
+			VaultRepositoryDelta rd = null;
+			int nDiffs;
+
+			VaultRepUtil.DiffRepTrees(Rights(1, "$/sub", 0u, "$/sub/x", 1u), null, Rep(1, vfBase, true), Rep(2, vfTarget, true), ref rd, out nDiffs);
+
+			Assert.Null(Find(rd.Root.Folders, 20).Files);
+		}
+
+		[Fact]
 		public void ApplySecurityRights_DropsUnreadableFolders_AndFilesOfFoldersSeenOnlyThroughAChild()
 		{
 			VaultFolderDelta root = new VaultFolderDelta();
@@ -146,7 +163,8 @@ namespace VaultServiceSQL.Tests
 			VaultRepositoryDelta rep = new VaultRepositoryDelta();
 			rep.Root = root;
 
-			VaultRepositoryDelta ret = VaultRepUtil.ApplySecurityRightsToDelta(rep, Rights(1, "$/a", 0u, "$/a/b", 1u, "$/c", 0u));
+			// d is readable and has a readable child: it keeps its files
+			VaultRepositoryDelta ret = VaultRepUtil.ApplySecurityRightsToDelta(rep, Rights(1, "$/a", 0u, "$/a/b", 1u, "$/c", 0u, "$/d/e", 1u));
 
 			Assert.Equal(new[] { "a", "d" }, Array.ConvertAll(ret.Root.Folders, f => f.Name));
 			Assert.Null(ret.Root.Folders[0].Files);
