@@ -25,9 +25,8 @@ namespace VaultServiceSQL
 		/// <returns>The added parameter object</returns>
 		public static SqlParameter AddOutputParam(SqlCommand cmd, SqlDbType type, string paramResource)
 		{
-			// This goes through the int overload, so the parameter is an Int with a starting value
-			// of 0. The type argument is not used.
-			SqlParameter sqlP = AddParam(cmd, paramResource, 0);
+			// The parameter is bound with the requested type and no starting value.
+			SqlParameter sqlP = AddParam(cmd, paramResource, type, (object)DBNull.Value);
 			sqlP.Direction = ParameterDirection.Output;
 			return sqlP;
 		}

@@ -10,7 +10,7 @@ namespace VaultServiceSQL.Tests
 	public class SqlHelperTests
 	{
 		[Fact]
-		public void ParamHelpers_BindNullStringsAsEmpty_BoolsAsBits_AndOutputsAsIntZero()
+		public void ParamHelpers_BindNullStringsAsEmpty_BoolsAsBits_AndOutputsAsTheRequestedType()
 		{
 			SqlCommand cmd = new SqlCommand();
 
@@ -21,9 +21,9 @@ namespace VaultServiceSQL.Tests
 			Assert.Equal(SqlDbType.Bit, cmd.Parameters["@b"].SqlDbType);
 
 			SqlParameter o = VaultSqlBase.AddOutputParam(cmd, SqlDbType.BigInt, "@o");
-			Assert.Equal(SqlDbType.Int, o.SqlDbType);
+			Assert.Equal(SqlDbType.BigInt, o.SqlDbType);
 			Assert.Equal(ParameterDirection.Output, o.Direction);
-			Assert.Equal(0, o.Value);
+			Assert.Equal(DBNull.Value, o.Value);
 		}
 
 		[Fact]
