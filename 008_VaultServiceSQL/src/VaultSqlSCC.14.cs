@@ -528,7 +528,7 @@ namespace VaultServiceSQL
 								{
 									nUserID = dr.GetInt32(0);
 									vdModDate = new VaultDateTime(dr.GetDateTime(1).ToLocalTime(), VaultDateTime.LocalKind);
-									dr.GetInt32(2);
+									nItemType = dr.GetInt32(2);
 
 									// On a change of user or date, the items gathered so far are
 									// stored on the previous promotion and a fresh list begins.
@@ -609,10 +609,13 @@ namespace VaultServiceSQL
 					}
 				}
 
-				// The procedure's return value decides the final code and replaces any code set
-				// above: a nonzero value gives 1904.
-				nRet = ((int)paramRetVal.Value == VaultServiceRc.API_SUCCESS) ? 
-					VaultServiceRc.API_SUCCESS : 1904;
+				// When the reads above succeeded, the procedure's return value decides the final
+				// code: a nonzero value gives 1904.
+				if (nRet == VaultServiceRc.API_SUCCESS)
+				{
+					nRet = ((int)paramRetVal.Value == VaultServiceRc.API_SUCCESS) ? 
+						VaultServiceRc.API_SUCCESS : 1904;
+				}
 			}
 
 			if (strMethodName != null)
