@@ -42,7 +42,7 @@ namespace VaultServiceSQL
                 }
                 // If a new transaction could not be started, nothing is read and err stays
                 // eGenDbRepositoryTree.
-                if (bTransactionStarted == true)
+                if (bExecuteTransaction == false || bTransactionStarted == true)
                 {
                     err = VaultError.eReadingDb;
                     SqlCommand cmd = conn.CreateSqlStoredProc(conn.GetDbResource("GetRepositoryDelta"));
@@ -97,6 +97,7 @@ namespace VaultServiceSQL
                         {
                             conn.LogException(e);
                             err = VaultError.eCreatingFromDb;
+                            rep = null;
                         }
                         finally
                         {
