@@ -1300,6 +1300,11 @@ namespace VaultServiceSQL
                     conn.LogException(oEx);
                     nStat = 1104;
                 }
+                finally
+                {
+                    if (reader != null && !reader.IsClosed)
+                        reader.Close();
+                }
             }
             if (conn != null)
                 conn.LogMessage(VaultLogEntryType.INFORMATION_MESSAGE, "DB: " + MethodInfo.GetCurrentMethod().Name + " finished.");

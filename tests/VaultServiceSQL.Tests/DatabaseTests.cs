@@ -54,6 +54,22 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void ListExternalSources_LeavesTheConnectionFreeForTheNextCommand()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				VaultExternalSource[] sources;
+				Assert.Equal(0, VaultSqlSystem.ListExternalSources(conn, out sources));
+				Assert.True(AddRepository(conn, NewName("xs")) > 0);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void AddRepository_IsListed()
 		{
 			VaultSqlConn conn = Open();
