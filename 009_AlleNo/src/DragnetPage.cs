@@ -27,8 +27,8 @@ namespace AlleNo
 					{
 						foreach (MantisUser user in ocUsers)
 						{
-							// First-time lookup compares logins ignoring case, but the user-change
-							// branch below compares them with case.
+							// First-time lookup compares logins ignoring case, as does the user-change
+							// branch below.
 							if (string.Compare(user.Login, User.Identity.Name, true) == 0)
 							{
 								Session["Login"] = User.Identity.Name;
@@ -48,7 +48,7 @@ namespace AlleNo
 					{
 						foreach (MantisUser user in ocUsers)
 						{
-							if (user.Login == User.Identity.Name)
+							if (string.Compare(user.Login, User.Identity.Name, true) == 0)
 							{
 								Session["Login"] = User.Identity.Name;
 								Session["curr_uid"] = user.ID;
