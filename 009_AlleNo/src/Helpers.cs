@@ -318,6 +318,7 @@ namespace AlleNo
 				{
 					string strCookieVal = mPage.Request.Cookies[FormsAuthentication.FormsCookieName].Value;
 					FormsAuthentication.Decrypt(strCookieVal);
+					throw;
 				}
 			}
 			else
@@ -809,7 +810,7 @@ namespace AlleNo
                 {
                     ListProjects(mPage);
 
-                    mProjCache = (Hashtable)mPage.Session[nProjectID.ToString()];
+                    mProjCache = (Hashtable)mPage.Session[nProjectID.ToString()] ?? new Hashtable();
                 }
 
                 if (mProjCache["User_List"] != null)
@@ -2237,7 +2238,10 @@ namespace AlleNo
 				if ((int) ErrorCode.Success == nStatus)
 				{
 					mPage.Session["milestone"] = mPage.Application["milestone"];
-					projectCache["Milestone_List"] = mMiles;
+					if (projectCache != null)
+					{
+						projectCache["Milestone_List"] = mMiles;
+					}
 				}
 				else
 				{
@@ -2415,7 +2419,10 @@ namespace AlleNo
 				if ((int) ErrorCode.Success == nStatus)
 				{
 					mPage.Session["category"] = mPage.Application["category"];
-					projectCache["catlist"] = mCats;
+					if (projectCache != null)
+					{
+						projectCache["catlist"] = mCats;
+					}
 				}
 				else
 				{
@@ -5021,8 +5028,11 @@ namespace AlleNo
 					catch {}
 				}
 
-				mPage.Session["CurrentProject"] = mProject;
-				mPage.Session["pid"] = mProject.ID;
+				if (mProject != null)
+				{
+					mPage.Session["CurrentProject"] = mProject;
+					mPage.Session["pid"] = mProject.ID;
+				}
 			}
 			else
 			{
@@ -5416,6 +5426,7 @@ namespace AlleNo
 			catch (Exception e)
 			{
 				Helpers.LogException("Helpers::GetOpenItemTags", e, 1105);
+				nStatus = 1;
 			}
 			return nStatus;
 		}
