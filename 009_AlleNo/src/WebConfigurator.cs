@@ -62,9 +62,9 @@ namespace AlleNo
 			// A null key is matched as an empty string, so it finds an entry whose key attribute
 			// is empty.
 			String strKey = strSection ?? String.Empty;
-			// The leading // searches the whole document, not only this node, so an add element
-			// under another section with the same key can match first.
-			foreach (XmlNode xNode in xAppSetting.SelectNodes("//add[@key]"))
+			// Only direct add children of this node are searched, so add elements under other
+			// sections are not matched.
+			foreach (XmlNode xNode in xAppSetting.SelectNodes("add[@key]"))
 			{
 				XmlElement xElem = xNode as XmlElement;
 				if (xElem != null && xElem.GetAttribute("key") == strKey)
