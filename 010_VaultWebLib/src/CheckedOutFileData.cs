@@ -262,7 +262,7 @@ namespace VaultWebLib
                             }
                             break;
                         case WHEN_FIELDNAME:
-                            nRetval = lx.When.CompareTo(ly.When);
+                            nRetval = VaultDateTime.Compare(lx._when, ly._when);
                             if (nRetval == 0)
                             {
                                 nRetval = String.Compare(lx.FolderPath, ly.FolderPath, true);

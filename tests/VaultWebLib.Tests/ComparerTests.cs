@@ -102,4 +102,17 @@ public class ComparerTests
 		Assert.Equal("$/a", l[0].FolderPath);
 		Assert.Equal("x.txt", l[1].FileName);
 	}
+
+	[Fact]
+	public void CheckedOutFiles_ByWhenSortChronologically()
+	{
+		Type t = typeof(CheckedOutFileData);
+		List<CheckedOutFileData> l = new List<CheckedOutFileData> {
+			(CheckedOutFileData)Row(t, 1L, "$/a.txt", "ann", new VaultDateTime(2020, 2, 1), false),
+			(CheckedOutFileData)Row(t, 2L, "$/b.txt", "ann", new VaultDateTime(2020, 10, 1), false),
+			(CheckedOutFileData)Row(t, 3L, "$/c.txt", "ann", new VaultDateTime(2019, 12, 1), false) };
+		l.Sort((IComparer<CheckedOutFileData>)Row(t.GetNestedType("CheckedOutFileDataComparer", BindingFlags.NonPublic), "When"));
+
+		Assert.Equal(new long[] { 3, 1, 2 }, l.ConvertAll(f => f.FileID));
+	}
 }
