@@ -142,7 +142,7 @@ namespace VaultWebLib
 		{
 			// Drops the leaf name, then trims slashes at both ends: "$/a/b" becomes "$/a/" and
 			// then "$/a".
-			string parentPath = _path.Replace(_ExternalFolder.Name, "");
+			string parentPath = _path.EndsWith(_ExternalFolder.Name, StringComparison.Ordinal) ? _path.Substring(0, _path.Length - _ExternalFolder.Name.Length) : _path;
             parentPath = parentPath.Trim('/');
 			return new ExternalHierarchicalData(_vssOps, _externalID, parentPath);
 		}
