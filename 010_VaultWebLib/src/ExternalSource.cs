@@ -93,8 +93,8 @@ namespace VaultWebLib
 			}
 
 			/// <summary>
-			/// Path and type sort ascending, user name descending; ties and unknown fields fall
-			/// back to path, scaled by Ascending.
+			/// Path and type sort ascending, user name descending, each reversed by DESC; ties and
+			/// unknown fields fall back to path, scaled by Ascending.
 			/// </summary>
 			override protected int _Compare(object x, object y)
 			{
@@ -113,7 +113,7 @@ namespace VaultWebLib
 				if(cmpval == 0)
 					return string.Compare(lhs.Path, rhs.Path, true) * Ascending;
 				else
-					return cmpval;
+					return cmpval * Ascending;
 			}
 
 			private static bool eq(string a, string b)

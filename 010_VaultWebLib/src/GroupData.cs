@@ -153,13 +153,13 @@ namespace VaultWebLib
                 switch (Field)
                 {
                     case "Name":
-                        // Returns directly, so the Name sort is always case-insensitive ascending
-                        // and ignores Ascending.
-                        return String.Compare(itemX.Name, itemY.Name, true);
+                        // Returns directly, so the Name sort is always case-insensitive, in the
+                        // direction given by Ascending.
+                        return String.Compare(itemX.Name, itemY.Name, true) * Ascending;
                     case "Owner": retval = String.Compare(itemX.Owner, itemY.Owner, true);
                         // Flipping the sign when either value is blank moves blank Owner values to
-                        // the top. Name then breaks ties, with Ascending applied only to that
-                        // tie-break.
+                        // the top in ascending order. Name then breaks ties, with Ascending applied
+                        // to the whole result.
                         if (blank(itemX.Owner) || blank(itemY.Owner)) // multiply by -1 to put blanks first
                             retval *= -1;
                         break;
@@ -171,7 +171,7 @@ namespace VaultWebLib
                         break;
                 }
                 if (retval == 0) return String.Compare(itemX.Name, itemY.Name, true) * Ascending;
-                return retval;
+                return retval * Ascending;
             }
 
             private bool blank(string s)

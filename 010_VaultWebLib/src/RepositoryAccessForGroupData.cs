@@ -96,7 +96,7 @@ namespace VaultWebLib {
             protected override int _Compare(object x, object y) {
                 RepositoryAccessForUserData a = (RepositoryAccessForUserData)x; RepositoryAccessForUserData b = (RepositoryAccessForUserData)y; int r;
                 switch (Field) {
-                    case "Name": return String.Compare(a.Name, b.Name, true);
+                    case "Name": return String.Compare(a.Name, b.Name, true) * Ascending;
                     // Orders rights as No Access lowest and Full Admin highest, with Access
                     // between them; this relies on the exact display strings from
                     // Helpers.ToString.
@@ -104,9 +104,9 @@ namespace VaultWebLib {
                     case "InheritedFrom": r = String.Compare(a.InheritedFrom, b.InheritedFrom); break;
                     default: r = 0; break;
                 }
-                // Ties fall back to a case-insensitive name order scaled by Ascending; the "Name"
-                // case returns early, so it is never scaled by it here.
-                if (r == 0) { return String.Compare(a.Name, b.Name, true) * Ascending; } else return r;
+                // Ties fall back to a case-insensitive name order; every result is scaled by
+                // Ascending.
+                if (r == 0) { return String.Compare(a.Name, b.Name, true) * Ascending; } else return r * Ascending;
             }
         }
 

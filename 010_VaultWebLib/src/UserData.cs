@@ -34,7 +34,7 @@ namespace VaultWebLib
 				switch(Field)
 				{
 					// Login returns directly, with no path-based tiebreak.
-					case "Login": return string.Compare(lhs.Login, rhs.Login, true);
+					case "Login": return string.Compare(lhs.Login, rhs.Login, true) * Ascending;
 					case "Name": cmpval = string.Compare(lhs.Name, rhs.Name, true); break;
 					case "Email":
 						cmpval = string.Compare(lhs.Email, rhs.Email, true);
@@ -63,7 +63,7 @@ namespace VaultWebLib
 				if(cmpval == 0)
 					return string.Compare(lhs.Login, rhs.Login, true) * Ascending;
 				else
-					return cmpval;
+					return cmpval * Ascending;
 			}
 
 			private static bool eq(string a, string b)

@@ -54,17 +54,16 @@ public class ComparerTests
 	}
 
 	[Fact]
-	public void Groups_DescReversesOnlyTheNameTieBreak()
+	public void Groups_DescReversesTheWholeOrder()
 	{
 		object[] rows = {
 			Row(typeof(GroupData), 1, "alpha", "", "same", false),
 			Row(typeof(GroupData), 2, "beta", "", "same", false),
 			Row(typeof(GroupData), 3, "gamma", "", "other", false) };
 
-		Assert.Equal(new[] { "gamma", "beta", "alpha" }, Sorted(typeof(GroupData), "Description DESC", "Name", rows));
+		Assert.Equal(new[] { "beta", "alpha", "gamma" }, Sorted(typeof(GroupData), "Description DESC", "Name", rows));
 		Assert.Equal(new[] { "gamma", "alpha", "beta" }, Sorted(typeof(GroupData), "Description", "Name", rows));
-		// the name column itself always sorts ascending
-		Assert.Equal(new[] { "alpha", "beta", "gamma" }, Sorted(typeof(GroupData), "Name DESC", "Name", rows));
+		Assert.Equal(new[] { "gamma", "beta", "alpha" }, Sorted(typeof(GroupData), "Name DESC", "Name", rows));
 	}
 
 	[Fact]
