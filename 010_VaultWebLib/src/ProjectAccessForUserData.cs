@@ -13,13 +13,13 @@ namespace VaultWebLib {
             protected override int _Compare(object x, object y) {
                 ProjectAccessForUserData a = (ProjectAccessForUserData)x; ProjectAccessForUserData b = (ProjectAccessForUserData)y; int r;
                 switch (Field) {
-                    case "Name": return String.Compare(a.Name, b.Name, true);
-                    case "Rights": if (a.Rights == b.Rights) r = 0; else if (a.Rights == "No Access" || b.Rights == "Full Admin") r = -1; else r = 1; break;
+                    case "Name": return String.Compare(a.Name, b.Name, true) * Ascending;
+                    case "Rights": if (a.Rights == b.Rights) r = 0; else if (a.Rights == "No Access" || b.Rights == "Full Admin" || (a.Rights == "Read Only" && b.Rights == "Modify")) r = -1; else r = 1; break;
                     case "InheritedFrom": r = String.Compare(a.InheritedFrom, b.InheritedFrom); break;
                     default: r = 0; break;
                 }
-                // Ties fall back to a case-insensitive name order scaled by Ascending.
-                if (r == 0) { return String.Compare(a.Name, b.Name, true) * Ascending; } else return r;
+                // Ties fall back to a case-insensitive name order; every result is scaled by Ascending.
+                if (r == 0) { return String.Compare(a.Name, b.Name, true) * Ascending; } else return r * Ascending;
             }
         }
         

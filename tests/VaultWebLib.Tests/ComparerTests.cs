@@ -82,10 +82,11 @@ public class ComparerTests
 		Type t = typeof(ProjectAccessForUserData);
 		List<string> l = Sorted(t, "Rights", "Rights",
 			Row(t, 1, "u1", PermissionVal.FullAccess, PermissionType.USER, null),
+			Row(t, 4, "u4", PermissionVal.Modify, PermissionType.USER, null),
 			Row(t, 2, "u2", PermissionVal.ReadOnly, PermissionType.USER, null),
 			Row(t, 3, "u3", PermissionVal.NoAccess, PermissionType.USER, null));
 
-		Assert.Equal(new[] { "No Access", "Read Only", "Full Admin" }, l);
+		Assert.Equal(new[] { "No Access", "Read Only", "Modify", "Full Admin" }, l);
 	}
 
 	[Fact]
