@@ -170,6 +170,7 @@ namespace VaultWebLib
         }
         public override IHierarchicalEnumerable Select()
         {
+            if (_repository == null) return new RepositoryHierarchicalEnumerable();
             VaultFolder vFolder = GetVaultFolder(_path);
             RepositoryHierarchicalEnumerable repEnumerable = new RepositoryHierarchicalEnumerable();
             ArrayList arrFolders = new ArrayList();
@@ -256,7 +257,8 @@ namespace VaultWebLib
 
         public IHierarchyData GetParent()
         {
-            string strPath = _path.Replace(_vaultFolder.Name, "");
+            int nNameIndex = _path.LastIndexOf(_vaultFolder.Name);
+            string strPath = nNameIndex >= 0 ? _path.Remove(nNameIndex, _vaultFolder.Name.Length) : _path;
             strPath = strPath.Trim('/');
             return new RepositoryHierarchicalData(_tree, strPath, _repository);
         }
