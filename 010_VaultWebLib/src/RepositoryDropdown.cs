@@ -88,7 +88,7 @@ namespace VaultWebLib {
 			base.OnSelectedIndexChanged(e);
 			// The session value is updated before subscribers run, so handlers see the new
 			// repository.
-			Page.Session["RepID"] = this.SelectedValue;
+			Page.Session["RepID"] = int.Parse(this.SelectedValue);
 			if (NotifySelectedRepositoryChanged != null) {
 				this.NotifySelectedRepositoryChanged(this, e);
 			}
