@@ -164,7 +164,10 @@ namespace GarroLix
             AlleNo.Helpers.ListOpenInitView(Page, out str_view);
             // These four queries are stored in session under fixed keys; the Open and My Open tabs
             // pass those key names as "qg", so the keys and the tab URLs must stay in step.
-            // Int32.Parse throws here if no project was found and "pid" is missing or not numeric.
+            // Nothing is built if no project was found and "pid" is missing or not numeric.
+            int projectIDValue;
+            if (!Int32.TryParse(strProjectID, out projectIDValue))
+                return;
             Page.Session["OpenItems"] = AlleNo.Helpers.OpenItemsQuery(Int32.Parse(strProjectID), 0);
             Page.Session["MyOpenItems"] = AlleNo.Helpers.MyOpenItemsQuery(Int32.Parse(strProjectID));
             Page.Session["UnresolvedItems"] = AlleNo.Helpers.UnresolvedItemsQuery(Int32.Parse(strProjectID), 0);
@@ -347,14 +350,14 @@ namespace GarroLix
             // always in TabNames.
             HoverMenuExtender hoverExtender = new HoverMenuExtender();
             hoverExtender.PopupPosition = HoverMenuPopupPosition.Bottom;
-            hoverExtender.TargetControlID = SavedQueryLink.UniqueID;
-            hoverExtender.PopupControlID = ulsavedqueries.ClientID;
+            hoverExtender.TargetControlID = SavedQueryLink.ID;
+            hoverExtender.PopupControlID = ulsavedqueries.ID;
             Controls.Add(hoverExtender);
 
             HoverMenuExtender hoverExtender2 = new HoverMenuExtender();
             hoverExtender2.PopupPosition = HoverMenuPopupPosition.Bottom;
-            hoverExtender2.TargetControlID = SummaryLink.UniqueID;
-            hoverExtender2.PopupControlID = ulsummaries.ClientID;
+            hoverExtender2.TargetControlID = SummaryLink.ID;
+            hoverExtender2.PopupControlID = ulsummaries.ID;
             Controls.Add(hoverExtender2);
         }
 
