@@ -188,6 +188,10 @@ namespace GarroLix
                     {
                         ListItem l = new ListItem("(Ignore)", (-1).ToString());
                         Items.Insert(0, l);
+                        if (SelectionMode == ListSelectionMode.Single)
+                        {
+                            ClearSelection();
+                        }
                         l.Selected = true;
                     }
                     else
@@ -197,6 +201,10 @@ namespace GarroLix
                         {
                             if (l.Value == _nCatID.ToString())
                             {
+                                if (SelectionMode == ListSelectionMode.Single)
+                                {
+                                    ClearSelection();
+                                }
                                 l.Selected = true;
                             }
                         }

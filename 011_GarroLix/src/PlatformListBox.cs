@@ -167,9 +167,13 @@ namespace GarroLix
 					// For queries, put an '(Ignore)' entry at the top of the list and select it.
 					ListItem li0 = new ListItem("(Ignore)", 
 						((int)MantisEnums.MantisDrop.Platform.Ignore).ToString());
-					// Inserted after the "Unknown" step, so with both set the list holds two
-					// selected items, which only a multi-select list keeps.
+					// Inserted after the "Unknown" step; with both set a single-select list keeps
+					// only "(Ignore)" selected, a multi-select list keeps both.
 					Items.Insert(0, li0);
+					if (SelectionMode == ListSelectionMode.Single)
+					{
+						ClearSelection();
+					}
 					li0.Selected = true;
 				}
 			}
