@@ -7,7 +7,7 @@ namespace GarroLix
 {
     class CheckboxRepeaterTemplate : ITemplate
     {
-        public static int[] _checkedValues;
+        public int[] _checkedValues;
         public event EventHandler CheckClick;
         public CheckboxRepeaterTemplate(int[] checkedValues)
             : base()
@@ -23,6 +23,7 @@ namespace GarroLix
 
             ValueCheckBox cb = new ValueCheckBox();
             cb.ID = "cbval";
+            cb.CheckedChanged += new EventHandler(cb_CheckedChanged);
 
             pnl.Controls.Add(cb);
 
@@ -35,12 +36,11 @@ namespace GarroLix
         {
             CheckBox cb = (CheckBox)sender;
 
-            int id = int.Parse(((ValueCheckBox)sender).Attributes["value"]);
             if (CheckClick != null)
                 CheckClick((ValueCheckBox)sender, e);
         }
 
-        private static void Item_DataBinding(object sender, EventArgs e)
+        private void Item_DataBinding(object sender, EventArgs e)
         {
 
             Panel pnl = (Panel)sender;
@@ -68,7 +68,7 @@ namespace GarroLix
             cb.Value = id.ToString();
             cb.RealName = label;
             cb.Attributes["name"] = label.ToString();
-            cb.ID = label;
+            cb.ID = "cbval";
             foreach (int val in _checkedValues)
             {
                 if (id == val)
@@ -78,7 +78,7 @@ namespace GarroLix
                 }
             }
 
-            pnl.ID = "panel" + label;
+            pnl.ID = "valRepeater";
 
         }
     }

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using GarroLix;
@@ -98,6 +100,31 @@ namespace GarroLix.Tests
 
 			AjaxControlToolkit.ClientScriptResourceAttribute script = (AjaxControlToolkit.ClientScriptResourceAttribute)System.Attribute.GetCustomAttribute(iee.GetType(), typeof(AjaxControlToolkit.ClientScriptResourceAttribute));
 			Assert.NotNull(iee.GetType().Assembly.GetManifestResourceInfo(script.ResourcePath));
+		}
+
+		private static CheckBoxRepeater Repeater(int nChecked)
+		{
+			CheckBoxRepeater r = new CheckBoxRepeater();
+			r.SelectedValues = new int[] { nChecked };
+			typeof(Control).GetMethod("OnInit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(r, new object[] { EventArgs.Empty });
+			return r;
+		}
+
+		[Fact]
+		public void CheckBoxRepeatersKeepTheirOwnCheckedValuesAndForwardClicks()
+		{
+			CheckBoxRepeater r1 = Repeater(1);
+			Repeater(2);
+			object sender = null;
+			r1.CheckClick += delegate(object o, EventArgs e) { sender = o; };
+			r1.DataSource = new MantisCategory[] { new MantisCategory(1, "a"), new MantisCategory(2, "b") };
+			r1.DataBind();
+
+			ValueCheckBox cb = (ValueCheckBox)r1.Items[0].FindControl("cbval");
+			Assert.True(cb.Checked);
+			Assert.False(((ValueCheckBox)r1.Items[1].FindControl("cbval")).Checked);
+			typeof(CheckBox).GetMethod("OnCheckedChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cb, new object[] { EventArgs.Empty });
+			Assert.Same(cb, sender);
 		}
 
 		[Fact]
