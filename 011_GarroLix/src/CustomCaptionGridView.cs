@@ -63,11 +63,11 @@ namespace GarroLix
 
     protected override void OnPreRender(EventArgs e)
     {
-      // Precondition: the grid's child table already exists at Controls[0] by PreRender.
-      Table table = (Table)Controls[0];
+      // The grid's child table exists at Controls[0] only once rows have been created.
       // Same test as in OnInit, so cell and tr are set whenever this branch runs.
-      if ((CaptionTemplate != null) && (String.IsNullOrEmpty(Caption)))
+      if ((CaptionTemplate != null) && (String.IsNullOrEmpty(Caption)) && (Controls.Count > 0))
       {
+        Table table = (Table)Controls[0];
         // Span comes from the declared Columns collection.
         cell.ColumnSpan = Columns.Count;
         // Index 0 puts the caption above the header row.

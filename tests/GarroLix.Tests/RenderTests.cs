@@ -102,6 +102,16 @@ namespace GarroLix.Tests
 			Assert.NotNull(iee.GetType().Assembly.GetManifestResourceInfo(script.ResourcePath));
 		}
 
+		[Fact]
+		public void CaptionGridWithoutRowsPreRenders()
+		{
+			CustomCaptionGridView grid = new CustomCaptionGridView();
+			grid.ID = "grid";
+			typeof(Control).GetMethod("OnPreRender", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { EventArgs.Empty });
+
+			Assert.Empty(grid.Controls);
+		}
+
 		private static CheckBoxRepeater Repeater(int nChecked)
 		{
 			CheckBoxRepeater r = new CheckBoxRepeater();
