@@ -66,6 +66,7 @@ namespace GarroLix
             set
             {
                 ViewState["TextBoxText"] = value;
+                tb.Text = value;
             }
         }
         [Bindable(true), Category("Appearance"), DefaultValue(""), Localizable(true)]
@@ -165,11 +166,13 @@ namespace GarroLix
         {
             get
             {
-                return _text;
+                String s = (String)ViewState["Text"];
+                return s == null ? string.Empty : s;
             }
             set
             {
                 _text = value;
+                ViewState["Text"] = value;
             }
         }
         [Bindable(true), Category("Appearance"), DefaultValue(""), Localizable(true)]
@@ -220,7 +223,7 @@ namespace GarroLix
 
         private void LoadControls(bool escape)
         {
-            tb.Text = _text;
+            tb.Text = this.Text;
             string s = this.Text;
             if (escape)
                 s = HttpUtility.HtmlEncode(s);
@@ -323,7 +326,7 @@ namespace GarroLix
                     iee.SetTextBoxValue = false;
                     iee.ExtraTargets = ExtraTargets;
                     iee.CommentDiv = CommentDiv;
-                    iee.OriginalValue = _text;
+                    iee.OriginalValue = this.Text;
                     iee.DetailsHTMLCheckboxValue = !Escape;
                     iee.ModifyControlIdValue = ModifyControlIdValue;
                     iee.CancelControlIdValue = CancelControlIdValue;
