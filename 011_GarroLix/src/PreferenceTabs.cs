@@ -79,9 +79,9 @@ namespace GarroLix
 				HyperLink hl = new HyperLink();
 				hl.Text = tab;
 
-				// SelectedTab must be set, or ToLower throws; the chosen tab gets the "sidebar_on"
-				// id and a disabled link.
-				if (tab.ToLower() == _strSelectedTab.ToLower())
+				// No tab is chosen when SelectedTab was never set; the chosen tab gets the
+				// "sidebar_on" id and a disabled link.
+				if (null != _strSelectedTab && tab.ToLower() == _strSelectedTab.ToLower())
 				{
 					i.ID = "sidebar_on";
 					i.Attributes.Add("class","sidebar_on");

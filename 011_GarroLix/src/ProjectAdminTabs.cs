@@ -63,9 +63,9 @@ namespace GarroLix
 			foreach( string strProjTab in strLinks )
 			{
 				HtmlGenericControl objLI = new HtmlGenericControl("LI");
-				// Throws NullReferenceException if SelectedTab was never set. The match is
+				// No tab is marked when SelectedTab was never set. The match is
 				// case-insensitive against the tab captions.
-				if( strProjTab.ToLower() == _strSelectedTab.ToLower() )
+				if( null != _strSelectedTab && strProjTab.ToLower() == _strSelectedTab.ToLower() )
 				{
 					objLI.ID = "sidebar_on";
 				}
