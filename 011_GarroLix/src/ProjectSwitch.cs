@@ -52,12 +52,14 @@ namespace GarroLix
 				if (_mp != null)
 				{
 
-					SelectedValue = _mp.ID.ToString();
+					if (Items.FindByValue(_mp.ID.ToString()) != null)
+						SelectedValue = _mp.ID.ToString();
 				}
 				else
 				{
 					string pid = Page.Request.QueryString["pid"];
-					SelectedValue = pid;
+					if (pid == null || Items.FindByValue(pid) != null)
+						SelectedValue = pid;
 				}
 			}
 		}
