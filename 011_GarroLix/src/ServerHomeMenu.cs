@@ -204,8 +204,8 @@ namespace GarroLix
             // so the extender always has a popup to target.
             HoverMenuExtender hoverExtender = new HoverMenuExtender();
             hoverExtender.PopupPosition = HoverMenuPopupPosition.Bottom;
-            hoverExtender.TargetControlID = SavedQueryLink.UniqueID;
-            hoverExtender.PopupControlID = ul2.ClientID;
+            hoverExtender.TargetControlID = SavedQueryLink.ID;
+            hoverExtender.PopupControlID = ul2.ID;
             Controls.Add(hoverExtender);
         }
 
