@@ -37,11 +37,11 @@ namespace GarroLix
         {
             get
             {
-                return _strDefaultText;
+                return _strDefaultValue;
             }
             set
             {
-                _strDefaultText = value;
+                _strDefaultValue = value;
             }
         }
 
