@@ -80,6 +80,10 @@ namespace GarroLix
                 tabs = new ArrayList( hash.Keys);
                 tabs.Sort();
             }
+            else
+            {
+                tabs = new ArrayList();
+            }
 
             MantisProject mp = null;
             string sPID = string.Empty;
