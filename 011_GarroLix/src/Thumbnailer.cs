@@ -163,7 +163,7 @@ namespace GarroLix
 
 		public override bool RequiresAuthentication
 		{
-			get {return false;}
+			get {return true;}
 		}
 
 		public override string ContentMimeType
