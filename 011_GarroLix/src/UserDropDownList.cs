@@ -244,8 +244,10 @@ namespace GarroLix
                         if (_bIsQuery)
                         {
                             ListItem l = new ListItem("(Ignore)", (-1).ToString());
+                            bool bNoneSelected = this.SelectedIndex < 0;
                             this.Items.Insert(0, l);
-                            l.Selected = true;
+                            if (bNoneSelected)
+                                l.Selected = true;
                         }
                     }
                 }
