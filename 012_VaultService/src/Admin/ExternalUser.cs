@@ -60,7 +60,7 @@ namespace VaultService.Admin {
 				if (val == 0)
                     return string.Compare(user1.UserName, user2.UserName, true) * this.Ascending;
 				else
-					return val;
+					return val * this.Ascending;
 
 			}
 
