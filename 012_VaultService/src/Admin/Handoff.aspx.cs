@@ -21,6 +21,7 @@ namespace VaultService.Admin
         public static bool bStillImporting = false;
         public static Hashtable SessionHash = new Hashtable();
         private static WorkerThread worker = null;
+        private static readonly object workerLock = new object();
         public static Exception workerException = null;
 
         private bool bLoaded = false;
@@ -38,7 +39,7 @@ namespace VaultService.Admin
             ModalPopupExtender2.CancelControlID = Button4.ClientID;
             LinkButton2.OnClientClick =
                "document.getElementById('" + TextBox2.ClientID + "').value='" +
-               WebRepository1.SelectedPath + (WebRepository1.SelectedPath != string.Empty ? "/" : "") + "';";
+               (WebRepository1.SelectedPath + (WebRepository1.SelectedPath != string.Empty ? "/" : "")).Replace("\\", "\\\\").Replace("'", "\\'") + "';";
 
             Helpers.RequireGlobalAdmin();
             VaultRepositoryInfoColl r = null;
@@ -59,7 +60,8 @@ namespace VaultService.Admin
             LabelImportResult.Text = GetMessages("");
             if (!Page.IsPostBack)
             {
-                SessionHash = new Hashtable();
+                if (worker == null || worker.Finished)
+                    SessionHash = new Hashtable();
                 Wizard1.ActiveStepIndex = 0;
             }
 
@@ -297,8 +299,11 @@ namespace VaultService.Admin
             SessionHash["WebRepository1_SelectedPath"] = null;
             WebRepository1.SelectedPath = "";
             Wizard1.ActiveStepIndex = 0;
-            SessionHash["Messages"] = new ArrayList();
-            SessionHash["Errors"] = new ArrayList();
+            if (worker == null || worker.Finished)
+            {
+                SessionHash["Messages"] = new ArrayList();
+                SessionHash["Errors"] = new ArrayList();
+            }
             SessionHash["ExternalID"] = WebRepository1.GetExternalID();
             SessionHash["VaultUserID"] = VaultServiceAPISystem.GetSessionUserID();
         }
@@ -350,10 +355,13 @@ namespace VaultService.Admin
         [ScriptMethod]
         public static string KickOffImport(string contextKey)
         {
-            if (worker == null)
+            lock (workerLock)
             {
-                ((ArrayList)SessionHash["Messages"]).Clear();
-                worker = new WorkerThread(new WorkerFunction(ThreadCallBack), null, ApartmentState.STA);
+                if (worker == null)
+                {
+                    ((ArrayList)SessionHash["Messages"]).Clear();
+                    worker = new WorkerThread(new WorkerFunction(ThreadCallBack), null, ApartmentState.STA);
+                }
             }
             return "The Handoff is commencing...";
         }
@@ -416,6 +424,8 @@ namespace VaultService.Admin
                     for (Exception inner = workerException.InnerException; inner != null; inner = inner.InnerException)
                         message += "Inner Exception: " + inner.Message + "\r\n";
 
+                    if (SessionHash["Errors"] == null)
+                        SessionHash["Errors"] = new ArrayList();
                     ((ArrayList)SessionHash["Errors"]).Add(message + "\r\n");
 
                     sb.AppendLine(message);
