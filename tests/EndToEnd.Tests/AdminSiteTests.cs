@@ -383,6 +383,15 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ASourceFormOpenedByTheAddLinkIsTestedOnCreate()
+		{
+			LogIn();
+			string strPage = "Admin/HandoffSources.aspx?addNew=1";
+			// Create tests the connection and comes back to the same page (with the test's message), not to the error page
+			Assert.Matches( "<title>\\s*Handoff Sources\\s*</title>", Post( strPage, Send( strPage, null ), "TextBox1", Path.Combine( Path.GetTempPath(), "novss" ), "Button1", "Create" ) );
+		}
+
+		[Fact]
 		public void BackupsOkClosesItsDialog()
 		{
 			LogIn();

@@ -56,6 +56,7 @@ namespace VaultService.Admin
                 ImpersonateLabel.Text = string.Format(ImpersonateLabel.Text, GetCurrentImpersonatedUser());
                 if (Request.QueryString["addNew"] != null)
                 {
+                    PageState["Editing"] = false;
                     ModalPopupExtender1.Show();
                 }
             }
@@ -97,8 +98,8 @@ namespace VaultService.Admin
             ShowErrorMessage("");
             errormessageLabel.Style["display"] = "none";
             VaultExternalSource newExternalSource = null;
-            // PageState["Editing"] is only set by AddButton_Click or EditSettings_Click, so
-            // Button1 relies on one of them having run first.
+            // PageState["Editing"] is only set by Page_Load with addNew, AddButton_Click or
+            // EditSettings_Click, so Button1 relies on one of them having run first.
             if (!((bool)PageState["Editing"]))
                 newExternalSource = new VaultExternalSource();
             else
