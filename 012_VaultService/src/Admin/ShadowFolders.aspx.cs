@@ -174,6 +174,8 @@ namespace VaultService.Admin
 
         protected void ButtonTryAgain_Click(object sender, EventArgs e)
         {
+			try
+			{
 			ConnectionState cs = TestShadowFolderServiceConnection();
 
 			switch (cs)
@@ -193,6 +195,12 @@ namespace VaultService.Admin
                     break;
 				case ConnectionState.ShadowFolderServiceNotFound:
 					break;
+			}
+			}
+			catch (Exception err)
+			{
+				LabelShadowFolderServiceExcption.Text = err.Message;
+				MultiViewShadowFolders.ActiveViewIndex = 3;
 			}
         }
 
