@@ -67,9 +67,9 @@ namespace VaultService
                 ((VaultWebLib.VaultPage)Page).NotifyShowFeedbackMessage += new VaultWebLib.VaultPage.OnShowFeedbackMessage(
                     AdminMaster_NotifyShowFeedbackMessage);
 
-            // The heading is hidden when the page has a title and shown when it has none;
+            // The heading is shown when the page has a title and hidden when it has none;
             // InnerPageTitle can show it again later.
-            if (!string.IsNullOrEmpty(Page.Title))
+            if (string.IsNullOrEmpty(Page.Title))
             {
                 h1Title.Visible = false;
             }

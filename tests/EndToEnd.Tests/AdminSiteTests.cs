@@ -383,6 +383,13 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void AnAdminPageWithATitleShowsItAsItsHeading()
+		{
+			LogIn();
+			Assert.Contains( "LabelPageTitle\">Backup/Restore<", Send( "BackupRestore.aspx", null ) );
+		}
+
+		[Fact]
 		public void ASourceFormOpenedByTheAddLinkIsTestedOnCreate()
 		{
 			LogIn();
