@@ -52,8 +52,8 @@ namespace VaultService
         this.TextBoxSMTPPort.Text = eEmailOptions.SMTPPort.ToString();
         this.TextBoxSMTPAuthUser.Text = eEmailOptions.SMTPAuthUserName;
         this.CheckBoxUseSSL.Checked = eEmailOptions.SMTPUseSSL;
-        this.TextBoxSMTPPassword.Text = eEmailOptions.SMTPAuthPassWord;
-        this.TextBoxSMTPPassword.Attributes["value"] = eEmailOptions.SMTPAuthPassWord;
+        this.TextBoxSMTPPassword.Text = string.Empty;
+        this.TextBoxSMTPPassword.Attributes.Remove("value");
         this.TextBoxFromAddress.Text = eEmailOptions.SMTPFromAddress;
         this.TextBoxServerURL.Text = eEmailOptions.ServerURL;
         string[] digestStrings = eEmailOptions.DigestSendTime.ToString().Split(new char[] { ' ' });
@@ -87,7 +87,8 @@ namespace VaultService
       eEmailOptions.SMTPServer = TextBoxSMTPServer.Text;
       eEmailOptions.SMTPPort = int.Parse(TextBoxSMTPPort.Text);
       eEmailOptions.SMTPAuthUserName = TextBoxSMTPAuthUser.Text;
-      eEmailOptions.SMTPAuthPassWord = TextBoxSMTPPassword.Text;
+      if (TextBoxSMTPPassword.Text != string.Empty || TextBoxSMTPAuthUser.Text == string.Empty)
+        eEmailOptions.SMTPAuthPassWord = TextBoxSMTPPassword.Text;
       eEmailOptions.SMTPFromAddress = TextBoxFromAddress.Text;
       eEmailOptions.SMTPUseSSL = CheckBoxUseSSL.Checked;
       eEmailOptions.ServerURL = TextBoxServerURL.Text;
@@ -99,7 +100,7 @@ namespace VaultService
         ShowErrorMessage("An error occurred: " + Helpers.ErrorMessage(nReturn));
         return;
       }
-      this.TextBoxSMTPPassword.Attributes["value"] = eEmailOptions.SMTPAuthPassWord;
+      this.TextBoxSMTPPassword.Attributes.Remove("value");
       ShowFeedbackMessage(FeedbackMessageType.Success, "The settings have been saved.");
     }
 
@@ -126,7 +127,8 @@ namespace VaultService
         return;
       }
       eEmailOptions.SMTPAuthUserName = this.TextBoxSMTPAuthUser.Text;
-      eEmailOptions.SMTPAuthPassWord = this.TextBoxSMTPPassword.Text;
+      if (this.TextBoxSMTPPassword.Text != string.Empty)
+        eEmailOptions.SMTPAuthPassWord = this.TextBoxSMTPPassword.Text;
       eEmailOptions.SMTPFromAddress = this.TextBoxFromAddress.Text;
       eEmailOptions.SMTPUseSSL = this.CheckBoxUseSSL.Checked;
       eEmailOptions.ServerURL = this.TextBoxServerURL.Text;
