@@ -20,12 +20,12 @@ namespace VaultService
                 if (ex is System.Web.HttpUnhandledException && ex.InnerException != null)
                 {
                     VaultLogManager.Instance.LogException(ex.InnerException);
-                    LabelErrorMessage.Text = ex.InnerException.Message;
+                    LabelErrorMessage.Text = Server.HtmlEncode(ex.InnerException.Message);
                 }
                 else
                 {
                     VaultLogManager.Instance.LogException(ex);
-                    LabelErrorMessage.Text = ex.Message;
+                    LabelErrorMessage.Text = Server.HtmlEncode(ex.Message);
                 }
             }
             catch (Exception exc)
