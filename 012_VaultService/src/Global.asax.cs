@@ -229,7 +229,7 @@ namespace VaultService
            System.Security.Cryptography.X509Certificates.X509Chain chain,
            System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
-            return true; //always accept the scc service certificate
+            return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; //accept only certificates that pass standard validation
         }
         protected void Session_Start(Object sender, EventArgs e)
         {
