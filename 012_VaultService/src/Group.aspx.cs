@@ -319,6 +319,8 @@ namespace VaultService
                 
                 //New group
                 //Need gid, repid, name, desc, users, shares
+                this.HiddenFieldOwnerType.Value = (this.PageType == PageTypes.ProjectSpecific) ? 'P'.ToString() : 'R'.ToString();
+                this.HiddenFieldOwnerID.Value = (this.PageType == PageTypes.RepositorySpecific) ? this.RepID.ToString() : (this.PageType == PageTypes.ProjectSpecific) ? this.PID.ToString() : "0";
                 int status = VaultAdminServiceAPI.AddGroup(int.Parse(this.HiddenFieldOwnerID.Value),
                     this.OwnerType == 'R', this.TextBoxName.Text, this.TextBoxDescription.Text,
                     UsersInGroup, this.GroupShares);
