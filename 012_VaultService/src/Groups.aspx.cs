@@ -197,7 +197,7 @@ namespace VaultService
 		}
 		public string GetAddURL()
 		{
-			return "Group.aspx"+"?"+PIDOrRepID()+"&amp;gid=new";
+			return "Group.aspx"+"?"+PIDOrRepID()+"&gid=new";
 		}
 
 		#endregion
