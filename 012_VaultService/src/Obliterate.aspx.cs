@@ -224,6 +224,8 @@ stringStuffLoading);
         public static string ObliterateItems(string contextKey)
         {
             ObliterateOperationState opState = (ObliterateOperationState)HttpContext.Current.Session["oblitlist" + contextKey];
+            if (opState == null)
+                return "You have not selected anything to obliterate";
             opState = (ObliterateOperationState)EndObliterate(opState);
             HttpContext.Current.Session["oblitlist" + contextKey] = null;
             if (opState.EndTxReturnCode != 0)
@@ -357,21 +359,21 @@ stringStuffLoading);
                     {
                         StringBuilder sb = new StringBuilder();
                         sb.Append("Unable to Obliterate item: ");
-                        sb.Append(req.ItemPath);
+                        sb.Append(HttpUtility.HtmlEncode(req.ItemPath));
                         sb.Append("<br /><br />" +
                             "All branches of an item must be obliterated before the item itself can be obliterated. " +
                             "It is possible that some of the branched items have been deleted, but not obliterated. " +
                             "You must obliterate all branches before you can obliterate this item. This item has branches at: <br /><br />");
                         foreach (string itempath in ((VaultResponseObliterate)req.Response).BranchedConflicts)
                         {
-                            sb.Append(itempath);
+                            sb.Append(HttpUtility.HtmlEncode(itempath));
                             sb.Append("<br />");
                         }
                         return sb.ToString();
                     }
                     else if (req.Response.Status == 2401)
                     {
-                        return "Unable to Obliterate the following item because it is not deleted: " + req.ItemPath;
+                        return "Unable to Obliterate the following item because it is not deleted: " + HttpUtility.HtmlEncode(req.ItemPath);
                     }
                 }
 
