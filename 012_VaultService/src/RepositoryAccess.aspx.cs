@@ -155,7 +155,7 @@ namespace VaultService
                                                  this.LabelDefaultAccess.Text,
                                                  new BatchApplyRepositorySetting.GetCurrentValueDelegate(GetDefaultRepositoryAccess),
                                                  new BatchApplyRepositorySetting.SetNewValueDelegate(SetDefaultRepositoryAccess),
-                                                 this.LabelDefaultAccess.Text == "Access" ? VaultRepositoryAccess.rvREPOSITORY_ACCESS : VaultRepositoryAccess.rvNO_ACCESS);
+                                                 ToVaultRepositoryAccess(Array.IndexOf(new string[] { "No Access", "Access", "Full Admin" }, this.LabelDefaultAccess.Text)));
             MultiViewRepositoryAccess.ActiveViewIndex = 1;
             SetTitle("Default Repository Access - Apply Setting");
         }
