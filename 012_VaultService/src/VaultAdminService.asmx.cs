@@ -2542,6 +2542,11 @@ namespace VaultService
 			try
 			{
 				VaultServiceSystem.ValidateToken(_authHdr);
+
+				if ((bool)Session["SessionAdmin"] == false)			//if im not adming and i need to be, throw error
+				{
+					throw new VaultAuthException(VaultServiceCodes.EuNonAdminUser);
+				}
 			}
 			catch( VaultAuthException vae )
 			{
@@ -2586,6 +2591,11 @@ namespace VaultService
 			try
 			{
 				VaultServiceSystem.ValidateToken(_authHdr);
+
+				if ((bool)Session["SessionAdmin"] == false)			//if im not adming and i need to be, throw error
+				{
+					throw new VaultAuthException(VaultServiceCodes.EuNonAdminUser);
+				}
 			}
 			catch( VaultAuthException vae )
 			{
@@ -2630,6 +2640,11 @@ namespace VaultService
 			try
 			{
 				VaultServiceSystem.ValidateToken(_authHdr);
+
+				if ((bool)Session["SessionAdmin"] == false)			//if im not adming and i need to be, throw error
+				{
+					throw new VaultAuthException(VaultServiceCodes.EuNonAdminUser);
+				}
 			}
 			catch( VaultAuthException vae )
 			{
