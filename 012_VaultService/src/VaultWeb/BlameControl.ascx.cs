@@ -41,18 +41,18 @@ namespace VaultService.VaultWeb
 
       if (iReturn == 1205)
       {
-        LabelError.Text = "The object at " + strPath + " is a folder.  Blame can only be used on files.";
+        LabelError.Text = "The object at " + HttpUtility.HtmlEncode(strPath) + " is a folder.  Blame can only be used on files.";
         return;
       }
 
-      cc1.Text = strPath;
+      cc1.Text = HttpUtility.HtmlEncode(strPath);
 
       // Otherwise, get the file and process
       string strFullName = VaultServiceAPI.GetFileForWeb(userid, repid, strPath, (int)endversion, null);
 
       if (!System.IO.File.Exists(strFullName))
       {
-        LabelError.Text = "Version " + iversion + " of " + strPath + " could not be loaded.";
+        LabelError.Text = "Version " + iversion + " of " + HttpUtility.HtmlEncode(strPath) + " could not be loaded.";
         return;
       }
 

@@ -81,7 +81,7 @@ namespace VaultService.VaultWeb
             // The normalized path is also saved to ViewState so GetFile and GetURL can build paths
             // on later requests.
             strFolder = RepositoryPath.NormalizeFolder(strFolder);
-            cc1.Text = strFolder;
+            cc1.Text = HttpUtility.HtmlEncode(strFolder);
             FolderPath = strFolder;
 
             VaultSqlConn theConn = null;
@@ -130,7 +130,8 @@ namespace VaultService.VaultWeb
             {
                 // a file chosen in the grid: its folder is shown
                 objs.RemoveAt(objs.Count-1);
-                strFolder = cc1.Text = FolderPath = RepositoryPath.GetFolder(strFolder);
+                strFolder = FolderPath = RepositoryPath.GetFolder(strFolder);
+                cc1.Text = HttpUtility.HtmlEncode(strFolder);
             }
 
 			if (objs != null && objs.Count > 0)
