@@ -27,12 +27,12 @@ namespace VaultService.VaultWeb
                 if (thrownException is HttpUnhandledException && thrownException.InnerException != null)
                 {
                     VaultLogManager.Instance.LogException(thrownException.InnerException);
-                    LabelErrorMessage.Text = thrownException.InnerException.Message;
+                    LabelErrorMessage.Text = Server.HtmlEncode(thrownException.InnerException.Message);
                 }
                 else
                 {
                     VaultLogManager.Instance.LogException(thrownException);
-                    LabelErrorMessage.Text = thrownException.Message;
+                    LabelErrorMessage.Text = Server.HtmlEncode(thrownException.Message);
                 }
 
 
