@@ -107,6 +107,8 @@ namespace VaultService.VaultWeb
 				cookie.Expires = System.DateTime.MaxValue; 
 				cookie.Values.Add("l", c.Encrypt(strLogin));
 				cookie.Values.Add("dp", c.Encrypt(strPassword));
+				cookie.HttpOnly = true;
+				cookie.Secure = Request.IsSecureConnection;
 				Response.AppendCookie(cookie);
 
 
@@ -180,6 +182,8 @@ namespace VaultService.VaultWeb
 				cookie.Expires = System.DateTime.MaxValue;
 				cookie.Values.Add("l", c.Encrypt(username));
 				cookie.Values.Add("dp", c.Encrypt(password));
+				cookie.HttpOnly = true;
+				cookie.Secure = Request.IsSecureConnection;
 				Response.AppendCookie(cookie);
 
 
