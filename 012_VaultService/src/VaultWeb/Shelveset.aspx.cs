@@ -101,7 +101,7 @@ namespace VaultService.VaultWeb
               {
                 m_shelvesetDetails = vshelvesetDetails;
 
-                cc1.Text = string.Format("Shelveset Name: {0} | Creator: {1} | Date: {2}", vshelvesetDetails.Name, vshelvesetDetails.CreatorLogin, vshelvesetDetails.ShelveDate.ToShortDateString() + " " + vshelvesetDetails.ShelveDate.ToShortTimeString());
+                cc1.Text = string.Format("Shelveset Name: {0} | Creator: {1} | Date: {2}", HttpUtility.HtmlEncode(vshelvesetDetails.Name), vshelvesetDetails.CreatorLogin, vshelvesetDetails.ShelveDate.ToShortDateString() + " " + vshelvesetDetails.ShelveDate.ToShortTimeString());
 
                 string workitems = "";
 

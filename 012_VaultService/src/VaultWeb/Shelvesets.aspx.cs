@@ -102,7 +102,10 @@ namespace VaultService.VaultWeb
             HiddenField hidrepid = ((HiddenField)(((Control)sender).Parent.FindControl("HiddenRepID")));
             HiddenField shelvesetName = ((HiddenField)(((Control)sender).Parent.FindControl("HiddenShelvesetName")));
 
-            VaultServiceAPI.DeleteShelveSet(int.Parse(hiduid.Value), int.Parse(hidrepid.Value), shelvesetName.Value);
+            if (!Helpers.IsRepositoryAdmin(Page.Session, this.RepID))
+                return;
+
+            VaultServiceAPI.DeleteShelveSet(int.Parse(hiduid.Value), this.RepID, shelvesetName.Value);
             ReloadShelvesets();
         }
 
@@ -186,7 +189,7 @@ namespace VaultService.VaultWeb
 
         protected string GetShelveSetLink(string name, long shelvesetID, int shelvesetCreator)
         {
-            return "<a href=ShelvesetDetails.aspx?repid=" + RepID + "&ssid=" + shelvesetID + "&uid=" + shelvesetCreator + ">" + name + "</a>";
+            return "<a href=ShelvesetDetails.aspx?repid=" + RepID + "&ssid=" + shelvesetID + "&uid=" + shelvesetCreator + ">" + Server.HtmlEncode(name) + "</a>";
         }
     }
 }
