@@ -71,10 +71,10 @@ namespace VaultService.VaultWeb
      
             LabelError.Text = "";
 
+            _repID = repID;
             if (Page.Session["RepID"] != null)
             {
-                // The session's RepID overrides nothing passed in: repID is ignored and _repID
-                // keeps its last value when the session has none.
+                // The session's RepID, when present, overrides the repID passed in.
                 _repID = (int)Page.Session["RepID"];
             }
 
