@@ -697,7 +697,7 @@ namespace GalviLio
 				Trace.WriteLine("Send failed: " + ex.Message);
 			}
 
-			return true;
+			return false;
 		}
 
 
