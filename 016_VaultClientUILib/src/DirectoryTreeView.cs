@@ -46,9 +46,13 @@ namespace VaultClientUILib
 		/// </summary>
 		public void Dispose() 
 		{ 
-			// Frees the pidl with the shell allocator; a second Dispose would free the same
-			// pointer again.
-			UnManagedMethods.SHMemFree(pidlNewSelect); 
+			// Frees the pidl with the shell allocator; a second Dispose finds it cleared and
+			// does nothing.
+			if (pidlNewSelect != IntPtr.Zero)
+			{
+				UnManagedMethods.SHMemFree(pidlNewSelect); 
+				pidlNewSelect = IntPtr.Zero;
+			}
 			GC.SuppressFinalize(this); 
 		}
 		#endregion
