@@ -86,8 +86,8 @@ namespace VaultClientUILib
       }
       #endregion
       /// <summary>
-      /// Both events are raised for every WM_HSCROLL and every WM_VSCROLL alike, with the same
-      /// arguments.
+      /// HScroll is raised for WM_HSCROLL and VScroll for WM_VSCROLL, with arguments built the
+      /// same way.
       /// </summary>
       public event ScrollEventHandler HScroll;
       public event ScrollEventHandler VScroll;
@@ -609,11 +609,11 @@ namespace VaultClientUILib
                            break;
                      }
 
-                     if (HScroll != null)
+                     if (m.Msg == WM_HSCROLL && HScroll != null)
                      {
                         HScroll(this, new ScrollEventArgs(st, newpos));
                      }
-                     if (VScroll != null)
+                     if (m.Msg == WM_VSCROLL && VScroll != null)
                      {
                         VScroll(this, new ScrollEventArgs(st, newpos));
                      }
