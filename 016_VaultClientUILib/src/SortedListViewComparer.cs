@@ -98,7 +98,7 @@ namespace VaultClientUILib
                   // An empty cell sorts first when ascending; after the swap above it sorts last
                   // when descending.
                   if (tx == ""){
-                     r = -1;
+                     r = (ty == "") ? 0 : -1;
                   }
                   else if (ty == ""){
                      r = 1;
