@@ -553,11 +553,13 @@ namespace VaultClientUILib
 
 					VaultLib.SettingTable inSettings = new VaultLib.SettingTable(table.GetString("SortedListView", "SortList"));
 
-					// Entries are added from last to first. With stack-based sort, each insert at
+					// Entries are added from last to first, except with multi-sort on and stack-based
+					// sort off, where they are appended first to last. With stack-based sort, each insert at
 					// index 0 leaves nam0 as primary. With multi-sort off, each new column
 					// replaces the list, so only the last one added survives.
-					for (int n = nSortCols - 1; n >= 0; n--)
+					for (int i = 0; i < nSortCols; i++)
 					{
+						int n = (this._bEnableMultiSort && !this._bUseStackBasedSort) ? i : nSortCols - 1 - i;
 						// A saved column whose Text matches no current column is skipped.
 						ColumnHeader ch = this.GetColumnByText(inSettings.GetString("c", string.Format("nam{0}", n)));
 						if (ch != null)

@@ -53,6 +53,7 @@ namespace VaultClientUILib.Tests
 			cmp.SetSortType(1, SortedListView.SortType.FileSize);
 			Assert.True(cmp.Compare(new ListViewItem(new[] { "x", "900 bytes" }), new ListViewItem(new[] { "y", "2 KB" })) < 0);
 			Assert.True(cmp.Compare(new ListViewItem(new[] { "x", "1.5 GB" }), new ListViewItem(new[] { "y", "20 MB" })) > 0);
+			Assert.Equal(0, cmp.Compare(new ListViewItem(new[] { "x", "" }), new ListViewItem(new[] { "y", "" })));
 			// An unparseable cell makes the pair equal instead of throwing.
 			cmp.SetSortType(1, SortedListView.SortType.Numeric);
 			Assert.Equal(0, cmp.Compare(new ListViewItem(new[] { "x", "abc" }), new ListViewItem(new[] { "y", "1" })));
@@ -114,6 +115,30 @@ namespace VaultClientUILib.Tests
 				Assert.Equal(new[] { "Name", "Date; modified" }, lv.SortedColumns.Select(c => c.ColHeader.Text).ToArray());
 				Assert.Equal(SortOrder.Descending, lv.GetSortColumn(chDate).ColSortOrder);
 				Assert.Equal(SortOrder.Ascending, lv.GetSortColumn(chName).ColSortOrder);
+			}
+		}
+
+		[Fact]
+		public void SortedListViewEx_SettingString_KeepsTheSortPriorityWithoutStackBasedSort()
+		{
+			string strSettings;
+			using (SortedListViewEx lv = new SortedListViewEx())
+			{
+				ColumnHeader chName = lv.Columns.Add("Name");
+				ColumnHeader chDate = lv.Columns.Add("Date");
+				lv.EnableMultiSort = true;
+				// Without stack-based sort, the column added first stays the primary sort.
+				lv.AddColumnToSort(chDate, SortOrder.Descending, true);
+				lv.AddColumnToSort(chName, SortOrder.Ascending, false);
+				strSettings = lv.GetSettingString();
+			}
+			using (SortedListViewEx lv = new SortedListViewEx())
+			{
+				lv.Columns.Add("Name");
+				lv.Columns.Add("Date");
+				lv.EnableMultiSort = true;
+				lv.SetSettingString(strSettings);
+				Assert.Equal(new[] { "Date", "Name" }, lv.SortedColumns.Select(c => c.ColHeader.Text).ToArray());
 			}
 		}
 	}
