@@ -120,7 +120,7 @@ namespace VaultClientUILib
 						}
 						else if (!bEmptyX)
 						{ // empty first
-							nCompareResult = -1;
+							nCompareResult = bEmptyY ? -1 : 0;
 						}
 						else // empty second
 						{
