@@ -132,9 +132,9 @@ namespace VaultClientUILib
             get { return _value; }
             set
             {
-                // Capped at 100 whatever Maximum is; Minimum is not applied here.
-                if (value > 100)
-                    _value = 100;
+                // Capped at Maximum; Minimum is not applied here.
+                if (value > _maximum)
+                    _value = _maximum;
                 else
                     _value = value;
             }
