@@ -37,6 +37,7 @@ namespace VaultClientUILib
 		private Dictionary<Form, IButtonControl> _hashParentAcceptButtons = new Dictionary<Form,IButtonControl>();
 		private string _strFontFamily = "MS Sans Serif";
 		private int _nFontSize = 8; // pt
+		private string _strPendingBodyStyle = null;
 
 		private EventHandler _onBrowserSelectionChangeHandler = null;
 		private EventHandler _onBrowserContentChanged = null;
@@ -59,12 +60,12 @@ namespace VaultClientUILib
 
 		#region Get methods
 		/// <summary>
-		/// The first DOM document found is cached, and later calls return it. Callers take _objLock
-		/// around this call.
+		/// The current DOM document is cached on each call, so a newly loaded page replaces the
+		/// old one. Callers take _objLock around this call.
 		/// </summary>
 		private mshtml.IHTMLDocument2 GetHtmlDoc2()
 		{
-			if (null == _iHtmlDoc2 && null != webBrowser.Document)
+			if (null != webBrowser.Document)
 			{
 				_iHtmlDoc2 = (mshtml.IHTMLDocument2)webBrowser.Document.DomDocument;
 			}
@@ -177,10 +178,11 @@ namespace VaultClientUILib
 							// match FONT-SIZE.
 							if (strStyleAtrribName.StartsWith(strCurStyleName))
 							{
-								int n1 = saStyleAttributes[i].IndexOf(':', strCurStyleName.Length);
+								int nStart = saStyleAttributes[i].Length - saStyleAttributes[i].TrimStart(new char[] {' ', '\t', '\r', '\n'}).Length + strCurStyleName.Length;
+								int n1 = saStyleAttributes[i].IndexOf(':', nStart);
 								if (n1 > 0)
 								{
-									if (0 == saStyleAttributes[i].Substring(strCurStyleName.Length, n1 - strCurStyleName.Length).Trim().Length)
+									if (0 == saStyleAttributes[i].Substring(nStart, n1 - nStart).Trim().Length)
 									{
 										saStyleAttributes[i] = string.Format("{0}:{1}",
 											saStyleAttributes[i].Substring(0, n1), nvcNewStyle.Get(j));
@@ -219,6 +221,21 @@ namespace VaultClientUILib
 				System.Collections.Specialized.NameValueCollection nvc = new System.Collections.Specialized.NameValueCollection(1);
 				nvc.Add(strStyleAttribute, (null != strNewStyleAttrValue) ? strNewStyleAttrValue : string.Empty);
 				_addStyleToBody(nvc);
+			}
+		}
+
+		private void _addStyleStringToBody(string strStyle)
+		{
+			// "color:red;font-size:10pt" is split at the first colon of each entry. Entries with
+			// no colon, or a colon first, are skipped.
+			string[] aStyles = strStyle.Split(new char[] {';'});
+			foreach (string strStyleAttrib in aStyles)
+			{
+				int n = strStyleAttrib.IndexOf(':');
+				if (n > 0)
+				{
+					_addStyleToBody(strStyleAttrib.Substring(0, n), strStyleAttrib.Substring(n + 1));
+				}
 			}
 		}
 
@@ -484,16 +501,14 @@ namespace VaultClientUILib
 					if (!string.IsNullOrEmpty(strStyle))
 					{
 						// With no body yet, the style is applied to the body instead of to a
-						// wrapper div. "color:red;font-size:10pt" is split at the first colon of
-						// each entry. Entries with no colon, or a colon first, are skipped.
-						string[] aStyles = strStyle.Split(new char[] {';'});
-						foreach (string strStyleAttrib in aStyles)
+						// wrapper div, once the page has finished loading.
+						if (null != webBrowser.Document && null != webBrowser.Document.Body)
 						{
-							int n = strStyleAttrib.IndexOf(':');
-							if (n > 0)
-							{
-								_addStyleToBody(strStyleAttrib.Substring(0, n), strStyleAttrib.Substring(n + 1));
-							}
+							_addStyleStringToBody(strStyle);
+						}
+						else
+						{
+							_strPendingBodyStyle = strStyle;
 						}
 					}
 				}
@@ -736,6 +751,12 @@ namespace VaultClientUILib
 					// Passing true drops any delegates left from the previous document, so each
 					// event is wired only once.
 					AttachBrowserEventHandlers(true);
+					if (null != _strPendingBodyStyle && null != webBrowser.Document.Body)
+					{
+						string strStyle = _strPendingBodyStyle;
+						_strPendingBodyStyle = null;
+						_addStyleStringToBody(strStyle);
+					}
 				}
 			}
 		}
