@@ -1223,7 +1223,7 @@ namespace VaultFolderExportImport
 					}
 
 					strCheckFullRepositoryPath							= RepositoryPath.Combine( m_strImportFolderPath, treeObj.Name);
-					if (string.Compare(treeObjCheck.FullPath, strCheckFullRepositoryPath, true) == 0)
+					if ((treeObjCheck != null) && (string.Compare(treeObjCheck.FullPath, strCheckFullRepositoryPath, true) == 0))
 					{
 						ocstPinCollection.Add( new ChangeSetItem_Pin( serverNow, null, null, (long) deItem.Key, strCheckFullRepositoryPath ));
 					}
