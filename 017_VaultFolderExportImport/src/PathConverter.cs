@@ -106,9 +106,8 @@ namespace VaultFolderExportImport
 				if (treeObj == null)
 				{
 					SimpleLogger.Log.WriteLine (null, "Could not find " + postTxItemPath + " in the tree.  Continuing anyway, as this operation may not have been in the exported folder.");
-					// The reverse entry was keyed by the new path, so removing it by the old key
-					// leaves it in place unless the two paths match without regard to case.
-					_BackwardsItemPathChanges.Dictionary.Remove(entry.Key);
+					// The reverse entry was keyed by the new path, so it is removed by that key.
+					_BackwardsItemPathChanges.Dictionary.Remove(entry.Value);
 					continue;
 				}
 
@@ -116,7 +115,7 @@ namespace VaultFolderExportImport
 				string preTxItemPath = GetPreTxObjectPath (oldItemPath, postTxTree);
 				if (preTxItemPath == null)
 				{
-					_BackwardsItemPathChanges.Dictionary.Remove (entry.Key);
+					_BackwardsItemPathChanges.Dictionary.Remove (entry.Value);
 					continue;
 				}
 

@@ -28,11 +28,14 @@ namespace VaultFolderExportImport.Tests
 			PathConverter pc = new PathConverter();
 			pc.AddChange("$/b", "$/c");
 			pc.AddChange("$/a", "$/b");
+			// $/e is not in the tree, so its rename is not mapped back.
+			pc.AddChange("$/d", "$/e");
 			pc.PopulateObjectPathsAndReverseMappings(tree);
 
 			Assert.Equal("$/c/f.txt", pc.PostTxItemPath("$/a/f.txt"));
 			Assert.Equal("$/a/f.txt", pc.PreTxItemPath("$/c/f.txt"));
 			Assert.Equal("$/x/y", pc.PostTxItemPath("$/x/y"));
+			Assert.Equal("$/e", pc.PreTxItemPath("$/e"));
 		}
 	}
 }
