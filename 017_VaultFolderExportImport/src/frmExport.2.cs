@@ -168,8 +168,7 @@ namespace VaultFolderExportImport
         
         /// <summary>
         /// Returns the match with the fewest slashes in its object path, taken only from items
-        /// under the main export folder. Fewer than two items always gives null, even when a lone
-        /// item would match.
+        /// under the main export folder. An empty list gives null.
         /// </summary>
         private VaultRepositoryDeltaSummaryItem PickDeltaSummaryItem(System.Collections.ArrayList alSummaryItems,
 	        long nObjVerID, int nChangeType, int nDeltaObjectType)
@@ -179,7 +178,7 @@ namespace VaultFolderExportImport
 
             // If there are any summary items to look through, look for an exact thing, if one doesn't exist, return null:
             //
-            if (alSummaryItems.Count > 1)
+            if (alSummaryItems.Count > 0)
             {
                 // Iterate the item list to see which we'll return:
                 //
