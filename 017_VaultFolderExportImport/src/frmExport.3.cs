@@ -74,6 +74,7 @@ namespace VaultFolderExportImport
                 VaultTxDetailHistoryItem[] vthis = txDetail.Items;
                 foreach (VaultTxDetailHistoryItem vthi in vthis)
                 {
+                    bObjectBranchedInTx = vbFalse;
                     // The key joins transaction and item numbers, e.g. TxID 1234 and TxItem 5 give
                     // "1234:5". The same key format is written into _hdSpecialTxOperations further
                     // down, so both sides must build it identically.
@@ -278,6 +279,14 @@ namespace VaultFolderExportImport
 
                             strFolderName = strDestFolderPath;
                             CheckObjPathForIndirectParentObjectIDs (RepositoryPath.GetFolder (strFolderName));
+
+                            if (vfdelta == null)
+                            {
+                                throw new VaultFolderExportImportException (
+                                    "The checkin for " + vthi.Name +
+                                    " was not found in the tree.",
+                                    1206);
+                            }
 
                             change_set = new ChangeSetItem_Modified_ImpExp (
                                     vthi.TxItem,
@@ -1863,6 +1872,14 @@ namespace VaultFolderExportImport
 
                             strFolderName = strDestFolderPath;
                             CheckObjPathForIndirectParentObjectIDs (RepositoryPath.GetFolder (strFolderName));
+
+                            if (vfdelta == null)
+                            {
+                                throw new VaultFolderExportImportException (
+                                    "The property change for " + vthi.Name +
+                                    " was not found in the tree.",
+                                    1206);
+                            }
 
                             change_set = new ChangeSetItem_ChangeFileProperties_ImpExp (
                                     vthi.TxItem,
