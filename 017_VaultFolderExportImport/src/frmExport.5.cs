@@ -554,10 +554,9 @@ namespace VaultFolderExportImport
           string strFinal = this._nFolderLabelCount.ToString();
           this.textBoxRetLabels.Text = strFinal;
           this.textBoxProcessedLabels.Text = strFinal;
-          using(Stream pictureStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VaultFolderExportImport.Resources.FILEMOVE_START.GIF"))
-          {
-            this.pictureBoxExport.Image = new Bitmap(pictureStream);
-          }
+          // The stream must stay open for the lifetime of the Bitmap.
+          Stream pictureStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VaultFolderExportImport.Resources.FILEMOVE_START.GIF");
+          this.pictureBoxExport.Image = new Bitmap(pictureStream);
           this.btnClose.Text = "Finished";
           this.btnClose.DialogResult = DialogResult.OK;
           this.textBoxProcessing.Text = "Complete.";
