@@ -570,10 +570,9 @@ namespace VaultFolderExportImport
 							// if the folder is moved to a subdirectory and moved back, we need to scan recursively for the new path
 							strMainFolderObjPathLocal = GetMainFolderPathBestFitFromDelta(repdeltaSummary);
 							strMainFolderObjPathWithSlashLocal = strMainFolderObjPathLocal + "/";
-							// The flag stays set only while a path was actually found. An empty or
-							// null result clears it, so the next transaction looks the path up
-							// from the delta again.
-							_bMainFolderObjPathDeleted = (strMainFolderObjPathLocal != null && strMainFolderObjPathLocal.Length > 0);
+							// The flag stays set, also when no path was found, so the next
+							// transaction looks the path up from the delta again. It is cleared
+							// below once a new main folder path is taken.
 						}
 
 						// check
