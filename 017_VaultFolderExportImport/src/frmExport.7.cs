@@ -337,16 +337,29 @@ namespace VaultFolderExportImport
             SimpleLogger.Log.WriteLine(VaultFolderExportImportDefines.IMPORT_EXPORT_CLASS, string.Format("{0} {1} started.", VaultFolderExportImportDefines.FOLDER_EXPORT_PREFIX, MethodBase.GetCurrentMethod().Name));
             Exception ex = ec.Result.Ex;
 
-            // A failed command with an inner exception aborts at once. The switch below still runs
-            // and reports its own error, so the user can see two messages.
+            // A failed command with an inner exception aborts at once on the UI thread, and the
+            // switch below is skipped.
             if ((ec.Result.StatusCode != 0) &&
                 (ex != null) &&
                 (ex.InnerException != null)
                 )
             {
-                _gci.ShowCommandException(ex.InnerException, this);
-                DialogResult = DialogResult.Abort;
-                Close();
+                MethodInvoker abort = delegate
+                {
+                    _gci.ShowCommandException(ex.InnerException, this);
+                    _esCurrentState = ExportState.ErrorOccurred;
+                    DialogResult = DialogResult.Abort;
+                    Close();
+                };
+                if (InvokeRequired)
+                {
+                    Invoke(abort);
+                }
+                else
+                {
+                    abort();
+                }
+                return;
             }
 
             ThreadResult.ProcessResultsReturnCode ret = ThreadResult.ProcessResultsReturnCode.Failure;
