@@ -79,6 +79,7 @@ namespace VaultGUIClient
 		{
 			Console.Write(e.Exception.Message);
 			Console.Write(e.Exception.StackTrace);
+			MessageBox.Show(e.Exception.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 	}
 }
