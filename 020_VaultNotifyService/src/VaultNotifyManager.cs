@@ -287,8 +287,11 @@ namespace VaultNotifyService
         /// <returns>VaultNotifyManager object</returns>
         public static VaultNotifyManager GetVaultNotifyManager()
         {
-            if (_instance == null)
-                _instance = new VaultNotifyManager();
+            lock (typeof(VaultNotifyManager))
+            {
+                if (_instance == null)
+                    _instance = new VaultNotifyManager();
+            }
 
             return _instance;
         }
@@ -309,6 +312,7 @@ namespace VaultNotifyService
                 foreach (VaultTriggerEvent vte in _qProcessNotifications)
                 {
                 }
+                Monitor.PulseAll(_lockProcessNotificationQueue);
             }
 
             // Let the base clean up
@@ -1088,9 +1092,9 @@ namespace VaultNotifyService
             // Authenticate the passed userid is valid for the DorlaRen Vault (SCC)
             // repository, and the passed IIS session identifier
             nStatus = _vaultNotifyDataStore.CompareVaultSessionIDToLogin(nUserID, strSessionID, out bIsValid);
-            if (nStatus == 0)
+            if (nStatus != 0)
             {
-                bIsValid = true;
+                bIsValid = false;
             }
             return bIsValid;
         }
@@ -1411,10 +1415,12 @@ namespace VaultNotifyService
             // information.  If no users are authorized, do not process the notification.  
             // There are no clients that are authorized to receive the notification of the event 
             StringBuilder sbApplicationNotifyXmlDoc = new StringBuilder();
+            List<KeyValuePair<string, NotifySessions>> listAuthTickets = null;
             lock (_lockHashAuthorizedTickets)
             {
                 if ((_hashNotifyAuthTickets != null) && (_hashNotifyAuthTickets.Count > 0))
                 {
+                    listAuthTickets = _hashNotifyAuthTickets.ToList();
                     sbApplicationNotifyXmlDoc.Append("<ROOT>");
                     foreach (KeyValuePair<string, NotifySessions> pair in _hashNotifyAuthTickets)
                     {
@@ -1444,6 +1450,7 @@ namespace VaultNotifyService
                         {
                             foreach (long nCOListID in listCOListIDs)
                             {
+                                sbCALApplicationNotifyXmlDoc.Clear();
                                 sbCALApplicationNotifyXmlDoc.Append("<ROOT>");
                                 nStatus = _vaultNotifyDataStore.GetNotificationItemDetails((long)nCOListID
                                                                                             , 0 // same user
@@ -1456,7 +1463,7 @@ namespace VaultNotifyService
                                     nStatus = IsSecurityEnabled(nCheckoutListRepID, out bSecurityEnabled);
                                     if (nStatus == 0)
                                     {
-                                        foreach (KeyValuePair<string, NotifySessions> pair in _hashNotifyAuthTickets)
+                                        foreach (KeyValuePair<string, NotifySessions> pair in listAuthTickets)
                                         {
                                             nUserID = pair.Value.UserID;
                                             nStatus = _vaultNotifyDataStore.CheckUserRepository(nscclc.RepID, nUserID, out bUserHasRepository);
@@ -1523,7 +1530,7 @@ namespace VaultNotifyService
                 {
                     // Filter out the subscribers to only users logged into the Notification Service
                     StringBuilder sbFilteredApplicationNotifyXmlDoc = new StringBuilder();
-                    foreach (KeyValuePair<string, NotifySessions> pair in _hashNotifyAuthTickets)
+                    foreach (KeyValuePair<string, NotifySessions> pair in listAuthTickets)
                     {
                         nUserID = pair.Value.UserID;
                         if (!hashFilteredChangeUsers.TryGetValue(nUserID, out hashUser))
@@ -1537,7 +1544,7 @@ namespace VaultNotifyService
                     if (hashFilteredChangeUsers.Count > 0)
                     {
                         sbFilteredApplicationNotifyXmlDoc.Append("<ROOT>");
-                        foreach (KeyValuePair<string, NotifySessions> pair in _hashNotifyAuthTickets)
+                        foreach (KeyValuePair<string, NotifySessions> pair in listAuthTickets)
                         {
                             nUserID = pair.Value.UserID;
                             foreach (KeyValuePair<int, Dictionary<string, List<UserChange>>> pairUsers in hashFilteredChangeUsers)
