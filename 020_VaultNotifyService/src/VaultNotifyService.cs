@@ -239,6 +239,7 @@ namespace VaultNotifyService
 							strMethodName = MethodBase.GetCurrentMethod().Name;
 						}
 						SimpleLogger.Log.WriteLine(null, string.Format("{0} was called, but VaultIndexManager was never created.", strMethodName));
+						nRet = (int)VaultPluginErrors.OperationFailed;
 					}
 				}
 			}
