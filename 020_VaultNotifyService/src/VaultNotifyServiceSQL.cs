@@ -301,9 +301,9 @@ namespace VaultNotifyService
                         if( i + 1 != nCoListIDs.Length )
                             sbCsvCoids.Append( "," );
                     }
-                    // The parameter is declared with size 256. For example, 40 six-digit IDs with
-                    // commas need 279 characters, which does not fit.
-                    SqlParameter coids = new SqlParameter( "@listids", SqlDbType.NVarChar, 256 );
+                    // The parameter is declared with size -1, which means nvarchar(max), so long
+                    // lists such as 40 six-digit IDs (279 characters) are sent whole.
+                    SqlParameter coids = new SqlParameter( "@listids", SqlDbType.NVarChar, -1 );
                     coids.Value = sbCsvCoids.ToString();
                     SqlCmd.Parameters.Add( coids );
 

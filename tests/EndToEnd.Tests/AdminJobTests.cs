@@ -396,6 +396,13 @@ namespace EndToEnd.Tests
 			VaultNotifyService.NotifySCCLockChangeDetailItem item = Assert.Single( lc.SCCLockDetails );
 			Assert.Equal( "$/docs/a.txt", item.RepositoryPath );
 			Assert.Equal( (byte)VaultNotifyService.NotifySCCLockChangeDetailItem.ChangeType.ct_Locked, item.LockChangeType );
+
+			// an event over many check-out lists keeps them all
+			int[] aCOListIDs = new int[] { nCOListID }.Concat( Enumerable.Range( 100000, 40 ) ).ToArray();
+			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, aCOListIDs, VaultDateTime.Now, out nEventID ) );
+			System.Collections.Generic.List<long> listCOListIDs;
+			Assert.Equal( 0, store.GetCOListIDs( nEventID, out listCOListIDs ) );
+			Assert.Equal( aCOListIDs.Select( n => (long)n ), listCOListIDs );
 		}
 
 		[Fact]
