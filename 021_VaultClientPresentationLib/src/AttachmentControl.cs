@@ -149,8 +149,8 @@ namespace VaultClientPresentationLib
         }
 
         /// <summary>
-        /// Removes the row from the grid and records the item in DeletedAttachments so the owner
-        /// can apply the removal later.
+        /// Removes the row from the grid. A stored item is recorded in DeletedAttachments so the
+        /// owner can apply the removal later; one added in this session leaves AddedAttachments.
         /// </summary>
         private void DeleteFiles(MantisItemAttachment mia)
         {
@@ -163,7 +163,10 @@ namespace VaultClientPresentationLib
                 _gci.ShowCommandException(exc);
             }
 
-            DeletedAttachments.Add(mia);
+            if (mia is MantisItemAttachmentFullDetail)
+                AddedAttachments.Remove((MantisItemAttachmentFullDetail)mia);
+            else
+                DeletedAttachments.Add(mia);
             
             if (NotifyAttachmentsDeleted != null)
                 NotifyAttachmentsDeleted();
@@ -273,6 +276,7 @@ namespace VaultClientPresentationLib
 
                     if(o is MantisItemAttachmentFullDetail)
                     {
+                        buttonDelete.Enabled = selectedCount == 1;
                         contextMenuItemGet.Enabled = false;
                         contextMenuItemView.Enabled = false;
                         return;
@@ -306,6 +310,7 @@ namespace VaultClientPresentationLib
         /// </summary>
         public void Init(int msgID, MantisItemAttachmentColl attachments)
         {
+            _nMsgID = msgID;
             _addedAttachments = new MantisItemAttachmentFullDetailColl();
             _attachments = attachments;
 
