@@ -621,9 +621,10 @@ namespace VaultClientPresentationLib
 
             GUIClientQueryResults qr = new GUIClientQueryResults(
                 this._gci, query, _tabManager, (FortressTreeNode)this.treeViewProjects.SelectedNode, QueryActionType.None);
-            ft.QueryFilter = query;
+            if (ft != null)
+                ft.QueryFilter = query;
          
-            _tabManager.ShowTab("Query Results", ft.ProjectName, qr,
+            _tabManager.ShowTab("Query Results", ft != null ? ft.ProjectName : String.Empty, qr,
                 TabDocumentString.GetDocumentString((FortressTreeNode)this.treeViewProjects.SelectedNode, strTag, FormMode.Results));
         }
 
@@ -782,11 +783,12 @@ namespace VaultClientPresentationLib
                         this._gci, query, _tabManager, (FortressTreeNode)this.treeViewProjects.SelectedNode,
                         QueryActionType.None);
 
-                    n.QueryFilter = query;
+                    if (n != null)
+                        n.QueryFilter = query;
 
                 }
          
-                _tabManager.ShowTab("Query Results", n.ProjectName, qr,
+                _tabManager.ShowTab("Query Results", n != null ? n.ProjectName : String.Empty, qr,
                     TabDocumentString.GetDocumentString((FortressTreeNode)this.treeViewProjects.SelectedNode, p, FormMode.Results));
     
             }

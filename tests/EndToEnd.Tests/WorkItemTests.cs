@@ -165,6 +165,10 @@ namespace EndToEnd.Tests
 			for ( DateTime dtEnd = DateTime.Now.AddSeconds( 60 ); !bTreeLoaded && DateTime.Now < dtEnd; )
 				Application.DoEvents();
 			Assert.True( bTreeLoaded );
+			// with no node selected, a keyword search opens its results as well
+			tree.SelectedNode = null;
+			browse.ShowGotoItemOrKeywordResults( "e2e goto keyword" );
+			Assert.Equal( "Query Results", ( (VsTabStrip)browse.Controls.Find( "vsTabStrip1", true )[0] ).SelectedItem.Text );
 			tree.Nodes.Add( node );
 			tree.SelectedNode = node;
 			VsTabStrip tabs = (VsTabStrip)browse.Controls.Find( "vsTabStrip1", true )[0];
