@@ -136,6 +136,10 @@ namespace VaultClientPresentationLib
 					{
 						button_ChangeAddress.Enabled = true;
 					}
+					else
+					{
+						button_ChangeAddress.Enabled = false;
+					}
 				}
 				else
 				{
