@@ -529,7 +529,8 @@ namespace VaultClientPresentationLib
 		/// <param name="e"></param>
 		private void menuItemDelete_Click(object sender, EventArgs e)
 		{
-			if(sortedListView1.SelectedItems != null && sortedListView1.SelectedItems.Count == 1)
+			if(sortedListView1.SelectedItems != null && sortedListView1.SelectedItems.Count == 1 && _currentUser != null
+				&& ((ShelvesetSummary)sortedListView1.SelectedItems[0].Tag).CreatorId == _currentUser.UserID)
 			{
 				ListViewItem listItem = sortedListView1.SelectedItems[0];
 				ShelvesetSummary ssSummary = (ShelvesetSummary)listItem.Tag;
@@ -554,7 +555,8 @@ namespace VaultClientPresentationLib
 		/// <param name="e"></param>
 		private void menuItemRename_Click(object sender, EventArgs e)
 		{
-			if(sortedListView1.SelectedItems != null && sortedListView1.SelectedItems.Count == 1)
+			if(sortedListView1.SelectedItems != null && sortedListView1.SelectedItems.Count == 1 && _currentUser != null
+				&& ((ShelvesetSummary)sortedListView1.SelectedItems[0].Tag).CreatorId == _currentUser.UserID)
 			{
 				ListViewItem listItem = sortedListView1.SelectedItems[0];
 				ShelvesetSummary ssSummary = (ShelvesetSummary)listItem.Tag;
@@ -585,6 +587,10 @@ namespace VaultClientPresentationLib
 						{
 							return;
 						}
+					}
+					if(String.IsNullOrEmpty(ssSummaryNew.Name))
+					{
+						return;
 					}
 					// The old row is replaced in place with the server's returned summary rather
 					// than re-querying. Its comment is added as given, without stripping newlines.
