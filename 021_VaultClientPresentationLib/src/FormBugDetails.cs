@@ -879,6 +879,10 @@ namespace VaultClientPresentationLib
 		{
 			// The viewer receives the comments as they were loaded, so it does not include the
 			// comment typed here.
+			if (_mItem == null)
+			{
+				return;
+			}
 			FormBugComments fc = new FormBugComments(_mItem.Comments.ToArray());
 			fc.ShowDialog(this);
 			fc.Dispose();
