@@ -147,7 +147,7 @@ namespace VaultClientPresentationLib
             this.radioAcceptAlways.Appearance = ((System.Windows.Forms.Appearance)(resources.GetObject("radioAcceptAlways.Appearance")));
             this.radioAcceptAlways.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("radioAcceptAlways.BackgroundImage")));
             this.radioAcceptAlways.CheckAlign = ((System.Drawing.ContentAlignment)(resources.GetObject("radioAcceptAlways.CheckAlign")));
-            this.radioAcceptAlways.Checked = true;
+            this.radioAcceptAlways.Checked = false;
             this.radioAcceptAlways.Dock = ((System.Windows.Forms.DockStyle)(resources.GetObject("radioAcceptAlways.Dock")));
             this.radioAcceptAlways.Enabled = ((bool)(resources.GetObject("radioAcceptAlways.Enabled")));
             this.radioAcceptAlways.FlatStyle = ((System.Windows.Forms.FlatStyle)(resources.GetObject("radioAcceptAlways.FlatStyle")));
@@ -199,6 +199,7 @@ namespace VaultClientPresentationLib
             this.radioReject.Appearance = ((System.Windows.Forms.Appearance)(resources.GetObject("radioReject.Appearance")));
             this.radioReject.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("radioReject.BackgroundImage")));
             this.radioReject.CheckAlign = ((System.Drawing.ContentAlignment)(resources.GetObject("radioReject.CheckAlign")));
+            this.radioReject.Checked = true;
             this.radioReject.Dock = ((System.Windows.Forms.DockStyle)(resources.GetObject("radioReject.Dock")));
             this.radioReject.Enabled = ((bool)(resources.GetObject("radioReject.Enabled")));
             this.radioReject.FlatStyle = ((System.Windows.Forms.FlatStyle)(resources.GetObject("radioReject.FlatStyle")));
@@ -329,7 +330,7 @@ namespace VaultClientPresentationLib
                     if( loadString.Length > 0 ) sb.AppendFormat("{0}{1}",loadString,Environment.NewLine);
                 }
             }
-            else if ( _problem != SslPolicyErrors.None )
+            if ( sb.Length == 0 && ( _problem & ~SslPolicyErrors.RemoteCertificateNameMismatch ) != SslPolicyErrors.None )
             {
                 sb.Append( "An unknown error was encountered with the SSL Certificate." );
             }

@@ -26,19 +26,22 @@ namespace VaultClientPresentationLib.Tests
 			chain.Build(cert);
 			WebRequest request = WebRequest.Create("https://127.0.0.1:8315/VaultService/VaultService.asmx");
 			List<string> shown = new List<string>();
-			string strChoice = "radioReject";
+			string strChoice = null;
 			Timer timer = new Timer();
 			timer.Interval = 200;
-			timer.Tick += (s, e) => { foreach (FormCertificatePrompt f in Application.OpenForms.OfType<FormCertificatePrompt>().ToList()) { shown.Add(string.Join("|", f.Controls.Cast<Control>().Select(c => c.Text))); f.Controls.OfType<RadioButton>().Single(r => r.Name == strChoice).Checked = true; f.DialogResult = DialogResult.OK; } };
+			timer.Tick += (s, e) => { foreach (FormCertificatePrompt f in Application.OpenForms.OfType<FormCertificatePrompt>().ToList()) { shown.Add(string.Join("|", f.Controls.Cast<Control>().Select(c => c.Text))); if (strChoice != null) f.Controls.OfType<RadioButton>().Single(r => r.Name == strChoice).Checked = true; f.DialogResult = DialogResult.OK; } };
 			timer.Start();
 			RemoteCertificateValidationCallback check = ServicePointManager.ServerCertificateValidationCallback;
+			// confirmed with the choice it opens with: rejected
+			Assert.False(check(request, cert, chain, SslPolicyErrors.RemoteCertificateChainErrors));
+			strChoice = "radioReject";
 			Assert.False(check(request, cert, chain, SslPolicyErrors.RemoteCertificateChainErrors));
 			strChoice = "radioAcceptOnce";
 			Assert.True(check(request, cert, chain, SslPolicyErrors.RemoteCertificateChainErrors));
 			// accepted for this session: not asked again
 			Assert.True(check(request, cert, chain, SslPolicyErrors.RemoteCertificateChainErrors));
 			timer.Stop();
-			Assert.Equal(2, shown.Count);
+			Assert.Equal(3, shown.Count);
 			Assert.Contains("issued by an authority that is not trusted", shown[0]);
 			Assert.Contains("CN=self-signed test server", shown[0]);
 			Assert.Contains("https://127.0.0.1:8315/VaultService/VaultService.asmx", shown[0]);
