@@ -866,7 +866,7 @@ namespace VaultClientPresentationLib
                     // string, ignoring case, so MakeURL can add the service string back. Example:
                     // a URL on port 8080 whose path equals the service string shows as
                     // "host:8080"; the same URL with path "/other" shows as "host:8080/other".
-                    if( uri.PathAndQuery.ToUpper() != _serviceString.ToUpper() )
+                    if( ( _serviceString == null ) || ( uri.PathAndQuery.ToUpper() != _serviceString.ToUpper() ) )
                     {
                         this.textBoxServer.Text += uri.PathAndQuery;
                     }
