@@ -718,8 +718,17 @@ namespace VaultClientPresentationLib
             }
             else
             {
-                strInitDir = System.IO.Path.GetDirectoryName(strLastBrowsed);
-                strLastBrowsed = System.IO.Path.GetFileName(strLastBrowsed);
+                try
+                {
+                    strInitDir = System.IO.Path.GetDirectoryName(strLastBrowsed);
+                    strLastBrowsed = System.IO.Path.GetFileName(strLastBrowsed);
+                }
+                catch (ArgumentException)
+                {
+                    // Text that is not a valid path gives the dialog no starting folder or file.
+                    strInitDir = string.Empty;
+                    strLastBrowsed = string.Empty;
+                }
             }
 
             // A bare file name has no directory part, so InitialDirectory is left for the dialog
