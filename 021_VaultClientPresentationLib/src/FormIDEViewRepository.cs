@@ -477,9 +477,10 @@ namespace VaultClientPresentationLib
 			{
 				return;
 			}
-			// Only the last character is checked, so each typed character is validated as it
-			// arrives.
-			if(this.txtVaultFolderName.Text.Length>0 && IsValidCharacter(txtVaultFolderName.Text[txtVaultFolderName.Text.Length - 1]))
+			// Every character is checked, so pasted text and edits anywhere in the box are
+			// validated as they arrive.
+			int badIndex = FirstInvalidCharIndex(txtVaultFolderName.Text);
+			if(this.txtVaultFolderName.Text.Length>0 && badIndex < 0)
 			{
 				_projectName = txtVaultFolderName.Text;
 			}
@@ -487,7 +488,7 @@ namespace VaultClientPresentationLib
 			{
 				if(this.txtVaultFolderName.Text.Length>0)
 				{
-					string strMessage = string.Format(Resources.IDEStrings.GetString("InvalidCharacter"), txtVaultFolderName.Text[txtVaultFolderName.Text.Length - 1]);
+					string strMessage = string.Format(Resources.IDEStrings.GetString("InvalidCharacter"), txtVaultFolderName.Text[badIndex]);
 					MessageBox.Show(_gci.DialogOwner, strMessage, Brander.CompanyWithProductName, MessageBoxButtons.OK);
 					// Restoring the text raises this handler again with the last accepted name.
 					this.txtVaultFolderName.Text = _projectName;
@@ -512,6 +513,18 @@ namespace VaultClientPresentationLib
 		public bool IsValidCharacter(char c)
 		{
 			return AllowedCharacters.IsAllowedFileOrFolderChar(c);
+		}
+
+		private int FirstInvalidCharIndex(string s)
+		{
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (!IsValidCharacter(s[i]))
+				{
+					return i;
+				}
+			}
+			return -1;
 		}
 
 		private void lblRepositoryPath_Click(object sender, System.EventArgs e)
