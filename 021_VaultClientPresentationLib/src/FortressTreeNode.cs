@@ -35,12 +35,14 @@ namespace VaultClientPresentationLib
 	    public FortressTreeNode(string name, string projName)
 			: base(name)
 		{
+			_projectName = projName;
 		   
 		}
 
 	    public FortressTreeNode(string name, string projName, FortressTreeNode[] children)
 			: base(name, children)
 		{
+			_projectName = projName;
 		   
 		}
 		
