@@ -611,7 +611,7 @@ namespace VaultClientPresentationLib
 
 				// The working folder is fetched before the ghost check because both branches use
 				// it to decide whether a status is shown.
-				w = ci.GetWorkingFolder(f);
+				w = (ci != null) ? ci.GetWorkingFolder(f) : null;
 
 				// A ghost is a local file that is not in the repository. It gets a reduced set of
 				// properties, all taken from its path on disk.
