@@ -218,12 +218,12 @@ namespace ValroNia.DragnetVsipClient
 						{
 							__VSHIERARCHYITEMSTATE flags = (__VSHIERARCHYITEMSTATE)state;
 
-							EXPANDFLAGS expandFlags = EXPANDFLAGS.EXPF_SelectItem;
-							// A collapsed node gets EXPF_SelectItem and an expanded one gets
-							// EXPF_UnSelectItem.
+							EXPANDFLAGS expandFlags = EXPANDFLAGS.EXPF_ExpandFolder;
+							// A collapsed node gets EXPF_ExpandFolder and an expanded one gets
+							// EXPF_CollapseFolder.
 							if( (flags & __VSHIERARCHYITEMSTATE.HIS_Expanded) == __VSHIERARCHYITEMSTATE.HIS_Expanded)
 							{
-								expandFlags = EXPANDFLAGS.EXPF_UnSelectItem;
+								expandFlags = EXPANDFLAGS.EXPF_CollapseFolder;
 							}
 						
 							_vsHierarchyWindow.ExpandItem(this, itemid, expandFlags);
@@ -575,7 +575,7 @@ namespace ValroNia.DragnetVsipClient
 
 				case (int)__VSHPROPID.VSHPROPID_IsHiddenItem:
 				{
-					pvar = GetItem(itemid).Visible;
+					pvar = !GetItem(itemid).Visible;
 					break;
 				}
 

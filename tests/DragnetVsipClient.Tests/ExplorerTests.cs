@@ -8,6 +8,7 @@ using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using FortressServiceInterfaces;
 using MantisLib;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using ValroNia.DragnetVsipClient;
@@ -67,7 +68,17 @@ namespace DragnetVsipClient.Tests
 			{
 				object hierarchy = null;
 				bool bShown = false;
-				IVsUIHierarchyWindow hierWin = Shell.Of<IVsUIHierarchyWindow>((name, args) => { if (name == "Init") hierarchy = args[0]; return 0; });
+				EXPANDFLAGS? expanded = null;
+				IVsUIHierarchyWindow hierWin = Shell.Of<IVsUIHierarchyWindow>((name, args) =>
+				{
+					if (name == "Init")
+						hierarchy = args[0];
+					else if (name == "GetItemState")
+						args[3] = 0u;	// collapsed
+					else if (name == "ExpandItem")
+						expanded = (EXPANDFLAGS)args[2];
+					return 0;
+				});
 				IVsWindowFrame frame = Shell.Of<IVsWindowFrame>((name, args) => { if (name == "GetProperty") args[1] = hierWin; bShown |= (name == "Show"); return 0; });
 				IVsUIShell shell = Shell.Of<IVsUIShell>((name, args) =>
 				{
@@ -123,6 +134,14 @@ namespace DragnetVsipClient.Tests
 					while (node != null && node.Caption != strProject)
 						node = node.NextSibling;
 					Assert.NotNull(node);
+
+					// A shown project node isn't hidden, and a double-click expands it.
+					object hidden;
+					Assert.Equal(0, hier.GetProperty(node.ID, (int)__VSHPROPID.VSHPROPID_IsHiddenItem, out hidden));
+					Assert.Equal(false, hidden);
+					Guid cmds = VSConstants.GUID_VsUIHierarchyWindowCmds;
+					Assert.Equal(0, hier.ExecCommand(node.ID, ref cmds, (uint)VSConstants.VsUIHierarchyWindowCmdIds.UIHWCMDID_DoubleClick, 0, IntPtr.Zero, IntPtr.Zero));
+					Assert.Equal(EXPANDFLAGS.EXPF_ExpandFolder, expanded);
 
 					// A forced logout asks first; No keeps the connection.
 					int nBefore = shown.Count;
