@@ -290,7 +290,7 @@ namespace ValroNia.DragnetVsipClient
                 if (check == null && node.ID <= (ulong)(ProjectMgr.NodeIDMap.Count))
                 {
                     // The id but the node was misplaced, resurrect it
-                    ProjectMgr.NodeIDMap.SetAt(node.ID, this);
+                    ProjectMgr.NodeIDMap.SetAt(node.ID, node);
                 }
                 else
                 {
@@ -430,14 +430,15 @@ namespace ValroNia.DragnetVsipClient
             CloseDocumentWindow(this);
 
             // Notify to refresh the node tree.
-            if (Parent.onChildRemoved != null)
+            if (Parent != null && Parent.onChildRemoved != null)
             {
                 HierarchyNodeEventArgs args = new HierarchyNodeEventArgs(this);
                 Parent.onChildRemoved(Parent, args);
             }
 
             // The invalidation goes to the parent, so the host re-reads the parent's children.
-            OnInvalidateItems(Parent.ID);
+            if (Parent != null)
+                OnInvalidateItems(Parent.ID);
 		}
 
     	private void CloseDocumentWindow(DragnetNode node)
@@ -816,7 +817,7 @@ namespace ValroNia.DragnetVsipClient
 
 			// Without the running document table, the method returns false with all outputs left
 			// null or 0.
-			IVsRunningDocumentTable pRdt = Package.GetGlobalService(typeof(IVsRunningDocumentTable)) as IVsRunningDocumentTable;
+			IVsRunningDocumentTable pRdt = Package.GetGlobalService(typeof(SVsRunningDocumentTable)) as IVsRunningDocumentTable;
 			if (null != pRdt)
 			{
 				uint dwReadLocks;
@@ -1113,7 +1114,8 @@ namespace ValroNia.DragnetVsipClient
 
             // The saved query is added to the folder before the editor's document is renamed to
             // point at it.
-            queriesNode.AddQueryNode(sq);
+            if (queriesNode != null)
+                queriesNode.AddQueryNode(sq);
             _ddm.GetDocName(this, ref strDoc, "Edit");
             try
             {
@@ -1263,8 +1265,7 @@ namespace ValroNia.DragnetVsipClient
                 case __VSHPROPID.VSHPROPID_Parent:
                     #region VSHPROPID_PARENT
 
-                    // The parent is returned as the node object, not as an ID.
-                    pvar = this.Parent;
+                    pvar = (this.Parent != null) ? this.Parent.ID : VSConstants.VSITEMID_NIL;
                     break;
                 #endregion
 
@@ -1274,7 +1275,7 @@ namespace ValroNia.DragnetVsipClient
                         DragnetNode node = this.FirstChild;
                         if (this.FirstChild != null)
                         {
-                            pvar = node;
+                            pvar = node.ID;
                         }
                         else
                         {
@@ -1346,7 +1347,10 @@ namespace ValroNia.DragnetVsipClient
                     #region VSHPROPID_FirstVisibleChild
                     if (this.Visible)
                     {
-                        pvar = this.ID;
+                        DragnetNode child = this.FirstChild;
+                        while (child != null && !child.Visible)
+                            child = child.NextSibling;
+                        pvar = (child != null) ? child.ID : VSConstants.VSITEMID_NIL;
                     }
                     else
                     {
@@ -1410,7 +1414,7 @@ namespace ValroNia.DragnetVsipClient
 
                 case __VSHPROPID.VSHPROPID_IsHiddenItem:
                     #region VSHPROPID_IsHiddenItem
-                    pvar = this.Visible;
+                    pvar = !this.Visible;
                     break;
                 #endregion VSHPROPID_IsHiddenItem
 

@@ -1,4 +1,6 @@
 using MantisLib;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
 using ValroNia.DragnetVsipClient;
 using Xunit;
 
@@ -45,6 +47,26 @@ namespace DragnetVsipClient.Tests
 				if (n.Action == QueryAction.CustomQuery)
 					captions += n.Caption + ";";
 			Assert.Equal("Alpha;Beta;Gamma;", captions);
+		}
+
+		/// <summary>The shell walks a folder's nodes by their item IDs.</summary>
+		[Fact]
+		public void TheShellWalksAFolderByItemIDs()
+		{
+			DragnetRecentFolder folder = NewFolder(7);
+			folder.AddQueryNode(new SavedQuery(1, "Alpha"));
+
+			object first, visible, parent, hidden;
+			Assert.Equal(0, folder.GetProperty(folder.ID, (int)__VSHPROPID.VSHPROPID_FirstChild, out first));
+			Assert.Equal(folder.FirstChild.ID, first);
+			Assert.Equal(0, folder.GetProperty(folder.ID, (int)__VSHPROPID.VSHPROPID_FirstVisibleChild, out visible));
+			DragnetNode shown = folder.ProjectMgr.FindNodeInMap((uint)visible);
+			Assert.Same(folder, shown.Parent);
+			Assert.True(shown.Visible);
+			Assert.Equal(0, folder.GetProperty(folder.ID, (int)__VSHPROPID.VSHPROPID_Parent, out parent));
+			Assert.Equal(folder.Parent.ID, parent);
+			Assert.Equal(0, folder.GetProperty(folder.ID, (int)__VSHPROPID.VSHPROPID_IsHiddenItem, out hidden));
+			Assert.Equal(false, hidden);
 		}
 	}
 }
