@@ -20,7 +20,16 @@ namespace ValroNia.DragnetVsipClient
 	public class DragnetMgrNode : DragnetNode
 	{
 		IVsUIHierarchy			_parentHierarchy;
-		public IServiceProvider Site { get { return Site; } }
+		public IServiceProvider Site
+		{
+			get
+			{
+				Microsoft.VisualStudio.OLE.Interop.IServiceProvider sp = null;
+				if (_parentHierarchy == null || _parentHierarchy.GetSite(out sp) != VSConstants.S_OK || sp == null)
+					return null;
+				return new Microsoft.VisualStudio.Shell.ServiceProvider(sp);
+			}
+		}
 		public IVsUIHierarchy ParentHeirarchy
 		{
 			get { return _parentHierarchy; }
