@@ -30,6 +30,7 @@ namespace ValroNia.DragnetVsipClient
 		private DragnetVsipClient myPackage;
 		private DragnetNode _node;
 		private MantisItemQueryFilter _qf;
+		private DragnetNode _refreshSource;
 
 
 		private static IVsRunningDocumentTable rdt;
@@ -72,6 +73,7 @@ namespace ValroNia.DragnetVsipClient
 				if(temp != null)
 				{
 					temp.NotifyRefreshNeeded+=new DragnetNode.RefreshNeeded(_node_NotifyRefreshNeeded);
+					_refreshSource = temp;
 				}
 			}
 		}
@@ -99,6 +101,7 @@ namespace ValroNia.DragnetVsipClient
 				if(temp != null)
 				{
 					temp.NotifyRefreshNeeded+=new DragnetNode.RefreshNeeded(_node_NotifyRefreshNeeded);
+					_refreshSource = temp;
 				}
 			}
 		}
@@ -129,6 +132,11 @@ namespace ValroNia.DragnetVsipClient
 
 		protected override void OnClose()
 		{
+			if(_refreshSource != null)
+			{
+				_refreshSource.NotifyRefreshNeeded-=new DragnetNode.RefreshNeeded(_node_NotifyRefreshNeeded);
+				_refreshSource = null;
+			}
 			try
 			{
 				if(this._node != null)
