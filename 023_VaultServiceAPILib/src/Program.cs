@@ -85,6 +85,10 @@ namespace VaultServiceAPILib
                 // unaltered.
                 util.OutputFileSuffix = ".test";
             }
+            else
+            {
+                util.OutputFileSuffix = "";
+            }
 
             util.Errors = errors;
 

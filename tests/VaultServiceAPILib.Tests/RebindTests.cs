@@ -204,6 +204,9 @@ public class RebindTests : IDisposable
 
         Assert.Empty(errors);
         Assert.Contains("<SccAuxPath>http://srv/VaultService</SccAuxPath>", File.ReadAllText(path + ".test"));
+        // a real rebind after the test one writes the input itself
+        Program.RebindSolution(path, "http://srv/VaultService", 3, "abc", false, errors);
+        Assert.Contains("<SccAuxPath>http://srv/VaultService</SccAuxPath>", File.ReadAllText(path));
     }
 
     [Fact]
