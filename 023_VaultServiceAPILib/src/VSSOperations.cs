@@ -410,7 +410,7 @@ namespace VaultServiceAPILib
             ClassicService.IVSStoSOSItem project = null;
             try
             {
-                // If the root cannot be opened, project stays null and is passed on as null.
+                // If the root cannot be opened, project stays null and the test reports an error.
                 project = _database.GetVSSItem("$/", false);
             }
             catch (Exception)
@@ -420,6 +420,12 @@ namespace VaultServiceAPILib
                     project.Dispose();
                 }
                 project = null;
+            }
+            if (project == null)
+            {
+                result.ErrorMessage = "Could not open the root project $/ in " + externSource.Path + ".";
+                result.Succeeded = false;
+                return result;
             }
             GetTheFirstFileYouCan(project, ref result);
 
@@ -724,7 +730,11 @@ namespace VaultServiceAPILib
 			{
 
 				// Only COM errors become descriptive exceptions here. Any other exception is
-				// swallowed, and the method falls through to return false.
+				// rethrown as it is.
+				if( !(e is COMException) )
+				{
+					throw;
+				}
 				if( !(e is FormatException) && !(e is ServerException) && e is COMException )
 				{
 					COMException f = (COMException)e;
