@@ -45,6 +45,8 @@ namespace VaultServiceAPILib
 				iStatusCode = VaultServiceAPISystem.GetOpenSqlConn(out VaultSqlConn conn1);
 				if(iStatusCode == (int)ServerResponseStatus.RES_SUCCESS)
 				{
+					bool bTransactionBegun = false;
+					bool bCompleted = false;
 					try
 					{
 						//check to see if a repository with this name already exists
@@ -61,7 +63,7 @@ namespace VaultServiceAPILib
 							}
 						}
 
-						bool bTransactionBegun = conn1.BeginTransaction();
+						bTransactionBegun = conn1.BeginTransaction();
 						if(bTransactionBegun)
 						{
 							iStatusCode = VaultSqlSCC.AddRepository(conn1, strRepName, CurrentUserID, bSecEnabled);						
@@ -70,6 +72,7 @@ namespace VaultServiceAPILib
 						{
 							iStatusCode = (int)ServerResponseStatus.RES_ERROR_DBTRANSACTIONFAILED;
 						}
+						bCompleted = true;
 					}
 					catch(VaultDbException)
 					{
@@ -77,7 +80,7 @@ namespace VaultServiceAPILib
 					}
 					finally
 					{
-						if(iStatusCode == (int)ServerResponseStatus.RES_SUCCESS)
+						if(bCompleted && iStatusCode == (int)ServerResponseStatus.RES_SUCCESS)
 						{
 							bool bTransactionCommitted = conn1.CommitTransaction();
 							if(!bTransactionCommitted)
@@ -89,7 +92,7 @@ namespace VaultServiceAPILib
 								((VaultRepositoryInfoCache)ApplicationState.Instance["RepositoryInfoCache"]).Reset();
 							}
 						}
-						else
+						else if(bTransactionBegun)
 						{
 							conn1.RollbackTransaction();
 						}
@@ -1355,6 +1358,7 @@ namespace VaultServiceAPILib
 				{
 					if (conn1.BeginTransaction())
 					{
+						bool bCompleted = false;
 						try
 						{
 							int changesetID = -1;
@@ -1369,6 +1373,7 @@ namespace VaultServiceAPILib
 							{
 								VaultServiceAPISystem.GenerateEventTriggerPlugins(new VaultTriggerEventCheckOutChange(changesetID, nUserID));
 							}
+							bCompleted = true;
 						}
 						catch (Exception)
 						{
@@ -1376,7 +1381,7 @@ namespace VaultServiceAPILib
 						}
 						finally
 						{
-							if (status == (int)ServerResponseStatus.RES_SUCCESS)
+							if (bCompleted && status == (int)ServerResponseStatus.RES_SUCCESS)
 							{
 								conn1.CommitTransaction();
 							}
