@@ -186,7 +186,10 @@ namespace VaultServiceAPILib
 				xrFile.Close();
 
 				xnValue = xdCfg.SelectSingleNode("//@" + strSection);
-				strRetVal = xnValue.InnerText;
+				if(xnValue != null)
+				{
+					strRetVal = xnValue.InnerText;
+				}
 			}
 
 			return strRetVal;
