@@ -36,13 +36,13 @@ namespace VaultServiceAPILib
 
 			public CacheMember MoveYounger() 
 			{
-				_currentNode = _currentNode.NextOldest;
+				_currentNode = _currentNode.NextYoungest;
 				return _currentNode;
 			}
 			
 			public CacheMember MoveOlder() 
 			{
-				_currentNode = _currentNode.NextYoungest;
+				_currentNode = _currentNode.NextOldest;
 				return _currentNode;
 			}
 			
@@ -282,7 +282,6 @@ namespace VaultServiceAPILib
 					// their LastAccessed value, which comes from the file's last write time.
 					InsertIntoAgeList(newNode, !bFromDisk);
 					newNode.LogAddMessage(sRepGUID);
-				}//lock this
 
 
 				// Note: cache must be big enough to hold one entry.
@@ -295,6 +294,7 @@ namespace VaultServiceAPILib
 					_oldestNode = NodeToCleanup.NextYoungest;
 					Remove(NodeToCleanup);
 				}
+				}//lock this
 				return true;
 			}
 			
@@ -302,6 +302,10 @@ namespace VaultServiceAPILib
 			{
 				lock (this)
 				{
+					if (_youngestNode == newNode)
+						_youngestNode = newNode.NextOldest;
+					if (_oldestNode == newNode)
+						_oldestNode = newNode.NextYoungest;
 					if (null != newNode.NextOldest)
 						newNode.NextOldest.NextYoungest = newNode.NextYoungest;
 					if (null != newNode.NextYoungest)
@@ -375,22 +379,22 @@ namespace VaultServiceAPILib
 					if (newNode.LastAccessed >= slot.CurrentNode.LastAccessed)
 					{
 						// Found it!
-						newNode.NextYoungest = slot.CurrentNode;
-						newNode.NextOldest = slot.CurrentNode.NextOldest;
+						newNode.NextOldest = slot.CurrentNode;
+						newNode.NextYoungest = slot.CurrentNode.NextYoungest;
 					
-						if (null == slot.CurrentNode.NextOldest)
+						if (null == slot.CurrentNode.NextYoungest)
 						{
 							_youngestNode = newNode;
-							slot.CurrentNode.NextOldest = newNode;
+							slot.CurrentNode.NextYoungest = newNode;
 							Log(VaultLogEntryType.informationmessage, "[AgeList] Inserted youngest node " + newNode.Name() + ": " + newNode.LastAccessed.ToString("N0"));
 							return; // Bail out
 						}
 
-						slot.CurrentNode.NextOldest.NextYoungest = newNode;
-						slot.CurrentNode.NextOldest = newNode;
+						slot.CurrentNode.NextYoungest.NextOldest = newNode;
+						slot.CurrentNode.NextYoungest = newNode;
 						Log(VaultLogEntryType.informationmessage, "[AgeList] Inserted node " + newNode.Name() + ": ("
-							+ newNode.NextOldest.Name() + ")" + newNode.NextOldest.LastAccessed.ToString("N0") + " >= ("
-							+ newNode.Name() + ")" + newNode.LastAccessed.ToString("N0") + " >= ("
+							+ newNode.NextOldest.Name() + ")" + newNode.NextOldest.LastAccessed.ToString("N0") + " <= ("
+							+ newNode.Name() + ")" + newNode.LastAccessed.ToString("N0") + " <= ("
 							+ newNode.NextYoungest.Name() + ")" + newNode.NextYoungest.LastAccessed.ToString("N0"));
 						return; // Bail out
 					}
@@ -399,8 +403,8 @@ namespace VaultServiceAPILib
 
 				// If we broke out of this loop then we should
 				// insert the new node as the oldest.
-				_oldestNode.NextYoungest = newNode;
-				newNode.NextOldest = _oldestNode;
+				_oldestNode.NextOldest = newNode;
+				newNode.NextYoungest = _oldestNode;
 
 				_oldestNode = newNode;
 				Log(VaultLogEntryType.informationmessage, "[AgeList] Inserted oldest node " + newNode.Name() + ": " + newNode.LastAccessed.ToString("N0"));
@@ -695,7 +699,6 @@ namespace VaultServiceAPILib
 		/// </summary>
 		abstract private class FileInfoCacheMember : CacheMember
 		{
-			private FileStream  _cacheFileStream	= null;
 			private Stream      _fileInfoStream		= null;
 			private long		_fileInfoLength		= 0;
 
@@ -756,21 +759,17 @@ namespace VaultServiceAPILib
 			{
 				lock (this)
 				{
-					// The file is reopened when the stream was never opened or was closed by an
-					// earlier read. It is shared for reading so several requests can read the same
-					// file at once.
-					if ((_cacheFileStream == null) || (!_cacheFileStream.CanRead))
-					{
-						Log(VaultLogEntryType.informationmessage, "Retrieving data from " + ObjVerID);
-						_cacheFileStream = new FileStream(FullPath, FileMode.Open, FileAccess.Read, FileShare.Read);
-						Log(VaultLogEntryType.informationmessage, "CacheFileStream opened.");
-					}
+					// Each call opens its own stream. It is shared for reading so several requests
+					// can read the same file at once.
+					Log(VaultLogEntryType.informationmessage, "Retrieving data from " + ObjVerID);
+					FileStream cacheFileStream = new FileStream(FullPath, FileMode.Open, FileAccess.Read, FileShare.Read);
+					Log(VaultLogEntryType.informationmessage, "CacheFileStream opened.");
 
 					// Seek to the start of binary file info.
-					_cacheFileStream.Seek(BASE_CACHE_DATA_LENGTH + 8, SeekOrigin.Begin);
+					cacheFileStream.Seek(BASE_CACHE_DATA_LENGTH + 8, SeekOrigin.Begin);
 
 					// Return it
-					return _cacheFileStream;
+					return cacheFileStream;
 				}//lock this
 			}
 		}
@@ -1250,25 +1249,26 @@ namespace VaultServiceAPILib
 						nChainItems++;
 					}
 
+					Stream cacheFileStream = fInfo.CacheFileStream;
 					try
 					{
 						long nBytesCopied = 0;
 						if (null == crc)
 						{
-							VaultStreamCopy.CopyStream(fInfo.CacheFileStream, sDeltaStream, (int)fInfo.FileInfoLength);							
+							VaultStreamCopy.CopyStream(cacheFileStream, sDeltaStream, (int)fInfo.FileInfoLength);							
 						}
 						else
 						{
-							VaultStreamCopy.CopyStream(fInfo.CacheFileStream, sDeltaStream, (int)fInfo.FileInfoLength, crc, ref nCRC);							
+							VaultStreamCopy.CopyStream(cacheFileStream, sDeltaStream, (int)fInfo.FileInfoLength, crc, ref nCRC);							
 						}
 						ServerDebug.Assert(nBytesCopied == fInfo.FileInfoLength, "GetDeltaFromCache copied " + nBytesCopied + " bytes from cache file, expected to copy " + fInfo.FileInfoLength + " bytes.");
 					}
 					finally
 					{
 						Log(VaultLogEntryType.informationmessage, "CacheFileStream closed.");
-						// Closing leaves the stream unreadable, so the next CacheFileStream access
-						// reopens the file in getfileinfo.
-						fInfo.CacheFileStream.Close();
+						// Each CacheFileStream access opens its own stream in getfileinfo, so this
+						// request closes only the one it read.
+						cacheFileStream.Close();
 					}
 				}
 			}
