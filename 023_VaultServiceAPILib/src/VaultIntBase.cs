@@ -367,7 +367,13 @@ namespace VaultServiceAPILib
 		{
 			if(!_bDisposed)
 			{
-				Dispose();
+				try
+				{
+					Dispose();
+				}
+				catch(Exception)
+				{
+				}
 			}
 		}
 		#endregion constructors
