@@ -390,6 +390,7 @@ namespace VaultServiceAPILib
 				catch(Exception ex)
 				{
 					conn.LogException(ex);
+					nRet = VaultServiceCodes.ERROR_INTERNAL;
 				}
 
 				if(nRet == VaultServiceCodes.ALLOK)
