@@ -173,6 +173,11 @@ namespace VaultServiceAPILib
                         throw new Exception(string.Format("VerifyTree:  A mismatch of shares was encountered where one tree had all shared items pinned, but the other tree did not. {0}", sfeNew.ID));
                     }
 
+                    if (sfeDatabase == null)
+                    {
+                        continue;
+                    }
+
                     // Owner-folder lists must be both null or both non-null. When both exist their
                     // counts must be equal.
                     if ((sfeNew.OwnerFolders != null && sfeDatabase.OwnerFolders == null) || (sfeNew.OwnerFolders == null && sfeDatabase.OwnerFolders != null))
@@ -558,6 +563,8 @@ namespace VaultServiceAPILib
                                                                          sirtr.FSObject.ID, vLabel.ObjVerID, true, ref bVersionFound);
                                 if (bVersionFound)
                                     nStatus = (int)VaultStatusCode.Ok;
+                                else
+                                    nStatus = (int)VaultStatusCode.LabelNonexistant;
                             }
                             catch (VaultDbException) { }
                             if (nStatus == (int)VaultStatusCode.Ok)

@@ -146,6 +146,8 @@ namespace EndToEnd.Tests
 			VaultClientFolder docs = ci.TreeCache.Repository.Root.FindFolderRecursive( "$/docs" );
 			Assert.True( gci.Label( docs, "rel1", "first release" ) );
 			Assert.Throws<VaultClientException>( () => ci.AddLabel( "$/docs", docs.ObjVerID, "REL1", null ) );
+			// and so is a version that is not the folder's
+			Assert.Throws<VaultClientException>( () => ci.AddLabel( "$/docs", f.ObjVerID, "rel2", null ) );
 			long nRows, nRowsBelow;
 			string strToken;
 			ci.BeginLabelQuery( "$/docs", docs.ID, false, false, 100, out nRows, out nRowsBelow, out strToken );
