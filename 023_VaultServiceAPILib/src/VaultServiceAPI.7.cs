@@ -836,10 +836,12 @@ namespace VaultServiceAPILib
 					lStatus = PrepareGetFiles(nUserID, nRepID, vRequests, false, false, ref strDummy, ref dldTarget);
 					if (lStatus == 0)
 					{
-						// The request fails only when neither response reports 1590, and then the
-						// status taken is from the first request.
-						if (((VaultRequestGetFile)vRequests[0]).Response.Status != 1590 && ((VaultRequestGetFile)vRequests[1]).Response.Status != 1590)
+						// The request fails when either response does not report 1590, and then
+						// the status taken is from the first such request.
+						if (((VaultRequestGetFile)vRequests[0]).Response.Status != 1590)
 							lStatus = ((VaultRequestGetFile)vRequests[0]).Response.Status;
+						else if (((VaultRequestGetFile)vRequests[1]).Response.Status != 1590)
+							lStatus = ((VaultRequestGetFile)vRequests[1]).Response.Status;
 					}
 				}
 				catch
