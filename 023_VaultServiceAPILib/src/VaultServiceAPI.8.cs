@@ -208,6 +208,10 @@ namespace VaultServiceAPILib
 							{
 								nResult = VaultResult.FolderRequired;
 							}
+							else if (!CheckPermissions(vrep, mbhqr.DestinationItemPath, VaultUserRights.Source_FolderTreeNode_Read_Bit, userRights))
+							{
+								nResult = VaultResult.AccessDenied;
+							}
 							if (nResult == VaultResult.Success)
 							{
 								// last merged version, default to include all history

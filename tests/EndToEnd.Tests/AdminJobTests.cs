@@ -300,6 +300,14 @@ namespace EndToEnd.Tests
 			// the root's own rows stay; none of $/docs or a.txt below it
 			Assert.Contains( hist, h => h.ID == root.ID );
 			Assert.DoesNotContain( hist, h => h.Name == "a.txt" || h.Name == "docs" );
+			// nor the history of a merge into $/docs
+			VaultMergeBranchesHistoryQueryRequest mbhqr = new VaultMergeBranchesHistoryQueryRequest();
+			mbhqr.OriginItemPath = "$";
+			mbhqr.DestinationItemPath = "$/docs";
+			long nGenesis;
+			MergeMarker[] markers;
+			VaultLabelItemX[] labels;
+			Assert.Throws<SoapException>( () => _ci.BeginMergeBranchesHistoryQuery( mbhqr, -1, out nGenesis, out markers, out labels ) );
 		}
 
 		[Fact]
