@@ -118,6 +118,7 @@ namespace VaultServiceAPILib
 
 							if(VaultDate.IsEmptyDate(beginDate) && VaultDate.IsEmptyDate(endDate))
 							{
+								SC.CloseConn();
 								return VaultService.LabelNotFound;
 							}
 
@@ -148,6 +149,7 @@ namespace VaultServiceAPILib
 								if(VaultDate.IsEmptyDate(reqHQ.LabelBeginDate) || VaultDate.IsEmptyDate(reqHQ.LabelEndDate))
 								{
 									//for a range, there shouldn't be any empty labels
+									SC.CloseConn();
 									return VaultService.LabelNotFound;
 								}
 							}
@@ -366,8 +368,8 @@ namespace VaultServiceAPILib
 		/// <param name="hqr">The tx history query specification as obtained from the client</param>
 		/// <param name="nRowsRetrieved">The number of rows pre-filtered by <paramref name="nStartVersion"/></param>
 		/// <param name="vihq">The holder of the transaction history query results</param>
-		/// <param name="vthiFirstItem">The first row of history retrieved in the query.  The version of this object is used as the "tip" for a 
-		/// tip-down query.</param>
+		/// <param name="vthiFirstItem">The last row of history retrieved in the query, which in the default newest-first order is the 
+		/// oldest one.  The merge branches history lists merge markers from its version.</param>
 		/// <returns></returns>
 		public static int BeginVersionHistoryQuery(
 			int						nRepID,
