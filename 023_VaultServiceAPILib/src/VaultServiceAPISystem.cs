@@ -753,6 +753,7 @@ namespace VaultServiceAPILib
 			{
 				try
 				{
+					nRetVal = VaultLib.Vault.erGeneric;
 					nRetVal = VaultSqlSystem.DeleteSession(conn, strSession);
 				}
 				finally
