@@ -68,6 +68,10 @@ namespace VaultServiceAPILib
 						}
 					}
 					_strBase = sb.ToString();
+					if(_strPwdHdr.Length > 0 && _strBase.Length > 0 && !_strBase.EndsWith(";"))
+					{
+						_strBase += ";";
+					}
 				}
 			}
 		}
