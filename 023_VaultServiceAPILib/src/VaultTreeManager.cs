@@ -417,7 +417,7 @@ namespace VaultServiceAPILib
 			//	pending transaction - return the current tree b/c it is not cached
 			//	other option would be to rebuild the tree every time.
 			//
-			if(lTxID != long.MinValue)
+			if(lTxID != long.MinValue && rep != null)
 			{
 				// TxID stays 0 until SetPendingRepositoryTxID records one.
 				if(lTxID == 0)	//	meaning - if this transaction belongs to the current user, don't touch the cache
@@ -599,30 +599,31 @@ namespace VaultServiceAPILib
 
 			// Only one commit per repository may run at a time. A later caller blocks on the
 			// running commit's mutex until that commit ends.
-			lock(_hdPendingTransactions)
+			while(true)
 			{
-				pendingTx = (TreeManagerPendingTx)_hdPendingTransactions[nRepID];
-			}
+				lock(_hdPendingTransactions)
+				{
+					pendingTx = (TreeManagerPendingTx)_hdPendingTransactions[nRepID];
+					if(pendingTx == null)
+					{
+						// create a mutex to handle when someone comes in while we're already active.
+						pendingTx = new TreeManagerPendingTx();
+						nTxCacheLockID = pendingTx.GetHashCode();
+						// A Mutex belongs to the thread that takes it, so EndingRepositoryTransaction must
+						// run on this same thread to release it. The hash code is the handle that caller
+						// must pass back.
+						pendingTx.WaitMutex.WaitOne();
+						// Registered under the same lock as the check above, so no other commit can
+						// register this repository in between.
+						_hdPendingTransactions.Add(nRepID, pendingTx);
+						logger.LogMessage(VaultLogEntryType.Debugging, "TreeManager Signal - Tx Begin - CacheLockId:"+ nTxCacheLockID.ToString());
+						break;
+					}
+				}
 
-			if(pendingTx != null)
-			{
 				logger.LogMessage(VaultLogEntryType.Debugging, "TreeManager is waiting for completion of a transaction.  CacheLockID: " + pendingTx.GetHashCode().ToString());
 				pendingTx.WaitMutex.WaitOne();
-			}
-
-			lock(_hdPendingTransactions)
-			{
-				// create a mutex to handle when someone comes in while we're already active.
-				pendingTx = new TreeManagerPendingTx();
-				nTxCacheLockID = pendingTx.GetHashCode();
-				// A Mutex belongs to the thread that takes it, so EndingRepositoryTransaction must
-				// run on this same thread to release it. The hash code is the handle that caller
-				// must pass back.
-				pendingTx.WaitMutex.WaitOne();
-				// Add throws if another commit registered this repository between the wait and
-				// this lock.
-				_hdPendingTransactions.Add(nRepID, pendingTx);
-				logger.LogMessage(VaultLogEntryType.Debugging, "TreeManager Signal - Tx Begin - CacheLockId:"+ nTxCacheLockID.ToString());
+				pendingTx.WaitMutex.ReleaseMutex();
 			}
 
 			return nTxCacheLockID;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using VaultLib;
 using VaultServiceAPILib;
 using VaultServiceBase;
@@ -57,6 +58,37 @@ public class ServerPartsTests
 
         tm.FlushRepositoryFromCache(nRepID);
         Assert.Null(tm.GetCachedTree(null, nRepID, -1));
+    }
+
+    [Fact]
+    public void TreeManager_RunsTwoCommitsThatWaitedForAThirdOneAfterTheOther()
+    {
+        VaultTreeManager tm = VaultTreeManager.CreateVaultTreeManager(1UL << 30);
+        const int nRepID = 78;
+        int nFirst = tm.StartingRepositoryTransaction(nRepID);
+        int nRan = 0;
+        ManualResetEvent done = new ManualResetEvent(false);
+        ThreadStart commit = () =>
+        {
+            try
+            {
+                int n = tm.StartingRepositoryTransaction(nRepID);
+                Interlocked.Increment(ref nRan);
+                tm.EndingRepositoryTransaction(n, nRepID);
+                done.WaitOne();
+            }
+            catch (AbandonedMutexException) { }
+        };
+        Thread t1 = new Thread(commit) { IsBackground = true }, t2 = new Thread(commit) { IsBackground = true };
+        t1.Start();
+        t2.Start();
+        Thread.Sleep(300);
+        Assert.Equal(0, nRan);
+        tm.EndingRepositoryTransaction(nFirst, nRepID);
+        for (int i = 0; i < 100 && nRan < 2; i++)
+            Thread.Sleep(50);
+        done.Set();
+        Assert.Equal(2, nRan);
     }
 
     [Fact]
