@@ -87,14 +87,14 @@ namespace VaultServiceAPILib
 			{
 				if (IsASupportedType(strPath))
 				{
-					util.Errors.Add("<b>Failed To Bind</b>: " + m_strPrjPath + ".  The file doesn't exist in the expected spot in the repository, or is outside the solution's folder.  <a target=\"_blank\" href=\"http://support.example/viewtopic.php?p=39467#p39467\">Click here</a> for more information. ");
+					util.Errors.Add("<b>Failed To Bind</b>: " + HttpUtility.HtmlEncode(m_strPrjPath) + ".  The file doesn't exist in the expected spot in the repository, or is outside the solution's folder.  <a target=\"_blank\" href=\"http://support.example/viewtopic.php?p=39467#p39467\">Click here</a> for more information. ");
 					// For a supported type that is missing, the path is replaced by the solution
 					// name so later binding points at the solution.
 					this.m_strPrjPath = slnName;
 				}
 				else
 				{
-					util.Errors.Add("<b>Failed To Bind</b>: " + m_strPrjPath + ".  Unsupported project type.  Please use the " + Brander.ShortProductName + " Visual Studio Enhanced Client to <a target=\"_blank\" href=\"http://support.example/viewtopic.php?p=39061#p39061\">bind</a> this project.");
+					util.Errors.Add("<b>Failed To Bind</b>: " + HttpUtility.HtmlEncode(m_strPrjPath) + ".  Unsupported project type.  Please use the " + Brander.ShortProductName + " Visual Studio Enhanced Client to <a target=\"_blank\" href=\"http://support.example/viewtopic.php?p=39061#p39061\">bind</a> this project.");
 				}
 				return true;
 			}
