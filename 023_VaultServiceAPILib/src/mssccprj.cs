@@ -131,7 +131,7 @@ namespace VaultServiceAPILib
 		public bool getServicePath(string strSection, out string strServicePath)
 		{
 			string strAuxPath;
-			if(!getAuxPath(strSection, out strAuxPath))
+			if(!getAuxPath(strSection, out strAuxPath) || strAuxPath == null)
 			{
 				strServicePath = "";
 				return false;
@@ -150,7 +150,7 @@ namespace VaultServiceAPILib
 		{
 			string strAuxPath;
 
-			if(!getAuxPath(strSection, out strAuxPath))
+			if(!getAuxPath(strSection, out strAuxPath) || strAuxPath == null)
 			{
 				nRepositoryId = -1;
 				return false;

@@ -161,6 +161,9 @@ public class RebindTests : IDisposable
         Assert.False(scc.getRepositoryId("$/Bad", out id));
         Assert.Equal(-1, id);
         Assert.False(scc.getRepositoryId("$/None", out id));
+        scc = new mssccprj(Write("c.vssscc", "[$/NoAux]\r\nSCC_Project_Name = x\r\n"));
+        Assert.False(scc.getRepositoryId("$/NoAux", out id));
+        Assert.False(scc.getServicePath("$/NoAux", out svc));
     }
 
     [Fact]
