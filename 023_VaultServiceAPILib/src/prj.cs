@@ -67,14 +67,15 @@ namespace VaultServiceAPILib
             if (m_bIsWebsite)
                 return true;
 
-            // When all three binding entries already match, the file is still written so the
-            // output reflects the current content. The comparison ignores case, so a binding that
-            // differs only in case counts as a match.
+            // When all three binding entries already match and no removal is asked for, the file
+            // is still written so the output reflects the current content. The comparison ignores
+            // case, so a binding that differs only in case counts as a match.
             if (m_xml_1 != null)
             {
                 // SccLocalPath holds the repository id and guid joined by a tilde, for example id
                 // 3 and guid "abc" give "3~abc".
-                if (existsAndIsEqual_xml_1("SccLocalPath", string.Format("{0}~{1}", nRepositoryId, strRepositoryGuid))
+                if (!bRemoveBindings
+                    && existsAndIsEqual_xml_1("SccLocalPath", string.Format("{0}~{1}", nRepositoryId, strRepositoryGuid))
                     && existsAndIsEqual_xml_1("SccAuxPath", strServicePath)
                     && existsAndIsEqual_xml_1("SccProvider", util.ProviderName()))
                 {
@@ -90,7 +91,8 @@ namespace VaultServiceAPILib
             }
             else if (m_xml_2 != null)
             {
-                if (existsAndIsEqual_xml_2("SccLocalPath", string.Format("{0}~{1}", nRepositoryId, strRepositoryGuid))
+                if (!bRemoveBindings
+                    && existsAndIsEqual_xml_2("SccLocalPath", string.Format("{0}~{1}", nRepositoryId, strRepositoryGuid))
                     && existsAndIsEqual_xml_2("SccAuxPath", strServicePath)
                     && existsAndIsEqual_xml_2("SccProvider", util.ProviderName()))
                 {
@@ -115,7 +117,7 @@ namespace VaultServiceAPILib
                 m_dbp.SccLocalPath = string.Format("{0}~{1}", nRepositoryId, strRepositoryGuid);
                 m_dbp.SccAuxPath = strServicePath;
                 m_dbp.SccProvider = util.ProviderName();
-                write_dbp();
+                return write_dbp();
             }
             return false;
         }

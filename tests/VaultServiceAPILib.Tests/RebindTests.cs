@@ -93,6 +93,9 @@ public class RebindTests : IDisposable
         Assert.Equal("C", root.GetAttribute("SccProjectName"));
         Assert.Equal("7~g7", root.GetAttribute("SccLocalPath"));
         Assert.Equal("http://srv", root.GetAttribute("SccAuxPath"));
+        // removing bindings that match the given values removes them too
+        Assert.True(new prj(path, false).Rewrite("C", "http://srv", 7, "g7", true));
+        Assert.False(LoadRoot(path).HasAttribute("SccLocalPath"));
 
         string path2 = Write("d.vcproj", "<VisualStudioProject Name=\"D\" SccProjectName=\"D\"><Files/></VisualStudioProject>");
         Assert.True(new prj(path2, false).Rewrite("D", "http://srv", 7, "g7", true));
@@ -134,7 +137,7 @@ public class RebindTests : IDisposable
     {
         string path = Write("db.dbp", "# Microsoft Developer Studio Project File\r\nBegin DataProject = \"Db\"\r\n\tSccProjectName = \"old\"\r\n\tMSDTVersion = \"80\"\r\n\tBegin Folder = \"Scripts\"\r\n\tEnd\r\nEnd\r\n");
         Assert.True(new prj(path, false).Valid);
-        new prj(path, false).Rewrite("Db", "http://srv", 5, "g5", false);
+        Assert.True(new prj(path, false).Rewrite("Db", "http://srv", 5, "g5", false));
         string[] lines = File.ReadAllLines(path);
         Assert.DoesNotContain("\tSccProjectName = \"old\"", lines);
         int folder = Array.IndexOf(lines, "\tBegin Folder = \"Scripts\"");
