@@ -31,9 +31,10 @@ namespace VaultServiceBase
                 command = new SqlCommand("sgmaster.dbo.spgetemailsettings", connection, transaction);
 
 			command.CommandType = CommandType.StoredProcedure;
+			SqlDataReader reader = null;
 			try
 			{
-				SqlDataReader reader = command.ExecuteReader();
+				reader = command.ExecuteReader();
 
 				// The result of Read is not checked, so an empty result set makes the first
 				// GetString throw and the method returns null.
@@ -59,6 +60,10 @@ namespace VaultServiceBase
 			{
 				EventLog myLog = new EventLog("Application", ".", "Application"); 
 				myLog.WriteEntry("Sending email failed with exception: " + ex.Message + "\r\nStack trace: " + ex.StackTrace, EventLogEntryType.Error); 
+				if(reader != null)
+				{
+					reader.Close();
+				}
 				return null;
 			}
 
