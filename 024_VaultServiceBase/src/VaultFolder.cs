@@ -178,9 +178,11 @@ namespace VaultServiceBase
                                 }
                             }
                         }
-                        else if (htShareClone != null)
+                        else if (htOrigShares[fsoCurrentItem.ID] != null)
                         {
-                            vsfe = (VaultShareFolderEntry)htShareClone[fsoCurrentItem.ID];
+                            IsSharedSourceItem = true;
+                            if (htShareClone != null)
+                                vsfe = (VaultShareFolderEntry)htShareClone[fsoCurrentItem.ID];
                         }
                     }
 
@@ -1070,12 +1072,11 @@ namespace VaultServiceBase
                 // break out
                 for (int n = 1, c = split.Length; n < c; n++)
 				{
-                    found = null; // reset for each iteration
 					string item = split[ n ];
+                    if (item.Length > 0)
+                        found = null; // reset for each non-empty segment
 
-                    // Empty segments from doubled slashes are skipped. A path that ends in a
-                    // slash fails, because found is reset to null for every segment (callers
-                    // trim it first with MakeCheckedPath).
+                    // Empty segments from doubled slashes or a trailing slash are skipped.
                     if (item.Length > 0)
 					{
                         found = parent.GetFolderEntry( item );

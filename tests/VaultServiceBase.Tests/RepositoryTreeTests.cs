@@ -33,6 +33,8 @@ namespace VaultServiceBase.Tests
 			Assert.Same(docs, fsoList[1]);
 			Assert.Same(readme, fsoList[2]);
 			Assert.Equal(0, nPins);
+			Assert.Equal(VaultOpStatus.VLT_OK, VaultFolder.GetObjectsByPath("$/docs/", root, out fsoList, out nPins));
+			Assert.Same(docs, fsoList[1]);
 
 			Assert.Equal(1206, VaultFolder.GetObjectsByPath("$/docs/missing.txt", root, out fsoList, out nPins));
 			Assert.Null(fsoList);
