@@ -175,6 +175,7 @@ namespace VaultServiceBase
 						}
 						if (bSuccess)
 						{
+							strLogFile = System.Environment.ExpandEnvironmentVariables(strLogFile);
 							_this = new VaultLogManager(strLogFile, nLogArchive, nLogLevel, bOverwriteOnStartup, bUseReverseDNSForLog, wi);
 
 							// The deletion happens after construction but before the logger thread
