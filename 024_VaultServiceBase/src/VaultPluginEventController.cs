@@ -91,11 +91,25 @@ namespace VaultServiceBase
 				GC.SuppressFinalize(this);
 			}
 
+			public void AddRef()
+			{
+				Interlocked.Increment(ref _nPending);
+			}
+
+			public void Release()
+			{
+				if (Interlocked.Decrement(ref _nPending) == 0)
+				{
+					Dispose();
+				}
+			}
+
 			#endregion
 
 			private VaultTriggerEvent _evt;
 			private List<VaultPluginInfo> _pluginInfo;
 			private bool _bDisposed = false;
+			private int _nPending = 1;
 		}
 		private Queue<VaultPluginEventMessage> _qEvents = new Queue<VaultPluginEventMessage>();
 		
@@ -122,9 +136,9 @@ namespace VaultServiceBase
 			}
 
 			/// <summary>
-			/// args must be, in order, the controller, the plugin info, the trigger event and the
-			/// security token. The worker is always returned to the pool, even when shutdown skips
-			/// the call.
+			/// args must be, in order, the controller, the plugin info, the trigger event, the
+			/// security token and the event message. The worker is always returned to the pool,
+			/// even when shutdown skips the call.
 			/// </summary>
 			public void ProcessWorkRequest(object o)
 			{
@@ -133,6 +147,7 @@ namespace VaultServiceBase
 				VaultPluginInfo pluginInfo = (VaultPluginInfo) args[1];
 				VaultTriggerEvent evt = (VaultTriggerEvent) args[2];
 				Guid guidSecurityToken = (Guid) args[3];
+				VaultPluginEventMessage eventmessage = (VaultPluginEventMessage) args[4];
 
 				if (!controller.GetShutdownControllerFlag())
 				{
@@ -154,6 +169,7 @@ namespace VaultServiceBase
 						controller.WriteLogMessage(VaultLogEntryType.Debug, "Exiting plugin thread for : {0}", pluginInfo.URL);
 					}
 				}
+				eventmessage.Release();
 				controller.ReturnWorkerThreadToPool(this);
 			}
 
@@ -322,7 +338,7 @@ namespace VaultServiceBase
 				int nQueueSize = -1;
 				lock(_lockQueue)
 				{
-					if (_qEvents.Count == 0)
+					if (_qEvents.Count == 0 && !GetShutdownControllerFlag())
 					{
 						// nothing to do -wait for work..or shut us down
 						Monitor.Wait(_lockQueue);
@@ -368,11 +384,13 @@ namespace VaultServiceBase
 								if (bContinue && worker != null)
 								{
 									// don't wait here or the server may block the dequeue process
-									object[] args = new object[4];
+									object[] args = new object[5];
 									args[0] = this;
 									args[1] = info;
 									args[2] = eventmessage.TriggeredEvent;
 									args[3] = guidSecurityToken;
+									args[4] = eventmessage;
+									eventmessage.AddRef();
 									ThreadPool.QueueUserWorkItem(new WaitCallback(worker.ProcessWorkRequest), args);
 
 									// listCopy is used to delete the plugins while we're iterating through the collection of plugins
@@ -407,8 +425,8 @@ namespace VaultServiceBase
 									_qEvents.Dequeue(); // Now we can forget this item!
 									nQueueSize = _qEvents.Count;
 								
-									// because we're dequeueing from the list and items, we need to dispose theSerialized Object
-									eventmessage.Dispose();
+									// because we're dequeueing from the list and items, we need to dispose theSerialized Object once the workers are done
+									eventmessage.Release();
 								}
 							}
 							else
