@@ -106,7 +106,7 @@ namespace ValroNia.VaultVsipClient
         return ( false == IsCheckedOutExclusivelyByAnyoneButMe &&
                  ( false == IsCheckedOutByAnyoneButMe ||
                    ( false == exclusiveLocksRequired && // if exclusive locks are not forced
-                     false == ci.UserOptions.GetBool( "ExclusiveLocks" ) // and I don't have exclusive locks enabled
+                     ( ci == null || false == ci.UserOptions.GetBool( "ExclusiveLocks" ) ) // and I don't have exclusive locks enabled
                    )
                  )
                );
