@@ -119,7 +119,7 @@ namespace ValroNia.VaultVsipClient
               else if ( !Vault.Instance.IsLoggedInto( Solution.Instance.Repository.Guid ) ) // they went offline already
                 return;
             }
-            if ( !ControlledSolution.Exists )
+            if ( !ControlledSolution.Exists && cp != null )
             {
               // if this is the first time I'm going online, ask for pending changes on all files
               cp.UpdateKnownChanges( true );
