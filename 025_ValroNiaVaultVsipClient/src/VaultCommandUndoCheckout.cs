@@ -117,9 +117,8 @@ namespace ValroNia.VaultVsipClient
 					{
 						if (vcf != null)
 						{
-							// Exclusive checkouts by the user qualify here even when not held on
-							// this machine.
-							if (cos.IsCheckedOutByMeOnThisMachine || cos.IsCheckedOutExclusivelyByMe)
+							// Only checkouts held by the user on this machine qualify here.
+							if (cos.IsCheckedOutByMeOnThisMachine)
 							{
 								// Several selected paths can map to one client file, so each file
 								// is added once.
