@@ -439,12 +439,9 @@ namespace ValroNia.VaultVsipClient
 				}
 			}
 
-			// Only the four lazily built selections are cleared;
-			// _recursiveControllableFileSelectionForAdd keeps its old list, so
-			// RecursiveControllableFileSelectionForAdd stays as it was until
-			// RecursiveControllableFileSelection or RecursiveControllableNodeSelection is read
-			// again.
+			// All five lazily built selections are cleared, so each is rebuilt on its next read.
 			_recursiveControllableProjectSelection = null;
+			_recursiveControllableFileSelectionForAdd = null;
 			_recursiveControllableFileSelection = null;
 			_recursiveControllableNodeSelection = null;
 			_explicitControllableFileSelectionForAdd = null;
