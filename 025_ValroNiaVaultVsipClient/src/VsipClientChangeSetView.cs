@@ -881,7 +881,7 @@ namespace ValroNia.VaultVsipClient
 														foreach( ChangeSetItem_Rename possible in renames )
 														{
 															string destPathCheck = Vault.Instance.CI.TreeCache.GetBestWorkingFolder( ( (ChangeSetItemNamespaceChange)possible ).DestReposPath );
-															if (parentChildFiles.Contains(destPathCheck))
+															if( FilePathUtil.AreEqual( (string)e.Key, destPathCheck ) )
 																toCheck.Add( possible );
 														}
 													}
