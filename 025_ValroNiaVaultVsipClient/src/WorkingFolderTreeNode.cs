@@ -193,7 +193,7 @@ namespace ValroNia.VaultVsipClient
 			string diskPath = GetDiskPath();
 
 			// The first local path equal to this node's disk path wins; with no match the fields
-			// keep their earlier values.
+			// are cleared.
 			for (int i = 0; i < localPaths.Length; i++)
 			{
 				if (FilePathUtil.AreEqual(diskPath, localPaths[i]))
@@ -203,6 +203,8 @@ namespace ValroNia.VaultVsipClient
 					return;
 				}
 			}
+			_workingFolderReposPath = null;
+			_workingFolderDiskPath = null;
 		}
 
 		#endregion
