@@ -2,7 +2,7 @@ namespace VaultWebLib.DragnetService {
     
     
     /// <summary>
-    /// The operations of DragnetWebService.5.cs and .6.cs raise their Completed events through these
+    /// The operations of DragnetWebService.ItemLists.cs and DragnetWebService.ItemChanges.cs raise their Completed events through these
     /// short names; each reads the handlers of its event.
     /// </summary>
     public partial class DragnetWebService : System.Web.Services.Protocols.SoapHttpClientProtocol {
