@@ -19,7 +19,7 @@ namespace VaultService.VaultWeb
 
         private VaultRepository currentRep = null;
 
-        private void ShowGrid_Load(object sender, System.EventArgs e) // joined into the Load event by ShowFolder.2.aspx.cs
+        private void ShowGrid_Load(object sender, System.EventArgs e) // joined into the Load event by ShowFolder.Commands.cs
         {
             Page.Title = "Browse Repository Folder";
             int repid = ((VaultWebMaster)Page.Master).RepID;
@@ -47,7 +47,7 @@ namespace VaultService.VaultWeb
             ShowFolderGrid1.DisplayGrid(((VaultWebMaster)Page.Master).RepID, path, currentRep);
         }
 
-#if SHOWFOLDER_DESIGNER_REPEAT // OnInit and InitializeComponent are built from ShowFolder.2.aspx.cs
+#if SHOWFOLDER_DESIGNER_REPEAT // OnInit and InitializeComponent are built from ShowFolder.Commands.cs
         #region Web Form Designer generated code
         protected override void OnInit(EventArgs e)
         {
