@@ -3,7 +3,7 @@ using VaultClientOperationsLib;
 
 namespace VaultClientPresentationLib
 {
-#if GUIDISPLAYPROMPTCALLBACK_HERE // built from Events.2.cs
+#if GUIDISPLAYPROMPTCALLBACK_HERE // built from GuiCallbackDelegates.cs
 	public delegate void GuiDisplayPromptCallback(string OperationName, string[] infoToDisplay, IWin32Window dialogOwner);
 #endif
 
