@@ -94,7 +94,7 @@ namespace VaultClientPresentationLib.Tests
 			VaultClientFile f;
 			string strLocal;
 			GUIClientInstance gci = LoginWithEditedFile(out f, out strLocal);
-			// The names and values the options dialog saves (FormOptions.2.cs).
+			// The names and values the options dialog saves (FormOptions.FormData.cs).
 			gci.ClientInstance.UserOptions.SetString("UndoLocalCopy", ((int)LocalCopyType.Delete).ToString());
 			gci.ClientInstance.UserOptions.SetString("ShowUndoCheckOutFile", "False");
 
