@@ -284,7 +284,7 @@ namespace CustomActionExe
                 {
                     // In uninstall mode the same site lookup is used to remove the applications
                     // instead.
-                    UnintsallIIS7(serverManager, site);
+                    UninstallIIS7(serverManager, site);
                 }
                 else
                 {

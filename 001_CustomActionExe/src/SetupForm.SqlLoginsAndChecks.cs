@@ -74,9 +74,9 @@ namespace CustomActionExe
 				{
 					perms.AddDirectoryPermission( strTempaAspDir, _netIdentityUser ); 
 				}
-				catch ( Exception excaa )
+				catch ( Exception ex )
 				{
-					System.Console.WriteLine( "Unable to add permissions for user {0} to directory: {1}.  Exception: {2}", _netIdentityUser, strTempaAspDir, excaa.Message );
+					System.Console.WriteLine( "Unable to add permissions for user {0} to directory: {1}.  Exception: {2}", _netIdentityUser, strTempaAspDir, ex.Message );
 				}
 
 				// Add permission for Windows identity accounts that run IIS worker processes (IWAM and IUSR).
@@ -246,9 +246,9 @@ namespace CustomActionExe
 							perms.AddDirectoryPermission( expandedShadowDir, iis7User );
                             perms.AddDirectoryPermission(expandedShadowDir, SHADOW_APPPOOL_USER);
 						}
-						catch ( Exception iis7Xc )
+						catch ( Exception ex )
 						{
-							System.Console.WriteLine( "Unable to add permissions to {0} for IIS 7 user/app pool . Exception: {1}", expandedShadowDir, iis7Xc.Message );
+							System.Console.WriteLine( "Unable to add permissions to {0} for IIS 7 user/app pool . Exception: {1}", expandedShadowDir, ex.Message );
 						}
 					}
 
@@ -311,9 +311,9 @@ namespace CustomActionExe
 							perms.AddDirectoryPermission( expandedShadowDir, openDotNetIUSRUser );
 						}
 					}
-					catch ( Exception oDNIUXc )
+					catch ( Exception ex )
 					{
-						System.Console.WriteLine( string.Format( "Unable to add permissions to {0} for IUSR_{1}. Exception: {2}", expandedShadowDir, Environment.MachineName, oDNIUXc.Message ) );
+						System.Console.WriteLine( string.Format( "Unable to add permissions to {0} for IUSR_{1}. Exception: {2}", expandedShadowDir, Environment.MachineName, ex.Message ) );
 					}
 				}
 			}

@@ -287,7 +287,7 @@ namespace CustomActionExe {
 
 
         // COMPONENT HACK
-        void Hack()
+        void RenameOldCustomActionsDll()
         {
             // The DLL is renamed to .bak, and any older .bak is deleted first because File.Move
             // fails when the target exists. Errors are only logged.
@@ -898,7 +898,7 @@ namespace CustomActionExe {
         /// dropped. Everything is committed together at the end; any error is logged and nothing is
         /// committed.
         /// </summary>
-        void UnintsallIIS7(ServerManager sm, Site site)
+        void UninstallIIS7(ServerManager sm, Site site)
         {
             if (null == site)
             {
