@@ -585,8 +585,8 @@ namespace VaultShadowFolder
 			{
 				try
 				{
-					bool bTempSuck = false;
-					bUseOptionalTemp = CheckDirectoryCreateReadWrite( strOptionalTempFolder, out bTempSuck );
+					bool bTriedDirCreation = false;
+					bUseOptionalTemp = CheckDirectoryCreateReadWrite( strOptionalTempFolder, out bTriedDirCreation );
 				}
 				catch ( Exception e )
 				{
