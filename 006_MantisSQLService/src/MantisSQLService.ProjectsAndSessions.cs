@@ -448,9 +448,9 @@ namespace MantisSQLService
 
 					GalviLio.GalviLio.LogFileLocation  = logfilelocation;
 
-					// Despite its name, this variable holds the domain (or ";"-separated domain
-					// list) passed to AuthorizeActiveDirectory, not a user name.
-					string username = adDomain;   // Start with the domain specified for the user.
+					// This variable holds the domain (or ";"-separated domain
+					// list) passed to AuthorizeActiveDirectory.
+					string strDomains = adDomain;   // Start with the domain specified for the user.
 					// A null result means the lookup failed or threw; GetAllDomains swallows the
 					// exception. Both null and empty end in AUTHFAILED below.
 					string adDomains =  GetAllDomains(conn.SqlConn, conn.CurrentTransaction);  // This gives a ";" delimited list of domains.
@@ -462,11 +462,11 @@ namespace MantisSQLService
 						return EnumFuncRetVal.AUTHFAILED;
 					}
 
-					if ((username == null) || (username == string.Empty))
+					if ((strDomains == null) || (strDomains == string.Empty))
 					{
 						// The user doesn't haev a specific domain in the users record so just use
 						// the list that is in the master database.
-						username = adDomains;
+						strDomains = adDomains;
 					}
 					else
 					{
@@ -483,7 +483,7 @@ namespace MantisSQLService
 							// Case-insensitive compare against each trimmed entry, so "Corp"
 							// matches " corp" in the list. Empty entries from a trailing ";" never
 							// match a non-empty domain.
-							if (string.Compare(username, ad.Trim(), true) == 0)
+							if (string.Compare(strDomains, ad.Trim(), true) == 0)
 							{
 								foundDomain = true;
 								break;
@@ -495,12 +495,12 @@ namespace MantisSQLService
 						{
 							// An unlisted user domain is not an error; the whole list is used
 							// instead.
-							username = adDomains;
+							strDomains = adDomains;
 						}
 
 					}
 					
-					if(GalviLio.GalviLio.AuthorizeActiveDirectory(strLogin, strPassword, username))
+					if(GalviLio.GalviLio.AuthorizeActiveDirectory(strLogin, strPassword, strDomains))
 					{
 						nRetVal = EnumFuncRetVal.SUCCESS;
 					}

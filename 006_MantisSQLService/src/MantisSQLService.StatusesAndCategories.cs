@@ -881,7 +881,7 @@ namespace MantisSQLService
 
                 while (reader.Read())
                 {
-                    int nStnnId = reader.GetInt32(0);
+                    int nMilestoneId = reader.GetInt32(0);
                     string sName = reader.GetString(1);
                     string sDesc = reader.GetString(2);
                     
@@ -900,8 +900,8 @@ namespace MantisSQLService
                     }
                     
                     // Column 4 holds an int flag that is converted to bool.
-                    MantisMilestone pStnn = new MantisMilestone(nStnnId, sName, sDesc, dtGoalDate, BitAndIntConverter.ConvertToBool(reader.GetInt32(4)), nProjectID);
-                    mStones.Add(pStnn);
+                    MantisMilestone milestone = new MantisMilestone(nMilestoneId, sName, sDesc, dtGoalDate, BitAndIntConverter.ConvertToBool(reader.GetInt32(4)), nProjectID);
+                    mStones.Add(milestone);
                 }
             }
             catch (Exception)
@@ -973,7 +973,7 @@ namespace MantisSQLService
 
                 if (reader.Read() && reader.HasRows)
                 {
-                    int nStnnId = reader.GetInt32(0);
+                    int nMilestoneId = reader.GetInt32(0);
                     string sName = reader.GetString(1);
                     string sDesc = reader.GetString(2);
 
@@ -989,7 +989,7 @@ namespace MantisSQLService
                     }
 
                     // The project ID comes from the argument, not from the result row.
-                    mStone = new MantisMilestone(nStnnId, sName, sDesc, dtGoalDate, BitAndIntConverter.ConvertToBool(reader.GetInt32(4)), nProjectID);
+                    mStone = new MantisMilestone(nMilestoneId, sName, sDesc, dtGoalDate, BitAndIntConverter.ConvertToBool(reader.GetInt32(4)), nProjectID);
                 }
             }
             catch (Exception)
