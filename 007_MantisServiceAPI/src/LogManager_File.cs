@@ -348,16 +348,16 @@ namespace MantisServiceAPI
 			{
 				try
 				{
-					// True when the file already exists. The name is misleading: false means the
+					// True when the file already exists; false means the
 					// file is about to be created.
-					bool bCreated = File.Exists( _strLogFile );
+					bool bFileExisted = File.Exists( _strLogFile );
 					objStream = new StreamWriter( _strLogFile, true );
 					
 					FileInfo fi = new FileInfo( _strLogFile );
 					tmLogCreate = fi.CreationTime;
 
 					// New file creation
-					if ( bCreated == false )
+					if ( bFileExisted == false )
 					{
 						// Close, delete and reopen.
 						objStream.Close();
