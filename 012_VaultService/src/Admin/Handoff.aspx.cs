@@ -187,8 +187,8 @@ namespace VaultService.Admin
             if (worker != null && worker.Finished == false)
             {
                 Button5.Visible = false;
-                LiteralControl blarg = (LiteralControl)PanelStartMessage.Controls[0];
-                blarg.Text = "<h2>Please wait while the Handoff is performed.</h2>";
+                LiteralControl literalStartMessage = (LiteralControl)PanelStartMessage.Controls[0];
+                literalStartMessage.Text = "<h2>Please wait while the Handoff is performed.</h2>";
 
             }
             UpdatePanel1.Update();
