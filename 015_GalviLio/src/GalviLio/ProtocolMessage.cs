@@ -459,8 +459,8 @@ namespace GalviLio
 		
 			if( socket != null && socket.Connected == true )
 			{
-				byte[] abcd = new byte[1];
-				int iBytesReceivedLocal = socket.Receive(abcd, 1, SocketFlags.None);
+				byte[] byteBuffer = new byte[1];
+				int iBytesReceivedLocal = socket.Receive(byteBuffer, 1, SocketFlags.None);
 				if (iBytesReceivedLocal == 0)
 				{					
 					socket.Shutdown(SocketShutdown.Both);
@@ -470,10 +470,10 @@ namespace GalviLio
 			
 				int count = 1;
 
-				while (abcd[0] != 0x0D && count < 10)
+				while (byteBuffer[0] != 0x0D && count < 10)
 				{
-					bnumber[count-1] = abcd[0];
-					socket.Receive(abcd, 1, SocketFlags.None);
+					bnumber[count-1] = byteBuffer[0];
+					socket.Receive(byteBuffer, 1, SocketFlags.None);
 					count++;
 				}
 
@@ -486,18 +486,18 @@ namespace GalviLio
 				}
 				catch{}
 
-				socket.Receive(abcd, 1, SocketFlags.None);
+				socket.Receive(byteBuffer, 1, SocketFlags.None);
 			
 				///
 				/// Parse the headers...
 				/// 
-				iBytesReceivedLocal = socket.Receive(abcd, 1, SocketFlags.None);
+				iBytesReceivedLocal = socket.Receive(byteBuffer, 1, SocketFlags.None);
 
 				for (;;)
 				{
-					if (abcd[0] == 0x0D)
+					if (byteBuffer[0] == 0x0D)
 					{
-						socket.Receive(abcd, 1, SocketFlags.None);
+						socket.Receive(byteBuffer, 1, SocketFlags.None);
 						break;
 					}
 
@@ -509,12 +509,12 @@ namespace GalviLio
 					int keyCounter = 0;
 				
 					//add key bytes
-					while(abcd[0] != ':')
+					while(byteBuffer[0] != ':')
 					{
 						if (keyCounter >= bkey.Length)
 							throw new Exception("Invalid message");
-						bkey[keyCounter++] = abcd[0];
-						socket.Receive(abcd, 1, SocketFlags.None);
+						bkey[keyCounter++] = byteBuffer[0];
+						socket.Receive(byteBuffer, 1, SocketFlags.None);
 					}
 				
 					header.Name = ProtocolMessage.BlocksToString(bkey, 0, keyCounter );
@@ -522,13 +522,13 @@ namespace GalviLio
 
 					keyCounter = 0;	//reset counter
 					bkey = new byte[1024];
-					socket.Receive(abcd, 1, SocketFlags.None);
+					socket.Receive(byteBuffer, 1, SocketFlags.None);
 
 					bool bNext = true;
 					for(;;)
 					{
 						bNext = true;
-						if( abcd[0] == 0x0D )
+						if( byteBuffer[0] == 0x0D )
 						{
 							//pick up the line feed
 							byte[] tempBytes = new byte[1];
@@ -543,9 +543,9 @@ namespace GalviLio
 								if (keyCounter >= bkey.Length)
 									throw new Exception("Invalid message");
 								//add the <cr> that we needlessly ate up
-								bkey[keyCounter++] = abcd[0];
+								bkey[keyCounter++] = byteBuffer[0];
 								//add the character that we just grabbed
-								abcd[0] = tempBytes[0];
+								byteBuffer[0] = tempBytes[0];
 								//next is already parsed
 								bNext = false;
 							}
@@ -555,8 +555,8 @@ namespace GalviLio
 						{
 							if (keyCounter >= bkey.Length)
 								throw new Exception("Invalid message");
-							bkey[keyCounter++] = abcd[0];
-							socket.Receive(abcd, 1, SocketFlags.None);
+							bkey[keyCounter++] = byteBuffer[0];
+							socket.Receive(byteBuffer, 1, SocketFlags.None);
 						}
 					}
 
@@ -564,7 +564,7 @@ namespace GalviLio
 			
 					message.AddHeader(header);
 
-					socket.Receive(abcd, 1, SocketFlags.None);
+					socket.Receive(byteBuffer, 1, SocketFlags.None);
 				}
 			}
 
