@@ -1135,16 +1135,16 @@ namespace VaultFolderExportImport
 							case ExportFolderCommandType.GetFolderLabelInfo:
 							{
 								object[] pa = (object[])headItem.Cmd.Param;
-								string   bfjt = (string)pa[0];
+								string   strToken = (string)pa[0];
 								long     nBeg = (long)pa[1];
 								long     nEnd = (long)pa[2];
-								headItem.Cmd.Result = GetFolderLabelInfo(bfjt,nBeg,nEnd);
+								headItem.Cmd.Result = GetFolderLabelInfo(strToken,nBeg,nEnd);
 							}
 								break;
 							case ExportFolderCommandType.EndFolderLabelInfo:
 							{
-								string bfjt = (string)((object[])headItem.Cmd.Param)[0];
-								headItem.Cmd.Result = EndFolderLabelInfo(bfjt);
+								string strToken = (string)((object[])headItem.Cmd.Param)[0];
+								headItem.Cmd.Result = EndFolderLabelInfo(strToken);
 							}
 								break;
 							case ExportFolderCommandType.SyncTreeToLastRevision:
