@@ -195,8 +195,8 @@ namespace ValroNia.DragnetVsipClient
 
 		public  int ExecCommand(uint itemid, ref Guid pguidCmdGroup, uint nCmdID, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
 		{
-			string asdlfk = string.Format("commandid is ({0}), group is {1}", nCmdID.ToString(), pguidCmdGroup.ToString());
-			Trace.WriteLine(asdlfk);
+			string strTrace = string.Format("commandid is ({0}), group is {1}", nCmdID.ToString(), pguidCmdGroup.ToString());
+			Trace.WriteLine(strTrace);
 
 			// On a double-click, action query nodes run their action and other nodes toggle
 			// expansion. If GetItemState fails, this falls through to OLECMDERR_E_NOTSUPPORTED.
@@ -491,11 +491,11 @@ namespace ValroNia.DragnetVsipClient
 
 				case (int)__VSHPROPID.VSHPROPID_SaveName:
 				{
-					string asdf = GetItem(itemid).EditorCaption;
+					string strCaption = GetItem(itemid).EditorCaption;
 					// Leading and trailing dashes and spaces are trimmed, so "-- Bugs -" becomes
 					// "Bugs".
-					asdf = asdf.Trim(new char[]{'-', ' '});
-					pvar = asdf;
+					strCaption = strCaption.Trim(new char[]{'-', ' '});
+					pvar = strCaption;
 
 					break;
 				}
@@ -600,14 +600,14 @@ namespace ValroNia.DragnetVsipClient
 
 				case (int)__VSHPROPID.VSHPROPID_ItemDocCookie:
 				{
-					DragnetNode asdasd = GetItem(itemid);
-					if(asdasd.ID == VSConstants.VSITEMID_ROOT)
+					DragnetNode node = GetItem(itemid);
+					if(node.ID == VSConstants.VSITEMID_ROOT)
 					{
 						pvar = null;
 					}
 					else
 					{
-						pvar = asdasd.DocCookie;
+						pvar = node.DocCookie;
 					}
 					break;
 				}
