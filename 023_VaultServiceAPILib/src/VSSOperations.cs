@@ -1648,12 +1648,12 @@ namespace VaultServiceAPILib
 									// see comment below where we research to make sure that the assumption holds ...
 									// that the other direction is also true.)
 									links = this.GetItemLinks(subProject, false);
-									bool ifTheMiracleOccurred = false;
+									bool bLinksContainSelf = false;
 									foreach (ClassicService.IVSStoSOSItem link in links)
 									{	
 										if (String.Compare(link.Spec, subProject.Spec, true) == 0)
 										{
-											ifTheMiracleOccurred = true;
+											bLinksContainSelf = true;
 											break;
 										}
 									}
@@ -1661,7 +1661,7 @@ namespace VaultServiceAPILib
 									// A shared item whose links do not contain itself is treated
 									// as corrupt. The loop below merges in earlier corrupt items
 									// that share a link with it.
-									if (!ifTheMiracleOccurred)
+									if (!bLinksContainSelf)
 									{
 										ErrorFunc("VSS Corruption: "
 											+ subProject.Spec + " is not in its own links.");

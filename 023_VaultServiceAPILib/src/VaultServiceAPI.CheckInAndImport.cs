@@ -29,19 +29,19 @@ namespace VaultServiceAPILib
 				try
 				{
 					string strFullFileName = null;
-					string strDeltaFileName = null;
+					string strTargetFileName = null;
 
 					try
 					{
 						strFullFileName = VaultServiceAPISystem.GetTempFileName(null);
-						strDeltaFileName = VaultServiceAPISystem.GetTempFileName(null);
+						strTargetFileName = VaultServiceAPISystem.GetTempFileName(null);
 
 						// All three streams use FileMode.Open, so GetTempFileName must already
-						// have created the files. Despite its name, strDeltaFileName receives the
+						// have created the files. strTargetFileName receives the
 						// rebuilt target file, not a delta.
 						using (System.IO.FileStream fsSourceFullFile = new System.IO.FileStream(strFullFileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
-						using (System.IO.FileStream fsVaultersDeltaFile = new System.IO.FileStream(vrc.UploadedFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
-						using (System.IO.FileStream fsTargetFullFile = new System.IO.FileStream(strDeltaFileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
+						using (System.IO.FileStream fsUploadedDeltaFile = new System.IO.FileStream(vrc.UploadedFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+						using (System.IO.FileStream fsTargetFullFile = new System.IO.FileStream(strTargetFileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite))
 						{
 
 							string workingFolder = VaultServiceAPISystem.GetWorkingFolder();
@@ -63,7 +63,7 @@ namespace VaultServiceAPILib
 							if (nReturn == VaultConstants.VERR_OK)
 							{
 								obj_VCDiff_Process.SetSource(fsSourceFullFile);
-								obj_VCDiff_Process.SetDelta(fsVaultersDeltaFile);
+								obj_VCDiff_Process.SetDelta(fsUploadedDeltaFile);
 								obj_VCDiff_Process.SetTarget(fsTargetFullFile);
 								obj_VCDiff_Process.WorkingFolderPath = workingFolder;
 								if (obj_VCDiff_Process.Apply())
@@ -118,8 +118,8 @@ namespace VaultServiceAPILib
 						// Both work files are removed on success and on failure. The new delta
 						// file is not removed here, because on success the caller reads it through
 						// vrc.NewFullDeltaFileName.
-						if (strDeltaFileName != null && System.IO.File.Exists(strDeltaFileName))
-							System.IO.File.Delete(strDeltaFileName);
+						if (strTargetFileName != null && System.IO.File.Exists(strTargetFileName))
+							System.IO.File.Delete(strTargetFileName);
 					}
 
 				}

@@ -33,7 +33,7 @@ namespace VaultServiceAPILib
             // slot past the failing request, so each request gets a response.
             int nRequestCount = vit.Items.Length;
             int i = 0;
-            Int64 iTrixID = 0;
+            Int64 nTxID = 0;
             VaultRepository repCurrent = null;
             VaultLogManager txLogMgr;
             // This collects the check-out change handles produced during the commit. They are
@@ -114,14 +114,14 @@ namespace VaultServiceAPILib
                                     dtTxBegin = VaultDate.IsEmptyDate(vit.ImportTxBegin) ? VaultDateTime.Now : vit.ImportTxBegin;
                                     try
                                     {
-                                        nStatus = VaultSqlSCC.OpenSCCTransaction(sqlConn, nTxUserID, vit.RepID, vit.Comment, (vit.ImportUserID != 0), ref iTrixID, ref dtTxBegin);
+                                        nStatus = VaultSqlSCC.OpenSCCTransaction(sqlConn, nTxUserID, vit.RepID, vit.Comment, (vit.ImportUserID != 0), ref nTxID, ref dtTxBegin);
                                         // The old revision is recorded so that the EndTx trigger
                                         // event can report the revision the change was applied on
                                         // top of.
                                         iRepIDOld = repCurrent.RevID;
                                         // This links the new transaction ID to the pending
                                         // repository transaction before any request is applied.
-                                        treeMgr.SetPendingRepositoryTxID(vit.RepID, txRepoID, iTrixID);
+                                        treeMgr.SetPendingRepositoryTxID(vit.RepID, txRepoID, nTxID);
                                     }
                                     catch ( VaultDbException )
                                     {
@@ -198,7 +198,7 @@ namespace VaultServiceAPILib
 
                                                     if (nStatus == 0)
                                                     {
-                                                        if( VaultSqlSCC.AddPendingTransactionObjects(reqLockSqlConn, repCurrent.RepID, iTrixID, sbDeletedFolders.ToString()) != 0)
+                                                        if( VaultSqlSCC.AddPendingTransactionObjects(reqLockSqlConn, repCurrent.RepID, nTxID, sbDeletedFolders.ToString()) != 0)
                                                         {   //Intermediate transactions for this repository are not working
                                                             nStatus = (int)VaultStatusCode.ErrorDbRequestListLock;
                                                         }
@@ -241,7 +241,7 @@ namespace VaultServiceAPILib
                                         containerTrans.dtBeginTx = dtTxBegin;
                                         containerTrans.IntermediateTx = vit;
                                         containerTrans.SQLConn = sqlConn;
-                                        containerTrans.TxID = iTrixID;
+                                        containerTrans.TxID = nTxID;
                                         containerTrans.TxItem = 0;
                                         containerTrans.UserID = nTxUserID;
                                         containerTrans.Hostname = loginInfo.LoginHostname;
@@ -679,7 +679,7 @@ namespace VaultServiceAPILib
                                 if ( bCommit )
                                 {
                                     //even if there are no check in changes we can still check for side effects noted above
-                                    VaultServiceAPISystem.GenerateEventTriggerPlugins(new VaultTriggerEventEndTx(vit.RepID, iTrixID, iRepIDOld, nTxUserID));
+                                    VaultServiceAPISystem.GenerateEventTriggerPlugins(new VaultTriggerEventEndTx(vit.RepID, nTxID, iRepIDOld, nTxUserID));
 
                                     //do not trigger a checkout change message unless there is something worth noting on the change
                                     if (checkOutChangeTypes.Count > 0)
@@ -714,7 +714,7 @@ namespace VaultServiceAPILib
                             // nStatus.
                             if ( sqlConn.BeginTransaction() )
                             {
-                                if ( VaultSqlSCC.DeletePendingTransactionObjects(sqlConn, vit.RepID, iTrixID) == 0)
+                                if ( VaultSqlSCC.DeletePendingTransactionObjects(sqlConn, vit.RepID, nTxID) == 0)
                                 {
                                     if ( !sqlConn.CommitTransaction())
                                     {

@@ -1083,11 +1083,11 @@ namespace VaultServiceAPILib
 
 			if (lStatus == 0)
 			{
-				VaultIntDnldShelvedItem vistoftInfoTarget = new VaultIntDnldShelvedItem();
-				vistoftInfoTarget.Item = item;
+				VaultIntDnldShelvedItem vidsiTarget = new VaultIntDnldShelvedItem();
+				vidsiTarget.Item = item;
 				uint uAttributes = 0;
 				// The shelved content is written to debsrcStream and its attributes are discarded.
-				lStatus = GetShelvedFile(nRepID, ref vistoftInfoTarget, strResult, debsrcStream, true, out uAttributes);
+				lStatus = GetShelvedFile(nRepID, ref vidsiTarget, strResult, debsrcStream, true, out uAttributes);
 			}
 
 			if (lStatus == 0 && item.Type != 3)

@@ -129,8 +129,8 @@ namespace VaultServiceAPILib
 								int nCnt = 0;
 								byte [] MD5Hash = null;
 
-								long nPP4SqlHelper  = 0;
-								long nPP4Level2 = 0;
+								long nMD5High  = 0;
+								long nMD5Low = 0;
 								
 								if (eLabelFormat == LabelFormat.Md5Based)
 								{
@@ -169,9 +169,9 @@ namespace VaultServiceAPILib
 														}
 													}
 
-													Misc.ConvertMD5BufferToSqlInt64s(MD5Hash, out nPP4SqlHelper, out nPP4Level2);
+													Misc.ConvertMD5BufferToSqlInt64s(MD5Hash, out nMD5High, out nMD5Low);
 													// Add the file to the new object
-													sbLabelPathXML.AppendFormat(strXMLCheckLabelFiles, currCnt, nCnt, nPP4SqlHelper, nPP4Level2, vrgf.ObjID, vrgf.BaseObjVerID, vrgf.TargetObjVerID);
+													sbLabelPathXML.AppendFormat(strXMLCheckLabelFiles, currCnt, nCnt, nMD5High, nMD5Low, vrgf.ObjID, vrgf.BaseObjVerID, vrgf.TargetObjVerID);
 												}
 												sbLabelPathXML.Append(strCloseRoot);
 											
@@ -203,7 +203,7 @@ namespace VaultServiceAPILib
 											vrgf.ItemPath = VaultServiceSQLSystem.MakeCheckedPath(vrgf.ItemPath);
 
 											nCnt = 0;
-											nPP4SqlHelper = nPP4Level2 = 0;
+											nMD5High = nMD5Low = 0;
 											MD5Hash = null;
 											string temp = vrgf.SearchItemPath;
 											items = temp.Split('/');
@@ -211,10 +211,10 @@ namespace VaultServiceAPILib
 											{	//first entry in the array is an empty string because of the way 
 												//the string starts with a "/ "
 												nCnt = items.Length - 1;  
-												nPP4Level2 = (uint)Misc.GetStringHashCode(String.Join("/", items, 0, nCnt));
+												nMD5Low = (uint)Misc.GetStringHashCode(String.Join("/", items, 0, nCnt));
 											}
 											
-											sbLabelPathXML.AppendFormat(strXMLCheckLabelFiles, nIndex, nCnt, nPP4SqlHelper, nPP4Level2, vrgf.ObjID, vrgf.BaseObjVerID, vrgf.TargetObjVerID);
+											sbLabelPathXML.AppendFormat(strXMLCheckLabelFiles, nIndex, nCnt, nMD5High, nMD5Low, vrgf.ObjID, vrgf.BaseObjVerID, vrgf.TargetObjVerID);
 											
 											if (l % cntXmlFiles == 0 || l == nCount)
 											{

@@ -1760,11 +1760,11 @@ namespace VaultServiceAPILib
 				}
 				if (arRemovedObjs.Count > 0)
 				{
-					int nRobs;
+					int nRemoved;
 					int nCountRemoved = arRemovedObjs.Count;
-					for (nRobs = 0; nRobs<nCountRemoved; nRobs++)
+					for (nRemoved = 0; nRemoved<nCountRemoved; nRemoved++)
 					{
-						rep.SharedItems.Remove((long)arRemovedObjs[nRobs]);
+						rep.SharedItems.Remove((long)arRemovedObjs[nRemoved]);
 					}
 				}
 			}
