@@ -583,11 +583,11 @@ namespace ValroNia.VaultVsipClient
         {
             Hashtable hTable = new Hashtable();
             IVsSolution pSol = (IVsSolution)Package.GetGlobalService(typeof(SVsSolution));				
-            Guid guidDonut = SOLUTIONFOLDER_PROJECTGUID;
+            Guid guidSolutionFolder = SOLUTIONFOLDER_PROJECTGUID;
             IEnumHierarchies ppEnum;
             // Only solution folder hierarchies are enumerated; the table is used as a set keyed by
             // hierarchy.
-            ErrorHandler.ThrowOnFailure((pSol.GetProjectEnum((uint)__VSENUMPROJFLAGS.EPF_MATCHTYPE, ref guidDonut, out ppEnum)));
+            ErrorHandler.ThrowOnFailure((pSol.GetProjectEnum((uint)__VSENUMPROJFLAGS.EPF_MATCHTYPE, ref guidSolutionFolder, out ppEnum)));
 
             IVsHierarchy[] rgelt = new IVsHierarchy[1];
             uint fetched;

@@ -2099,14 +2099,14 @@ namespace ValroNia.VaultVsipClient
 
 		private class ProjectInfoState
 		{
-			public Project p;
-			public bool flag;
+			public Project project;
+			public bool hasProjectFile;
 		}
 
 		private static void GetProjectInfoOnUIThread(object stateObj)
 		{
 			ProjectInfoState state = (ProjectInfoState)stateObj;
-			state.flag = state.p.HasProjectFile;
+			state.hasProjectFile = state.project.HasProjectFile;
 		}
 		private void GetProjectInfoDone(object state, Exception ex)
 		{
@@ -2183,7 +2183,7 @@ namespace ValroNia.VaultVsipClient
 					{
 						VsipUtility.Assert(_waitForm != null && _waitForm.Visible, "No _waitform.");
 						ProjectInfoState state = new ProjectInfoState();
-						state.p = cp.Project;
+						state.project = cp.Project;
 						_projectInfoRetrieved = new AutoResetEvent(false);
 						_getProjectInfoException = null;
 						_waitForm.Invoke(new FormWait.ExecuteUIThreadTaskDelegate(
@@ -2193,7 +2193,7 @@ namespace ValroNia.VaultVsipClient
 						_projectInfoRetrieved.WaitOne();
 						if (_getProjectInfoException != null)
 							throw _getProjectInfoException;
-						flag = state.flag;
+						flag = state.hasProjectFile;
 					}
 					if (flag)
 					{

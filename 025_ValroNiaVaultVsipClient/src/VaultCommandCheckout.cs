@@ -403,11 +403,11 @@ namespace ValroNia.VaultVsipClient
 			vaultFile = Vault.Instance.GetVaultClientFileFromDiskFilePath(file);
 			if (vaultFile != null && !Solution.Instance.IsFileExcluded(file))
 			{
-				CheckoutStatus cotat = Vault.Instance.GetCheckoutStatus(vaultFile);
+				CheckoutStatus checkoutStatus = Vault.Instance.GetCheckoutStatus(vaultFile);
 
-				if (cotat.IsCheckedOutExclusivelyByAnyoneButMe == false &&
-					cotat.IsCheckedOutByMeOnThisMachine == false &&
-					cotat.IsCheckedOutByMeOnAnotherMachine == false)
+				if (checkoutStatus.IsCheckedOutExclusivelyByAnyoneButMe == false &&
+					checkoutStatus.IsCheckedOutByMeOnThisMachine == false &&
+					checkoutStatus.IsCheckedOutByMeOnAnotherMachine == false)
 				{
 					return true;
 				}
