@@ -213,11 +213,11 @@ namespace VaultClientOperationsLib
 					VaultClientFile file = ui.VaultObject as VaultClientFile;
 					if ( file == null )
 					{
-						Complicate( ui, si.RepositoryPath + " is no longer in the repository." );
+						AddComplication( ui, si.RepositoryPath + " is no longer in the repository." );
 					}
 					else if ( IsCheckedOutExclusiveByAnyoneButMe( file ) )
 					{
-						Complicate( ui, si.RepositoryPath + " is checked out exclusively by another user." );
+						AddComplication( ui, si.RepositoryPath + " is checked out exclusively by another user." );
 					}
 					else if ( bRequireCheckout && IsCheckedOutByMeOnThisMachine( file ) == false )
 					{
@@ -237,13 +237,13 @@ namespace VaultClientOperationsLib
 				}
 				else if ( ui.TransType == UnshelveItem.TransactionType.Add && ui.VaultObject != null )
 				{
-					Complicate( ui, si.RepositoryPath + " is already in the repository." );
+					AddComplication( ui, si.RepositoryPath + " is already in the repository." );
 				}
 				foreach ( ChangeSetItem p in pending )
 				{
 					if ( p.Type == cs.Type && RepositoryPath.AreEqual( p.DisplayRepositoryPath, cs.DisplayRepositoryPath ) )
 					{
-						Complicate( ui, "A pending " + p.TypeString + " of " + p.DisplayRepositoryPath + " already exists." );
+						AddComplication( ui, "A pending " + p.TypeString + " of " + p.DisplayRepositoryPath + " already exists." );
 						break;
 					}
 				}
@@ -252,7 +252,7 @@ namespace VaultClientOperationsLib
 			return ret.ToArray();
 		}
 
-		private static void Complicate( UnshelveItem ui, string strWhy )
+		private static void AddComplication( UnshelveItem ui, string strWhy )
 		{
 			ui.ComplicationFound = true;
 			ui.Complication = ( ui.Complication.Length > 0 ) ? ui.Complication + " " + strWhy : strWhy;
