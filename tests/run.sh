@@ -7,7 +7,7 @@ dotnet build Vault.sln -c Release -nologo -v q -clp:ErrorsOnly || { echo "0 pass
 # as root: PostgreSQL and the SQL Server stand-in (stubs/SqlServer) with the product's databases, for the database tests
 if [ "$(id -u)" = 0 ]; then bash stubs/SqlServer/start.sh && bash stubs/SqlServer/create-databases.sh || echo "tests/run.sh: the SQL Server stand-in did not start"; fi
 # as root: the server (012) and the work-item service (032) under the web host on a free port, for tests/EndToEnd.Tests (VAULT_E2E_URL); stopped at the end
-if [ "$(id -u)" = 0 ]; then E2E_PORT=$((20000 + RANDOM % 20000)); bash stubs/WebHost/webhost.sh --port $E2E_PORT --app /VaultService:$PWD/012_VaultService --app /VaultPro:$PWD/032_DragnetWebService >/dev/null && export VAULT_E2E_URL=http://127.0.0.1:$E2E_PORT/VaultService; fi
+if [ "$(id -u)" = 0 ]; then E2E_PORT=$((20000 + RANDOM % 20000)); bash stubs/WebHost/webhost.sh --port $E2E_PORT --app /VaultService:$PWD/VaultService --app /VaultPro:$PWD/DragnetWebService >/dev/null && export VAULT_E2E_URL=http://127.0.0.1:$E2E_PORT/VaultService; fi
 PKGS=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 RUNNER="$PKGS/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 # one X server for the whole run, its messages in $XLOG (xvfb-run started and killed one per assembly, its messages sent to

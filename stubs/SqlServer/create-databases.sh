@@ -1,7 +1,7 @@
 #!/bin/bash
-# Stands in for the installer's database step (001_CustomActionExe) on the SQL Server stand-in's PostgreSQL: drops and
+# Stands in for the installer's database step (CustomActionExe) on the SQL Server stand-in's PostgreSQL: drops and
 # recreates the schemas sgmaster, sgvault, sgvaultindex, sgnotify , sgdragnet and runs the product's scripts
-# 001_CustomActionExe/src/Scripts/{master,vault,index,notify}_{ddl,sp,data,upgrade}.sql in the installer's order through
+# CustomActionExe/src/Scripts/{master,vault,index,notify}_{ddl,sp,data,upgrade}.sql in the installer's order through
 # psql, each split on its GO lines as the installer splits it. Run as root after start.sh (PostgreSQL must be up).
 # Then stores the admin password as the installer does (SetupForm: VaultUserCrypt.HashPassword("admin", pw) and
 # UPDATE sgmaster.users SET password=... WHERE userid=1), with VaultLib's own HashPassword run by Mono's csharp shell
@@ -11,7 +11,7 @@
 # Settings (environment): SQLSERVER_PGDB (default vault), VAULT_ADMIN_PASSWORD (default admin).
 set -e
 HERE="$(cd "$(dirname "$0")" && pwd)"
-SCRIPTS="$HERE/../../001_CustomActionExe/src/Scripts"
+SCRIPTS="$HERE/../../CustomActionExe/src/Scripts"
 DB="${SQLSERVER_PGDB:-vault}"
 read -r _ _ PGPORT _ <<<"$(pg_lsclusters -h | head -1)"
 [ -n "$PGPORT" ] || { echo "create-databases.sh: no PostgreSQL cluster; run start.sh first" >&2; exit 1; }
@@ -30,7 +30,7 @@ done
 echo "CREATE SCHEMA IF NOT EXISTS sgdragnet AUTHORIZATION vault;" | psql_vault
 KEYINFO="$(csharp -r:System.Security -e 'print(new System.Security.Cryptography.Xml.RSAKeyValue().Key.ToXmlString(true));')"
 { echo "\\set keyinfo '$KEYINFO'"; echo "INSERT INTO sgvault.tblvaultsettings (keyinfo) VALUES (:'keyinfo');"; } | psql_vault
-VAULTLIB="$HERE/../../004_VaultLib/bin/Release/net48/VaultLib.dll"
+VAULTLIB="$HERE/../../VaultLib/bin/Release/net48/VaultLib.dll"
 if [ -f "$VAULTLIB" ]; then
 	HASH="$(VAULT_ADMIN_PASSWORD="${VAULT_ADMIN_PASSWORD:-admin}" csharp -r:"$VAULTLIB" -e 'print(VaultLib.VaultUserCrypt.HashPassword("admin", System.Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD")));')"
 	echo "UPDATE sgmaster.users SET password = '$HASH' WHERE userid = 1;" | psql_vault

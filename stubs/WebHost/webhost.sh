@@ -7,7 +7,7 @@
 #
 # Start (one application, xsp4-like):   webhost.sh --port 8080 --address 127.0.0.1 --root DIR [--vpath /]
 # Start (several applications on one port, as IIS virtual directories):
-#   webhost.sh --port 80 --app /VaultService:012_VaultService --app /VaultIndexService:019_VaultIndexService ...
+#   webhost.sh --port 80 --app /VaultService:VaultService --app /VaultIndexService:VaultIndexService ...
 # HTTPS as well: --https PORT serves the same applications over TLS there too, with the certificate WEBHOST_CERT and
 # its key WEBHOST_KEY (PEM files), by default a self-signed one for the address made once by openssl in the run folder.
 # Stop:                                  webhost.sh --port 8080 --stop

@@ -169,7 +169,7 @@ namespace CustomActionExe.Tests
         }
 
         /// <summary>
-        /// Installs the package's web.config of a plugin service (019 or 020) as the installer does, for a site on port 8080.
+        /// Installs the package's web.config of a plugin service (019 or VaultNotifyService) as the installer does, for a site on port 8080.
         /// </summary>
         private XmlDocument ModifyPluginWebConfig(string strProject, string strPlugin, string strMethod, string strIdentityPwd = null)
         {
@@ -191,24 +191,24 @@ namespace CustomActionExe.Tests
         public void ModifyIndexAndNotifyServiceWebConfig_ConnectionStringsHoldThePasswordEncryptedWithTheServicesKeys()
         {
             // the installed string follows the package's own (the last add wins); each install makes new machine secrets
-            string strIdx = ((XmlElement)ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig").SelectSingleNode("(//add[@key='idxsql_connectstring'])[last()]")).GetAttribute("value");
+            string strIdx = ((XmlElement)ModifyPluginWebConfig("VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig").SelectSingleNode("(//add[@key='idxsql_connectstring'])[last()]")).GetAttribute("value");
             Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "INDEX_CRYPTO_PASSWORD_PLACEHOLDER", "INDEX_CRYPTO_SALT_PLACEHOLDER").Decrypt(strIdx.Split(';')[3].Substring("pwd=".Length)));
-            string strNtfy = ((XmlElement)ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig").SelectSingleNode("(//add[@key='sgnotifysql_connectstring'])[last()]")).GetAttribute("value");
+            string strNtfy = ((XmlElement)ModifyPluginWebConfig("VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig").SelectSingleNode("(//add[@key='sgnotifysql_connectstring'])[last()]")).GetAttribute("value");
             Assert.Equal("pw", new VaultCrypto(Brander.RegistryLocalMachineSoftwareCompanyServerKey, "NOTIFY_CRYPTO_PASSWORD_PLACEHOLDER", "NOTIFY_CRYPTO_SALT_PLACEHOLDER").Decrypt(strNtfy.Split(';')[3].Substring("pwd=".Length)));
         }
 
         [Fact]
         public void ModifyIndexAndNotifyServiceWebConfig_VaultServerCarriesTheSitesPort()
         {
-            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig"), "vault_server"));
-            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig"), "vault_server"));
+            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig"), "vault_server"));
+            Assert.Equal("http://127.0.0.1:8080/VaultService", AppSetting(ModifyPluginWebConfig("VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig"), "vault_server"));
         }
 
         [Fact]
         public void ModifyIndexAndNotifyServiceWebConfig_ImpersonateTheCustomAccountWithThePasswordAsTyped()
         {
-            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("019_VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
-            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("020_VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
+            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("VaultIndexService", "VaultIndexService", "ModifyIndexServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
+            Assert.Equal("p<w>&\"1", ((XmlElement)ModifyPluginWebConfig("VaultNotifyService", "VaultNotifyService", "ModifyNotifyServiceWebConfig", "p<w>&\"1").SelectSingleNode("//identity")).GetAttribute("password"));
         }
 
         [Fact]

@@ -391,7 +391,7 @@ namespace EndToEnd.Tests
 			Assert.Equal( 0, Assert.Single( _ci.CheckOut( _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" ), VaultCheckOutTypes.CheckOut, null ) ).Status );
 			_ci.Refresh();
 
-			// what the notify service (020) reads for the check-out change event, in the server's databases
+			// what the notify service (VaultNotifyService) reads for the check-out change event, in the server's databases
 			VaultNotifyService.VaultNotifyServiceSQL store = NotifyStore();
 			int nCOListID = (int)_ci.TreeCache.CheckOutListRevision, nEventID;
 			Assert.Equal( 0, store.AddNotificationEvent( (int)VaultTriggerEventType.CheckOutChange, new int[] { nCOListID }, VaultDateTime.Now, out nEventID ) );

@@ -15,7 +15,7 @@ using Xunit;
 namespace EndToEnd.Tests
 {
 	/// <summary>
-	/// The folder export/import tool (017) against the server: its export window writes a folder's
+	/// The folder export/import tool (VaultFolderExportImport) against the server: its export window writes a folder's
 	/// history (two files, two versions of one, a label, a deleted file) to a file and its import
 	/// window replays that file into another folder. Both run only as windows (their work is driven
 	/// by the window's messages), so this runs them under the X display tests/run.sh gives, and a

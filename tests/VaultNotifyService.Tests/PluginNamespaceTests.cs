@@ -4,7 +4,7 @@ using System.Web.Services.Protocols;
 using Xunit;
 
 /// <summary>
-/// The server's event dispatcher (024) calls every plugin through VaultPluginLib.VaultPluginService: the service must
+/// The server's event dispatcher (VaultServiceBase) calls every plugin through VaultPluginLib.VaultPluginService: the service must
 /// read its request in that XML namespace.
 /// </summary>
 public class PluginNamespaceTests

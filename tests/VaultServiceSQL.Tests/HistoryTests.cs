@@ -14,7 +14,7 @@ using Xunit;
 namespace VaultServiceSQL.Tests
 {
 	/// <summary>
-	/// 008's history query (spqueryhistory) and the transaction items the notify service (020) reads, against the
+	/// VaultServiceSQL's history query (spqueryhistory) and the transaction items the notify service (VaultNotifyService) reads, against the
 	/// SQL Server stand-in as DatabaseTests runs it.
 	/// </summary>
 	public class HistoryTests
@@ -152,7 +152,7 @@ namespace VaultServiceSQL.Tests
 				string strLogin, strComment, strRepName;
 				List<VaultTxDetailHistoryItem> items;
 				Assert.Equal(0, store.GetTxItemDetail(nTxID, out nUserID, out strLogin, out strComment, out strRepName, out items));
-				// 020's BuildTxChangeDescriptions reads 3 and 5 as "Added" (1 is its "Checked in")
+				// VaultNotifyService's BuildTxChangeDescriptions reads 3 and 5 as "Added" (1 is its "Checked in")
 				Assert.Equal(3, Assert.Single(items).RequestType);
 			}
 			finally
@@ -181,7 +181,7 @@ namespace VaultServiceSQL.Tests
 				Assert.Equal(0, VaultSqlSCC.CloseSCCTransaction(conn, AdminID, nRepID, nTxID));
 				Assert.True(conn.CommitTransaction());
 
-				// 023's move: the item (old folder, destination folder), then SaveRepository's new folder versions and history items
+				// VaultServiceAPILib's move: the item (old folder, destination folder), then SaveRepository's new folder versions and history items
 				Assert.True(conn.BeginTransaction());
 				Assert.Equal(0, VaultSqlSCC.OpenSCCTransaction(conn, AdminID, nRepID, null, false, ref nTxID, ref dtBegin));
 				Assert.Equal(0, VaultSqlSCC.CreateTransactionDetail(conn, nTxID, 1, "$/f0/m.txt", (byte)TX_ACTIONS.MOVE, verids[0], verids[1], null));
@@ -199,7 +199,7 @@ namespace VaultServiceSQL.Tests
 				VaultTxDetailHistoryItemColl items;
 				Assert.Equal(0, VaultSqlSCC.GetTxItemDetail(conn, nRepID, nTxID, out nUserID, out strLogin, out dtTxBegin, out dtTxEnd, out strComment, out items));
 				VaultTxDetailHistoryItem item = (VaultTxDetailHistoryItem)Assert.Single(items);
-				// what 017's export (case 12) and 020 read: the old folder at its new version, the destination, the new path
+				// what VaultFolderExportImport's export (case 12) and 020 read: the old folder at its new version, the destination, the new path
 				Assert.Equal(12, item.RequestType);
 				Assert.Equal(ids[0], item.ID);
 				Assert.Equal(2, item.Version);
