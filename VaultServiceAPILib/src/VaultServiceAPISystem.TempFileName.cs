@@ -11,7 +11,7 @@ namespace VaultServiceAPILib
 		/// <returns>A Fully qualified path+file name.</returns>
 		public static string GetTempFileName()
 		{
-			return GetTempFileName((string)null, null);
+			return GetTempFileName(null, null);
 		}
 	}
 }
