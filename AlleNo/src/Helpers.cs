@@ -1889,7 +1889,7 @@ namespace AlleNo
 					string errStr = "Unknown Error";
 					try
 					{
-						errStr = (string) MantisLib.Resources.DragnetErrorStrings.GetString(nStatus.ToString());
+						errStr = MantisLib.Resources.DragnetErrorStrings.GetString(nStatus.ToString());
 					}
 					catch {}
 					throw new IssueTrackingException(errStr, nStatus);

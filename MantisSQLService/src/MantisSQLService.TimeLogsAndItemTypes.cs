@@ -184,7 +184,7 @@ namespace MantisSQLService
 					sbXML.Append(conn.GetDbResource("XmlRootClose"));
 
 					// add the parameters
-					AddParam(cmd,conn.GetDbResource("XmlParam"),-1,(string)sbXML.ToString());
+					AddParam(cmd,conn.GetDbResource("XmlParam"),-1,sbXML.ToString());
 
 					SqlParameter retvalParam = AddReturnParam(cmd, conn.GetDbResource("ErrVal_1"));
 
@@ -288,7 +288,7 @@ namespace MantisSQLService
 				sbXML.Append(conn.GetDbResource("XmlRootClose"));
 				// add the parameters
 				SqlParameter xmlFullParam = new SqlParameter(conn.GetDbResource("XmlParam"),SqlDbType.NText);
-				xmlFullParam.Value = (string)sbXML.ToString();
+				xmlFullParam.Value = sbXML.ToString();
 				cmd.Parameters.Add(xmlFullParam);
 
 				if(micChgComment != null)
@@ -349,7 +349,7 @@ namespace MantisSQLService
 					if(sbXMLTags != null && sbXMLTags.Length > 0 && String.Compare(sbXMLTags.ToString(),emptyXml,true)!=0)
 					{
 						SqlParameter xmlItemTagsParam = new SqlParameter(conn.GetDbResource("XmlItemTagsParam"),SqlDbType.NText);
-						xmlItemTagsParam.Value = (string)sbXMLTags.ToString();
+						xmlItemTagsParam.Value = sbXMLTags.ToString();
 						cmd.Parameters.Add(xmlItemTagsParam);
 					}
 				}

@@ -203,7 +203,7 @@ namespace ValroNia.DragnetVsipClient
 
         public DragnetMgrNode ProjectMgr
         {
-            get { return (DragnetMgrNode)_mgr; }
+            get { return _mgr; }
         }
 
         public int IconIndex

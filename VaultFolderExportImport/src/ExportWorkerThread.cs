@@ -225,7 +225,7 @@ namespace VaultFolderExportImport
 							nFinalFilePostition = bw.BaseStream.Position;
 
 							bw.BaseStream.Seek(nDeltaLengthStreamPos, SeekOrigin.Begin);
-							bw.Write((long)nBytesTransferred);
+							bw.Write(nBytesTransferred);
 							bw.BaseStream.Seek(nFinalFilePostition, SeekOrigin.Begin);
 
 							SimpleLogger.Log.WriteLine(	VaultFolderExportImportDefines.IMPORT_EXPORT_CLASS,

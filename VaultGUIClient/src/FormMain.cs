@@ -2180,7 +2180,7 @@ namespace VaultGUIClient
 				// Any command not listed above falls through to a notice that the feature is
 				// unavailable.
 				default:
-					ShowUnimplementedDialog(((VaultGUIClientCommand)command).ToString());
+					ShowUnimplementedDialog(command.ToString());
 					break;
 			}
 		}

@@ -1749,7 +1749,7 @@ namespace VaultNotifyService
                         {
                             dtNotificationEventDateTime = new VaultDateTime();
                             nscclChange = new NotifySCCLockChange(dtNotificationEventDateTime);
-                            nStatus = _vaultNotifyDataStore.GetNotificationItemDetails((long)lCOListID,
+                            nStatus = _vaultNotifyDataStore.GetNotificationItemDetails(lCOListID,
                                                                                         0,
                                                                                         false,
                                                                                         int.MaxValue,

@@ -2373,7 +2373,7 @@ namespace VaultServiceAPILib
 			// Deltas are spread over numbered subfolders of 1000 each. For example, deltas 0 to
 			// 999 go into "0" and deltas 1000 to 1999 go into "1". numberOfDeltas counts across
 			// the whole instance.
-			string baseFolder = System.IO.Path.Combine(importWorkingFolder, ((int)(numberOfDeltas++ / 1000)).ToString());
+			string baseFolder = System.IO.Path.Combine(importWorkingFolder, (numberOfDeltas++ / 1000).ToString());
 			if (!System.IO.Directory.Exists(baseFolder))
 			{
 				System.IO.Directory.CreateDirectory(baseFolder);

@@ -251,7 +251,7 @@ namespace VaultServiceAPILib
 									VaultSqlSCC.GetFirstVersionInfoByObjID(sqlConn, nOriginObjID, out nGenesisVersion, out nFirstVersion);
 
 									// List any merge markers, allowing history filtering
-									nResult = VaultSqlSCC.ListMergeMarkers(sqlConn, mbhqr.RepID, nOriginObjID, nTargetObjID, ((VaultTxHistoryItem)oldestCachedChangeset).Version, out listMergeMarkers);
+									nResult = VaultSqlSCC.ListMergeMarkers(sqlConn, mbhqr.RepID, nOriginObjID, nTargetObjID, oldestCachedChangeset.Version, out listMergeMarkers);
 
 									// Get any labels
 									if (mbhqr.IncludeLabels == true)
@@ -259,7 +259,7 @@ namespace VaultServiceAPILib
 										// Note - VaultLabelQuery code is assuming "Name".ToLower() is used for a top item name; if that changes, so must this code
 										long nRowsRetrievedRecursive = 0;
 										VaultSqlSCC.BeginLabelQuery(sqlConn, strSessionID, mbhqr.RepID, nUserID, 0, mbhqr.OriginItemPath.ToLower(), nOriginObjID, vfffe.FSObject.Type,
-											false, true, vfffe.FSObject.Type, ((VaultTxHistoryItem)oldestCachedChangeset).Version, nRowLimit,
+											false, true, vfffe.FSObject.Type, oldestCachedChangeset.Version, nRowLimit,
 											out nLabelsRowsRetrieved, out nRowsRetrievedRecursive, out strLabelQueryToken);
 									}
 

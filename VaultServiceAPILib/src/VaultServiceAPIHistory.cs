@@ -289,7 +289,7 @@ namespace VaultServiceAPILib
 				{
 					BinaryReader brIndx = new BinaryReader(fsIndx);
 					BinaryReader	brQry = new BinaryReader(fsQry);
-					brIndx.BaseStream.Seek((long) (nStart * Marshal.SizeOf(typeof(long))), SeekOrigin.Begin);
+					brIndx.BaseStream.Seek(nStart * Marshal.SizeOf(typeof(long)), SeekOrigin.Begin);
 					fsQry.Seek(brIndx.ReadInt64(), SeekOrigin.Begin);
 					vhiItems = new VaultHistoryItem[(nEnd - nStart) + 1];
 					for (int n=0; n < vhiItems.Length; ++n)
@@ -575,7 +575,7 @@ namespace VaultServiceAPILib
 				{
 					BinaryReader brIndx = new BinaryReader(fsIndx);
 					BinaryReader brQry = new BinaryReader(fsQry);
-					brIndx.BaseStream.Seek((long) (nStart * Marshal.SizeOf(typeof(long))), SeekOrigin.Begin);
+					brIndx.BaseStream.Seek(nStart * Marshal.SizeOf(typeof(long)), SeekOrigin.Begin);
 					fsQry.Seek(brIndx.ReadInt64(), SeekOrigin.Begin);
 					vthiItems = new VaultTxHistoryItem[(nEnd - nStart) + 1];
 					for (int n=0; n < vthiItems.Length; ++n)

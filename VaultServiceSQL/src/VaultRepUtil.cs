@@ -1115,7 +1115,7 @@ namespace VaultServiceSQL
 			{
 				// The parent list for this folder object is recorded before any replacement. The
 				// key is the object's hash code, so every instance is tracked separately.
-				int nKey = ((VaultFSObject)childfso).GetHashCode();
+				int nKey = childfso.GetHashCode();
 				if (!htNewRefParents.Contains(nKey))
 				{
 					htNewRefParents[nKey] = new VaultFolders(((VaultFolder)childfso).GetParentFolders(nRevID));
@@ -1180,7 +1180,7 @@ namespace VaultServiceSQL
 						{
 							if (vfso.IsFolder())
 							{
-								int nKey = ((VaultFSObject)vfso).GetHashCode();
+								int nKey = vfso.GetHashCode();
 								if (!htNewRefParents.Contains(nKey))
 								{
 									htNewRefParents[nKey] = new VaultFolders(((VaultFolder)vfso).GetParentFolders(nRevID));
@@ -1301,7 +1301,7 @@ namespace VaultServiceSQL
                             {
                                 if (vfso.IsFolder())
                                 {
-                                    int nKey = ((VaultFSObject)vfso).GetHashCode();
+                                    int nKey = vfso.GetHashCode();
                                     if (!htNewRefParents.Contains(nKey))
                                     {
                                         htNewRefParents[nKey] = new VaultFolders(((VaultFolder)vfso).GetParentFolders(nRevID));
@@ -1476,7 +1476,7 @@ namespace VaultServiceSQL
 			// parentObjVers are accounted for
 			if (childfso.IsFolder())
 			{
-				int nKey = ((VaultFSObject)childfso).GetHashCode();
+				int nKey = childfso.GetHashCode();
 				VaultFolders vfs = null;
 				if (!htNewRefParents.Contains(nKey))
 				{
@@ -1590,7 +1590,7 @@ namespace VaultServiceSQL
 					VaultShareFolderEntry sfe = (VaultShareFolderEntry)rep.SharedItems[childfso.ID];
 					if ((sfe.FSObject == null) && (childfso.PinFromObjVerID == 0) && (!secondarilyPinned))
 					{
-						sfe.FSObject = (VaultFSObject)childfso;
+						sfe.FSObject = childfso;
 					}
 					if (!secondarilyPinned)
 					{

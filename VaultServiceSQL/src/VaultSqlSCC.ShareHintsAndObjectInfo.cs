@@ -38,11 +38,11 @@ namespace VaultServiceSQL
 
 				SqlCommand cmdShareHints = conn.CreateSqlStoredProc(conn.GetDbResource("GetObjIDSortedShareHints"));
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdShareHints.Parameters.Add(parm);
 
 				parm = new SqlParameter(conn.GetDbResource("XmlParam"), SqlDbType.NText);
-				parm.Value = (string)strXmlObjIDs;
+				parm.Value = strXmlObjIDs;
 				cmdShareHints.Parameters.Add(parm);
 
 				SqlDataReader sdrHints = null;
@@ -124,22 +124,22 @@ namespace VaultServiceSQL
 
 				// Source Repository ID
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdSBSRemoval.Parameters.Add(parm);
 
 				// Object ID
 				parm = new SqlParameter(conn.GetDbResource("ObjIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nObjID;
+				parm.Value = nObjID;
 				cmdSBSRemoval.Parameters.Add(parm);
 
 				// Folder Object ID
 				parm = new SqlParameter(conn.GetDbResource("FolderObjIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nFolderObjID;
+				parm.Value = nFolderObjID;
 				cmdSBSRemoval.Parameters.Add(parm);
 
 				// XML Parent paths
 				parm = new SqlParameter(conn.GetDbResource("XmlParam"), SqlDbType.NText);
-				parm.Value = (string)strXmlParentPaths;
+				parm.Value = strXmlParentPaths;
 				cmdSBSRemoval.Parameters.Add(parm);
 
 				// Return value (i.e. error code)
@@ -232,12 +232,12 @@ namespace VaultServiceSQL
 
 				// Repository ID
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdGetFSObject.Parameters.Add(parm);
 
 				// Object ID
 				parm = new SqlParameter(conn.GetDbResource("ObjIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nObjID;
+				parm.Value = nObjID;
 				cmdGetFSObject.Parameters.Add(parm);
 
 				// Date
@@ -354,12 +354,12 @@ namespace VaultServiceSQL
 
 				// Repository ID
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdGetFSObject.Parameters.Add(parm);
 
 				// Object ID
 				parm = new SqlParameter(conn.GetDbResource("ObjVerIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nObjVerID;
+				parm.Value = nObjVerID;
 				cmdGetFSObject.Parameters.Add(parm);
 
 				SqlParameter parmErrCode = new SqlParameter(conn.GetDbResource("ErrValReturn"), SqlDbType.Int);
@@ -457,11 +457,11 @@ namespace VaultServiceSQL
 				SqlCommand cmdUpdateMove = conn.CreateSqlStoredProc(conn.GetDbResource("MovedFolderPath"));
 				
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdUpdateMove.Parameters.Add(parm);
 
 				parm = new SqlParameter(conn.GetDbResource("TxIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nTxID;
+				parm.Value = nTxID;
 				cmdUpdateMove.Parameters.Add(parm);
 
 				// A null or empty XML string leaves the parameter out entirely rather than sending
@@ -469,21 +469,21 @@ namespace VaultServiceSQL
 				if (strXmlCloaks != null && strXmlCloaks.Length > 0)
 				{
 					parm = new SqlParameter(conn.GetDbResource("XmlCloaksParam"), SqlDbType.NText);
-					parm.Value = (string)strXmlCloaks;
+					parm.Value = strXmlCloaks;
 					cmdUpdateMove.Parameters.Add(parm);
 				}
 
 				if (strXmlObjectRights != null && strXmlObjectRights.Length > 0)
 				{
 					parm = new SqlParameter(conn.GetDbResource("XmlObjectRightsParam"), SqlDbType.NText);
-					parm.Value = (string)strXmlObjectRights;
+					parm.Value = strXmlObjectRights;
 					cmdUpdateMove.Parameters.Add(parm);
 				}
 
 				if (strXmlShares != null && strXmlShares.Length > 0)
 				{
 					parm = new SqlParameter(conn.GetDbResource("XmlSharesParam"), SqlDbType.NText);
-					parm.Value = (string)strXmlShares;
+					parm.Value = strXmlShares;
 					cmdUpdateMove.Parameters.Add(parm);
 				}
 
@@ -544,11 +544,11 @@ namespace VaultServiceSQL
 				SqlCommand cmdShareCountAndLC = conn.CreateSqlStoredProc(conn.GetDbResource("GetObjectShareOwnerIDs"));
 
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdShareCountAndLC.Parameters.Add(parm);
 
 				parm = new SqlParameter(conn.GetDbResource("ObjIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nObjID;
+				parm.Value = nObjID;
 				cmdShareCountAndLC.Parameters.Add(parm);
 
 				SqlDataReader sdrOwnerIDs = null;
@@ -629,21 +629,21 @@ namespace VaultServiceSQL
 				SqlCommand cmdCopyRights = conn.CreateSqlStoredProc(conn.GetDbResource("CopyObjectRights"));
 
 				SqlParameter parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-				parm.Value = (int)nRepID;
+				parm.Value = nRepID;
 				cmdCopyRights.Parameters.Add(parm);
 
 				parm = new SqlParameter(conn.GetDbResource("TxIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nTxID;
+				parm.Value = nTxID;
 				cmdCopyRights.Parameters.Add(parm);
 
 				// Object ID
 				parm = new SqlParameter(conn.GetDbResource("ObjIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nObjID;
+				parm.Value = nObjID;
 				cmdCopyRights.Parameters.Add(parm);
 
 				// New Object ID
 				parm = new SqlParameter(conn.GetDbResource("NewObjIDParam"), SqlDbType.BigInt);
-				parm.Value = (long)nNewObjID;
+				parm.Value = nNewObjID;
 				cmdCopyRights.Parameters.Add(parm);
 
 				try
@@ -865,32 +865,32 @@ namespace VaultServiceSQL
 
 			// Session ID
 			SqlParameter parm = new SqlParameter(conn.GetDbResource("SessionIDParam"), SqlDbType.NVarChar, VaultStrings.MAX_SESSIONID_SIZE);
-			parm.Value = (string)strSessionID;
+			parm.Value = strSessionID;
 			cmdBeginQuery.Parameters.Add(parm);
 			
 			// Repository ID
 			parm = new SqlParameter(conn.GetDbResource("RepIDParam"), SqlDbType.Int);
-			parm.Value = (int)nRepID;
+			parm.Value = nRepID;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// Label Tree Type
 			parm = new SqlParameter(conn.GetDbResource("LabelTreeTypeParam"), SqlDbType.SmallInt);
-			parm.Value = (short)nLabelTreeType;
+			parm.Value = nLabelTreeType;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// User Id
 			parm = new SqlParameter(conn.GetDbResource("UserIDParam"), SqlDbType.Int);
-			parm.Value = (int)nUserID;
+			parm.Value = nUserID;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// Label Folder
 			parm = new SqlParameter(conn.GetDbResource("FullPathParam"), SqlDbType.NVarChar, VaultStrings.MAX_LCITEM_PATH_LENGTH);
-			parm.Value = (string)strLCItemPath;
+			parm.Value = strLCItemPath;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// Object ID
 			parm = new SqlParameter(conn.GetDbResource("ObjIDParam"), SqlDbType.BigInt);
-			parm.Value = (long)nObjID;
+			parm.Value = nObjID;
 			cmdBeginQuery.Parameters.Add(parm);
 			
 			// Object Type
@@ -900,12 +900,12 @@ namespace VaultServiceSQL
 
 			// Recursive				
 			parm = new SqlParameter(conn.GetDbResource("RecursiveParam"), SqlDbType.Bit);
-			parm.Value = (bool)bGetRecursive;
+			parm.Value = bGetRecursive;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// Inherited
 			parm = new SqlParameter(conn.GetDbResource("InheritedParam"), SqlDbType.Bit);
-			parm.Value = (bool)bGetInherited;
+			parm.Value = bGetInherited;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// Object Type Flags
@@ -915,7 +915,7 @@ namespace VaultServiceSQL
 
 			// Row Limit
 			parm = new SqlParameter(conn.GetDbResource("RowLimitParam"), SqlDbType.BigInt);
-			parm.Value = (long)nRowLimit;
+			parm.Value = nRowLimit;
 			cmdBeginQuery.Parameters.Add(parm);
 
 			// Start Version
@@ -927,7 +927,7 @@ namespace VaultServiceSQL
 			}
 			else
 			{
-				parm.Value = (long)nLabelVersionFloor;
+				parm.Value = nLabelVersionFloor;
 			}
 			cmdBeginQuery.Parameters.Add(parm);
 

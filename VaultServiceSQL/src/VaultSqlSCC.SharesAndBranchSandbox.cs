@@ -288,7 +288,7 @@ namespace VaultServiceSQL
 
 				SqlParameter dbParam;
 
-				dbParam = new SqlParameter( conn.GetDbResource("RepIDParam"), SqlDbType.Int ); dbParam.Value = (int)nRepID;
+				dbParam = new SqlParameter( conn.GetDbResource("RepIDParam"), SqlDbType.Int ); dbParam.Value = nRepID;
 				cmd.Parameters.Add( dbParam );
 				dbParam = new SqlParameter( conn.GetDbResource("RootObjVerIDParam"), SqlDbType.BigInt ); dbParam.Value = nRootObjVerID;
 				cmd.Parameters.Add( dbParam );

@@ -208,70 +208,67 @@ namespace VaultWebLib
 
                 if (x != null && y != null)
                 {
-                    CheckedOutFileData lx = (CheckedOutFileData)x;
-                    CheckedOutFileData ly = (CheckedOutFileData)y;
-
                     switch (_strCompType)
                     {
                         case FOLDERPATH_FIELDNAME:
-                            nRetval = String.Compare(lx.FolderPath, ly.FolderPath, true);
+                            nRetval = String.Compare(x.FolderPath, y.FolderPath, true);
                             if (nRetval == 0)
                             {
-                                nRetval = String.Compare(lx.FileName, ly.FileName, true);
+                                nRetval = String.Compare(x.FileName, y.FileName, true);
                                 if (nRetval == 0)
                                 {
-                                    nRetval = String.Compare(lx.User, ly.User, true);
+                                    nRetval = String.Compare(x.User, y.User, true);
                                     if (nRetval == 0)
                                     {
                                         // When is compared as the formatted date string, not as a
                                         // date, so the order follows the string's characters
                                         // rather than the calendar.
-                                        nRetval = lx.When.CompareTo(ly.When);
+                                        nRetval = x.When.CompareTo(y.When);
                                     }
                                 }
                             }
                             break;
                         case FILENAME_FIELDNAME:
-                            nRetval = String.Compare(lx.FileName, ly.FileName, true);
+                            nRetval = String.Compare(x.FileName, y.FileName, true);
                             if (nRetval == 0)
                             {
-                                nRetval = String.Compare(lx.FolderPath, ly.FolderPath, true);
+                                nRetval = String.Compare(x.FolderPath, y.FolderPath, true);
                                 if (nRetval == 0)
                                 {
-                                    nRetval = String.Compare(lx.User, ly.User, true);
+                                    nRetval = String.Compare(x.User, y.User, true);
                                     if (nRetval == 0)
                                     {
-                                        nRetval = lx.When.CompareTo(ly.When);
+                                        nRetval = x.When.CompareTo(y.When);
                                     }
                                 }
                             }
                             break;
                         case USER_FIELDNAME:
-                            nRetval = String.Compare(lx.User, ly.User, true);
+                            nRetval = String.Compare(x.User, y.User, true);
                             if (nRetval == 0)
                             {
-                                nRetval = String.Compare(lx.FolderPath, ly.FolderPath, true);
+                                nRetval = String.Compare(x.FolderPath, y.FolderPath, true);
                                 if (nRetval == 0)
                                 {
-                                    nRetval = String.Compare(lx.FileName, ly.FileName, true);
+                                    nRetval = String.Compare(x.FileName, y.FileName, true);
                                     if (nRetval == 0)
                                     {
-                                        nRetval = lx.When.CompareTo(ly.When);
+                                        nRetval = x.When.CompareTo(y.When);
                                     }
                                 }
                             }
                             break;
                         case WHEN_FIELDNAME:
-                            nRetval = VaultDateTime.Compare(lx._when, ly._when);
+                            nRetval = VaultDateTime.Compare(x._when, y._when);
                             if (nRetval == 0)
                             {
-                                nRetval = String.Compare(lx.FolderPath, ly.FolderPath, true);
+                                nRetval = String.Compare(x.FolderPath, y.FolderPath, true);
                                 if (nRetval == 0)
                                 {
-                                    nRetval = String.Compare(lx.FileName, ly.FileName, true);
+                                    nRetval = String.Compare(x.FileName, y.FileName, true);
                                     if (nRetval == 0)
                                     {
-                                        nRetval = String.Compare(lx.User, ly.User, true);
+                                        nRetval = String.Compare(x.User, y.User, true);
                                     }
                                 }
                             }
@@ -282,7 +279,7 @@ namespace VaultWebLib
 
                     if (nRetval == 0)
                     {
-                        nRetval = lx.FileID.CompareTo(ly.FileID);
+                        nRetval = x.FileID.CompareTo(y.FileID);
                     }
                 }
                 else

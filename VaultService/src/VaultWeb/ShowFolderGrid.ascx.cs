@@ -153,7 +153,7 @@ namespace VaultService.VaultWeb
 							// its own path, so hidden files never reach the grid.
 							if (VaultServiceAPI.CheckPermissions(rep, sSubFolder, 1u, rights))
 							{
-                                files.Add((VaultFSObject)obj);
+                                files.Add(obj);
 							}
 						}
 					}
