@@ -854,8 +854,7 @@ namespace CustomActionExe
                 // A missing resource gives a null stream, and StreamReader then throws
                 // ArgumentNullException. That is logged and rethrown to the caller.
                 StreamReader sr = new StreamReader(s);
-                string Contents = sr.ReadToEnd();
-                return Contents;
+                return sr.ReadToEnd();
             }
             catch (Exception ex)
             {

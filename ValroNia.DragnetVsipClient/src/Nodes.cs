@@ -39,8 +39,7 @@ namespace ValroNia.DragnetVsipClient
 		private EventSinkCollection					_nodeMap = new EventSinkCollection();
 		public DragnetNode FindNodeInMap(uint id)
 		{
-			DragnetNode n = (DragnetNode)_nodeMap[id];
-			return n;
+			return (DragnetNode)_nodeMap[id];
 		}
 		public EventSinkCollection NodeIDMap { get { return _nodeMap; } }
 		public void Map(uint id, DragnetNode node) { _nodeMap.Add(node); }

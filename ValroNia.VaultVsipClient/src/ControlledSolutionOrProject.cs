@@ -67,8 +67,7 @@ namespace ValroNia.VaultVsipClient
 				if ( this.IsLive )
 				{
 					VaultClientFolder rootFolder = Vault.Instance.CI.Repository.Root;
-					VaultClientFolder folder = rootFolder.FindFolderRecursive( _repositoryFolderPath );
-					return folder;
+					return rootFolder.FindFolderRecursive( _repositoryFolderPath );
 				}
 
 				return null;

@@ -567,8 +567,7 @@ namespace VaultClientPresentationLib
 
 		public static string GetFullPath(TreeNode node)
 		{
-			string currentText = node.FullPath;
-			return currentText;
+			return node.FullPath;
 		}
 
 		private bool FileExistsInRepository(TreeNode node, string strFileName)

@@ -388,8 +388,7 @@ namespace VaultFolderExportImport
         /// </summary>
         public ArrayList GetSummaryItems(long nID)
         {
-            ArrayList alSummaries = (ArrayList)_hdObjects[nID];
-            return alSummaries;
+            return (ArrayList)_hdObjects[nID];
         }
 
         public System.Collections.Specialized.HybridDictionary SummaryContainer

@@ -151,8 +151,7 @@ namespace VaultPluginLib
 				if (_htCheckedItems != null && _htCheckedItems[strDirChecksum] != null)
 				{
 					// A hit skips the walk entirely, even if items have changed since.
-					uint nCachedSecValue = (uint)_htCheckedItems[strDirChecksum];
-					return nCachedSecValue;
+					return (uint)_htCheckedItems[strDirChecksum];
 				}
         // With no entries, the default right is returned and cached.
         if (_htvusItems.Count == 0)

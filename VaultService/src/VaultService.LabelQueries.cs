@@ -287,8 +287,7 @@ namespace VaultService
 			 )]
 		public int Ping()
 		{
-			int result = 1;
-			return result;
+			return 1;
 		}
 
 		[WebMethod(

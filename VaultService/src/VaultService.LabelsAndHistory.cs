@@ -204,26 +204,23 @@ namespace VaultService
 		[SoapHeader("_authHdr", Direction=SoapHeaderDirection.In, Required=true)]
 		public int CopyLabelByName( int nRepID, string nOldLabelName, string strItemPath, string strNewName, string strLabelComment, out VaultLabelResult lRes )
 		{
-			int retVal = 2;
 			lRes = null;
-			return retVal;
+			return 2;
 		}
 
 		[WebMethod(EnableSession = true, Description="Copy a labeled object and create new label")]
 		[SoapHeader("_authHdr", Direction=SoapHeaderDirection.In, Required=true)]
 		public int CopyLabelByID( int nRepID, long nOldLabelID, string strItemPath, string strNewName, string strLabelComment, out VaultLabelResult lRes )
 		{
-			int retVal = 2;
 			lRes = null;
-			return retVal;
+			return 2;
 		}
 
 		[WebMethod(EnableSession = true, Description="Replace and existing Label for an object")]
 		[SoapHeader("_authHdr", Direction=SoapHeaderDirection.In, Required=true)]
 		public int ReplaceLabel(int nRepID, ref VaultReplaceLabelItem vLabel)
 		{
-			int nResult = 2;
-			return nResult;
+			return 2;
 		}
 
 		/// <summary>

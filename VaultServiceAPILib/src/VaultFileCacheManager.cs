@@ -212,8 +212,7 @@ namespace VaultServiceAPILib
 
 				// Look in the cache only for full files.  This is useful is you only want to check if the 
 				// file is there and you don't want a cache waste by searching the 'full' cache all.
-				FullCacheMember match = (FullCacheMember)_htCacheFullFiles[sCacheKey];
-				return match;
+				return (FullCacheMember)_htCacheFullFiles[sCacheKey];
 			}
 			
 			public CacheMember Oldest() 

@@ -79,8 +79,7 @@ namespace VaultWebLib
 				VssOps.ConnectToVSSDatabase(path, username, password);
 			}
 			// Each call asks the source again; nothing is cached here.
-			ArrayList varsArray = VssOps.GetNonRecursiveSubFolderNames(Path);
-			return varsArray;
+			return VssOps.GetNonRecursiveSubFolderNames(Path);
 		}
 	}
 	[Serializable]

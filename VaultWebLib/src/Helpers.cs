@@ -125,8 +125,7 @@ namespace VaultWebLib {
 				(VaultServiceAPILib.VaultRepositoryInfoCache)VaultServiceBase.ApplicationState.Instance["RepositoryInfoCache"];
 			// The cache is read from application state; an unknown repid or a missing cache throws
 			// here.
-			string repName = infoCache.Info(repid).RepName;
-			return repName;
+			return infoCache.Info(repid).RepName;
 		}
 
 		public static string ProjectName(int pid) {

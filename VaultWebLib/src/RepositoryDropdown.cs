@@ -13,8 +13,7 @@ namespace VaultWebLib {
 		[Bindable(true), Localizable(true), Category("Appearance"), DefaultValue("")]
 		public VaultRepositoryInfoColl Repositories {
 			get {
-				VaultRepositoryInfoColl repColl = (VaultRepositoryInfoColl)ViewState["Repositories"];
-				return repColl;
+				return (VaultRepositoryInfoColl)ViewState["Repositories"];
 			}
 			set {
 				ViewState["Repositories"] = value;

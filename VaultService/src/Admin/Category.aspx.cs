@@ -187,8 +187,7 @@ namespace VaultService.Admin
         private int _getUserList(out MantisUser[] aMantisUsers)
         {
             RemoteDragnetService rds = new RemoteDragnetService();
-            int resp = rds.ListUsers(PID, out aMantisUsers);
-            return resp;
+            return rds.ListUsers(PID, out aMantisUsers);
         }
 
         private void _populateDDL(System.Web.UI.WebControls.DropDownList ddl, int cur_id, MantisUser[] aMantisUsers)

@@ -1357,8 +1357,7 @@ namespace VaultService.VaultWeb
         private String EncodeString( String diffString ){
             String htmlString = System.Web.HttpUtility.HtmlEncode(diffString);
             String preserveString = htmlString.Replace("  ", "&nbsp;&nbsp;");
-            String convertedString = preserveString.Replace("\t", "&nbsp;&nbsp;&nbsp;&nbsp;");
-            return convertedString;
+            return preserveString.Replace("\t", "&nbsp;&nbsp;&nbsp;&nbsp;");
 		}
 		#region Web Form Designer generated code
 		override protected void OnInit(EventArgs e)

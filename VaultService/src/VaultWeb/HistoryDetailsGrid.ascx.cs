@@ -163,8 +163,7 @@ namespace VaultService.VaultWeb
         public string PrintAction(Object o)
         {
             VaultTxDetailHistoryItem VaultTxDetailHItem = (VaultTxDetailHistoryItem)o;
-            string strAction = VaultRequestType.GetRequestTypeName(VaultTxDetailHItem.RequestType);
-            return strAction;
+            return VaultRequestType.GetRequestTypeName(VaultTxDetailHItem.RequestType);
 
         }
 
