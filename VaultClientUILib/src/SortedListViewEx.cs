@@ -53,7 +53,7 @@ namespace VaultClientUILib
 			// If comclt32.dll is older than 6, StateImageList and
 			// ImageIndex show up in HEADERITEMS, so we need to handle
 			// that ourselves.
-			if (_nComCtl32Ver < 6)
+			if (_nComCtl32Ver < COMCTL32_SUPPORTS_HDFSORT)
 			{
 				// Image 0 is the ascending arrow and image 1 the descending one. GetHbitmap
 				// creates a GDI handle that Dispose frees with DeleteObject under the same version
@@ -667,7 +667,7 @@ namespace VaultClientUILib
 			{
 				IntPtr hwndHdr = SendMessage(this.Handle, LVM_GETHEADER, IntPtr.Zero, IntPtr.Zero);
 				
-				if (_nComCtl32Ver >= 6)
+				if (_nComCtl32Ver >= COMCTL32_SUPPORTS_HDFSORT)
 				{
 					foreach (ColumnHeader ch in this.Columns)
 					{
@@ -716,7 +716,7 @@ namespace VaultClientUILib
 				
 				// The handles exist only when the version is below 6. The version is static, so
 				// this test matches the one in the constructor.
-				if (_nComCtl32Ver < 6)
+				if (_nComCtl32Ver < COMCTL32_SUPPORTS_HDFSORT)
 				{
 					// Mono has no GDI32 DeleteObject; its bitmap handles are left to the process.
 					try
