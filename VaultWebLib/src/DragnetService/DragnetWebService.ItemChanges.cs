@@ -63,12 +63,12 @@ namespace VaultWebLib.DragnetService {
         /// handler is attached, the completed result is dropped silently.
         /// </summary>
         private void OnQueryItemsOperationCompleted(object arg) {
-            if ((this.bj != null)) {
+            if ((this.QueryItemsCompleted != null)) {
                 // For every InvokeAsync completion the framework hands in an
                 // InvokeCompletedEventArgs, so this cast holds. On error or cancel, Results may be
                 // null, and Error and Cancelled carry the outcome instead.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bj(this, new QueryItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.QueryItemsCompleted(this, new QueryItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -136,9 +136,9 @@ namespace VaultWebLib.DragnetService {
         /// discarded.
         /// </summary>
         private void OnRunSavedQueryOperationCompleted(object arg) {
-            if ((this.bk != null)) {
+            if ((this.RunSavedQueryCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bk(this, new RunSavedQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.RunSavedQueryCompleted(this, new RunSavedQueryCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -191,9 +191,9 @@ namespace VaultWebLib.DragnetService {
         /// If no handler is attached, the result is not reported anywhere.
         /// </summary>
         private void OnModifyItemFromSCCOperationCompleted(object arg) {
-            if ((this.bl != null)) {
+            if ((this.ModifyItemFromSCCCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bl(this, new ModifyItemFromSCCCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ModifyItemFromSCCCompleted(this, new ModifyItemFromSCCCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -241,9 +241,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is dropped when no handler is attached.
         /// </summary>
         private void OnModifyItemOperationCompleted(object arg) {
-            if ((this.bm != null)) {
+            if ((this.ModifyItemCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bm(this, new ModifyItemCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ModifyItemCompleted(this, new ModifyItemCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -299,9 +299,9 @@ namespace VaultWebLib.DragnetService {
         /// With no handler attached, the server's returned item is lost.
         /// </summary>
         private void OnModifyItem2OperationCompleted(object arg) {
-            if ((this.bn != null)) {
+            if ((this.ModifyItem2Completed != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bn(this, new ModifyItem2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ModifyItem2Completed(this, new ModifyItem2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -349,9 +349,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is dropped without a handler.
         /// </summary>
         private void OnAddItemOperationCompleted(object arg) {
-            if ((this.bo != null)) {
+            if ((this.AddItemCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bo(this, new AddItemCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.AddItemCompleted(this, new AddItemCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -403,9 +403,9 @@ namespace VaultWebLib.DragnetService {
         /// The returned item is lost if no handler is attached.
         /// </summary>
         private void OnAddItem2OperationCompleted(object arg) {
-            if ((this.bp != null)) {
+            if ((this.AddItem2Completed != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bp(this, new AddItem2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.AddItem2Completed(this, new AddItem2CompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -452,9 +452,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is ignored without a handler.
         /// </summary>
         private void OnAddItemExternalOperationCompleted(object arg) {
-            if ((this.bq != null)) {
+            if ((this.AddItemExternalCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bq(this, new AddItemExternalCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.AddItemExternalCompleted(this, new AddItemExternalCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -512,9 +512,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is dropped without a handler.
         /// </summary>
         private void OnUpdateItemsFromSCCOperationCompleted(object arg) {
-            if ((this.br != null)) {
+            if ((this.UpdateItemsFromSCCCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.br(this, new UpdateItemsFromSCCCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.UpdateItemsFromSCCCompleted(this, new UpdateItemsFromSCCCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -565,9 +565,9 @@ namespace VaultWebLib.DragnetService {
         /// With no handler attached, the completion is discarded.
         /// </summary>
         private void OnBatchModifyItemsOperationCompleted(object arg) {
-            if ((this.bs != null)) {
+            if ((this.BatchModifyItemsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bs(this, new BatchModifyItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.BatchModifyItemsCompleted(this, new BatchModifyItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -618,9 +618,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is dropped without a handler.
         /// </summary>
         private void OnAddCheckinCommentsOperationCompleted(object arg) {
-            if ((this.bt != null)) {
+            if ((this.AddCheckinCommentsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bt(this, new AddCheckinCommentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.AddCheckinCommentsCompleted(this, new AddCheckinCommentsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -670,9 +670,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is ignored without a handler.
         /// </summary>
         private void OnAddItemCommentOperationCompleted(object arg) {
-            if ((this.bu != null)) {
+            if ((this.AddItemCommentCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bu(this, new AddItemCommentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.AddItemCommentCompleted(this, new AddItemCommentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
 
@@ -720,9 +720,9 @@ namespace VaultWebLib.DragnetService {
         /// The completion is dropped without a handler.
         /// </summary>
         private void OnModifyItemCommentOperationCompleted(object arg) {
-            if ((this.bv != null)) {
+            if ((this.ModifyItemCommentCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bv(this, new ModifyItemCommentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ModifyItemCommentCompleted(this, new ModifyItemCommentCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         

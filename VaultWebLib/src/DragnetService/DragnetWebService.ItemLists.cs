@@ -48,17 +48,17 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// Raises the completion for ListPlatformsAsync. If no handler is attached to aw, the
+        /// Raises the completion for ListPlatformsAsync. If no handler is attached to ListPlatformsCompleted, the
         /// result, any error and the user state are dropped without notice, and nothing is thrown
         /// on this path.
         /// </summary>
         private void OnListPlatformsOperationCompleted(object arg) {
-            if ((this.aw != null)) {
+            if ((this.ListPlatformsCompleted != null)) {
                 // The protocol always passes InvokeCompletedEventArgs here. Its Results array uses
                 // the same layout as the synchronous call: index 0 is the status value and index 1
                 // is the platforms array.
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.aw(this, new ListPlatformsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListPlatformsCompleted(this, new ListPlatformsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -102,13 +102,13 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// Raises the completion for ListTypesAsync only when ax has a handler. With no handler
+        /// Raises the completion for ListTypesAsync only when ListTypesCompleted has a handler. With no handler
         /// attached, an error returned by the service goes unobserved.
         /// </summary>
         private void OnListTypesOperationCompleted(object arg) {
-            if ((this.ax != null)) {
+            if ((this.ListTypesCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ax(this, new ListTypesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListTypesCompleted(this, new ListTypesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -150,10 +150,10 @@ namespace VaultWebLib.DragnetService {
         }
         
         private void OnListCustomLabelsOperationCompleted(object arg) {
-            // The ListCustomLabelsAsync completion is forwarded only when ay is not null.
-            if ((this.ay != null)) {
+            // The ListCustomLabelsAsync completion is forwarded only when ListCustomLabelsCompleted is not null.
+            if ((this.ListCustomLabelsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ay(this, new ListCustomLabelsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListCustomLabelsCompleted(this, new ListCustomLabelsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -201,13 +201,13 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListSummariesAsync completion reaches az only when a handler is attached. Results in
+        /// The ListSummariesAsync completion reaches ListSummariesCompleted only when a handler is attached. Results in
         /// the event args keeps index 0 for the status value and index 1 for the summaries.
         /// </summary>
         private void OnListSummariesOperationCompleted(object arg) {
-            if ((this.az != null)) {
+            if ((this.ListSummariesCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.az(this, new ListSummariesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListSummariesCompleted(this, new ListSummariesCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -262,12 +262,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The GetOpenItemTagsAsync completion is dropped when ba has no handler.
+        /// The GetOpenItemTagsAsync completion is dropped when GetOpenItemTagsCompleted has no handler.
         /// </summary>
         private void OnGetOpenItemTagsOperationCompleted(object arg) {
-            if ((this.ba != null)) {
+            if ((this.GetOpenItemTagsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.ba(this, new GetOpenItemTagsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.GetOpenItemTagsCompleted(this, new GetOpenItemTagsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -310,12 +310,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListAtAGlanceAsync completion is forwarded to bb only when it is set.
+        /// The ListAtAGlanceAsync completion is forwarded to ListAtAGlanceCompleted only when it is set.
         /// </summary>
         private void OnListAtAGlanceOperationCompleted(object arg) {
-            if ((this.bb != null)) {
+            if ((this.ListAtAGlanceCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bb(this, new ListAtAGlanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListAtAGlanceCompleted(this, new ListAtAGlanceCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -358,13 +358,13 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The IsItemIDValidAsync completion is raised through bc only when bc is not null. The
+        /// The IsItemIDValidAsync completion is raised through IsItemIDValidCompleted only when IsItemIDValidCompleted is not null. The
         /// bool is read from the event args, not from a status code.
         /// </summary>
         private void OnIsItemIDValidOperationCompleted(object arg) {
-            if ((this.bc != null)) {
+            if ((this.IsItemIDValidCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bc(this, new IsItemIDValidCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.IsItemIDValidCompleted(this, new IsItemIDValidCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -407,12 +407,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListItemForEditAsync completion is forwarded to bd only when it is set.
+        /// The ListItemForEditAsync completion is forwarded to ListItemForEditCompleted only when it is set.
         /// </summary>
         private void OnListItemForEditOperationCompleted(object arg) {
-            if ((this.bd != null)) {
+            if ((this.ListItemForEditCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bd(this, new ListItemForEditCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListItemForEditCompleted(this, new ListItemForEditCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -456,12 +456,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListItemFullDetailsAsync completion is forwarded to be only when it is set.
+        /// The ListItemFullDetailsAsync completion is forwarded to ListItemFullDetailsCompleted only when it is set.
         /// </summary>
         private void OnListItemFullDetailsOperationCompleted(object arg) {
-            if ((this.be != null)) {
+            if ((this.ListItemFullDetailsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.be(this, new ListItemFullDetailsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListItemFullDetailsCompleted(this, new ListItemFullDetailsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -514,12 +514,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListOpenItemsAsync completion is forwarded to bf only when it is set.
+        /// The ListOpenItemsAsync completion is forwarded to ListOpenItemsCompleted only when it is set.
         /// </summary>
         private void OnListOpenItemsOperationCompleted(object arg) {
-            if ((this.bf != null)) {
+            if ((this.ListOpenItemsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bf(this, new ListOpenItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListOpenItemsCompleted(this, new ListOpenItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -569,12 +569,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListMyOpenItemsAsync completion is forwarded to bg only when it is set.
+        /// The ListMyOpenItemsAsync completion is forwarded to ListMyOpenItemsCompleted only when it is set.
         /// </summary>
         private void OnListMyOpenItemsOperationCompleted(object arg) {
-            if ((this.bg != null)) {
+            if ((this.ListMyOpenItemsCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bg(this, new ListMyOpenItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListMyOpenItemsCompleted(this, new ListMyOpenItemsCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -621,12 +621,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListAttachmentInfoAsync completion is forwarded to bh only when it is set.
+        /// The ListAttachmentInfoAsync completion is forwarded to ListAttachmentInfoCompleted only when it is set.
         /// </summary>
         private void OnListAttachmentInfoOperationCompleted(object arg) {
-            if ((this.bh != null)) {
+            if ((this.ListAttachmentInfoCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bh(this, new ListAttachmentInfoCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListAttachmentInfoCompleted(this, new ListAttachmentInfoCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
@@ -669,12 +669,12 @@ namespace VaultWebLib.DragnetService {
         }
         
         /// <summary>
-        /// The ListItemAuditAsync completion is forwarded to bi only when it is set.
+        /// The ListItemAuditAsync completion is forwarded to ListItemAuditCompleted only when it is set.
         /// </summary>
         private void OnListItemAuditOperationCompleted(object arg) {
-            if ((this.bi != null)) {
+            if ((this.ListItemAuditCompleted != null)) {
                 System.Web.Services.Protocols.InvokeCompletedEventArgs invokeArgs = ((System.Web.Services.Protocols.InvokeCompletedEventArgs)(arg));
-                this.bi(this, new ListItemAuditCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
+                this.ListItemAuditCompleted(this, new ListItemAuditCompletedEventArgs(invokeArgs.Results, invokeArgs.Error, invokeArgs.Cancelled, invokeArgs.UserState));
             }
         }
         
