@@ -441,9 +441,9 @@ namespace VaultServiceAPILib
                                 hdAccessList[nRepID] = rua = new VaultServiceSQL.VaultRepositoryUserAccess(nRepID, VaultDateTime.UtcNow);
                             }
                         }
-                        if (rua.LastChange != dtLastChange)
+                        lock (rua)
                         {
-                            lock (rua)
+                            if (rua.LastChange != dtLastChange)
                             {
                                 // The list is cleared and refilled under a lock on the entry, and
                                 // LastChange is set only after the refill. A caller that throws
@@ -456,10 +456,10 @@ namespace VaultServiceAPILib
                                     rua.GrantUserAccess(user.UserID);
                                 rua.LastChange = dtLastChange;
                             }
-                        }
 
-                        // Finally check the user id access.                           
-                        bAccess = rua.UserHasAccess(nUserID);
+                            // Finally check the user id access.                           
+                            bAccess = rua.UserHasAccess(nUserID);
+                        }
                     }
                     else if (bThrowException)
                     {

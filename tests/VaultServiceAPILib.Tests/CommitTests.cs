@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
 using System.Resources;
+using System.Threading;
 using VaultLib;
 using VaultServiceAPILib;
 using VaultServiceBase;
@@ -303,6 +305,38 @@ public class CommitTests : IDisposable
             VaultTxDetailHistoryItem itObliterate = (VaultTxDetailHistoryItem)Assert.Single(items);
             Assert.Equal(VaultRequestType.Obliterate, itObliterate.RequestType);
             Assert.Equal("a.txt", itObliterate.Name);
+        }
+        finally
+        {
+            conn.CloseConn();
+        }
+    }
+
+    [Fact]
+    public void RepositoryAccessCheck_WaitsWhileAnotherRequestRefillsTheAccessList()
+    {
+        VaultSqlConn conn = Open();
+        try
+        {
+            int nRepID = AddRepository(conn);
+            VaultDateTime dtLastChange;
+            Assert.Equal(0, VaultSqlSCC.GetUserRepositoryLastChange(conn, nRepID, out dtLastChange));
+            if (ApplicationState.Instance["UserRepositoryAccess"] == null)
+                ApplicationState.Instance["UserRepositoryAccess"] = new HybridDictionary();
+            VaultRepositoryUserAccess rua = new VaultRepositoryUserAccess(nRepID, dtLastChange);
+            ((HybridDictionary)ApplicationState.Instance["UserRepositoryAccess"])[nRepID] = rua;
+            int nResult = -1;
+            Thread t = new Thread(() => nResult = VaultServiceAPI.CheckUserRepositoryAccess(conn, nRepID, 2, false));
+            // another request clears and refills the list under the entry lock
+            lock (rua)
+            {
+                rua.ClearAccessList();
+                t.Start();
+                Thread.Sleep(500);
+                rua.GrantUserAccess(2);
+            }
+            t.Join();
+            Assert.Equal(0, nResult);
         }
         finally
         {
