@@ -804,6 +804,10 @@ namespace VaultServiceAPILib
 							}
 						}	
 					}
+					else
+					{
+						nStatus = 1105;
+					}
 				}
 				else
 				{
@@ -903,10 +907,10 @@ namespace VaultServiceAPILib
 								vSqlConn.CloseConn();
 							}	
 						}
-					}
-					else
-					{
-						nStatus = 1105;
+						else
+						{
+							nStatus = 1105;
+						}
 					}
 				}
 			}
