@@ -292,7 +292,7 @@ namespace VaultWebLib
             }
             else // Default to repotree
             {
-                if (RepID == 0)
+                if (RepID <= 0)
                 {
                     return;
                 }
