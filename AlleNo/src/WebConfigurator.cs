@@ -108,9 +108,8 @@ namespace AlleNo
 							for (int i=0; i<nvc.Count; i++)
 							{
 								String strSection = nvc.GetKey(i);
-								// Values are HTML-encoded before storing, e.g. "a<b" is written as
-								// "a&lt;b", and reads do not decode them.
-								String strValue = HttpUtility.HtmlEncode(nvc[i]);
+								// Values are stored as given; the XML writer escapes them on save.
+								String strValue = nvc[i];
 
 								try
 								{
@@ -189,8 +188,7 @@ namespace AlleNo
 						XmlElement xChildElem = GetAppSettingChildElement(xAppSettings, strSection);
 						if (xChildElem != null)
 						{
-							// Returns the value as stored, still HTML-encoded, or null when the
-							// key is absent.
+							// Returns the value as stored, or null when the key is absent.
 							strValue = xChildElem.GetAttribute("value");
 						}
 					}
