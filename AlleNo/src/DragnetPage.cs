@@ -58,13 +58,17 @@ namespace AlleNo
 					}
 				}
 				
-				// Throws when no matching user was found, because curr_uid is then not set.
-				nCurrUserID  = (int) Session["curr_uid"];
-				// The admin tab flag is refreshed on every request, so a change in admin rights
-				// shows up right away.
-				Session["EnableAdminTab"] = (MantisServiceAPI.MantisServiceAPI.IsUserGlobalAdmin(nCurrUserID) 
-					|| MantisServiceAPI.MantisServiceAPI.IsUserRepositoryAdmin(nCurrUserID) 
-					|| MantisServiceAPI.MantisServiceAPI.IsUserProjectAdmin(nCurrUserID));
+				// Without a matching user curr_uid is not set: no admin tab is shown, and the
+				// page's calls for the current user fail as for a session without a login.
+				if (Session["curr_uid"] != null)
+				{
+					nCurrUserID  = (int) Session["curr_uid"];
+					// The admin tab flag is refreshed on every request, so a change in admin rights
+					// shows up right away.
+					Session["EnableAdminTab"] = (MantisServiceAPI.MantisServiceAPI.IsUserGlobalAdmin(nCurrUserID) 
+						|| MantisServiceAPI.MantisServiceAPI.IsUserRepositoryAdmin(nCurrUserID) 
+						|| MantisServiceAPI.MantisServiceAPI.IsUserProjectAdmin(nCurrUserID));
+				}
 			}
 
 			base.OnPreInit (e);
