@@ -114,6 +114,24 @@ namespace VaultService.Tests
 		}
 
 		[Fact]
+		public void HandoffPreviewShowsTheSelectedPathsAsText()
+		{
+			Admin.Handoff page = new Admin.Handoff();
+			System.Web.UI.WebControls.Label label = new System.Web.UI.WebControls.Label();
+			System.Web.UI.WebControls.DropDownList list = new System.Web.UI.WebControls.DropDownList();
+			list.Items.Add("R&D");
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Admin.Handoff).GetField("LabelImportPreview", flags).SetValue(page, label);
+			typeof(Admin.Handoff).GetField("DropDownList1", flags).SetValue(page, list);
+			Admin.Handoff.SessionHash["WebRepository2_SelectedPath"] = "$/R&D";
+			Admin.Handoff.SessionHash["WebRepository1_SelectedPath"] = "$/R&D 2";
+			// the step's later lines read the request, which a page outside a server has not
+			Record.Exception(() => typeof(Admin.Handoff).GetMethod("WorkingLoaded", flags).Invoke(page, new object[] { null, EventArgs.Empty }));
+			Assert.Contains("Selected VSS path: $/R&amp;D<br>Selected Repository: R&amp;D<br>", label.Text);
+			Assert.EndsWith("path: $/R&amp;D 2<br>", label.Text);
+		}
+
+		[Fact]
 		public void MilestoneDateReadsPageFormAndRefusesText()
 		{
 			DateTime dt;

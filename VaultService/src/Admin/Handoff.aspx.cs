@@ -321,9 +321,9 @@ namespace VaultService.Admin
                 ShowErrorMessage("Please select a repository path");
                 return;
             }
-            LabelImportPreview.Text = "Selected VSS path: " + (string)SessionHash["WebRepository2_SelectedPath"]
-              + "<br>Selected Repository: " + DropDownList1.SelectedItem.Text
-              + "<br>" + string.Format("{0}path: ", VaultLib.Brander.ShortProductName) + (string)SessionHash["WebRepository1_SelectedPath"] + "<br>";
+            LabelImportPreview.Text = "Selected VSS path: " + HttpUtility.HtmlEncode((string)SessionHash["WebRepository2_SelectedPath"])
+              + "<br>Selected Repository: " + HttpUtility.HtmlEncode(DropDownList1.SelectedItem.Text)
+              + "<br>" + string.Format("{0}path: ", VaultLib.Brander.ShortProductName) + HttpUtility.HtmlEncode((string)SessionHash["WebRepository1_SelectedPath"]) + "<br>";
 
             SessionHash["Messages"] = new ArrayList();
             SessionHash["Errors"] = new ArrayList();
@@ -376,7 +376,7 @@ namespace VaultService.Admin
 
             lock (SessionHash["Messages"])
             {
-                ((ArrayList)SessionHash["Messages"]).Add(message + "<br>");
+                ((ArrayList)SessionHash["Messages"]).Add(HttpUtility.HtmlEncode(message) + "<br>");
                 VaultServiceAPISystem.LogMessage(VaultLogEntryType.Information, "Handoff: " + message);
             }
         }
@@ -388,7 +388,7 @@ namespace VaultService.Admin
 
             lock (SessionHash["Errors"])
             {
-                ((ArrayList)SessionHash["Errors"]).Add(message + "<br>");
+                ((ArrayList)SessionHash["Errors"]).Add(HttpUtility.HtmlEncode(message) + "<br>");
                 VaultServiceAPISystem.LogMessage(VaultLogEntryType.Failure, "Handoff Error: " + message);
             }
         }
