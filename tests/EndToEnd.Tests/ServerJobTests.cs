@@ -477,6 +477,15 @@ namespace EndToEnd.Tests
 			Assert.DoesNotContain( "%2fa.txt", strFeed );
 		}
 
+		/// <summary>The RSS feed's channel links to the web client, not to the feed's own address with its login and password.</summary>
+		[Fact]
+		public void RssChannelLinkHoldsNoPassword()
+		{
+			string strFeed = WebPageAfterADelete( "VaultWeb/rss2.aspx?login=admin&password={3}&repository={2}" );
+			Assert.Contains( "VaultWeb/</link>", strFeed );
+			Assert.DoesNotContain( "password=", strFeed );
+		}
+
 		/// <summary>The diff of a file deleted since links no file or history, which are found by its path; its versions' details are.</summary>
 		[Fact]
 		public void WebDiffOfADeletedFileLinksNoFileOrHistory()

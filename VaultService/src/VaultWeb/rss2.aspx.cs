@@ -128,7 +128,7 @@ namespace VaultService.VaultWeb
 							writer.WriteStartElement("channel");
 							writer.WriteElementString("title", String.Format("Vault Transaction Log: {0}", work.RepName));
 							writer.WriteElementString("description", "Recent checkins");
-							writer.WriteElementString("link", Request.Url.AbsoluteUri);
+							writer.WriteElementString("link", szBaseUrl);
 							writer.WriteElementString("generator", "DorlaRen Vault");
 
 							if ( arTxHistItems != null && arTxHistItems.Length > 0 )
