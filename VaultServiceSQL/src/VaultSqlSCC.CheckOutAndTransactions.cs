@@ -974,9 +974,10 @@ namespace VaultServiceSQL
 				try
 				{
 					sqlComm.ExecuteNonQuery();
-					// The version output is read before the return code is checked, so a DBNull
-					// version throws, even on the error paths.
-					nObjVersion = (long)objVersionParam.Value;
+					// The version output is read before the return code is checked; a DBNull
+					// version (left by the error paths) keeps the caller's value.
+					if( !(objVersionParam.Value is DBNull) )
+						nObjVersion = (long)objVersionParam.Value;
 					// Return codes that are not listed leave errReturn at 1100 and bSafeToUpdate
 					// unchanged.
 					switch( (int)erv.Value )
