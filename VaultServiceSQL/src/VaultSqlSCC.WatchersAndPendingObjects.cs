@@ -455,6 +455,7 @@ namespace VaultServiceSQL
                             // CheckLabelFiles.
                             txDate = new VaultDateTime(rdr.GetDateTime(3).ToLocalTime(), VaultDateTime.LocalKind);
                             nStatus = 0;
+                            bResult = true;
                         }
                     }
                     catch (Exception e)

@@ -590,6 +590,31 @@ namespace VaultServiceSQL.Tests
 		}
 
 		[Fact]
+		public void UserNameAndCommentOfAVersion_ReadIsReportedAsFound()
+		{
+			VaultSqlConn conn = Open();
+			try
+			{
+				int nRepID = AddRepository(conn, NewName("uc"));
+				VaultRepositoryInfo info = new VaultRepositoryInfo();
+				Assert.Equal(0, VaultSqlSCC.GetLatestRepositoryInfo(conn, nRepID, ref info));
+				VaultRepository rep = null;
+				VaultSqlSCC.GetRepositoryTree(conn, nRepID, info.RevID, false, ref rep);
+				long nObjVerID = 0;
+				string strUserName = null, strComment = null;
+				VaultDateTime txDate = VaultDateTime.Now;
+				// the root's first version, made by the admin who added the repository
+				Assert.True(VaultSqlSCC.GetUserNameAndCommentForObjVersion(conn, nRepID, 0, rep.Root.ID, 1, ref nObjVerID, ref strUserName, ref strComment, ref txDate));
+				Assert.Equal("admin", strUserName);
+				Assert.Equal(rep.Root.ObjVerID, nObjVerID);
+			}
+			finally
+			{
+				conn.CloseConn();
+			}
+		}
+
+		[Fact]
 		public void ProcedureErrorReturn_ReachesTheCaller()
 		{
 			VaultSqlConn conn = Open();
