@@ -28,6 +28,7 @@ namespace MantisSQLService
 		public const int MUserGroupListReader_ProjectID		= 8;
 		public const int MUserGroupListReader_ProjectName	= 9;
 		public const int MUserGroupListReader_Status		= 10;
+		public const int MUserGroupListReader_GroupName		= 11;
 
 		// ListUsers: one row per user
 		public const int MUserReader_ID				= 0;

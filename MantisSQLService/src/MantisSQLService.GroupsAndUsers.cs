@@ -692,7 +692,7 @@ namespace MantisSQLService
 						{
 							MantisGroup group = new MantisGroup(
 								rdr.GetInt32(DBConst.MUserGroupListReader_GroupID),
-								rdr.GetString(DBConst.MUserGroupListReader_Name),
+								rdr.GetString(DBConst.MUserGroupListReader_GroupName),
 								string.Empty,
 								rdr.GetInt32(DBConst.MUserGroupListReader_ProjectID),
 								rdr.GetString(DBConst.MUserGroupListReader_ProjectName),

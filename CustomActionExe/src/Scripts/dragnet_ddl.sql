@@ -750,7 +750,7 @@ BEGIN
 	END IF;
 	OPEN rs1 FOR SELECT u.login, u.name, u.email, u.active, u.authtype, u.authdomain, coalesce(us.htmlemail, 1),
 			coalesce(g.groupid, 0), CASE WHEN g.ownertype = 'P' THEN coalesce(g.ownerid, 0) ELSE 0 END, coalesce(p.name, ''),
-			CASE WHEN coalesce(g.active, false) THEN 1 ELSE 0 END
+			CASE WHEN coalesce(g.active, false) THEN 1 ELSE 0 END, coalesce(g.name, '')
 		FROM sgmaster.users u
 		LEFT JOIN sgdragnet.tblusersettings us ON us.userid = u.userid
 		LEFT JOIN sgmaster.groupmembers gm ON gm.userid = u.userid
