@@ -744,7 +744,11 @@ namespace VaultServiceAPILib
                     int errCode = 0;
                     nStatus = repository.GetObjectsByPath(request.ItemPath, out vaultObjects, out errCode);
 
-                    if (nStatus == VssApi.OK)
+                    if (false == CheckPermissions(repository, request.SearchFolderPath, 1u, vusr))
+                    {
+                      response.Status = 1009; // VssApi.USER_IS_NOT_AUTHORIZED;
+                    }
+                    else if (nStatus == VssApi.OK)
                     {
                       response.Status = PrepareGetExternalFiles(dbIntegration,
                                                     vaultObjects[((ArrayList)vaultObjects).Count-1],

@@ -95,6 +95,34 @@ namespace EndToEnd.Tests
 			}
 		}
 
+		/// <summary>The service's calls that the client core makes otherwise: the get of an imported item from its source.</summary>
+		class ServiceProxy : VaultService
+		{
+			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/BeginDownloadExternalFiles", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int BeginDownloadExternalFiles( int repid, ref VaultRequestGetExternalFile[] requests, ref string strDownloadID )
+			{
+				object[] r = Invoke( "BeginDownloadExternalFiles", new object[] { repid, requests, strDownloadID } );
+				requests = (VaultRequestGetExternalFile[])r[1];
+				strDownloadID = (string)r[2];
+				return (int)r[0];
+			}
+		}
+
+		/// <summary>The service logged in as admin in a session of its own.</summary>
+		ServiceProxy Service()
+		{
+			ServiceProxy svc = new ServiceProxy();
+			svc.Url = Environment.GetEnvironmentVariable( "VAULT_E2E_URL" ) + "/VaultService.asmx";
+			svc.CookieContainer = new System.Net.CookieContainer();
+			string strToken = string.Empty;
+			Assert.Equal( 0, svc.Login( Environment.MachineName, false, "admin", Environment.GetEnvironmentVariable( "VAULT_ADMIN_PASSWORD" ) ?? "admin", null, ref strToken ) );
+			svc.VaultAuthValue = new VaultClientNetLib.ClientService.VaultAuth();
+			svc.VaultAuthValue.Token = strToken;
+			return svc;
+		}
+
 		/// <summary>The notify service's store (a singleton: the first call's databases stay) on its four databases, as its web.config names them.</summary>
 		static VaultNotifyService.VaultNotifyServiceSQL NotifyStore()
 		{
@@ -324,6 +352,22 @@ namespace EndToEnd.Tests
 			// neither VaultWeb's download of the older version nor the client core's get of it (a get by version) gives it
 			Assert.Contains( "Permission Denied", ServerJobTests.WebGet( strURL, strPassword, strGetFile ) );
 			Assert.Equal( 1009, Assert.Single( _ci.Get( v1, true, MakeWritableType.Off, SetFileTimeType.Current, MergeType.OverWrite, null ) ).Response.Status );
+		}
+
+		[Fact]
+		public void NoExternalGetOfAFileComesToAUserWhoMayNotReadItsFolder()
+		{
+			Start( true );
+			VaultClientFile file = _ci.TreeCache.Repository.Root.FindFileRecursive( "$/docs/a.txt" );
+			VaultRequestGetExternalFile[] requests = { new VaultRequestGetExternalFile() };
+			requests[0].ItemPath = "$/docs/a.txt";
+			string strDownloadID = null;
+			Assert.Equal( 0, Service().BeginDownloadExternalFiles( _rep.RepID, ref requests, ref strDownloadID ) );
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( file.Parent.ID, 1, 0, 0, "$/docs" ) } ) );
+			requests = new VaultRequestGetExternalFile[] { new VaultRequestGetExternalFile() };
+			requests[0].ItemPath = "$/docs/a.txt";
+			Assert.Equal( 1009, Service().BeginDownloadExternalFiles( _rep.RepID, ref requests, ref strDownloadID ) );
+			Assert.Equal( 1009, requests[0].Response.Status );
 		}
 
 		[Fact]
