@@ -879,11 +879,13 @@ namespace VaultServiceAPILib
 			int nResult = VaultServiceAPISystem.GetOpenSqlConn(out sqlConn);
 			if (nResult == VaultResult.Success)
 			{
+				VaultRepository vrep = null;
+				VaultUserSecurityRights vusr = new VaultUserSecurityRights(nUserID, true);
+				StringCollection scPaths = new StringCollection();
 				// Check user's rights
 				nResult = CheckUserRepositoryAccess(sqlConn, nRepID, nUserID, false);
 				if (nResult == VaultResult.Success)
 				{
-					VaultRepository vrep = null;
 					try
 					{
 						VaultServiceAPISystem.GetCurrentTree(sqlConn, nRepID, ref vrep);
@@ -895,6 +897,19 @@ namespace VaultServiceAPILib
 					catch (VaultDbException vex)
 					{
 						nResult = vex.StatusCode;
+					}
+				}
+
+				// The folder needs read rights at its place in the current tree (found by its ID).
+				if (nResult == VaultResult.Success)
+				{
+					VaultFolder vfSearch = new VaultFolder();
+					vfSearch.ID = nObjID;
+					vrep.Root.FindAllPathsByID(vfSearch, ref scPaths);
+					nResult = vusr.LoadPermissions(sqlConn, vrep);
+					if ((nResult == VaultResult.Success) && !CheckPermissions(vrep, (scPaths.Count > 0) ? scPaths[0] : null, VaultUserRights.Source_FolderTreeNode_Read_Bit, vusr))
+					{
+						nResult = VaultResult.AccessDenied;
 					}
 				}
 
@@ -919,7 +934,9 @@ namespace VaultServiceAPILib
 						try
 						{
 							int cnt = 0;
-							vfdFolder = VaultRepUtil.DiffSubFolders(null, null, "", null, vrfFolderOut, ref cnt);
+							// The items below are left out where the user may not read them.
+							vfdFolder = VaultRepUtil.DiffSubFolders(vrep.SecurityEnabled ? vusr : null, null,
+								(scPaths.Count > 0) ? scPaths[0].Substring(0, scPaths[0].LastIndexOf('/') + 1) : "", null, vrfFolderOut, ref cnt);
 						}
 						catch
 						{

@@ -95,10 +95,13 @@ namespace EndToEnd.Tests
 			}
 		}
 
-		/// <summary>The service's calls that the client core makes otherwise: the get of an imported item from its source.</summary>
+		/// <summary>The service's calls that the client core makes otherwise: a folder's entries by its ID (the index service's), the get of an imported item from its source.</summary>
 		class ServiceProxy : VaultService
 		{
 			const string NS = "http://www.dorlaren.com/schemas/vault";
+
+			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/GetFolderEntries", RequestNamespace = NS, ResponseNamespace = NS )]
+			public int GetFolderEntries( int nRepID, long nID, long nVersion, out VaultFolderDelta vfdFolder ) { object[] r = Invoke( "GetFolderEntries", new object[] { nRepID, nID, nVersion } ); vfdFolder = (VaultFolderDelta)r[1]; return (int)r[0]; }
 
 			[SoapHeader( "VaultAuthValue" ), SoapDocumentMethod( NS + "/BeginDownloadExternalFiles", RequestNamespace = NS, ResponseNamespace = NS )]
 			public int BeginDownloadExternalFiles( int repid, ref VaultRequestGetExternalFile[] requests, ref string strDownloadID )
@@ -368,6 +371,27 @@ namespace EndToEnd.Tests
 			requests[0].ItemPath = "$/docs/a.txt";
 			Assert.Equal( 1009, Service().BeginDownloadExternalFiles( _rep.RepID, ref requests, ref strDownloadID ) );
 			Assert.Equal( 1009, requests[0].Response.Status );
+		}
+
+		[Fact]
+		public void AFoldersEntriesByItsIDLeaveOutWhatTheUserMayNotRead()
+		{
+			Start( true );
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add( new ChangeSetItem_CreateFolder( VaultDateTime.Now, null, null, "$/docs/sub" ) );
+			Assert.True( _ci.Commit( items, "sub" ) );
+			VaultClientFolder root = _ci.TreeCache.Repository.Root;
+			VaultClientFolder docs = root.FindFolderRecursive( "$/docs" );
+			VaultFolderDelta fd;
+			Assert.Equal( 0, Service().GetFolderEntries( _rep.RepID, docs.ID, docs.Version, out fd ) );
+			Assert.Equal( "sub", Assert.Single( fd.Folders ).Name );
+			// no rights on $/docs/sub: $/docs comes without it; none on $/docs: it is refused
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( root.FindFolderRecursive( "$/docs/sub" ).ID, 1, 0, 0, "$/docs/sub" ) } ) );
+			Assert.Equal( 0, Service().GetFolderEntries( _rep.RepID, docs.ID, docs.Version, out fd ) );
+			Assert.Equal( "a.txt", Assert.Single( fd.Files ).Name );
+			Assert.Null( fd.Folders );
+			Assert.Equal( 0, _adm.AddRights( new VaultFolderRightsItem[] { new VaultFolderRightsItem( docs.ID, 1, 0, 0, "$/docs" ) } ) );
+			Assert.Throws<SoapException>( () => Service().GetFolderEntries( _rep.RepID, docs.ID, docs.Version, out fd ) );
 		}
 
 		[Fact]
