@@ -57,8 +57,8 @@ namespace VaultFolderExportImport
 		}
 
 		/// <summary>
-		/// Only Paused returns to Running. The pulse is sent while still holding _otsLock, so the
-		/// order is state lock, then queue lock. The worker never takes them the other way round.
+		/// Only Paused returns to Running. The pulse is sent after _otsLock is released, since the
+		/// worker polls the state lock while it holds the queue lock inside a command.
 		/// </summary>
 		public void SignalRunningThreadProc()
 		{
@@ -67,12 +67,12 @@ namespace VaultFolderExportImport
 				if ( _wtsState == ThreadState.WorkerThreadState.Paused )
 				{
 					_wtsState = ThreadState.WorkerThreadState.Running; 
-
-					lock (_q.SyncRoot)
-					{
-						Monitor.PulseAll(_q.SyncRoot);
-					}
 				}
+			}
+
+			lock (_q.SyncRoot)
+			{
+				Monitor.PulseAll(_q.SyncRoot);
 			}
 		}
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using VaultClientOperationsLib;
 using VaultFolderExportImport;
 using VaultLib;
@@ -117,6 +119,26 @@ namespace VaultFolderExportImport.Tests
 				new object[] { read.ID, read.ObjVerID, read.Label, read.TxID, read.LabelCreationPath, read.CurrentPath, read.Comment, read.UserID });
 			Assert.Equal("$/a/f.txt", read.LabelPromotions[0].PromotionItems[0].ItemPath);
 			Assert.Null(read.LabelPromotions[0].MiscInfo);
+		}
+
+		[Fact]
+		public void ResumeWhileTheWorkerWaitsOutAPauseInACommandGoesOn()
+		{
+			// A command runs with the queue locked and waits there while the export is paused.
+			ExportWorkerThread w = new ExportWorkerThread(null, _strFile);
+			BindingFlags bf = BindingFlags.Instance | BindingFlags.NonPublic;
+			typeof(ExportWorkerThread).GetField("_wtsState", bf).SetValue(w, ThreadState.WorkerThreadState.Paused);
+			object q = ((System.Collections.Queue)typeof(ExportWorkerThread).GetField("_q", bf).GetValue(w)).SyncRoot;
+			ManualResetEvent inCommand = new ManualResetEvent(false);
+			object state = null;
+			Thread worker = new Thread(() => { lock (q) { inCommand.Set(); state = typeof(ExportWorkerThread).GetMethod("GetCurrentThreadStateWithYieldForPause", bf).Invoke(w, null); } });
+			Thread resume = new Thread(w.SignalRunningThreadProc);
+			worker.IsBackground = resume.IsBackground = true;
+			worker.Start();
+			inCommand.WaitOne();
+			resume.Start();
+			Assert.True(worker.Join(5000) && resume.Join(5000), "resume and the paused command wait on each other");
+			Assert.Equal(ThreadState.WorkerThreadState.Running, state);
 		}
 	}
 }
