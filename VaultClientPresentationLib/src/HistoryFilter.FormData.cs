@@ -7,8 +7,8 @@ namespace VaultClientPresentationLib
 	public partial class HistoryFilter : FormDialogBase_Fixed
 	{
 		/// <summary>
-		/// Masks the sort field code out of a Sorts entry. The same value compared with all mask
-		/// bits set marks the sort as descending.
+		/// Masks the sort field code out of a Sorts entry. The DESCENDING bit, outside the mask,
+		/// marks the sort as descending.
 		/// </summary>
 		private const long SortFieldsMask = 0x7FFF0000L;
 
@@ -297,7 +297,7 @@ namespace VaultClientPresentationLib
 						int code = (int) (vhqr.Sorts[0] & SortFieldsMask);
 						object codeObject = code;
 						ComboBoxItem.SelectByValue(this.comboBoxSort1Field,codeObject);
-						if((vhqr.Sorts[0] & SortFieldsMask) == SortFieldsMask)
+						if((vhqr.Sorts[0] & VaultEnums.ValueRestrictions.DESCENDING) == VaultEnums.ValueRestrictions.DESCENDING)
 						{
 							radioButtonSort1Descending.Checked = true;
 						}
@@ -311,7 +311,7 @@ namespace VaultClientPresentationLib
 						int code = (int) (vhqr.Sorts[1] & SortFieldsMask);
 						object codeObject = code;
 						ComboBoxItem.SelectByValue(this.comboBoxSort2Field,codeObject);
-						if((vhqr.Sorts[1] & SortFieldsMask) == SortFieldsMask)
+						if((vhqr.Sorts[1] & VaultEnums.ValueRestrictions.DESCENDING) == VaultEnums.ValueRestrictions.DESCENDING)
 						{
 							radioButtonSort2Descending.Checked = true;
 						}
@@ -325,7 +325,7 @@ namespace VaultClientPresentationLib
 						int code = (int) (vhqr.Sorts[2] & SortFieldsMask);
 						object codeObject = code;
 						ComboBoxItem.SelectByValue(this.comboBoxSort3Field,codeObject);
-						if((vhqr.Sorts[2] & SortFieldsMask) == SortFieldsMask)
+						if((vhqr.Sorts[2] & VaultEnums.ValueRestrictions.DESCENDING) == VaultEnums.ValueRestrictions.DESCENDING)
 						{
 							radioButtonSort3Descending.Checked = true;
 						}

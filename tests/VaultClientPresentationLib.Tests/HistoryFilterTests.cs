@@ -65,6 +65,15 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
+		public void DescendingSortComesBackDescending()
+		{
+			VaultHistoryQueryRequest hqr = Folder();
+			hqr.Sorts = new long[] { (long)VaultHistoryQuerySortEvent.hqsDateAscending | VaultEnums.ValueRestrictions.DESCENDING };
+
+			Assert.Equal(hqr.Sorts, RoundTrip(hqr).Sorts);
+		}
+
+		[Fact]
 		public void FileQueryDropsNameFilterAndRecursion()
 		{
 			VaultHistoryQueryRequest hqr = Folder();
