@@ -2276,7 +2276,8 @@ namespace VaultClientPresentationLib
 				node = this.treeViewBackups.SelectedNode;
 				backup = (BackupFile)node.Tag;
 			}
-			VaultClientFile vFile = (VaultClientFile)node.Parent.Tag;
+			// The file node's Tag is its BackupDirectory, so the file is taken from its folder node.
+			VaultClientFile vFile = ((VaultClientFolder)node.Parent.Parent.Tag).Files.Get(node.Parent.Text);
 
 			_gci.DiffBackup(vFile, backup.DiskPath);
 		}

@@ -835,6 +835,24 @@ namespace EndToEnd.Tests
 			WithFolderPropertiesOfABackup( ci => { }, form => Assert.Equal( 1, FormField<TreeView>( form, "treeViewBackups" ).Nodes.Count ) );
 		}
 
+		/// <summary>Diff on a backup in a folder's Properties runs the diff program on the backup and the working file.</summary>
+		[Fact]
+		public void FolderPropertiesDiffABackupWithTheWorkingFile()
+		{
+			string strLeft = Path.Combine( _strDir, "work", "a.txt.left" );
+			WithFolderPropertiesOfABackup( ci => { }, form =>
+			{
+				LocalSettings.SetString( "DiffApp", "/bin/sh" );
+				LocalSettings.SetString( "DiffArgs", "-c 'cp \"$0\" \"$1.left\"' \"%1\" \"%2\"" );
+				TreeView tree = FormField<TreeView>( form, "treeViewBackups" );
+				tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
+				FormField<MenuItem>( form, "menuItemDiff" ).PerformClick();
+				for ( int i = 0; i < 100 && !File.Exists( strLeft ); i++ )
+					Thread.Sleep( 100 );
+				Assert.Equal( "edited\n", File.ReadAllText( strLeft ) );
+			} );
+		}
+
 		/// <summary>An undelete in a folder's Properties reads the folder again: its backups and its share links are listed once still.</summary>
 		[Fact]
 		public void FolderPropertiesListTheBackupsAndLinksOnceAfterAnUndelete()
