@@ -1601,8 +1601,8 @@ namespace VaultClientPresentationLib
 			if(StopPendingListItem != null)
 				pendingPath = StopPendingListItem.Text;
 
-			// Nodes above the pending folder are unchecked, the others take their state from the pending item
-			if(Node != null && (!pendingPath.StartsWith(workingFolderPath) || pendingPath.Equals(workingFolderPath)))
+			// Nodes above the pending folder (all of them when there is none) are unchecked, the others take their state from the pending item
+			if(Node != null && pendingPath != null && (!pendingPath.StartsWith(workingFolderPath) || pendingPath.Equals(workingFolderPath)))
 			{
 				TriStateTreeView.CheckState nodeState = DetermineFolderCheckState(Node, StopPendingListItem);
 				this.treeViewFolders.SetCheckedThisNodeOnly(Node, nodeState);

@@ -295,6 +295,51 @@ namespace VaultClientPresentationLib.Tests
 		}
 
 		[Fact]
+		public void AddFilesCheckingAFolderGoneFromDiskSaysSoOnly()
+		{
+			GUIClientInstance gci = new GUIClientInstance();
+			gci.Init(null, VaultConnection.AccessLevelType.Normal);
+			ClientInstance ci = gci.ClientInstance;
+			AdminProxy adm;
+			LogInToANewRepository(ci, "ag", out adm);
+			ChangeSetItemColl items = new ChangeSetItemColl();
+			items.Add(new ChangeSetItem_CreateFolder(VaultDateTime.Now, null, null, "$/ag"));
+			Assert.True(ci.Commit(items));
+			string strTree = Path.Combine(_strDir, "tree");
+			Directory.CreateDirectory(Path.Combine(strTree, "sub"));
+
+			// the tree's sub folder, shown and then gone from disk, checked: the one message says it is missing
+			int nMessages = 0;
+			WithDialogs(() => gci.AddFiles(Select(ci, null, "$/ag")), f =>
+			{
+				FormDetectNewFiles window = f as FormDetectNewFiles;
+				if (window == null)
+				{
+					nMessages++;
+					f.DialogResult = DialogResult.OK;
+					return;
+				}
+				TreeNode node = null;
+				TreeNodeCollection nodes = window.Explorer.TreeViewFolders.Nodes;
+				foreach (string strPart in Path.Combine(strTree, "sub").Split(Path.DirectorySeparatorChar))
+				{
+					node = nodes.Cast<TreeNode>().First(n => n.Text == strPart);
+					node.Expand();
+					nodes = node.Nodes;
+				}
+				Directory.Delete(Path.Combine(strTree, "sub"));
+				// checked from the window's own loop, so that the timer answers the messages it shows
+				window.BeginInvoke((Action)delegate
+				{
+					typeof(VaultClientUILib.TriStateTreeView).GetMethod("Toggle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window.Explorer.TreeViewFolders, new object[] { node, TreeViewAction.ByMouse });
+					f.DialogResult = DialogResult.Cancel;
+				});
+			});
+			ci.Logout();
+			Assert.Equal(1, nMessages);
+		}
+
+		[Fact]
 		public void AddFilesAddsAFolderTreeCheckedOnDiskLessTheExcludedFiles()
 		{
 			string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
