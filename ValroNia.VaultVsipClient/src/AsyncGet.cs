@@ -70,7 +70,11 @@ namespace ValroNia.VaultVsipClient
                     // point are handled only if Schedule finds _isRunning false.
                     while (_pendingRequestQueue.Count > 0)
                     {
-                        AsyncGetRequest asyncRequest = _pendingRequestQueue.Dequeue();
+                        AsyncGetRequest asyncRequest;
+                        lock (this)
+                        {
+                            asyncRequest = _pendingRequestQueue.Dequeue();
+                        }
                         try
                         {
                             // The request listens for working-file updates only while its own Get
@@ -181,12 +185,12 @@ namespace ValroNia.VaultVsipClient
                     UIThreadTask.Schedule(new UIThreadTask(SetGetText));
             }
 
-            _pendingRequestQueue.Enqueue(request);
-
             // Only the first caller since the worker last stopped starts a thread. Later requests
-            // join the queue that the running loop drains.
+            // join the queue that the running loop drains, enqueued under the lock it dequeues under.
             lock (_getThread)
             {
+                _pendingRequestQueue.Enqueue(request);
+
                 // Is it already running?
                 if (_isRunning)
                     return;
