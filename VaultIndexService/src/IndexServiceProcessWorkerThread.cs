@@ -1199,6 +1199,7 @@ namespace VaultIndexService
                     catch (Exception exl)
                     {
                         ex = exl;
+                        ++nCounter;
                     }
                 }
                 else

@@ -225,6 +225,37 @@ public class WorkQueueTests
 		ci.Logout();
 	}
 
+	[Fact]
+	public void ABuildWhoseTempFolderCannotBeMadeGoesOnInsteadOfHanging()
+	{
+		string strURL = Environment.GetEnvironmentVariable("VAULT_E2E_URL");
+		Assert.False(string.IsNullOrEmpty(strURL), "VAULT_E2E_URL is not set (tests/run.sh sets it when run as root)");
+		string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N"));
+		ClientInstance ci;
+		VaultRepositoryInfo rep = AddRepository(strURL, Environment.GetEnvironmentVariable("VAULT_ADMIN_PASSWORD") ?? "admin", strDir, out ci);
+		string strFile = System.IO.Path.Combine(strDir, "a.txt");
+		System.IO.File.WriteAllText(strFile, "a\n");
+		ChangeSetItemColl items = new ChangeSetItemColl();
+		items.Add(new ChangeSetItem_AddFile(VaultDateTime.Now, null, null, strFile, "$/a.txt"));
+		Assert.True(ci.Commit(items, "one file"));
+
+		// the temp location names a file, so no folder can be made below it
+		VaultIndexManager vim = new VaultIndexManager(_store, strFile, 1024, null);
+		PluginRepositoryConnection repConn = new PluginRepositoryConnection(ci, rep.RepID, rep.RepName, new VaultIndexCacheRepository(System.IO.Path.Combine(strDir, "idx"), rep.RepID.ToString()));
+		long nTxID;
+		Assert.Equal(0, repConn.UpdateTreeStructure(-1, true, true, true, out nTxID));
+		vim.EnqueueChgRepoStateItem(Change(rep.RepID, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, true));
+		IndexServiceProcessWorkRequestBase build = vim.GetNextRunnableWorkRequest();
+		IndexServiceProcessWorkerThread worker = new IndexServiceProcessWorkerThread();
+		vim.ChangeWorkRequestCurrentThread(build, worker, true);
+		System.Threading.Thread t = new System.Threading.Thread(() => worker.ProcessWorkRequest(new object[] { vim, build, repConn }));
+		t.IsBackground = true;
+		t.Start();
+
+		Assert.True(t.Join(60000), "the build step did not end");
+		ci.Logout();
+	}
+
 	private static string Http(System.Net.CookieContainer cookies, string strUrl, string strForm)
 	{
 		System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(strUrl);
