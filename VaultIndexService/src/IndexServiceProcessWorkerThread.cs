@@ -1329,6 +1329,7 @@ namespace VaultIndexService
                 else
                 {
                     SimpleLogger.Log.WriteLine(null, "A request to create the index for repository \"{0}\" ({1}) will be ignored as indexing is already enabled for the repository.", repConn.Repository.RepName, chgStateCreateIndex.RepID);
+                    bOkToProcess = false;
                 }
             }
             else

@@ -97,6 +97,27 @@ public class WorkQueueTests
 	}
 
 	[Fact]
+	public void ABuildRequestForARepositoryWhoseIndexFailedIsIgnoredAndDoesNotMarkItReady()
+	{
+		_store.Settings = new RepositoryIndexInfo();
+		_store.Settings.IndexStatus = RepositoryIndexInfo.RepositoryIndexStatus.Failure;
+		_store.Settings.DBDataExists = true;
+		string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idxwq-" + Guid.NewGuid().ToString("N"));
+		ClientInstance ci = new ClientInstance();
+		ci.InitFromShadowFolders(VaultClientNetLib.VaultConnection.AccessLevelType.Normal, strDir);
+		PluginRepositoryConnection repConn = new PluginRepositoryConnection(ci, 3, "r", new VaultIndexCacheRepository(strDir, "3"));
+		_vim.EnqueueChgRepoStateItem(Change(3, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, false));
+		IndexServiceProcessWorkRequestBase create = _vim.GetNextRunnableWorkRequest();
+		IndexServiceProcessWorkerThread worker = new IndexServiceProcessWorkerThread();
+		_vim.ChangeWorkRequestCurrentThread(create, worker, true);
+
+		worker.ProcessWorkRequest(new object[] { _vim, create, repConn });
+
+		Assert.Empty(_store.Calls);
+		Assert.Empty(_vim.GetWorkRequests());
+	}
+
+	[Fact]
 	public void RemovalStopsARunningBuildAndDropsQueuedWork()
 	{
 		_vim.EnqueueChgRepoStateItem(Change(5, RepositoryIndexInfo.RepositoryIndexStatus.IndexPendingCreation, false));
