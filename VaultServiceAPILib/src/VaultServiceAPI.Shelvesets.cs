@@ -850,7 +850,10 @@ namespace VaultServiceAPILib
 						nStatus = e.StatusCode;
 					}
 
-					nStatus = vusr.LoadPermissions(vSqlConn, vr);
+					if (nStatus == 0)
+					{
+						nStatus = vusr.LoadPermissions(vSqlConn, vr);
+					}
 					if (nStatus == 0)
 					{
 						if (vSqlConn.BeginTransaction())
