@@ -916,6 +916,7 @@ namespace VaultServiceAPILib
 						}
 					}
 				}
+				vSqlConn.CloseConn();
 			}
 			return nStatus;
 		}

@@ -343,4 +343,28 @@ public class CommitTests : IDisposable
             conn.CloseConn();
         }
     }
+
+    // a user the repository does not list: each shelveset call is refused, and gives its connection back
+    [Fact]
+    public void ShelvesetCallsRefusedForRepositoryAccessCloseTheirConnection()
+    {
+        HybridDictionary settings = (HybridDictionary)ApplicationState.Instance["AppServerSettings"];
+        // one pooled connection (any password is taken, none given): a call that kept it makes the next one wait for it and fail
+        settings["ConnectString"] = new VaultServiceConnectString(ConnString.Replace("Password=x", "Max Pool Size=1;Connect Timeout=3"));
+        VaultSqlConn conn = Open();
+        try
+        {
+            int nRepID = AddRepository(conn), nUserID = 999999;
+            ShelvesetDetails ss = new ShelvesetDetails();
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(1009, VaultServiceAPI.GetShelveSetDetails(nUserID, nUserID, nRepID, "s", ref ss));
+            }
+        }
+        finally
+        {
+            settings.Remove("ConnectString");
+            conn.CloseConn();
+        }
+    }
 }

@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Reflection;
 using System.Resources;
 using VaultLib;
 using VaultServiceBase;
 
-// What 012's Global.asax puts in application state before 023 runs: the log manager, the service
-// strings and the server settings (working folder, buffer and cache sizes).
+// What 012's Global.asax puts in application state before 023 runs: the log manager, the service,
+// log and database strings, the repository access lists and the server settings (working folder, buffer and cache sizes).
 static class TestServer
 {
     public static readonly string WorkDir = Path.Combine(Path.GetTempPath(), "apilib-tests-" + Guid.NewGuid().ToString("N"));
@@ -27,6 +28,7 @@ static class TestServer
                 case "SqlXmlSaveFoldersEntryDeltas": return "<i bf=\"{0}\" be=\"{1}\" bp=\"{2}\" tf=\"{3}\" te=\"{4}\" tp=\"{5}\"/>";
                 case "SqlXmlTreeRevisionFolderDeltas": return "<i l=\"{0}\" bph1=\"{1}\" bph2=\"{2}\" bf=\"{3}\" bpph1=\"{4}\" bpph2=\"{5}\" tph1=\"{6}\" tph2=\"{7}\" tf=\"{8}\" tpph1=\"{9}\" tpph2=\"{10}\"/>";
                 case "VaultFileExtension": return ".tmp";
+                case "ConnectPwd": return "password";
                 default: return null;
             }
         }
@@ -43,6 +45,9 @@ static class TestServer
             if (VaultLogManager.Instance == null)
                 app["LogManager"] = VaultLogManager.CreateVaultLogManager(Path.Combine(WorkDir, "server.log"), 0, 0, true, false, null);
             app["ServiceResManagerRes"] = new ServiceStrings();
+            app["LogResManagerRes"] = new ServiceStrings();
+            app["DBResManagerRes"] = new ResourceManager("VaultServiceSQL.StringResources.VaultServiceDB", Assembly.Load("VaultServiceSQL"));
+            app["UserRepositoryAccess"] = new HybridDictionary();
             VaultServerOptions opts = new VaultServerOptions();
             opts.WorkingDirectory = WorkDir;
             opts.DatabaseBufferSizeBytes = 4096;
@@ -51,6 +56,7 @@ static class TestServer
             settings["ServerOptions"] = opts;
             settings["SaveFullTreeInterval"] = 2000;
             settings["TreeManagerSize"] = 2;
+            settings["SqlCommandTimeout"] = 30;
             app["AppServerSettings"] = settings;
             s_bDone = true;
         }
