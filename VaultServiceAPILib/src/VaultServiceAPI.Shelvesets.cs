@@ -761,6 +761,7 @@ namespace VaultServiceAPILib
 						}
 					}
 				}
+				vSqlConn.CloseConn();
 			}
 			return nStatus;
 		}

@@ -355,14 +355,20 @@ public class CommitTests : IDisposable
         try
         {
             int nRepID = AddRepository(conn), nUserID = 999999;
+            VaultLoginInfo li = new VaultLoginInfo();
+            li.LoginVaultUser = new VaultUser(nUserID, "nobody", 0, 0);
+            Thread.SetData(Thread.GetNamedDataSlot("LoginInfo"), li);
             ShelvesetDetails ss = new ShelvesetDetails();
+            ShelvesetSummary[] summaries = null;
             for (int i = 0; i < 2; i++)
             {
                 Assert.Equal(1009, VaultServiceAPI.GetShelveSetDetails(nUserID, nUserID, nRepID, "s", ref ss));
+                Assert.Equal(1009, VaultServiceAPI.GetShelveSetList(nUserID, nRepID, ref summaries));
             }
         }
         finally
         {
+            Thread.SetData(Thread.GetNamedDataSlot("LoginInfo"), null);
             settings.Remove("ConnectString");
             conn.CloseConn();
         }
