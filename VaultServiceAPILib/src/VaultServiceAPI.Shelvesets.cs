@@ -489,6 +489,7 @@ namespace VaultServiceAPILib
 						nReturn = 1105;
 					}
 				}
+				vSqlConn.CloseConn();
 			}
 			return nReturn;
 		}

@@ -359,11 +359,15 @@ public class CommitTests : IDisposable
             li.LoginVaultUser = new VaultUser(nUserID, "nobody", 0, 0);
             Thread.SetData(Thread.GetNamedDataSlot("LoginInfo"), li);
             ShelvesetDetails ss = new ShelvesetDetails();
+            ss.RepositoryId = nRepID;
+            ss.Items = new ShelvesetItem[0];
             ShelvesetSummary[] summaries = null;
+            long ssid;
             for (int i = 0; i < 2; i++)
             {
                 Assert.Equal(1009, VaultServiceAPI.GetShelveSetDetails(nUserID, nUserID, nRepID, "s", ref ss));
                 Assert.Equal(1009, VaultServiceAPI.GetShelveSetList(nUserID, nRepID, ref summaries));
+                Assert.Equal(1009, VaultServiceAPI.EndSaveShelveSet(new VaultIntShelve(ss), nUserID, out ssid));
             }
         }
         finally

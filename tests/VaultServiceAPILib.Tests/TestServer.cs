@@ -7,7 +7,8 @@ using VaultLib;
 using VaultServiceBase;
 
 // What 012's Global.asax puts in application state before 023 runs: the log manager, the service,
-// log and database strings, the repository access lists and the server settings (working folder, buffer and cache sizes).
+// log and database strings, the repository access lists, the tree manager and the server settings
+// (working folder, buffer and cache sizes).
 static class TestServer
 {
     public static readonly string WorkDir = Path.Combine(Path.GetTempPath(), "apilib-tests-" + Guid.NewGuid().ToString("N"));
@@ -58,6 +59,7 @@ static class TestServer
             settings["TreeManagerSize"] = 2;
             settings["SqlCommandTimeout"] = 30;
             app["AppServerSettings"] = settings;
+            app["TreeManager"] = VaultServiceAPILib.VaultTreeManager.CreateVaultTreeManager(1UL << 30);
             s_bDone = true;
         }
     }
