@@ -742,13 +742,13 @@ namespace VaultServiceAPILib
 
                     VaultFSObjects vaultObjects = null;
                     int errCode = 0;
-                    nStatus = repository.GetObjectsByPath(request.ItemPath, out vaultObjects, out errCode);
+                    response.Status = repository.GetObjectsByPath(request.ItemPath, out vaultObjects, out errCode);
 
                     if (false == CheckPermissions(repository, request.SearchFolderPath, 1u, vusr))
                     {
                       response.Status = 1009; // VssApi.USER_IS_NOT_AUTHORIZED;
                     }
-                    else if (nStatus == VssApi.OK)
+                    else if (response.Status == VssApi.OK)
                     {
                       response.Status = PrepareGetExternalFiles(dbIntegration,
                                                     vaultObjects[((ArrayList)vaultObjects).Count-1],

@@ -374,6 +374,18 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void AnExternalGetOfAMissingItemFailsThoughALaterItemIsFound()
+		{
+			Start();
+			VaultRequestGetExternalFile[] requests = { new VaultRequestGetExternalFile(), new VaultRequestGetExternalFile() };
+			requests[0].ItemPath = "$/docs/gone.txt";
+			requests[1].ItemPath = "$/docs/a.txt";
+			string strDownloadID = null;
+			Assert.Equal( 1206, Service().BeginDownloadExternalFiles( _rep.RepID, ref requests, ref strDownloadID ) );
+			Assert.Equal( 1206, requests[0].Response.Status );
+		}
+
+		[Fact]
 		public void AFoldersEntriesByItsIDLeaveOutWhatTheUserMayNotRead()
 		{
 			Start( true );
