@@ -879,6 +879,7 @@ namespace VaultServiceAPILib
               HybridDictionary htErrors = null;
 
               VaultRequestCheckOut coRequest = null;
+              VaultRequestCheckOut coLocked = null; // last request in the lock document; its comment goes with the batch
               VaultResponseItem coResponse = null;
 
               // Not lazy instantiation to avoid pre-emptive locking.
@@ -1007,6 +1008,7 @@ namespace VaultServiceAPILib
                                                    HttpUtility.HtmlEncode(coRequest.ItemPath),
                                                    HttpUtility.HtmlEncode(coRequest.LocalPath),
                                                    nHashBuddy0, nHashBuddy1);
+                              coLocked = coRequest;
                             }
                           }
                         }
@@ -1027,7 +1029,7 @@ namespace VaultServiceAPILib
                     {
                       nStatus = VaultSqlSCC.CheckOutItems(dbIntegration, nCurrUserID, nRepID,
                                                            VaultLoginInfo.Current.LoginHostname, strXmlLockList,
-                                                           coRequest.Comment, coRequest.MiscInfo,
+                                                           coLocked.Comment, coLocked.MiscInfo,
                                                            out nCheckoutListModified, out htErrors);
                     }
                     catch (VaultDbException exVLT)

@@ -386,6 +386,18 @@ namespace EndToEnd.Tests
 		}
 
 		[Fact]
+		public void ACheckOutWhoseLastRequestIsEmptyChecksOutTheOthers()
+		{
+			Start();
+			VaultRequestCheckOut req = new VaultRequestCheckOut();
+			req.ItemPath = "$/docs/a.txt";
+			req.CheckOutType = VaultCheckOutTypes.CheckOut;
+			VaultRequestCheckOut[] reqs = { req, null };
+			Assert.Equal( 0, Service().CheckOutFiles( _rep.RepID, ref reqs ) );
+			Assert.Equal( 0, reqs[0].Response.Status );
+		}
+
+		[Fact]
 		public void AFoldersEntriesByItsIDLeaveOutWhatTheUserMayNotRead()
 		{
 			Start( true );
