@@ -393,7 +393,7 @@ namespace VaultWebLib
             string[] strSplitChildren = path.Split('/');
             string strCheckNode = strSplitChildren[0];
             TreeNode searchForNode = FindNode(strCheckNode);
-            for (int i = 0; i < strSplitChildren.Length; i++)
+            for (int i = 0; searchForNode != null && i < strSplitChildren.Length; i++) // a path outside the tree opens nothing
             {
                 searchForNode.PopulateOnDemand = false;
                 searchForNode.Expanded = true;

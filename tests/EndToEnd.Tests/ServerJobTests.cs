@@ -377,6 +377,7 @@ namespace EndToEnd.Tests
 			string strWeb = strURL + "/VaultWeb/";
 			WebPost( cookies, strWeb + "Default.aspx", Http( cookies, strWeb + "Default.aspx", null ), "Reps", rep.RepID.ToString() );
 			Assert.Single( System.Text.RegularExpressions.Regex.Matches( Http( cookies, strWeb + "Default.aspx?path=%24%2fnosuch", null ), ">&nbsp;docs<" ) );
+			Assert.Single( System.Text.RegularExpressions.Regex.Matches( Http( cookies, strWeb + "Default.aspx?path=docs", null ), ">&nbsp;docs<" ) );
 			Assert.Contains( "href=\"ShowFolder.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs\">Up one folder", Http( cookies, strWeb + "Default.aspx?path=%24%2fdocs%2fsub", null ) );
 			string strHistory = Http( cookies, strWeb + "VaultHistory.aspx?File=" + rep.RepID + "%24%2fdocs", null );
 			Assert.Contains( "GetFile.aspx?repid=" + rep.RepID + "&amp;path=%24%2fdocs%2fa.txt&amp;version=1", strHistory );
