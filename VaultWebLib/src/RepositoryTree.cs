@@ -345,6 +345,7 @@ namespace VaultWebLib
             }
             catch (NoLoginInfoException)
             {
+                _sqlConn.CloseConn();
                 return false;
             }
 
