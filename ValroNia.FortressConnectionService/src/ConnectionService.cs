@@ -20,8 +20,8 @@ namespace ValroNia.FortressConnectionService
         private int     _nNumConnections = 0;
         private int     cFlags = 0;
         /// <summary>
-        /// These stay true once set, so a feature's init event fires from the first-connection path
-        /// at most once per instance.
+        /// These stay true once set, until a successful logout, so a feature's init event fires
+        /// from the first-connection path at most once per login.
         /// </summary>
         private bool    _sccInitFiredOnce = false;
         private bool    _itInitFiredOnce = false;
@@ -171,6 +171,8 @@ namespace ValroNia.FortressConnectionService
                 // to be notified on the next connection.
                 SccInitEvent = null;
                 IssueTrackingInitEvent = null;
+                _sccInitFiredOnce = false;
+                _itInitFiredOnce = false;
             }
 
             _nNumConnections = 0;

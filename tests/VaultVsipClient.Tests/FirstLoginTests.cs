@@ -117,5 +117,23 @@ namespace VaultVsipClient.Tests
 				gci.ClientInstance.Logout();
 			}
 		}
+
+		/// <summary>After a logout the package subscribes to the init event again and connects anew: it is told of the new connection.</summary>
+		[Fact]
+		public void AnInitHandlerSubscribedAgainAfterALogoutIsNotifiedOfTheNextConnection()
+		{
+			using (Form mainWindow = new Form())
+			{
+				ConnectionService cs = new ConnectionService(null);
+				VsipIdeGuiClientInstance gci = null;
+				int nInits = 0;
+				cs.SccInitEvent += delegate { nInits++; };
+				cs.GetGUIClientInstance(mainWindow.Handle, ConnectionType.Server, ref gci);
+				Assert.True(cs.Disconnect(ConnectionType.Server, false));
+				cs.SccInitEvent += delegate { nInits++; };
+				cs.GetGUIClientInstance(mainWindow.Handle, ConnectionType.Server, ref gci);
+				Assert.Equal(2, nInits);
+			}
+		}
 	}
 }
