@@ -67,7 +67,8 @@ namespace ValroNia.VaultVsipClient
                 try
                 {
                     // The loop ends as soon as the queue is empty. Requests enqueued after this
-                    // point are handled only if Schedule finds _isRunning false.
+                    // point are handled by the new thread that the finally block below starts, or
+                    // that Schedule starts once it finds _isRunning false.
                     while (_pendingRequestQueue.Count > 0)
                     {
                         AsyncGetRequest asyncRequest;
@@ -136,10 +137,14 @@ namespace ValroNia.VaultVsipClient
                     lock (this)
                     {
                         Logger.Log.WriteLine("VSIP IDE", "Asynch Get Thread terminating.");
-                        // Cleared under the same lock Schedule takes, since Start runs on the
-                        // _getThread instance, so "this" and _getThread are one object. A later
-                        // Schedule then sees the thread as stopped and starts a new one.
-                        _isRunning = false;
+                        // Tested and cleared under the same lock Schedule takes, since Start runs
+                        // on the _getThread instance, so "this" and _getThread are one object. A
+                        // request that Schedule enqueued after the loop's last test, while
+                        // _isRunning was still true, gets a new thread here; otherwise a later
+                        // Schedule sees the thread as stopped and starts a new one.
+                        _isRunning = _pendingRequestQueue.Count > 0;
+                        if (_isRunning)
+                            new Thread(new ThreadStart(Start)).Start();
                     }
                 }
             }
