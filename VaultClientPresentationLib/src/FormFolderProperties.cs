@@ -1652,6 +1652,25 @@ namespace VaultClientPresentationLib
 			if (null != _vFolder)
 			{
 				this.treeViewBackups.BeginUpdate();
+				// The tree this one replaces (after an undelete) first releases the watchers of its
+				// BackupDirectory tags, as Dispose does for the last tree.
+				Stack<TreeNode> nStack = new Stack<TreeNode>();
+				foreach (TreeNode topNode in this.treeViewBackups.Nodes)
+				{
+					nStack.Push(topNode);
+				}
+				while (nStack.Count > 0)
+				{
+					TreeNode tn = nStack.Pop();
+					if (tn.Tag is BackupDirectory)
+					{
+						((BackupDirectory)tn.Tag).Dispose();
+					}
+					foreach (TreeNode child in tn.Nodes)
+					{
+						nStack.Push(child);
+					}
+				}
 				this.treeViewBackups.Nodes.Clear();
 
 				TreeNode top = new TreeNode(_vFolder.Name, 0, 1, AddChildrenRecurse(_vFolder.Name, _vFolder, true));

@@ -853,7 +853,7 @@ namespace EndToEnd.Tests
 			} );
 		}
 
-		/// <summary>An undelete in a folder's Properties reads the folder again: its backups and its share links are listed once still.</summary>
+		/// <summary>An undelete in a folder's Properties reads the folder again: its backups and its share links are listed once still, and the backup tree it replaced stops watching.</summary>
 		[Fact]
 		public void FolderPropertiesListTheBackupsAndLinksOnceAfterAnUndelete()
 		{
@@ -870,11 +870,15 @@ namespace EndToEnd.Tests
 				Assert.True( ci.Commit( items ) );
 			}, form =>
 			{
+				FieldInfo watcher = typeof( BackupDirectory ).GetField( "_watcher", BindingFlags.NonPublic | BindingFlags.Instance );
+				BackupDirectory oldDir = (BackupDirectory)FormField<TreeView>( form, "treeViewBackups" ).Nodes[0].Nodes[0].Tag;
+				Assert.NotNull( watcher.GetValue( oldDir ) );
 				FormField<TabControl>( form, "tabControlProperties" ).SelectedIndex = 1;
 				FormField<ListView>( form, "listViewDeletedObjects" ).Items[0].Selected = true;
 				FormField<Button>( form, "buttonUndelete" ).PerformClick();
 				Assert.Equal( 1, FormField<TreeView>( form, "treeViewBackups" ).Nodes.Count );
 				Assert.Equal( 1, FormField<ListBox>( form, "listBoxShareLinks" ).Items.Count );
+				Assert.Null( watcher.GetValue( oldDir ) );
 			} );
 		}
 	}
